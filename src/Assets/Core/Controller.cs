@@ -1,0 +1,156 @@
+namespace Core
+{
+	public class Controller
+	{
+		public static int Difficulty;
+		public static int Lives;
+		public static int Score;
+		public static int Combo;
+		public static int Stage;
+		public static int MaxDifficulty;
+		public static sbyte Setting0;
+		public static sbyte Setting1;
+		public static sbyte Setting2;
+		public static sbyte Setting3;
+		public static sbyte Setting4;
+		public static float Scale = 1f;
+		public static byte HoldFrames0 = 0;
+		public static byte HoldFrames1 = 0;
+		public static byte HoldFrames2 = 0;
+		public static byte HoldFrames3 = 0;
+		public DrawCommand ItemUp;
+		public DrawCommand ItemDown;
+		public DrawCommand ItemLeft;
+		public DrawCommand ItemRight;
+		public bool IsPaused;
+		public bool IsLocked;
+		public static bool Active = false;
+		public static int CounterA;
+		public static int CounterB;
+		public static int CounterC;
+		public static string PrimaryLabel;
+		public static string SecondaryLabel;
+		public static string TertiaryLabel;
+		static Controller()
+		{
+			Difficulty = MaxDifficulty = 2;
+			GuiPainter.Scale = 2;
+		}
+		public virtual void OnKey(int key)
+		{
+		}
+		public virtual void Draw(GuiPainter painter)
+		{
+			GameScreen.BeginFixedTransform(painter);
+			GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, ItemUp, ItemDown, ItemLeft, ItemRight);
+		}
+		public virtual void OnKeyUp(int key)
+		{
+		}
+		public virtual void OnPointer(int x, int y)
+		{
+		}
+		public virtual void OnCommand(int command)
+		{
+		}
+		public virtual void Update()
+		{
+		}
+		public virtual void Reset()
+		{
+		}
+		private void TriggerItem(DrawCommand item)
+		{
+			if (item != null && !item.IsVisible)
+			{
+				GameScreen.IsTouchBegan = false;
+				GameScreen.IsDragging = false;
+				if (GameScreen.ActiveModal != Gameplay.QuickBar.GetInstance())
+				{
+					GameScreen.ResetTargets();
+				}
+				Activate(item);
+				AudioManager.TriggerChannel(7);
+				int cleared = 0;
+				HoldFrames3 = (byte)cleared;
+				HoldFrames0 = (byte)cleared;
+				HoldFrames1 = (byte)cleared;
+				HoldFrames2 = (byte)cleared;
+			}
+		}
+		public virtual void Tick()
+		{
+			if (GameScreen.ActiveModal != null || GameScreen.Tutorial == null || !Game.IntroScreen.PageVisible || Game.IntroScreen.CurrentMode != GameScreen.CurrentScene)
+			{
+				GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(ItemUp, ItemDown, ItemLeft, ItemRight);
+				if (GameScreen.CurrentScene != App.Dialogs.Hud.jug)
+				{
+					GameScreen.Backdrop.__nc5cb5352b02412a2fb74f71c();
+				}
+			}
+			else if (GameScreen.CurrentScene != App.Dialogs.Hud.jug)
+			{
+				if (GameScreen.Tutorial == null || !Game.IntroScreen.PageVisible || Game.IntroScreen.CurrentMode != GameScreen.CurrentScene)
+				{
+					GameScreen.Backdrop.__nc5cb5352b02412a2fb74f71c();
+				}
+			}
+			if (GameScreen.IsDragging)
+			{
+				switch (GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(ItemUp, ItemDown, ItemLeft, ItemRight))
+				{
+				case 0:
+					if (HoldFrames0 == 4 || GameScreen.HintLevel == 0)
+					{
+						TriggerItem(ItemUp);
+					}
+					break;
+				case 1:
+					if (HoldFrames1 == 4 || GameScreen.HintLevel == 0)
+					{
+						TriggerItem(ItemDown);
+					}
+					break;
+				case 2:
+					if (HoldFrames2 == 4 || GameScreen.HintLevel == 0)
+					{
+						TriggerItem(ItemLeft);
+					}
+					break;
+				case 3:
+					if (HoldFrames3 == 4 || GameScreen.HintLevel == 0)
+					{
+						TriggerItem(ItemRight);
+					}
+					break;
+				}
+				int cleared = 0;
+				HoldFrames3 = (byte)cleared;
+				HoldFrames0 = (byte)cleared;
+				HoldFrames1 = (byte)cleared;
+				HoldFrames2 = (byte)cleared;
+			}
+		}
+		public void Activate(DrawCommand command)
+		{
+			if (command != null)
+			{
+				if (command.Callback != null || command.ObjectAction != null)
+				{
+					command.Invoke();
+				}
+				else if (command.Layout != null)
+				{
+					command.Layout.__nabfbd10daf8965c8860b3582((int)command.Code, (int)command.Argument);
+				}
+				else
+				{
+					OnCommand((int)command.Code);
+				}
+			}
+		}
+		public Controller()
+		{
+		}
+	}
+}

@@ -1,0 +1,22 @@
+using App.Dialogs;
+using App.Localization;
+using Core;
+
+namespace App.Core
+{
+	internal class DismissHandler : IResettable
+	{
+		private int index;
+
+		public DismissHandler(int index)
+		{
+			this.index = index;
+		}
+
+		public void Execute()
+		{
+			OptionsScreen.GetInstance().isDraggingSlot = false;
+			GameScreen.OpenDialog(StringResources.RestartRequiredText());
+		}
+	}
+}

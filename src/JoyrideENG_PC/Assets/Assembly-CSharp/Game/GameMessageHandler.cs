@@ -1,0 +1,308 @@
+using System;
+using App.Core;
+using App.Localization;
+using App.Lobby;
+using Core;
+using Game.Screens;
+using Gameplay;
+using Network;
+
+namespace Game
+{
+	public class GameMessageHandler : PacketHandlerBase
+	{
+		public static void Register()
+		{
+			PacketDispatcher.GetInstance().Fallback = GameMessageHandler.Instance;
+		}
+
+		public void ProcessGameMessage(Packet packet)
+		{
+			try
+			{
+				sbyte code = packet.Code;
+				switch (code)
+				{
+				case 11:
+				{
+					sbyte settingA = packet.GetPayload().awi();
+					sbyte settingB = packet.GetPayload().awi();
+					int playerId = packet.GetPayload().awn();
+					GameScreen.ActiveModal = null;
+					if (LobbyScreen.IsCurrentSettings(settingA, settingB))
+					{
+						if (playerId == GameBootstrap.Connection.Team)
+						{
+							GameScreen.ShowDialog(StringTable.dsr, new GameMessageHandler.PostBattleCallback());
+						}
+						else
+						{
+							LobbyScreen.Instance.RemovePlayer(playerId);
+						}
+					}
+					return;
+				}
+				case 12:
+				{
+					Actor actor = new Actor();
+					int slot = (int)packet.GetPayload().awi();
+					actor.Team = packet.GetPayload().awn();
+					actor.SetName(packet.GetPayload().awt());
+					actor.SetScore(packet.GetPayload().awn());
+					sbyte itemCount = packet.GetPayload().awi();
+					for (int i = 0; i < (int)itemCount; i++)
+					{
+						actor.AddItem(new Item(packet.GetPayload().awl()));
+					}
+					actor.Layer = Walker.DefaultLayer;
+					actor.SetScoreDisplay(packet.GetPayload().awn());
+					actor.HeldItem = packet.GetPayload().awl();
+					actor.IsLocked = false;
+					InventoryScreen.GetInstance().AllowReassign = true;
+					actor.IsLocked = false;
+					GameMessageHandler.State.AssignPlayer(slot, actor);
+					return;
+				}
+				case 98:
+				{
+					GameScreen.InputMode = 0;
+					sbyte settingA2 = packet.GetPayload().awi();
+					sbyte settingB2 = packet.GetPayload().awi();
+					int hostId = packet.GetPayload().awn();
+					int stake = packet.GetPayload().awn();
+					ObjectList players = new ObjectList();
+					while (packet.GetPayload().awv() > 0)
+					{
+						Actor player = new Actor();
+						player.Team = packet.GetPayload().awn();
+						if (player.Team == -1)
+						{
+							player.SetName(StringResources.GetString5());
+						}
+						else
+						{
+							if (player.Team == GameBootstrap.Connection.Team)
+							{
+								player = GameBootstrap.Connection;
+							}
+							player.SetName(packet.GetPayload().awt());
+							player.SetScore(packet.GetPayload().awn());
+							sbyte playerItemCount = packet.GetPayload().awi();
+							for (int j = 0; j < (int)playerItemCount; j++)
+							{
+								Item item = new Item(packet.GetPayload().awl());
+								if (player.Team != GameBootstrap.Connection.Team)
+								{
+									player.AddItem(item);
+								}
+							}
+							int scoreDisplay = packet.GetPayload().awn();
+							player.SetScoreDisplay(scoreDisplay);
+							player.IsLocked = packet.GetPayload().awq();
+							if (player.Team == hostId)
+							{
+								player.IsLocked = true;
+							}
+							player.HeldItem = packet.GetPayload().awl();
+						}
+						players.Add(player);
+					}
+					GameMessageHandler.State.Configure(settingA2, settingB2, hostId, stake, players);
+					InventoryScreen.GetInstance().AllowReassign = true;
+					LobbyScreen.IsPaused3 = false;
+					if (ShopMenu.CurrentMode == ShopMenu.ModeNone)
+					{
+						GameMessageHandler.State.ResetLayout(60);
+					}
+					else if (ShopMenu.CurrentMode == ShopMenu.ModeBuy)
+					{
+						GameMessageHandler.State.ResetLayout(61);
+					}
+					else
+					{
+						GameMessageHandler.State.ResetLayout(65);
+					}
+					GameMessageHandler.State.__n537257adfe56263f50e0da3d();
+					InventoryScreen.GetInstance().SetBusy(false);
+					GameScreen.ResetTargets();
+					GameScreen.InputMode = 1;
+					return;
+				}
+				case 14:
+				{
+					int leavingId = packet.GetPayload().awn();
+					int remaining = packet.GetPayload().awn();
+					if (LobbyScreen.IsPlaying && LobbyScreen.SlotCount == 2)
+					{
+						GameMessageHandler.State.PromptAndStart(StringTable.dst);
+					}
+					InventoryScreen.GetInstance().AllowReassign = true;
+					LobbyScreen.Instance.RemovePlayer(leavingId);
+					LobbyScreen.__n537257adfe56263f50e0da3d(remaining);
+					return;
+				}
+				case 16:
+				{
+					int readyId = packet.GetPayload().awn();
+					bool ready = packet.GetPayload().awq();
+					if (readyId == GameBootstrap.Connection.Team)
+					{
+						GameScreen.ResetTargets();
+					}
+					GameMessageHandler.State.SetPlayerReady(readyId, ready);
+					return;
+				}
+				case 29:
+				{
+					sbyte settingA3 = packet.GetPayload().awi();
+					sbyte settingB3 = packet.GetPayload().awi();
+					int credits = packet.GetPayload().awn();
+					if (LobbyScreen.IsCurrentSettings(settingA3, settingB3))
+					{
+						GameMessageHandler.State.SetCredits(credits);
+					}
+					return;
+				}
+				case 52:
+				{
+					sbyte settingA4 = packet.GetPayload().awi();
+					sbyte settingB4 = packet.GetPayload().awi();
+					int scorerId = packet.GetPayload().awn();
+					int gained = packet.GetPayload().awn();
+					string text = packet.GetPayload().awt();
+					Actor scorer = LobbyScreen.FindPlayer(scorerId);
+					if (gained == 0 || scorer == null)
+					{
+						return;
+					}
+					scorer.SetScore(scorer.GetTotalScore() + gained);
+					if (GameBootstrap.Connection.Team == scorerId)
+					{
+						GameBootstrap.Connection.SetScore(scorer.GetTotalScore());
+					}
+					LobbyScreen.ShowPlayerMessage(scorerId, text);
+					LobbyScreen.ShowSlotTooltip(scorerId, gained);
+					return;
+				}
+				case 99:
+				{
+					sbyte settingA5 = packet.GetPayload().awi();
+					sbyte settingB5 = packet.GetPayload().awi();
+					int senderId = packet.GetPayload().awn();
+					string message = packet.GetPayload().awt();
+					if (LobbyScreen.IsCurrentSettings(settingA5, settingB5))
+					{
+						LobbyScreen.ShowPlayerMessage(senderId, message);
+					}
+					return;
+				}
+				case 111:
+				{
+					sbyte stage = packet.GetPayload().awi();
+					if (stage == 3)
+					{
+						FormationHandler.Initialize();
+					}
+					else if (stage == 7)
+					{
+						BattleHandler.Initialize();
+					}
+					else if (stage == 21)
+					{
+						PacketHandler.Initialize();
+					}
+					else if (stage == 22)
+					{
+						GridStateHandler.BeginBattle();
+					}
+					else
+					{
+						return;
+					}
+					PacketSender2.GetInstance().SendHeartbeat();
+					return;
+				}
+				case 96:
+				{
+					ObjectList replies = new ObjectList();
+					while ((int)packet.GetPayload().awv() > 0)
+					{
+						ReplyEntry entry = new ReplyEntry();
+						entry.dpn = (int)packet.GetPayload().awi();
+						entry.dpo = (int)packet.GetPayload().awi();
+						entry.dpp = (int)packet.GetPayload().awi();
+						entry.dpq = (int)packet.GetPayload().awi();
+						replies.Add(entry);
+					}
+					MarketMenu.GetInstance().LoadItems(replies);
+					MarketMenu.GetInstance().__n537257adfe56263f50e0da3d();
+					GameScreen.InputMode = -1;
+					if (!ReelGame.isReady)
+					{
+						ReelGame.isReady = true;
+						ReelGame.ResetPosition();
+						GameScreen.Backdrop.OnLoaded();
+					}
+					GameScreen.ResetTargets();
+					return;
+				}
+				case 97:
+				{
+					ObjectList items = new ObjectList();
+					sbyte shop = packet.GetPayload().awi();
+					while ((int)packet.GetPayload().awv() > 0)
+					{
+						ItemInfo info = new ItemInfo();
+						info.Kind = packet.GetPayload().awi();
+						int grade = (int)packet.GetPayload().awk();
+						info.Level = (sbyte)(grade % 16);
+						info.Rarity = (sbyte)(grade / 16);
+						int flags = (int)packet.GetPayload().awk();
+						info.IsLocked = ((flags & 1) != 0);
+						info.IsNew = ((flags & 2) != 0);
+						info.Count = (int)packet.GetPayload().awn();
+						info.Name = GameScreen.FormatNumber(info.Count);
+						items.Add(info);
+					}
+					ShopMenu.GetInstance().shopId = (int)shop;
+					ShopMenu.GetInstance().LoadItems(items);
+					ShopMenu.GetInstance().ComputePageCount();
+					GameScreen.InputMode = -1;
+					ShopMenu.GetInstance().__n537257adfe56263f50e0da3d();
+					GameScreen.ResetTargets();
+					return;
+				}
+				default:
+					this.FallbackHandler.__nabfbd10daf8965c8860b3582(packet);
+					return;
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+
+		public GameMessageHandler()
+		{
+		}
+
+		public PacketHandlerBase FallbackHandler;
+
+		public static LobbyScreen State;
+
+		public static GameMessageHandler Instance = new GameMessageHandler();
+
+		private class PostBattleCallback : IResettable
+		{
+			public void Execute()
+			{
+				GameScreen.OpenHome();
+				PacketSender2.GetInstance().SendIdRequest(LobbyScreen.LevelMajor);
+			}
+
+			public PostBattleCallback()
+			{
+			}
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace Network;
+
+public class LabelInfo
+{
+	public string Text;
+
+	public int X;
+
+	public int Y;
+}

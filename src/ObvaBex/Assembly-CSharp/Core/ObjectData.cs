@@ -1,0 +1,19 @@
+namespace Core
+{
+	public class ObjectData
+	{
+		public short X;
+
+		public short Y;
+
+		public short Width;
+
+		public short Height;
+
+		public string Name;
+
+		public short[] Frames;
+
+		public short[] FrameTimes;
+	}
+}

@@ -1,0 +1,94 @@
+using Core;
+using App.Core;
+using Network;
+using Game.Screens;
+
+namespace App.Dialogs
+{
+	public class TextBanner : PanelBase
+	{
+		public string[] Lines;
+		public bool ShowIcon;
+		private int boxHeight;
+		private int openTime;
+		private int nowTime;
+		private bool isVisible;
+		public static TileSheet Icon;
+		public override void BuildLayout()
+		{
+			GameScreen.ActiveModal = this;
+		}
+		public void Open(string text, DrawCommand leftButton, DrawCommand centerButton, DrawCommand rightButton)
+		{
+			this.Lines = Fonts.asr.avk(text, GameScreen.ScreenWidth - 200);
+			this.ItemUp = leftButton;
+			this.ItemDown = centerButton;
+			this.ItemLeft = rightButton;
+			if (text.Equals(StringTable.drj))
+			{
+				this.isVisible = false;
+				rightButton = centerButton;
+				centerButton = null;
+			}
+			else
+			{
+				this.isVisible = true;
+			}
+			this.openTime = System.Environment.TickCount;
+			this.boxHeight = 90;
+			if (this.Lines.Length >= 5)
+			{
+	            this.boxHeight = this.Lines.Length * Fonts.asr.avl() + 20;
+			}
+		}
+		public override void Tick()
+		{
+			GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(this.ItemUp, this.ItemDown, this.ItemLeft, this.ItemRight);
+		}
+		public override void Draw13(GuiPainter painter)
+		{
+			GameScreen.BeginCameraTransform(painter);
+			if (!this.isVisible)
+			{
+				this.nowTime = System.Environment.TickCount;
+				if (this.nowTime - this.openTime > 500)
+				{
+					this.isVisible = true;
+				}
+				return;
+			}
+			int num = GameScreen.ScreenHeight - this.boxHeight - 30 + 5;
+			GameScreen.Backdrop.__n0a846272232b2dd88c85db19(painter, 80, num, GameScreen.ScreenWidth - 160, this.boxHeight);
+			int num2 = num + (this.boxHeight - this.Lines.Length * Fonts.asr.avl()) / 2;
+			if (this.ShowIcon)
+			{
+				TextBanner.Icon.DrawTileScaled(GameScreen.FrameCounter % 24 / 2, (float)(GameScreen.CenterX - 90), (float)(num2 + 10), 0, 3, painter);
+			}
+			int num3 = num2;
+			for (int i = 0; i < this.Lines.Length; i++)
+			{
+				Fonts.asr.avj(painter, this.Lines[i], (float)GameScreen.CenterX, (float)num3, 2);
+				num3 += Fonts.asr.avl();
+			}
+			GameScreen.BeginCameraTransform(painter);
+			GameScreen.Backdrop.__n5b09f1760f9afd982528ff0e(painter);
+			if (this.isVisible)
+			{
+				GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(painter, this.ItemUp, this.ItemDown, this.ItemLeft, this.ItemRight);
+			}
+		}
+	    public override void OnCommand(int command)
+		{
+	        if (command != -2)
+	        {
+	            if (command == -1)
+	            {
+	                GameScreen.ActiveModal = null;
+	                return;
+	            }
+	            GameScreen.CurrentScene.OnCommand(command);
+	        }
+	        else MainScene.jaw().ShowExitPrompt();
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Core
+{
+	public interface IMessageSink
+	{
+		void Invoke(string url);
+	}
+}

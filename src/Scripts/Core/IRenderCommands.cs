@@ -1,0 +1,148 @@
+using App.Dialogs;
+using App.Lobby;
+using Network;
+namespace Core
+{
+	public interface IRenderCommands
+	{
+		void DrawPlayerCard(GuiPainter painter, int x, int y, int width, int height, TextField field, bool focused, sbyte style, bool enabled);
+
+		void DrawOptionList(GuiPainter painter, int x, int y, int width, int height, int rowHeight, int count, int selected, int scroll, int color, int textColor, int[] values, int[] flags, string title, sbyte mode, sbyte style, bool enabled, bool showTitle, string[] labels, float scale, TextureImage[][] icons);
+
+		void DrawMenuItems(GuiPainter painter, DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth);
+
+		void SetDefaultSpacing();
+
+		void LoadCellSprites();
+
+		void DrawCell(GuiPainter painter, Tile tile);
+
+		void DrawCellAlt(GuiPainter painter, Tile tile);
+
+		void DrawCellHighlight(GuiPainter painter, Tile tile);
+
+		void DrawCellFlag(GuiPainter painter, Tile tile, bool flag);
+
+		void DrawTopBar(GuiPainter painter);
+
+		void RecalculateLayout();
+
+		int HitTestMenu(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth);
+
+		void LayoutDialog(LoginScreen screen, int mode);
+
+		void OnMessage(string message, int code);
+
+		void HandleItemsChanged(ObjectList items);
+
+		void TickMessageQueue();
+
+		void OnLoaded();
+
+		void DrawFillRect(GuiPainter painter, int x, int y, int width, int height);
+
+		void DrawCheckbox(GuiPainter painter, int x, int y, int size, bool isChecked);
+
+		void DrawAccentEdge(GuiPainter painter, int x, int y, int width, int height);
+
+		void DrawBadgePair(GuiPainter painter, int x, int y, int width, int height, int first, int second);
+
+		void DrawTextLine(GuiPainter painter, string text, int x, int y, int color, bool centered);
+
+		int MeasureText(string text);
+
+		void DrawAccentRect(GuiPainter painter, int x, int y, int width, int height);
+
+		void DrawFullBackdrop(GuiPainter painter);
+
+		void DrawBackdrop(GuiPainter painter, int x, int y, int width, int height);
+
+		void DrawDpad(GuiPainter painter, int x, int y);
+
+		int HandleDpadPress(int x, int y);
+
+		void OnSelectionChanged(int index);
+
+		void BuildHudLayout();
+
+		int GetPanelHeight();
+
+		bool TryOpenPopup(int x, int y);
+
+		string GetStatusText(int kind, int value);
+
+		void HandleMenuClick(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth);
+
+		void UpdateTopBar();
+
+		void DrawValueBar(GuiPainter painter, int x, int y, int width, bool active, int value, int[] levels);
+
+		void RefreshLayout();
+
+		void DrawSplash(GuiPainter painter);
+
+		void DrawLogo(GuiPainter painter, int x, int y);
+
+		void DrawTitleScreen(GuiPainter painter, string title, string subtitle, string footer);
+
+		void LoadStatusSprites(int kind);
+
+		void ReloadAssets();
+
+		void LoadAssets();
+
+		void ReleaseAssets();
+
+		void ApplyLanguage(int language);
+
+		void DrawItemList(GuiPainter painter, ObjectList items, int x, int y);
+
+		void SetStage(int stage, LobbyScreen lobby);
+
+		void DrawSidePanel(GuiPainter painter, int x, int y, int width, int height);
+
+		void LoadPanelSprites();
+
+		void LoadNoticeSprite();
+
+		void DrawTitleBar(GuiPainter painter, int x, int y, int width, int height, int color, bool highlighted);
+
+		void DrawCenteredText(GuiPainter painter, int x, int y, int width, string text, bool bold);
+
+		void DrawButtonLabel(GuiPainter painter, int x, int y, int width, int height, int color, string text, bool pressed);
+
+		void UnloadNoticeSprite();
+
+		void DrawNamedRow(GuiPainter painter, int x, int y);
+
+		void DrawStatusBar(GuiPainter painter);
+
+		void DrawSlotLabels(GuiPainter painter, DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth);
+
+		void DrawFrame(GuiPainter painter, int x, int y, int width, int height);
+
+		void DrawInnerFrame(GuiPainter painter, int x, int y, int width, int height);
+
+		void DrawOuterFrame(GuiPainter painter, int x, int y, int width, int height);
+
+		void HandleSlotInput(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth);
+
+		void DrawScrollPanel(GuiPainter painter, int x, int y, int width, int height);
+
+		void UnloadSprites();
+
+		void LoadSprites();
+
+		void DrawBorderFrame(GuiPainter painter, int x, int y, int width, int height);
+
+		void DrawLightFrame(GuiPainter painter, int x, int y, int width, int height);
+
+		void DrawDarkFrame(GuiPainter painter, int x, int y, int width, int height);
+
+		void DrawPlainFrame(GuiPainter painter, int x, int y, int width, int height);
+
+		void DrawGreenFrame(GuiPainter painter, int x, int y, int width, int height);
+
+		void DrawGreyFrame(GuiPainter painter, int x, int y, int width, int height);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Core
+{
+	public interface IResettable
+	{
+		void Execute();
+	}
+}

@@ -1,0 +1,12 @@
+using Core;
+namespace Network
+{
+	public struct ItemInfo
+	{
+		public string Title;
+
+		public string[] Tags;
+
+		public int Priority;
+	}
+}

@@ -1,0 +1,57 @@
+using Network;
+
+namespace Core {
+  public class Item {
+    public short Level;
+
+    public short ImageId;
+
+    public bool IsRotated;
+
+    public const sbyte StateIdle = 0;
+
+    public const sbyte StateRunning = 1;
+
+    public const sbyte StateWaiting = 2;
+
+    public const sbyte StateDone = 3;
+
+    public const sbyte StateFailed = 4;
+
+    public const sbyte CodeBase = 100;
+
+    public const sbyte CodeAlt = 101;
+
+    public sbyte Tier;
+
+    public const sbyte MaxLevel = 5;
+
+    public const sbyte MidLevel = 4;
+
+    public const sbyte HighLevel = 6;
+
+    public const sbyte LowLevel = 2;
+
+    public const sbyte ThirdLevel = 3;
+
+    public const sbyte TopLevel = 7;
+
+    public sbyte Category;
+
+    public string Name;
+
+    public int Cols;
+
+    public int RowCount;
+
+    public Item() {
+    }
+
+    public void Draw(GuiPainter painter, int x, int y, int transform, int anchor) {
+      SpriteFrame frame = Events.hob(ImageId);
+      if (frame.csm != -1) {
+        painter.DrawImageAligned(frame.csj, 0, 0, frame.csj.TileWidth(), frame.csj.TileHeight(), transform, x, y, anchor);
+      }
+    }
+  }
+}

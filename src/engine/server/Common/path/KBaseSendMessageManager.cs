@@ -1,0 +1,33 @@
+using System;
+using Core;
+namespace App.Core
+{
+	using Network;
+	public class StatusSender : PacketSenderBase
+	{
+		private static StatusSender instance;
+		public static StatusSender GetInstance()
+		{
+			if (instance != null)
+			{
+				return instance;
+			}
+			return instance = new StatusSender();
+		}
+		public void SendStatus(sbyte status)
+		{
+			GameScreen.OpenHome();
+			Packet packet = new Packet(2);
+			try
+			{
+				packet.GetBuffer().Write((sbyte)1);
+				packet.GetBuffer().Write(status);
+				SendPacket(packet);
+			}
+			catch (System.Exception ex)
+			{
+				Compression.Log(App.Localization.StringResources.SendStatusError() + ex);
+			}
+		}
+	}
+}

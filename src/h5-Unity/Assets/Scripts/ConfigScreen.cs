@@ -1,0 +1,480 @@
+using System;
+using Core;
+using Network;
+using App.Core;
+using App.Localization;
+namespace Gameplay
+{
+	public class ConfigScreen : BaseScreen
+	{
+		public int Rank = 10;
+		public static ConfigScreen Instance;
+		public int PanelX;
+		public int PanelY;
+		public int PanelWidth;
+		public int PanelHeight;
+		public int Countdown;
+		public BaseScreen Parent;
+		public string Title = StringResources.rfc();
+		public string Owner = StringResources.rfd();
+		public string Summary = StringResources.rfe();
+		public string CachedText;
+		public int[] Values = new int[]{1, 23, 231, 41, 1, 23, 231, 41, 1, 23, 231, 41, 1, 23, 231, 41, 1, 23, 231, 41, 1, 23, 231, 41};
+		public Game.MoveAgent Request = new Game.MoveAgent();
+		private Fonts timeFont;
+		private Fonts titleFont;
+		private Fonts summaryFont;
+		private Fonts highlightFont;
+		private DrawCommand closeButton;
+		private DrawCommand submitLevelButton;
+		private DrawCommand submitRangeButton;
+		private TextField levelField;
+		private TextureImage iconStateTwo;
+		private TextureImage iconStateThree;
+		private TextureImage iconStateOne;
+		private TextureImage frameImage;
+		private TextureImage[] extraImages;
+		private TextField[] rangeFields;
+		private string highlightText = StringResources.GetString5();
+		private string statusText = StringResources.GetString5();
+		private sbyte iconState;
+		private int lastTick;
+		public static ConfigScreen GetInstance()
+		{
+			if (Instance != null)
+			{
+				return Instance;
+			}
+			return Instance = new ConfigScreen();
+		}
+		public ConfigScreen()
+		{
+			frameImage = TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.rff());
+			PanelX = GameScreen.ScreenWidth / 2;
+			PanelY = GameScreen.ViewHeight / 2;
+			PanelWidth = 450;
+			PanelHeight = 250;
+			iconStateThree = TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.rem());
+			iconStateTwo = TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.rfg());
+			iconStateOne = TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.rfh());
+			extraImages = new TextureImage[2];
+			for (int index = 0; index < extraImages.Length; index++)
+			{
+				extraImages[index] = TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.rfi() + index);
+			}
+			timeFont = new Fonts(10, 2410294, 2410294, 0, false);
+			titleFont = new Fonts(10, 16715280, 16715280, 0, true);
+			summaryFont = new Fonts(10, 2720192, 2720192, 0, true);
+			summaryFont.avf = true;
+			highlightFont = new Fonts(10, 16584209, 16584209, 0, false);
+			Countdown = 0;
+			Request = new Game.MoveAgent();
+			Request.Speed = 10;
+			Request.Label = StringResources.rfj();
+			Request.Cooldown = 29;
+			levelField = new TextField(StringTable.epj[0], this, null);
+			levelField.PosX = PanelX - PanelWidth / 2 + 15 + 5 + 10;
+			levelField.PosY = PanelY - PanelHeight / 2 + 40 + 5 + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + 5 + Fonts.atr.avl() * 2 + 5;
+			levelField.Width = (PanelWidth - 30 - 10) / 2 + 25 - 10 - ListMenu.reserveA - 10;
+			levelField.Height = 25;
+			levelField.SetMode(1);
+			rangeFields = new TextField[2];
+			rangeFields[0] = new TextField(StringTable.epj[1], this, null);
+			rangeFields[1] = new TextField(StringTable.epj[2], this, null);
+			rangeFields[0].PosX = PanelX - PanelWidth / 2 + 15 + 5 + 10;
+			rangeFields[0].Width = rangeFields[1].Width = 50;
+			rangeFields[0].Height = rangeFields[1].Height = 25;
+			rangeFields[1].PosX = rangeFields[0].PosX + rangeFields[0].Width + 50;
+			rangeFields[0].PosY = rangeFields[1].PosY = PanelY - PanelHeight / 2 + 40 + 5 + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + 10 + Fonts.atr.avl() * 2 + 5 + 25;
+			rangeFields[0].SetMode(1);
+			rangeFields[1].SetMode(1);
+			closeButton = new DrawCommand(StringTable.drl, 0, this);
+			submitLevelButton = new DrawCommand(StringTable.epj[3], 1, this);
+			submitLevelButton.OffsetX = levelField.PosX + levelField.Width + ListMenu.reserveA / 2 + 5;
+			submitLevelButton.OffsetY = levelField.PosY;
+			ItemDown = submitLevelButton;
+			submitRangeButton = new DrawCommand(StringTable.epj[4], 2, this);
+			submitRangeButton.OffsetX = rangeFields[1].PosX + rangeFields[1].Width + ListMenu.reserveA / 2 + 5;
+			submitRangeButton.OffsetY = rangeFields[1].PosY;
+			ItemUp = submitRangeButton;
+		}
+		public void Reset4()
+		{
+			Request = new Game.MoveAgent();
+			Request.Speed = -1;
+			Request.Label = StringResources.GetString5();
+			Request.Cooldown = 0;
+			Countdown = 0;
+			levelField.SetText(StringResources.GetString5());
+			rangeFields[0].SetText(StringResources.GetString5());
+			rangeFields[1].SetText(StringResources.GetString5());
+			Owner = StringResources.GetString5();
+			CachedText = StringResources.GetString5();
+			Values = null;
+			submitRangeButton.IsVisible = true;
+			Title = StringResources.GetString5();
+			Summary = StringResources.GetString5();
+		}
+		public void DrawScrollbar()
+		{
+			int width = PanelWidth - 30 - ((PanelWidth - 30 - 10) / 2 + 25) - 15;
+			int height = (PanelHeight - 55) / 2 + 25;
+			GameScreen.HudPanel.Setup(PanelX + PanelWidth / 2 - 15 - width, PanelY + PanelHeight / 2 - 20 - height + 3, width, Fonts.atr.avl(), width, Fonts.atr.avn(BuildValuesText(), width - 10).Length * Fonts.atr.avl(), width, height - 6, Fonts.atr.avn(BuildValuesText(), width - 10).Length);
+		}
+		public void Open(BaseScreen previous)
+		{
+			Reset4();
+			if (previous != this)
+			{
+				Parent = previous;
+			}
+			base.__n537257adfe56263f50e0da3d();
+		}
+		public override void __n537257adfe56263f50e0da3d()
+		{
+			base.__n537257adfe56263f50e0da3d();
+		}
+		public override void Draw6(GuiPainter painter)
+		{
+			if (Parent != null)
+			{
+				Parent.Draw(painter);
+			}
+			GameScreen.BeginCameraTransform(painter);
+			GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(painter);
+			GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, PanelX - PanelWidth / 2, PanelY - PanelHeight / 2, PanelWidth, PanelHeight, -1, false);
+			Fonts.atp.avj(painter, StringTable.epj[5], PanelX, PanelY - PanelHeight / 2 + 15, 2);
+			GameScreen.Backdrop.__nf4e48e664a603543865edc77(painter, PanelX - PanelWidth / 2 + 15, PanelY - PanelHeight / 2 + 40, PanelWidth - 30, PanelHeight - 55);
+			int left = PanelX - PanelWidth / 2 + 15 + 5;
+			int top = PanelY - PanelHeight / 2 + 40 + 5;
+			int leftWidth = (PanelWidth - 30 - 10) / 2 + 25;
+			int leftHeight = PanelHeight - 55 - 10;
+			GameScreen.Backdrop.__n6754f903db2cbd6d16f962a7(painter, left, top, leftWidth, leftHeight);
+			int rightWidth = PanelWidth - 30 - ((PanelWidth - 30 - 10) / 2 + 25) - 15;
+			int rightHeight = (PanelHeight - 55) / 2 + 25;
+			GameScreen.Backdrop.__n6754f903db2cbd6d16f962a7(painter, PanelX + PanelWidth / 2 - 15 - 5 - rightWidth, PanelY + PanelHeight / 2 - 10 - 10 - rightHeight, rightWidth, rightHeight);
+			painter.DrawImageAt(frameImage, left + leftWidth / 2, top + 30, 3);
+			if (Request.Speed != -1)
+			{
+				ItemCatalog.gdb(Request.Speed).__nabfbd10daf8965c8860b3582(painter, left + leftWidth / 2, top + 30, 3);
+				if (Request.Level == 1)
+				{
+					Fonts.atc.avj(painter, Request.Cooldown.ToString(), left + leftWidth / 2 + frameImage.TileWidth() / 2 - 5, top + 30 + frameImage.TileHeight() / 2 - Fonts.atc.avl() - 2, 1);
+				}
+			}
+			if (Request.Label != null)
+			{
+				Fonts.atq.avj(painter, Request.Label, left + leftWidth / 2, top + 30 + frameImage.TileHeight() / 2 + 5, 2);
+			}
+			else
+			{
+				Request.Label = ItemCatalog.gdb(Request.Speed).dip;
+			}
+			timeFont.avj(painter, GameScreen.FormatTime(Countdown), left + leftWidth / 2, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl(), 2);
+			int spacing = 5;
+			Fonts.atr.avj(painter, statusText, left + 10, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing, 0);
+			Fonts.atr.avj(painter, StringTable.elf + StringResources.GetString86() + Rank, left + 10, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing + Fonts.atr.avl(), 0);
+			TextureImage icon = null;
+			if (iconState == 1)
+			{
+				icon = iconStateOne;
+			}
+			else if (iconState == 2)
+			{
+				icon = iconStateTwo;
+			}
+			else if (iconState == 3)
+			{
+				icon = iconStateThree;
+			}
+			painter.DrawImageAt(icon, left + 10 + Fonts.atr.avk(StringTable.elf + StringResources.GetString86() + Rank) + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing + Fonts.atr.avl() - 3, 0);
+			Fonts.atr.avj(painter, StringResources.owa() + StringTable.elg, left + 10 + Fonts.atr.avk(StringTable.elf + StringResources.GetString86() + Rank) + 3 + icon.TileWidth() + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing + Fonts.atr.avl(), 0);
+			Fonts.atr.avj(painter, StringTable.elh, rangeFields[0].PosX + rangeFields[0].Width + 25, rangeFields[0].PosY + 5, 2);
+			levelField.Draw(painter);
+			for (int fieldIndex = 0; fieldIndex < rangeFields.Length; fieldIndex++)
+			{
+				rangeFields[fieldIndex].Draw(painter);
+			}
+			GameScreen.BeginCameraTransform(painter);
+			int infoX = PanelX + PanelWidth / 2 - 15 - 5 - rightWidth;
+			int infoY = top + 5;
+			Fonts.atr.avj(painter, StringTable.elj + StringResources.GetString86(), infoX, infoY, 0);
+			titleFont.avj(painter, Title, infoX + Fonts.atr.avk(StringTable.elj + StringResources.GetString86()), infoY, 0);
+			Fonts.atr.avj(painter, StringTable.elk + StringResources.GetString86(), infoX, infoY + Fonts.atr.avl(), 0);
+			Fonts.asy.avj(painter, Owner, infoX + Fonts.atr.avk(StringTable.elk + StringResources.GetString86()) + 3, infoY + Fonts.atr.avl(), 0);
+			Fonts.atr.avj(painter, StringTable.ell + StringResources.GetString86(), infoX, infoY + Fonts.atr.avl() * 2, 0);
+			summaryFont.avj(painter, Summary, infoX + Fonts.atr.avk(StringTable.ell + StringResources.GetString86()), infoY + Fonts.atr.avl() * 2, 0);
+			Fonts.atr.avj(painter, StringTable.elm + StringResources.GetString86(), infoX, infoY + Fonts.atr.avl() * 3, 0);
+			painter.SetClip(PanelX + PanelWidth / 2 - 15 - rightWidth, PanelY + PanelHeight / 2 - 20 - rightHeight + 3, rightWidth, rightHeight - 6);
+			painter.Translate(0, -GridScroller.HorizontalScroll);
+			string[] lines = Fonts.atr.avn(BuildValuesText(), rightWidth - 10);
+			bool highlighted = false;
+			for (int line = 0; line < lines.Length; line++)
+			{
+				string text = lines[line];
+				string[] parts = new string[]{StringResources.GetString5(), StringResources.GetString5(), StringResources.GetString5()};
+				if (!highlightText.Equals(StringResources.GetString5()) && text.IndexOf(highlightText) != -1 && !highlighted)
+				{
+					highlighted = true;
+					parts[0] = text.Substring(0, text.IndexOf(highlightText));
+					parts[1] = highlightText;
+					parts[2] = text.Substring(text.IndexOf(highlightText) + highlightText.Length, text.Length - text.IndexOf(highlightText) - highlightText.Length);
+					int offset = 0;
+					for (int part = 0; part < parts.Length; part++)
+					{
+						Fonts font = null;
+						if (part == 1)
+						{
+							font = highlightFont;
+						}
+						else
+						{
+							font = Fonts.atr;
+						}
+						font.avj(painter, parts[part], PanelX + PanelWidth / 2 - 15 - rightWidth + offset, PanelY + PanelHeight / 2 - 10 - 10 - rightHeight + 3 + (line * font.avl() + 1), 0);
+						offset += font.avk(parts[part]) + 1;
+					}
+				}
+				else
+				{
+					Fonts.atr.avj(painter, lines[line], PanelX + PanelWidth / 2 - 15 - rightWidth, PanelY + PanelHeight / 2 - 10 - 10 - rightHeight + 3 + (line * Fonts.atr.avl() + 1), 0);
+				}
+			}
+			GameScreen.BeginCameraTransform(painter);
+			base.Draw(painter);
+		}
+		private string BuildValuesText()
+		{
+			if (!CachedText.Equals(StringResources.GetString5()))
+			{
+				return CachedText;
+			}
+			string text = StringResources.GetString5();
+			if (Values != null)
+			{
+				for (int index = 0; index < Values.Length; index++)
+				{
+					text = text + Values[index];
+					if (index < Values.Length - 1)
+					{
+						text += StringResources.ots();
+					}
+				}
+			}
+			return text;
+		}
+		public override void Update2()
+		{
+			if (Parent != null)
+			{
+				Parent.Update2();
+			}
+			if (GameScreen.GetSeconds() - lastTick >= 1 && Countdown > 0)
+			{
+				lastTick = GameScreen.GetSeconds();
+				Countdown--;
+			}
+			levelField.Update();
+			for (int index = 0; index < rangeFields.Length; index++)
+			{
+				rangeFields[index].Update();
+			}
+			UpdateSubmitEnabled();
+		}
+		public override void Tick()
+		{
+			base.Tick();
+			if (GameScreen.IsDragging)
+			{
+				GameScreen.IsDragging = false;
+				if (!GameScreen.PointInRectInt(PanelX - PanelWidth / 2, 0, PanelWidth, GameScreen.ScreenHeight))
+				{
+					closeButton.Invoke();
+				}
+			}
+		}
+		public override void HandleKey(int key)
+		{
+			if (levelField.IsFocused())
+			{
+				levelField.HandleKey(key);
+			}
+			for (int index = 0; index < rangeFields.Length; index++)
+			{
+				if (rangeFields[index].IsFocused())
+				{
+					rangeFields[index].HandleKey(key);
+				}
+			}
+			base.OnKey(key);
+		}
+		public override void HandleCommand(int command, int argument)
+		{
+			switch (command)
+			{
+			case 0:
+				Parent.__n537257adfe56263f50e0da3d();
+				return;
+			case 1:
+				SubmitLevel();
+				return;
+			case 2:
+				SubmitRange();
+				return;
+			default:
+				return;
+			}
+		}
+		public void SubmitLevel()
+		{
+			try
+			{
+				int level = int.Parse(levelField.GetText());
+				Compression.avz(StringResources.rfk() + StringTable.epj[3] + StringResources.GetString86() + level);
+				PacketSender4.GetInstance().SendIntPairQ(level, -1);
+				levelField.SetText(StringResources.GetString5());
+			}
+			catch (Exception)
+			{
+				GameScreen.OpenDialog(StringTable.eln);
+			}
+		}
+		public void SubmitRange()
+		{
+			if (!submitRangeButton.IsVisible)
+			{
+				try
+				{
+					int low = int.Parse(rangeFields[0].GetText());
+					int high = int.Parse(rangeFields[1].GetText());
+					if (low < high && low > 0 && high > 0)
+					{
+						Compression.avz(StringResources.rfk() + StringTable.epj[4] + StringResources.GetString86() + low + StringResources.rfl() + high);
+						PacketSender4.GetInstance().SendIntPairQ(low, high);
+						rangeFields[0].SetText(StringResources.GetString5());
+						rangeFields[1].SetText(StringResources.GetString5());
+					}
+					else
+					{
+						GameScreen.OpenDialog(StringTable.elo);
+					}
+				}
+				catch (Exception)
+				{
+					GameScreen.OpenDialog(StringTable.eln);
+				}
+			}
+		}
+		public void UpdateSubmitEnabled()
+		{
+			string low = rangeFields[0].GetText();
+			string high = rangeFields[1].GetText();
+			if (low != null && !low.Equals(StringResources.GetString5()) && high != null && !high.Equals(StringResources.GetString5()))
+			{
+				submitRangeButton.IsVisible = false;
+			}
+		}
+		public void ReadRequest(short id, Packet packet)
+		{
+			try
+			{
+				Request = new Game.MoveAgent();
+				Request.Speed = id;
+				Request.Level = packet.GetPayload().awi();
+				if (Request.Level == 1)
+				{
+					Request.Cooldown = packet.GetPayload().awn();
+				}
+				Request.Label = ItemCatalog.gdb(Request.Speed).dip;
+				int remaining = packet.GetPayload().awn();
+				if (remaining == -1)
+				{
+					statusText = StringTable.ele + StringResources.GetString86() + StringTable.ebu;
+				}
+				else
+				{
+					statusText = StringTable.ele + StringResources.GetString86() + remaining + StringResources.GetString78() + StringTable.ebp;
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+		public void ReadRank(Packet packet)
+		{
+			try
+			{
+				Rank = packet.GetPayload().awn();
+			}
+			catch (Exception)
+			{
+			}
+		}
+		public void ReadCountdown(Packet packet)
+		{
+			try
+			{
+				Countdown = packet.GetPayload().awl();
+			}
+			catch (Exception)
+			{
+			}
+		}
+		public void ReadNames(Packet packet)
+		{
+			try
+			{
+				Title = packet.GetPayload().awt();
+				Owner = packet.GetPayload().awt();
+				ReadSummary(packet);
+			}
+			catch (Exception)
+			{
+			}
+		}
+		public void ReadSummary(Packet packet)
+		{
+			int firstValue = packet.GetPayload().awn();
+			int secondValue = packet.GetPayload().awn();
+			Summary = StringTable.eli + StringResources.GetString78() + secondValue + StringResources.GetString78() + StringTable.elh + StringResources.GetString78() + firstValue;
+		}
+		public void ReadValues(Packet packet)
+		{
+			try
+			{
+				short count = packet.GetPayload().awi();
+				Values = new int[count];
+				for (int index = 0; index < count; index++)
+				{
+					Values[index] = packet.GetPayload().awn();
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+		public void ReadState(Packet packet)
+		{
+			try
+			{
+				Reset4();
+				GetInstance().Open(GameScreen.CurrentScene);
+				short id = packet.GetPayload().awl();
+				if (id != -1)
+				{
+					ReadRequest(id, packet);
+					ReadRank(packet);
+					iconState = packet.GetPayload().awi();
+					ReadNames(packet);
+					Countdown = packet.GetPayload().awn() * 60;
+					CachedText = packet.GetPayload().awt();
+					highlightText = packet.GetPayload().awt();
+				}
+				DrawScrollbar();
+			}
+			catch (Exception)
+			{
+			}
+		}
+	}
+}
