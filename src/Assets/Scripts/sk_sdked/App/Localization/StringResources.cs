@@ -1,12 +1,32 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Text.RegularExpressions;
 namespace App.Localization
 {
     [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-    internal class StringResources
+    internal partial class StringResources
     {
         internal static byte[] Utf8Data;
         internal static string[] Cache;
+        static StringResources()
+        {
+            // StringResources.txt: one string a line in index order, a line break inside a string written as \n, a tab as \t, a backslash as \\
+            List<byte> data = new List<byte>();
+            int count = 0;
+            using (StreamReader reader = new StreamReader(typeof(StringResources).Assembly.GetManifestResourceStream("StringResources.txt"), Encoding.UTF8))
+            {
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    data.AddRange(Encoding.UTF8.GetBytes(Regex.Replace(line, @"\\([\\nt])", m => m.Groups[1].Value == "n" ? "\n" : (m.Groups[1].Value == "t" ? "\t" : "\\"))));
+                    count++;
+                }
+            }
+            Utf8Data = data.ToArray();
+            Cache = new string[count];
+        }
         static string DecodeString(int index, int offset, int length) { string value = Encoding.UTF8.GetString(Utf8Data, offset, length); Cache[index] = value; return value; }
         public static string GetString0() { return Cache[0] ?? DecodeString(0, 0, 9); }
         public static string GetString1() { return Cache[1] ?? DecodeString(1, 9, 20); }
