@@ -93,13 +93,13 @@ namespace App.Dialogs
 				default:
 					break;
 				case 2:
-					GameScreen.OpenDialogWithCode (StringTable.dta, 54);
+					GameScreen.OpenDialogWithCode (StringTable.Text044, 54);
 					break;
 				case 3:
-					GameScreen.ShowDialogCode (StringTable.eem, 55);
+					GameScreen.ShowDialogCode (StringTable.Text342, 55);
 					break;
 				case 4:
-					TouchKeyboard.Open (StringTable.dxq, TouchKeyboard.SingleLineMode, StringResources.GetString5 (), new SelectionHandler (), false);
+					TouchKeyboard.Open (StringTable.Text164, TouchKeyboard.SingleLineMode, StringResources.GetString5 (), new SelectionHandler (), false);
 					break;
 				case 5:
 					OptionsScreen.GetInstance ().Show ();
@@ -112,7 +112,7 @@ namespace App.Dialogs
 					break;
 				case 9:
 					ItemCatalog.gcy ();
-					GameScreen.ShowDialog (StringTable.dxv + StringTable.dxu, new LoginScreen.ResetSessionAction ());
+					GameScreen.ShowDialog (StringTable.Text169 + StringTable.Text168, new LoginScreen.ResetSessionAction ());
 					break;
 				case 10:
 					Update ();
@@ -143,14 +143,14 @@ namespace App.Dialogs
 				LoginScreen.isLocalGame = false;
 			}
 			if (LoginScreen.GetInstance ().isCountingDown) {
-				GameScreen.OpenMenu (StringTable.ela + LoginScreen.GetInstance ().GetRemainingTime () + StringTable.elb);
+				GameScreen.OpenMenu (StringTable.Text512 + LoginScreen.GetInstance ().GetRemainingTime () + StringTable.Text513);
 				if (LoginScreen.GetInstance ().menuState == 0) {
 					LoginScreen.isInLobby = true;
 					return;
 				}
 				return;
 			} else {
-				GameScreen.OpenMenu (StringTable.dsx);
+				GameScreen.OpenMenu (StringTable.Text041);
 				LoginScreen.GetInstance ().ExitToMenu ();
 				LoginScreen.GetInstance ().isReady = false;
 				return;
@@ -174,7 +174,7 @@ namespace App.Dialogs
 		
 		public void Prepare ()
 		{
-			_ = StringTable.dsy;
+			_ = StringTable.Text042;
 		}
 		
 		public void PlayCurrentLine ()
@@ -186,7 +186,7 @@ namespace App.Dialogs
 				WebDownloader.BeginDownload (GameBootstrap.SegmentNames[OptionsScreen.GetInstance ().settings[4]][sourceIndex], this);
 				return;
 			}
-			GameScreen.OpenDialog (StringTable.edr);
+			GameScreen.OpenDialog (StringTable.Text321);
 			sourceIndex = 0;
 		}
 		

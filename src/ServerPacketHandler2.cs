@@ -226,7 +226,7 @@ namespace Game
 				{
 					packet.GetPayload().awi();
 					string caption = packet.GetPayload().awt();
-					GameScreen.MessageBox.kds(caption, new DrawCommand(StringTable.drm, new ServerPacketHandler2.ResetHandler()), new DrawCommand(StringTable.dzp, new ServerPacketHandler2.NoOpHandler()));
+					GameScreen.MessageBox.kds(caption, new DrawCommand(StringTable.Text004, new ServerPacketHandler2.ResetHandler()), new DrawCommand(StringTable.Text215, new ServerPacketHandler2.NoOpHandler()));
 					break;
 				}
 				case 14:

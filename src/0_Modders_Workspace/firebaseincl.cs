@@ -747,7 +747,7 @@ namespace Network
 							if (this.pressedIndex > this.selectedIndex || this.pressedIndex < this.selectedIndex)
 							{
 								this.selectedIndex = this.pressedIndex;
-								this.selectedHeight = ((this.labels != null && this.labels[this.selectedIndex] == StringTable.enh) ? (this.itemHeight * 2 / 3) : this.itemHeight);
+								this.selectedHeight = ((this.labels != null && this.labels[this.selectedIndex] == StringTable.Text571) ? (this.itemHeight * 2 / 3) : this.itemHeight);
 								this.Reposition();
 								return step;
 							}

@@ -266,7 +266,7 @@ namespace Core
 					GameScreen.ActiveWindow.ShowPage(GameScreen.ViewHeight);
 				}
 			}
-			GameScreen.CloseAction = new DrawCommand(Network.StringTable.drx, -1);
+			GameScreen.CloseAction = new DrawCommand(Network.StringTable.Text015, -1);
 		}
 
 		public void AddFloatingText(string text)
@@ -393,7 +393,7 @@ namespace Core
 			{
 				if (Main.sessionData.fbc && Main.sessionGame.fbc && (GameScreen.GetTicks() - Main.sessionData.fbs) / 1000L > 20L && (GameScreen.GetTicks() - Main.sessionGame.fbs) / 1000L > 20L && Main.sessionData.fay != null && Main.sessionGame.fay != null)
 				{
-					GameScreen.ShowDialog(Network.StringTable.edr, new Network.SceneController.ReturnToMainCallback());
+					GameScreen.ShowDialog(Network.StringTable.Text321, new Network.SceneController.ReturnToMainCallback());
 					Main.sessionGame.fby();
 					Main.sessionData.fby();
 				}
@@ -856,7 +856,7 @@ namespace Core
 				if (GameScreen.IsHintShown)
 				{
 					canvas.DrawImageAt(GameScreen.Caption, 3f, (float) (Controller.Difficulty == 2 ? 8 : 6), 2);
-					Fonts.ata.avj(canvas, Network.StringTable.eob, (float) (4 + GameScreen.Caption.TileWidth()), 1f, 0);
+					Fonts.ata.avj(canvas, Network.StringTable.Text591, (float) (4 + GameScreen.Caption.TileWidth()), 1f, 0);
 				}
 			}
 			catch (System.Exception)
@@ -981,29 +981,29 @@ namespace Core
 
 		public static void OpenDialog(string text)
 		{
-			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.dsh, new GameScreen.ResetHandler()));
+			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.Text025, new GameScreen.ResetHandler()));
 		}
 
 		public static void OpenDialogWith(string text, IResettable onConfirm)
 		{
-			GameScreen.CloseAction = new DrawCommand(Network.StringTable.drx, -1);
-			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.drw, onConfirm), GameScreen.CloseAction);
+			GameScreen.CloseAction = new DrawCommand(Network.StringTable.Text015, -1);
+			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.Text014, onConfirm), GameScreen.CloseAction);
 		}
 
 		public static void ShowDialog(string text, IResettable onClose = null)
 		{
 			if (onClose != null)
 			{
-				GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.dsh, onClose));
+				GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.Text025, onClose));
 				return;
 			}
-			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.dsh, new GameScreen.ResetHandler()));
+			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.Text025, new GameScreen.ResetHandler()));
 		}
 
 		public static void ShowDialogs(string[] lines, IResettable onClose = null)
 		{
 			App.Dialogs.MessageWindow window = GameScreen.MessageBox;
-			string label = Network.StringTable.dsh;
+			string label = Network.StringTable.Text025;
 			IResettable handler;
 			if (onClose != null)
 			{
@@ -1018,18 +1018,18 @@ namespace Core
 
 		public static void OpenDialogWithCode(string text, int code)
 		{
-			GameScreen.CloseAction = new DrawCommand(Network.StringTable.drx, -1);
-			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.drw, code), GameScreen.CloseAction);
+			GameScreen.CloseAction = new DrawCommand(Network.StringTable.Text015, -1);
+			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.Text014, code), GameScreen.CloseAction);
 		}
 
 		public static void OpenDialogWithData(string text, int code, Controller target)
 		{
-			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.drw, code, target), GameScreen.CloseAction);
+			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.Text014, code, target), GameScreen.CloseAction);
 		}
 
 		public static void ShowDialogCode(string text, int code)
 		{
-			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.dsh, code));
+			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.Text025, code));
 		}
 
 		public static void OpenScreen(string text)
@@ -1046,12 +1046,12 @@ namespace Core
 
 		public static void OpenMenu(string text)
 		{
-			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.dzp, -1));
+			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.Text215, -1));
 		}
 
 		public static void OpenHome()
 		{
-			GameScreen.OpenScreen(Network.StringTable.drj);
+			GameScreen.OpenScreen(Network.StringTable.Text001);
 		}
 
 		public static void ResetGame()
@@ -1064,7 +1064,7 @@ namespace Core
 			string text = App.Localization.StringResources.GetString5();
 			if (first > 0)
 			{
-				text = text + GameScreen.FormatNumber(first) + Network.StringTable.dsk;
+				text = text + GameScreen.FormatNumber(first) + Network.StringTable.Text028;
 			}
 			if (second > 0)
 			{
@@ -1072,7 +1072,7 @@ namespace Core
 				{
 					text += App.Localization.StringResources.GetString196();
 				}
-				text = text + GameScreen.FormatNumber(second) + Network.StringTable.dsl;
+				text = text + GameScreen.FormatNumber(second) + Network.StringTable.Text029;
 			}
 			return text;
 		}
@@ -1157,13 +1157,13 @@ namespace Core
 				ObjectList commands = new ObjectList();
 				if (firstCount > 0)
 				{
-					commands.Add(new DrawCommand(secondCount <= 0 ? Network.StringTable.drw : Network.StringTable.dsk, onFirst));
-					label = firstCount + App.Localization.StringResources.GetString78() + Network.StringTable.dsk;
+					commands.Add(new DrawCommand(secondCount <= 0 ? Network.StringTable.Text014 : Network.StringTable.Text028, onFirst));
+					label = firstCount + App.Localization.StringResources.GetString78() + Network.StringTable.Text028;
 				}
 				if (secondCount > 0)
 				{
-					commands.Add(new DrawCommand(firstCount <= 0 ? Network.StringTable.drw : Network.StringTable.dsl, onSecond));
-					label = secondCount + App.Localization.StringResources.GetString78() + Network.StringTable.dsl;
+					commands.Add(new DrawCommand(firstCount <= 0 ? Network.StringTable.Text014 : Network.StringTable.Text029, onSecond));
+					label = secondCount + App.Localization.StringResources.GetString78() + Network.StringTable.Text029;
 				}
 				string title = prefix;
 				string detail = suffix;
@@ -1174,17 +1174,17 @@ namespace Core
 				}
 				else
 				{
-					price = App.Localization.StringResources.GetString200() + firstCount + Network.StringTable.dsk + App.Localization.StringResources.GetString196() + secondCount + App.Localization.StringResources.GetString78() + Network.StringTable.dsl;
+					price = App.Localization.StringResources.GetString200() + firstCount + Network.StringTable.Text028 + App.Localization.StringResources.GetString196() + secondCount + App.Localization.StringResources.GetString78() + Network.StringTable.Text029;
 				}
 				label = Network.StringTable.ReplaceTokens(title, detail, price);
 				if (onCancel == null)
 				{
-					GameScreen.CloseAction = new DrawCommand(Network.StringTable.drx, -1);
+					GameScreen.CloseAction = new DrawCommand(Network.StringTable.Text015, -1);
 					commands.Add(GameScreen.CloseAction);
 				}
 				else
 				{
-					commands.Add(new DrawCommand(Network.StringTable.drx, onCancel));
+					commands.Add(new DrawCommand(Network.StringTable.Text015, onCancel));
 				}
 				switch (commands.GetCount())
 				{

@@ -748,7 +748,7 @@ namespace Game
 			{
 				CheckboxSprite.DrawTile(1, x, y + Fonts.atf.avl() / 2, 0, painter);
 			}
-			Fonts.atf.avj(painter, StringTable.dyf, (float)(x + CheckboxSprite.TileWidth + 5), (float)(y + CheckboxSprite.TileHeight / 2 - 2), 0);
+			Fonts.atf.avj(painter, StringTable.Text179, (float)(x + CheckboxSprite.TileWidth + 5), (float)(y + CheckboxSprite.TileHeight / 2 - 2), 0);
 		}
 		public void DrawAccentEdge(GuiPainter painter, int x, int y, int width, int height)
 		{
@@ -975,7 +975,7 @@ namespace Game
 			switch (number)
 			{
 				case -1:
-					return StringTable.dul;
+					return StringTable.Text081;
 				case 0:
 				case 1:
 				case 2:
@@ -1010,11 +1010,11 @@ namespace Game
 					return TextBurning;
 				case 27:
 				case 56:
-					return StringTable.duk;
+					return StringTable.Text080;
 				case 28:
 					return TextExpired;
 				case 29:
-					return StringTable.duk;
+					return StringTable.Text080;
 				case 53:
 					return TextWatched;
 				case 54:
@@ -1054,7 +1054,7 @@ namespace Game
 				case 78:
 					return TextChanged;
 				case 83:
-					return StringTable.duk;
+					return StringTable.Text080;
 				case 84:
 					return TextPrivate;
 				case 85:
@@ -1075,7 +1075,7 @@ namespace Game
 			}
 			if (number >= -125 && number < 0)
 			{
-				return StringTable.duk;
+				return StringTable.Text080;
 			}
 			return null;
 		}
@@ -1434,7 +1434,7 @@ namespace Game
 					{
 						if (GameBootstrap.Connection.Team == TownScreen.activeCityId)
 						{
-							new DrawCommand(StringTable.dsf, 0, (Controller)TownScreen.hss()).Invoke();
+							new DrawCommand(StringTable.Text023, 0, (Controller)TownScreen.hss()).Invoke();
 							this.speakerState = 0;
 							this.modeTabState = 0;
 							this.menuButtonState = 0;
@@ -1447,14 +1447,14 @@ namespace Game
 					}
 					else if (GameScreen.PointInRectInt(23 + spacing + HudRenderer.HeaderIconA.TileWidth() / 2, 18 + GameScreen.HintAlpha - HudRenderer.HeaderIconA.TileHeight() / 2, HudRenderer.HeaderIconA.TileWidth(), HudRenderer.HeaderIconA.TileHeight()))
 					{
-						new DrawCommand(StringTable.eeb, new TownScreen.sf()).Invoke();
+						new DrawCommand(StringTable.Text331, new TownScreen.sf()).Invoke();
 						GameScreen.IsTouchBegan = false;
 						GameScreen.IsDragging = true;
 						GameScreen.IsTouchActive = false;
 					}
 					else if (GameScreen.PointInRectInt(23 + spacing * 2 + HudRenderer.HeaderIconA.TileWidth() * 3 / 2, 18 + GameScreen.HintAlpha - HudRenderer.HeaderIconA.TileHeight() / 2, HudRenderer.HeaderIconA.TileWidth(), HudRenderer.HeaderIconA.TileHeight()))
 					{
-						new TownScreen.rp(StringTable.ens, new TownScreen.ro()).Invoke();
+						new TownScreen.rp(StringTable.Text582, new TownScreen.ro()).Invoke();
 						GameScreen.IsTouchBegan = false;
 						GameScreen.IsDragging = true;
 						GameScreen.IsTouchActive = false;
@@ -1755,12 +1755,12 @@ namespace Game
 			{
 				rowLabels = new string[]
 				{
-					StringTable.dvd,
-					StringTable.dvc,
-					StringTable.dvb
+					StringTable.Text099,
+					StringTable.Text098,
+					StringTable.Text097
 				};
 			}
-			Fonts.asq.avj(painter, StringTable.dzc, (float)(StartScreen.GetInstance().panelWidth / 2), 5f, 2);
+			Fonts.asq.avj(painter, StringTable.Text202, (float)(StartScreen.GetInstance().panelWidth / 2), 5f, 2);
 			this.DrawPlayerSlot(painter, 12, 13 + Fonts.asq.avl(), StartScreen.GetInstance().ActionButton, StartScreen.GetInstance().ActionButton.ButtonState);
 			painter.DrawImageAt(StartScreen.GetInstance().titleIcon, 12f, (float)(StartScreen.GetInstance().panelHeight - 12 - StartScreen.GetInstance().titleIcon.TileHeight()), 0);
 			painter.Translate(12, StartScreen.GetInstance().panelHeight - 12 - StartScreen.GetInstance().titleIcon.TileHeight());

@@ -96,7 +96,7 @@ namespace App.Dialogs
 			for (int i = 0; i < choices.GetCount(); i++)
 			{
 				ChoiceDialog.ChoiceItem choice = (ChoiceDialog.ChoiceItem)choices.GetAt(i);
-				itemViews.Add(new ChoiceDialog.ChoiceItemView(StringTable.dts, new ChoiceDialog.ChoiceSelectCallback(choice, i), choice));
+				itemViews.Add(new ChoiceDialog.ChoiceItemView(StringTable.Text062, new ChoiceDialog.ChoiceSelectCallback(choice, i), choice));
 			}
 			items = choices;
 			GameScreen.HudPanel.Setup(centerX - panelWidth / 2 + 10, centerY - panelHeight / 2 + Fonts.atq.avl() + 7 + headerIcon.TileHeight() + 10, Gameplay.Hud.dls[0].TileWidth() + 5, Gameplay.Hud.dls[0].TileHeight() + 5, (Gameplay.Hud.dls[0].TileWidth() + 5) * columns, (Gameplay.Hud.dls[0].TileHeight() + 5) * 2, panelWidth - 20, (Gameplay.Hud.dls[0].TileHeight() + 5) * 2, choices.GetCount());
@@ -123,7 +123,7 @@ namespace App.Dialogs
 			Fonts.atq.avj(painter, TitleText, centerX, centerY - panelHeight / 2 + Fonts.atq.avl() / 2, 2);
 			painter.DrawImageTopLeft(headerIcon, centerX - panelWidth / 2 + 15, centerY - panelHeight / 2 + Fonts.atq.avl() + 7);
 			Fonts.auc.avj(painter, GameScreen.FormatTime(TargetIndex), centerX - panelWidth / 2 + 15 + headerIcon.TileWidth() + 5, centerY - panelHeight / 2 + Fonts.atq.avl() + 7 + headerIcon.TileHeight() / 2 - Fonts.auc.avl() / 2, 0);
-			Fonts.atw.avj(painter, StringTable.eoc + count, centerX + panelWidth / 2 - 15, centerY - panelHeight / 2 + Fonts.atq.avl() + 7, 1);
+			Fonts.atw.avj(painter, StringTable.Text592 + count, centerX + panelWidth / 2 - 15, centerY - panelHeight / 2 + Fonts.atq.avl() + 7, 1);
 			MainScene.izm.fyk(painter, centerX - panelWidth / 2 + 35 + GameBootstrap.Connection.khq + 15, centerY - panelHeight / 2 + Fonts.atq.avl() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 20 + GameBootstrap.Connection.khp / 2, false);
 			if (Index != -1 && Index < items.GetCount())
 			{
@@ -164,10 +164,10 @@ namespace App.Dialogs
 			int lineY = y + Fonts.atr.avl();
 			for (int line = 0; line < choice.Lines.Length; line++)
 			{
-				Fonts.atr.avj(painter, StringTable.duy + choice.Lines[line], x, lineY, 0);
+				Fonts.atr.avj(painter, StringTable.Text094 + choice.Lines[line], x, lineY, 0);
 				lineY += Fonts.atr.avl();
 			}
-			Fonts.atr.avj(painter, StringTable.eop[0] + ItemCatalog.gda(element), x, lineY, 0);
+			Fonts.atr.avj(painter, StringTable.ValueSetF[0] + ItemCatalog.gda(element), x, lineY, 0);
 		}
 
 		private void DrawDescription(GuiPainter painter, int x, int y)

@@ -515,7 +515,7 @@ namespace Network
 			painter.SetClip(0, 0, GameScreen.ScreenWidth + 20, GameScreen.ViewHeight);
 			if (FocusedField != null)
 			{
-				if (FocusedField.FieldId == StringTable.dwh)
+				if (FocusedField.FieldId == StringTable.Text129)
 				{
 					ScreenY = GameScreen.ScreenHeight - TouchKeyboard.GetKeyboardHeight() / (UnityEngine.Screen.height / GameScreen.ScreenHeight) - Height / 2;
 					Width = GameScreen.ScreenWidth - 10;

@@ -200,11 +200,11 @@ namespace Game
 							if (scoreDelta > 0)
 							{
 								GemBoardScreen.GetInstance().playerSide = actor.Team;
-								message = string.Concat(new object[]{message, StringTable.dvr, StringResources.qzy(), scoreDelta, StringTable.dsk});
+								message = string.Concat(new object[]{message, StringTable.Text113, StringResources.qzy(), scoreDelta, StringTable.Text028});
 							}
 							else
 							{
-								message = string.Concat(new object[]{message, StringTable.dvs, StringResources.GetString225(), scoreDelta, StringTable.dsk});
+								message = string.Concat(new object[]{message, StringTable.Text114, StringResources.GetString225(), scoreDelta, StringTable.Text028});
 							}
 
 							resultMessages.Add(StringResources.GetString225());

@@ -25,7 +25,7 @@ namespace Core
 			}
 			else if (Network.TextField.FocusedField != null)
 			{
-				if (Network.TextField.FocusedField.FieldId.Contains(Network.StringTable.dwh))
+				if (Network.TextField.FocusedField.FieldId.Contains(Network.StringTable.Text129))
 				{
 					TouchScreenKeyboard.hideInput = true;
 				}

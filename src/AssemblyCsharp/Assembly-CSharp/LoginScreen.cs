@@ -86,7 +86,7 @@ namespace App.Dialogs {
     public string savedPassword = StringResources.GetString5();
 
     private string[] menuLabels = new string[3]
-        { StringTable.ekt, StringTable.ekv, StringTable.ekw };
+        { StringTable.Text505, StringTable.Text507, StringTable.Text508 };
 
     public int lastInputX;
 
@@ -183,7 +183,7 @@ namespace App.Dialogs {
         }
 
             public override void OnClose() {
-                GameScreen.OpenDialogWithCode(StringTable.dta, 54);
+                GameScreen.OpenDialogWithCode(StringTable.Text044, 54);
             }
 
             public override void __n537257adfe56263f50e0da3d() {
@@ -198,26 +198,26 @@ namespace App.Dialogs {
                 isInLobby = true;
                 if (this.accountId.Equals(StringResources.GetString5()) && this.UserNameField.GetText().Equals(StringResources.GetString5())) {
                     this.menuLabels = new string[4] {
-                        StringTable.ekt,
-                        StringTable.ekx,
-                        StringTable.dxp,
-                        StringTable.dxu
+                        StringTable.Text505,
+                        StringTable.Text509,
+                        StringTable.Text163,
+                        StringTable.Text168
                     };
                 } else if (!this.UserNameField.GetText().Equals(StringResources.GetString5())) {
                     this.menuLabels = new string[5] {
-                        StringTable.ekv + (!this.UserNameField.GetText().Equals(StringResources.GetString5()) ? StringResources.ots() + this.UserNameField.GetText() : StringResources.GetString5()),
-                        StringTable.ekt,
-                        StringTable.ekw,
-                        StringTable.dxp,
-                        StringTable.dxu
+                        StringTable.Text507 + (!this.UserNameField.GetText().Equals(StringResources.GetString5()) ? StringResources.ots() + this.UserNameField.GetText() : StringResources.GetString5()),
+                        StringTable.Text505,
+                        StringTable.Text508,
+                        StringTable.Text163,
+                        StringTable.Text168
                     };
                 } else if (this.UserNameField.GetText().Equals(StringResources.GetString5())) {
                     this.menuLabels = new string[5] {
-                        StringTable.ekv,
-                        StringTable.ekt,
-                        StringTable.ekw,
-                        StringTable.dxp,
-                        StringTable.dxu
+                        StringTable.Text507,
+                        StringTable.Text505,
+                        StringTable.Text508,
+                        StringTable.Text163,
+                        StringTable.Text168
                     };
                 }
                 if (!this.isCountingDown && Audio.msc != null) {
@@ -226,7 +226,7 @@ namespace App.Dialogs {
             }
 
             public void ShowResetDialog() {
-                GameScreen.ShowDialog(StringTable.eem, new ResetSessionAction());
+                GameScreen.ShowDialog(StringTable.Text342, new ResetSessionAction());
             }
 
             public void ResetFieldVisibility() {
@@ -260,13 +260,13 @@ namespace App.Dialogs {
             }
 
             public void BuildLayout() {
-                this.idleButton = new DrawCommand(StringTable.drk, 0);
-                this.extrasButton = new DrawCommand(StringTable.edz, 4, this.panelX + this.panelWidth - BaseScreen.SlotSize / 2 - 30, this.panelY + this.panelHeight - Controller.Stage / 2);
-                this.registerButton = new DrawCommand(StringTable.edz, 3, this.panelX + BaseScreen.SlotSize / 2 + 30, this.panelY + this.panelHeight - Controller.Stage / 2);
-                this.loginButton = new DrawCommand(StringTable.dsy, 1, this.panelX + BaseScreen.SlotSize / 2 + 30, this.panelY + this.panelHeight - Controller.Stage / 2);
-                this.rememberButton = new DrawCommand(StringTable.dxo, 2);
-                this.closeExtrasButton = new DrawCommand(StringTable.egd, 5, this.panelX + this.panelWidth - BaseScreen.SlotSize / 2 - 30, this.panelY + this.panelHeight - Controller.Stage / 2);
-                this.menuActionButton = new DrawCommand(StringTable.dsy, 104);
+                this.idleButton = new DrawCommand(StringTable.Text002, 0);
+                this.extrasButton = new DrawCommand(StringTable.Text329, 4, this.panelX + this.panelWidth - BaseScreen.SlotSize / 2 - 30, this.panelY + this.panelHeight - Controller.Stage / 2);
+                this.registerButton = new DrawCommand(StringTable.Text329, 3, this.panelX + BaseScreen.SlotSize / 2 + 30, this.panelY + this.panelHeight - Controller.Stage / 2);
+                this.loginButton = new DrawCommand(StringTable.Text042, 1, this.panelX + BaseScreen.SlotSize / 2 + 30, this.panelY + this.panelHeight - Controller.Stage / 2);
+                this.rememberButton = new DrawCommand(StringTable.Text162, 2);
+                this.closeExtrasButton = new DrawCommand(StringTable.Text385, 5, this.panelX + this.panelWidth - BaseScreen.SlotSize / 2 - 30, this.panelY + this.panelHeight - Controller.Stage / 2);
+                this.menuActionButton = new DrawCommand(StringTable.Text042, 104);
                 this.linkButton = new DrawCommand(StringResources.rkn(), 6, GameScreen.Slots[2].bqa + BaseScreen.SlotSize / 2, GameScreen.ViewHeight - 3 - Controller.Stage);
                 string bV = Network2.mrg(StringResources.oyw());
                 if (bV != null)
@@ -346,13 +346,13 @@ namespace App.Dialogs {
             public override void OnPointer(int a, int b) {
                 switch (a) {
                     case 2:
-                        GameScreen.OpenDialogWithCode(StringTable.dta, 54);
+                        GameScreen.OpenDialogWithCode(StringTable.Text044, 54);
                         break;
                     case 3:
-                        GameScreen.ShowDialogCode(StringTable.eem, 55);
+                        GameScreen.ShowDialogCode(StringTable.Text342, 55);
                         break;
                     case 4:
-                        TouchKeyboard.Open(StringTable.dxq, TouchKeyboard.SingleLineMode, StringResources.GetString5(), new TextEntryHandler(this), false);
+                        TouchKeyboard.Open(StringTable.Text164, TouchKeyboard.SingleLineMode, StringResources.GetString5(), new TextEntryHandler(this), false);
                         break;
                     case 5:
                         OptionsScreen.GetInstance().__n537257adfe56263f50e0da3d();
@@ -367,7 +367,7 @@ namespace App.Dialogs {
                         break;
                     case 9:
                         ItemCatalog.gcy();
-                        GameScreen.ShowDialog(StringTable.dxv + StringTable.dxu, new ResetSessionAction());
+                        GameScreen.ShowDialog(StringTable.Text169 + StringTable.Text168, new ResetSessionAction());
                         break;
                 }
             }
@@ -387,8 +387,8 @@ namespace App.Dialogs {
                     TouchKeyboard.Keyboard.active = false;
                 }
                 ObjectList list = new ObjectList();
-                list.Add(new DrawCommand(StringTable.dxp, 4, this));
-                list.Add(new DrawCommand(StringTable.dxu, 9, this));
+                list.Add(new DrawCommand(StringTable.Text163, 4, this));
+                list.Add(new DrawCommand(StringTable.Text168, 9, this));
             }
 
             public void ShowNotice(string a) {
@@ -398,11 +398,11 @@ namespace App.Dialogs {
             protected void ToggleMode() {
                 if (!this.rememberCredentials) {
                     this.rememberCredentials = true;
-                    this.rememberButton.Label = StringTable.dxy;
+                    this.rememberButton.Label = StringTable.Text172;
                     return;
                 }
                 this.rememberCredentials = false;
-                this.rememberButton.Label = StringTable.dxo;
+                this.rememberButton.Label = StringTable.Text162;
             }
 
             protected void ShowExtraOptions() {
@@ -412,25 +412,25 @@ namespace App.Dialogs {
 
             protected void ValidateLogin() {
                 if (this.UserNameField.GetText().Equals(StringResources.GetString5())) {
-                    GameScreen.OpenDialog(StringTable.eos[0]);
+                    GameScreen.OpenDialog(StringTable.ValueSetI[0]);
                     this.UserNameField.SetFocus(true);
                 }
                 else if (this.PasswordField.GetText().Equals(StringResources.GetString5())) {
-                    GameScreen.OpenDialog(StringTable.eos[1]);
+                    GameScreen.OpenDialog(StringTable.ValueSetI[1]);
                     this.PasswordField.SetFocus(true);
                 }
                 else if (this.ConfirmField.GetText().Equals(StringResources.GetString5())) {
-                    GameScreen.OpenDialog(StringTable.eos[2]);
+                    GameScreen.OpenDialog(StringTable.ValueSetI[2]);
                     this.ConfirmField.SetFocus(true);
                 }
                 else if (!this.PasswordField.GetText().Equals(this.ConfirmField.GetText())) {
-                    GameScreen.OpenDialog(StringTable.eos[3]);
+                    GameScreen.OpenDialog(StringTable.ValueSetI[3]);
                 }
                 else {
                     GameScreen.ResetTargets();
                     this.lastTickTime = GameScreen.GetTicks();
                     if (!this.ServerKeyField.GetText().Equals(StringResources.GetString5())) {
-                        GameScreen.OpenDialogWithCode(StringTable.eky, 102);
+                        GameScreen.OpenDialogWithCode(StringTable.Text510, 102);
                     }
                     else {
                         this.ShowGameModeMenu();
@@ -442,7 +442,7 @@ namespace App.Dialogs {
                 switch (a) {
                     case 1: {
                             if (!StartScreen.musicEnabled) {
-                                GameScreen.ShowDialog(StringTable.ekz, new EmptyAction());
+                                GameScreen.ShowDialog(StringTable.Text511, new EmptyAction());
                             }
                             else {
                                 if (isInLobby) {
@@ -519,7 +519,7 @@ namespace App.Dialogs {
                         }
                         break;
                     case 50:
-                        GameScreen.OpenDialog(StringTable.dxw);
+                        GameScreen.OpenDialog(StringTable.Text170);
                         break;
                     case 51:
                         this.ConnectToServer();
@@ -572,7 +572,7 @@ namespace App.Dialogs {
         }
 
             protected void ShowGameModeMenu() {
-                GameScreen.MessageBox.Open(StringTable.dyb, new DrawCommand(StringTable.drm, 51), new DrawCommand(StringTable.drx, 52), new DrawCommand(StringTable.dya, 53));
+                GameScreen.MessageBox.Open(StringTable.Text175, new DrawCommand(StringTable.Text004, 51), new DrawCommand(StringTable.Text015, 52), new DrawCommand(StringTable.Text174, 53));
             }
 
             protected void TryEnterGame() {
@@ -607,7 +607,7 @@ namespace App.Dialogs {
             GameScreen.ScreenLimits.iqs();
             if (!this.isCountingDown) {
                 if (Audio.msc != null && Audio.msd > 0L) {
-                    if (GameScreen.ActiveModal != null && (GameScreen.ActiveModal != GameScreen.MessageBox || !((MessageWindow)GameScreen.ActiveModal).ContainsText(StringTable.dsx))) {
+                    if (GameScreen.ActiveModal != null && (GameScreen.ActiveModal != GameScreen.MessageBox || !((MessageWindow)GameScreen.ActiveModal).ContainsText(StringTable.Text041))) {
                         MainScene.jaw().ResetSession();
                         GetInstance().StartCountdown(35);
                         GetInstance().__n537257adfe56263f50e0da3d();
@@ -629,14 +629,14 @@ namespace App.Dialogs {
             }
             else if (GameScreen.ActiveModal != null && GameScreen.ActiveModal == GameScreen.MessageBox) {
                 MessageWindow messageWindow = (MessageWindow)GameScreen.ActiveModal;
-                if (messageWindow.ContainsText(StringTable.ela))
-                    messageWindow.SetText(StringTable.ela + GetInstance().GetRemainingTime() + StringTable.elb);
+                if (messageWindow.ContainsText(StringTable.Text512))
+                    messageWindow.SetText(StringTable.Text512 + GetInstance().GetRemainingTime() + StringTable.Text513);
             }
             else if (Audio.msc != null && !Audio.msf && Audio.mse > 0L) {
                 if (GameScreen.ActiveModal == null) {
                     if (Network2.mre() - Audio.mse >= 5000L) {
                         Audio.msf = true;
-                        GameScreen.OpenMenu(StringTable.ela + GetInstance().GetRemainingTime() + StringTable.elb);
+                        GameScreen.OpenMenu(StringTable.Text512 + GetInstance().GetRemainingTime() + StringTable.Text513);
                     }
                 }
                 else if (Network2.mre() - Audio.mse >= 3000L)
@@ -681,10 +681,10 @@ namespace App.Dialogs {
                     this.DrawLoginPanel(a);
                 if (GameScreen.ActiveModal == null) {
                     a.DrawImageAt(this.resetButtonImages[this.resetButtonState], (float) (this.resetButtonImages[0].TileWidth() / 2 + 5), (float) (GameScreen.ScreenHeight - this.resetButtonImages[0].TileHeight() / 2 - 5), 3);
-                    Fonts.atr.avj(a, StringTable.elc, (float) (this.resetButtonImages[0].TileWidth() / 2 + 5 + 7), (float) (GameScreen.ScreenHeight - this.resetButtonImages[0].TileHeight() - 1), 2);
+                    Fonts.atr.avj(a, StringTable.Text514, (float) (this.resetButtonImages[0].TileWidth() / 2 + 5 + 7), (float) (GameScreen.ScreenHeight - this.resetButtonImages[0].TileHeight() - 1), 2);
                     if (GameBootstrap.PlatformKind != GameBootstrap.PlatformWeb || !isInLobby) {
                         a.DrawImageAt(this.infoButtonImages[this.infoButtonState], (float)(GameScreen.ScreenWidth - this.infoButtonImages[0].TileWidth() / 2 - 5), (float)(GameScreen.ScreenHeight - this.infoButtonImages[0].TileHeight() / 2 - 5), 3);
-                        Fonts.atr.avj(a, isInLobby ? StringTable.dxt : StringTable.dxp, (float) (GameScreen.ScreenWidth - this.infoButtonImages[0].TileWidth() / 2 - 5), (float) (GameScreen.ScreenHeight - this.infoButtonImages[0].TileHeight() - 1), 2);
+                        Fonts.atr.avj(a, isInLobby ? StringTable.Text167 : StringTable.Text163, (float) (GameScreen.ScreenWidth - this.infoButtonImages[0].TileWidth() / 2 - 5), (float) (GameScreen.ScreenHeight - this.infoButtonImages[0].TileHeight() - 1), 2);
                     }
                 }
                 GameScreen.BeginCameraTransform(a);
@@ -696,9 +696,9 @@ namespace App.Dialogs {
                 GameScreen.BeginCameraTransform(a);
                 a.DrawImageAt(this.titleImage, (float)(GameScreen.ScreenWidth / 2), (float)(GameScreen.ScreenHeight / 2 - this.titleImage.TileHeight() / 2), 3);
                 a.DrawImageAt(this.menuButtonImages[this.leftButtonState], (float)(GameScreen.ScreenWidth / 2 - this.menuButtonImages[this.leftButtonState].TileWidth() - 5), (float)(GameScreen.ScreenHeight / 2 + this.menuButtonImages[this.leftButtonState].TileHeight()), 0);
-                Fonts.atn.avj(a, this.accountId.Equals(StringResources.GetString5()) && this.UserNameField.GetText().Equals(StringResources.GetString5()) ? StringTable.eku : StringTable.ekv, (float) (GameScreen.ScreenWidth / 2 - this.menuButtonImages[this.leftButtonState].TileWidth() / 2 - 5), (float) (GameScreen.ScreenHeight / 2 + this.menuButtonImages[this.leftButtonState].TileHeight() + 5), 2);
+                Fonts.atn.avj(a, this.accountId.Equals(StringResources.GetString5()) && this.UserNameField.GetText().Equals(StringResources.GetString5()) ? StringTable.Text506 : StringTable.Text507, (float) (GameScreen.ScreenWidth / 2 - this.menuButtonImages[this.leftButtonState].TileWidth() / 2 - 5), (float) (GameScreen.ScreenHeight / 2 + this.menuButtonImages[this.leftButtonState].TileHeight() + 5), 2);
                 a.DrawImageAt(this.menuButtonImages[this.rightButtonState], (float)(GameScreen.ScreenWidth / 2 + 5), (float)(GameScreen.ScreenHeight / 2 + this.menuButtonImages[this.rightButtonState].TileHeight()), 0);
-                Fonts.atn.avj(a, StringTable.eea, (float) (GameScreen.ScreenWidth / 2 + 5 + this.menuButtonImages[this.rightButtonState].TileWidth() / 2), (float) (GameScreen.ScreenHeight / 2 + this.menuButtonImages[this.rightButtonState].TileHeight() + 5), 2);
+                Fonts.atn.avj(a, StringTable.Text330, (float) (GameScreen.ScreenWidth / 2 + 5 + this.menuButtonImages[this.rightButtonState].TileWidth() / 2), (float) (GameScreen.ScreenHeight / 2 + this.menuButtonImages[this.rightButtonState].TileHeight() + 5), 2);
                 if (GameScreen.ActiveModal == TouchInput.hnf())
                     return;
                 for (int index = 0; index < OptionsScreen.GetInstance().valueSprites.Length; ++index)
@@ -752,7 +752,7 @@ namespace App.Dialogs {
                         GameScreen.IsDragging = false;
                         this.menuState = 4;
                         ItemCatalog.gcy();
-                        GameScreen.ShowDialog(StringTable.dxv + StringTable.dxu, new ResetSessionAction());
+                        GameScreen.ShowDialog(StringTable.Text169 + StringTable.Text168, new ResetSessionAction());
                     }
                     if (GameScreen.PointInRectInt(GameScreen.ScreenWidth - this.infoButtonImages[0].TileWidth() - 5, GameScreen.ScreenHeight - this.infoButtonImages[0].TileHeight() - 5, this.infoButtonImages[0].TileWidth(), this.infoButtonImages[0].TileHeight()) && (GameBootstrap.PlatformKind != GameBootstrap.PlatformWeb || !isInLobby)) {
                         GameScreen.IsDragging = false;
@@ -770,12 +770,12 @@ namespace App.Dialogs {
                     this.HandleLobbyInput();
                 }
                 else {
-                    if (GameScreen.IsTouchBegan && GameScreen.IsPointInRectInt(this.toolbarX - 10, this.toolbarY, Fonts.atf.avk(StringTable.dyf) + HudRenderer.CheckboxSprite.cmr + 5, 35)) {
+                    if (GameScreen.IsTouchBegan && GameScreen.IsPointInRectInt(this.toolbarX - 10, this.toolbarY, Fonts.atf.avk(StringTable.Text179) + HudRenderer.CheckboxSprite.cmr + 5, 35)) {
                         this.isTogglePressed = true;
                         GameScreen.IsTouchBegan = false;
                     }
                     if (this.isTogglePressed && GameScreen.IsDragging) {
-                        if (GameScreen.PointInRectInt(this.toolbarX - 10, this.toolbarY, Fonts.atf.avk(StringTable.dyf) + HudRenderer.CheckboxSprite.cmr + 5, 35)) {
+                        if (GameScreen.PointInRectInt(this.toolbarX - 10, this.toolbarY, Fonts.atf.avk(StringTable.Text179) + HudRenderer.CheckboxSprite.cmr + 5, 35)) {
                             GameScreen.IsDragging = false;
                             this.isTogglePressed = false;
                             this.ToggleMode();
@@ -871,7 +871,7 @@ namespace App.Dialogs {
                     }
                     ClearCredentialsAction clearAction = new ClearCredentialsAction();
                     if (!this.accountId.Equals(StringResources.GetString5()) && this.UserNameField.GetText().Equals(StringResources.GetString5()))
-                        GameScreen.OpenDialogWith(StringTable.eld, clearAction);
+                        GameScreen.OpenDialogWith(StringTable.Text515, clearAction);
                     else
                         new ResumeOrMenuAction().Execute();
                     break;
@@ -888,11 +888,11 @@ namespace App.Dialogs {
                         break;
                     }
                     ItemCatalog.gcy();
-                    GameScreen.ShowDialog(StringTable.dxv + StringTable.dxu, new ResetSessionAction());
+                    GameScreen.ShowDialog(StringTable.Text169 + StringTable.Text168, new ResetSessionAction());
                     break;
                 case 4:
                     ItemCatalog.gcy();
-                    GameScreen.ShowDialog(StringTable.dxv + StringTable.dxu, new ResetSessionAction());
+                    GameScreen.ShowDialog(StringTable.Text169 + StringTable.Text168, new ResetSessionAction());
                     break;
             }
         }
@@ -904,7 +904,7 @@ namespace App.Dialogs {
             private void ShowConnect() {
                 ShowConnectAction connectAction = new ShowConnectAction();
                 if (!this.accountId.Equals(StringResources.GetString5()) && this.UserNameField.GetText().Equals(StringResources.GetString5()))
-                    GameScreen.OpenDialogWith(StringTable.eld, connectAction);
+                    GameScreen.OpenDialogWith(StringTable.Text515, connectAction);
                 else
                     connectAction.Execute();
             }
@@ -1005,7 +1005,7 @@ namespace App.Dialogs {
             {
                 this.UserNameField.SetText(a);
                 this.PasswordField.SetText(b);
-                GameScreen.OpenDialog(StringTable.eeu);
+                GameScreen.OpenDialog(StringTable.Text350);
             }
 
             public void LoginWithCredentials(string a, string b) {
@@ -1145,7 +1145,7 @@ namespace App.Dialogs {
                         GameScreen.LoadCurrentTile();
                     if (LoginScreen.GetInstance().isCountingDown)
                     {
-                        GameScreen.OpenMenu(StringTable.ela + LoginScreen.GetInstance().GetRemainingTime() + StringTable.elb);
+                        GameScreen.OpenMenu(StringTable.Text512 + LoginScreen.GetInstance().GetRemainingTime() + StringTable.Text513);
                         if (LoginScreen.GetInstance().menuState == 0)
                             LoginScreen.isInLobby = true;
                     }
@@ -1161,7 +1161,7 @@ namespace App.Dialogs {
                 {    
                     LoginScreen.isInLobby = false;
                     LoginScreen.Instance.ItemDown = LoginScreen.Instance.loginButton;
-                    LoginScreen.GetInstance().ItemUp = new DrawCommand(StringTable.ekt, new ContinueAction(), LoginScreen.GetInstance().panelX + LoginScreen.GetInstance().panelWidth - BaseScreen.SlotSize / 2 - 30, LoginScreen.GetInstance().panelY + LoginScreen.GetInstance().panelHeight - ListMenu.reserveB / 2);
+                    LoginScreen.GetInstance().ItemUp = new DrawCommand(StringTable.Text505, new ContinueAction(), LoginScreen.GetInstance().panelX + LoginScreen.GetInstance().panelWidth - BaseScreen.SlotSize / 2 - 30, LoginScreen.GetInstance().panelY + LoginScreen.GetInstance().panelHeight - ListMenu.reserveB / 2);
                     if (LoginScreen.GetInstance().UserNameField.IsFocused())
                         return;
                     LoginScreen.GetInstance().UserNameField.SetFocus(true);

@@ -57,18 +57,18 @@ namespace Gameplay {
     }
 
     public void ConfigureLabel (string name, int firstCost, int secondCost) {
-      titleText = StringTable.eah + StringResources.GetString78() + Quantity + StringResources.GetString78() + StringTable.dxf.ToLower () + StringResources.GetString200() + name + StringResources.GetString78() + StringTable.ehv + StringResources.GetString78();
+      titleText = StringTable.Text233 + StringResources.GetString78() + Quantity + StringResources.GetString78() + StringTable.Text153.ToLower () + StringResources.GetString200() + name + StringResources.GetString78() + StringTable.Text429 + StringResources.GetString78();
       switch (Mode) {
         case 0:
-          titleText = titleText + firstCost + StringResources.GetString78() + StringTable.dsk;
+          titleText = titleText + firstCost + StringResources.GetString78() + StringTable.Text028;
           break;
 
         case 1:
-          titleText = titleText + secondCost + StringResources.GetString78() + StringTable.dsl;
+          titleText = titleText + secondCost + StringResources.GetString78() + StringTable.Text029;
           break;
 
         case 2:
-          titleText = titleText + firstCost + StringResources.GetString78() + StringTable.dsk + StringResources.GetString78() + StringTable.eel + StringResources.GetString78() + secondCost + StringResources.GetString78() + StringTable.dsl;
+          titleText = titleText + firstCost + StringResources.GetString78() + StringTable.Text028 + StringResources.GetString78() + StringTable.Text341 + StringResources.GetString78() + secondCost + StringResources.GetString78() + StringTable.Text029;
           break;
       }
       titleText = titleText + StringResources.rds();
@@ -95,23 +95,23 @@ namespace Gameplay {
       Rows = second;
       UpdateMode ();
       ConfigureLabel (ItemName, Columns * Quantity, Rows * Quantity);
-      string label = StringTable.dts + StringResources.GetString78() + StringTable.dsk;
+      string label = StringTable.Text062 + StringResources.GetString78() + StringTable.Text028;
       switch (Mode) {
         case 3:
-          label = StringTable.eag;
+          label = StringTable.Text232;
           break;
 
         case 1:
-          label = StringTable.dts + StringResources.GetString78() + StringTable.dsl;
+          label = StringTable.Text062 + StringResources.GetString78() + StringTable.Text029;
           break;
       }
       ItemUp = new DrawCommand (label, (Mode == 1 ? secondAction : firstAction));
       if (Mode == 2) {
-        ItemDown = new DrawCommand (StringTable.dts + StringResources.GetString78() + StringTable.dsl, secondAction);
+        ItemDown = new DrawCommand (StringTable.Text062 + StringResources.GetString78() + StringTable.Text029, secondAction);
       } else {
         ItemDown = null;
       }
-      ItemLeft = new DrawCommand (StringTable.dzp, cancelAction);
+      ItemLeft = new DrawCommand (StringTable.Text215, cancelAction);
       RefreshLayout ();
     }
 
@@ -149,23 +149,23 @@ namespace Gameplay {
       }
       UpdateMode ();
       ConfigureLabel (ItemName, Columns * Quantity, Rows * Quantity);
-      string label = StringTable.dts + StringResources.GetString78() + StringTable.dsk;
+      string label = StringTable.Text062 + StringResources.GetString78() + StringTable.Text028;
       switch (Mode) {
         case 3:
-          label = StringTable.eag;
+          label = StringTable.Text232;
           break;
 
         case 1:
-          label = StringTable.dts + StringResources.GetString78() + StringTable.dsl;
+          label = StringTable.Text062 + StringResources.GetString78() + StringTable.Text029;
           break;
       }
       ItemUp = new DrawCommand (label, new BuildPlacer.UseItemAction (itemId, source));
       if (Mode == 2) {
-        ItemDown = new DrawCommand (StringTable.dts + StringResources.GetString78() + StringTable.dsl, new BuildPlacer.UseItemAction (itemId, source));
+        ItemDown = new DrawCommand (StringTable.Text062 + StringResources.GetString78() + StringTable.Text029, new BuildPlacer.UseItemAction (itemId, source));
       } else {
         ItemDown = null;
       }
-      ItemLeft = new DrawCommand (StringTable.dzp, new BuildPlacer.NoOpAction ());
+      ItemLeft = new DrawCommand (StringTable.Text215, new BuildPlacer.NoOpAction ());
       RefreshLayout ();
     }
 
@@ -176,23 +176,23 @@ namespace Gameplay {
       UpdateMode ();
       ItemName = recipe.Name;
       ConfigureLabel (ItemName, Columns * Quantity, Rows * Quantity);
-      string label = StringTable.dts + StringResources.GetString78() + StringTable.dsk;
+      string label = StringTable.Text062 + StringResources.GetString78() + StringTable.Text028;
       switch (Mode) {
         case 3:
-          label = StringTable.eag;
+          label = StringTable.Text232;
           break;
 
         case 1:
-          label = StringTable.dts + StringResources.GetString78() + StringTable.dsl;
+          label = StringTable.Text062 + StringResources.GetString78() + StringTable.Text029;
           break;
       }
       ItemUp = new DrawCommand (label, new BuildPlacer.BuyItemAction (recipeId));
       if (Mode == 2) {
-        ItemDown = new DrawCommand (StringTable.dts + StringResources.GetString78() + StringTable.dsl, new BuildPlacer.BuyItemAction (recipeId));
+        ItemDown = new DrawCommand (StringTable.Text062 + StringResources.GetString78() + StringTable.Text029, new BuildPlacer.BuyItemAction (recipeId));
       } else {
         ItemDown = null;
       }
-      ItemLeft = new DrawCommand (StringTable.dzp, new BuildPlacer.NoOpAction ());
+      ItemLeft = new DrawCommand (StringTable.Text215, new BuildPlacer.NoOpAction ());
       RefreshLayout ();
     }
 
@@ -231,7 +231,7 @@ namespace Gameplay {
         ItemDown.OffsetY = panelY + panelHeight - Controller.Stage / 2 - 5;
         ItemDown.OffsetX = GameScreen.CenterX;
       }
-      quantityField = new TextField (StringTable.edk, GameScreen.CurrentScene, new BuildPlacer.OpenInputAction ());
+      quantityField = new TextField (StringTable.Text314, GameScreen.CurrentScene, new BuildPlacer.OpenInputAction ());
       quantityField.AllowSymbols = false;
       quantityField.IsEnabled = false;
       quantityField.IsLocked = true;
@@ -269,7 +269,7 @@ namespace Gameplay {
         }
         if (GameScreen.PointInRectInt (GameScreen.CenterX - Spinner.TileWidth, panelY + 65, Spinner.TileWidth * 2, Spinner.TileHeight)) {
           quantityField.SetFocus (true);
-          TouchKeyboard.Open (StringTable.edk, TouchKeyboard.NumericMode, StringResources.GetString5(), new BuildPlacer.QuantityInputHandler (), false);
+          TouchKeyboard.Open (StringTable.Text314, TouchKeyboard.NumericMode, StringResources.GetString5(), new BuildPlacer.QuantityInputHandler (), false);
         }
       } else if (GameScreen.IsTouchActive) {
         holdTicks++;
@@ -362,7 +362,7 @@ namespace Gameplay {
       public void Execute() {
         Template owned = TownScreen.FindOwnedById(itemId);
         if (owned != null && owned.Value >= 99) {
-          GameScreen.OpenDialog (owned.Description + StringTable.enm);
+          GameScreen.OpenDialog (owned.Description + StringTable.Text576);
         } else if (BuildPlacer.GetInstance().ItemDown == null) {
           if (BuildPlacer.GetInstance().Mode == 0) {
             PacketSender3.GetInstance().SendCode68((short)itemId, (sbyte)BuildPlacer.GetInstance().Quantity, 1, BuildPlacer.GetInstance().Columns * BuildPlacer.GetInstance().Quantity);

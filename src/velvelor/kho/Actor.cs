@@ -150,7 +150,7 @@ public class Actor : Walker
   public void SetScoreLabel(int value)
   {
     this.Stats[0] = value;
-    this.Title = GameScreen.FormatNumber(this.Stats[0]) + StringTable.dtg;
+    this.Title = GameScreen.FormatNumber(this.Stats[0]) + StringTable.DefaultName;
   }
 
   public void SetLevel(int value) => this.Stats[2] = value;
@@ -1285,19 +1285,19 @@ public class Actor : Walker
     if (this.Stats[0] != money)
     {
       ++order;
-      GameScreen.AddTextEffect(money - this.Stats[0] + StringResources.GetString78() + StringTable.dsk, this.Health, this.MaxHealth, -1, 0, GameScreen.Effects.GetCount() + order);
+      GameScreen.AddTextEffect(money - this.Stats[0] + StringResources.GetString78() + StringTable.Text028, this.Health, this.MaxHealth, -1, 0, GameScreen.Effects.GetCount() + order);
       this.Stats[0] = money;
     }
     if (this.Stats[2] != fullness)
     {
       ++order;
-      GameScreen.AddTextEffect(fullness - this.Stats[2] + StringResources.GetString78() + StringTable.dsl, this.Health, this.MaxHealth, -1, 0, GameScreen.Effects.GetCount() + order);
+      GameScreen.AddTextEffect(fullness - this.Stats[2] + StringResources.GetString78() + StringTable.Text029, this.Health, this.MaxHealth, -1, 0, GameScreen.Effects.GetCount() + order);
       this.Stats[2] = fullness;
     }
     if (this.BonusValue != move)
     {
       ++order;
-      GameScreen.AddTextEffect(move - this.BonusValue + StringResources.GetString78() + StringTable.dsm, this.Health, this.MaxHealth, -1, 0, GameScreen.Effects.GetCount() + order);
+      GameScreen.AddTextEffect(move - this.BonusValue + StringResources.GetString78() + StringTable.Text030, this.Health, this.MaxHealth, -1, 0, GameScreen.Effects.GetCount() + order);
       this.BonusValue = move;
     }
     this.SetScoreLabel(money);

@@ -103,7 +103,7 @@ namespace App.Dialogs
 
 		public void InitCursor()
 		{
-			ItemUp = new DrawCommand(StringTable.drl, 1);
+			ItemUp = new DrawCommand(StringTable.Text003, 1);
 		}
 
 		private void ClampIndex()

@@ -60,7 +60,7 @@ namespace Game.Screens
 
         public InventoryScreen()
         {
-            passCommand = new DrawCommand(StringTable.dsj, 7);
+            passCommand = new DrawCommand(StringTable.Text027, 7);
             RefreshRowY();
             if (GameScreen.ScreenWidth < 200)
             {
@@ -126,7 +126,7 @@ namespace Game.Screens
         
         protected void OpenPanel()
         {
-            GameScreen.MessageBox.kds(StringTable.dtd, new DrawCommand(StringTable.drw, 0, this), GameScreen.CloseAction);
+            GameScreen.MessageBox.kds(StringTable.Text047, new DrawCommand(StringTable.Text014, 0, this), GameScreen.CloseAction);
         }
         
         private static void SwapItems(ObjectList javaBaseArrayList, int a, int b)
@@ -172,7 +172,7 @@ namespace Game.Screens
             selectedKind = HandRules.Classify(selectedCodes);
             if (selectedKind != -1)
             {
-                base.ShowBanner(StringTable.epn[selectedKind], 10, -1);
+                base.ShowBanner(StringTable.TripleGroups[selectedKind], 10, -1);
             }
         }
         
@@ -256,14 +256,14 @@ namespace Game.Screens
                 }
                 if (!flag)
                 {
-                    base.ShowPlayerMessage(GameBootstrap.Connection.Team, StringTable.dte);
+                    base.ShowPlayerMessage(GameBootstrap.Connection.Team, StringTable.Text048);
                     return;
                 }
                 requiresLowest = false;
             }
             if (PreviewItems != null && PreviewItems.GetCount() != 0 && !HandRules.CanBeat(selectedCodes, selectedKind, PreviewCodes, PreviewIndex))
             {
-                base.ShowPlayerMessage(GameBootstrap.Connection.Team, StringTable.dtf);
+                base.ShowPlayerMessage(GameBootstrap.Connection.Team, StringTable.Text049);
                 return;
             }
             PacketSender2.GetInstance().SendByteArrayCommand(LevelMajor, LevelMinor, selectedCodes);
@@ -761,7 +761,7 @@ namespace Game.Screens
                 ItemLeft = passCommand;
             }
             Actor val2 = FindPlayer(playerId);
-            ShowBanner(val2.Label + StringTable.dth, 20, val2.Team);
+            ShowBanner(val2.Label + StringTable.Text051, 20, val2.Team);
             PreviewIndex = -1;
             PreviewCodes = new sbyte[0];
             ScrollAmount = 2;
@@ -817,11 +817,11 @@ namespace Game.Screens
             string text = StringResources.GetString5();
             if (val.Label.Equals(StringResources.GetString5()))
             {
-                text = StringTable.dsc;
+                text = StringTable.Text020;
             }
             else
             {
-                text = StringTable.dsj;
+                text = StringTable.Text027;
             }
             ShowBanner(text, 60, val.Team);
             ScrollOffset = nextPlayerId;
@@ -885,7 +885,7 @@ namespace Game.Screens
                     GameBootstrap.Connection.SetScore(val.GetTotalScore());
                 }
             }
-            ShowPlayerMessage(num2, StringTable.dtj + (num3 + 1));
+            ShowPlayerMessage(num2, StringTable.Text053 + (num3 + 1));
         }
         
         public void MarkInteractive()

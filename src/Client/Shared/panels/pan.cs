@@ -38,8 +38,8 @@ namespace App.Dialogs
 			GameBootstrap.Connection.bqr = new ObjectList();
 			GameBootstrap.Connection.Layer = Walker.DefaultLayer;
 			RebuildItemLists();
-			this.ItemDown = new DrawCommand(StringTable.dzb, 0);
-			this.ItemUp = new DrawCommand(StringTable.ToTitleCaseText(StringTable.eea), 1);
+			this.ItemDown = new DrawCommand(StringTable.Text201, 0);
+			this.ItemUp = new DrawCommand(StringTable.ToTitleCaseText(StringTable.Text330), 1);
 			Item A_ = new Item();
 			A_.dqe = ((TileRenderer)tier10Items.GetAt(0)).spriteId;
 			GameBootstrap.Connection.bvc(A_);
@@ -83,14 +83,14 @@ namespace App.Dialogs
 				this.HoverLeftIcons[i] = TextureImage.LoadResource(StringResources.rrj() + i);
 				this.HoverRightIcons[i] = TextureImage.LoadResource(StringResources.rrk() + i);
 			}
-			this.ActionButton = new TextField(StringTable.dwd, this, null);
+			this.ActionButton = new TextField(StringTable.Text125, this, null);
 			this.ActionButton.SetMode(0);
 			this.ActionButton.Width = subtitleIcon.TileWidth();
 			this.ActionButton.PosX = GameScreen.ScreenWidth / 2 - (this.ActionButton.Width / 2);
 			this.ActionButton.PosY = centerY - (panelHeight / 2) + 13 + Fonts.asq.avl();
 			this.ActionButton.IsLocked = true;
 			this.ActionButton.IsEnabled = false;
-			this.ActionButton.LabelText = StringTable.dwd;
+			this.ActionButton.LabelText = StringTable.Text125;
 		}
 
 		public void RebuildItemLists()
@@ -141,11 +141,11 @@ namespace App.Dialogs
 		{
 			if (!musicEnabled)
 			{
-				GameScreen.ShowDialog(StringTable.ekz, new DismissCallback());
+				GameScreen.ShowDialog(StringTable.Text511, new DismissCallback());
 				return;
 			}
 			GameScreen.IsSoundOn = false;
-			GameScreen.OpenScreen(StringTable.dzc + StringResources.GetString3());
+			GameScreen.OpenScreen(StringTable.Text202 + StringResources.GetString3());
 			if (!Main.sessionData.__nabfbd10daf8965c8860b3582() && !Main.sessionGame.__nabfbd10daf8965c8860b3582())
 			{
 				GameScreen.LoadCurrentTile();
@@ -336,16 +336,16 @@ namespace App.Dialogs
 
 		public void DrawHeader(GuiPainter A_1, int A_2, int A_3)
 		{
-			Fonts.ati.avj(A_1, StringTable.dwe + StringResources.GetString78(), A_2 - Fonts.ati.avk(StringTable.dwf) / 2, A_3 + 5, 0);
-			Fonts.atj.avj(A_1, StringTable.dwg, A_2 - Fonts.ati.avk(StringTable.dwf) / 2, A_3 + 15, 0);
-			HudRenderer.CheckboxSprite.cmy(StartScreen.musicEnabled ? 1 : 0, A_2 - Fonts.ati.avk(StringTable.dwf) / 2 - HudRenderer.CheckboxSprite.cmr / 2 - 5, A_3 + HudRenderer.CheckboxSprite.cms / 2 + 5, 3, A_1);
+			Fonts.ati.avj(A_1, StringTable.Text126 + StringResources.GetString78(), A_2 - Fonts.ati.avk(StringTable.Text127) / 2, A_3 + 5, 0);
+			Fonts.atj.avj(A_1, StringTable.Text128, A_2 - Fonts.ati.avk(StringTable.Text127) / 2, A_3 + 15, 0);
+			HudRenderer.CheckboxSprite.cmy(StartScreen.musicEnabled ? 1 : 0, A_2 - Fonts.ati.avk(StringTable.Text127) / 2 - HudRenderer.CheckboxSprite.cmr / 2 - 5, A_3 + HudRenderer.CheckboxSprite.cms / 2 + 5, 3, A_1);
 		}
 
 		public void HandleClick(int A_1, int A_2)
 		{
 			if (GameScreen.IsTouchBegan)
 			{
-				if (GameScreen.PointInRectInt(A_1 - Fonts.ati.avk(StringTable.dwf) / 2, A_2 + 15, Fonts.atj.avk(StringTable.dwg), Fonts.atj.avl()))
+				if (GameScreen.PointInRectInt(A_1 - Fonts.ati.avk(StringTable.Text127) / 2, A_2 + 15, Fonts.atj.avk(StringTable.Text128), Fonts.atj.avl()))
 				{
 					if (GameBootstrap.ReleaseStage == 0)
 					{
@@ -356,7 +356,7 @@ namespace App.Dialogs
 						GameBootstrap.OpenUrl(StringResources.rrl());
 					}
 				}
-				if (GameScreen.PointInRectInt(A_1 - Fonts.ati.avk(StringTable.dwf) / 2 - HudRenderer.CheckboxSprite.cmr - 5, A_2 + 5, HudRenderer.CheckboxSprite.cmr, HudRenderer.CheckboxSprite.cms))
+				if (GameScreen.PointInRectInt(A_1 - Fonts.ati.avk(StringTable.Text127) / 2 - HudRenderer.CheckboxSprite.cmr - 5, A_2 + 5, HudRenderer.CheckboxSprite.cmr, HudRenderer.CheckboxSprite.cms))
 				{
 					StartScreen.musicEnabled = !StartScreen.musicEnabled;
 				}
@@ -372,7 +372,7 @@ namespace App.Dialogs
 				MainScene.jaw().LoadBoard();
 				return;
 			}
-			GameScreen.OpenDialog(StringTable.dzk);
+			GameScreen.OpenDialog(StringTable.Text210);
 		}
 
 		public void OpenProfile(string A_1, string A_2)

@@ -17,7 +17,7 @@ namespace App.Dialogs
 
 		public CreditsPanel()
 		{
-			this.ItemDown = new DrawCommand(StringTable.dsh, new ClosePanelCallback());
+			this.ItemDown = new DrawCommand(StringTable.Text025, new ClosePanelCallback());
 		}
 
 		public override void BuildLayout() {

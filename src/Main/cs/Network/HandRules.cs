@@ -155,10 +155,10 @@ namespace Network
 					if (playedKind==(sbyte)4 || playedKind==(sbyte)5 || playedKind==(sbyte)6) {
 						if (previous[0]%4<2) {
 							LastScore=BaseScore/2;
-							LastPatternName=StringTable.eou[0];
+							LastPatternName=StringTable.ValueSetK[0];
 						} else {
 							LastScore=BaseScore;
-							LastPatternName=StringTable.eou[1];
+							LastPatternName=StringTable.ValueSetK[1];
 						}
 						return true;
 					}
@@ -170,13 +170,13 @@ namespace Network
 					if (playedKind==(sbyte)6 || playedKind==(sbyte)5) {
 						if (previous[1]%4<2) {
 							LastScore=BaseScore;
-							LastPatternName=StringTable.eou[2];
+							LastPatternName=StringTable.ValueSetK[2];
 						} else if (previous[0]%4>=2) {
 							LastScore=2*BaseScore;
-							LastPatternName=StringTable.eou[3];
+							LastPatternName=StringTable.ValueSetK[3];
 						} else {
 							LastScore=BaseScore+BaseScore/2;
-							LastPatternName=StringTable.eou[4];
+							LastPatternName=StringTable.ValueSetK[4];
 						}
 						return true;
 					}
@@ -191,21 +191,21 @@ namespace Network
 			case (sbyte)4:
 				if ((playedKind==(sbyte)4 && played[5]>previous[5]) || playedKind==(sbyte)6 || playedKind==(sbyte)5) {
 					LastScore=BaseScore;
-					LastPatternName=StringTable.eou[5];
+					LastPatternName=StringTable.ValueSetK[5];
 					return true;
 				}
 				break;
 			case (sbyte)6:
 				if ((playedKind==(sbyte)6 && played[3]>previous[3]) || playedKind==(sbyte)5) {
 					LastScore=BaseScore+BaseScore/2;
-					LastPatternName=StringTable.eou[6];
+					LastPatternName=StringTable.ValueSetK[6];
 					return true;
 				}
 				break;
 			case (sbyte)5:
 				if ((playedKind==(sbyte)5 && played[7]>previous[7])) {
 					LastScore=2*BaseScore;
-					LastPatternName=StringTable.eou[7];
+					LastPatternName=StringTable.ValueSetK[7];
 					return true;
 				}
 				break;

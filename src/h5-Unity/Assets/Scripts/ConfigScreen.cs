@@ -72,15 +72,15 @@ namespace Gameplay
 			Request.Speed = 10;
 			Request.Label = StringResources.rfj();
 			Request.Cooldown = 29;
-			levelField = new TextField(StringTable.epj[0], this, null);
+			levelField = new TextField(StringTable.ValueSetY[0], this, null);
 			levelField.PosX = PanelX - PanelWidth / 2 + 15 + 5 + 10;
 			levelField.PosY = PanelY - PanelHeight / 2 + 40 + 5 + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + 5 + Fonts.atr.avl() * 2 + 5;
 			levelField.Width = (PanelWidth - 30 - 10) / 2 + 25 - 10 - ListMenu.reserveA - 10;
 			levelField.Height = 25;
 			levelField.SetMode(1);
 			rangeFields = new TextField[2];
-			rangeFields[0] = new TextField(StringTable.epj[1], this, null);
-			rangeFields[1] = new TextField(StringTable.epj[2], this, null);
+			rangeFields[0] = new TextField(StringTable.ValueSetY[1], this, null);
+			rangeFields[1] = new TextField(StringTable.ValueSetY[2], this, null);
 			rangeFields[0].PosX = PanelX - PanelWidth / 2 + 15 + 5 + 10;
 			rangeFields[0].Width = rangeFields[1].Width = 50;
 			rangeFields[0].Height = rangeFields[1].Height = 25;
@@ -88,12 +88,12 @@ namespace Gameplay
 			rangeFields[0].PosY = rangeFields[1].PosY = PanelY - PanelHeight / 2 + 40 + 5 + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + 10 + Fonts.atr.avl() * 2 + 5 + 25;
 			rangeFields[0].SetMode(1);
 			rangeFields[1].SetMode(1);
-			closeButton = new DrawCommand(StringTable.drl, 0, this);
-			submitLevelButton = new DrawCommand(StringTable.epj[3], 1, this);
+			closeButton = new DrawCommand(StringTable.Text003, 0, this);
+			submitLevelButton = new DrawCommand(StringTable.ValueSetY[3], 1, this);
 			submitLevelButton.OffsetX = levelField.PosX + levelField.Width + ListMenu.reserveA / 2 + 5;
 			submitLevelButton.OffsetY = levelField.PosY;
 			ItemDown = submitLevelButton;
-			submitRangeButton = new DrawCommand(StringTable.epj[4], 2, this);
+			submitRangeButton = new DrawCommand(StringTable.ValueSetY[4], 2, this);
 			submitRangeButton.OffsetX = rangeFields[1].PosX + rangeFields[1].Width + ListMenu.reserveA / 2 + 5;
 			submitRangeButton.OffsetY = rangeFields[1].PosY;
 			ItemUp = submitRangeButton;
@@ -143,7 +143,7 @@ namespace Gameplay
 			GameScreen.BeginCameraTransform(painter);
 			GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(painter);
 			GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, PanelX - PanelWidth / 2, PanelY - PanelHeight / 2, PanelWidth, PanelHeight, -1, false);
-			Fonts.atp.avj(painter, StringTable.epj[5], PanelX, PanelY - PanelHeight / 2 + 15, 2);
+			Fonts.atp.avj(painter, StringTable.ValueSetY[5], PanelX, PanelY - PanelHeight / 2 + 15, 2);
 			GameScreen.Backdrop.__nf4e48e664a603543865edc77(painter, PanelX - PanelWidth / 2 + 15, PanelY - PanelHeight / 2 + 40, PanelWidth - 30, PanelHeight - 55);
 			int left = PanelX - PanelWidth / 2 + 15 + 5;
 			int top = PanelY - PanelHeight / 2 + 40 + 5;
@@ -173,7 +173,7 @@ namespace Gameplay
 			timeFont.avj(painter, GameScreen.FormatTime(Countdown), left + leftWidth / 2, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl(), 2);
 			int spacing = 5;
 			Fonts.atr.avj(painter, statusText, left + 10, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing, 0);
-			Fonts.atr.avj(painter, StringTable.elf + StringResources.GetString86() + Rank, left + 10, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing + Fonts.atr.avl(), 0);
+			Fonts.atr.avj(painter, StringTable.Text517 + StringResources.GetString86() + Rank, left + 10, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing + Fonts.atr.avl(), 0);
 			TextureImage icon = null;
 			if (iconState == 1)
 			{
@@ -187,9 +187,9 @@ namespace Gameplay
 			{
 				icon = iconStateThree;
 			}
-			painter.DrawImageAt(icon, left + 10 + Fonts.atr.avk(StringTable.elf + StringResources.GetString86() + Rank) + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing + Fonts.atr.avl() - 3, 0);
-			Fonts.atr.avj(painter, StringResources.owa() + StringTable.elg, left + 10 + Fonts.atr.avk(StringTable.elf + StringResources.GetString86() + Rank) + 3 + icon.TileWidth() + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing + Fonts.atr.avl(), 0);
-			Fonts.atr.avj(painter, StringTable.elh, rangeFields[0].PosX + rangeFields[0].Width + 25, rangeFields[0].PosY + 5, 2);
+			painter.DrawImageAt(icon, left + 10 + Fonts.atr.avk(StringTable.Text517 + StringResources.GetString86() + Rank) + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing + Fonts.atr.avl() - 3, 0);
+			Fonts.atr.avj(painter, StringResources.owa() + StringTable.Text518, left + 10 + Fonts.atr.avk(StringTable.Text517 + StringResources.GetString86() + Rank) + 3 + icon.TileWidth() + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing + Fonts.atr.avl(), 0);
+			Fonts.atr.avj(painter, StringTable.Text519, rangeFields[0].PosX + rangeFields[0].Width + 25, rangeFields[0].PosY + 5, 2);
 			levelField.Draw(painter);
 			for (int fieldIndex = 0; fieldIndex < rangeFields.Length; fieldIndex++)
 			{
@@ -198,13 +198,13 @@ namespace Gameplay
 			GameScreen.BeginCameraTransform(painter);
 			int infoX = PanelX + PanelWidth / 2 - 15 - 5 - rightWidth;
 			int infoY = top + 5;
-			Fonts.atr.avj(painter, StringTable.elj + StringResources.GetString86(), infoX, infoY, 0);
-			titleFont.avj(painter, Title, infoX + Fonts.atr.avk(StringTable.elj + StringResources.GetString86()), infoY, 0);
-			Fonts.atr.avj(painter, StringTable.elk + StringResources.GetString86(), infoX, infoY + Fonts.atr.avl(), 0);
-			Fonts.asy.avj(painter, Owner, infoX + Fonts.atr.avk(StringTable.elk + StringResources.GetString86()) + 3, infoY + Fonts.atr.avl(), 0);
-			Fonts.atr.avj(painter, StringTable.ell + StringResources.GetString86(), infoX, infoY + Fonts.atr.avl() * 2, 0);
-			summaryFont.avj(painter, Summary, infoX + Fonts.atr.avk(StringTable.ell + StringResources.GetString86()), infoY + Fonts.atr.avl() * 2, 0);
-			Fonts.atr.avj(painter, StringTable.elm + StringResources.GetString86(), infoX, infoY + Fonts.atr.avl() * 3, 0);
+			Fonts.atr.avj(painter, StringTable.Text521 + StringResources.GetString86(), infoX, infoY, 0);
+			titleFont.avj(painter, Title, infoX + Fonts.atr.avk(StringTable.Text521 + StringResources.GetString86()), infoY, 0);
+			Fonts.atr.avj(painter, StringTable.Text522 + StringResources.GetString86(), infoX, infoY + Fonts.atr.avl(), 0);
+			Fonts.asy.avj(painter, Owner, infoX + Fonts.atr.avk(StringTable.Text522 + StringResources.GetString86()) + 3, infoY + Fonts.atr.avl(), 0);
+			Fonts.atr.avj(painter, StringTable.Text523 + StringResources.GetString86(), infoX, infoY + Fonts.atr.avl() * 2, 0);
+			summaryFont.avj(painter, Summary, infoX + Fonts.atr.avk(StringTable.Text523 + StringResources.GetString86()), infoY + Fonts.atr.avl() * 2, 0);
+			Fonts.atr.avj(painter, StringTable.Text524 + StringResources.GetString86(), infoX, infoY + Fonts.atr.avl() * 3, 0);
 			painter.SetClip(PanelX + PanelWidth / 2 - 15 - rightWidth, PanelY + PanelHeight / 2 - 20 - rightHeight + 3, rightWidth, rightHeight - 6);
 			painter.Translate(0, -GridScroller.HorizontalScroll);
 			string[] lines = Fonts.atr.avn(BuildValuesText(), rightWidth - 10);
@@ -330,13 +330,13 @@ namespace Gameplay
 			try
 			{
 				int level = int.Parse(levelField.GetText());
-				Compression.avz(StringResources.rfk() + StringTable.epj[3] + StringResources.GetString86() + level);
+				Compression.avz(StringResources.rfk() + StringTable.ValueSetY[3] + StringResources.GetString86() + level);
 				PacketSender4.GetInstance().SendIntPairQ(level, -1);
 				levelField.SetText(StringResources.GetString5());
 			}
 			catch (Exception)
 			{
-				GameScreen.OpenDialog(StringTable.eln);
+				GameScreen.OpenDialog(StringTable.Text525);
 			}
 		}
 		public void SubmitRange()
@@ -349,19 +349,19 @@ namespace Gameplay
 					int high = int.Parse(rangeFields[1].GetText());
 					if (low < high && low > 0 && high > 0)
 					{
-						Compression.avz(StringResources.rfk() + StringTable.epj[4] + StringResources.GetString86() + low + StringResources.rfl() + high);
+						Compression.avz(StringResources.rfk() + StringTable.ValueSetY[4] + StringResources.GetString86() + low + StringResources.rfl() + high);
 						PacketSender4.GetInstance().SendIntPairQ(low, high);
 						rangeFields[0].SetText(StringResources.GetString5());
 						rangeFields[1].SetText(StringResources.GetString5());
 					}
 					else
 					{
-						GameScreen.OpenDialog(StringTable.elo);
+						GameScreen.OpenDialog(StringTable.Text526);
 					}
 				}
 				catch (Exception)
 				{
-					GameScreen.OpenDialog(StringTable.eln);
+					GameScreen.OpenDialog(StringTable.Text525);
 				}
 			}
 		}
@@ -389,11 +389,11 @@ namespace Gameplay
 				int remaining = packet.GetPayload().awn();
 				if (remaining == -1)
 				{
-					statusText = StringTable.ele + StringResources.GetString86() + StringTable.ebu;
+					statusText = StringTable.Text516 + StringResources.GetString86() + StringTable.Text272;
 				}
 				else
 				{
-					statusText = StringTable.ele + StringResources.GetString86() + remaining + StringResources.GetString78() + StringTable.ebp;
+					statusText = StringTable.Text516 + StringResources.GetString86() + remaining + StringResources.GetString78() + StringTable.Text267;
 				}
 			}
 			catch (Exception)
@@ -436,7 +436,7 @@ namespace Gameplay
 		{
 			int firstValue = packet.GetPayload().awn();
 			int secondValue = packet.GetPayload().awn();
-			Summary = StringTable.eli + StringResources.GetString78() + secondValue + StringResources.GetString78() + StringTable.elh + StringResources.GetString78() + firstValue;
+			Summary = StringTable.Text520 + StringResources.GetString78() + secondValue + StringResources.GetString78() + StringTable.Text519 + StringResources.GetString78() + firstValue;
 		}
 		public void ReadValues(Packet packet)
 		{

@@ -47,7 +47,7 @@ namespace Game.Enemies
 				if (!HasAlerted && TrigMath.Abs(GameBootstrap.Connection.Health - Health) <= 24 && TrigMath.Abs(GameBootstrap.Connection.MaxHealth - MaxHealth) <= 24)
 				{
 					HasAlerted = true;
-					GameScreen.ShowDialog(StringTable.dvv, new Guard.QuitAction());
+					GameScreen.ShowDialog(StringTable.Text117, new Guard.QuitAction());
 				}
 			}
 			if (TargetId == -1)

@@ -90,7 +90,7 @@ namespace Game.Screens
 
 		public ReelGame()
 		{
-			this.Spinner = new DrawCommand(StringTable.dsy, 0);
+			this.Spinner = new DrawCommand(StringTable.Text042, 0);
 			this.ItemLeft = new DrawCommand(StringResources.pvk(), 2);
 			this.AddSlot(1, 1);
 		}
@@ -419,7 +419,7 @@ namespace Game.Screens
 			{
 				if (GameScreen.PanelWidth != 2)
 				{
-					ReelGame.DrawLabel(painter, StringTable.ehd, GameScreen.ScreenWidth / 2, (this.gridY - this.cellHeight / 2) / 2);
+					ReelGame.DrawLabel(painter, StringTable.Text411, GameScreen.ScreenWidth / 2, (this.gridY - this.cellHeight / 2) / 2);
 				}
 				painter.Translate(this.gridX, this.gridY);
 				painter.Translate(-ReelGame.scrollOffset, 0);

@@ -333,16 +333,16 @@ namespace App.Dialogs
         {
             launchedItems[0] = new ObjectList();
             launchedItems[1] = new ObjectList();
-            attackButton = new DrawCommand(StringTable.dsy, 0);
-            defendButton = new DrawCommand(StringTable.drk, 1);
-            cancelButton = new DrawCommand(StringTable.dsy, 2);
-            confirmButton = new DrawCommand(StringTable.dsy, 3);
+            attackButton = new DrawCommand(StringTable.Text042, 0);
+            defendButton = new DrawCommand(StringTable.Text002, 1);
+            cancelButton = new DrawCommand(StringTable.Text042, 2);
+            confirmButton = new DrawCommand(StringTable.Text042, 3);
             BuildMenuItems();
-            upgradeButton = new DrawCommand(StringTable.eaw, 29, (Controller)this);
-            demolishButton = new DrawCommand(StringTable.dxn, 28, (Controller)this);
-            moveButton = new DrawCommand(StringTable.dxn, 21, (Controller)this);
-            repairButton = new DrawCommand(StringTable.drl, 18, (Controller)this);
-            sellButton = new DrawCommand(StringTable.ToTitleCaseText(StringTable.ebq), 20, (Controller)this);
+            upgradeButton = new DrawCommand(StringTable.Text248, 29, (Controller)this);
+            demolishButton = new DrawCommand(StringTable.Text161, 28, (Controller)this);
+            moveButton = new DrawCommand(StringTable.Text161, 21, (Controller)this);
+            repairButton = new DrawCommand(StringTable.Text003, 18, (Controller)this);
+            sellButton = new DrawCommand(StringTable.ToTitleCaseText(StringTable.Text268), 20, (Controller)this);
         }
 
         public static Template FindOwnedById(int id)
@@ -399,9 +399,9 @@ namespace App.Dialogs
 
         public void BuildMenuItems()
         {
-            menuCommands.Add(new DrawCommand(StringTable.ect, 27, (Controller)this));
-            menuCommands.Add(new TradeCommand(StringTable.ens, new OpenTradeAction()));
-            menuCommands.Add(new DrawCommand(StringTable.dsf, 0, (Controller)this));
+            menuCommands.Add(new DrawCommand(StringTable.Text297, 27, (Controller)this));
+            menuCommands.Add(new TradeCommand(StringTable.Text582, new OpenTradeAction()));
+            menuCommands.Add(new DrawCommand(StringTable.Text023, 0, (Controller)this));
         }
 
         protected void OnHelpPressed()
@@ -449,8 +449,8 @@ namespace App.Dialogs
                     if (slot == 0 || (slot > 0 && cell.Number < ((TileOverlay)mapCells.GetAt(slot - 1)).Number))
                     {
                         ObjectList list = new ObjectList();
-                        list.Add(new InventoryCommand(StringTable.eha, new OpenInventoryAction()));
-                        list.Add(new ExpandCommand(StringTable.egz, 11));
+                        list.Add(new InventoryCommand(StringTable.Text408, new OpenInventoryAction()));
+                        list.Add(new ExpandCommand(StringTable.Text407, 11));
                         int offset = BaseScreen.Padding + 10;
                         ItemMenu.GetInstance().Open(list, GameScreen.CenterX, GameScreen.ScreenHeight - offset - 10, offset, offset);
                         return;
@@ -471,7 +471,7 @@ namespace App.Dialogs
         {
             if (inventory.GetCount() == 0)
             {
-                GameScreen.OpenDialog(StringTable.dwk);
+                GameScreen.OpenDialog(StringTable.Text132);
                 return;
             }
             if (pendingAction == -1)
@@ -482,11 +482,11 @@ namespace App.Dialogs
 
         protected void ShowEmptyMessage()
         {
-            GameScreen.OpenDialog(StringTable.eew);
+            GameScreen.OpenDialog(StringTable.Text352);
             PacketSender3.GetInstance().SendIntCode61(activeCityId);
         }
 
-        public void ShowNamedDialog(string text) => GameScreen.MessageBox.kds(text, new DrawCommand(StringTable.dsk, 1, (Controller)this), new DrawCommand(StringTable.dsl, 2, (Controller)this), GameScreen.CloseAction);
+        public void ShowNamedDialog(string text) => GameScreen.MessageBox.kds(text, new DrawCommand(StringTable.Text028, 1, (Controller)this), new DrawCommand(StringTable.Text029, 2, (Controller)this), GameScreen.CloseAction);
 
         public void ShowCellMenu(TileOverlay cell)
         {
@@ -503,16 +503,16 @@ namespace App.Dialogs
             if (pendingAction == -1)
             {
                 ObjectList list = new ObjectList();
-                DrawCommand first = new CellMenuCommand(StringTable.dwl, 30, (Controller)this, 2);
+                DrawCommand first = new CellMenuCommand(StringTable.Text133, 30, (Controller)this, 2);
                 list.Add(first);
                 if (activeCityId == GameBootstrap.Connection.Team)
                 {
-                    list.Add(new CellMenuCommand(StringTable.dwm, new ClearCellAction(cell), 0));
+                    list.Add(new CellMenuCommand(StringTable.Text134, new ClearCellAction(cell), 0));
                 }
-                list.Add(new CellMenuCommand(StringTable.ecu, 31, (Controller)this, 6));
-                list.Add(new CellMenuCommand(StringTable.eej, 32, (Controller)this, 4));
-                list.Add(new CellMenuCommand(StringTable.ToTitleCaseText(StringTable.epw), 33, (Controller)this, 10));
-                list.Add(new CellMenuCommand(StringTable.eeb, 26, (Controller)this, 11));
+                list.Add(new CellMenuCommand(StringTable.Text298, 31, (Controller)this, 6));
+                list.Add(new CellMenuCommand(StringTable.Text339, 32, (Controller)this, 4));
+                list.Add(new CellMenuCommand(StringTable.ToTitleCaseText(StringTable.ExtraText7), 33, (Controller)this, 10));
+                list.Add(new CellMenuCommand(StringTable.Text331, 26, (Controller)this, 11));
                 for (int i = 0; i < storage.GetCount(); i++)
                 {
                     Template template = (Template)storage.GetAt(i);
@@ -584,7 +584,7 @@ namespace App.Dialogs
                 }
                 if (activeCityId == GameBootstrap.Connection.Team)
                 {
-                    list.Add(new GoldCommand(StringTable.dwp, 3, this));
+                    list.Add(new GoldCommand(StringTable.Text137, 3, this));
                 }
                 int offset = BaseScreen.Padding + 10;
                 ItemMenu.GetInstance().Open(list, GameScreen.CenterX, GameScreen.ScreenHeight - offset - 10, offset, offset);
@@ -648,7 +648,7 @@ namespace App.Dialogs
                             }
                             else
                             {
-                                GameScreen.OpenDialog(StringTable.dwn + template.Description);
+                                GameScreen.OpenDialog(StringTable.Text135 + template.Description);
                             }
                             break;
                         }
@@ -670,7 +670,7 @@ namespace App.Dialogs
                     PacketSender3.GetInstance().SendIntCode93(1);
                     break;
                 case 12:
-                    GameScreen.MessageBox.kds(StringTable.eef, new DrawCommand(StringTable.drw, 15, (Controller)this), GameScreen.CloseAction);
+                    GameScreen.MessageBox.kds(StringTable.Text335, new DrawCommand(StringTable.Text014, 15, (Controller)this), GameScreen.CloseAction);
                     break;
                 case 13:
                     PacketSender3.GetInstance().SendOptionalPairCode94(1, 1);
@@ -706,7 +706,7 @@ namespace App.Dialogs
                 case 22:
                     break;
                 case 23:
-                    GameScreen.OpenDialogWithData(StringTable.egw, 24, (Controller)this);
+                    GameScreen.OpenDialogWithData(StringTable.Text404, 24, (Controller)this);
                     break;
                 case 24:
                     break;
@@ -738,7 +738,7 @@ namespace App.Dialogs
                         }
                     }
                     OnPointer(29, -1);
-                    GameScreen.ShowDialogCode(StringTable.eex, 5);
+                    GameScreen.ShowDialogCode(StringTable.Text353, 5);
                     break;
                 case 28:
                     unitCursor++;
@@ -806,7 +806,7 @@ namespace App.Dialogs
             int launched = launchedItems[side].GetCount();
             if (template.Value - launched <= 0)
             {
-                GameScreen.OpenDialog(StringTable.dxk);
+                GameScreen.OpenDialog(StringTable.Text158);
                 return;
             }
             for (int i = 0; i < 3 && i < template.Value - launched; i++)
@@ -918,7 +918,7 @@ namespace App.Dialogs
             if (template == null)
             {
                 pendingItemId = -1;
-                GameScreen.OpenDialog(StringTable.eez);
+                GameScreen.OpenDialog(StringTable.Text355);
                 this.OnCommand(5);
                 return;
             }
@@ -926,7 +926,7 @@ namespace App.Dialogs
             PacketSender3.GetInstance().SendIntTripleCode66(activeCityId, slot, (int)template.Id);
             if (template.Value <= 0)
             {
-                GameScreen.OpenDialog(StringTable.eez);
+                GameScreen.OpenDialog(StringTable.Text355);
                 this.OnCommand(5);
             }
         }
@@ -979,7 +979,7 @@ namespace App.Dialogs
                 AudioManager.TriggerChannel(4);
                 return;
             }
-            GameScreen.OpenDialogWith(StringTable.dws, action);
+            GameScreen.OpenDialogWith(StringTable.Text140, action);
         }
 
         private void UpdatePendingAction()
@@ -1177,7 +1177,7 @@ namespace App.Dialogs
                 string text = StringResources.GetString5();
                 if (unit2.StatusIcons[0])
                 {
-                    text += StringTable.dwt;
+                    text += StringTable.Text141;
                 }
                 if (unit2.StatusIcons[1])
                 {
@@ -1185,7 +1185,7 @@ namespace App.Dialogs
                     {
                         text += StringResources.ots();
                     }
-                    text += StringTable.dwu;
+                    text += StringTable.Text142;
                 }
                 if (unit2.CanPursue)
                 {
@@ -1193,7 +1193,7 @@ namespace App.Dialogs
                     {
                         text += StringResources.ots();
                     }
-                    text += StringTable.dww;
+                    text += StringTable.Text144;
                 }
                 if (unit2.HealthPercent < 20)
                 {
@@ -1201,7 +1201,7 @@ namespace App.Dialogs
                     {
                         text += StringResources.ots();
                     }
-                    text += StringTable.dwx;
+                    text += StringTable.Text145;
                 }
                 if (!text.Equals(StringResources.GetString5()))
                 {
@@ -1500,7 +1500,7 @@ namespace App.Dialogs
                                 {
                                     if (!isDragging)
                                     {
-                                        GameScreen.OpenDialog(StringTable.edf);
+                                        GameScreen.OpenDialog(StringTable.Text309);
                                     }
                                 }
                                 else
@@ -1540,7 +1540,7 @@ namespace App.Dialogs
                                 }
                                 else if (cell.Variant != 5 && !isDragging)
                                 {
-                                    GameScreen.OpenDialog(StringTable.edn);
+                                    GameScreen.OpenDialog(StringTable.Text317);
                                 }
                             }
                         }
@@ -1660,7 +1660,7 @@ namespace App.Dialogs
                     int fallback = 0;
                     for (int k = 0; k < tools.Length; k++)
                     {
-                        if (tools[k].Name.IndexOf(StringTable.efy) != -1)
+                        if (tools[k].Name.IndexOf(StringTable.Text380) != -1)
                         {
                             fallback = k - 1;
                             this.EnqueueAction(new ApplyToolAction(point.Z, tools[k]));
@@ -1707,7 +1707,7 @@ namespace App.Dialogs
                     int fallback2 = 0;
                     for (int l = 0; l < tools.Length; l++)
                     {
-                        if (tools[l].Name.IndexOf(StringTable.efz) != -1)
+                        if (tools[l].Name.IndexOf(StringTable.Text381) != -1)
                         {
                             fallback2 = l - 1;
                             this.EnqueueAction(new ApplyToolAction(point.Z, tools[l]));
@@ -1751,7 +1751,7 @@ namespace App.Dialogs
                 }
                 if (!used)
                 {
-                    GameScreen.AddTextEffect(StringTable.eey, (int)CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth / 2, (int)CameraViewport.GetShared().ViewY + GameScreen.ViewHeight / 2, -1, 0, GameScreen.Effects.GetCount() * 10);
+                    GameScreen.AddTextEffect(StringTable.Text354, (int)CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth / 2, (int)CameraViewport.GetShared().ViewY + GameScreen.ViewHeight / 2, -1, 0, GameScreen.Effects.GetCount() * 10);
                     break;
                 }
             }
@@ -1790,11 +1790,11 @@ namespace App.Dialogs
                 string text = StringResources.GetString5();
                 if (category == 3)
                 {
-                    text = StringTable.efa;
+                    text = StringTable.Text356;
                 }
                 if (category == 7)
                 {
-                    text = StringTable.efb;
+                    text = StringTable.Text357;
                 }
                 if (!isBatchMode)
                 {
@@ -1819,7 +1819,7 @@ namespace App.Dialogs
             if (isTradeOpen)
             {
                 GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(a, GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 - 5, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5, GameScreen.ScreenWidth * 2 / 3 + 10, GameScreen.ScreenHeight * 4 / 5 + 5, -1, false);
-                Fonts.auj.avj(a, StringTable.ens.ToUpper(), (float)(GameScreen.ScreenWidth / 2 - Fonts.auj.avk(StringTable.ens) / 2), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() - 5), 0);
+                Fonts.auj.avj(a, StringTable.Text582.ToUpper(), (float)(GameScreen.ScreenWidth / 2 - Fonts.auj.avk(StringTable.Text582) / 2), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() - 5), 0);
                 for (int i = 0; i < Events.hnw.GetCount(); i++)
                 {
                     if (TownScreen.selectedFlags[i])
@@ -2085,17 +2085,17 @@ namespace App.Dialogs
                 template.Costs[0] = Events.hoe((int)template.Id).Damage;
                 if (Events.hoe((int)template.Id).RenderFlags == 1)
                 {
-                    template.Description = StringTable.dxa + StringResources.GetString78() + Events.hoe((int)template.Id).Texture;
+                    template.Description = StringTable.Text148 + StringResources.GetString78() + Events.hoe((int)template.Id).Texture;
                     return;
                 }
                 if (Events.hoe((int)template.Id).RenderFlags == 2)
                 {
                     if (template.Id == 55)
                     {
-                        template.Description = StringTable.dwz + StringResources.GetString78() + Events.hoe((int)template.Id).Texture;
+                        template.Description = StringTable.Text147 + StringResources.GetString78() + Events.hoe((int)template.Id).Texture;
                         return;
                     }
-                    template.Description = StringTable.dwy + StringResources.GetString78() + Events.hoe((int)template.Id).Texture;
+                    template.Description = StringTable.Text146 + StringResources.GetString78() + Events.hoe((int)template.Id).Texture;
                     return;
                 }
             }
@@ -2217,7 +2217,7 @@ namespace App.Dialogs
                 Actor owner = Resources2.ihs(cityId);
                 if (owner == null)
                 {
-                    GameScreen.OpenDialog(StringTable.dxb);
+                    GameScreen.OpenDialog(StringTable.Text149);
                     return;
                 }
                 if (owner.ShortName == null)
@@ -2341,7 +2341,7 @@ namespace App.Dialogs
                         GameState.iqq(objectId, origin.X + placed * 24, origin.Y, -1);
                         if (GameBootstrap.Connection.Team != activeCityId && TownScreen.isBattleMode && unit.Reward > 0)
                         {
-                            GameState.iqp(StringTable.ebq, origin.X + placed * 24, origin.Y + 12, (tile == 87) ? (-50) : (-51));
+                            GameState.iqp(StringTable.Text268, origin.X + placed * 24, origin.Y + 12, (tile == 87) ? (-50) : (-51));
                         }
                         placed++;
                     }
@@ -2469,7 +2469,7 @@ namespace App.Dialogs
                     TownScreen.inventory.Remove(template);
                 }
                 TimeSpan delay = new TimeSpan((int)Events.hof((int)seedId).OffsetX, 0, 0) - new TimeSpan(0, 5, 0);
-                NotificationService.GetInstance().Show(cell.EventId, delay, StringResources.otf(), Events.hof((int)seedId).Name + StringResources.GetString78() + StringTable.edg);
+                NotificationService.GetInstance().Show(cell.EventId, delay, StringResources.otf(), Events.hof((int)seedId).Name + StringResources.GetString78() + StringTable.Text310);
                 return;
             }
             Debug.LogError((object)(StringResources.rjx() + slot + StringResources.owa() + seedId));
@@ -2614,7 +2614,7 @@ namespace App.Dialogs
                 {
                     GameScreen.AddEffectWithSprite(amount, marker.X, marker.Y - 25, -1, ItemCatalog.gde(unitType.PrimaryTarget).csj, -1);
                 }
-                NotificationService.GetInstance().Show((int)(unit.UnitType + 100), new TimeSpan(unitType.LifetimeMinutes, 0, 0), StringResources.otf(), StringTable.edh + StringResources.GetString78() + unitType.Texture);
+                NotificationService.GetInstance().Show((int)(unit.UnitType + 100), new TimeSpan(unitType.LifetimeMinutes, 0, 0), StringResources.otf(), StringTable.Text311 + StringResources.GetString78() + unitType.Texture);
             }
         }
 
@@ -2653,7 +2653,7 @@ namespace App.Dialogs
         {
             try
             {
-                GameScreen.OpenDialogWith(StringTable.ecg.Remove(StringTable.ecg.Length - 1) + StringResources.GetString78() + amount + StringResources.GetString78() + Events.hod((int)itemId).Name + StringResources.GetString78() + StringTable.enl + StringResources.GetString78() + Events.hod((int)itemId).OffsetY * amount + StringResources.GetString78() + StringTable.dsk, new SellAction(itemId, amount));
+                GameScreen.OpenDialogWith(StringTable.Text284.Remove(StringTable.Text284.Length - 1) + StringResources.GetString78() + amount + StringResources.GetString78() + Events.hod((int)itemId).Name + StringResources.GetString78() + StringTable.Text575 + StringResources.GetString78() + Events.hod((int)itemId).OffsetY * amount + StringResources.GetString78() + StringTable.Text028, new SellAction(itemId, amount));
             }
             catch
             {
@@ -2662,7 +2662,7 @@ namespace App.Dialogs
                     Item item = (Item)Events.hnx.GetAt(i);
                     if (item.Level == itemId)
                     {
-                        GameScreen.OpenDialogWith(StringTable.ecg.Remove(StringTable.ecg.Length - 1) + StringResources.GetString78() + amount + StringResources.GetString78() + item.Name + StringResources.GetString78() + StringTable.enl + StringResources.GetString78() + item.Cols * amount + StringResources.GetString78() + StringTable.dsk, new SellAction(itemId, amount));
+                        GameScreen.OpenDialogWith(StringTable.Text284.Remove(StringTable.Text284.Length - 1) + StringResources.GetString78() + amount + StringResources.GetString78() + item.Name + StringResources.GetString78() + StringTable.Text575 + StringResources.GetString78() + item.Cols * amount + StringResources.GetString78() + StringTable.Text028, new SellAction(itemId, amount));
                         return;
                     }
                 }
@@ -2672,7 +2672,7 @@ namespace App.Dialogs
                     if (template.Id == itemId)
                     {
                         Debug.LogError((object)((Template)shopGoods.GetAt(i)).Costs[0]);
-                        GameScreen.OpenDialogWith(StringTable.ecg.Remove(StringTable.ecg.Length - 1) + StringResources.GetString78() + amount + StringResources.GetString78() + template.Name + StringResources.GetString78() + StringTable.enl + StringResources.GetString78() + template.Costs[0] * amount + StringResources.GetString78() + StringTable.dsk, new SellAction(itemId, amount));
+                        GameScreen.OpenDialogWith(StringTable.Text284.Remove(StringTable.Text284.Length - 1) + StringResources.GetString78() + amount + StringResources.GetString78() + template.Name + StringResources.GetString78() + StringTable.Text575 + StringResources.GetString78() + template.Costs[0] * amount + StringResources.GetString78() + StringTable.Text028, new SellAction(itemId, amount));
                         return;
                     }
                 }
@@ -2690,7 +2690,7 @@ namespace App.Dialogs
             for (int i = 0; i < Events.hnt.Length; i++)
             {
                 int index = i;
-                seeds.Add(new SeedEntry(StringTable.dts, new OpenBuildAction(Events.hnt[index].Layer), index));
+                seeds.Add(new SeedEntry(StringTable.Text062, new OpenBuildAction(Events.hnt[index].Layer), index));
             }
             if (GameState.imm == 25)
             {
@@ -2699,7 +2699,7 @@ namespace App.Dialogs
                 {
                     UnitTypeData unitType = (UnitTypeData)Events.hnw.GetAt(k);
                     int index = k;
-                    seeds.Add(new UnitEntry(StringTable.dts, new UnitPurchaseAction(this, unitType, index), unitType, index));
+                    seeds.Add(new UnitEntry(StringTable.Text062, new UnitPurchaseAction(this, unitType, index), unitType, index));
                 }
             }
             ObjectList owned = new ObjectList();
@@ -2719,10 +2719,10 @@ namespace App.Dialogs
             Hud.dlc = true;
             Hud.dnv().dnx(new string[]
             {
-                StringTable.dxe,
-                StringTable.dxf,
-                StringTable.dvo,
-                StringTable.dxi
+                StringTable.Text152,
+                StringTable.Text153,
+                StringTable.Text110,
+                StringTable.Text156
             }, new ObjectList[]
             {
                 seeds,
@@ -2749,7 +2749,7 @@ namespace App.Dialogs
                     if (item.RowCount > 0 || item.Cols > 0)
                     {
                         int index = i;
-                        entries.Add(new RecipeEntry(StringTable.dsy, new OpenRecipeAction(this, item), item, index));
+                        entries.Add(new RecipeEntry(StringTable.Text042, new OpenRecipeAction(this, item), item, index));
                     }
                 }
             }
@@ -2764,7 +2764,7 @@ namespace App.Dialogs
             {
                 int index = i;
                 Template template = (Template)shopGoods.GetAt(index);
-                entries.Add(new ShopGoodsEntry(StringTable.dwp, new SellPrompt(this, template), template, index));
+                entries.Add(new ShopGoodsEntry(StringTable.Text137, new SellPrompt(this, template), template, index));
             }
             int bonusCount = bonusStock.GetCount();
             for (int i = 0; i < bonusCount; i++)
@@ -2772,7 +2772,7 @@ namespace App.Dialogs
                 int index = i;
                 Template template = (Template)bonusStock.GetAt(index);
                 Item item = FindItemDef(template.Id);
-                entries.Add(new BonusStockEntry(StringTable.dwp, new SellBonusPrompt(this, item), item, index, template));
+                entries.Add(new BonusStockEntry(StringTable.Text137, new SellBonusPrompt(this, item), item, index, template));
             }
             return entries;
         }
@@ -2785,7 +2785,7 @@ namespace App.Dialogs
             }
             if (GameBootstrap.Connection.Team != TownScreen.activeCityId)
             {
-                GameScreen.OpenDialog(StringTable.dxh);
+                GameScreen.OpenDialog(StringTable.Text155);
                 return;
             }
             ObjectList owned = new ObjectList();
@@ -2817,8 +2817,8 @@ namespace App.Dialogs
             }
             Hud.dnv().dnx(new string[]
             {
-                StringTable.dvo,
-                StringTable.dxi
+                StringTable.Text110,
+                StringTable.Text156
             }, new ObjectList[]
             {
                 this.BuildStockEntries(),
@@ -2847,7 +2847,7 @@ namespace App.Dialogs
                         unitCursor++;
                     }
                     this.OnPointer(29, -1);
-                    GameScreen.ShowDialogCode(StringTable.eex, 5);
+                    GameScreen.ShowDialogCode(StringTable.Text353, 5);
                     break;
                 case 11:
                     PacketSender3.GetInstance().SendOptionalPairCode90(0, 0);
@@ -2872,7 +2872,7 @@ namespace App.Dialogs
         private void StartBatch(int slot)
         {
             selectedSlot = 0;
-            ItemUp = new DrawCommand(StringTable.eaw, 5);
+            ItemUp = new DrawCommand(StringTable.Text248, 5);
             ItemLeft = null;
             CameraViewport.SkipAutoCenter = true;
             ItemDown = null;
@@ -2964,7 +2964,7 @@ namespace App.Dialogs
                 GameState.inh = unit;
                 CameraViewport.GetShared().BeginDrag((float)(unit.Health * Main.hdtype), (float)(unit.MaxHealth * Main.hdtype));
                 CameraViewport.SkipAutoCenter = true;
-                this.ItemDown = new DrawCommand(StringTable.edw, new CureAction(unit));
+                this.ItemDown = new DrawCommand(StringTable.Text326, new CureAction(unit));
                 ItemUp = upgradeButton;
                 ItemLeft = demolishButton;
                 return true;
@@ -2974,7 +2974,7 @@ namespace App.Dialogs
                 GameState.inh = unit;
                 CameraViewport.GetShared().BeginDrag((float)(unit.Health * Main.hdtype), (float)(unit.MaxHealth * Main.hdtype));
                 CameraViewport.SkipAutoCenter = true;
-                this.ItemDown = new DrawCommand(StringTable.edx, new TreatAction(unit));
+                this.ItemDown = new DrawCommand(StringTable.Text327, new TreatAction(unit));
                 ItemUp = upgradeButton;
                 ItemLeft = demolishButton;
                 return true;
@@ -2984,7 +2984,7 @@ namespace App.Dialogs
                 GameState.inh = unit;
                 CameraViewport.GetShared().BeginDrag((float)unit.Health, (float)unit.MaxHealth);
                 CameraViewport.SkipAutoCenter = true;
-                this.ItemDown = new DrawCommand(StringTable.dwo, new FeedUnitAction(unit));
+                this.ItemDown = new DrawCommand(StringTable.Text136, new FeedUnitAction(unit));
                 ItemUp = upgradeButton;
                 ItemLeft = demolishButton;
                 return true;
@@ -2997,12 +2997,12 @@ namespace App.Dialogs
                     GameState.inh = unit;
                     CameraViewport.GetShared().BeginDrag((float)(unit.Health * Main.hdtype), (float)(unit.MaxHealth * Main.hdtype));
                     CameraViewport.SkipAutoCenter = true;
-                    this.ItemDown = new DrawCommand(StringTable.eec, new HealUnitAction(unit));
+                    this.ItemDown = new DrawCommand(StringTable.Text332, new HealUnitAction(unit));
                     ItemUp = upgradeButton;
                     ItemLeft = demolishButton;
                     return true;
                 }
-                GameScreen.AddTextEffect(StringTable.eff, (int)CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth / 2, (int)CameraViewport.GetShared().ViewY + GameScreen.ViewHeight / 2, -1, 0, GameScreen.Effects.GetCount() * 10);
+                GameScreen.AddTextEffect(StringTable.Text361, (int)CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth / 2, (int)CameraViewport.GetShared().ViewY + GameScreen.ViewHeight / 2, -1, 0, GameScreen.Effects.GetCount() * 10);
             }
             return false;
         }
@@ -3012,7 +3012,7 @@ namespace App.Dialogs
             if (GameState.imm == 24 || GameState.imm == 53)
             {
                 GameScreen.OverlayScreen = null;
-                GameScreen.MessageBox.kds(StringTable.dxj, new DrawCommand(StringTable.dsh, 8, (Controller)this));
+                GameScreen.MessageBox.kds(StringTable.Text157, new DrawCommand(StringTable.Text025, 8, (Controller)this));
             }
         }
 
@@ -3047,7 +3047,7 @@ namespace App.Dialogs
         {
             if (Guard.IsChasing && GameBootstrap.Connection.Team != activeCityId)
             {
-                GameScreen.AddTextEffect(StringTable.ebq, marker.X, marker.Y - 25, -1, 1, -1);
+                GameScreen.AddTextEffect(StringTable.Text268, marker.X, marker.Y - 25, -1, 1, -1);
                 if (Guard.Level > 0)
                 {
                     deferredActions.Add(new CollectAction(unit));
@@ -3112,7 +3112,7 @@ namespace App.Dialogs
         {
             GameBootstrap.Connection.Stats[0] = coins;
             Hud.dlb = true;
-            GameScreen.OpenDialog(StringTable.dxl + gain + StringTable.dsk);
+            GameScreen.OpenDialog(StringTable.Text159 + gain + StringTable.Text028);
             Template template = Template.FindById(TownScreen.shopGoods, (int)itemId);
             if (template == null)
             {
@@ -3235,10 +3235,10 @@ namespace App.Dialogs
                 ObjectList list = new ObjectList();
                 if (TownScreen.resourceState.dqm > 0)
                 {
-                    list.Add(new CostCommand(StringTable.epw + StringResources.ovt() + TownScreen.resourceState.dqm + StringResources.ovu(), 12, 62));
+                    list.Add(new CostCommand(StringTable.ExtraText7 + StringResources.ovt() + TownScreen.resourceState.dqm + StringResources.ovu(), 12, 62));
                 }
-                list.Add(new CostCommand((TownScreen.resourceState.dqp > 0) ? StringTable.egy : StringTable.egz, 13, (TownScreen.resourceState.dqp > 0) ? 64 : 63));
-                list.Add(new CostCommand(StringTable.eae, 14, 61));
+                list.Add(new CostCommand((TownScreen.resourceState.dqp > 0) ? StringTable.Text406 : StringTable.Text407, 13, (TownScreen.resourceState.dqp > 0) ? 64 : 63));
+                list.Add(new CostCommand(StringTable.Text230, 14, 61));
                 this.ShowMenu(list);
             }
         }
@@ -3257,13 +3257,13 @@ namespace App.Dialogs
             {
                 ObjectData recipe = (ObjectData)Events.hny.GetAt(i);
                 int index = i;
-                recipes.Add(new RecipeCommand(StringTable.epx, new CheckRecipeAction(recipe), index, recipe));
+                recipes.Add(new RecipeCommand(StringTable.ExtraText8, new CheckRecipeAction(recipe), index, recipe));
             }
             ObjectList buttons = new ObjectList();
             if (levelId > 0)
             {
                 buttons.Add(null);
-                DrawCommand timer = new TimerButtonCommand((remainingSeconds == 0) ? StringTable.epu : StringTable.egx, 22, this);
+                DrawCommand timer = new TimerButtonCommand((remainingSeconds == 0) ? StringTable.ExtraText5 : StringTable.Text405, 22, this);
                 buttons.Add(timer);
             }
             Hud.dnv().__n537257adfe56263f50e0da3d();
@@ -3272,14 +3272,14 @@ namespace App.Dialogs
             {
                 Hud.dnv().dnx(new string[]
                 {
-                    StringTable.epx,
-                    StringTable.ehb
+                    StringTable.ExtraText8,
+                    StringTable.Text409
                 }, new ObjectList[]
                 {
                     recipes,
                     null
                 }, buttons, (sbyte[])null);
-                Hud.dnv().dnx(new DrawCommand(StringTable.dzp, 23, (Controller)this), 1);
+                Hud.dnv().dnx(new DrawCommand(StringTable.Text215, 23, (Controller)this), 1);
                 Hud.dkg = 1;
                 Hud.dnv().doj(0);
                 Hud.dnv().dob();
@@ -3288,7 +3288,7 @@ namespace App.Dialogs
             }
             Hud.dnv().dnx(new string[]
             {
-                StringTable.epx
+                StringTable.ExtraText8
             }, new ObjectList[]
             {
                 recipes
@@ -3350,9 +3350,9 @@ namespace App.Dialogs
         public void ShowPauseMenu()
         {
             ObjectList list = new ObjectList();
-            list.Add(new DrawCommand(StringTable.eee, 16, (Controller)this));
-            list.Add(new DrawCommand(StringTable.eeh, 19, (Controller)this));
-            list.Add(new DrawCommand(StringTable.eei, 34, (Controller)this));
+            list.Add(new DrawCommand(StringTable.Text334, 16, (Controller)this));
+            list.Add(new DrawCommand(StringTable.Text337, 19, (Controller)this));
+            list.Add(new DrawCommand(StringTable.Text338, 34, (Controller)this));
             ScrollableListMenu.GetInstance().Open(list);
         }
 
@@ -3819,7 +3819,7 @@ namespace App.Dialogs
                     this.screen.ApplyItemToSlot((int)this.template.Id, this.template);
                     return;
                 }
-                GameScreen.OpenDialog(StringTable.dwn + this.template.Description);
+                GameScreen.OpenDialog(StringTable.Text135 + this.template.Description);
             }
 
             private readonly TownScreen screen;
@@ -4323,7 +4323,7 @@ namespace App.Dialogs
 
             public void Execute()
             {
-                GameScreen.ModalScreen.iej(StringTable.dux, new PurchaseQuantityPrompt(this.itemId, 0), TouchKeyboard.NumericMode, GameScreen.CurrentScene);
+                GameScreen.ModalScreen.iej(StringTable.Text093, new PurchaseQuantityPrompt(this.itemId, 0), TouchKeyboard.NumericMode, GameScreen.CurrentScene);
             }
 
             private readonly TownScreen screen;
@@ -4399,17 +4399,17 @@ namespace App.Dialogs
                 if (Hud.dlb && this.index == Hud.dko)
                 {
                     Hud.doo();
-                    Hud.doa(Events.hnt[this.index].Tag + StringResources.ovt() + Events.hnt[this.index].OffsetX + StringTable.dxd + StringResources.ovu());
-                    Hud.doa(StringTable.duy + GameScreen.FormatCountPair((int)Events.hnt[this.index].Bounds[0], (int)Events.hnt[this.index].Bounds[1], false));
-                    Hud.doa(StringTable.enw + StringResources.GetString86() + Events.hnt[this.index].Scale);
+                    Hud.doa(Events.hnt[this.index].Tag + StringResources.ovt() + Events.hnt[this.index].OffsetX + StringTable.Text151 + StringResources.ovu());
+                    Hud.doa(StringTable.Text094 + GameScreen.FormatCountPair((int)Events.hnt[this.index].Bounds[0], (int)Events.hnt[this.index].Bounds[1], false));
+                    Hud.doa(StringTable.Text586 + StringResources.GetString86() + Events.hnt[this.index].Scale);
 
                     if (Events.hnt[this.index].UseAlternate)
                     {
                         Item item = TownScreen.FindItemDef((int)Events.hnt[this.index].Height);
-                        Hud.doa(StringTable.edi + StringResources.GetString86() + GameScreen.FormatNumber((int)Events.hnt[this.index].Width) + StringResources.GetString78() + item.Name);
+                        Hud.doa(StringTable.Text312 + StringResources.GetString86() + GameScreen.FormatNumber((int)Events.hnt[this.index].Width) + StringResources.GetString78() + item.Name);
                         return;
                     }
-                    Hud.doa(StringTable.edi + StringResources.GetString86() + GameScreen.FormatNumber((int)Events.hnt[this.index].Width));
+                    Hud.doa(StringTable.Text312 + StringResources.GetString86() + GameScreen.FormatNumber((int)Events.hnt[this.index].Width));
                 }
             }
 
@@ -4452,8 +4452,8 @@ namespace App.Dialogs
                 if (Hud.dlb && this.index == Hud.dko - Events.hnt.Length)
                 {
                     Hud.doo();
-                    Hud.doa(this.unitType.Texture + StringResources.ovt() + this.unitType.LifetimeMinutes + StringTable.dxd + StringResources.ovu());
-                    Hud.doa(StringTable.duy + GameScreen.FormatCountPair(this.unitType.Stats[0], this.unitType.Stats[1], true));
+                    Hud.doa(this.unitType.Texture + StringResources.ovt() + this.unitType.LifetimeMinutes + StringTable.Text151 + StringResources.ovu());
+                    Hud.doa(StringTable.Text094 + GameScreen.FormatCountPair(this.unitType.Stats[0], this.unitType.Stats[1], true));
                     Hud.doa(this.unitType.Description);
                 }
             }
@@ -4506,7 +4506,7 @@ namespace App.Dialogs
                 {
                     Hud.doo();
                     Hud.doa(this.item.Name);
-                    Hud.doa(StringTable.duy + GameScreen.FormatCountPair(this.item.Cols, this.item.RowCount, false));
+                    Hud.doa(StringTable.Text094 + GameScreen.FormatCountPair(this.item.Cols, this.item.RowCount, false));
                 }
             }
         }
@@ -4521,7 +4521,7 @@ namespace App.Dialogs
 
             public void Execute()
             {
-                GameScreen.ModalScreen.iej(StringTable.edj, new SellQuantityPrompt(this.screen, this.template.Id), TouchKeyboard.NumericMode, GameScreen.CurrentScene);
+                GameScreen.ModalScreen.iej(StringTable.Text313, new SellQuantityPrompt(this.screen, this.template.Id), TouchKeyboard.NumericMode, GameScreen.CurrentScene);
             }
 
             private readonly TownScreen screen;
@@ -4590,8 +4590,8 @@ namespace App.Dialogs
                     {
                         Hud.doa(Events.hoe((int)this.template.Id).Texture);
                     }
-                    Hud.doa(StringTable.dux + this.template.Value);
-                    Hud.doa(StringTable.dvl + GameScreen.FormatNumber(this.template.Costs[0] * this.template.Value) + StringTable.dsk);
+                    Hud.doa(StringTable.Text093 + this.template.Value);
+                    Hud.doa(StringTable.Text107 + GameScreen.FormatNumber(this.template.Costs[0] * this.template.Value) + StringTable.Text028);
                     Hud.doa(MainScene.GetDefaultLabel());
                 }
             }
@@ -4611,7 +4611,7 @@ namespace App.Dialogs
 
             public void Execute()
             {
-                GameScreen.ModalScreen.iej(StringTable.edj, new TownScreen.SellQuantityPrompt(this.screen, this.item.Level), TouchKeyboard.NumericMode, GameScreen.CurrentScene);
+                GameScreen.ModalScreen.iej(StringTable.Text313, new TownScreen.SellQuantityPrompt(this.screen, this.item.Level), TouchKeyboard.NumericMode, GameScreen.CurrentScene);
             }
 
             private readonly TownScreen screen;
@@ -4648,13 +4648,13 @@ namespace App.Dialogs
                     Hud.doa(this.item.Name);
                     if (this.item.RowCount > 0)
                     {
-                        Hud.doa(StringTable.dvl + GameScreen.FormatNumber(this.template.Value * this.item.RowCount) + StringTable.dtg + StringResources.ovt() + StringTable.dsm + StringResources.ovu());
+                        Hud.doa(StringTable.Text107 + GameScreen.FormatNumber(this.template.Value * this.item.RowCount) + StringTable.DefaultName + StringResources.ovt() + StringTable.Text030 + StringResources.ovu());
                     }
                     else if (this.item.Cols > 0)
                     {
-                        Hud.doa(StringTable.dvl + GameScreen.FormatNumber(this.template.Value * this.item.Cols) + StringTable.dtg);
+                        Hud.doa(StringTable.Text107 + GameScreen.FormatNumber(this.template.Value * this.item.Cols) + StringTable.DefaultName);
                     }
-                    Hud.doa(StringTable.dux + this.template.Value);
+                    Hud.doa(StringTable.Text093 + this.template.Value);
                     Hud.doa(MainScene.GetDefaultLabel());
                 }
             }
@@ -4687,7 +4687,7 @@ namespace App.Dialogs
                 {
                     Hud.doo();
                     Hud.doa(this.template.Description);
-                    Hud.doa(StringTable.dux + this.template.Value);
+                    Hud.doa(StringTable.Text093 + this.template.Value);
                 }
             }
 
@@ -4731,7 +4731,7 @@ namespace App.Dialogs
                     {
                         amount -= TownScreen.launchedItems[0].GetCount();
                     }
-                    Hud.doa(StringTable.dux + amount);
+                    Hud.doa(StringTable.Text093 + amount);
                 }
             }
 
@@ -4841,7 +4841,7 @@ namespace App.Dialogs
                 }
                 if (!found)
                 {
-                    GameScreen.OpenDialog(StringTable.efc);
+                    GameScreen.OpenDialog(StringTable.Text358);
                     TownScreen.GetInstance().OnCommand(8);
                 }
             }
@@ -4879,7 +4879,7 @@ namespace App.Dialogs
                 if (!found)
                 {
                     TownScreen.GetInstance().OnCommand(8);
-                    GameScreen.OpenDialog(StringTable.efg);
+                    GameScreen.OpenDialog(StringTable.Text362);
                 }
             }
 
@@ -4910,7 +4910,7 @@ namespace App.Dialogs
                 }
                 if (!found)
                 {
-                    GameScreen.OpenDialog(StringTable.efd);
+                    GameScreen.OpenDialog(StringTable.Text359);
                     TownScreen.GetInstance().OnCommand(8);
                 }
             }
@@ -4943,7 +4943,7 @@ namespace App.Dialogs
                 }
                 if (!found)
                 {
-                    GameScreen.OpenDialog(StringTable.efe);
+                    GameScreen.OpenDialog(StringTable.Text360);
                     TownScreen.GetInstance().OnCommand(8);
                 }
             }
@@ -5095,17 +5095,17 @@ namespace App.Dialogs
                 {
                     Hud.doo();
                     Hud.doa(this.recipe.Name);
-                    Hud.doa(StringTable.epv + this.recipe.Width + StringTable.eed);
+                    Hud.doa(StringTable.ExtraText6 + this.recipe.Width + StringTable.Text333);
                     Item item = TownScreen.FindItemDef(this.recipe.Y);
                     if (item.Cols > 0)
                     {
-                        Hud.doa(StringTable.eps + GameScreen.FormatNumber(item.Cols) + StringTable.dsk);
+                        Hud.doa(StringTable.ExtraText3 + GameScreen.FormatNumber(item.Cols) + StringTable.Text028);
                     }
                     else if (item.RowCount > 0)
                     {
-                        Hud.doa(StringTable.eps + GameScreen.FormatNumber(item.RowCount) + StringTable.dsk);
+                        Hud.doa(StringTable.ExtraText3 + GameScreen.FormatNumber(item.RowCount) + StringTable.Text028);
                     }
-                    Hud.doa(StringTable.ept);
+                    Hud.doa(StringTable.ExtraText4);
                 }
             }
 
@@ -5138,11 +5138,11 @@ namespace App.Dialogs
                         }
                         else if (Events.hoe((int)this.recipe.Frames[i]).RenderFlags == 1)
                         {
-                            name = StringTable.dxa + StringResources.GetString78() + Events.hoe((int)this.recipe.Frames[i]).Texture;
+                            name = StringTable.Text148 + StringResources.GetString78() + Events.hoe((int)this.recipe.Frames[i]).Texture;
                         }
                         else if (Events.hoe((int)this.recipe.Frames[i]).RenderFlags == 2)
                         {
-                            name = StringTable.dwy + StringResources.GetString78() + Events.hoe((int)this.recipe.Frames[i]).Texture;
+                            name = StringTable.Text146 + StringResources.GetString78() + Events.hoe((int)this.recipe.Frames[i]).Texture;
                         }
                     }
                     else
@@ -5152,7 +5152,7 @@ namespace App.Dialogs
                     }
                     if (template == null || template.Value < this.recipe.FrameTimes[i])
                     {
-                        GameScreen.OpenDialog(StringTable.epr + name);
+                        GameScreen.OpenDialog(StringTable.ExtraText2 + name);
                         return;
                     }
                 }
@@ -5191,7 +5191,7 @@ namespace App.Dialogs
 
                 if (TownScreen.remainingSeconds == 0)
                 {
-                    text = StringTable.epu;
+                    text = StringTable.ExtraText5;
                     font = Fonts.asv;
                 }
                 font.avj(a, text, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Hud.djz / 2 - 30 + 5 + Events.hob(item.ImageId).csl / 2), 2);
@@ -5247,7 +5247,7 @@ namespace App.Dialogs
 
                 if (TownScreen.remainingSeconds == 0)
                 {
-                    text = StringTable.epu;
+                    text = StringTable.ExtraText5;
                     font = Fonts.asv;
                 }
                 font.avj(a, text, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Hud.djz / 3 - 20 + 5 + Events.hob(item.ImageId).csl / 2), 2);

@@ -71,9 +71,9 @@ public class ShopMenu : App.Dialogs.SlotBar
 	{
 		this.items = new ObjectList();
 		this.reservedCounter = 0;
-		this.buyCommand = new DrawCommand(Network.StringTable.dsy, 1);
-		ItemDown = new DrawCommand(Network.StringTable.drq, 5);
-		ItemLeft = new DrawCommand(Network.StringTable.duh, 4);
+		this.buyCommand = new DrawCommand(Network.StringTable.Text042, 1);
+		ItemDown = new DrawCommand(Network.StringTable.Text008, 5);
+		ItemLeft = new DrawCommand(Network.StringTable.Text077, 4);
 		this.AddSlot(2, 1);
 		this.cellSize = 110;
 		this.columns = GameScreen.ScreenWidth / this.cellSize + 1;
@@ -142,7 +142,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 		{
 		case 1:
 		{
-			GameScreen.OpenScreen(Network.StringTable.drj);
+			GameScreen.OpenScreen(Network.StringTable.Text001);
 			Network.PacketSender2.GetInstance().SendCommand(this.shopId);
 			break;
 		}
@@ -171,14 +171,14 @@ public class ShopMenu : App.Dialogs.SlotBar
 
 	private void ShowQuantityInput()
 	{
-		TouchKeyboard.Open(Network.StringTable.duh, TouchKeyboard.NumericMode, Localization.StringResources.GetString5(), new ShopMenu.QuantityCallback(this), false);
+		TouchKeyboard.Open(Network.StringTable.Text077, TouchKeyboard.NumericMode, Localization.StringResources.GetString5(), new ShopMenu.QuantityCallback(this), false);
 	}
 
 	private int viewportHeight;
 
 	protected void ShowPurchaseConfirm()
 	{
-		TouchKeyboard.Open(Network.StringTable.duj, TouchKeyboard.MultilineMode, Localization.StringResources.GetString5(), new ShopMenu.PurchaseConfirmCallback(), false);
+		TouchKeyboard.Open(Network.StringTable.Text079, TouchKeyboard.MultilineMode, Localization.StringResources.GetString5(), new ShopMenu.PurchaseConfirmCallback(), false);
 	}
 
 	public void ShowExitPrompt()
@@ -206,7 +206,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 		ItemInfo item = (ItemInfo)this.items.GetAt((int)this.Index);
 		if (item.IsLocked)
 		{
-			TouchKeyboard.Open(Network.StringTable.duj, TouchKeyboard.NumericMode, Localization.StringResources.GetString5(), new ShopMenu.PurchaseCallback(), false);
+			TouchKeyboard.Open(Network.StringTable.Text079, TouchKeyboard.NumericMode, Localization.StringResources.GetString5(), new ShopMenu.PurchaseCallback(), false);
 		}
 		else
 		{
@@ -227,7 +227,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 	{
         GameScreen.BeginCameraTransform(painter);
         GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(painter);
-        Game.Screens.ReelGame.DrawLabel(painter, Network.StringTable.dti + Game.Screens.MarketMenu.CategoryName + Localization.StringResources.GetString78() + this.shopId, GameScreen.ScreenWidth / 2, 30 - 
+        Game.Screens.ReelGame.DrawLabel(painter, Network.StringTable.Text052 + Game.Screens.MarketMenu.CategoryName + Localization.StringResources.GetString78() + this.shopId, GameScreen.ScreenWidth / 2, 30 - 
 			this.scrollOffset);
 		if (this.items.GetCount() > 0 && GameScreen.InputMode == -1)
 		{

@@ -84,8 +84,8 @@ public class MarketMenu : App.Dialogs.SlotBar
 		this.RecalculateLayout();
 		this.InitTimers();
 		this.leftMargin = 20;
-		ItemLeft = new Core.DrawCommand(Network.StringTable.drk, 0);
-		ItemDown = new Core.DrawCommand(Network.StringTable.drq, 1);
+		ItemLeft = new Core.DrawCommand(Network.StringTable.Text002, 0);
+		ItemDown = new Core.DrawCommand(Network.StringTable.Text008, 1);
 		this.AddSlot(2, 1);
 	}
 
@@ -123,13 +123,13 @@ public class MarketMenu : App.Dialogs.SlotBar
 		case 0:
 		{
             Core.ObjectList menu = new Core.ObjectList();
-			menu.Add(new Core.DrawCommand(Network.StringTable.drq, 1, this));
-			menu.Add(new Core.DrawCommand(Network.StringTable.drp, 2, this));
+			menu.Add(new Core.DrawCommand(Network.StringTable.Text008, 1, this));
+			menu.Add(new Core.DrawCommand(Network.StringTable.Text007, 2, this));
             if (Core.Controller.Difficulty == 0)
             {
                 menu.Add(App.Dialogs.MainScene.jaw().retryButton);
             }
-			menu.Add(new Core.DrawCommand(Network.StringTable.dug, 3, this));
+			menu.Add(new Core.DrawCommand(Network.StringTable.Text076, 3, this));
 			App.Dialogs.ScrollableListMenu.GetInstance().Open(menu);
 			break;
 		}
@@ -152,9 +152,9 @@ public class MarketMenu : App.Dialogs.SlotBar
 
 	public void InitTimers()
 	{
-		this.backCommand = new Core.DrawCommand(Network.StringTable.drk, 0);
-		this.selectCommand = new Core.DrawCommand(Network.StringTable.dsy, 1);
-		this.extraCommand = new Core.DrawCommand(Network.StringTable.drl, 2);
+		this.backCommand = new Core.DrawCommand(Network.StringTable.Text002, 0);
+		this.selectCommand = new Core.DrawCommand(Network.StringTable.Text042, 1);
+		this.extraCommand = new Core.DrawCommand(Network.StringTable.Text003, 2);
 		this.extraCommand.Flags = 1;
 	}
 
@@ -234,7 +234,7 @@ public class MarketMenu : App.Dialogs.SlotBar
 	public override void DrawContent(Core.GuiPainter painter)
 	{
 		Core.GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(painter);
-		Game.Screens.ReelGame.DrawLabel(painter, Network.StringTable.dti + Game.Screens.MarketMenu.CategoryName, Core.GameScreen.ScreenWidth / 2, 30 - this.scrollOffset);
+		Game.Screens.ReelGame.DrawLabel(painter, Network.StringTable.Text052 + Game.Screens.MarketMenu.CategoryName, Core.GameScreen.ScreenWidth / 2, 30 - this.scrollOffset);
 		this.DrawList(painter);
 	}
 
@@ -270,7 +270,7 @@ public class MarketMenu : App.Dialogs.SlotBar
 			if (entry.dpn == -1)
 			{
                 painter.DrawImageAt(this.categoryIcon, this.leftMargin, y + this.rowHeight / 2 - 12, 0);
-                Core.Fonts.ata.avj(painter, Network.StringTable.epd[(int)entry.dpq], this.leftMargin + 30, y + this.rowHeight / 2 - Core.Fonts.ata.avl() / 2, 0);
+                Core.Fonts.ata.avj(painter, Network.StringTable.ValueSetT[(int)entry.dpq], this.leftMargin + 30, y + this.rowHeight / 2 - Core.Fonts.ata.avl() / 2, 0);
                 y += this.rowHeight;
 			}
 			else

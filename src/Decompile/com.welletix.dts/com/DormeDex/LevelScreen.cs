@@ -81,11 +81,11 @@ namespace App.Dialogs {
     private int dragStartX = -1;
 
     public LevelScreen() {
-      applyTileCommand = new DrawCommand(StringTable.ebx, 0);
-      finishPaletteCommand = new DrawCommand(StringTable.eaw, 1);
-      cancelCommand = new DrawCommand(StringTable.drk, 2);
+      applyTileCommand = new DrawCommand(StringTable.Text275, 0);
+      finishPaletteCommand = new DrawCommand(StringTable.Text248, 1);
+      cancelCommand = new DrawCommand(StringTable.Text002, 2);
       handleSheet = new TileSheet(TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.rgd()), 25, 25);
-      rotateCommand = new DrawCommand(StringTable.ece, 16, this);
+      rotateCommand = new DrawCommand(StringTable.Text282, 16, this);
     }
 
     private void ResetPlayerToSpawn() {
@@ -103,8 +103,8 @@ namespace App.Dialogs {
     protected void BuildLevelMenu() {
       ObjectList menu = new ObjectList();
       if (levelId == GameBootstrap.Connection.Team) {
-        menu.Add(new DrawCommand(StringTable.dzs, 6, this));
-        menu.Add(new DrawCommand(StringTable.eby, 7, this));
+        menu.Add(new DrawCommand(StringTable.Text218, 6, this));
+        menu.Add(new DrawCommand(StringTable.Text276, 7, this));
         int freeWalkers = 0;
         for (int i = 0; i < GameState.imz.GetCount(); i++) {
           if (((EntityBase)GameState.imz.GetAt(i)).Direction == 0) {
@@ -112,11 +112,11 @@ namespace App.Dialogs {
           }
         }
         if (freeWalkers > 1) {
-          menu.Add(new DrawCommand(StringTable.dsd, 8, this));
+          menu.Add(new DrawCommand(StringTable.Text021, 8, this));
         }
-        menu.Add(new DrawCommand(StringTable.dsb, 9, this));
+        menu.Add(new DrawCommand(StringTable.Text019, 9, this));
       }
-      menu.Add(new DrawCommand(StringTable.dsf, 13, this));
+      menu.Add(new DrawCommand(StringTable.Text023, 13, this));
       ScrollableListMenu.GetInstance().Open(menu);
     }
 
@@ -125,8 +125,8 @@ namespace App.Dialogs {
     }
 
     private void EnterUnitEditMode() {
-      ItemLeft = new DrawCommand(StringTable.eaw, 9);
-      ItemUp = new DrawCommand(StringTable.dwp, 17, this);
+      ItemLeft = new DrawCommand(StringTable.Text248, 9);
+      ItemUp = new DrawCommand(StringTable.Text137, 17, this);
       isHovering = true;
       cursorX = GameBootstrap.Connection.Health;
       cursorY = GameBootstrap.Connection.MaxHealth;
@@ -135,10 +135,10 @@ namespace App.Dialogs {
 
     protected void BuildUnitMenu() {
       ObjectList menu = new ObjectList();
-      menu.Add(new DrawCommand(StringTable.ebz, 10, this));
-      menu.Add(new DrawCommand(StringTable.eca, 11, this));
+      menu.Add(new DrawCommand(StringTable.Text277, 10, this));
+      menu.Add(new DrawCommand(StringTable.Text278, 11, this));
       if (units.GetCount() > 0) {
-        menu.Add(new DrawCommand(StringTable.ecb, 12, this));
+        menu.Add(new DrawCommand(StringTable.Text279, 12, this));
       }
       ScrollableListMenu.GetInstance().Open(menu);
     }
@@ -152,9 +152,9 @@ namespace App.Dialogs {
 
     protected void BuildToolMenu() {
       ObjectList menu = new ObjectList();
-      menu.Add(new DrawCommand(StringTable.ecd, 11));
-      menu.Add(new DrawCommand(StringTable.ece, 12));
-      menu.Add(new DrawCommand(StringTable.dwp, 13));
+      menu.Add(new DrawCommand(StringTable.Text281, 11));
+      menu.Add(new DrawCommand(StringTable.Text282, 12));
+      menu.Add(new DrawCommand(StringTable.Text137, 13));
       ScrollableListMenu.GetInstance().Open(menu);
     }
 
@@ -243,7 +243,7 @@ namespace App.Dialogs {
             string name = definition.Label.Substring(definition.Label.IndexOf(StringResources.GetString224()) + 1);
             string cost = StringResources.GetString5();
             if (definition.Value > 0) {
-              cost = cost + GameScreen.FormatNumber(definition.Value) + StringTable.dsk;
+              cost = cost + GameScreen.FormatNumber(definition.Value) + StringTable.Text028;
             }
             if (definition.Height > 0) {
               if (definition.Value > 0) {
@@ -268,13 +268,13 @@ namespace App.Dialogs {
       y += 12;
       if (definition.Level != 2 && definition.Level != 4) {
         if (GameState.imt[y / 24 * GameState.imr + x / 24] != 80) {
-          GameScreen.OpenDialog(StringTable.ech);
+          GameScreen.OpenDialog(StringTable.Text285);
           return true;
         }
         for (int i = 0; i < definition.Effect.GetCount(); i++) {
           GridPoint offset = (GridPoint)definition.Effect.GetAt(i);
           if (GameState.imt[((y + 12) / 24 + offset.Y) * GameState.imr + ((x + 12) / 24 + offset.X)] != 80) {
-            GameScreen.OpenDialog(StringTable.ech);
+            GameScreen.OpenDialog(StringTable.Text285);
             return true;
           }
         }
@@ -283,7 +283,7 @@ namespace App.Dialogs {
         for (int j = 0; j < units.GetCount(); j++) {
           MapObject unit = (MapObject)units.GetAt(j);
           if (unit.TypeId == definition.Category && j != selectedUnitIndex && x / 24 == unit.Health / 24 && y / 24 == unit.MaxHealth / 24) {
-            message = StringTable.eci;
+            message = StringTable.Text286;
             break;
           }
         }
@@ -293,7 +293,7 @@ namespace App.Dialogs {
         }
         if (definition.Level == 2 || definition.Level == 4) {
           if (GameState.imt[y / 24 * GameState.imr + x / 24] != 80 || GameState.imt[(y / 24 - 1) * GameState.imr + x / 24] != 88) {
-            GameScreen.OpenDialog(StringTable.ecj);
+            GameScreen.OpenDialog(StringTable.Text287);
             return true;
           }
         }
@@ -325,11 +325,11 @@ namespace App.Dialogs {
       }
       int cell = (cursorY + 12) / 24 * GameState.imr + (cursorX + 12) / 24;
       if (tileTypes[GameState.imq[cell]].Y == -1 && tileTypes[GameState.imq[cell]].X == -1) {
-        GameScreen.OpenDialog(StringTable.ech);
+        GameScreen.OpenDialog(StringTable.Text285);
         return;
       }
       if (paletteTile < wallTileStart && GameState.imq[cell] >= wallTileStart || paletteTile >= wallTileStart && GameState.imq[cell] < wallTileStart) {
-        GameScreen.OpenDialog(StringTable.ech);
+        GameScreen.OpenDialog(StringTable.Text285);
         return;
       }
       lastPlacedX = cursorX;
@@ -1026,7 +1026,7 @@ namespace App.Dialogs {
     public void ShowLoadError(short code, string message) {
       GameScreen.ResetTargets();
       if (code == 0) {
-        GameScreen.MessageBox.kds(message, new DrawCommand(StringTable.drw, 50), new DrawCommand(StringTable.drx, 51));
+        GameScreen.MessageBox.kds(message, new DrawCommand(StringTable.Text014, 50), new DrawCommand(StringTable.Text015, 51));
         return;
       }
       GameScreen.OpenDialog(message);
@@ -1170,22 +1170,22 @@ namespace App.Dialogs {
         if (GameScreen.CurrentScene == Waitlist.ihl()) {
           Waitlist.ihl().ifm.__n537257adfe56263f50e0da3d();
         }
-        GameScreen.OpenDialog(StringTable.eck);
+        GameScreen.OpenDialog(StringTable.Text288);
         return;
       }
       Waitlist.ihl().__n537257adfe56263f50e0da3d();
       Waitlist.ihl().igc = true;
       Waitlist.WaitingList = matching;
       Waitlist.ihl().ihm();
-      Waitlist.ihl().ifq = new DrawCommand(StringTable.dsy, 2, this);
+      Waitlist.ihl().ifq = new DrawCommand(StringTable.Text042, 2, this);
     }
 
     public void SelectUnitType(int kind) {
       levelKind = (sbyte)kind;
       if (GameBootstrap.Connection.PendingAction == kind || GameBootstrap.Connection.PendingAction == -1) {
         ObjectList menu = new ObjectList();
-        menu.Add(new DrawCommand(StringTable.ecm, 0, this));
-        menu.Add(new DrawCommand(StringTable.ecn, 1, this));
+        menu.Add(new DrawCommand(StringTable.Text290, 0, this));
+        menu.Add(new DrawCommand(StringTable.Text291, 1, this));
         ScrollableListMenu.GetInstance().Open(menu);
         return;
       }
@@ -1212,8 +1212,8 @@ namespace App.Dialogs {
           break;
         case 4:
           menu = new ObjectList();
-          menu.Add(new DrawCommand(StringTable.ecw, 14, this));
-          menu.Add(new DrawCommand(StringTable.dsb, 15, this));
+          menu.Add(new DrawCommand(StringTable.Text300, 14, this));
+          menu.Add(new DrawCommand(StringTable.Text019, 15, this));
           ScrollableListMenu.GetInstance().Open(menu);
           break;
         case 6:
@@ -1226,7 +1226,7 @@ namespace App.Dialogs {
           BuildUnitTypeMenu();
           break;
         case 9:
-          TouchKeyboard.Open(StringTable.dyd + StringResources.GetString224(), TouchKeyboard.MultilineMode, StringResources.GetString5(), new SaveNameAction(), false);
+          TouchKeyboard.Open(StringTable.Text177 + StringResources.GetString224(), TouchKeyboard.MultilineMode, StringResources.GetString5(), new SaveNameAction(), false);
           break;
         case 10:
           ShowCategories();
@@ -1247,7 +1247,7 @@ namespace App.Dialogs {
           break;
         case 14:
           Hud.dnv().__n18a60e19163041bc27d05073();
-          GameScreen.OpenDialogWith(StringTable.ebk, new ResetGameAction());
+          GameScreen.OpenDialogWith(StringTable.Text262, new ResetGameAction());
           break;
         case 15:
           fields = new TextField[3];
@@ -1256,11 +1256,11 @@ namespace App.Dialogs {
             fields[i].SetMode(TouchKeyboard.MultilineMode);
           }
           fields[0].SetFocus(true);
-          confirm = new DrawCommand(StringTable.eaw, new ConfirmAction(fields));
+          confirm = new DrawCommand(StringTable.Text248, new ConfirmAction(fields));
           Hud.dnv().__n18a60e19163041bc27d05073();
-          ChoiceDialog.GetInstance().ShowOptions(fields, StringTable.eav, StringTable.TripleGroups, confirm, GameScreen.ViewHeight);
+          ChoiceDialog.GetInstance().ShowOptions(fields, StringTable.Text247, StringTable.TripleGroups, confirm, GameScreen.ViewHeight);
           ChoiceDialog.GetInstance().Show();
-          ChoiceDialog.GetInstance().ItemUp = new DrawCommand(StringTable.drl, 8);
+          ChoiceDialog.GetInstance().ItemUp = new DrawCommand(StringTable.Text003, 8);
           break;
         case 16: {
           if (selectedUnitIndex == -1) {
@@ -1278,7 +1278,7 @@ namespace App.Dialogs {
         case 17: {
           MapObject unit = (MapObject)units.GetAt(selectedUnitIndex);
           if (unit.TypeId != unitTypeA) {
-            GameScreen.OpenDialogWith(StringTable.ecg, new UnitMenuAction(unit));
+            GameScreen.OpenDialogWith(StringTable.Text284, new UnitMenuAction(unit));
             cancelPressed = 0;
             selectedUnitIndex = -1;
             isUnitSelected = false;
@@ -1310,7 +1310,7 @@ namespace App.Dialogs {
           break;
         case 11: {
           if (unitIndex == -1) {
-            GameScreen.OpenDialog(StringTable.ecc);
+            GameScreen.OpenDialog(StringTable.Text280);
             break;
           }
           hoverUnitIndex = unitIndex;
@@ -1329,7 +1329,7 @@ namespace App.Dialogs {
         }
         case 12:
           if (unitIndex == -1) {
-            GameScreen.OpenDialog(StringTable.ecc);
+            GameScreen.OpenDialog(StringTable.Text280);
             break;
           }
           if (unit.Tint == 0) {
@@ -1341,10 +1341,10 @@ namespace App.Dialogs {
           break;
         case 13:
           if (unitIndex == -1) {
-            GameScreen.OpenDialog(StringTable.ecc);
+            GameScreen.OpenDialog(StringTable.Text280);
             break;
           }
-          GameScreen.OpenDialogWith(StringTable.ecg, new UnitMenuAction(unit));
+          GameScreen.OpenDialogWith(StringTable.Text284, new UnitMenuAction(unit));
           break;
       }
     }
@@ -1361,15 +1361,15 @@ namespace App.Dialogs {
       rightList = right;
       swapContext = context;
       swapKind = kind;
-      ObjectList leftItems = MainScene.jaw().__nabfbd10daf8965c8860b3582(left, GameBootstrap.Connection.Team, 3, StringTable.dzy, true, false, (IResettable)null);
-      ObjectList rightItems = MainScene.jaw().__nabfbd10daf8965c8860b3582(right, GameBootstrap.Connection.Team, 2, StringTable.dzy, true, false, (IResettable)null);
+      ObjectList leftItems = MainScene.jaw().__nabfbd10daf8965c8860b3582(left, GameBootstrap.Connection.Team, 3, StringTable.Text224, true, false, (IResettable)null);
+      ObjectList rightItems = MainScene.jaw().__nabfbd10daf8965c8860b3582(right, GameBootstrap.Connection.Team, 2, StringTable.Text224, true, false, (IResettable)null);
       if (GameScreen.CurrentScene == FormationEditor.instance) {
         return;
       }
       Hud.dlc = true;
-      Hud.dnv().dnx(new string[]{StringTable.edq, StringTable.dzs}, new ObjectList[]{leftItems, rightItems}, (ObjectList)null, (sbyte[])null);
+      Hud.dnv().dnx(new string[]{StringTable.Text320, StringTable.Text218}, new ObjectList[]{leftItems, rightItems}, (ObjectList)null, (sbyte[])null);
       DrawCommand moveCommand = MainScene.jaw().__nabfbd10daf8965c8860b3582(left, 1, 1, false);
-      DrawCommand closeCommand = new DrawCommand(StringTable.drk, 4, this);
+      DrawCommand closeCommand = new DrawCommand(StringTable.Text002, 4, this);
       Hud.dnv().dnx(moveCommand, 0);
       Hud.dnv().dnx(closeCommand, 1);
       if (GameScreen.CurrentScene != Hud.dnv()) {
@@ -1379,7 +1379,7 @@ namespace App.Dialogs {
     }
 
     public void PromptLevelName() {
-      TouchKeyboard.Open(StringTable.dyd, TouchKeyboard.MultilineMode, StringResources.GetString5(), new LoadNameAction(), false);
+      TouchKeyboard.Open(StringTable.Text177, TouchKeyboard.MultilineMode, StringResources.GetString5(), new LoadNameAction(), false);
     }
 
     public void OnSwapConfirmed(bool accepted, string message) {
@@ -1420,7 +1420,7 @@ namespace App.Dialogs {
     public void ShowUnitList(sbyte kind, string title, string[] names, short[] spritesA, short[] levels, string[] descriptions, string[] levelNames, int[] costs, short[] spritesB) {
       ObjectList list = new ObjectList();
       for (int i = 0; i < names.Length; i++) {
-        list.Add(new UnitButton(StringTable.dsy, new ShowLevelAction(kind, levels[i], levelNames[i]), i, names[i], spritesA[i], levels[i], descriptions[i], costs == null ? -1 : costs[i], levelNames[i], spritesB[i]));
+        list.Add(new UnitButton(StringTable.Text042, new ShowLevelAction(kind, levels[i], levelNames[i]), i, names[i], spritesA[i], levels[i], descriptions[i], costs == null ? -1 : costs[i], levelNames[i], spritesB[i]));
       }
       if (list.GetCount() > 0) {
         Hud.dnv().__n537257adfe56263f50e0da3d();
@@ -1480,7 +1480,7 @@ namespace App.Dialogs {
           }
         }
         owner.ItemLeft = owner.finishPaletteCommand;
-        owner.ItemUp = new DrawCommand(StringTable.dsy, 5);
+        owner.ItemUp = new DrawCommand(StringTable.Text042, 5);
         owner.ItemDown = null;
         if (owner.selectedDefinitionIndex < wallTileStart) {
           owner.selectionMode = 1;
@@ -1732,7 +1732,7 @@ namespace App.Dialogs {
             Hud.doa(description);
           }
           if (cost >= 0) {
-            Hud.doa(StringTable.duy + GameScreen.FormatNumber(cost) + StringResources.rvg());
+            Hud.doa(StringTable.Text094 + GameScreen.FormatNumber(cost) + StringResources.rvg());
           }
         }
       }

@@ -33,7 +33,7 @@ namespace Game
 					{
 						if (playerId == GameBootstrap.Connection.Team)
 						{
-							GameScreen.ShowDialog(StringTable.dsr, new GameMessageHandler.PostBattleCallback());
+							GameScreen.ShowDialog(StringTable.Text035, new GameMessageHandler.PostBattleCallback());
 						}
 						else
 						{
@@ -134,7 +134,7 @@ namespace Game
 					int remaining = packet.GetPayload().awn();
 					if (LobbyScreen.IsPlaying && LobbyScreen.SlotCount == 2)
 					{
-						GameMessageHandler.State.PromptAndStart(StringTable.dst);
+						GameMessageHandler.State.PromptAndStart(StringTable.Text037);
 					}
 					InventoryScreen.GetInstance().AllowReassign = true;
 					LobbyScreen.Instance.RemovePlayer(leavingId);

@@ -60,7 +60,7 @@ namespace Network
 			catch (Exception)
 			{
 			}
-			GameScreen.OpenScreen(StringTable.dvn);
+			GameScreen.OpenScreen(StringTable.Text109);
 			MessageWindow.IsLayoutPending = false;
 		}
 

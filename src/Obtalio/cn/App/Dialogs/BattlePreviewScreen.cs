@@ -134,11 +134,11 @@ public class BattlePreviewScreen : BaseScreen
 			string text = StringResources.GetString5();
 			if (x == 0 && actor.Lives != -1)
 			{
-				text = StringTable.enn + actor.Lives;
+				text = StringTable.Text577 + actor.Lives;
 			}
 			else
 			{
-				text = StringTable.epa[x] + ((x == 0) ? ("" + actor.Hundreds) : StringResources.GetString5());
+				text = StringTable.ValueSetQ[x] + ((x == 0) ? ("" + actor.Hundreds) : StringResources.GetString5());
 			}
 			int width = Fonts.atl.avk(text);
 			if (width > LeftLabelWidth)
@@ -238,7 +238,7 @@ public class BattlePreviewScreen : BaseScreen
 	{
 		previousScreen.DrawContent(painter);
 		GameScreen.BeginCameraTransform(painter);
-		GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, PanelX, PanelY - ListMenu.defaultStyle, PanelHeight + ListMenu.defaultStyle, PanelWidth, selectedTab, ListMenu.GetInstance().animSpeed, SlotSize, (int)ListMenu.defaultStyle, 2, 2, ListMenu.GetInstance().itemTimers, ListMenu.GetInstance().itemOffsets, StringTable.eph[selectedTab], (sbyte)(ActionState / 3), -1, false, false, StringTable.eph);
+		GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, PanelX, PanelY - ListMenu.defaultStyle, PanelHeight + ListMenu.defaultStyle, PanelWidth, selectedTab, ListMenu.GetInstance().animSpeed, SlotSize, (int)ListMenu.defaultStyle, 2, 2, ListMenu.GetInstance().itemTimers, ListMenu.GetInstance().itemOffsets, StringTable.ValueSetW[selectedTab], (sbyte)(ActionState / 3), -1, false, false, StringTable.ValueSetW);
 		painter.Translate(PanelX, PanelY);
 		int iconStep = 23;
 		int margin = 20;
@@ -267,18 +267,18 @@ public class BattlePreviewScreen : BaseScreen
 			{
 				if (actor.Lives != -1)
 				{
-					Fonts.atl.avj(painter, StringTable.enn + actor.Lives, margin + LeftLabelWidth - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.atl.avl() / 2 - 2, 1);
+					Fonts.atl.avj(painter, StringTable.Text577 + actor.Lives, margin + LeftLabelWidth - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.atl.avl() / 2 - 2, 1);
 				}
 				else
 				{
-					Fonts.atl.avj(painter, StringTable.epa[j] + ((j == 0) ? ("" + actor.Hundreds) : StringResources.GetString5()), margin + LeftLabelWidth - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.atl.avl() / 2 - 2, 1);
+					Fonts.atl.avj(painter, StringTable.ValueSetQ[j] + ((j == 0) ? ("" + actor.Hundreds) : StringResources.GetString5()), margin + LeftLabelWidth - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.atl.avl() / 2 - 2, 1);
 				}
 			}
 			else
 			{
-				Fonts.atl.avj(painter, StringTable.epa[j] + ((j == 0) ? ("" + actor.Hundreds) : StringResources.GetString5()), margin + LeftLabelWidth - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.atl.avl() / 2 - 2, 1);
+				Fonts.atl.avj(painter, StringTable.ValueSetQ[j] + ((j == 0) ? ("" + actor.Hundreds) : StringResources.GetString5()), margin + LeftLabelWidth - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.atl.avl() / 2 - 2, 1);
 			}
-			Fonts.atl.avj(painter, StringTable.epa[3 + j], PanelWidth - margin - RightLabelWidth - RowIcons[2].TileWidth() - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.atl.avl() / 2 - 2, 1);
+			Fonts.atl.avj(painter, StringTable.ValueSetQ[3 + j], PanelWidth - margin - RightLabelWidth - RowIcons[2].TileWidth() - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.atl.avl() / 2 - 2, 1);
 		}
 		if (actor.Lives != -1)
 		{

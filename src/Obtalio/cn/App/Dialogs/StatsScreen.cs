@@ -52,7 +52,7 @@ public class StatsScreen : PanelBase
 		centerY = GameScreen.ViewHeight / 2;
 		panelWidth = GameScreen.ScreenWidth * 3 / 5;
 		panelHeight = GameScreen.ViewHeight * 2 / 5 + 20;
-		ItemDown = new DrawCommand(StringTable.els, new NoopAction(), centerX - panelWidth / 2 + ListMenu.reserveA / 2 + 20, centerY + panelHeight / 2 - ListMenu.reserveB - 15);
+		ItemDown = new DrawCommand(StringTable.Text530, new NoopAction(), centerX - panelWidth / 2 + ListMenu.reserveA / 2 + 20, centerY + panelHeight / 2 - ListMenu.reserveB - 15);
 		barFrame = TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.rpd());
 		barFill = TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.rpe());
 		plusIcon = TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.rgc());
@@ -77,7 +77,7 @@ public class StatsScreen : PanelBase
 	{
 		GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(painter);
 		GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, centerX - panelWidth / 2, centerY - panelHeight / 2, panelWidth, panelHeight);
-		Fonts.atp.avj(painter, StringTable.elt, centerX, centerY - panelHeight / 2 + 10, 2);
+		Fonts.atp.avj(painter, StringTable.Text531, centerX, centerY - panelHeight / 2 + 10, 2);
 		painter.Translate(centerX - panelWidth / 2, centerY - panelHeight / 2);
 		painter.Translate(10, 10 + Fonts.atp.avl());
 		Fonts.ats.avj(painter, item.name, (Hud.dka + 40) / 2, 0f, 2);
@@ -85,14 +85,14 @@ public class StatsScreen : PanelBase
 		item.Draw(painter, (Hud.dka + 35) / 2, (Hud.dka + 40) / 2, 3);
 		painter.Translate(Hud.dka + 40, 10);
 		ItemCatalog.gcz(actor.Inventory, actor.TargetItem);
-		Fonts.atr.avj(painter, StringTable.elu);
+		Fonts.atr.avj(painter, StringTable.Text532);
 		Fonts.ats.avj(painter, firstValue, 0f, Fonts.atr.avl());
 		DrawProgressBar(painter, 65, 5, 0, 0, 100);
-		Fonts.atr.avj(painter, StringTable.elv, 0f, Fonts.atr.avl() * 2 + 5);
+		Fonts.atr.avj(painter, StringTable.Text533, 0f, Fonts.atr.avl() * 2 + 5);
 		Fonts.ats.avj(painter, secondValue, 0f, Fonts.atr.avl() * 3 + 5);
 		DrawProgressBar(painter, 65, 5 + Fonts.atr.avl() * 2 + 5, 0, 0, 50);
-		Fonts.atr.avj(painter, StringTable.elw, 0f, Fonts.atr.avl() * 4 + 10);
-		Fonts.atr.avj(painter, StringTable.els.ToLower(), 0f, Fonts.atr.avl() * 5 + 10);
+		Fonts.atr.avj(painter, StringTable.Text534, 0f, Fonts.atr.avl() * 4 + 10);
+		Fonts.atr.avj(painter, StringTable.Text530.ToLower(), 0f, Fonts.atr.avl() * 5 + 10);
 		DrawProgressBar(painter, 65, 5 + Fonts.atr.avl() * 4 + 10, 0, 0, 10);
 		base.Draw(painter);
 	}

@@ -83,7 +83,7 @@ public class FormationEditor : BaseScreen {
 	}
 
 	public FormationEditor () {
-		this.defaultCommand = new DrawCommand (StringTable.dsy, 1);
+		this.defaultCommand = new DrawCommand (StringTable.Text042, 1);
 		this.turnDuration = 23;
 		if (GameScreen.HintLevel > 0) {
 			this.turnDuration = 60 * GameScreen.HintLevel;
@@ -93,7 +93,7 @@ public class FormationEditor : BaseScreen {
 
 	public void ResetLayout () {
 		this.needsReset = true;
-		this.defaultCommand = new DrawCommand (StringTable.dsy, 1);
+		this.defaultCommand = new DrawCommand (StringTable.Text042, 1);
 	}
 
 	public override void OnCommand (int command) {
@@ -172,7 +172,7 @@ public class FormationEditor : BaseScreen {
 		default:
 			return;
 		}
-		GameScreen.OpenDialogWith (StringTable.efl + MainScene.iyh.Label + StringTable.efm, new ReleaseAction ());
+		GameScreen.OpenDialogWith (StringTable.Text367 + MainScene.iyh.Label + StringTable.Text368, new ReleaseAction ());
 	}
 
 	private ObjectList[][] GroupItems (ObjectList source) {
@@ -188,7 +188,7 @@ public class FormationEditor : BaseScreen {
 			ObjectList target = null;
 			if (element != null) {
 				if (!keys.Contains (element.scale)) {
-					matcher.slotName = (element.scale == -1 ? StringResources.rlq () : (element.scale == 5 ? StringTable.dzi : (element.scale == 10 ? StringTable.dvb : (element.scale == 20 ? StringTable.dvc : (element.scale == 30 ? StringTable.dzd : (element.scale == 40 ? StringTable.ToTitleCaseText (StringTable.dve) : (element.scale == 50 ? StringTable.dvd : (element.scale == 60 ? StringTable.dze : (element.scale == 70 ? StringTable.ehc : (element.scale == 53 ? StringTable.dzh : (element.scale == 52 ? StringTable.dzj : StringTable.ehf)))))))))));
+					matcher.slotName = (element.scale == -1 ? StringResources.rlq () : (element.scale == 5 ? StringTable.Text208 : (element.scale == 10 ? StringTable.Text097 : (element.scale == 20 ? StringTable.Text098 : (element.scale == 30 ? StringTable.Text203 : (element.scale == 40 ? StringTable.ToTitleCaseText (StringTable.Text100) : (element.scale == 50 ? StringTable.Text099 : (element.scale == 60 ? StringTable.Text204 : (element.scale == 70 ? StringTable.Text410 : (element.scale == 53 ? StringTable.Text207 : (element.scale == 52 ? StringTable.Text209 : StringTable.Text413)))))))))));
 					int found = names.FindIndex (matcher.MatchesName);
 					if (found == -1) {
 						names.Add (matcher.slotName);
@@ -237,10 +237,10 @@ public class FormationEditor : BaseScreen {
 		string[] labels = new string[2];
 		ObjectList[] lists = new ObjectList[2];
 		lists[0] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Connection, 0, true);
-		labels[0] = StringTable.egh;
-		lists[1] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, GameBootstrap.Connection.Team, 1, StringTable.eaa, true, false, null);
-		labels[1] = StringTable.eer;
-		Gameplay.Hud.dnv ().dnx (new string[] { StringTable.dzs }, new ObjectList[] { MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, GameBootstrap.Connection.Team, 1, StringTable.eaa, true, false, null) }, lists[0]);
+		labels[0] = StringTable.Text389;
+		lists[1] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, GameBootstrap.Connection.Team, 1, StringTable.Text226, true, false, null);
+		labels[1] = StringTable.Text347;
+		Gameplay.Hud.dnv ().dnx (new string[] { StringTable.Text218 }, new ObjectList[] { MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, GameBootstrap.Connection.Team, 1, StringTable.Text226, true, false, null) }, lists[0]);
 		Gameplay.Hud.dnv ().dnx (MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, 1, 0, true), 0);
 		Gameplay.Hud.dnv ().__n52971bcba71a75792dbd36ac (MainScene.jaw ().jbf (GameBootstrap.Roster, 1, 0, true), 0);
 		Gameplay.Hud.dnv ().doj (page);
@@ -260,7 +260,7 @@ public class FormationEditor : BaseScreen {
 	private class ResetPrompt : IResettable {
 
 		public void Execute () {
-			GameScreen.OpenDialogWith (StringTable.ebk, new ResetConfirm ());
+			GameScreen.OpenDialogWith (StringTable.Text262, new ResetConfirm ());
 		}
 	}
 
@@ -313,12 +313,12 @@ public class FormationEditor : BaseScreen {
 		string[] labels = new string[groups.Length + 2];
 		ObjectList[] lists = new ObjectList[groups.Length + 2];
 		lists[0] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Connection, 0, true);
-		labels[0] = StringTable.egh;
-		lists[1] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, GameBootstrap.Connection.Team, 1, StringTable.eaa, true, false, null);
-		labels[1] = StringTable.eer;
+		labels[0] = StringTable.Text389;
+		lists[1] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, GameBootstrap.Connection.Team, 1, StringTable.Text226, true, false, null);
+		labels[1] = StringTable.Text347;
 		for (int z = 0; z < groups.Length; z++) {
 			labels[z + 2] = (string)groups[z][0].GetAt (0);
-			lists[z + 2] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (groups[z][1], GameBootstrap.Connection.Team, 1, StringTable.eaa, true, false, null);
+			lists[z + 2] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (groups[z][1], GameBootstrap.Connection.Team, 1, StringTable.Text226, true, false, null);
 		}
 		Gameplay.Hud.dnv ().dnx (labels, lists, null, null);
 		Gameplay.Hud.dnv ().dnx (MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, 1, 0, true), 1);
@@ -719,13 +719,13 @@ public class FormationEditor : BaseScreen {
 		this.isArranged = false;
 		ObjectList menu = new ObjectList ();
 		menu.Add (this.MakeSlot (StringResources.qid (), 18, 23));
-		menu.Add (this.MakeSlot (StringTable.dyi, 9, 13));
-		menu.Add (this.MakeSlot (StringTable.dyl, 12, 2));
-		menu.Add (this.MakeSlot (StringTable.dsg, 7, 11));
-		menu.Add (this.MakeSlot (StringTable.dyh, 8, 12));
-		menu.Add (this.MakeSlot (StringTable.dyj, 10, 21));
-		menu.Add (this.MakeSlot (StringTable.eae, 17, 19));
-		menu.Add (this.MakeSlot (StringTable.ehf, 16, 6));
+		menu.Add (this.MakeSlot (StringTable.Text182, 9, 13));
+		menu.Add (this.MakeSlot (StringTable.Text185, 12, 2));
+		menu.Add (this.MakeSlot (StringTable.Text024, 7, 11));
+		menu.Add (this.MakeSlot (StringTable.Text181, 8, 12));
+		menu.Add (this.MakeSlot (StringTable.Text183, 10, 21));
+		menu.Add (this.MakeSlot (StringTable.Text230, 17, 19));
+		menu.Add (this.MakeSlot (StringTable.Text413, 16, 6));
 		this.SetItems (menu);
 		this.justOpened = true;
 	}
@@ -735,9 +735,9 @@ public class FormationEditor : BaseScreen {
 			return;
 		}
 		ObjectList menu = new ObjectList ();
-		DrawCommand first = this.MakeSlot (StringTable.eav, 19, 4);
+		DrawCommand first = this.MakeSlot (StringTable.Text247, 19, 4);
 		menu.Add (first);
-		DrawCommand second = this.MakeSlot (StringTable.dtu, 21, 23);
+		DrawCommand second = this.MakeSlot (StringTable.Text064, 21, 23);
 		menu.Add (second);
 		if (GameScreen.CurrentScene == Gameplay.Hud.dnv ()) {
 			return;
@@ -890,7 +890,7 @@ public class FormationEditor : BaseScreen {
 
 		public void Execute () {
 			PacketSender4.GetInstance ().SendIntV (MainScene.iyh.Team);
-			GameScreen.OpenDialog (StringTable.efp);
+			GameScreen.OpenDialog (StringTable.Text371);
 			ItemCatalog.gda (MainScene.iyh.Label);
 		}
 	}

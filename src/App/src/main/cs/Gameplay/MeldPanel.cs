@@ -54,8 +54,8 @@ namespace Gameplay
 			this.panelHeight=270;
 			this.leftScroller=new GridScroller();
 			this.rightScroller=new GridScroller();
-			this.ItemDown=new DrawCommand(StringTable.epl[0], new LeftConfirmAction());
-			this.ItemLeft=new DrawCommand(StringTable.epl[1], new RightConfirmAction());
+			this.ItemDown=new DrawCommand(StringTable.ValueSetAA[0], new LeftConfirmAction());
+			this.ItemLeft=new DrawCommand(StringTable.ValueSetAA[1], new RightConfirmAction());
 			this.ItemDown.OffsetX=this.centerX-10-ListMenu.reserveA/2;
 			this.ItemLeft.OffsetX=this.centerX+this.panelWidth/2-20-ListMenu.reserveA/2;
 			this.ItemDown.OffsetY=this.ItemLeft.OffsetY=this.centerY+this.panelHeight/2-15-Controller.Stage;
@@ -78,13 +78,13 @@ namespace Gameplay
 			if (this.PreviousScreen!=null)
 				this.PreviousScreen.Draw(painter);
 			GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, this.centerX-this.panelWidth/2, this.centerY-this.panelHeight/2, this.panelWidth, this.panelHeight, -1, false);
-			Fonts.atq.avj(painter, StringTable.epk[0], this.centerX-this.panelWidth/4+11, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 2);
-			Fonts.atq.avj(painter, StringTable.epk[1], this.centerX+this.panelWidth/4, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 2);
+			Fonts.atq.avj(painter, StringTable.ValueSetZ[0], this.centerX-this.panelWidth/4+11, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 2);
+			Fonts.atq.avj(painter, StringTable.ValueSetZ[1], this.centerX+this.panelWidth/4, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 2);
 			Fonts.aul.avj(painter, leftCards.GetCount()+StringResources.owa()+this.leftLimit, GameScreen.ScreenWidth/2-Fonts.aul.avk(leftCards.GetCount()+StringResources.owa()+this.leftLimit)-5, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 0);
-			Fonts.aul.avj(painter, StringTable.enu+LeftPicked.GetCount(), this.centerX-this.panelWidth/2+11, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 0);
+			Fonts.aul.avj(painter, StringTable.Text584+LeftPicked.GetCount(), this.centerX-this.panelWidth/2+11, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 0);
 			if (GameBootstrap.Roster!=null)
 				Fonts.aul.avj(painter, rightCards.GetCount()+StringResources.owa()+(GameBootstrap.TimeoutSeconds-(GameBootstrap.Roster.GetCount()-rightCards.GetCount())), this.centerX+this.panelWidth/2-Fonts.aul.avk(rightCards.GetCount()+StringResources.owa()+(GameBootstrap.TimeoutSeconds-(GameBootstrap.Roster.GetCount()-rightCards.GetCount())))-11, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 0);
-			Fonts.aul.avj(painter, StringTable.enu+RightPicked.GetCount(), this.centerX+11, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 0);
+			Fonts.aul.avj(painter, StringTable.Text584+RightPicked.GetCount(), this.centerX+11, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 0);
 			int left=this.centerX-this.panelWidth/2+10;
 			int top=this.centerY-this.panelHeight/2+5+Fonts.atq.avl()+5;
 			int width=this.panelWidth-20;
@@ -159,7 +159,7 @@ namespace Gameplay
 							if ((!found && this.rightSelected<this.rightCards.GetCount())) {
 								if (this.RightPicked.GetCount()+this.leftCards.GetCount()<this.leftLimit)
 									this.RightPicked.Add(this.rightSelected);
-								else GameScreen.OpenDialog(StringTable.env);
+								else GameScreen.OpenDialog(StringTable.Text585);
 							}
 						}
 					}
@@ -182,7 +182,7 @@ namespace Gameplay
 							try {
 								if (this.LeftPicked.GetCount()+this.rightCards.GetCount()<GameBootstrap.TimeoutSeconds-(GameBootstrap.Roster.GetCount()-this.rightCards.GetCount()))
 									this.LeftPicked.Add(this.leftSelected);
-								else GameScreen.OpenDialog(StringTable.env);
+								else GameScreen.OpenDialog(StringTable.Text585);
 							} catch {}
 						}
 					}

@@ -117,17 +117,17 @@ namespace App.Dialogs
 			{
 				Mode2 = 1;
 				SlotCount = 2;
-				title = StringTable.epb[1];
-				labels[0] = StringTable.epb[1];
-				labels[1] = StringTable.epb[2];
+				title = StringTable.ValueSetR[1];
+				labels[0] = StringTable.ValueSetR[1];
+				labels[1] = StringTable.ValueSetR[2];
 				GameScreen.OpenHome();
 			}
 			else
 			{
-				title = StringTable.epb[0];
+				title = StringTable.ValueSetR[0];
 				Mode2 = 0;
-				labels[0] = StringTable.epb[0];
-				labels[1] = StringTable.epb[2];
+				labels[0] = StringTable.ValueSetR[0];
+				labels[1] = StringTable.ValueSetR[2];
 				categories = new ObjectList();
 				if (items != null)
 				{
@@ -172,7 +172,7 @@ namespace App.Dialogs
 			string result = StringResources.GetString5();
 			if (category == 1 || category == 4)
 			{
-				result = StringTable.epb[0];
+				result = StringTable.ValueSetR[0];
 			}
 			return result;
 		}
@@ -225,9 +225,9 @@ namespace App.Dialogs
 
 		public MatchScreen()
 		{
-			firstCommand = new DrawCommand(StringTable.dyx, 0);
-			secondCommand = new DrawCommand(StringTable.dsy, 0);
-			backCommand = new DrawCommand(StringTable.drl, 1);
+			firstCommand = new DrawCommand(StringTable.Text197, 0);
+			secondCommand = new DrawCommand(StringTable.Text042, 0);
+			backCommand = new DrawCommand(StringTable.Text003, 1);
 		}
 
 		public override void OnCommand(int index)
@@ -261,7 +261,7 @@ namespace App.Dialogs
 
 		protected void ShowPicker()
 		{
-			TouchKeyboard.Open(StringTable.dux, TouchKeyboard.NumericMode, StringResources.GetString5(), new ChoiceCallback(this), false);
+			TouchKeyboard.Open(StringTable.Text093, TouchKeyboard.NumericMode, StringResources.GetString5(), new ChoiceCallback(this), false);
 		}
 
 		protected void ApplyChoice()
@@ -289,7 +289,7 @@ namespace App.Dialogs
 						TryPlay(ResultNames[Index]);
 						return;
 					}
-					GameScreen.OpenDialog(StringTable.eft);
+					GameScreen.OpenDialog(StringTable.Text375);
 				}
 			}
 		}
@@ -318,7 +318,7 @@ namespace App.Dialogs
 			if (ReelGame.isReady)
 			{
 				GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(graphics);
-				GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(graphics, StringTable.dyx.ToUpper(), string.Concat(GameBootstrap.Connection.bqm[0], StringTable.dsk), string.Concat(GameBootstrap.Connection.bqm[2], StringTable.dsl));
+				GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(graphics, StringTable.Text197.ToUpper(), string.Concat(GameBootstrap.Connection.bqm[0], StringTable.Text028), string.Concat(GameBootstrap.Connection.bqm[2], StringTable.Text029));
 			}
 			else if (previousScreen != null)
 			{
@@ -357,8 +357,8 @@ namespace App.Dialogs
 			GameScreen.BeginCameraTransform(graphics);
 			graphics.Translate(panelX, panelY);
 			GameScreen.BeginCameraTransform(graphics);
-			Fonts.asq.avj(graphics, StringTable.eor[2], (float)(firstField.PosX - 10), (float)(firstField.PosY - Fonts.asq.avl() - 2), 0);
-			Fonts.asq.avj(graphics, StringTable.eor[3], (float)(secondField.PosX - 10), (float)(secondField.PosY - Fonts.asq.avl() - 2), 0);
+			Fonts.asq.avj(graphics, StringTable.ValueSetH[2], (float)(firstField.PosX - 10), (float)(firstField.PosY - Fonts.asq.avl() - 2), 0);
+			Fonts.asq.avj(graphics, StringTable.ValueSetH[3], (float)(secondField.PosX - 10), (float)(secondField.PosY - Fonts.asq.avl() - 2), 0);
 			firstField.Draw(graphics);
 			secondField.Draw(graphics);
 		}
@@ -423,7 +423,7 @@ namespace App.Dialogs
 				{
 					GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(graphics, panelX + 8, i * rowHeight + 10, panelWidth - 16, rowHeight);
 				}
-				Fonts.asq.avj(graphics, StringTable.epc[i], (float)(panelX + 10 + ((Index == i) ? scrollOffset : 0)), (float)(i * rowHeight + 10 + rowHeight / 2 - Fonts.asq.avl() / 2), 0);
+				Fonts.asq.avj(graphics, StringTable.ValueSetS[i], (float)(panelX + 10 + ((Index == i) ? scrollOffset : 0)), (float)(i * rowHeight + 10 + rowHeight / 2 - Fonts.asq.avl() / 2), 0);
 			}
 		}
 
@@ -486,22 +486,22 @@ namespace App.Dialogs
 			{
 				if (Page == 0)
 				{
-					text = StringTable.epb[0];
+					text = StringTable.ValueSetR[0];
 					ItemUp = null;
 				}
 				else
 				{
-					text = StringTable.epb[2];
+					text = StringTable.ValueSetR[2];
 				}
 			}
 			else if (Page == 0)
 			{
-				text = StringTable.epb[1];
+				text = StringTable.ValueSetR[1];
 				ItemUp = null;
 			}
 			else
 			{
-				text = StringTable.epb[2];
+				text = StringTable.ValueSetR[2];
 			}
 			ListMenu.GetInstance().SelectLabel(text, Page);
 		}
@@ -527,11 +527,11 @@ namespace App.Dialogs
 			{
 				Page = 1;
 				ItemUp = null;
-				text = StringTable.epb[2];
+				text = StringTable.ValueSetR[2];
 			}
 			else
 			{
-				text = ((Mode2 != 1) ? StringTable.epb[0] : StringTable.epb[1]);
+				text = ((Mode2 != 1) ? StringTable.ValueSetR[0] : StringTable.ValueSetR[1]);
 				Page = 0;
 			}
 			ListMenu.GetInstance().SelectLabel(text, Page);
@@ -578,7 +578,7 @@ namespace App.Dialogs
 			}
 			else
 			{
-				textWidth = Fonts.asq.avk(StringTable.epc[Index]);
+				textWidth = Fonts.asq.avk(StringTable.ValueSetS[Index]);
 			}
 			if (textWidth > panelWidth - 20)
 			{
@@ -623,19 +623,19 @@ namespace App.Dialogs
 			{
 				if (request.downloadHandler.text == StringResources.GetString281())
 				{
-					GameScreen.OpenDialog(StringTable.efr);
+					GameScreen.OpenDialog(StringTable.Text373);
 					dailyCount++;
 					SaveStats();
 					PacketSender4.GetInstance().SendStringPairInt(lastTransaction, lastProduct, 1);
 				}
 				else if (request.downloadHandler.text == StringResources.GetString55())
 				{
-					GameScreen.OpenDialog(StringTable.efs + StringResources.rnm());
+					GameScreen.OpenDialog(StringTable.Text374 + StringResources.rnm());
 					purchaseManager.RestorePurchases();
 				}
 				else
 				{
-					GameScreen.OpenDialog(StringTable.eft);
+					GameScreen.OpenDialog(StringTable.Text375);
 					purchaseManager.RestorePurchases();
 				}
 				elapsed = 0f;
@@ -643,14 +643,14 @@ namespace App.Dialogs
 			}
 			else if (request.error != null)
 			{
-				GameScreen.OpenDialog(StringTable.efu);
+				GameScreen.OpenDialog(StringTable.Text376);
 				elapsed = 0f;
 				request = null;
 			}
 			elapsed += UnityEngine.Time.deltaTime;
 			if (elapsed > 10f)
 			{
-				GameScreen.OpenDialog(StringTable.efv);
+				GameScreen.OpenDialog(StringTable.Text377);
 				elapsed = 0f;
 				request = null;
 			}
@@ -672,7 +672,7 @@ namespace App.Dialogs
 			lastTransaction = transaction;
 			lastReceipt = receipt;
 			lastProduct = product;
-			GameScreen.OpenDialog(StringTable.efw);
+			GameScreen.OpenDialog(StringTable.Text378);
 			SubmitIfLoggedIn(product, transaction, receipt);
 		}
 
@@ -708,7 +708,7 @@ namespace App.Dialogs
 			}
 			if (request != null)
 			{
-				GameScreen.OpenDialog(StringTable.efw);
+				GameScreen.OpenDialog(StringTable.Text378);
 				return;
 			}
 			purchaseManager.BuyProduct(productId);

@@ -320,7 +320,7 @@ namespace App.Dialogs
 				GameScreen.InputMode = -1;
 			}
 			IsLayoutPending = true;
-			if (this.messageText.Equals(StringTable.drj))
+			if (this.messageText.Equals(StringTable.Text001))
 			{
 				this.WindowWidth = GameScreen.CenterX;
 			}
@@ -359,7 +359,7 @@ namespace App.Dialogs
 				GameScreen.InputMode = -1;
 			}
             IsLayoutPending = true ;
-			if (this.textLines.Equals(StringTable.drj))
+			if (this.textLines.Equals(StringTable.Text001))
 			{
 				this.WindowWidth = GameScreen.CenterX;
 			}
@@ -602,7 +602,7 @@ namespace App.Dialogs
                     GameScreen.ActiveModal = null;
                     if (GameScreen.CurrentScene == BattleScreen.GetInstance())
                     {
-                        BattleScreen.GetInstance().ItemLeft = new DrawCommand(StringTable.drl,  2,(Controller)BattleScreen.GetInstance());
+                        BattleScreen.GetInstance().ItemLeft = new DrawCommand(StringTable.Text003,  2,(Controller)BattleScreen.GetInstance());
                     }
                     return;
                 }
@@ -662,7 +662,7 @@ namespace App.Dialogs
 				if (GameScreen.GetSeconds() - this.speakStart > 30L)
 				{
 					this.IsSpeaking = false;
-					GameScreen.OpenDialogWith(StringTable.dta, new SceneController.ReturnToMainCallback());
+					GameScreen.OpenDialogWith(StringTable.Text044, new SceneController.ReturnToMainCallback());
 				}
 			}
 			if (this.timerStart != -1L)

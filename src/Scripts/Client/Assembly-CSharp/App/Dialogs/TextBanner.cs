@@ -24,7 +24,7 @@ namespace App.Dialogs
 			this.ItemUp = leftButton;
 			this.ItemDown = centerButton;
 			this.ItemLeft = rightButton;
-			if (text.Equals(StringTable.drj))
+			if (text.Equals(StringTable.Text001))
 			{
 				this.isVisible = false;
 				rightButton = centerButton;
