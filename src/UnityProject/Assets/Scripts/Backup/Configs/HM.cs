@@ -11,20 +11,20 @@ namespace Network
         Text002,
         Text003,
         Text004,
-        Text005,
-        Text006,
+        Accept,
+        Cancel,
         Text007,
         Text008,
         Text009,
-        Text010,
-        Text011,
-        Text012,
-        Text013,
+        WatchCaption,
+        StartCaption,
+        ReadyCaption,
+        LeaveCaption,
         Text014,
         Text015,
         Text016,
         Text017,
-        Text018,
+        LeaveConfirm,
         Text019,
         Text020,
         Text021,
@@ -42,16 +42,16 @@ namespace Network
         Text033,
         Text034,
         Text035,
-        Text036,
+        NotAllReadyMessage,
         Text037,
-        Text038,
+        AmountPrompt,
         Text039,
-        Text040,
+        SentText,
         Text041,
         Text042,
         Text043,
         Text044,
-        Text045,
+        FinishedText,
         Text046,
         Text047,
         Text048,
@@ -61,15 +61,15 @@ namespace Network
         Text052,
         Text053,
         Text054,
-        Text055,
+        ErrorText,
         Text056,
         Text057,
         Text058,
         Text059,
         Text060,
-        Text061,
+        InputPrompt,
         Text062,
-        Text063,
+        InputTitle,
         Text064,
         Text065,
         Text066,
@@ -84,7 +84,7 @@ namespace Network
         Text075,
         Text076,
         Text077,
-        Text078,
+        QuantityLabel,
         Text079,
         Text080,
         Text081,
@@ -101,8 +101,8 @@ namespace Network
         Text092,
         Text093,
         Text094,
-        Text095,
-        Text096,
+        PriceLabel,
+        CraftTimeLabel,
         Text097,
         Text098,
         Text099,
@@ -124,9 +124,9 @@ namespace Network
         Text115,
         Text116,
         Text117,
-        Text118,
-        Text119,
-        Text120,
+        MessageSuffix,
+        MessagePrefix,
+        CompletedLabel,
         Text121,
         Text122,
         Text123,
@@ -137,7 +137,7 @@ namespace Network
         Text128,
         Text129,
         Text130,
-        Text131,
+        TextInputId,
         Text132,
         Text133,
         Text134,
@@ -193,7 +193,7 @@ namespace Network
         Text184,
         Text185,
         Text186,
-        Text187,
+        ItemUpLabel,
         Text188,
         Text189,
         Text190,
@@ -225,19 +225,19 @@ namespace Network
         Text216,
         Text217,
         Text218,
-        Text219,
-        Text220,
+        GoText,
+        SkipText,
         Text221,
-        Text222,
-        Text223,
+        WatchText,
+        ConfirmText,
         Text224,
         Text225,
         Text226,
-        Text227,
+        OkLabel,
         Text228,
         Text229,
         Text230,
-        Text231,
+        RewardLabel,
         Text232,
         Text233,
         Text234,
@@ -255,22 +255,22 @@ namespace Network
         Text246,
         Text247,
         Text248,
-        Text249,
+        Exit,
         Text250,
-        Text251,
-        Text252,
-        Text253,
-        Text254,
+        Close,
+        Retry,
+        DragHint,
+        RoundStart,
         Text255,
-        Text256,
+        RoundFailed,
         Text257,
         Text258,
-        Text259,
+        Ok,
         Text260,
         Text261,
         Text262,
-        Text263,
-        Text264,
+        NameLabel,
+        ScoreLabel,
         Text265,
         Text266,
         Text267,
@@ -298,23 +298,23 @@ namespace Network
         Text289,
         Text290,
         Text291,
-        Text292,
-        Text293,
+        ShopTitle,
+        RequirementsLabel,
         Text294,
         Text295,
-        Text296,
+        RewardsLabel,
         Text297,
         Text298,
-        Text299,
+        DaysSuffix,
         Text300,
-        Text301,
+        HelpText,
         Text302,
-        Text303,
-        Text304,
+        OptionsTitle,
+        FirstFieldLabel,
         Text305,
         Text306,
         Text307,
-        Text308,
+        SenderLabel,
         Text309,
         Text310,
         Text311,
@@ -324,12 +324,12 @@ namespace Network
         Text315,
         Text316,
         Text317,
-        Text318,
-        Text319,
+        MessageLabel,
+        MessageHint,
         Text320,
         Text321,
-        Text322,
-        Text323,
+        CheckboxLabel,
+        SendLabel,
         Text324,
         Text325,
         Text326,
@@ -346,16 +346,16 @@ namespace Network
         Text337,
         Text338,
         Text339,
-        Text340,
+        FreeLabel,
         Text341,
         Text342,
         Text343,
         Text344,
-        Text345,
+        ResultTitle,
         Text346,
         Text347,
-        Text348,
-        Text349,
+        CostLabel,
+        NothingFound,
         Text350,
         Text351,
         Text352,
@@ -371,7 +371,7 @@ namespace Network
         Text362,
         Text363,
         Text364,
-        Text365,
+        PurchaseFailedMessage,
         Text366,
         Text367,
         Text368,
@@ -389,27 +389,27 @@ namespace Network
         Text380,
         Text381,
         Text382,
-        Text383,
-        Text384,
+        ChangeLanguagePrompt,
+        OkText,
         Text385,
         Text386,
         Text387,
         Text388,
         Text389,
-        Text390,
+        SettingsTitle,
         Text391,
         Text392,
         Text393,
-        Text394,
-        Text395,
-        Text396,
-        Text397,
-        Text398,
-        Text399,
+        FirstValueName,
+        SecondValueName,
+        ValueFieldLabel,
+        SkipLabel,
+        SkipConfirm,
+        LoadingText,
         Text400,
         Text401,
         Text402,
-        Text403,
+        TipText,
         Text404,
         Text405,
         Text406,
@@ -418,99 +418,99 @@ namespace Network
         Text409,
         Text410,
         Text411,
-        Text412,
+        OtherCategoryName,
         Text413,
-        Text414,
+        Category10Name,
         Text415,
-        Text416,
-        Text417,
-        Text418,
+        Category20Name,
+        Category30Name,
+        Category40Name,
         Text419,
-        Text420,
-        Text421,
-        Text422,
+        Category50Name,
+        Category60Name,
+        SlotLabel,
         Text423,
-        Text424,
-        Text425,
-        Text426,
-        Text427,
-        Text428,
+        ReplacePrompt,
+        ConfirmPrefix,
+        RefreshPrompt,
+        CurrencyDiamond,
+        UseSlotPrompt,
         Text429,
-        Text430,
-        Text431,
-        Text432,
-        Text433,
-        Text434,
-        Text435,
-        Text436,
-        Text437,
-        Text438,
-        Text439,
-        Text440,
-        Text441,
-        Text442,
-        Text443,
+        TotalLabel,
+        CurrencyGold,
+        SlotExpandText,
+        SlotCostText,
+        CurrencyGems,
+        RemainingText,
+        LabelSlot,
+        PanelTitle,
+        CraftLabel,
+        CollectLabel,
+        TimeUnit,
+        TypeOnePrefix,
+        TypeTwoPrefix,
+        NotEnoughText,
         Text444,
-        Text445,
-        Text446,
-        Text447,
+        SelectSlotFirst,
+        SlotBusy,
+        ConfirmCancelText,
         Text448,
-        Text449,
-        Text450,
-        Text451,
-        Text452,
-        Text453,
-        Text454,
+        YesText,
+        NoText,
+        SlotButtonLabel,
+        UnlockLabel,
+        HintFirstSlots,
+        HintMoreSlots,
         Text455,
-        Text456,
-        Text457,
-        Text458,
-        Text459,
-        Text460,
-        Text461,
-        Text462,
-        Text463,
-        Text464,
-        Text465,
-        Text466,
-        Text467,
-        Text468,
+        HintAllUnlocked,
+        CraftReadyPrefix,
+        LabelSpin,
+        LabelContinue,
+        LabelBack,
+        LabelRetry,
+        LabelAutoSpin,
+        LabelStopAuto,
+        LabelSkip,
+        MessageAutoSpinStopped,
+        MessageSpinInProgress,
+        KeywordRare,
+        LabelDescription,
         Text469,
-        Text470,
+        UnitCoins,
         Text471,
-        Text472,
-        Text473,
-        Text474,
-        Text475,
+        UnitExperience,
+        LabelSlotTitle,
+        UnitGems,
+        UnitGemsShort,
         Text476,
-        Text477,
+        ButtonLabel,
         Text478,
-        Text479,
-        Text480,
-        Text481,
+        LabelOwner,
+        LabelTotal,
+        LabelConfirm,
         Text482,
-        Text483,
-        Text484,
+        TradeLabel,
+        LockLabel,
         Text485,
-        Text486,
-        Text487,
-        Text488,
-        Text489,
+        OfferLabel,
+        CancelTradePrompt,
+        YesLabel,
+        NoLabel,
         Text490,
-        Text491,
-        Text492,
-        Text493,
-        Text494,
-        Text495,
-        Text496,
-        Text497,
-        Text498,
-        Text499,
-        Text500,
-        Text501,
-        Text502,
-        Text503,
-        Text504,
+        TradeNotReadyMessage,
+        QuantityPromptStart,
+        QuantityPromptEnd,
+        AmountLabel,
+        TradePrompt,
+        LargeTradePrompt,
+        EnterAmountTitle,
+        EnterPriceTitle,
+        SelectItemFirst,
+        ConfirmLabel,
+        CancelLabel,
+        CloseLabel,
+        EventTitle,
+        EventTimeLabel,
         Text505,
         Text506,
         Text507,
@@ -534,79 +534,79 @@ namespace Network
         Text525,
         Text526,
         Text527,
-        Text528,
-        Text529,
+        EventRunning,
+        EventEnded,
         Text530,
         Text531,
         Text532,
         Text533,
         Text534,
-        Text535,
-        Text536,
-        Text537,
-        Text538,
-        Text539,
-        Text540,
+        ChatCaption,
+        KickCaption,
+        IdleCaption,
+        UnreadyCaption,
+        LeaveText,
+        SettingsText,
         Text541,
-        Text542,
-        Text543,
-        Text544,
-        Text545,
-        Text546,
-        Text547,
-        Text548,
-        Text549,
-        Text550,
-        Text551,
-        Text552,
-        Text553,
+        MessageText,
+        ResetText,
+        StartGameText,
+        RefreshText,
+        ReloadText,
+        InfoText,
+        ReadyText,
+        LeftSuffix,
+        CreditsSuffix,
+        FirstRunTip,
+        BetText,
+        CloseText,
         Text554,
-        Text555,
-        Text556,
-        Text557,
-        Text558,
-        Text559,
-        Text560,
-        Text561,
-        Text562,
-        Text563,
-        Text564,
-        Text565,
-        Text566,
-        Text567,
-        Text568,
-        Text569,
+        NextText,
+        EatText,
+        DrawCardText,
+        ShowText,
+        TooManyDiscardText,
+        NothingSelectedText,
+        CannotDiscardText,
+        DiscardFailedText,
+        NotYourTurnText,
+        LayDownFailedText,
+        TooManySelectedText,
+        SelectMoreText,
+        CannotEatText,
+        SelectLabel,
+        ConfirmPrizePrompt,
         Text570,
         Text571,
-        Text572,
-        Text573,
-        Text574,
+        CancelSwapText,
+        EndTurnText,
+        MoveMadeLeaveText,
         Text575,
         Text576,
         Text577,
         Text578,
-        Text579,
+        NoMoveLeaveText,
         Text580,
         Text581,
         Text582,
-        Text583,
+        EventLimitLabel,
         Text584,
         Text585,
         Text586,
         Text587,
-        Text588,
-        Text589,
-        Text590,
+        EventCountLabel,
+        EventDescriptionLabel,
+        JoinLabel,
         Text591,
         Text592,
         TokenTemplate,
         Text594,
-        Text595,
+        EventRewardLabel,
         Text596,
-        Text597,
+        EventRewardRunning,
         Text598,
         Text599,
-        Text600;
+        EventCostLabel;
         public static string[]
         ValueSetA,
         ValueSetB,
@@ -616,18 +616,18 @@ namespace Network
         ValueSetG,
         ValueSetH,
         ValueSetI,
-        ValueSetJ,
+        StatLabels,
         ValueSetK,
         ValueSetL,
         ValueSetM,
         ValueSetN,
         ValueSetO,
-        ValueSetP,
+        ItemBoxTitles,
         ValueSetQ,
         ValueSetR,
         ValueSetS,
         ValueSetT,
-        ValueSetU,
+        LevelPrefixes,
         ValueSetV,
         ValueSetE,
         ValueSetW,
@@ -635,7 +635,7 @@ namespace Network
         ValueSetY,
         ValueSetZ,
         ValueSetAA,
-        ValueSetAB;
+        InfoLabels;
         public static string[][] TripleGroups;
         public static string[][] MappedGroups;
         public static string[][] PairedGroups;
@@ -692,7 +692,7 @@ namespace Network
             ValueSetE = new string[] { StringResources.GetString307(), StringResources.GetString308(), StringResources.GetString311(), StringResources.GetString312(), StringResources.GetString315() };
             ValueSetA = new string[] { StringResources.GetString316(), StringResources.GetString317(), StringResources.GetString318() };
             ValueSetF = new string[] { StringResources.GetString319(), StringResources.GetString320(), StringResources.GetString321(), StringResources.GetString322() };
-            ValueSetU = new string[] { StringResources.GetString323(), StringResources.GetString324(), StringResources.GetString325(), StringResources.GetString326() };
+            LevelPrefixes = new string[] { StringResources.GetString323(), StringResources.GetString324(), StringResources.GetString325(), StringResources.GetString326() };
             ValueSetT = new string[] { StringResources.GetString327(), StringResources.GetString328(), StringResources.GetString5(), StringResources.GetString5() };
             ValueSetV = new string[] {
                 StringResources.GetString329(),
@@ -717,10 +717,10 @@ namespace Network
             ValueSetQ = new string[] { StringResources.GetString341(), StringResources.GetString342(), StringResources.GetString343(), StringResources.GetString344(), StringResources.GetString345(), StringResources.GetString346() };
             ValueSetR = new string[] { StringResources.GetString347(), StringResources.GetString315(), StringResources.GetString348() };
             ValueSetS = new string[] { StringResources.GetString349(), StringResources.GetString350() };
-            ValueSetP = new string[] { StringResources.GetString351(), StringResources.GetString352() };
+            ItemBoxTitles = new string[] { StringResources.GetString351(), StringResources.GetString352() };
             ValueSetN = new string[] { StringResources.GetString353(), StringResources.GetString354(), StringResources.GetString355(), StringResources.GetString356(), StringResources.GetString357() };
-            ValueSetJ = new string[] { StringResources.GetString358(), StringResources.GetString359(), StringResources.GetString360() };
-            ValueSetAB = new string[] {
+            StatLabels = new string[] { StringResources.GetString358(), StringResources.GetString359(), StringResources.GetString360() };
+            InfoLabels = new string[] {
                 StringResources.GetString361(),
                 StringResources.GetString362(),
                 StringResources.GetString363(),
@@ -795,20 +795,20 @@ namespace Network
             Text007 = StringResources.GetString472();
             Text008 = StringResources.GetString473();
             Text009 = StringResources.GetString474();
-            Text010 = StringResources.GetString475();
-            Text011 = StringResources.GetString476();
-            Text012 = StringResources.GetString477();
-            Text013 = StringResources.GetString478();
+            WatchCaption = StringResources.GetString475();
+            StartCaption = StringResources.GetString476();
+            ReadyCaption = StringResources.GetString477();
+            LeaveCaption = StringResources.GetString478();
             Text014 = StringResources.GetString288();
             Text015 = StringResources.GetString289();
             Text016 = StringResources.GetString479();
             Text017 = StringResources.GetString480();
-            Text018 = StringResources.GetString481();
+            LeaveConfirm = StringResources.GetString481();
             Text019 = StringResources.GetString482();
             Text020 = StringResources.GetString483();
             Text021 = StringResources.GetString484();
             Text344 = StringResources.GetString485();
-            Text345 = StringResources.GetString486();
+            ResultTitle = StringResources.GetString486();
             Text022 = StringResources.GetString487();
             Text023 = StringResources.GetString488();
             Text024 = StringResources.GetString489();
@@ -823,15 +823,15 @@ namespace Network
             Text033 = StringResources.GetString498();
             Text034 = StringResources.GetString499();
             Text035 = StringResources.GetString500();
-            Text036 = StringResources.GetString501();
+            NotAllReadyMessage = StringResources.GetString501();
             Text037 = StringResources.GetString502();
-            Text038 = StringResources.GetString503();
+            AmountPrompt = StringResources.GetString503();
             Text039 = StringResources.GetString504();
-            Text040 = StringResources.GetString505();
+            SentText = StringResources.GetString505();
             Text041 = StringResources.GetString506();
             Text042 = StringResources.GetString507();
             Text044 = StringResources.GetString508();
-            Text045 = StringResources.GetString509();
+            FinishedText = StringResources.GetString509();
             Text046 = StringResources.GetString2();
             Text047 = StringResources.GetString510();
             Text048 = StringResources.GetString511();
@@ -848,7 +848,7 @@ namespace Network
             Text053 = StringResources.GetString522();
             Text143 = StringResources.GetString523();
             Text054 = StringResources.GetString524();
-            Text055 = StringResources.GetString525();
+            ErrorText = StringResources.GetString525();
             Text056 = StringResources.GetString526();
             Text057 = StringResources.GetString527();
             Text058 = StringResources.GetString528();
@@ -858,16 +858,16 @@ namespace Network
             Text128 = StringResources.GetString532();
             Text059 = StringResources.GetString533();
             Text060 = StringResources.GetString534();
-            Text061 = StringResources.GetString535();
+            InputPrompt = StringResources.GetString535();
             Text364 = StringResources.GetString536();
-            Text365 = StringResources.GetString537();
+            PurchaseFailedMessage = StringResources.GetString537();
             Text062 = StringResources.GetString538();
             Text374 = StringResources.GetString539();
             Text376 = StringResources.GetString540();
             Text375 = StringResources.GetString541();
             Text377 = StringResources.GetString542();
             Text378 = StringResources.GetString543();
-            Text063 = StringResources.GetString544();
+            InputTitle = StringResources.GetString544();
             Text289 = StringResources.GetString545();
             Text334 = StringResources.GetString546();
             Text337 = StringResources.GetString547();
@@ -887,7 +887,7 @@ namespace Network
             Text075 = StringResources.GetString560();
             Text076 = StringResources.GetString561();
             Text077 = StringResources.GetString562();
-            Text078 = StringResources.GetString563();
+            QuantityLabel = StringResources.GetString563();
             Text079 = StringResources.GetString564();
             Text316 = StringResources.GetString565();
             Text294 = StringResources.GetString566();
@@ -895,8 +895,8 @@ namespace Network
             Text081 = StringResources.GetString488();
             Text093 = StringResources.GetString568();
             Text094 = StringResources.GetString569();
-            Text095 = StringResources.GetString570();
-            Text096 = StringResources.GetString571();
+            PriceLabel = StringResources.GetString570();
+            CraftTimeLabel = StringResources.GetString571();
             Text097 = StringResources.GetString572();
             Text098 = StringResources.GetString573();
             Text099 = StringResources.GetString574();
@@ -906,7 +906,7 @@ namespace Network
             Text207 = StringResources.GetString578();
             Text208 = StringResources.GetString579();
             Text209 = StringResources.GetString580();
-            Text231 = StringResources.GetString581();
+            RewardLabel = StringResources.GetString581();
             Text232 = StringResources.GetString582();
             Text043 = StringResources.GetString583();
             Text283 = StringResources.GetString584();
@@ -956,16 +956,16 @@ namespace Network
             Text115 = StringResources.GetString628();
             Text116 = StringResources.GetString629();
             Text117 = StringResources.GetString630();
-            Text118 = StringResources.GetString631();
-            Text119 = StringResources.GetString632();
-            Text120 = StringResources.GetString633();
+            MessageSuffix = StringResources.GetString631();
+            MessagePrefix = StringResources.GetString632();
+            CompletedLabel = StringResources.GetString633();
             Text121 = StringResources.GetString634();
             Text122 = StringResources.GetString635();
             Text123 = StringResources.GetString636();
             Text124 = StringResources.GetString637();
             Text129 = StringResources.GetString638();
             Text130 = StringResources.GetString639();
-            Text131 = StringResources.GetString640();
+            TextInputId = StringResources.GetString640();
             Text132 = StringResources.GetString641();
             Text133 = StringResources.GetString642();
             Text134 = StringResources.GetString643();
@@ -982,7 +982,7 @@ namespace Network
             Text146 = StringResources.GetString654();
             Text147 = StringResources.GetString655();
             Text148 = StringResources.GetString656();
-            Text340 = StringResources.GetString657();
+            FreeLabel = StringResources.GetString657();
             Text310 = StringResources.GetString658();
             Text149 = StringResources.GetString659();
             Text150 = StringResources.GetString660();
@@ -1017,7 +1017,7 @@ namespace Network
             Text171 = StringResources.GetString688();
             Text172 = StringResources.GetString689();
             Text174 = StringResources.GetString690();
-            Text005 = StringResources.GetString691();
+            Accept = StringResources.GetString691();
             Text175 = StringResources.GetString692();
             Text176 = StringResources.GetString693();
             Text177 = StringResources.GetString303();
@@ -1030,7 +1030,7 @@ namespace Network
             Text184 = StringResources.GetString699();
             Text185 = StringResources.GetString504();
             Text186 = StringResources.GetString700();
-            Text187 = StringResources.GetString701();
+            ItemUpLabel = StringResources.GetString701();
             Text188 = StringResources.GetString702();
             Text189 = StringResources.GetString703();
             Text190 = StringResources.GetString704();
@@ -1070,37 +1070,37 @@ namespace Network
             Text217 = StringResources.GetString737();
             Text302 = StringResources.GetString738();
             Text218 = StringResources.GetString739();
-            Text219 = StringResources.GetString740();
-            Text220 = StringResources.GetString741();
+            GoText = StringResources.GetString740();
+            SkipText = StringResources.GetString741();
             Text221 = StringResources.GetString742();
-            Text222 = StringResources.GetString743();
-            Text223 = StringResources.GetString744();
+            WatchText = StringResources.GetString743();
+            ConfirmText = StringResources.GetString744();
             Text224 = StringResources.GetString745();
             Text225 = StringResources.GetString746();
             Text226 = StringResources.GetString747();
-            Text227 = StringResources.GetString748();
+            OkLabel = StringResources.GetString748();
             Text228 = StringResources.GetString749();
             Text229 = StringResources.GetString750();
             Text230 = StringResources.GetString699();
             Text247 = StringResources.GetString751();
             Text248 = StringResources.GetString633();
-            Text249 = StringResources.GetString752();
+            Exit = StringResources.GetString752();
             Text250 = StringResources.GetString753();
-            Text251 = StringResources.GetString754();
-            Text252 = StringResources.GetString755();
-            Text253 = StringResources.GetString756();
-            Text254 = StringResources.GetString757();
+            Close = StringResources.GetString754();
+            Retry = StringResources.GetString755();
+            DragHint = StringResources.GetString756();
+            RoundStart = StringResources.GetString757();
             Text255 = StringResources.GetString306();
-            Text256 = StringResources.GetString758();
+            RoundFailed = StringResources.GetString758();
             Text257 = StringResources.GetString759();
             Text258 = StringResources.GetString760();
-            Text259 = StringResources.GetString761();
+            Ok = StringResources.GetString761();
             Text265 = StringResources.GetString762();
             Text260 = StringResources.GetString763();
             Text261 = StringResources.GetString764();
             Text262 = StringResources.GetString765();
-            Text263 = StringResources.GetString766();
-            Text264 = StringResources.GetString767();
+            NameLabel = StringResources.GetString766();
+            ScoreLabel = StringResources.GetString767();
             Text267 = StringResources.GetString768();
             Text268 = StringResources.GetString769();
             Text269 = StringResources.GetString770();
@@ -1115,7 +1115,7 @@ namespace Network
             Text279 = StringResources.GetString779();
             Text280 = StringResources.GetString780();
             Text281 = StringResources.GetString745();
-            Text006 = StringResources.GetString781();
+            Cancel = StringResources.GetString781();
             Text282 = StringResources.GetString782();
             Text284 = StringResources.GetString783();
             Text285 = StringResources.GetString784();
@@ -1124,59 +1124,59 @@ namespace Network
             Text288 = StringResources.GetString787();
             Text290 = StringResources.GetString788();
             Text291 = StringResources.GetString789();
-            Text292 = StringResources.GetString790();
-            Text293 = StringResources.GetString791();
-            Text296 = StringResources.GetString792();
+            ShopTitle = StringResources.GetString790();
+            RequirementsLabel = StringResources.GetString791();
+            RewardsLabel = StringResources.GetString792();
             Text300 = StringResources.GetString793();
-            Text301 = StringResources.GetString794();
-            Text303 = StringResources.GetString795();
-            Text304 = StringResources.GetString796();
+            HelpText = StringResources.GetString794();
+            OptionsTitle = StringResources.GetString795();
+            FirstFieldLabel = StringResources.GetString796();
             Text305 = StringResources.GetString797();
             Text306 = StringResources.GetString798();
             Text307 = StringResources.GetString799();
-            Text308 = StringResources.GetString800();
-            Text318 = StringResources.GetString801();
-            Text319 = StringResources.GetString802();
+            SenderLabel = StringResources.GetString800();
+            MessageLabel = StringResources.GetString801();
+            MessageHint = StringResources.GetString802();
             Text320 = StringResources.GetString803();
             Text321 = StringResources.GetString804();
-            Text323 = StringResources.GetString805();
-            Text322 = StringResources.GetString806();
+            SendLabel = StringResources.GetString805();
+            CheckboxLabel = StringResources.GetString806();
             Text324 = StringResources.GetString807();
             Text325 = StringResources.GetString808();
             Text328 = StringResources.GetString809();
             Text336 = StringResources.GetString810();
             Text342 = StringResources.GetString811();
             Text343 = StringResources.GetString812();
-            Text348 = StringResources.GetString813();
-            Text349 = StringResources.GetString814();
+            CostLabel = StringResources.GetString813();
+            NothingFound = StringResources.GetString814();
             Text350 = StringResources.GetString815();
             Text351 = StringResources.GetString816();
             Text352 = StringResources.GetString817();
             Text379 = StringResources.GetString5();
             Text382 = StringResources.GetString818();
-            Text383 = StringResources.GetString819();
-            Text384 = StringResources.GetString820();
+            ChangeLanguagePrompt = StringResources.GetString819();
+            OkText = StringResources.GetString820();
             Text385 = StringResources.GetString821();
             Text386 = StringResources.GetString822();
             Text387 = StringResources.GetString823();
             Text388 = StringResources.GetString824();
             Text389 = StringResources.GetString825();
-            Text390 = StringResources.GetString826();
+            SettingsTitle = StringResources.GetString826();
             Text410 = StringResources.GetString827();
             Text391 = StringResources.GetString828();
             Text392 = StringResources.GetString293();
             Text393 = StringResources.GetString294();
-            Text394 = StringResources.GetString829();
-            Text395 = StringResources.GetString830();
-            Text396 = StringResources.GetString831();
-            Text397 = StringResources.GetString832();
-            Text398 = StringResources.GetString833();
-            Text399 = StringResources.GetString834();
+            FirstValueName = StringResources.GetString829();
+            SecondValueName = StringResources.GetString830();
+            ValueFieldLabel = StringResources.GetString831();
+            SkipLabel = StringResources.GetString832();
+            SkipConfirm = StringResources.GetString833();
+            LoadingText = StringResources.GetString834();
             Text266 = StringResources.GetString381();
             Text400 = StringResources.GetString694();
             Text401 = StringResources.GetString835();
             Text402 = StringResources.GetString812();
-            Text403 = StringResources.GetString836();
+            TipText = StringResources.GetString836();
             ExtraText7 = StringResources.GetString837();
             Text409 = StringResources.GetString838();
             Text404 = StringResources.GetString839();
@@ -1191,101 +1191,101 @@ namespace Network
             Text408 = StringResources.GetString848();
             ExtraText6 = StringResources.GetString849();
             Text404 = StringResources.GetString839();
-            Text412 = StringResources.GetString850();
+            OtherCategoryName = StringResources.GetString850();
             Text413 = StringResources.GetString851();
-            Text414 = StringResources.GetString852();
+            Category10Name = StringResources.GetString852();
             Text415 = StringResources.GetString853();
-            Text416 = StringResources.GetString854();
-            Text417 = StringResources.GetString855();
-            Text418 = StringResources.GetString856();
+            Category20Name = StringResources.GetString854();
+            Category30Name = StringResources.GetString855();
+            Category40Name = StringResources.GetString856();
             Text419 = StringResources.GetString857();
             Text204 = StringResources.GetString858();
-            Text299 = StringResources.GetString859();
-            Text420 = StringResources.GetString860();
-            Text421 = StringResources.GetString861();
-            Text422 = StringResources.GetString862();
+            DaysSuffix = StringResources.GetString859();
+            Category50Name = StringResources.GetString860();
+            Category60Name = StringResources.GetString861();
+            SlotLabel = StringResources.GetString862();
             Text423 = StringResources.GetString863();
-            Text424 = StringResources.GetString864();
-            Text425 = StringResources.GetString865();
-            Text426 = StringResources.GetString866();
-            Text427 = StringResources.GetString867();
-            Text428 = StringResources.GetString868();
+            ReplacePrompt = StringResources.GetString864();
+            ConfirmPrefix = StringResources.GetString865();
+            RefreshPrompt = StringResources.GetString866();
+            CurrencyDiamond = StringResources.GetString867();
+            UseSlotPrompt = StringResources.GetString868();
             Text429 = StringResources.GetString869();
-            Text430 = StringResources.GetString870();
-            Text431 = StringResources.GetString871();
-            Text432 = StringResources.GetString872();
-            Text433 = StringResources.GetString873();
-            Text434 = StringResources.GetString874();
-            Text435 = StringResources.GetString875();
-            Text436 = StringResources.GetString876();
-            Text437 = StringResources.GetString877();
-            Text438 = StringResources.GetString878();
-            Text439 = StringResources.GetString879();
-            Text440 = StringResources.GetString880();
-            Text441 = StringResources.GetString881();
-            Text442 = StringResources.GetString882();
-            Text443 = StringResources.GetString883();
+            TotalLabel = StringResources.GetString870();
+            CurrencyGold = StringResources.GetString871();
+            SlotExpandText = StringResources.GetString872();
+            SlotCostText = StringResources.GetString873();
+            CurrencyGems = StringResources.GetString874();
+            RemainingText = StringResources.GetString875();
+            LabelSlot = StringResources.GetString876();
+            PanelTitle = StringResources.GetString877();
+            CraftLabel = StringResources.GetString878();
+            CollectLabel = StringResources.GetString879();
+            TimeUnit = StringResources.GetString880();
+            TypeOnePrefix = StringResources.GetString881();
+            TypeTwoPrefix = StringResources.GetString882();
+            NotEnoughText = StringResources.GetString883();
             Text444 = StringResources.GetString884();
-            Text445 = StringResources.GetString885();
-            Text446 = StringResources.GetString886();
-            Text447 = StringResources.GetString887();
+            SelectSlotFirst = StringResources.GetString885();
+            SlotBusy = StringResources.GetString886();
+            ConfirmCancelText = StringResources.GetString887();
             Text448 = StringResources.GetString298();
-            Text449 = StringResources.GetString888();
-            Text450 = StringResources.GetString889();
-            Text451 = StringResources.GetString890();
-            Text452 = StringResources.GetString891();
-            Text453 = StringResources.GetString892();
-            Text454 = StringResources.GetString893();
+            YesText = StringResources.GetString888();
+            NoText = StringResources.GetString889();
+            SlotButtonLabel = StringResources.GetString890();
+            UnlockLabel = StringResources.GetString891();
+            HintFirstSlots = StringResources.GetString892();
+            HintMoreSlots = StringResources.GetString893();
             Text455 = StringResources.GetString894();
-            Text456 = StringResources.GetString895();
-            Text457 = StringResources.GetString896();
-            Text458 = StringResources.GetString897();
-            Text459 = StringResources.GetString898();
-            Text460 = StringResources.GetString899();
-            Text488 = StringResources.GetString900();
-            Text461 = StringResources.GetString901();
-            Text462 = StringResources.GetString902();
-            Text463 = StringResources.GetString903();
-            Text464 = StringResources.GetString904();
-            Text465 = StringResources.GetString905();
-            Text466 = StringResources.GetString906();
-            Text467 = StringResources.GetString907();
-            Text468 = StringResources.GetString908();
+            HintAllUnlocked = StringResources.GetString895();
+            CraftReadyPrefix = StringResources.GetString896();
+            LabelSpin = StringResources.GetString897();
+            LabelContinue = StringResources.GetString898();
+            LabelBack = StringResources.GetString899();
+            YesLabel = StringResources.GetString900();
+            LabelRetry = StringResources.GetString901();
+            LabelAutoSpin = StringResources.GetString902();
+            LabelStopAuto = StringResources.GetString903();
+            LabelSkip = StringResources.GetString904();
+            MessageAutoSpinStopped = StringResources.GetString905();
+            MessageSpinInProgress = StringResources.GetString906();
+            KeywordRare = StringResources.GetString907();
+            LabelDescription = StringResources.GetString908();
             Text469 = StringResources.GetString909();
-            Text470 = StringResources.GetString910();
+            UnitCoins = StringResources.GetString910();
             Text471 = StringResources.GetString911();
-            Text472 = StringResources.GetString912();
-            Text473 = CapitalizeWord(Text436) + StringResources.GetString913();
-            Text474 = StringResources.GetString914();
-            Text475 = StringResources.GetString915();
+            UnitExperience = StringResources.GetString912();
+            LabelSlotTitle = CapitalizeWord(LabelSlot) + StringResources.GetString913();
+            UnitGems = StringResources.GetString914();
+            UnitGemsShort = StringResources.GetString915();
             Text476 = StringResources.GetString916();
-            Text477 = StringResources.GetString917();
+            ButtonLabel = StringResources.GetString917();
             Text478 = StringResources.GetString918();
-            Text479 = StringResources.GetString919();
-            Text480 = StringResources.GetString920();
-            Text481 = StringResources.GetString921();
+            LabelOwner = StringResources.GetString919();
+            LabelTotal = StringResources.GetString920();
+            LabelConfirm = StringResources.GetString921();
             Text482 = StringResources.GetString922();
-            Text483 = StringResources.GetString923();
-            Text484 = StringResources.GetString924();
+            TradeLabel = StringResources.GetString923();
+            LockLabel = StringResources.GetString924();
             Text485 = StringResources.GetString925();
-            Text486 = StringResources.GetString926();
-            Text487 = StringResources.GetString927();
-            Text489 = StringResources.GetString928();
+            OfferLabel = StringResources.GetString926();
+            CancelTradePrompt = StringResources.GetString927();
+            NoLabel = StringResources.GetString928();
             Text490 = StringResources.GetString929();
-            Text491 = StringResources.GetString930();
-            Text492 = StringResources.GetString931();
-            Text493 = StringResources.GetString932();
-            Text494 = StringResources.GetString933();
-            Text495 = StringResources.GetString934();
-            Text496 = StringResources.GetString935();
-            Text497 = StringResources.GetString936();
-            Text498 = StringResources.GetString937();
-            Text499 = StringResources.GetString938();
-            Text500 = StringResources.GetString939();
-            Text501 = StringResources.GetString940();
-            Text502 = StringResources.GetString941();
-            Text503 = StringResources.GetString942();
-            Text504 = StringResources.GetString943();
+            TradeNotReadyMessage = StringResources.GetString930();
+            QuantityPromptStart = StringResources.GetString931();
+            QuantityPromptEnd = StringResources.GetString932();
+            AmountLabel = StringResources.GetString933();
+            TradePrompt = StringResources.GetString934();
+            LargeTradePrompt = StringResources.GetString935();
+            EnterAmountTitle = StringResources.GetString936();
+            EnterPriceTitle = StringResources.GetString937();
+            SelectItemFirst = StringResources.GetString938();
+            ConfirmLabel = StringResources.GetString939();
+            CancelLabel = StringResources.GetString940();
+            CloseLabel = StringResources.GetString941();
+            EventTitle = StringResources.GetString942();
+            EventTimeLabel = StringResources.GetString943();
             Text505 = StringResources.GetString944();
             Text506 = StringResources.GetString945();
             Text507 = StringResources.GetString946();
@@ -1309,77 +1309,77 @@ namespace Network
             Text525 = StringResources.GetString963();
             Text526 = StringResources.GetString964();
             Text527 = StringResources.GetString965();
-            Text528 = StringResources.GetString966();
-            Text529 = StringResources.GetString967();
+            EventRunning = StringResources.GetString966();
+            EventEnded = StringResources.GetString967();
             Text530 = StringResources.GetString968();
             Text531 = StringResources.GetString969();
             Text532 = StringResources.GetString970();
             Text533 = StringResources.GetString971();
             Text534 = StringResources.GetString972();
-            Text535 = StringResources.GetString973();
-            Text536 = StringResources.GetString974();
-            Text537 = StringResources.GetString975();
-            Text538 = StringResources.GetString976();
-            Text539 = StringResources.GetString977();
-            Text540 = StringResources.GetString978();
+            ChatCaption = StringResources.GetString973();
+            KickCaption = StringResources.GetString974();
+            IdleCaption = StringResources.GetString975();
+            UnreadyCaption = StringResources.GetString976();
+            LeaveText = StringResources.GetString977();
+            SettingsText = StringResources.GetString978();
             Text541 = StringResources.GetString979();
-            Text542 = StringResources.GetString980();
-            Text543 = StringResources.GetString981();
-            Text544 = StringResources.GetString982();
-            Text545 = StringResources.GetString983();
-            Text546 = StringResources.GetString984();
-            Text547 = StringResources.GetString985();
-            Text548 = StringResources.GetString986();
-            Text549 = StringResources.GetString987();
-            Text579 = StringResources.GetString988();
-            Text550 = StringResources.GetString989();
-            Text551 = StringResources.GetString990();
-            Text552 = StringResources.GetString991();
-            Text553 = StringResources.GetString992();
+            MessageText = StringResources.GetString980();
+            ResetText = StringResources.GetString981();
+            StartGameText = StringResources.GetString982();
+            RefreshText = StringResources.GetString983();
+            ReloadText = StringResources.GetString984();
+            InfoText = StringResources.GetString985();
+            ReadyText = StringResources.GetString986();
+            LeftSuffix = StringResources.GetString987();
+            NoMoveLeaveText = StringResources.GetString988();
+            CreditsSuffix = StringResources.GetString989();
+            FirstRunTip = StringResources.GetString990();
+            BetText = StringResources.GetString991();
+            CloseText = StringResources.GetString992();
             Text554 = StringResources.GetString990();
-            Text555 = StringResources.GetString993();
-            Text556 = StringResources.GetString994();
-            Text557 = StringResources.GetString995();
-            Text558 = StringResources.GetString996();
-            Text559 = StringResources.GetString997();
-            Text560 = StringResources.GetString998();
-            Text561 = StringResources.GetString999();
-            Text562 = StringResources.GetString1000();
-            Text563 = StringResources.GetString1001();
-            Text564 = StringResources.GetString1002();
-            Text565 = StringResources.GetString1003();
-            Text566 = StringResources.GetString1004();
-            Text567 = StringResources.GetString1005();
-            Text568 = StringResources.GetString1006();
-            Text569 = StringResources.GetString1007();
+            NextText = StringResources.GetString993();
+            EatText = StringResources.GetString994();
+            DrawCardText = StringResources.GetString995();
+            ShowText = StringResources.GetString996();
+            TooManyDiscardText = StringResources.GetString997();
+            NothingSelectedText = StringResources.GetString998();
+            CannotDiscardText = StringResources.GetString999();
+            DiscardFailedText = StringResources.GetString1000();
+            NotYourTurnText = StringResources.GetString1001();
+            LayDownFailedText = StringResources.GetString1002();
+            TooManySelectedText = StringResources.GetString1003();
+            SelectMoreText = StringResources.GetString1004();
+            CannotEatText = StringResources.GetString1005();
+            SelectLabel = StringResources.GetString1006();
+            ConfirmPrizePrompt = StringResources.GetString1007();
             Text570 = StringResources.GetString1008();
             Text571 = StringResources.GetString1009();
-            Text572 = StringResources.GetString1010();
-            Text573 = StringResources.GetString1011();
-            Text574 = StringResources.GetString1012();
+            CancelSwapText = StringResources.GetString1010();
+            EndTurnText = StringResources.GetString1011();
+            MoveMadeLeaveText = StringResources.GetString1012();
             Text575 = StringResources.GetString1013();
             Text576 = StringResources.GetString1014();
             Text577 = StringResources.GetString1015();
             Text578 = StringResources.GetString1016();
             Text580 = StringResources.GetString1017();
             Text581 = StringResources.GetString1018();
-            Text583 = StringResources.GetString1019();
+            EventLimitLabel = StringResources.GetString1019();
             Text584 = StringResources.GetString1020();
             Text585 = StringResources.GetString1021();
             Text586 = StringResources.GetString321();
             Text587 = StringResources.GetString1022();
-            Text588 = StringResources.GetString1023();
-            Text589 = StringResources.GetString1024();
-            Text590 = StringResources.GetString1025();
+            EventCountLabel = StringResources.GetString1023();
+            EventDescriptionLabel = StringResources.GetString1024();
+            JoinLabel = StringResources.GetString1025();
             Text591 = StringResources.GetString1026();
             Text596 = StringResources.GetString1027();
-            Text597 = StringResources.GetString1028();
+            EventRewardRunning = StringResources.GetString1028();
             Text598 = StringResources.GetString901();
             Text599 = StringResources.GetString1029();
             Text592 = StringResources.GetString1030();
             TokenTemplate = StringResources.GetString1031();
-            Text595 = StringResources.GetString1032();
-            Text600 = StringResources.GetString1033();
+            EventRewardLabel = StringResources.GetString1032();
+            EventCostLabel = StringResources.GetString1033();
             ExtraText8 = StringResources.GetString1034();
             Text080 = StringResources.GetString1035();
             Text081 = StringResources.GetString1036();
