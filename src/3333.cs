@@ -9,7 +9,7 @@ using Network;
 
 namespace Game.Screens
 {
-	public class TrainingScreen : ScreenBase
+	public class TrainingScreen : App.Dialogs.ScreenBase
 	{
 		public const int NoTarget = -1;
 		public const int Finished = -2;
@@ -92,7 +92,7 @@ namespace Game.Screens
 			base.Show();
 		}
 
-		public override void Draw25(GuiPainter a)
+		public override void Draw(GuiPainter a)
 		{
 			a.SetColor(5122950);
 			a.DrawSolidRect(0f, 0f, (float)GameScreen.ScreenWidth, (float)GameScreen.ScreenHeight);
@@ -274,7 +274,7 @@ namespace Game.Screens
 					else if (q.IsPaused)
 					{
 						q.FrontImage = this.markerImages[3];
-						if (Compression.GetTimeMillis() - q.Timestamp > 0L)
+						if (GameScreen.GetTicks() - q.Timestamp > 0L)
 						{
 							q.IsPaused = false;
 						}
@@ -308,9 +308,9 @@ namespace Game.Screens
 								{
 									if (GameScreen.IsDragging)
 									{
-										if (Compression.GetTimeMillis() - this.lastClickTime > 0L)
+										if (GameScreen.GetTicks() - this.lastClickTime > 0L)
 										{
-											this.lastClickTime = Compression.GetTimeMillis();
+											this.lastClickTime = GameScreen.GetTicks();
 											int num = this.FindNearestSlot(q.Health, GameBootstrap.Connection.MaxHealth);
 											this.FireAt(num);
 										}
@@ -373,8 +373,8 @@ namespace Game.Screens
 			if (dp != null)
 			{
 				dp.SelectedSlot = b;
-				this.nextMoveTime = Compression.GetTimeMillis() + 4000L;
-				this.resetTime = Compression.GetTimeMillis() + 6000L;
+				this.nextMoveTime = GameScreen.GetTicks() + 4000L;
+				this.resetTime = GameScreen.GetTicks() + 6000L;
 				this.followPlayer = (TrigMath.RandomBelow(10) % 2 == 0);
 			}
 		}
@@ -444,7 +444,7 @@ namespace Game.Screens
 			if (a != null)
 			{
 				a.IsPaused = true;
-				a.Timestamp = Compression.GetTimeMillis() + 1000L;
+				a.Timestamp = GameScreen.GetTicks() + 1000L;
 			}
 		}
 
@@ -454,9 +454,9 @@ namespace Game.Screens
 			{
 				if (GameBootstrap.Connection.SelectedSlot > -1)
 				{
-					if (Compression.GetTimeMillis() - this.nextMoveTime > 0L)
+					if (GameScreen.GetTicks() - this.nextMoveTime > 0L)
 					{
-						this.nextMoveTime = Compression.GetTimeMillis() + 4000L;
+						this.nextMoveTime = GameScreen.GetTicks() + 4000L;
 						int num = TrigMath.RandomBelow(this.slots.GetCount() - 5);
 						if (this.followPlayer)
 						{
@@ -468,7 +468,7 @@ namespace Game.Screens
 			}
 			else if (GameBootstrap.Connection.SelectedSlot == -2)
 			{
-				if (Compression.GetTimeMillis() - this.resetTime > 0L)
+				if (GameScreen.GetTicks() - this.resetTime > 0L)
 				{
 					this.ResetTarget(GameBootstrap.Connection.Team);
 				}

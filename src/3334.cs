@@ -10,7 +10,7 @@ using Network;
 
 namespace Game.Screens
 {
-	public class BoardScreen : ScreenBase
+	public class BoardScreen : App.Dialogs.ScreenBase
 	{
 		public static BoardScreen Instance()
 		{
@@ -57,7 +57,7 @@ namespace Game.Screens
 			this.primaryFrame = (this.secondaryFrame = Fonts.Normal);
 		}
 
-		public override void DrawBoard(GuiPainter a)
+		public override void Draw(GuiPainter a)
 		{
 			base.Draw(a);
 			this.DrawFrame(a, this.centerX - this.panelWidth / 2, this.centerY - this.panelHeight / 2, this.panelWidth, this.panelHeight);
@@ -113,7 +113,7 @@ namespace Game.Screens
 			base.Tick();
 		}
 
-		public override void SelectCell(int a, bool b)
+		public override void SetIndex(int a, bool b)
 		{
 			if (this.boardEnabled2)
 			{
@@ -174,7 +174,7 @@ namespace Game.Screens
 			GameScreen.OpenDialogWith(StringTable.NoMoveLeaveText, new BoardScreen.ReturnAction());
 		}
 
-		public override void ResetBoard()
+		public override void Update()
 		{
 			base.Update();
 		}

@@ -28,9 +28,9 @@ namespace Network
 		}
 		public void Draw(GuiPainter a)
 		{
-			if (ItemCatalog.GetSprite(874).Id != -1)
+			if (ItemCatalog.GetFrame(874).Id != -1)
 			{
-                a.DrawImageAligned(ItemCatalog.GetSprite(874).Image, 0, this.Frame * (int)AnimatedCell.FrameHeight, (int)AnimatedCell.FrameWidth, (int)AnimatedCell.FrameHeight, 0, this.X, this.Y, GuiPainter.AlignLeft | GuiPainter.AlignCenterX);
+                a.DrawImageAligned(ItemCatalog.GetFrame(874).Image, 0, this.Frame * (int)AnimatedCell.FrameHeight, (int)AnimatedCell.FrameWidth, (int)AnimatedCell.FrameHeight, 0, this.X, this.Y, GuiPainter.AlignLeft | GuiPainter.AlignCenterX);
 			}
 		}
 		public void Advance()

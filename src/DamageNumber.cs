@@ -20,7 +20,7 @@ namespace Network
 		}
 		public void Draw(GuiPainter a)
 		{
-			SpriteFrame frame = ItemCatalog.GetSprite((short)(GameScreen.ScreenWidth > 200 ? 870 : 871));
+			SpriteFrame frame = ItemCatalog.GetFrame((short)(GameScreen.ScreenWidth > 200 ? 870 : 871));
 			if (frame.Id != -1)
 			{
                 a.DrawImageAligned(frame.Image, 0, this.Frame * PuzzleScreen.cellHeight, PuzzleScreen.cellWidth, PuzzleScreen.cellHeight, 0, this.PosX, this.PosY, 3);

@@ -73,9 +73,9 @@ namespace Network
                     num = this.CurX + PuzzleScreen.slotWidth / 4 + this.Column % 2 * PuzzleScreen.slotWidth / 2;
                     num2 = this.CurY + PuzzleScreen.slotHeight / 4 + this.Column / 2 * PuzzleScreen.slotHeight / 2;
 				}
-				if (ItemCatalog.GetSprite(870).Id != -1)
+				if (ItemCatalog.GetFrame(870).Id != -1)
 				{
-                    a.DrawImageAligned(ItemCatalog.GetSprite(870).Image, 0, this.Column * PuzzleScreen.cellHeight, PuzzleScreen.cellWidth, PuzzleScreen.cellHeight, 0, num, num2, 3);
+                    a.DrawImageAligned(ItemCatalog.GetFrame(870).Image, 0, this.Column * PuzzleScreen.cellHeight, PuzzleScreen.cellWidth, PuzzleScreen.cellHeight, 0, num, num2, 3);
                     Fonts.FontRenderer.DrawText(a, string.Concat(this.Label), (float)num, (float)(num2 - Controller.LineHeight / 2), 2);
 				}
 			}

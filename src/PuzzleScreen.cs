@@ -6,6 +6,7 @@ using Core;
 using Game;
 using Gameplay;
 using Network;
+using Slot = Network.Slot;
 
 namespace Game.Screens
 {
@@ -51,7 +52,7 @@ namespace Game.Screens
 		}
 		public override void OnShow()
 		{
-			this.UpdatePositions();
+			this.InitLayout();
 			base.OnShow();
 		}
         public void ResetArrays()
@@ -110,7 +111,7 @@ namespace Game.Screens
 			}
 			this.ResetArrays();
 			this.scores = null;
-			this.UpdatePositions();
+			this.InitLayout();
 			this.confirmCommand = new DrawCommand(StringTable.ConfirmText, 7);
 			this.resetCommand = new DrawCommand(StringTable.ResetText, 8);
 			this.timerCommand = new DrawCommand(StringTable.ConfirmText, 9);
@@ -137,9 +138,9 @@ namespace Game.Screens
             }
             base.OnCommand(a);
         }
-        public override void UpdatePositions()
+        public override void InitLayout()
 		{
-			base.UpdatePositions();
+			base.InitLayout();
 			PuzzleScreen.slotLayouts = new GridPoint[]{
 				new GridPoint(35, 110, GuiPainter.AlignCenterY | GuiPainter.AlignTop),
 				new GridPoint(35, GameScreen.CenterY + 60, GuiPainter.AlignCenterY | GuiPainter.AlignTop),
@@ -415,9 +416,9 @@ namespace Game.Screens
                 for (int i = 0; i < this.slots.GetCount(); i++)
                 {
                     Slot slot = (Slot)this.slots.GetAt(i);
-                    if (ItemCatalog.GetSprite(872).Id != -1)
+                    if (ItemCatalog.GetFrame(872).Id != -1)
                     {
-                        a.DrawImageAligned(ItemCatalog.GetSprite(872).Image, 0, slot.Row * PuzzleScreen.slotHeight, PuzzleScreen.slotWidth, PuzzleScreen.slotHeight, 0, this.boardLeft + i % 3 * (PuzzleScreen.slotWidth + 10), this.boardTop + i / 3 * (PuzzleScreen.slotHeight + 8), 0);
+                        a.DrawImageAligned(ItemCatalog.GetFrame(872).Image, 0, slot.Row * PuzzleScreen.slotHeight, PuzzleScreen.slotWidth, PuzzleScreen.slotHeight, 0, this.boardLeft + i % 3 * (PuzzleScreen.slotWidth + 10), this.boardTop + i / 3 * (PuzzleScreen.slotHeight + 8), 0);
                     }
                 }
             }
@@ -434,9 +435,9 @@ namespace Game.Screens
                         Fonts.FontRenderer.DrawText(a, string.Concat(actor.GetTotalScore(), StringResources.GetString78(), StringTable.GetDefaultName()), (float)actor.Health, (float)(actor.MaxHealth + 2), 2);
                     }
                     int a2 = this.IndexOfLane(this.laneKeys, LobbyScreen.SeatIndexOf(actor.Team));
-                    if (a2 != -1 && ItemCatalog.GetSprite(871).Id != -1)
+                    if (a2 != -1 && ItemCatalog.GetFrame(871).Id != -1)
                     {
-                        a.DrawImageAligned(ItemCatalog.GetSprite(871).Image, 0, this.LaneToFrame(a2) * 6, 6, 6, 0, actor.Health, actor.MaxHealth + 5 + Controller.LineHeight, GuiPainter.AlignLeft | GuiPainter.AlignCenterX);
+                        a.DrawImageAligned(ItemCatalog.GetFrame(871).Image, 0, this.LaneToFrame(a2) * 6, 6, 6, 0, actor.Health, actor.MaxHealth + 5 + Controller.LineHeight, GuiPainter.AlignLeft | GuiPainter.AlignCenterX);
                     }
                 }
             }
@@ -465,7 +466,7 @@ namespace Game.Screens
                 this.ShowConfirm();
             }
         }
-        public override void Draw24(GuiPainter a)
+        public override void Draw(GuiPainter a)
         {
             this.DrawContent(a);
             GameScreen.BeginCameraTransform(a);
@@ -483,7 +484,7 @@ namespace Game.Screens
                 }
             }
         }
-        public override void DrawFrame(GuiPainter a)
+        public override void DrawContent(GuiPainter a)
         {
             base.DrawContent(a);
             if (LobbyScreen.IsPlaying || LobbyScreen.IsPaused3)

@@ -359,7 +359,7 @@ namespace App.Dialogs
 						scrollVelocity = num5 / a * 10;
 					}
 					this.sampleTick = -1L;
-					if (MathUtil.ami (GameScreen.GetDragDeltaY ()) < 10 && hitItem) {
+					if (TrigMath.Abs(GameScreen.GetDragDeltaY ()) < 10 && hitItem) {
 						if (num3 <= 4L) {
 							if (hitItem) {
 								IsPaused = false;
@@ -428,6 +428,8 @@ namespace App.Dialogs
 			GameScreen.FlushCanvas (a);
 		}
 		
+		public void __nabfbd10daf8965c8860b3582 (string a) { LoadLevelData (a); }
+
 		public void LoadLevelData (string a)
 		{
 			if (a == null || a.Equals (StringResources.GetString5 ())) {

@@ -25,6 +25,7 @@ namespace Game
 			PacketDispatcher.GetInstance().Fallback = ServerPacketHandler2.instance;
 		}
 
+		public override void __nabfbd10daf8965c8860b3582(Packet packet) { HandleServerPacket(packet); }
 		public void HandleServerPacket(Packet packet)
 		{
 			GameScreen.ResetTargetsIfBusy();
@@ -187,7 +188,7 @@ namespace Game
 					string title = packet.GetPayload().awt();
 					string text = packet.GetPayload().awt();
 					sbyte kind = packet.GetPayload().awi();
-					Hud.jwj().jwm(title, text, 1, kind);
+					App.Dialogs.Hud.jwj().jwm(title, text, 1, kind);
 					break;
 				}
 				case 11:

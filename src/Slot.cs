@@ -15,9 +15,9 @@ namespace Network
 		}
 		public void DrawSlot(GuiPainter a)
 		{
-			if (ItemCatalog.GetSprite(872).Id != -1)
+			if (ItemCatalog.GetFrame(872).Id != -1)
 			{
-                a.DrawImageAligned(ItemCatalog.GetSprite(872).Image, 0, this.Row * PuzzleScreen.slotHeight, PuzzleScreen.slotWidth, PuzzleScreen.slotHeight, 0, this.X, this.Y, 0);
+                a.DrawImageAligned(ItemCatalog.GetFrame(872).Image, 0, this.Row * PuzzleScreen.slotHeight, PuzzleScreen.slotWidth, PuzzleScreen.slotHeight, 0, this.X, this.Y, 0);
 			}
 		}
 	}

@@ -72,7 +72,7 @@ namespace Game.Screens {
       SetTarget (new GridPoint (target.X - 10 + TrigMath.RandomUpTo (20), target.Y - 10 + TrigMath.RandomUpTo (20)));
     }
 
-    public override bool TryMove2(int dx, int dy) {
+    public override bool TryMove(int dx, int dy) {
       if (this.State == -1) {
         this.StepX = 0;
         this.StepY = 0;
@@ -108,7 +108,7 @@ namespace Game.Screens {
       return true;
     }
 
-    public override MoveAgent __n537257adfe56263f50e0da3d() {
+    public override MoveAgent PickItem() {
       MoveAgent agent = (MoveAgent)TownScreen.hot[(int)this.SpawnType].GetAt(TrigMath.RandomUpTo(TownScreen.hot[(int)this.SpawnType].GetCount()));
       if (GameState.iqr(agent.Health, agent.MaxHealth) || agent.Lives != 0) {
         return null;

@@ -45,7 +45,6 @@ public class StringResourcesTests
     public void TheLoadingTextRepeatsAMethodOfProcessToGame()
     {
         // ProcessToGame.Start: InvokeRepeating(StringResources.GetString1(), 0.6f, 0.6f)
-        string source = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../src/Assets/Scripts/ProcessToGame.cs"));
-        Assert.Contains("private void " + Get("GetString1") + "()", source);
+        Assert.NotNull(typeof(ProcessToGame).GetMethod(Get("GetString1"), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public));
     }
 }

@@ -55,7 +55,7 @@ namespace Gameplay
 						sampleTick = tickCount;
 					}
 					flingVelocity = 0;
-					if (Core.MathUtil.ami(deltaY) < 10)
+					if (Core.TrigMath.Abs(deltaY) < 10)
 					{
 						int top = Core.GameScreen.HintAlpha;
 						int row = (targetOffset + Core.GameScreen.PointerY - top) / rowHeight;
@@ -106,7 +106,7 @@ namespace Gameplay
 						handled = 1;
 					}
 					sampleTick = -1L;
-					if (Core.MathUtil.ami(deltaY) < 10)
+					if (Core.TrigMath.Abs(deltaY) < 10)
 					{
 						if (heldTicks <= 4L)
 						{
@@ -138,7 +138,7 @@ namespace Gameplay
 			}
 			base.Tick();
 		}
-		public override void Draw5(Core.GuiPainter g)
+		public override void Draw(Core.GuiPainter g)
 		{
 			Core.GameScreen.BeginFixedTransform(g);
 			g.Translate(0, -scrollOffset);
@@ -317,6 +317,7 @@ namespace Core
 		public string Url;
 		public string Version;
 		public sbyte Difficulty;
+		public static short SelectedId;
 		public const sbyte KindNone = 0;
 		public const sbyte KindSingle = 1;
 		public const sbyte KindDouble = 2;
@@ -741,7 +742,7 @@ namespace Network
 							this.flingVelocity = (float)(sampleDelta / sampleTicks * 10);
 						}
 						this.lastSampleTick = -1;
-						if (Core.MathUtil.ami(Core.GameScreen.GetDragDeltaX()) < 10)
+						if (Core.TrigMath.Abs(Core.GameScreen.GetDragDeltaX()) < 10)
 						{
 							int step = this.pressedIndex - this.selectedIndex;
 							if (this.pressedIndex > this.selectedIndex || this.pressedIndex < this.selectedIndex)
@@ -933,6 +934,29 @@ namespace Network
 		public virtual void DrawOverlay(Core.GuiPainter g, int x, int y, int transform, int anchor, int extra)
 		{
 		}
+		public void __nabfbd10daf8965c8860b3582(Core.GuiPainter g, int x, int y, int anchor)
+		{
+			this.Draw(g, x, y, anchor);
+		}
+		public void __nabfbd10daf8965c8860b3582(Core.GuiPainter g, int x, int y, int transform, int anchor)
+		{
+			this.Draw(g, x, y, transform, anchor);
+		}
+		// the element's picture: its downloaded frame (sprites from 2000 on), else its frame of the sheets
+		public Core.TextureImage Icon
+		{
+			get
+			{
+				if ((int)this.spriteId >= 2000)
+				{
+					return ItemCatalog.GetIcon(this.tileIndex).Image;
+				}
+				return ItemCatalog.SpriteFrames[(int)this.tileIndex].GetImage(-1);
+			}
+		}
+		public string Name { get { return this.name; } }
+		public string dip { get { return this.name; } }
+		public short IconId { get { return this.tileIndex; } }
 		public int[] frameOffsets = new int[2];
 		public short tileId;
 		public short spriteId;
@@ -950,7 +974,7 @@ namespace Game
 	{
 		public override void Draw(Core.GuiPainter g, int x, int y, int transform, int anchor)
 		{
-			TileRenderer tileRenderer = (TileRenderer)(object)Network.ItemCatalog.gdb((int)this.tileId);
+			TileRenderer tileRenderer = (TileRenderer)(object)Network.ItemCatalog.gdb(this.tileId);
 			if ((int)this.tileIndex == (int)tileRenderer.TileIds[0])
 			{
 				Core.CardInfo info = Network.ItemCatalog.gbs[(int)tileRenderer.TileIds[0]];
@@ -961,7 +985,7 @@ namespace Game
 		}
 		public override void Draw(Core.GuiPainter g, int index, int x, int y, int layer, int extra)
 		{
-			TileRenderer tileRenderer = (TileRenderer)(object)Network.ItemCatalog.gdb((int)this.tileId);
+			TileRenderer tileRenderer = (TileRenderer)(object)Network.ItemCatalog.gdb(this.tileId);
 			if (tileRenderer.TileIds[index] < Network.ItemCatalog.gbs.Length)
 			{
 				Core.CardInfo info = Network.ItemCatalog.gbs[(int)tileRenderer.TileIds[index]];

@@ -159,6 +159,11 @@ namespace Core
 			Controller.boy = (sbyte) Fonts.ast.avl();
 			Controller.boz = (sbyte) Fonts.asq.avl();
 			Controller.bpa = (sbyte) Fonts.asx.avl();
+			TrigMath.BuildTables();
+			GameScreen.MessageBox = new App.Dialogs.MessageWindow();
+			GameScreen.ModalScreen = new App.Dialogs.MessageBox();
+			GameScreen.HudPanel = new GridScroller();
+			GameScreen.ScreenLimits = new Network.GameState();
 		}
 
 		public void ReflowIfReady()
@@ -193,7 +198,7 @@ namespace Core
 			GameScreen.OverlayScreen = null;
 			if (GameScreen.CurrentScene != null && GameScreen.CurrentScene == App.Dialogs.LoginScreen.Instance)
 			{
-				App.Dialogs.LoginScreen.GetInstance().iud(height);
+				App.Dialogs.LoginScreen.GetInstance().UpdateLayout(height);
 			}
 			if (Gameplay.Hud.djt != null)
 			{
@@ -205,7 +210,7 @@ namespace Core
 			}
 			if (App.Lobby.LobbyScreen.Instance != null)
 			{
-				App.Lobby.LobbyScreen.Instance.__n648adff0da05c86c04b2700b();
+				App.Lobby.LobbyScreen.Instance.InitLayout();
 			}
 			if (GameScreen.MessageBox != null)
 			{
@@ -365,7 +370,7 @@ namespace Core
 			{
 				if (GameScreen.CurrentScene == App.Dialogs.LoginScreen.Instance)
 				{
-					App.Dialogs.LoginScreen.GetInstance().iud(height);
+					App.Dialogs.LoginScreen.GetInstance().UpdateLayout(height);
 				}
 				if (GameScreen.ActiveWindow != null)
 				{
@@ -754,7 +759,7 @@ namespace Core
 
 		public static void AddEffectWithSprite(int type, int x, int y, int life, TextureImage image, int value)
 		{
-			GameScreen.Effects.Add(new FloatingText(x, y, type, life, image, value));
+			GameScreen.Effects.Add(new FloatingText(x, y, type, life, image, value, -1, -1));
 		}
 
 		public static void AddEffectAt(int type, int x, int y, int life, int value, int extra)
@@ -1056,7 +1061,7 @@ namespace Core
 
 		public static void ResetGame()
 		{
-			App.Dialogs.rh.hnf().__n5b09f1760f9afd982528ff0e();
+			App.Dialogs.TouchInput.hnf().__n5b09f1760f9afd982528ff0e();
 		}
 
 		public static string FormatCountPair(int first, int second, bool flag)
@@ -1335,7 +1340,7 @@ namespace Core
 			Network.Bubble.ghd[0] = TextureImage.LoadResource(Network.StringTable.GetDefaultLabel() + App.Localization.StringResources.GetString204());
 			Network.Bubble.ghd[1] = TextureImage.LoadResource(Network.StringTable.GetDefaultLabel() + App.Localization.StringResources.GetString205());
 			App.Dialogs.EffectManager.jxi = TextureImage.FromAsset(Network.StringTable.GetDefaultLabel() + App.Localization.StringResources.GetString206());
-			Gameplay.FortuneWheelScreen.hex = TextureImage.FromAsset(Network.StringTable.GetDefaultLabel() + App.Localization.StringResources.GetString207());
+			Gameplay.FortuneWheelScreen.wheelBase = TextureImage.FromAsset(Network.StringTable.GetDefaultLabel() + App.Localization.StringResources.GetString207());
 			Gameplay.FortuneWheelScreen.wheelHub = TextureImage.FromAsset(Network.StringTable.GetDefaultLabel() + App.Localization.StringResources.GetString208());
 			Gameplay.FortuneWheelScreen.wheelPegs = TextureImage.FromAsset(Network.StringTable.GetDefaultLabel() + App.Localization.StringResources.GetString209());
 			Gameplay.FortuneWheelScreen.particleEffect = new TileSheet(TextureImage.FromAsset(Network.StringTable.GetDefaultLabel() + App.Localization.StringResources.GetString210()), 11, 11);

@@ -5,6 +5,7 @@ using Core;
 using Game;
 using Gameplay;
 using Network;
+using ItemSlot = Network.ItemSlot;
 
 namespace App.Dialogs
 {
@@ -475,7 +476,7 @@ namespace App.Dialogs
 			public override void Render(GuiPainter painter, int x, int y)
 			{
 				GameScreen.BeginCameraTransform(painter);
-				int top = ListMenu.defaultStyle + Controller.Lives * 2 + 10 + 30 * (Controller.Difficulty - 1) + Hud.TopOffset;
+				int top = ListMenu.defaultStyle + Controller.Lives * 2 + 10 + 30 * (Controller.Difficulty - 1) + Gameplay.Hud.TopOffset;
 				int lineHeight = Fonts.Small.GetHeight();
 				player.DrawOverlay(painter, GameScreen.ScreenWidth / 2, top, false);
 				Fonts.Small.DrawString(painter, StringTable.NameLabel + player.Label, GameScreen.ScreenWidth / 2, top + lineHeight, 2);
@@ -842,11 +843,11 @@ namespace App.Dialogs
 						}
 						else
 						{
-							info = ItemCatalog.Cards[(int)element.tileIndex];
+							info = ItemCatalog.SpriteFrames[(int)element.tileIndex];
 						}
 						if (info != null)
 						{
-							GameScreen.AddEffectAt(1, chain.Owner.Health, chain.Owner.MaxHealth + chain.Owner.VerticalOffset - 50, -1, info.GetIconFrame(-1), -1);
+							GameScreen.AddEffectWithSprite(1, chain.Owner.Health, chain.Owner.MaxHealth + chain.Owner.VerticalOffset - 50, -1, info.GetIconFrame(-1), -1);
 						}
 					}
 				}
@@ -915,11 +916,11 @@ namespace App.Dialogs
 		public void ShowResult(int team, sbyte place, sbyte total, int score, short itemId)
 		{
 			Actor actor = GameState.FindActor(team);
-			if (actor == null && Waitlist.WaitingList != null)
+			if (actor == null && Resources2.WaitingList != null)
 			{
-				for (int i = 0; i < Waitlist.WaitingList.GetCount(); i++)
+				for (int i = 0; i < Resources2.WaitingList.GetCount(); i++)
 				{
-					Actor waiting = (Actor)Waitlist.WaitingList.GetAt(i);
+					Actor waiting = (Actor)Resources2.WaitingList.GetAt(i);
 					if (waiting.Team == team)
 					{
 						actor = waiting;
@@ -931,8 +932,8 @@ namespace App.Dialogs
 			{
 				ObjectList commands = new ObjectList();
 				commands.Add(new ResultPanel(StringResources.GetString5(), new EmptyCallback(), player, total, itemId, score, place));
-				Hud.GetInstance().Open(new string[]{StringTable.ResultTitle}, new ObjectList[1], commands, (sbyte[])null);
-				Hud.GetInstance().Show();
+				Gameplay.Hud.GetInstance().Open(new string[]{StringTable.ResultTitle}, new ObjectList[1], commands, (sbyte[])null);
+				Gameplay.Hud.GetInstance().Show();
 			}
 			GameScreen.ResetTargets();
 		}

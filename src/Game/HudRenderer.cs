@@ -7,6 +7,9 @@ using Core;
 using Game.Screens;
 using Gameplay;
 using Network;
+using ChoiceDialog = App.Dialogs.ChoiceDialog;
+using ItemSlot = Core.ItemSlot;
+using MessageWindow = App.Dialogs.MessageWindow;
 
 namespace Game
 {
@@ -1244,7 +1247,7 @@ namespace Game
 			if (GameScreen.CanOpenMenu() && GameScreen.CanOpenShop())
 			{
 				painter.DrawImageAt(HudRenderer.TopBarIcons[this.menuButtonState], (float)(leftOffset + HudRenderer.TopBarIcons[0].TileWidth() / 2), (float)(18 + GameScreen.HintAlpha), 3);
-                if (Hud.jwj().jvl || Hud.jwj().jvm)
+                if (App.Dialogs.Hud.jwj().jvl || App.Dialogs.Hud.jwj().jvm)
                 {
 					painter.DrawImageAt(NotifyBadgeTexture, (float)(leftOffset + HudRenderer.TopBarIcons[0].TileWidth() / 2 + HudRenderer.TopBarIcons[this.menuButtonState].TileWidth() / 2 - 3), (float)(18 + GameScreen.HintAlpha + HudRenderer.TopBarIcons[this.menuButtonState].TileHeight() / 2 - 3), 3);
 				}
@@ -1447,14 +1450,14 @@ namespace Game
 					}
 					else if (GameScreen.PointInRectInt(23 + spacing + HudRenderer.HeaderIconA.TileWidth() / 2, 18 + GameScreen.HintAlpha - HudRenderer.HeaderIconA.TileHeight() / 2, HudRenderer.HeaderIconA.TileWidth(), HudRenderer.HeaderIconA.TileHeight()))
 					{
-						new DrawCommand(StringTable.Text331, new TownScreen.sf()).Invoke();
+						new DrawCommand(StringTable.Text331, new TownScreen.ServiceAllAction()).Invoke();
 						GameScreen.IsTouchBegan = false;
 						GameScreen.IsDragging = true;
 						GameScreen.IsTouchActive = false;
 					}
 					else if (GameScreen.PointInRectInt(23 + spacing * 2 + HudRenderer.HeaderIconA.TileWidth() * 3 / 2, 18 + GameScreen.HintAlpha - HudRenderer.HeaderIconA.TileHeight() / 2, HudRenderer.HeaderIconA.TileWidth(), HudRenderer.HeaderIconA.TileHeight()))
 					{
-						new TownScreen.rp(StringTable.Text582, new TownScreen.ro()).Invoke();
+						new TownScreen.TradeCommand(StringTable.Text582, new TownScreen.OpenTradeAction()).Invoke();
 						GameScreen.IsTouchBegan = false;
 						GameScreen.IsDragging = true;
 						GameScreen.IsTouchActive = false;
@@ -1522,7 +1525,7 @@ namespace Game
 						else if (this.menuButtonState == 1)
 						{
 							this.menuButtonState = 0;
-							Hud.jwj().__n537257adfe56263f50e0da3d();
+							App.Dialogs.Hud.jwj().__n537257adfe56263f50e0da3d();
 						}
 						else if (this.settingsButtonState == 1)
 						{
@@ -2232,6 +2235,71 @@ namespace Game
 			HudRenderer.GreyFrameSprite.DrawTile(2, x, y + height - HudRenderer.GreyFrameSprite.TileHeight, 0, painter);
 			HudRenderer.GreyFrameSprite.DrawTile(3, x + width - HudRenderer.GreyFrameSprite.TileWidth, y + height - HudRenderer.GreyFrameSprite.TileHeight, 0, painter);
         }
+        // dims what is drawn before, behind a window
+        public void DrawDim(GuiPainter painter)
+        {
+			painter.DrawFadedRect(0, 0, GameScreen.ScreenWidth, GameScreen.ScreenHeight, 0, 0);
+        }
+        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth) { this.DrawMenuItems(painter, first, second, third, fourth); }
+        public int __nabfbd10daf8965c8860b3582(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth) { return this.HitTestMenu(first, second, third, fourth); }
+        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, int x, int y, int width, int height, int badgeIndex, bool compact) { this.DrawTitleBar(painter, x, y, width, height, badgeIndex, compact); }
+        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, int x, int y, int width, int height) { this.DrawFrame(painter, x, y, width, height); }
+        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, int x, int y, int width, int height, TextField field, bool highlighted, sbyte markerFrame, bool multiline) { this.DrawPlayerCard(painter, x, y, width, height, field, highlighted, markerFrame, multiline); }
+        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, int x, int y, int height, int width, int selectedIndex, int extraA, int tabLabelWidth, int tabHeight, int tabCount, int extraB, int[] extraValuesA, int[] extraValuesB, string title, sbyte badgeIndex, sbyte titleOffset, bool extraFlag, bool compact, string[] labels, float scrollX, TextureImage[][] tabIcons) { this.DrawOptionList(painter, x, y, height, width, selectedIndex, extraA, tabLabelWidth, tabHeight, tabCount, extraB, extraValuesA, extraValuesB, title, badgeIndex, titleOffset, extraFlag, compact, labels, scrollX, tabIcons); }
+        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, string title, string leftText, string rightText) { this.DrawTitleScreen(painter, title, leftText, rightText); }
+        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, Tile tile) { this.DrawCell(painter, tile); }
+        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, Tile tile, bool flag) { this.DrawCellFlag(painter, tile, flag); }
+        public void __nabfbd10daf8965c8860b3582(ObjectList items) { this.HandleItemsChanged(items); }
+        public void __n52971bcba71a75792dbd36ac(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth) { this.HandleMenuClick(first, second, third, fourth); }
+        public void __n52971bcba71a75792dbd36ac(GuiPainter painter) { this.DrawDim(painter); }
+        public void __n52971bcba71a75792dbd36ac(int category) { this.LoadStatusSprites(category); }
+        public void __n52971bcba71a75792dbd36ac(GuiPainter painter, DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth) { this.DrawSlotLabels(painter, first, second, third, fourth); }
+        public void __n52971bcba71a75792dbd36ac(GuiPainter painter, Tile tile) { this.DrawCellAlt(painter, tile); }
+        public void __n21c067dc6baf8054608a6d16(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth) { this.HandleSlotInput(first, second, third, fourth); }
+        public void __n21c067dc6baf8054608a6d16(GuiPainter painter) { this.DrawSplash(painter); }
+        public void __n21c067dc6baf8054608a6d16(GuiPainter painter, int x, int y, int width, int height) { this.DrawGreyFrame(painter, x, y, width, height); }
+        public void __n21c067dc6baf8054608a6d16(GuiPainter painter, Tile tile) { this.DrawCellHighlight(painter, tile); }
+        public void __n5b09f1760f9afd982528ff0e(GuiPainter painter) { this.DrawStatusBar(painter); }
+        public void __n5b09f1760f9afd982528ff0e() { this.TickMessageQueue(); }
+        public void __n6754f903db2cbd6d16f962a7() { this.LoadSprites(); }
+        public void __n6754f903db2cbd6d16f962a7(GuiPainter painter, int x, int y, int width, int height) { this.DrawDarkFrame(painter, x, y, width, height); }
+        public void __nf4e48e664a603543865edc77(GuiPainter painter, int x, int y, int width, int height) { this.DrawLightFrame(painter, x, y, width, height); }
+        public void __n0a846272232b2dd88c85db19(GuiPainter painter, int x, int y, int width, int height) { this.DrawMutedFrame(painter, x, y, width, height); }
+        public void __nc5cb5352b02412a2fb74f71c() { this.UpdateTopBar(); }
+        public void __nc5cb5352b02412a2fb74f71c(GuiPainter painter, int x, int y, int width, int height) { this.DrawGreenFrame(painter, x, y, width, height); }
+        public void __n876890b53490410989087076() { this.LoadAssets(); }
+        public void __n2c40b6fe0743c77103277e46() { this.OnLoaded(); }
+        public void __n648adff0da05c86c04b2700b() { this.HandleSidePanelInput(); }
+        public void Begin(GuiPainter painter) { this.DrawDim(painter); }
+        public void Prepare(GuiPainter painter) { this.DrawDim(painter); }
+        public void Erase(GuiPainter painter) { this.DrawDim(painter); }
+        public void DrawShade(GuiPainter painter) { this.DrawDim(painter); }
+        public void DrawBackground(GuiPainter painter) { this.DrawDim(painter); }
+        public void DrawFull(GuiPainter painter) { this.DrawDim(painter); }
+        public void Render(GuiPainter painter) { this.DrawDim(painter); }
+        public void Paint(GuiPainter painter) { this.DrawSplash(painter); }
+        public void Draw(GuiPainter painter, int x, int y, int width, int height, int badgeIndex, bool compact) { this.DrawTitleBar(painter, x, y, width, height, badgeIndex, compact); }
+        public void DrawPanel(GuiPainter painter, int x, int y, int width, int height, int badgeIndex, bool compact) { this.DrawTitleBar(painter, x, y, width, height, badgeIndex, compact); }
+        public void DrawFrame(GuiPainter painter, int x, int y, int width, int height, int badgeIndex, bool compact) { this.DrawTitleBar(painter, x, y, width, height, badgeIndex, compact); }
+        public void DrawPanel(GuiPainter painter, int x, int y, int width, int height) { this.DrawFrame(painter, x, y, width, height); }
+        public void DrawBox(GuiPainter painter, int x, int y, int width, int height) { this.DrawLightFrame(painter, x, y, width, height); }
+        public void DrawBoxActive(GuiPainter painter, int x, int y, int width, int height) { this.DrawGreenFrame(painter, x, y, width, height); }
+        public void DrawInset(GuiPainter painter, int x, int y, int width, int height) { this.DrawDarkFrame(painter, x, y, width, height); }
+        public void DrawInfoPanel(GuiPainter painter, int x, int y, int width, int height) { this.DrawMutedFrame(painter, x, y, width, height); }
+        public void DrawHighlight(GuiPainter painter, int x, int y, int width, int height) { this.DrawAccentRect(painter, x, y, width, height); }
+        public void DrawSlot(GuiPainter painter, int x, int y, int width, int height) { this.DrawGreyFrame(painter, x, y, width, height); }
+        public void DrawSlotFrame(GuiPainter painter, int x, int y, int width, int height) { this.DrawGreyFrame(painter, x, y, width, height); }
+        public void SetCommands(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth) { this.HandleMenuClick(first, second, third, fourth); }
+        public void UpdateButtons(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth) { this.HandleMenuClick(first, second, third, fourth); }
+        public void OnIndexReset() { this.BuildHudLayout(); }
+        public void OnShow() { this.UpdateTopBar(); }
+        public void Refresh() { this.InitStringTables(); }
+        public void Tick() { this.RecalculateLayout(); }
+        public void Update2() { this.ReleaseAssets(); }
+        public void Update3() { this.OnCreated(); }
+        public void Reset() { this.UnloadCellSprites(); }
+        public void OnRefresh() { this.LoadCellSprites(); }
+        public void OnCommand(int language) { this.ApplyLanguage(language); }
 		private class MarkerItem : DrawCommand
 		{
 			public MarkerItem(string text, HudRenderer.NeighborCheckAction action) : base(text, action)
@@ -2269,7 +2337,7 @@ namespace Game
 				{
 					if (!TownScreen.isDragging)
 					{
-						TownScreen.hss().__n21c067dc6baf8054608a6d16(2);
+						TownScreen.hss().OnCommand(2);
 						return;
 					}
 				}

@@ -23,7 +23,7 @@ namespace Gameplay
 			this.SpinFrame = (sbyte)TrigMath.RandomUpTo(8);
 		}
 
-		public override void Tick()
+		public override void Update()
 		{
 			this.SpinFrame++;
 			if (this.SpinFrame >= 8)

@@ -36,11 +36,21 @@ public class FrameSequence
 	{
 		if (UseAlternate)
 		{
-			Renderer.DrawSpriteFrame(a, FrameIndices[b], g, i, j);
+			Events.DrawSpriteFrame(a, FrameIndices[b], g, i, j);
 		}
 		else
 		{
-			Renderer.Sprites[FrameIndices[b]].Draw(a, g, i, j);
+			ItemCatalog.Sprites[FrameIndices[b]].Draw(a, g, i, j);
 		}
+	}
+
+	public void DrawFrame(GuiPainter a, int b, int g, int i, int j)
+	{
+		Draw(a, b, g, i, j);
+	}
+
+	public void DrawIcon(GuiPainter a, int b, int g, int i, int j)
+	{
+		Draw(a, b, g, i, j);
 	}
 }

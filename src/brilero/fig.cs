@@ -44,7 +44,26 @@ namespace Core {
 
     public int RowCount;
 
+    // as an inventory item: its sprite (ItemCatalog.GetSprite), slot, count and quick-bar number (-1: none)
+    public short SpriteId;
+
+    public short Slot;
+
+    public short Quantity;
+
+    public int Index = -1;
+
+    public short TemplateId { get { return SpriteId; } set { SpriteId = value; } }
+
+    public short dqe { get { return SpriteId; } set { SpriteId = value; } }
+
+    public short Id { get { return SpriteId; } }
+
     public Item() {
+    }
+
+    public Item(short spriteId) {
+      SpriteId = spriteId;
     }
 
     public void Draw(GuiPainter painter, int x, int y, int transform, int anchor) {
@@ -52,6 +71,10 @@ namespace Core {
       if (frame.csm != -1) {
         painter.DrawImageAligned(frame.csj, 0, 0, frame.csj.TileWidth(), frame.csj.TileHeight(), transform, x, y, anchor);
       }
+    }
+
+    public void DrawIcon(GuiPainter painter, int x, int y, int transform, int anchor) {
+      Draw(painter, x, y, transform, anchor);
     }
   }
 }

@@ -78,9 +78,9 @@ namespace Core {
           }
           deltaX = GameScreen.PointerX - centerX;
           deltaY = GameScreen.PointerY - centerY;
-          distanceSquared = MathUtil.Pow(deltaX, 2) + MathUtil.Pow(deltaY, 2);
+          distanceSquared = (int)(Math.Pow(deltaX, 2) + Math.Pow(deltaY, 2));
           distance = TrigMath.Sqrt(distanceSquared);
-          if (MathUtil.Abs(deltaX) > 2 || MathUtil.Abs(deltaY) > 2) {
+          if (TrigMath.Abs(deltaX) > 2 || TrigMath.Abs(deltaY) > 2) {
             isMoving = true;
             angle = TrigMath.Atan2Degrees(deltaX, deltaY);
             if (!GameScreen.IsPointInRectInt(centerX - radius, centerY - radius, 2 * radius, 2 * radius)) {
@@ -547,6 +547,8 @@ namespace Game {
       }
     }
 
+    public void __nabfbd10daf8965c8860b3582(string response) { HandleResponse(response); }
+
     public void HandleResponse(string response) {
       ParseResponse(response);
       IsPending = true;
@@ -581,6 +583,7 @@ namespace Gameplay {
     public short CachedWidth;
     public short CachedHeight;
     public sbyte Tint;
+    public sbyte Facing { get { return Tint; } set { Tint = value; } }
     public bool UseAltTable;
     public int OriginX, OriginY;
     public MapObject() { }
@@ -626,7 +629,7 @@ namespace Gameplay {
       }
 
       if (!UseAltTable && Network.GameState.MapId != 68 && Network.GameState.MapId != 69 && Network.GameState.MapId != 70 && Network.GameState.MapId != 110) {
-        Core.CardInfo d = Network.ItemCatalog.Cards[b.SpriteId];
+        Core.CardInfo d = Network.ItemCatalog.SpriteFrames[b.SpriteId];
         if (CachedWidth == 0) {
           CachedWidth = d.Width;
           CachedHeight = d.Height;

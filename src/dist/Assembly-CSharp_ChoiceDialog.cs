@@ -103,17 +103,17 @@ namespace App.Dialogs
 			__n537257adfe56263f50e0da3d();
 		}
 
-		public override void __n537257adfe56263f50e0da3d()
+		public override void Show()
 		{
 			if (GameScreen.CurrentScene != this)
 			{
 				previousScreen = GameScreen.CurrentScene;
 			}
 			MainScene.jbt(GameBootstrap.Connection);
-			base.__n537257adfe56263f50e0da3d();
+			base.Show();
 		}
 
-		public override void Draw14(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			if (previousScreen != null)
 			{
@@ -322,7 +322,7 @@ namespace App.Dialogs
 			base.Tick();
 		}
 
-		public override void OnSelectionChangedAt(int index, bool flag)
+		public override void SetIndex(int index, bool flag)
 		{
 			base.SetIndex(index, flag);
 			ItemDown = null;
@@ -336,7 +336,7 @@ namespace App.Dialogs
 			}
 		}
 
-		public override void Close()
+		public override void Update()
 		{
 			OnClose();
 		}

@@ -188,7 +188,7 @@ namespace Network
 				else
 				{
 					TouchKeyboard.Keyboard.text = text;
-					TouchKeyboard.arg = new TextField.KeyboardCallback(this);
+					TouchKeyboard.MessageSink = new TextField.KeyboardCallback(this);
 				}
 			}
 		}

@@ -76,6 +76,8 @@ namespace Game
 
 		public static Actor Connection;
 
+		public static Actor MapMode { get { return Connection; } }
+
 		public static GameSession Session;
 
 		public static ObjectList Roster;
@@ -199,6 +201,8 @@ namespace Game
 		{
 			return Application.identifier;
 		}
+
+		public void __nabfbd10daf8965c8860b3582(string response) { ParseServerResponse(response); }
 
 		public void ParseServerResponse(string response)
 		{
@@ -342,7 +346,7 @@ namespace Game
 				}
 				else
 				{
-					CardInfo card = ItemCatalog.Cards[(int)this.TileIds[index]];
+					CardInfo card = ItemCatalog.SpriteFrames[(int)this.TileIds[index]];
 					card.Draw(painter, x + this.TileOffsetsX[index] - (layer == Walker.BaseLayer ? this.TileOffsetsX[index] * 2 + card.GetImage(-1).TileWidth() : 0), y + (int)this.TileOffsetsY[index], layer, 0);
 				}
 			}
@@ -363,8 +367,8 @@ namespace Game
 				}
 				else
 				{
-					CardInfo card = ItemCatalog.Cards[(int)this.TileIds[index]];
-					painter.DrawImageAligned(ItemCatalog.GetSheet((int)card.SheetId).Texture, (int)card.SrcX, (int)card.SrcY, (int)card.SrcWidth, (int)card.SrcHeight, layer, x + this.TileOffsetsX[index] * 2 - (layer == Walker.BaseLayer ? this.TileOffsetsX[index] * 2 + card.SrcWidth : 0), y + this.TileOffsetsY[index] * 2, 0);
+					CardInfo card = ItemCatalog.SpriteFrames[(int)this.TileIds[index]];
+					painter.DrawImageAligned(ItemCatalog.GetImage((int)card.SheetId).Image, (int)card.SrcX, (int)card.SrcY, (int)card.SrcWidth, (int)card.SrcHeight, layer, x + this.TileOffsetsX[index] * 2 - (layer == Walker.BaseLayer ? this.TileOffsetsX[index] * 2 + card.SrcWidth : 0), y + this.TileOffsetsY[index] * 2, 0);
 				}
 			}
 		}
@@ -613,7 +617,7 @@ namespace Gameplay
 			return card;
 		}
 
-		public override void DrawAnimations(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			for (int i = 0; i < PathWalker.Animations.GetCount(); i++)
 			{
@@ -625,7 +629,7 @@ namespace Gameplay
 			}
 		}
 
-		public override void UpdatePath()
+		public override void Update()
 		{
 			for (int i = 0; i < PathWalker.Animations.GetCount(); i++)
 			{
@@ -846,7 +850,7 @@ namespace Gameplay
 			this.DrawOverlay(painter, frame.Texture.TileWidth(), this.PosX + 2, this.Health, this.MaxHealth, GameState.ActiveEntity);
 		}
 
-		public override void DrawAtPosition(GuiPainter painter, int x, int y, bool highlighted)
+		public override void DrawOverlay(GuiPainter painter, int x, int y, bool highlighted)
 		{
 			UnitTypeData data = Events.GetUnitType((int)this.UnitType);
 			SpriteFrame frame = ItemCatalog.GetUnitFrame(data.SpriteIds[this.VariantIndex]);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): objects, components and behaviours.
-// The scene is built in code by the host; coroutines and Invoke calls are kept on the behaviour for the player loop.
+// The scene is built in code by the host; coroutines and Invoke calls are kept on the behaviour for the player loop (PlayerLoop.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -135,12 +135,51 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
+    /// <summary>A running coroutine: a stack of routines (a yielded IEnumerator runs nested) and what the top one waits for.</summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal float resumeAt;
+        internal Coroutine waitFor;
+        internal Func<bool> waitUntil;
         internal bool done;
+        internal int steppedFrame = -1;
         internal Coroutine(IEnumerator routine) { stack.Push(routine); }
+
+        internal bool Ready => !done && Time.time >= resumeAt && (waitFor == null || waitFor.done) && (waitUntil == null || waitUntil());
+
+        /// <summary>Runs the routine up to its next yield, as Unity does; an exception ends it and is logged.</summary>
+        internal void Step()
+        {
+            steppedFrame = Time.frameCount;
+            resumeAt = 0f;
+            waitFor = null;
+            waitUntil = null;
+            try
+            {
+                while (stack.Count > 0)
+                {
+                    IEnumerator top = stack.Peek();
+                    if (!top.MoveNext())
+                    {
+                        stack.Pop();
+                        continue;
+                    }
+                    object yielded = top.Current;
+                    if (yielded is IEnumerator nested) { stack.Push(nested); continue; }
+                    if (yielded is WaitForSeconds wait) resumeAt = Time.time + wait.seconds;
+                    else if (yielded is Coroutine other) waitFor = other;
+                    else if (yielded is WWW www) waitUntil = () => www.isDone;
+                    else if (yielded is UnityEngine.Networking.UnityWebRequestAsyncOperation op) waitUntil = () => op.isDone;
+                    return;
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e);
+            }
+            done = true;
+        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -157,14 +196,20 @@ namespace UnityEngine
             public float repeat;
         }
 
+        /// <summary>Starts the routine at once (it runs to its first yield now); the player loop resumes it.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            var c = new Coroutine(routine) { resumeAt = Time.time };
+            var c = new Coroutine(routine);
             coroutines.Add(c);
+            c.Step();
             return c;
         }
 
-        public void StopAllCoroutines() { coroutines.Clear(); }
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine c in coroutines) c.done = true;
+            coroutines.Clear();
+        }
 
         public void Invoke(string methodName, float time)
         {

@@ -13,7 +13,9 @@ namespace UnityEngine
         public static float deltaTime = 1f / 30f;
         public static float fixedDeltaTime = 0.02f;
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
-        public static float time => realtimeSinceStartup;
+        /// <summary>The clock at the start of the frame; the player loop sets it with deltaTime and frameCount.</summary>
+        public static float time { get; internal set; }
+        public static int frameCount { get; internal set; }
     }
 
     public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
@@ -64,6 +66,12 @@ namespace UnityEngine
         public static int touchCount => touches.Count;
         public static Touch GetTouch(int index) => touches[index];
         public static bool GetKey(KeyCode key) => keysHeld.Contains(key);
+
+        // The left mouse button (the finger), fed by the host through UnityEngine.Host.PlayerLoop.
+        internal static bool mouseHeld, mouseDownThisFrame, mouseUpThisFrame;
+        public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
+        public static bool GetMouseButtonDown(int button) => button == 0 && mouseDownThisFrame;
+        public static bool GetMouseButtonUp(int button) => button == 0 && mouseUpThisFrame;
     }
 
     public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4 }
@@ -159,9 +167,20 @@ namespace UnityEngine
         {
             if (systemTypeInstance == typeof(AudioClip)) return new AudioClip { name = path };
             string file = FindFile(path);
-            if (systemTypeInstance == typeof(TextAsset) || (systemTypeInstance == typeof(Object) && file != null))
-                return file != null ? new TextAsset(File.ReadAllBytes(file)) { name = path } : null;
+            if (file != null && (systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object)))
+                return new TextAsset(File.ReadAllBytes(file)) { name = path };
+            if (systemTypeInstance == typeof(TextAsset))
+                return IsImage(path) ? new TextAsset(BlankPng) { name = path } : null;
             return new Texture2D(1, 1) { name = path };
+        }
+
+        /// <summary>A 1x1 transparent PNG: the placeholder for art stored as bytes.</summary>
+        static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
+
+        static bool IsImage(string path)
+        {
+            string ext = Path.GetExtension(path).ToLowerInvariant();
+            return ext == ".png" || ext == ".jpg" || ext == ".gif";
         }
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;

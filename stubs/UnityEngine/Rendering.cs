@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): textures, sprites, materials and the immediate-mode GUI.
-// Nothing is rendered: textures keep their pixels in memory; draw calls change no screen.
+// Nothing is rendered: textures keep their pixels in memory; during a Repaint the GUI/Graphics draw calls are recorded
+// (each label's text and place on the screen, how many images) so the host can print what a frame shows.
 using System;
 
 namespace UnityEngine
@@ -63,6 +64,7 @@ namespace UnityEngine
         }
 
         public Color[] GetPixels() => (Color[])pixels.Clone();
+        public Color[] GetPixels(int miplevel) => GetPixels();
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -77,6 +79,8 @@ namespace UnityEngine
         {
             Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
         }
+
+        public void SetPixels(Color[] colors, int miplevel) { SetPixels(colors); }
 
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
         {
@@ -157,11 +161,11 @@ namespace UnityEngine
         public static Color color = Color.white;
         public static int depth;
 
-        public static void Label(Rect position, string text, GUIStyle style) { }
-        public static void Label(Rect position, string text) { }
-        public static void DrawTexture(Rect position, Texture image) { }
-        public static void BeginGroup(Rect position) { }
-        public static void EndGroup() { }
+        public static void Label(Rect position, string text, GUIStyle style) { Host.PlayerLoop.RecordLabel(position, text); }
+        public static void Label(Rect position, string text) { Host.PlayerLoop.RecordLabel(position, text); }
+        public static void DrawTexture(Rect position, Texture image) { Host.PlayerLoop.RecordImage(); }
+        public static void BeginGroup(Rect position) { Host.PlayerLoop.BeginGroup(position); }
+        public static void EndGroup() { Host.PlayerLoop.EndGroup(); }
     }
 
     public static class GUIUtility
@@ -185,7 +189,8 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder) { }
+        public static void DrawTexture(Rect screenRect, Texture texture) { Host.PlayerLoop.RecordImage(); }
+        public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder) { Host.PlayerLoop.RecordImage(); }
     }
 
     public static class GL

@@ -27,7 +27,7 @@ namespace Gameplay
 
 	public override void Draw (GuiPainter painter)
 	{
-		if (Health < CameraViewport.GetShared().ViewX - 10 || TileX > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth + 10)
+		if (Health < CameraViewport.GetShared().ViewX - 10 || Health > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth + 10)
 		{
 			return;
 		}

@@ -258,7 +258,7 @@ namespace App.Dialogs
 				}
 				else
 				{
-					CardInfo card = ItemCatalog.Cards[(int)renderer.TileIds[Enemy.frameSequences[this.State][this.Timer]]];
+					CardInfo card = ItemCatalog.SpriteFrames[(int)renderer.TileIds[Enemy.frameSequences[this.State][this.Timer]]];
 					if (!this.airborne && renderer.TileOffsetsY[0] + card.Height < -10 && card.Height > 0)
 					{
 						this.airborne = true;
@@ -306,7 +306,7 @@ namespace App.Dialogs
             }
             else
             {
-                CardInfo card = ItemCatalog.Cards[(int)renderer.TileIds[Enemy.frameSequences[this.State][this.Timer]]];
+                CardInfo card = ItemCatalog.SpriteFrames[(int)renderer.TileIds[Enemy.frameSequences[this.State][this.Timer]]];
                 gl.DrawImageAt(Enemy.Materials[this.airborne ? 0 : 1], (float)x, (float)(y - 1), 3);
                 gl.DrawImageAligned(ItemCatalog.GetFrameData((int)card.ImageId).Image, (int)card.SourceX, (int)card.SourceY, (int)card.Width, (int)card.Height, (int)this.Layer, x + renderer.TileOffsetsX[Enemy.frameSequences[this.State][this.Timer]] - ((this.Layer == Walker.BaseLayer) ? (renderer.TileOffsetsX[Enemy.frameSequences[this.State][this.Timer]] * 2 + card.Width) : 0), num + this.bobOffset, 0);
             }

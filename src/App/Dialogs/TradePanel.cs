@@ -77,7 +77,7 @@ public class TradePanel : BaseScreen
         }
         base.Show();
     }
-    public override void Draw15(GuiPainter painter)
+    public override void Draw(GuiPainter painter)
 	{
 		if(previousScreen != null)
 			previousScreen.Draw(painter);
@@ -87,7 +87,7 @@ public class TradePanel : BaseScreen
 
 		base.Draw(painter);
 	}
-	public override void DrawPanel(GuiPainter painter)
+	public override void DrawContent(GuiPainter painter)
 	{
 		
 		GameScreen.BeginCameraTransform(painter);
@@ -124,27 +124,27 @@ public class TradePanel : BaseScreen
             GameScreen.Backdrop.DrawBoxActive(painter, left, top, width, height);
         }
 		Fonts.HeaderFont.DrawString(painter, caption, left + width/2, top, 2);
-		int x = (width - width/Hud.SlotSize*Hud.SlotSize)/2+2;
-		for (int y = 0; y < width / Hud.SlotSize; y++)
+		int x = (width - width/Gameplay.Hud.SlotSize*Gameplay.Hud.SlotSize)/2+2;
+		for (int y = 0; y < width / Gameplay.Hud.SlotSize; y++)
 		{
 			if (y == selected&&selected!=-1)
-				painter.DrawImageTopLeft(Hud.SlotImages[1], left + y % (width / Hud.SlotSize) * Hud.SlotSize + x, top + Fonts.HeaderFont.GetHeight() + 5);
+				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[1], left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + Fonts.HeaderFont.GetHeight() + 5);
 			else
-				painter.DrawImageTopLeft(Hud.SlotImages[0], left + y % (width / Hud.SlotSize) * Hud.SlotSize + x, top + Fonts.HeaderFont.GetHeight() + 5);
+				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[0], left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + Fonts.HeaderFont.GetHeight() + 5);
 			if (items.GetCount() > 0)
 			{
 				Item item = (Item)items.GetAt(y);
 				DrawableElement template = ItemCatalog.GetTemplate(item.TemplateId);
-				template.Draw(painter, left + y % (width / Hud.SlotSize) * Hud.SlotSize + x, top + Fonts.HeaderFont.GetHeight() + 5, 3);
+				template.Draw(painter, left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + Fonts.HeaderFont.GetHeight() + 5, 3);
 
 				if (item.Quantity > 0)
 				{
-					Fonts.CountFont.DrawString(painter, "" + item.Quantity, left + y % (width / Hud.SlotSize) * Hud.SlotSize - 6 + Hud.SlotSize + x, top + y / (width / Hud.SlotSize) * Hud.SlotSize + 3 + Fonts.HeaderFont.GetHeight() + 5, 1);
+					Fonts.CountFont.DrawString(painter, "" + item.Quantity, left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize - 6 + Gameplay.Hud.SlotSize + x, top + y / (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + 3 + Fonts.HeaderFont.GetHeight() + 5, 1);
 				}
 				if (y == selected&&selected!=-1)
 				{
-					Fonts.DetailFont.DrawString(painter, ItemCatalog.GetName(template), left + x, top + Fonts.HeaderFont.GetHeight() + 5 + Hud.SlotSize, 0);
-					Fonts.DetailFont.DrawString(painter, StringTable.StatLabels[2] + StringResources.GetString86() + ItemCatalog.GetValue(template), left + x, top + Fonts.HeaderFont.GetHeight() + 5 + Hud.SlotSize + Fonts.DetailFont.GetHeight(), 0);
+					Fonts.DetailFont.DrawString(painter, ItemCatalog.GetName(template), left + x, top + Fonts.HeaderFont.GetHeight() + 5 + Gameplay.Hud.SlotSize, 0);
+					Fonts.DetailFont.DrawString(painter, StringTable.StatLabels[2] + StringResources.GetString86() + ItemCatalog.GetValue(template), left + x, top + Fonts.HeaderFont.GetHeight() + 5 + Gameplay.Hud.SlotSize + Fonts.DetailFont.GetHeight(), 0);
 				}
 			}
 		}
@@ -153,21 +153,21 @@ public class TradePanel : BaseScreen
 	{
 		GameScreen.Backdrop.DrawBox(painter, left, top, width, height);
 		
-		int x = (width - width / Hud.SlotSize * Hud.SlotSize) / 2 + 2;
-		for (int y = 0; y < width / Hud.SlotSize * (height / Hud.SlotSize - 1); y++)
+		int x = (width - width / Gameplay.Hud.SlotSize * Gameplay.Hud.SlotSize) / 2 + 2;
+		for (int y = 0; y < width / Gameplay.Hud.SlotSize * (height / Gameplay.Hud.SlotSize - 1); y++)
 		{
 			if (y == pageSelected&&pageSelected!=-1)
-				painter.DrawImageTopLeft(Hud.SlotImages[1], left + y % (width / Hud.SlotSize) * Hud.SlotSize + x, top + y / (height / Hud.SlotSize - 1) * Hud.SlotSize + x);
+				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[1], left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + y / (height / Gameplay.Hud.SlotSize - 1) * Gameplay.Hud.SlotSize + x);
 			else
-				painter.DrawImageTopLeft(Hud.SlotImages[0], left + y % (width / Hud.SlotSize) * Hud.SlotSize + x, top + y / (height / Hud.SlotSize - 1) * Hud.SlotSize + x);
+				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[0], left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + y / (height / Gameplay.Hud.SlotSize - 1) * Gameplay.Hud.SlotSize + x);
 			if (this.pageItems!=null && this.pageItems.GetCount() > 0)
 			{
 				Item item = (Item)this.pageItems.GetAt(y);
 				DrawableElement template = ItemCatalog.GetTemplate(item.TemplateId);
-				template.Draw(painter, left + y % (width / Hud.SlotSize) * Hud.SlotSize + x, top + y / (height / Hud.SlotSize - 1) * Hud.SlotSize + x, 3);
+				template.Draw(painter, left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + y / (height / Gameplay.Hud.SlotSize - 1) * Gameplay.Hud.SlotSize + x, 3);
 				if (item.Quantity > 0)
 				{
-					Fonts.CountFont.DrawString(painter, "" + item.Quantity, left + y % (width / Hud.SlotSize) * Hud.SlotSize - 6 + Hud.SlotSize + x, top + y / (width / Hud.SlotSize) * Hud.SlotSize + 3 + x, 1);
+					Fonts.CountFont.DrawString(painter, "" + item.Quantity, left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize - 6 + Gameplay.Hud.SlotSize + x, top + y / (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + 3 + x, 1);
 				}
 			}
 		}
@@ -184,19 +184,19 @@ public class TradePanel : BaseScreen
 	{
 		if (GameScreen.IsTouchBegan)
 		{
-			if (GameScreen.PointInRectInt(centerX + 3+3, centerY - panelHeight/2 + 30+3, (panelWidth - 30) / 2 - 9, centerY + panelHeight / 2 - 30 - frameTiles.TileHeight - 13 - Hud.SlotSize))
+			if (GameScreen.PointInRectInt(centerX + 3+3, centerY - panelHeight/2 + 30+3, (panelWidth - 30) / 2 - 9, centerY + panelHeight / 2 - 30 - frameTiles.TileHeight - 13 - Gameplay.Hud.SlotSize))
 			{
-				int x = ((panelWidth - 30) / 2 - 9 - ((panelWidth - 30) / 2 - 9) / Hud.SlotSize * Hud.SlotSize) / 2 + 2;
-				PickSlot(ref pageSelected, centerX + 3+3, centerY - panelHeight/2 + 30+3, (panelWidth - 30) / 2 - 9, centerY + panelHeight / 2 - 30 - frameTiles.TileHeight - 13, Hud.SlotSize, Hud.SlotSize, ((panelWidth - 30) / 2 - 9) / Hud.SlotSize, (centerY + panelHeight / 2 - 30 - frameTiles.TileHeight - 13) / Hud.SlotSize - 1,x,x);
+				int x = ((panelWidth - 30) / 2 - 9 - ((panelWidth - 30) / 2 - 9) / Gameplay.Hud.SlotSize * Gameplay.Hud.SlotSize) / 2 + 2;
+				PickSlot(ref pageSelected, centerX + 3+3, centerY - panelHeight/2 + 30+3, (panelWidth - 30) / 2 - 9, centerY + panelHeight / 2 - 30 - frameTiles.TileHeight - 13, Gameplay.Hud.SlotSize, Gameplay.Hud.SlotSize, ((panelWidth - 30) / 2 - 9) / Gameplay.Hud.SlotSize, (centerY + panelHeight / 2 - 30 - frameTiles.TileHeight - 13) / Gameplay.Hud.SlotSize - 1,x,x);
 			}
 			for (int i = 0; i < 2; i++)
 			{
 				if (GameScreen.PointInRectInt(centerX - (panelWidth-30)/2 + 3,centerY - panelHeight/2 + 30+3*(i+1) + 100*i, (panelWidth-30)/2,100))
 				{
-					int x = ((panelWidth - 30) / 2 - (panelWidth - 30) / 2 / Hud.SlotSize * Hud.SlotSize) / 2 + 2;
+					int x = ((panelWidth - 30) / 2 - (panelWidth - 30) / 2 / Gameplay.Hud.SlotSize * Gameplay.Hud.SlotSize) / 2 + 2;
 					int j = i == 0 ? sellerSelected : buyerSelected;
 					int ax = 5 + Fonts.HeaderFont.GetHeight();
-					PickSlot(ref j, centerX - (panelWidth - 30) / 2 + 3, centerY - panelHeight / 2 + 30+3*(i+1) + 100*i, (panelWidth - 30) / 2, 100, Hud.SlotSize, Hud.SlotSize, (panelWidth - 30) / 2 / Hud.SlotSize, 1, x, ax);
+					PickSlot(ref j, centerX - (panelWidth - 30) / 2 + 3, centerY - panelHeight / 2 + 30+3*(i+1) + 100*i, (panelWidth - 30) / 2, 100, Gameplay.Hud.SlotSize, Gameplay.Hud.SlotSize, (panelWidth - 30) / 2 / Gameplay.Hud.SlotSize, 1, x, ax);
 					if (i == 0)
 						sellerSelected = j;
 					else buyerSelected = j;

@@ -699,7 +699,7 @@ namespace App.Lobby
 
 		public void OpenRanking()
 		{
-			Hud.GetInstance().OnShow();
+			Gameplay.Hud.GetInstance().OnShow();
 		}
 
 		protected void RetrySession()
@@ -911,6 +911,8 @@ namespace App.Lobby
 			}
 		}
 
+		public void __n52971bcba71a75792dbd36ac(string message) { SendChat(message); }
+
 		public virtual void SendChat(string message)
 		{
 			if (message.Trim().Equals(StringResources.GetString5()))
@@ -1085,6 +1087,14 @@ namespace App.Lobby
 			}
 			return -1;
 		}
+
+		public static int SeatOf(int pPlayerId) { return FindPlayerIndex(pPlayerId); }
+
+		public static int SeatIndexOf(int pPlayerId) { return FindPlayerIndex(pPlayerId); }
+
+		public static int __n648adff0da05c86c04b2700b(int pPlayerId) { return FindPlayerIndex(pPlayerId); }
+
+		public void UpdateIdle() { UpdateTimer(); }
 
 		public virtual void ApplyLayout()
 		{

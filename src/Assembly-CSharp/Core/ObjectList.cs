@@ -43,6 +43,30 @@ namespace Core
 		{
 			this.items.Insert(index, item);
 		}
+		public int Access()
+		{
+			return this.GetCount();
+		}
+		public object Access(int index)
+		{
+			return this.GetAt(index);
+		}
+		public void Access(object item)
+		{
+			this.Add(item);
+		}
+		public int Size()
+		{
+			return this.GetCount();
+		}
+		public object ElementAt(int index)
+		{
+			return this.GetAt(index);
+		}
+		public void RemoveElement(object item)
+		{
+			this.Remove(item);
+		}
 		private ArrayList items;
 	}
 }

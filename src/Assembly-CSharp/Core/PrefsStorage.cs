@@ -129,7 +129,7 @@ namespace Core
 		{
 			Debug.LogWarning(StringResources.GetString52());
 			PlayerPrefs.DeleteAll();
-			GameData.cue();
+			Network.ItemCatalog.Reset();
 		}
 		public static string ToHex(byte[] data)
 		{

@@ -15,6 +15,10 @@ namespace Core
 		{
 			return this.Generator.Next(max);
 		}
+		public int apd(int max)
+		{
+			return this.Next(max);
+		}
 		public int Next(int min, int max)
 		{
 			return this.Generator.Next(min, max);

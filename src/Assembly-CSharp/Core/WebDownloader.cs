@@ -1,6 +1,7 @@
 using App.Localization;
 using UnityEngine;
 using UnityEngine.Networking;
+using ResponseHandler = Core.GameScript;
 namespace Core
 {
 	internal class WebDownloader

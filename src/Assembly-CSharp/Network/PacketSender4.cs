@@ -483,7 +483,7 @@ int count = Game.GameBootstrap.Connection.Items.Access();
 _pbCmd.GetBuffer().Write((sbyte)count);
 for (int i = 0; i < count; i++)
 {
-Item item = (Item)Game.GameBootstrap.Connection.Items.Access(i);
+Core.Item item = (Core.Item)Game.GameBootstrap.Connection.Items.Access(i);
 _pbCmd.GetBuffer().Put(item.Id);
 } 
 Send(_pbCmd);
@@ -779,7 +779,7 @@ catch (System.IO.IOException)
 
 public void SendIntSbyteIntLogged(int first, sbyte second, int third)
 {
-Logger.Log(App.Localization.StringResources.GetSendLogLabel1() + first + App.Localization.StringResources.GetSendLogLabel2() + second + App.Localization.StringResources.GetSendLogLabel3() + third);
+Core.Logger.Log(App.Localization.StringResources.GetSendLogLabel1() + first + App.Localization.StringResources.GetSendLogLabel2() + second + App.Localization.StringResources.GetSendLogLabel3() + third);
 Packet _pbCmd = new Packet(-61);
 try
 {
@@ -843,7 +843,7 @@ catch (System.Exception)
 
 public void SendIntMarkDirty(int value)
 {
-Logger.Log(App.Localization.StringResources.GetListLogLabel() + value);
+Core.Logger.Log(App.Localization.StringResources.GetListLogLabel() + value);
 App.Dialogs.ScrollableListMenu.GetInstance().useAltLayout = true;
 Packet _pbCmd = new Packet(-59);
 try
@@ -1781,7 +1781,7 @@ catch (System.Exception)
 
 public void SendByteR(byte value)
 {
-Logger.Log(App.Localization.StringResources.GetByteLogLabel() + value);
+Core.Logger.Log(App.Localization.StringResources.GetByteLogLabel() + value);
 Packet _pbCmd = new Packet(78);
 try
 {

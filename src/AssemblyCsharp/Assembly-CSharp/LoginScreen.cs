@@ -186,14 +186,14 @@ namespace App.Dialogs {
                 GameScreen.OpenDialogWithCode(StringTable.Text044, 54);
             }
 
-            public override void __n537257adfe56263f50e0da3d() {
+            public override void Show() {
                 GetInstance().InitializeLayout();
                 this.BuildLayout();
                 GameScreen.Backdrop.LoadSprites();
                 needsNameInput = false;
                 GameBootstrap.Connection = new Actor();
                 this.UpdateLayout(GameScreen.ViewHeight);
-                base.__n537257adfe56263f50e0da3d();
+                base.Show();
                 this.menuState = -1;
                 isInLobby = true;
                 if (this.accountId.Equals(StringResources.GetString5()) && this.UserNameField.GetText().Equals(StringResources.GetString5())) {
@@ -372,7 +372,7 @@ namespace App.Dialogs {
                 }
             }
 
-            public override void CloseDialog() {
+            public void CloseDialog() {
                 if (UnityEngine.TouchScreenKeyboard.visible) {
                     GameScreen.IsDragging = false;
                     TouchKeyboard.Keyboard = null;
@@ -927,7 +927,7 @@ namespace App.Dialogs {
                 }
                 writer.WriteInt32(savedLevel);
                 writer.WriteBool(isNewSession);
-                writer.WriteSByte(ScrollScreen.itemIndex);
+                writer.WriteSByte((sbyte)ScrollScreen.itemIndex);
                 writer.WriteBool(isLocalGame);
                 PrefsStorage.Save(StringResources.rln(), writer.ReadSbytes());
                 writer.ClearBuffer();

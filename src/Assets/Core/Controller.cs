@@ -31,6 +31,23 @@ namespace Core
 		public static string PrimaryLabel;
 		public static string SecondaryLabel;
 		public static string TertiaryLabel;
+		// line heights of Fonts.asv, ast, asq and asx, set by GameScreen.InitializeSession; the names below read them
+		public static sbyte box;
+		public static sbyte boy;
+		public static sbyte boz;
+		public static sbyte bpa;
+		public static int LineHeight { get { return box; } }
+		public static int FontHeight { get { return box; } }
+		public static int TextHeight { get { return box; } }
+		public static int ItemSpacing { get { return box; } }
+		public static int TopMargin { get { return box; } }
+		public static int RowHeight { get { return box; } }
+		public static int NameOffset { get { return boz; } }
+		public static int BottomMargin { get { return box; } }
+		public static int BobOffset { get { return box; } }
+		public static int SmallLineHeight { get { return bpa; } }
+		public static int LineSpacing { get { return bpa; } }
+		public static int TextBaseline { get { return bpa; } }
 		static Controller()
 		{
 			Difficulty = MaxDifficulty = 2;
@@ -141,7 +158,7 @@ namespace Core
 				}
 				else if (command.Layout != null)
 				{
-					command.Layout.__nabfbd10daf8965c8860b3582((int)command.Code, (int)command.Argument);
+					command.Layout.OnPointer((int)command.Code, (int)command.Argument);
 				}
 				else
 				{

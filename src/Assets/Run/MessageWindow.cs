@@ -482,11 +482,11 @@ namespace Gameplay
 				ScrollOffset += ScrollVelocity >> 4;
 				ScrollVelocity &= 15;
 			}
-			if (MathUtil.Abs(ScrollTarget - ScrollOffset) < 15 && ScrollOffset < 0)
+			if (TrigMath.Abs(ScrollTarget - ScrollOffset) < 15 && ScrollOffset < 0)
 			{
 				ScrollTarget = 0;
 			}
-			if (MathUtil.Abs(ScrollTarget - ScrollOffset) < 10 && ScrollOffset > MaxScroll)
+			if (TrigMath.Abs(ScrollTarget - ScrollOffset) < 10 && ScrollOffset > MaxScroll)
 			{
 				ScrollTarget = MaxScroll;
 			}
@@ -597,7 +597,7 @@ namespace Gameplay
 			private readonly sbyte sourceId;
 		}
 
-		public override void Draw2 (GuiPainter painter)
+		public override void Draw (GuiPainter painter)
 		{
 			GameScreen.BeginFixedTransform(painter);
 			GameScreen.Backdrop.DrawFullBackdrop(painter);

@@ -207,9 +207,9 @@ namespace Game.Screens
             this.flyingTile = new Tile((sbyte)-1, true);
         }
 
-        public override void OnResize()
+        public override void InitLayout()
         {
-            base.OnResize();
+            base.InitLayout();
             this.ResetLayout();
             if (LobbyScreen.IsPlaying)
             {

@@ -80,7 +80,7 @@ namespace Gameplay
 			this.glowHeight = this.glow.TileHeight();
 		}
 
-		public override void HandleCommand(int command, int arg)
+		public override void OnPointer(int command, int arg)
 		{
 			switch (command)
 			{
@@ -192,7 +192,7 @@ namespace Gameplay
 						}
 						else
 						{
-							card = ItemCatalog.Cards[(int)element.tileIndex];
+							card = ItemCatalog.SpriteFrames[(int)element.tileIndex];
 							GameScreen.AddEffectWithSprite(0, actor.Health, actor.MaxHealth - 50, -1, card.GetImage(-1), num);
 						}
 					}
@@ -591,7 +591,7 @@ namespace Gameplay
 			}
 		}
 
-		public override void Draw9(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			this.previousScreen.DrawContent(painter);
 			GameScreen.BeginCameraTransform(painter);
@@ -828,6 +828,8 @@ namespace Gameplay
 		private TextureImage[] speed3Toggle;
 
 		public TextureImage[] badges;
+
+		public TextureImage[] ButtonImages { get { return badges; } }
 
 		private int closeState;
 

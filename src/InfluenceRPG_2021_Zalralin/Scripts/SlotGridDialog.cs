@@ -52,7 +52,7 @@ namespace Gameplay
 			this.footerFont.Shadow = true;
 		}
 
-		public override void Draw8(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			if (this.previousScreen != null)
 			{
@@ -121,7 +121,7 @@ namespace Gameplay
 			}
 		}
 
-		public override void OnClose2()
+		public override void Update()
 		{
 		}
 

@@ -96,7 +96,7 @@ namespace Game
 			}
 		}
 
-		public override void Paint(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			if (finished || frame < 0)
 			{
@@ -140,7 +140,7 @@ namespace Game
 			}
 		}
 
-		public override void Advance()
+		public override void Update()
 		{
 			if (finished)
 			{
@@ -426,7 +426,7 @@ namespace Game
 		private void InitFloater()
 		{
 			sheet = new TileSheet(TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.FloaterImageName()), 34, 20);
-			nextWanderTime = Compression.CurrentTimeMillis() + TrigMath.RandomRange(500, 2000);
+			nextWanderTime = GameScreen.GetTicks() + TrigMath.RandomRange(500, 2000);
 			wanderSpeed = 3;
 			posX = owner.Health;
 			posY = owner.MaxHealth - 20;
@@ -467,7 +467,7 @@ namespace Game
 			}
 			if (!wandering)
 			{
-				if (Compression.CurrentTimeMillis() - nextWanderTime > 0)
+				if (GameScreen.GetTicks() - nextWanderTime > 0)
 				{
 					targetX = TrigMath.RandomRange(x - range, x + range);
 					targetY = TrigMath.RandomRange(y - range, y + range);
@@ -499,7 +499,7 @@ namespace Game
 				{
 					counter = 0;
 					wandering = false;
-					nextWanderTime = Compression.CurrentTimeMillis() + TrigMath.RandomRange(500, 2000);
+					nextWanderTime = GameScreen.GetTicks() + TrigMath.RandomRange(500, 2000);
 				}
 			}
 		}

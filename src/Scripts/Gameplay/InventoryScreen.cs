@@ -123,7 +123,7 @@ namespace Gameplay
 			base.Show();
 		}
 
-		public override void Draw10(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			if (this.previousScreen != null)
 			{
@@ -290,7 +290,7 @@ namespace Gameplay
 			}
 		}
 
-		public override void SelectSlot(int slot, bool notify)
+		public override void SetIndex(int slot, bool notify)
 		{
 			if (this.pages[this.pageIndex] == null)
 			{
@@ -326,7 +326,7 @@ namespace Gameplay
 			}
 		}
 
-		public override void SetActive(bool active)
+		public override void SetPaused(bool active)
 		{
 			if (active)
 			{
@@ -386,7 +386,7 @@ namespace Gameplay
 			}
 		}
 
-		public override void HandleInput()
+		public override void Tick()
 		{
 			if (GameScreen.IsTouchBegan)
 			{
@@ -470,7 +470,7 @@ namespace Gameplay
 			this.Update();
 		}
 
-		public override void Deactivate()
+		public override void Update()
 		{
 			if (this.previousScreen != null)
 			{

@@ -130,7 +130,7 @@ namespace Gameplay
 		{
 		}
 
-		public override void ResetValues()
+		public override void Reset()
 		{
 			this.markerC = 0;
 			this.markerD = 0;
@@ -171,7 +171,7 @@ namespace Gameplay
 			GameScreen.ActiveModal = this;
 		}
 
-		public override void Draw11(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			GameScreen.BeginCameraTransform(painter);
 			GameScreen.Backdrop.DrawFullBackdrop(painter);

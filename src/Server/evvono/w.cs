@@ -308,7 +308,7 @@ namespace Gameplay {
       base.Tick ();
     }
 
-    public override void HandleKey(int key) {
+    public override void OnKey(int key) {
       if (quantityField.IsFocused ()) {
         quantityField.HandleKey (key);
         if (key == -5) {
@@ -318,7 +318,7 @@ namespace Gameplay {
       base.OnKey(key);
     }
 
-    public override void Draw3(GuiPainter painter) {
+    public override void Draw(GuiPainter painter) {
       GameScreen.BeginCameraTransform (painter);
       GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, panelX, panelY, panelWidth, panelHeight, -1, false);
       Fonts.atf.avj(painter, titleText, (float)GameScreen.CenterX, (float)(panelY + 20), 2);

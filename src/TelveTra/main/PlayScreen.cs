@@ -152,9 +152,9 @@ namespace App.Dialogs
             PanelX = (GameScreen.ScreenWidth - PanelWidth) / 2;
             PanelY = (GameScreen.ViewHeight - ViewHeight) / 2;
         }
-        public override void SwitchTo()
+        public override void Enter()
         {
-            base.SwitchTo();
+            base.Enter();
         }
         public void BeginFishing(StageHandler.BattleActor[] pens, short seconds, bool bonus, bool practice)
         {
@@ -204,7 +204,7 @@ namespace App.Dialogs
                 if (Instance != GameScreen.CurrentScene)
                 {
                     GameState.Remove(GameState.Entities);
-                    GetInstance().SwitchTo();
+                    GetInstance().Show();
                     GameState.SelectedIndex = -1;
                     SpawnSpectators(1);
                     SpawnSpectators(2);
@@ -349,7 +349,7 @@ namespace App.Dialogs
             list.Add(new DrawCommand(StringTable.CloseText, 2, this));
             ScrollableListMenu.GetInstance().Open(list);
         }
-        public override void HandleAction(int action, int arg)
+        public override void OnPointer(int action, int arg)
         {
             switch (action)
             {
@@ -506,7 +506,7 @@ namespace App.Dialogs
                 }
             }
         }
-        public override void OnIdle(int value)
+        public void OnIdle(int value)
         {
         }
         long frameCount;
@@ -657,7 +657,7 @@ namespace App.Dialogs
                 amountPickerOpen = true;
             }
         }
-        public override void DrawScreen(GuiPainter painter)
+        public override void Draw(GuiPainter painter)
         {
             DrawContent(painter);
             GameScreen.BeginCameraTransform(painter);
@@ -802,6 +802,8 @@ namespace App.Dialogs
             GameScreen.ScreenLimits.DrawOverlay(painter);
             GameScreen.BeginCameraTransform(painter);
         }
+        public void __n52971bcba71a75792dbd36ac(string text) { ShowMessage(text); }
+
         public void ShowMessage(string text)
         {
             if (text.Equals(StringResources.GetString5()))

@@ -1,7 +1,7 @@
 namespace Network {
     using App.Localization;
     using Core;
-    using Main;
+    using static Main;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -102,7 +102,7 @@ namespace Network {
         }
 
         public void Load(string a, bool b = true) {
-            this.LoadCoroutine(a, b);
+            MainBehaviour.StartCoroutine(this.LoadCoroutine(a, b));
         }
 
         public IEnumerator LoadCoroutine(string a, bool b = true) {
@@ -221,6 +221,7 @@ namespace Network {
             Empty = 0,
             Loading = 1,
             Ready = 2,
+            Loaded = 2,
             Playing = 3,
             Paused = 4
         }

@@ -1,6 +1,6 @@
 namespace Network {
     using Core;
-    using Main;
+    using static Main;
 
     public class FrameAnimationController {
         public static FrameAnimationController Instance;

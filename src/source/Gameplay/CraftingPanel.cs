@@ -372,13 +372,13 @@ namespace Gameplay
 			StatusAnimation = new TileSheet(TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.GetStatusSheetPath()), 13, 25);
 		}
 
-		public override void Open()
+		public override void Show()
 		{
 			if (GameScreen.CurrentScene != this)
 			{
 				previousScreen = GameScreen.CurrentScene;
 			}
-			base.Open();
+			base.Show();
 		}
 
 		public void InitLayout()
@@ -448,7 +448,7 @@ namespace Gameplay
 		public void CompleteQueued(sbyte slotIndex, short recipeId)
 		{
 			AddToQueue(slotIndex, -1, 0);
-			GameScreen.AddEffectAt(0, TownScreen.reserveCount, TownScreen.reserveLimit - 50, -1, Events.GetItemIcon(TownScreen.FindItemDef(Events.FindRecipe(recipeId).Y).ImageId).SpriteId, -1);
+			GameScreen.AddEffectWithSprite(0, TownScreen.reserveCount, TownScreen.reserveLimit - 50, -1, Events.GetItemIcon(TownScreen.FindItemDef(Events.FindRecipe(recipeId).Y).ImageId).Image, -1);
 			PacketSender3.GetInstance().SendCode70();
 			for (int i = 0; i < ingredients.GetCount(); i++)
 			{
@@ -882,7 +882,7 @@ namespace Gameplay
 			GameScreen.HudPanel.Stop();
 			if (previousScreen != null)
 			{
-				previousScreen.Open();
+				previousScreen.Show();
 			}
 			selectedIndex = -1;
 			ItemDown = (ItemUp = null);

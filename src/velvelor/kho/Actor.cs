@@ -45,7 +45,7 @@ public class Actor : Walker
   public bool SortFailed;
   public bool CanPush;
   public string ShortName;
-  public string Label2;
+  public string Label2 = StringResources.GetString5();
   public int Score;
   public bool IsLocked;
   public bool NeedsRelease;
@@ -155,7 +155,7 @@ public class Actor : Walker
 
   public void SetLevel(int value) => this.Stats[2] = value;
 
-  public override void Draw(GuiPainter graphics)
+  public override void Paint(GuiPainter graphics)
   {
     if (!this.CanDraw || this.Health + 15 < CameraViewport.GetShared().ViewX || this.Health - 15 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || this.IsPaused || (object) GameScreen.CurrentScene == (object) FormationEditor.GetInstance() || (object) GameScreen.CurrentScene == (object) ItemGridScreen.GetInstance() || (object) GameScreen.CurrentScene == (object) App.Dialogs.Hud.jug || (object) GameScreen.CurrentScene == (object) Resources2.ifl)
       return;
@@ -199,7 +199,7 @@ public class Actor : Walker
                 }
               }
             }
-            if (GameState.imm != 24 && GameState.imm != 53 || ItemCatalog.gdd((int) element.scale) || element.scale == (short) 52)
+            if (GameState.imm != 24 && GameState.imm != 53 || ItemCatalog.IsKnownScale((int) element.scale) || element.scale == (short) 52)
             {
               if (element.scale != (short) 3)
               {
@@ -219,7 +219,7 @@ public class Actor : Walker
               {
                 drawBadge = false;
                 DrawableElement badge = ItemCatalog.gdb((short) 606);
-                if (GameState.imm != 24 && GameState.imm != 53 || ItemCatalog.gdd((int) badge.scale) || badge.scale == (short) 52)
+                if (GameState.imm != 24 && GameState.imm != 53 || ItemCatalog.IsKnownScale((int) badge.scale) || badge.scale == (short) 52)
                   badge.Draw(graphics, this.Timer, this.Health, this.MaxHealth + (int) this.Speed + (int) this.VerticalOffset, (int) this.Layer, 0);
               }
             }
@@ -240,7 +240,7 @@ public class Actor : Walker
       this.Render(graphics);
   }
 
-  public override void DrawAt(GuiPainter graphics, int x, int tempPosy, bool isDrawName)
+  public override void DrawOverlay(GuiPainter graphics, int x, int tempPosy, bool isDrawName)
   {
     graphics.DrawImageAt(GameState.inj, (float) (x + ((int) this.Layer == Walker.BaseLayer ? 2 : -2)), (float) (tempPosy - 1), 3);
     if (this.Inventory != null)
@@ -372,7 +372,7 @@ public class Actor : Walker
     this.PlayFormSound((sbyte)this.FormId);
   }
 
-  public override void Update4()
+  public override void Activate()
   {
     if (this.Burst != null)
       this.Burst.Animate();
@@ -414,8 +414,8 @@ public class Actor : Walker
     GameState.iqr((EntityBase) this);
     if (MainScene.iyh == null || (int) MainScene.iyh.Team != (int) this.Team)
       return;
-    MainScene.iyh = (Enemy) null;
-    GameState.inh = (EntityBase) null;
+    MainScene.iyh = (Actor) null;
+    GameState.inh = (Walker) null;
   }
 
   public void SetAnimFrame(int target)
@@ -461,7 +461,7 @@ public class Actor : Walker
     {
       if ((int) this.Speed <= 0 && (int) this.Facing == 0)
         this.Facing = (sbyte) -1;
-      if ((int) MathUtil.ami((int) this.Speed) > 15 || (int) MathUtil.ami((int) this.Speed) <= 10 && (int) this.Facing == 1)
+      if ((int) TrigMath.Abs((int) this.Speed) > 15 || (int) TrigMath.Abs((int) this.Speed) <= 10 && (int) this.Facing == 1)
         this.Facing *= (sbyte) -1;
     }
     else if ((int) this.State != 10 && (int) this.JumpTimer == -1)
@@ -496,7 +496,7 @@ public class Actor : Walker
     this.MaxHealth += this.StepY;
     if ((int) this.State == 10)
       ++this.Facing;
-    if (MathUtil.ami((int) this.Facing) >= (int) this.Depth || MathUtil.ami((int) this.Speed) > 28)
+    if (TrigMath.Abs((int) this.Facing) >= (int) this.Depth || TrigMath.Abs((int) this.Speed) > 28)
     {
       if (!this.IsDead || (int) this.JumpTimer != -1)
       {
@@ -793,7 +793,7 @@ public class Actor : Walker
           else
           {
             if (GameState.imx == -1)
-              new EnemyWave((short) 2, true, 0).Register();
+              new EnemyWave((sbyte) 2, true, 0).Register();
             this.State2 = 0;
             target.State2 = 0;
           }
@@ -1338,9 +1338,9 @@ public class Actor : Walker
     return copy;
   }
 
-  public override void SpawnEffect(short particleid, short sectionid, int x, int y) => this.Items.Add((object) new StageController(particleid, sectionid, this, (int) x, (int) y));
+  public override void Place(short particleid, short sectionid, int x, int y) => this.Items.Add((object) new StageController(particleid, sectionid, this, (int) x, (int) y));
 
-  public override void UpdateEffects()
+  public override void Deactivate()
   {
     for (int index = 0; index < this.Items.GetCount(); ++index)
     {
@@ -1355,7 +1355,7 @@ public class Actor : Walker
     }
   }
 
-  public override void DrawEffects(GuiPainter graphics)
+  public override void Erase(GuiPainter graphics)
   {
     if (this.Health + 15 < CameraViewport.GetShared().ViewX || this.Health - 15 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || (this.IsPaused || (object) GameScreen.CurrentScene == (object) FormationEditor.GetInstance()) || ((object) GameScreen.CurrentScene == (object) ItemGridScreen.GetInstance() || (object) GameScreen.CurrentScene == (object) App.Dialogs.Hud.jug || (object) GameScreen.CurrentScene == (object) Resources2.ifl))
       return;
@@ -1367,7 +1367,7 @@ public class Actor : Walker
     }
   }
 
-  public override void DrawOverlayEffects(GuiPainter graphics)
+  public override void Animate(GuiPainter graphics)
   {
     if (this.Health + 15 < CameraViewport.GetShared().ViewX || this.Health - 15 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || (this.IsPaused || (object) GameScreen.CurrentScene == (object) FormationEditor.GetInstance()) || ((object) GameScreen.CurrentScene == (object) ItemGridScreen.GetInstance() || (object) GameScreen.CurrentScene == (object) App.Dialogs.Hud.jug || (object) GameScreen.CurrentScene == (object) Resources2.ifl))
       return;
@@ -1378,6 +1378,55 @@ public class Actor : Walker
         effect.__nabfbd10daf8965c8860b3582(graphics);
     }
   }
+
+  public int Rank;
+  public bool IsEmpowered;
+
+  public bool btn { get { return this.IsEmpowered; } set { this.IsEmpowered = value; } }
+
+  public int PositionX { get { return this.Health; } set { this.Health = value; } }
+
+  public int PositionY { get { return this.MaxHealth; } set { this.MaxHealth = value; } }
+
+  public sbyte CurrentId { get { return this.PowerLevel; } set { this.PowerLevel = value; } }
+
+  public sbyte bqp { get { return this.PowerLevel; } set { this.PowerLevel = value; } }
+
+  public sbyte fxq { get { return this.PowerLevel; } set { this.PowerLevel = value; } }
+
+  public string fxr { get { return this.Label2; } set { this.Label2 = value; } }
+
+  public int[] bqm { get { return this.Stats; } set { this.Stats = value; } }
+
+  public int[] Resources { get { return this.Stats; } set { this.Stats = value; } }
+
+  public ObjectList bqr { get { return this.Inventory; } set { this.Inventory = value; } }
+
+  public int khp { get { return (int) this.PosX; } }
+
+  public int khq { get { return (int) this.PosX / 2; } }
+
+  public void bvc(Item item) => this.AddItem(item);
+
+  public void bvt() => this.SortItems();
+
+  public void bvd(int target) => this.SetAnimFrame(target);
+
+  public void bvl() => this.AdvanceAnimation();
+
+  public void bvj() => this.AdvanceAnimation();
+
+  public void __nabfbd10daf8965c8860b3582() => this.AdvanceAnimation();
+
+  public void Animate() => this.AdvanceAnimation();
+
+  public void fyk(GuiPainter graphics, int x, int y, bool isDrawName) => this.DrawOverlay(graphics, x, y, isDrawName);
+
+  public void DrawPreview(GuiPainter graphics, int x, int y, bool isDrawName) => this.DrawOverlay(graphics, x, y, isDrawName);
+
+  public void SetResources(int money, int fullness, int move) => this.SyncStats(money, fullness, move);
+
+  public void SetGold(int gold) => this.SetScoreDisplay(gold);
 
   static Actor()
   {

@@ -208,6 +208,48 @@ namespace Core
 			return array;
 		}
 
+		public void Write(sbyte value) { WriteSByte(value); }
+
+		public void Write(int value) { WriteInt32(value); }
+
+		public void Put(int value) { WriteSByte((sbyte)value); }
+
+		public void Put(short value) { WriteInt16(value); }
+
+		public void Put(bool value) { WriteBool(value); }
+
+		public void Append(string value) { WriteUtf8String(value); }
+
+		public void Append(bool value) { WriteBool(value); }
+
+		public void Append(int value) { WriteInt32(value); }
+
+		public void WriteValue(short value) { WriteInt16(value); }
+
+		public void WriteValue(int value) { WriteInt32(value); }
+
+		public void WriteValue(bool value) { WriteBool(value); }
+
+		public void WriteInt(int value) { WriteInt32(value); }
+
+		public void WriteUTF(string value) { WriteUtf8String(value); }
+
+		public void axb(sbyte value) { WriteSByte(value); }
+
+		public void axb(int value) { WriteSByte((sbyte)value); }
+
+		public void axb(short value) { WriteInt16(value); }
+
+		public void axb(bool value) { WriteBool(value); }
+
+		public void axc(string value) { WriteUtf8String(value); }
+
+		public void axc(int value) { WriteInt32(value); }
+
+		public void axd(sbyte value) { WriteSByte(value); }
+
+		public void axd(int value) { WriteInt32(value); }
+
 		public void Clear()
 		{
 			buffer = null;

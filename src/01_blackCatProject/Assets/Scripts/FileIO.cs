@@ -18,6 +18,11 @@ namespace Core
 			}
 		}
 
+		public static void Log(string message)
+		{
+			LogDebug(message);
+		}
+
 		public static void LogWarning(string message)
 		{
 			if (GameBootstrap.IsEnabled)
@@ -142,7 +147,7 @@ namespace Core
 		{
 			if (Fonts.Default != null && !message.Equals(StringResources.GetString5()))
 			{
-				ArrayList arrayList = Fonts.Default.SplitLines(message, GameScreen.ScreenWidth / 3 * 2);
+				ArrayList arrayList = new ArrayList(Fonts.Default.SplitLines(message, GameScreen.ScreenWidth / 3 * 2));
 				String[] array = new String[arrayList.Count];
 				for (int i = 0; i < arrayList.Count; i++)
 				{
@@ -162,7 +167,7 @@ namespace Core
 		[System.Diagnostics.Conditional("UNITY_EDITOR"), System.Diagnostics.Conditional("DEVELOPMENT_BUILD")]
 		public static void ForwardException(Exception exception)
 		{
-			ArrayList arrayList = Fonts.Default.SplitLines(exception.Message + StringResources.GetString78() + exception.StackTrace, GameScreen.ScreenWidth / 3 * 2);
+			ArrayList arrayList = new ArrayList(Fonts.Default.SplitLines(exception.Message + StringResources.GetString78() + exception.StackTrace, GameScreen.ScreenWidth / 3 * 2));
 			String[] array = new String[arrayList.Count];
 			for (int i = 0; i < arrayList.Count; i++)
 			{

@@ -237,6 +237,46 @@ namespace Core
 			Data = null;
 		}
 
+		public sbyte ReadSByte() { return ReadSignedByte(); }
+
+		public short ReadShort() { return ReadInt16(); }
+
+		public ushort ReadUnsignedShort() { return ReadUInt16(); }
+
+		public int ReadInt() { return ReadInt32(); }
+
+		public bool ReadBoolean() { return ReadBool(); }
+
+		public string ReadUTF() { return ReadUtf8String(); }
+
+		public string ReadUtf() { return ReadUtf8String(); }
+
+		public string AsString() { return ReadUtf8String(); }
+
+		public void ReadFully(ref sbyte[] target) { ReadSBytesFull(ref target); }
+
+		public int Available() { return RemainingBytes(); }
+
+		public void awg(ref sbyte[] target) { ReadSBytesFull(ref target); }
+
+		public sbyte awi() { return ReadSignedByte(); }
+
+		public byte awk() { return ReadUnsignedByte(); }
+
+		public short awl() { return ReadInt16(); }
+
+		public int awn() { return ReadInt32(); }
+
+		public long awo() { return ReadInt64(); }
+
+		public bool awp() { return ReadBool(); }
+
+		public bool awq() { return ReadFlag(); }
+
+		public string awt() { return ReadUtf8String(); }
+
+		public int awv() { return RemainingBytes(); }
+
 		public void ReadSBytesRange(ref sbyte[] target, int offset, int count)
 		{
 			if (target == null)

@@ -17,6 +17,7 @@ namespace App.Core {
 			GameMessageHandler.Instance.FallbackHandler = Instance;
 		}
 
+		public override void __nabfbd10daf8965c8860b3582(Packet packet) { HandlePacket(packet); }
 		public void HandlePacket(Packet packet) {
 			try {
 				sbyte roomId = packet.GetPayload().ReadSByte();
@@ -36,7 +37,7 @@ namespace App.Core {
 						int secondValue = packet.GetPayload().ReadInt();
 						GameScreen.ResetTargets();
 						LobbyScreen.Instance.ClearAllReady();
-						MahjongTable.GetInstance().ApplyState(seat, tiles, firstValue, secondValue);
+						MahjongTable.GetInstance().StartRound(seat, tiles, firstValue, secondValue);
 						PacketSender4.GetInstance().SendInitialHandshake();
 						break;
 					}
@@ -55,7 +56,7 @@ namespace App.Core {
 							extra = packet.GetPayload().ReadSByte();
 						}
 						GameScreen.ResetTargets();
-						MahjongTable.GetInstance().ApplyState(firstValue, secondValue, drawn, extra);
+						MahjongTable.GetInstance().OnDiscard(firstValue, secondValue, drawn, extra);
 						break;
 					}
 					case 113: {
@@ -73,7 +74,7 @@ namespace App.Core {
 						}
 						sbyte action = packet.GetPayload().ReadSByte();
 						GameScreen.ResetTargets();
-						MahjongTable.GetInstance().ApplyState(hasTile, tile, player, action);
+						MahjongTable.GetInstance().OnEatResult(hasTile, tile, player, action);
 						break;
 					}
 					case 115: {
@@ -96,7 +97,7 @@ namespace App.Core {
 							}
 						}
 						GameScreen.ResetTargets();
-						MahjongTable.GetInstance().ApplyState(hasHand, hand, flag, scores, player);
+						MahjongTable.GetInstance().OnLayDown(hasHand, hand, flag, scores, player);
 						break;
 					}
 					case 51: {
@@ -134,7 +135,7 @@ namespace App.Core {
 							}
 						}
 						GameScreen.ResetTargets();
-						MahjongTable.GetInstance().ApplyState(deltas, hands, totals);
+						MahjongTable.GetInstance().OnRoundResult(deltas, hands, totals);
 						LobbyScreen.Instance.ShowFirstRunTip();
 						break;
 					}
@@ -145,13 +146,13 @@ namespace App.Core {
 							choice = packet.GetPayload().ReadSByte();
 						}
 						GameScreen.ResetTargets();
-						MahjongTable.GetInstance().ApplyState(hasChoice, choice);
+						MahjongTable.GetInstance().OnCardSent(hasChoice, choice);
 						break;
 					}
 					case 118: {
 						sbyte choice = packet.GetPayload().ReadSByte();
 						GameScreen.ResetTargets();
-						MahjongTable.GetInstance().ApplyState(choice);
+						MahjongTable.GetInstance().OnGroupChangeResult(choice);
 						break;
 					}
 					case 119: {
@@ -160,7 +161,7 @@ namespace App.Core {
 						for (int i = 0; i < 4; i++) {
 							scores[i] = packet.GetPayload().ReadInt();
 						}
-						MahjongTable.GetInstance().ApplyState(player, scores);
+						MahjongTable.GetInstance().OnInstantWin(player, scores);
 						break;
 					}
 					case 112: {
@@ -205,12 +206,12 @@ namespace App.Core {
 								}
 							}
 						}
-						MahjongTable.GetInstance().ApplyState(turnTile, currentPlayer, nextPlayer, melds, flowers, remaining);
+						MahjongTable.GetInstance().RestoreRound(turnTile, currentPlayer, nextPlayer, melds, flowers, remaining);
 						break;
 					}
 					case 120: {
 						int value = packet.GetPayload().ReadInt();
-						MahjongTable.GetInstance().OnRefresh(value);
+						MahjongTable.GetInstance().OnLocalWin(value);
 						break;
 					}
 				}

@@ -225,7 +225,7 @@ namespace App.Core {
 							velocity = distance / elapsed * 10;
 						}
 						sampleTick = -1;
-						if (MathUtil.Abs(dragDelta) < 10) {
+						if (TrigMath.Abs(dragDelta) < 10) {
 							targetScroll = dragStartScroll + dragDelta;
 						}
 					}
@@ -375,6 +375,7 @@ namespace App.Core {
 			PacketDispatcher.GetInstance().Fallback = Instance;
 		}
 
+		public override void __nabfbd10daf8965c8860b3582(Packet packet) { HandlePacket(packet); }
 		public void HandlePacket(Packet packet) {
 			try {
 				switch (packet.Code) {

@@ -219,7 +219,7 @@ namespace App.Dialogs
 			this.scroller.SetupAndLog(this.listX, this.listY, this.slotImage.TileWidth(), this.slotImage.TileHeight() + 5, 2 * this.slotImage.TileWidth(), contentHeight, this.listWidth, this.listHeight, this.items.GetCount() + (this.IsSelectMode ? 1 : 0));
 		}
 
-		public override void OnDraw(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			if (this.previousScreen != null)
 			{
@@ -357,7 +357,7 @@ namespace App.Dialogs
 			}
 		}
 
-		public override void OnSelect(int index, bool confirmed)
+		public override void SetIndex(int index, bool confirmed)
 		{
 			if (GameScreen.ActiveModal == TradeWindow.GetInstance())
 			{
@@ -472,7 +472,7 @@ namespace App.Dialogs
 			}
 		}
 
-		public override void OnClose3()
+		public override void Update()
 		{
 			this.items.Clear();
 			this.previousScreen.Show();
@@ -646,28 +646,28 @@ namespace App.Dialogs
 			public void Draw(GuiPainter painter, int x, int y)
 			{
 				GameScreen.Backdrop.DrawSlotFrame(painter, x - 1, y, 159, 53);
-				painter.DrawImageTopLeft(Hud.SlotImages[0], x + 5, y + 5);
+				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[0], x + 5, y + 5);
 				if (this.ItemId < 50)
 				{
-					Events.GetEffect((int)this.ItemId).DrawIcon(painter, 7, x + 5 + Hud.SlotImages[0].TileWidth() / 2, y + 5 + Hud.SlotImages[1].TileHeight() / 2, 3);
+					Events.GetEffect((int)this.ItemId).DrawIcon(painter, 7, x + 5 + Gameplay.Hud.SlotImages[0].TileWidth() / 2, y + 5 + Gameplay.Hud.SlotImages[1].TileHeight() / 2, 3);
 				}
 				else
 				{
 					UnitTypeData unitType = Events.GetUnitType((int)this.ItemId);
 					if (unitType != null)
 					{
-						ItemCatalog.DrawIcon(painter, (int)unitType.PrimaryTarget, x + 5 + Hud.SlotImages[0].TileWidth() / 2, y + 5 + Hud.SlotImages[1].TileHeight() / 2, 3);
+						ItemCatalog.DrawIcon(painter, (int)unitType.PrimaryTarget, x + 5 + Gameplay.Hud.SlotImages[0].TileWidth() / 2, y + 5 + Gameplay.Hud.SlotImages[1].TileHeight() / 2, 3);
 					}
 					else
 					{
-						TownScreen.FindItemDef((int)this.ItemId).DrawIcon(painter, x + 5 + Hud.SlotImages[0].TileWidth() / 2, y + 5 + Hud.SlotImages[1].TileHeight() / 2, 0, 3);
+						TownScreen.FindItemDef((int)this.ItemId).DrawIcon(painter, x + 5 + Gameplay.Hud.SlotImages[0].TileWidth() / 2, y + 5 + Gameplay.Hud.SlotImages[1].TileHeight() / 2, 0, 3);
 					}
 				}
 				if (this.Quantity != -1)
 				{
-					Fonts.SmallFont.DrawString(painter, "" + this.Quantity, (float)(x + 5 + Hud.SlotImages[0].TileWidth() - 5), (float)(y + 5), 1);
+					Fonts.SmallFont.DrawString(painter, "" + this.Quantity, (float)(x + 5 + Gameplay.Hud.SlotImages[0].TileWidth() - 5), (float)(y + 5), 1);
 				}
-				Fonts.NameFont.DrawString(painter, this.Name, (float)(x + 5 + Hud.SlotImages[0].TileWidth() + 10), (float)(y + 5), 0);
+				Fonts.NameFont.DrawString(painter, this.Name, (float)(x + 5 + Gameplay.Hud.SlotImages[0].TileWidth() + 10), (float)(y + 5), 0);
 				string text = StringTable.PriceLabel;
 				if (this.Quantity == -1 && this.UnitPrice != -1)
 				{
@@ -675,12 +675,12 @@ namespace App.Dialogs
 				}
 				if (this.UnitPrice != -1)
 				{
-					Fonts.BodyFont.DrawString(painter, text + StringResources.GetString86(), (float)(x + 5 + Hud.SlotImages[0].TileWidth() + 10), (float)(y + 5 + Fonts.NameFont.GetHeight() + 13), 0);
+					Fonts.BodyFont.DrawString(painter, text + StringResources.GetString86(), (float)(x + 5 + Gameplay.Hud.SlotImages[0].TileWidth() + 10), (float)(y + 5 + Fonts.NameFont.GetHeight() + 13), 0);
 					if (this.Quantity != -1)
 					{
-						painter.DrawImageAt(PlayerStore.GetInstance().CurrencyIcon, (float)(x + 5 + Hud.SlotImages[0].TileWidth() + 10 + Fonts.BodyFont.GetWidth(text)), (float)(y + 5 + Fonts.NameFont.GetHeight() + 10), 0);
+						painter.DrawImageAt(PlayerStore.GetInstance().CurrencyIcon, (float)(x + 5 + Gameplay.Hud.SlotImages[0].TileWidth() + 10 + Fonts.BodyFont.GetWidth(text)), (float)(y + 5 + Fonts.NameFont.GetHeight() + 10), 0);
 					}
-					Fonts.NumberFont.DrawString(painter, "" + this.UnitPrice, (float)(x + 5 + Hud.SlotImages[0].TileWidth() + 10 + Fonts.BodyFont.GetWidth(text) + PlayerStore.GetInstance().CurrencyIcon.TileWidth()), (float)(y + 5 + Fonts.NameFont.GetHeight() + 13), 0);
+					Fonts.NumberFont.DrawString(painter, "" + this.UnitPrice, (float)(x + 5 + Gameplay.Hud.SlotImages[0].TileWidth() + 10 + Fonts.BodyFont.GetWidth(text) + PlayerStore.GetInstance().CurrencyIcon.TileWidth()), (float)(y + 5 + Fonts.NameFont.GetHeight() + 13), 0);
 				}
 				if (this.IsLocked)
 				{

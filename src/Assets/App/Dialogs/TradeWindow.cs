@@ -129,7 +129,7 @@ namespace App.Dialogs
 			{
 				this.columns = 5;
 			}
-			GameScreen.HudPanel.Setup(this.centerX - this.width / 2 + 10, this.centerY - this.height / 2 + 10, Hud.SlotImages[0].TileWidth() + 5, Hud.SlotImages[0].TileHeight() + 5, this.columns * (Hud.SlotImages[0].TileWidth() + 5), (Hud.SlotImages[0].TileHeight() + 5) * 2, this.width - 20, Hud.SlotImages[0].TileHeight() * 2, this.entries.GetCount());
+			GameScreen.HudPanel.Setup(this.centerX - this.width / 2 + 10, this.centerY - this.height / 2 + 10, Gameplay.Hud.SlotImages[0].TileWidth() + 5, Gameplay.Hud.SlotImages[0].TileHeight() + 5, this.columns * (Gameplay.Hud.SlotImages[0].TileWidth() + 5), (Gameplay.Hud.SlotImages[0].TileHeight() + 5) * 2, this.width - 20, Gameplay.Hud.SlotImages[0].TileHeight() * 2, this.entries.GetCount());
 		}
 
 		private void InitLayout()
@@ -145,24 +145,24 @@ namespace App.Dialogs
 			this.ItemLeft.OffsetX = this.centerX + this.width / 4;
 		}
 
-		public override void OnDraw(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			GameScreen.BeginCameraTransform(painter);
 			GameScreen.Backdrop.DrawDim(painter);
 			GameScreen.Backdrop.DrawPanel(painter, this.centerX - this.width / 2, this.centerY - this.height / 2, this.width, this.height, -1, false);
-			painter.SetClip(this.centerX - this.width / 2 + 10, this.centerY - this.height / 2 + 12, this.width - 20, 2 * (Hud.SlotImages[0].TileHeight() + 5));
+			painter.SetClip(this.centerX - this.width / 2 + 10, this.centerY - this.height / 2 + 12, this.width - 20, 2 * (Gameplay.Hud.SlotImages[0].TileHeight() + 5));
 			painter.Translate(-GridScroller.VerticalScroll, 0);
 			for (int i = 0; i < 2 * this.columns; i++)
 			{
-				int x = this.centerX - this.width / 2 + 10 + 3 + (Hud.SlotImages[0].TileWidth() + 5) * (i % this.columns);
-				int y = this.centerY - this.height / 2 + 12 + (Hud.SlotImages[0].TileHeight() + 5) * (i / this.columns);
+				int x = this.centerX - this.width / 2 + 10 + 3 + (Gameplay.Hud.SlotImages[0].TileWidth() + 5) * (i % this.columns);
+				int y = this.centerY - this.height / 2 + 12 + (Gameplay.Hud.SlotImages[0].TileHeight() + 5) * (i / this.columns);
 				if (i == this.selectedIndex)
 				{
-					painter.DrawImageAt(Hud.SlotImages[1], (float)x, (float)y, 0);
+					painter.DrawImageAt(Gameplay.Hud.SlotImages[1], (float)x, (float)y, 0);
 				}
 				else
 				{
-					painter.DrawImageAt(Hud.SlotImages[0], (float)x, (float)y, 0);
+					painter.DrawImageAt(Gameplay.Hud.SlotImages[0], (float)x, (float)y, 0);
 				}
 				if (i < this.entries.GetCount())
 				{
@@ -171,29 +171,29 @@ namespace App.Dialogs
 					{
 						if ((int)template.Id < 50)
 						{
-							Events.GetEffect((int)template.Id).DrawIcon(painter, 7, x + Hud.SlotSize / 2, y + Hud.SlotSize / 2, 3);
+							Events.GetEffect((int)template.Id).DrawIcon(painter, 7, x + Gameplay.Hud.SlotSize / 2, y + Gameplay.Hud.SlotSize / 2, 3);
 						}
 						else
 						{
 							UnitTypeData unitType = Events.GetUnitType((int)template.Id);
 							if (unitType != null)
 							{
-								ItemCatalog.DrawIcon(painter, (int)unitType.PrimaryTarget, x + Hud.SlotSize / 2, y + Hud.SlotSize / 2, 3);
+								ItemCatalog.DrawIcon(painter, (int)unitType.PrimaryTarget, x + Gameplay.Hud.SlotSize / 2, y + Gameplay.Hud.SlotSize / 2, 3);
 							}
 							else
 							{
-								TownScreen.FindItemDef((int)template.Id).DrawIcon(painter, x + Hud.SlotSize / 2, y + Hud.SlotSize / 2, 0, 3);
+								TownScreen.FindItemDef((int)template.Id).DrawIcon(painter, x + Gameplay.Hud.SlotSize / 2, y + Gameplay.Hud.SlotSize / 2, 0, 3);
 							}
 						}
 					}
-					Fonts.SmallFont.DrawString(painter, "" + template.Value, (float)(x - 6 + Hud.SlotSize), (float)(y + 3), 1);
+					Fonts.SmallFont.DrawString(painter, "" + template.Value, (float)(x - 6 + Gameplay.Hud.SlotSize), (float)(y + 3), 1);
 				}
 			}
 			GameScreen.BeginCameraTransform(painter);
 			for (int j = 0; j < this.labels.Length; j++)
 			{
-				Fonts.LabelFont.DrawString(painter, this.labels[j], (float)(this.centerX - this.width / 2 + 20), (float)(this.centerY - this.height / 2 + 2 * (Hud.SlotImages[0].TileHeight() + 5) + 25 + j * (4 + SettingsPanel.GetInstance().valueFrame.TileHeight)), 0);
-				SettingsPanel.GetInstance().DrawSlider(painter, GameScreen.CenterX + 25, this.centerY - this.height / 2 + 2 * (Hud.SlotImages[0].TileHeight() + 5) + 20 + j * (SettingsPanel.GetInstance().valueFrame.TileHeight + 5), 100, SettingsPanel.GetInstance().valueFrame.TileHeight, this.values[j], this.sliderPositions[j], this.sliderOffsets[j], ref this.fields[j]);
+				Fonts.LabelFont.DrawString(painter, this.labels[j], (float)(this.centerX - this.width / 2 + 20), (float)(this.centerY - this.height / 2 + 2 * (Gameplay.Hud.SlotImages[0].TileHeight() + 5) + 25 + j * (4 + SettingsPanel.GetInstance().valueFrame.TileHeight)), 0);
+				SettingsPanel.GetInstance().DrawSlider(painter, GameScreen.CenterX + 25, this.centerY - this.height / 2 + 2 * (Gameplay.Hud.SlotImages[0].TileHeight() + 5) + 20 + j * (SettingsPanel.GetInstance().valueFrame.TileHeight + 5), 100, SettingsPanel.GetInstance().valueFrame.TileHeight, this.values[j], this.sliderPositions[j], this.sliderOffsets[j], ref this.fields[j]);
 			}
 			base.Draw(painter);
 		}
@@ -218,7 +218,7 @@ namespace App.Dialogs
 			}
 			for (int j = 0; j < this.labels.Length; j++)
 			{
-				SettingsPanel.GetInstance().UpdateSlider(GameScreen.CenterX + 25, this.centerY - this.height / 2 + 2 * (Hud.SlotImages[0].TileHeight() + 5) + 20 + j * (SettingsPanel.GetInstance().valueFrame.TileHeight + 5), 100, SettingsPanel.GetInstance().valueFrame.TileHeight, this.maxValues[j], this.minValues[j], ref this.sliderPositions[j], ref this.sliderOffsets[j], ref this.values[j], ref this.fields[j]);
+				SettingsPanel.GetInstance().UpdateSlider(GameScreen.CenterX + 25, this.centerY - this.height / 2 + 2 * (Gameplay.Hud.SlotImages[0].TileHeight() + 5) + 20 + j * (SettingsPanel.GetInstance().valueFrame.TileHeight + 5), 100, SettingsPanel.GetInstance().valueFrame.TileHeight, this.maxValues[j], this.minValues[j], ref this.sliderPositions[j], ref this.sliderOffsets[j], ref this.values[j], ref this.fields[j]);
 			}
 			for (int k = 0; k < this.fields.Length; k++)
 			{
@@ -279,13 +279,13 @@ namespace App.Dialogs
 			return 0;
 		}
 
-		public override void OnClose()
+		public override void Update()
 		{
 			GameScreen.ActiveModal = null;
 			this.entries.Clear();
 		}
 
-		public override void OnSelect(int key)
+		public override void OnKey(int key)
 		{
 			base.OnKey(key);
 			for (int i = 0; i < this.fields.Length; i++)

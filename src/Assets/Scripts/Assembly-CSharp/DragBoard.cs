@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace App.Dialogs
 {
-	public class DragBoard : ScreenBase
+	public class DragBoard : App.Core.ScreenBase
 	{
 		private class SubmitScoreAction : IResettable
 		{

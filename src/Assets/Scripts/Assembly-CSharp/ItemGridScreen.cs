@@ -68,7 +68,7 @@ namespace App.Dialogs
 			NetworkSender.GetInstance().SendLocation((int)MainScene.pendingSceneId, Index);
 		}
 		
-		public override void OnIndexActivated(int index, bool confirmed)
+		public override void SetIndex(int index, bool confirmed)
 		{
 			if (confirmed && Index == index)
 			{
@@ -141,7 +141,7 @@ namespace App.Dialogs
 			previousScreen.Update2();
 		}
 
-		public override void Draw16(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			painter.Translate(0, 0);
 			painter.SetClip(0, 0, GameScreen.ScreenWidth, GameScreen.ScreenHeight);

@@ -4,7 +4,7 @@ using Network;
 
 namespace App.Dialogs
 {
-	public class NoteTrack : ScreenBase
+	public class NoteTrack : App.Core.ScreenBase
 	{
 		public static NoteTrack Current;
 
@@ -215,7 +215,7 @@ namespace App.Dialogs
 						sampleTick = tickCount;
 					}
 					flingSpeed = 0;
-					if (MathUtil.ami(dragDelta) < 20)
+					if (TrigMath.Abs(dragDelta) < 20)
 					{
 						int top = BaseY + 1 + GameScreen.TopOffset;
 						int rowHeight = RowHeight;
@@ -249,7 +249,7 @@ namespace App.Dialogs
 						flingSpeed = travel / elapsed * 10;
 					}
 					sampleTick = -1L;
-					if (MathUtil.ami(dragDelta) < 20)
+					if (TrigMath.Abs(dragDelta) < 20)
 					{
 						if (heldTicks <= 4)
 						{

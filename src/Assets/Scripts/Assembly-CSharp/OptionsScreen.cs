@@ -506,7 +506,7 @@ namespace App.Dialogs
 			painter.SetColor(0);
 		}
 
-		public override void DrawRows(GuiPainter painter)
+		public override void DrawContent(GuiPainter painter)
 		{
 			painter.Translate(-painter.GetOffsetX(), -painter.GetOffsetY());
 			painter.Translate(0, slideOffset);

@@ -4,6 +4,7 @@ using Core;
 using Game;
 using Network;
 using UnityEngine;
+using ItemInfo = Network.ItemInfo;
 
 namespace App.Dialogs
 {
@@ -179,7 +180,7 @@ namespace App.Dialogs
 			painter.SetColor(0);
 		}
 		
-		public override void DrawRows(GuiPainter painter)
+		public override void DrawContent(GuiPainter painter)
 		{
 			GameScreen.BeginCameraTransform(painter);
 			GameScreen.Backdrop.DrawTitleBar(painter, panelX, panelY + 10, panelWidth, panelHeight, -1, false);

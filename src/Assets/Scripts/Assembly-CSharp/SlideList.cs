@@ -4,7 +4,7 @@ using Network;
 
 namespace App.Dialogs
 {
-	public class SlideList : ScreenBase
+	public class SlideList : App.Core.ScreenBase
 	{
 		public static SlideList Current;
 
@@ -203,7 +203,7 @@ namespace App.Dialogs
 						flingSpeed = travel / elapsed * 10;
 					}
 					sampleTick = -1L;
-					if (MathUtil.ami(GameScreen.GetDragDeltaY()) < 10 && tapAllowed)
+					if (TrigMath.Abs(GameScreen.GetDragDeltaY()) < 10 && tapAllowed)
 					{
 						if (heldTicks <= 4)
 						{

@@ -128,7 +128,7 @@ namespace App.Dialogs
 				AudioManager.PlaySound(89);
 			}
 
-			ScrollPanel.GetInstance().InitLayout();
+			App.Core.ScrollPanel.GetInstance().InitLayout();
 			base.Show();
 			FirebaseAnalytics.LogEvent(StringResources.GetLoadingEventName());
 		}
@@ -182,7 +182,7 @@ namespace App.Dialogs
 				{
 					GameScreen.LoadCurrentTile();
 					ItemCatalog.Hashes = new HashStore();
-					ServerPacketHandler.RegisterHandler();
+					Game.ServerPacketHandler.RegisterHandler();
 					PacketSender.GetInstance().RequestSync();
 					Playing = true;
 					this.lastActivity = GameScreen.GetSeconds();
@@ -213,7 +213,7 @@ namespace App.Dialogs
 			}
 			else
 			{
-				ScrollPanel.GetInstance().LoadAllLists();
+				App.Core.ScrollPanel.GetInstance().LoadAllLists();
 				if (Playing && this.IsWaiting)
 				{
 					if (this.pendingPackets.GetCount() != 0 && GameScreen.GetSeconds() - this.lastActivity > 15)
@@ -267,7 +267,7 @@ namespace App.Dialogs
 			LoginScreen.GetInstance().Show();
 			LoginScreen.GetInstance().InitializeLayout();
 			Background = null;
-			LoginScreen.GetInstance().UserNameField.SetFocused(true);
+			LoginScreen.GetInstance().UserNameField.SetFocus(true);
 		}
 
 		public override void Draw(GuiPainter painter)

@@ -107,9 +107,9 @@ namespace Game.Screens
             rowY = BaseScreen.ContentHeight();
         }
         
-        public override void __n648adff0da05c86c04b2700b()
+        public override void InitLayout()
         {
-            base.__n648adff0da05c86c04b2700b();
+            base.InitLayout();
             RefreshRowY();
             if (LobbyScreen.IsPlaying)
             {
@@ -152,7 +152,7 @@ namespace Game.Screens
             }
         }
         
-        public override void OnAction(int a, int b)
+        public override void OnPointer(int a, int b)
         {
             if (a == 0)
             {
@@ -172,7 +172,7 @@ namespace Game.Screens
             selectedKind = HandRules.Classify(selectedCodes);
             if (selectedKind != -1)
             {
-                base.ShowBanner(StringTable.TripleGroups[selectedKind], 10, -1);
+                ShowBanner(StringTable.HandKindNames[selectedKind], 10, -1);
             }
         }
         
@@ -256,14 +256,14 @@ namespace Game.Screens
                 }
                 if (!flag)
                 {
-                    base.ShowPlayerMessage(GameBootstrap.Connection.Team, StringTable.Text048);
+                    LobbyScreen.ShowPlayerMessage(GameBootstrap.Connection.Team, StringTable.Text048);
                     return;
                 }
                 requiresLowest = false;
             }
             if (PreviewItems != null && PreviewItems.GetCount() != 0 && !HandRules.CanBeat(selectedCodes, selectedKind, PreviewCodes, PreviewIndex))
             {
-                base.ShowPlayerMessage(GameBootstrap.Connection.Team, StringTable.Text049);
+                LobbyScreen.ShowPlayerMessage(GameBootstrap.Connection.Team, StringTable.Text049);
                 return;
             }
             PacketSender2.GetInstance().SendByteArrayCommand(LevelMajor, LevelMinor, selectedCodes);
@@ -480,7 +480,7 @@ namespace Game.Screens
                 UpdatePreviewState();
                 return;
             }
-            __n31c1d5a7eead41686f680dc9();
+            UpdateTimer();
             ItemLeft = null;
         }
         
@@ -549,13 +549,13 @@ namespace Game.Screens
             }
         }
         
-        public override void Render(GuiPainter graphics)
+        public override void Draw(GuiPainter graphics)
         {
             this.DrawContent(graphics);
             base.Draw(graphics);
         }
 
-        public override void RenderFrame(GuiPainter e)
+        public override void DrawContent(GuiPainter e)
         {
             base.DrawContent(e);
             GameScreen.BeginCameraTransform(e);
@@ -601,7 +601,7 @@ namespace Game.Screens
                     if (GameScreen.ScreenWidth > 160)
                     {
                         string str = val.GetTotalScore() + StringResources.GetString78() + StringTable.GetDefaultName();
-                        Fonts.FontRenderer.avj(a, str, len[SlotOrder[num]].bqa + num3, len[SlotOrder[num]].bqb + 5 + num2, len[SlotOrder[num]].bqc);
+                        Fonts.FontRenderer.avj(a, str, SeatPositions[SlotOrder[num]].bqa + num3, SeatPositions[SlotOrder[num]].bqb + 5 + num2, SeatPositions[SlotOrder[num]].bqc);
                     }
                     if (val.Team == ScrollOffset && ItemDown != LeaveButton)
                     {
@@ -611,8 +611,8 @@ namespace Game.Screens
                             long num4 = (CurrentTicks - TimerDeadline) / 1000L;
                             text += -num4;
                         }
-                        int num5 = len[SlotOrder[num]].bqa;
-                        int num6 = len[SlotOrder[num]].bqb + Controller.box;
+                        int num5 = SeatPositions[SlotOrder[num]].bqa;
+                        int num6 = SeatPositions[SlotOrder[num]].bqb + Controller.box;
                         if (SlotOrder[num] == 2)
                         {
                             num6 = rowY - GridStep / 2 - (Fonts.asv.avl() + 4);

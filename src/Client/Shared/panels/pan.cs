@@ -33,7 +33,7 @@ namespace App.Dialogs
 			}
 		}
 
-		public override void __n537257adfe56263f50e0da3d()
+		public override void Show()
 		{
 			GameBootstrap.Connection.bqr = new ObjectList();
 			GameBootstrap.Connection.Layer = Walker.DefaultLayer;
@@ -56,7 +56,7 @@ namespace App.Dialogs
 			GameBootstrap.Connection.bvt();
 			LoadLayout();
 			GameScreen.Backdrop.LoadNoticeSprite();
-			base.__n537257adfe56263f50e0da3d();
+			base.Show();
 		}
 
 		public override void OnIndexReset()

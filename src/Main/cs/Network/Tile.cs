@@ -8,6 +8,8 @@ namespace Network
 	{
 		public sbyte kind;
 		public sbyte code;
+		public sbyte gfd { get { return code; } set { code = value; } }
+		public sbyte value { get { return code; } set { code = value; } }
 		public int posX;
 		public int posY;
 		public int travelDistance;
@@ -73,7 +75,7 @@ namespace Network
 		public int Step()
 		{
 			if ((this.posX==this.targetX && this.posY==this.targetY)) return -1;
-			if ((MathUtil.ami((this.targetX-this.posX)/2)<=1 && MathUtil.ami((this.targetY-this.posY)/2)<=1)) {
+			if ((TrigMath.Abs((this.targetX-this.posX)/2)<=1 && TrigMath.Abs((this.targetY-this.posY)/2)<=1)) {
 				this.posX=this.targetX;
 				this.posY=this.targetY;
 				return 0;

@@ -140,6 +140,16 @@ public abstract class BaseScreen : Controller
 		GameScreen.CurrentScene = this;
 	}
 
+	public virtual void Show()
+	{
+		Enter();
+	}
+
+	public virtual void __n537257adfe56263f50e0da3d()
+	{
+		Show();
+	}
+
 	public virtual void OnLoaded()
 	{
 	}

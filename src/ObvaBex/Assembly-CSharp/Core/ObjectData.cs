@@ -15,5 +15,7 @@ namespace Core
 		public short[] Frames;
 
 		public short[] FrameTimes;
+
+		public int[] Costs = new int[2];
 	}
 }

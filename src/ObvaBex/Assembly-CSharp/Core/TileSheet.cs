@@ -65,6 +65,39 @@ namespace Core
 			}
 		}
 
+		public void DrawIcon(int index, float x, float y, int transform, int anchor, GuiPainter painter)
+		{
+			this.DrawTileScaled(index, x, y, transform, anchor, painter);
+		}
+
+		public void cmy(int index, float x, float y, int transform, int anchor, GuiPainter painter)
+		{
+			this.DrawTileScaled(index, x, y, transform, anchor, painter);
+		}
+
+		public void DrawFrame(int index, float x, float y, int transform, int anchor, GuiPainter painter)
+		{
+			this.DrawTileScaled(index, x, y, transform, anchor, painter);
+		}
+
+		public void DrawFrame(int index, int x, int y, int anchor, GuiPainter painter)
+		{
+			this.DrawTile(index, x, y, anchor, painter);
+		}
+
+		public void cmy(int index, int x, int y, int anchor, GuiPainter painter)
+		{
+			this.DrawTile(index, x, y, anchor, painter);
+		}
+
+		public int FrameWidth { get { return this.TileWidth; } }
+
+		public int cmr { get { return this.TileWidth; } }
+
+		public int FrameHeight { get { return this.TileHeight; } }
+
+		public int cms { get { return this.TileHeight; } }
+
 		public void DrawTileIndexed(int index, int tile, int x, int y, int anchor, GuiPainter painter)
 		{
 			if (index >= 0 && index < this.TileCount)
@@ -104,7 +137,7 @@ namespace Core
 			}
 			catch (Exception)
 			{
-				Compression.LogError(StringResources.GetString227());
+				Logger.LogError(StringResources.GetString227());
 			}
 		}
 

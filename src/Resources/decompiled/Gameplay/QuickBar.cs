@@ -80,7 +80,7 @@ namespace Gameplay
 			confirmButton = new DrawCommand(label, new AssignSlotAction());
 		}
 
-		public override void OnShow()
+		public void OnShow()
 		{
 			if (entries.GetCount() > 0)
 			{
@@ -92,12 +92,12 @@ namespace Gameplay
 			GameScreen.ActiveModal = this;
 		}
 
-		public override void OnHide()
+		public void OnHide()
 		{
 			GameScreen.ActiveModal = null;
 		}
 
-		public override void OnDraw(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			GameScreen.BeginCameraTransform(painter);
 			GameScreen.Backdrop.Erase(painter);

@@ -98,7 +98,7 @@ namespace App.Dialogs
 		{
 		}
 
-		public override void Activate()
+		public override void Show()
 		{
 			if (GameScreen.CurrentScene != MainScene.GetInstance() && GameScreen.CurrentScene != this && GameScreen.CurrentScene != EffectManager.GetInstance())
 			{
@@ -109,7 +109,7 @@ namespace App.Dialogs
 				this.previousScene = GameScreen.CurrentScene;
 			}
 			Layout();
-			base.Activate();
+			base.Show();
 		}
 
 		public void Layout()
@@ -180,7 +180,7 @@ namespace App.Dialogs
 				this.targetId = a;
 				this.checkboxEnabled = (r == 1);
 			}
-			Activate();
+			Show();
 		}
 
 		public override void Draw(GuiPainter a)
@@ -300,7 +300,7 @@ namespace App.Dialogs
 		{
 			if (this.previousScene != null)
 			{
-				this.previousScene.Activate();
+				this.previousScene.Show();
 			}
 			this.fields = null;
 			this.ItemDown = null;

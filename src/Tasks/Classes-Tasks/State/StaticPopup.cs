@@ -59,6 +59,10 @@ namespace App.Dialogs
 			return MainWidget.GetText();
 		}
 
+		public string ieh() { return GetText(); }
+
+		public TextField TextInput { get { return MainWidget; } }
+
 		public string[] GetAllTexts()
 		{
 			string[] array = new string[Items.GetCount()];
@@ -192,6 +196,8 @@ namespace App.Dialogs
 			Show(a);
 			BuildLayout();
 		}
+
+		public void iej(string a, IMessageSink d, int c, BaseScreen b) { Show(a, d, c, b); }
 
 		public void Show(string a, IMessageSink d, int c, BaseScreen b)
 		{

@@ -575,6 +575,16 @@ w - alignment 对齐方式
 
 			this.DrawImageRotated(a, b, g, i, j, k, r, s, w,x);
 		}
+
+		public void DrawImageRegion(TextureImage a, float b, float g, float i, float j, int k, float r, float s, int w, int x = 0)
+		{
+			this.DrawImageScaled(a, b, g, i, j, k, r, s, w, x);
+		}
+
+		public void aoq(TextureImage a, float b, float g, float i, float j, int k, float r, float s, int w, int x = 0)
+		{
+			this.DrawImageScaled(a, b, g, i, j, k, r, s, w, x);
+		}
 		
 		public void DrawImageAligned(TextureImage a, int b, int g, int i, int j, int k, int r, int s, int w, bool x)
 		{

@@ -130,11 +130,11 @@ namespace Gameplay
 			}
 			base.__n537257adfe56263f50e0da3d();
 		}
-		public override void __n537257adfe56263f50e0da3d()
+		public override void Show()
 		{
-			base.__n537257adfe56263f50e0da3d();
+			base.Show();
 		}
-		public override void Draw6(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			if (Parent != null)
 			{
@@ -293,7 +293,7 @@ namespace Gameplay
 				}
 			}
 		}
-		public override void HandleKey(int key)
+		public override void OnKey(int key)
 		{
 			if (levelField.IsFocused())
 			{
@@ -308,7 +308,7 @@ namespace Gameplay
 			}
 			base.OnKey(key);
 		}
-		public override void HandleCommand(int command, int argument)
+		public override void OnPointer(int command, int argument)
 		{
 			switch (command)
 			{
@@ -330,7 +330,7 @@ namespace Gameplay
 			try
 			{
 				int level = int.Parse(levelField.GetText());
-				Compression.avz(StringResources.rfk() + StringTable.ValueSetY[3] + StringResources.GetString86() + level);
+				Logger.LogInfo(StringResources.rfk() + StringTable.ValueSetY[3] + StringResources.GetString86() + level);
 				PacketSender4.GetInstance().SendIntPairQ(level, -1);
 				levelField.SetText(StringResources.GetString5());
 			}
@@ -349,7 +349,7 @@ namespace Gameplay
 					int high = int.Parse(rangeFields[1].GetText());
 					if (low < high && low > 0 && high > 0)
 					{
-						Compression.avz(StringResources.rfk() + StringTable.ValueSetY[4] + StringResources.GetString86() + low + StringResources.rfl() + high);
+						Logger.LogInfo(StringResources.rfk() + StringTable.ValueSetY[4] + StringResources.GetString86() + low + StringResources.rfl() + high);
 						PacketSender4.GetInstance().SendIntPairQ(low, high);
 						rangeFields[0].SetText(StringResources.GetString5());
 						rangeFields[1].SetText(StringResources.GetString5());

@@ -42,19 +42,30 @@ namespace App.Core
 			Children.Add(new Bubble(kind, text, style, -1));
 			EnsureProjectile();
 		}
-		public override void Render(GuiPainter painter)
+		public void Render(GuiPainter painter)
 		{
 			if (Projectile2 != null && GameScreen.CurrentScene != FormationEditor.instance)
 			{
 				Projectile2.ghq(painter);
 			}
 		}
+		public override void Paint(GuiPainter painter)
+		{
+			Render(painter);
+		}
+		public override void Activate()
+		{
+			Update();
+		}
+		public override void Place(short x, short y, int valueA, int valueB)
+		{
+		}
 		public void SetPosition(int x, int y)
 		{
 			Health = StartX = x;
 			MaxHealth = StartY = y;
 		}
-		public override void Update()
+		public void Update()
 		{
 			if (Projectile2 != null)
 			{
@@ -92,7 +103,7 @@ namespace App.Core
 				fromX = StartX;
 				fromY = StartY;
 			}
-			if (GameState.iqr(fromX + dx, fromY + dy))
+			if (!GameState.iqr(fromX + dx, fromY + dy))
 			{
 				if (dx != 0)
 				{

@@ -148,14 +148,14 @@ namespace Game.Screens
 			return ReelGame.Instance;
 		}
 
-		public override void Open()
+		public override void Show()
 		{
 			BaseScreen.Scroll = BaseScreen.SelectionIndex;
 			this.Index = 2;
 			GameScreen.OverlayScreen = null;
 			GameScreen.ResetTargets();
 			ReelGame.LoadSymbols();
-			base.Open();
+			base.Show();
 			this.LayoutReels();
 			if (GameScreen.InputMode == 0)
 			{
@@ -261,7 +261,7 @@ namespace Game.Screens
 			if (this.stopTimer > 0f)
 			{
 				this.stopTimer -= 1f;
-				if (this.stopTimer == 0f && GameScreen.CurrentScene != Hud.djt)
+				if (this.stopTimer == 0f && GameScreen.CurrentScene != Gameplay.Hud.djt)
 				{
 					this.ArmSpinner();
 				}

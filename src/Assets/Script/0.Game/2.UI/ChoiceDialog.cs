@@ -50,7 +50,7 @@ namespace Gameplay
             panelWidth = 190;
             panelX = (GameScreen.ScreenWidth - panelWidth) / 2;
         }
-        public override void Refresh(int height)
+        public override void ShowPage(int height)
         {
             height = GameScreen.ScreenHeight;
             ShowOptions(Options, message, optionLabels, ItemDown, height);
@@ -151,10 +151,10 @@ namespace Gameplay
             {
                 messageWidth = 80;
             }
-            ItemDown.OffsetX = (float)(GameScreen.ScreenWidth / 2 - 5 - ListMenu.reserveA / 2);
-            ItemDown.OffsetY = (float)(panelY + panelHeight - ListMenu.reserveB / 2);
-            ItemUp.OffsetX = (float)(GameScreen.ScreenWidth / 2 + 5 + ListMenu.reserveA / 2);
-            ItemUp.OffsetY = (float)(panelY + panelHeight - ListMenu.reserveB / 2);
+            ItemDown.OffsetX = (int)(GameScreen.ScreenWidth / 2 - 5 - ListMenu.reserveA / 2);
+            ItemDown.OffsetY = (int)(panelY + panelHeight - ListMenu.reserveB / 2);
+            ItemUp.OffsetX = (int)(GameScreen.ScreenWidth / 2 + 5 + ListMenu.reserveA / 2);
+            ItemUp.OffsetY = (int)(panelY + panelHeight - ListMenu.reserveB / 2);
             ApplyFocus();
         }
         public void ShowMessageWithButtons(TextField[] fields, string text, string[] labels, DrawCommand confirm, DrawCommand cancel, int height, bool withHeader)
@@ -196,10 +196,10 @@ namespace Gameplay
             {
                 messageWidth = 80;
             }
-            ItemDown.OffsetX = (float)(GameScreen.ScreenWidth / 2 - 5 - ListMenu.reserveA / 2);
-            ItemDown.OffsetY = (float)(panelY + panelHeight - ListMenu.reserveB / 2);
-            ItemUp.OffsetX = (float)(GameScreen.ScreenWidth / 2 + 5 + ListMenu.reserveA / 2);
-            ItemUp.OffsetY = (float)(panelY + panelHeight - ListMenu.reserveB / 2);
+            ItemDown.OffsetX = (int)(GameScreen.ScreenWidth / 2 - 5 - ListMenu.reserveA / 2);
+            ItemDown.OffsetY = (int)(panelY + panelHeight - ListMenu.reserveB / 2);
+            ItemUp.OffsetX = (int)(GameScreen.ScreenWidth / 2 + 5 + ListMenu.reserveA / 2);
+            ItemUp.OffsetY = (int)(panelY + panelHeight - ListMenu.reserveB / 2);
             ApplyFocus();
         }
         public override void Tick()
@@ -251,7 +251,7 @@ namespace Gameplay
             Options[focusIndex].SetFocus(true);
             ItemLeft = null;
         }
-        public override void ApplyScale(int key)
+        public override void OnKey(int key)
         {
             for (int i = 0; i < Options.Length; i++)
             {
@@ -262,7 +262,7 @@ namespace Gameplay
             }
             base.OnKey(key);
         }
-        public override void Draw4(GuiPainter g)
+        public override void Draw(GuiPainter g)
         {
             GameScreen.BeginCameraTransform(g);
             GameScreen.Backdrop.Begin(g);

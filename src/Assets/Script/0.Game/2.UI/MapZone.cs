@@ -178,7 +178,7 @@ namespace App.Dialogs
 				}
 			}
 		}
-		public override void RenderAt(GuiPainter g, int x, int y, bool selected)
+		public override void DrawOverlay(GuiPainter g, int x, int y, bool selected)
 		{
 			Fonts.Highlight.DrawText(g, this.Label3, (float)x, (float)y - Range + Range / 4 - Fonts.Highlight.GetLineHeight(), 2);
 			for (int j = 0; j < this.cells.Length; j++)

@@ -9,6 +9,7 @@ using Game.Screens;
 using Gameplay;
 using Network;
 using UnityEngine;
+using MapObject = Game.MapObject;
 
 namespace App.Dialogs
 {
@@ -140,7 +141,7 @@ namespace App.Dialogs
 
         private DrawCommand hoverCommand;
 
-        public static hj resourceState;
+        public static hj resourceState = new hj();
 
         public static int pendingGold = -1;
 
@@ -251,6 +252,54 @@ namespace App.Dialogs
             return Instance;
         }
 
+        public static TownScreen hss() { return GetInstance(); }
+
+        public static ObjectList[] Drops { get { return launchedItems; } }
+
+        public static ObjectList[] hot { get { return launchedItems; } }
+
+        public ObjectList Commands { get { return menuCommands; } }
+
+        public static void FillTemplate(Template template) { FillTemplateInfo(template); }
+
+        public static void ClearStock() { ResetState(); }
+
+        public static void ApplyReward(FrameSequence sequence, int amount) { AddHarvest(sequence, amount); }
+
+        public static void ApplyReward(UnitTypeData unitType, int amount) { AddUnitProduct(unitType, amount); }
+
+        public static void UpdateProgress(int before, int after, TileOverlay cell, CreatureUnit unit) { ShowDelta(before, after, cell, unit); }
+
+        public void LoadTown(int cityId, ObjectList cells, ObjectList cityUnits, sbyte lowerExtra, sbyte upperExtra, short level, int seconds) { LoadCity(cityId, cells, cityUnits, lowerExtra, upperExtra, level, seconds); }
+
+        public void LoadInventory(ObjectList owned, ObjectList goods, ObjectList unused, ObjectList stored, ObjectList bonus, sbyte kind, int index) { SetInventory(owned, goods, unused, stored, bonus, kind, index); }
+
+        public void EnterCity(int cityId, bool rebuild) { RequestCity(cityId, rebuild); }
+
+        public void SetBuilding(Template template, int slot, sbyte kind, int stat1, int stat2, int stat3) { ReceiveItem(template, slot, kind, stat1, stat2, stat3); }
+
+        public void ShowStatus(sbyte code, string text) { ShowConfirm(code, text); }
+
+        public void UpdateTrade(int cityId, int unitId, int gold) { OnUnitRemoved(cityId, unitId, gold); }
+
+        public void SetCellState(int unitId, int amount) { CollectUnitReward(unitId, amount); }
+
+        public void ShowVisitor(int cityId, int code, sbyte kind, string text, int stat1, int stat2, int stat3) { OnCityMessage(cityId, code, kind, text, stat1, stat2, stat3); }
+
+        public void SetCountdown(int code) { ConfirmLeave(code); }
+
+        public void UpdateCell(int slot, int amount) { HarvestCell(slot, amount); }
+
+        public void UpdateBuilding(int cityId, int slot, int seedId) { PlantSeed(cityId, slot, seedId); }
+
+        public void MoveBuilding(int gain, int coins, short itemId, int amount) { OnItemSold(gain, coins, itemId, amount); }
+
+        public void RefreshTile(int slot) { RefreshCell(slot); }
+
+        public bool CollectItem(short itemId, int unitId) { return UseStorageItem(itemId, unitId); }
+
+        public bool htj(short itemId, int unitId) { return UseStorageItem(itemId, unitId); }
+
         static TownScreen()
         {
             inventory = new ObjectList();
@@ -259,14 +308,14 @@ namespace App.Dialogs
             units = new ObjectList();
         }
 
-        public override void __n537257adfe56263f50e0da3d()
+        public override void Show()
         {
             if (GameState.imw == 1)
             {
                 EnemyWave wave = new EnemyWave(4, false, 0);
                 wave.Register();
             }
-            base.__n537257adfe56263f50e0da3d();
+            base.Show();
         }
 
         public override void OnLoaded()
@@ -700,7 +749,7 @@ namespace App.Dialogs
                     break;
                 case 21:
                     PacketSender3.GetInstance().SendIntCode96(0);
-                    MessageWindow.GetInstance().Hide();
+                    Gameplay.MessageWindow.GetInstance().Hide();
                     GameScreen.OpenHome();
                     break;
                 case 22:
@@ -1361,7 +1410,7 @@ namespace App.Dialogs
             return false;
         }
 
-        public override void RefreshDisplay()
+        public override void Tick()
         {
             if (isTradeOpen)
             {
@@ -1824,11 +1873,11 @@ namespace App.Dialogs
                 {
                     if (TownScreen.selectedFlags[i])
                     {
-                        a.DrawTextureFlippedInt(Hud.dls[1], GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i - 4, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() + 3 + 20 - 4, 25, 25, 0);
+                        a.DrawTextureFlippedInt(Gameplay.Hud.dls[1], GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i - 4, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() + 3 + 20 - 4, 25, 25, 0);
                     }
                     else
                     {
-                        a.DrawTextureFlippedInt(Hud.dls[2], GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i - 4, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() + 3 + 20 - 4, 25, 25, 0);
+                        a.DrawTextureFlippedInt(Gameplay.Hud.dls[2], GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i - 4, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() + 3 + 20 - 4, 25, 25, 0);
                     }
                     SpriteFrame frame = ItemCatalog.gde(((UnitTypeData)Events.hnw.GetAt(i)).Range);
                     a.DrawImageAt(frame.csj, (float)(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() + 3 + 20), 0);
@@ -1970,7 +2019,7 @@ namespace App.Dialogs
             }
         }
 
-        public override void DrawScreen(GuiPainter a)
+        public override void DrawContent(GuiPainter a)
         {
             UnityEngine.GUIUtility.ScaleAroundPivot(UnityEngine.Vector2.one * (float)Controller.Scale, UnityEngine.Vector2.zero);
             GameScreen.BeginCameraTransform(a);
@@ -2145,7 +2194,7 @@ namespace App.Dialogs
         public void ReceiveItem(Template template, int slot, sbyte kind, int stat1, int stat2, int stat3)
         {
             GameBootstrap.Connection.SyncStats(stat1, stat2, stat3);
-            Hud.dlb = true;
+            Gameplay.Hud.dlb = true;
             AudioManager.TriggerChannel(2);
             if (template.Value <= 0)
             {
@@ -2715,9 +2764,9 @@ namespace App.Dialogs
                 int index = j;
                 owned.Add(new StorageEntry(StringResources.GetString5(), new EmptyAction(), index));
             }
-            Hud.dnv().__n537257adfe56263f50e0da3d();
-            Hud.dlc = true;
-            Hud.dnv().dnx(new string[]
+            Gameplay.Hud.dnv().__n537257adfe56263f50e0da3d();
+            Gameplay.Hud.dlc = true;
+            Gameplay.Hud.dnv().dnx(new string[]
             {
                 StringTable.Text152,
                 StringTable.Text153,
@@ -2733,7 +2782,7 @@ namespace App.Dialogs
             if (GameScreen.IsSoundOn && !IntroScreen.Skipping)
             {
                 GameScreen.Tutorial = new IntroScreen();
-                GameScreen.Tutorial.StartScene((BaseScreen)Hud.djt);
+                GameScreen.Tutorial.StartScene((BaseScreen)Gameplay.Hud.djt);
             }
         }
 
@@ -2801,7 +2850,7 @@ namespace App.Dialogs
                 int index = i;
                 owned.Add(new StorageEntry(StringResources.GetString5(), new EmptyAction(), index));
             }
-            Hud.dnv().__n537257adfe56263f50e0da3d();
+            Gameplay.Hud.dnv().__n537257adfe56263f50e0da3d();
             int total = 0;
             int goodsCount = TownScreen.shopGoods.GetCount();
             for (int i = 0; i < goodsCount; i++)
@@ -2815,7 +2864,7 @@ namespace App.Dialogs
                 Template template2 = (Template)TownScreen.bonusStock.GetAt(i);
                 total += template2.Value;
             }
-            Hud.dnv().dnx(new string[]
+            Gameplay.Hud.dnv().dnx(new string[]
             {
                 StringTable.Text110,
                 StringTable.Text156
@@ -2824,8 +2873,8 @@ namespace App.Dialogs
                 this.BuildStockEntries(),
                 owned
             }, (ObjectList)null, (sbyte[])null);
-            Hud.dlc = true;
-            Hud.dnv().dob();
+            Gameplay.Hud.dlc = true;
+            Gameplay.Hud.dnv().dob();
         }
 
         public override void OnKeyUp(int key)
@@ -3111,7 +3160,7 @@ namespace App.Dialogs
         public void OnItemSold(int gain, int coins, short itemId, int amount)
         {
             GameBootstrap.Connection.Stats[0] = coins;
-            Hud.dlb = true;
+            Gameplay.Hud.dlb = true;
             GameScreen.OpenDialog(StringTable.Text159 + gain + StringTable.Text028);
             Template template = Template.FindById(TownScreen.shopGoods, (int)itemId);
             if (template == null)
@@ -3131,13 +3180,13 @@ namespace App.Dialogs
                     TownScreen.shopGoods.Remove(template);
                 }
             }
-            if ((object)GameScreen.CurrentScene == Hud.dnv())
+            if ((object)GameScreen.CurrentScene == Gameplay.Hud.dnv())
             {
-                Hud.dnv().__nabfbd10daf8965c8860b3582();
+                Gameplay.Hud.dnv().__nabfbd10daf8965c8860b3582();
                 if (GameState.imm == 25)
                 {
                     this.BuildEntries();
-                    Hud.dnv().doj(2);
+                    Gameplay.Hud.dnv().doj(2);
                 }
                 else
                 {
@@ -3266,11 +3315,11 @@ namespace App.Dialogs
                 DrawCommand timer = new TimerButtonCommand((remainingSeconds == 0) ? StringTable.ExtraText5 : StringTable.Text405, 22, this);
                 buttons.Add(timer);
             }
-            Hud.dnv().__n537257adfe56263f50e0da3d();
-            Hud.dlc = true;
+            Gameplay.Hud.dnv().__n537257adfe56263f50e0da3d();
+            Gameplay.Hud.dlc = true;
             if (levelId > 0)
             {
-                Hud.dnv().dnx(new string[]
+                Gameplay.Hud.dnv().dnx(new string[]
                 {
                     StringTable.ExtraText8,
                     StringTable.Text409
@@ -3279,14 +3328,14 @@ namespace App.Dialogs
                     recipes,
                     null
                 }, buttons, (sbyte[])null);
-                Hud.dnv().dnx(new DrawCommand(StringTable.Text215, 23, (Controller)this), 1);
-                Hud.dkg = 1;
-                Hud.dnv().doj(0);
-                Hud.dnv().dob();
-                Hud.dnv().dok();
+                Gameplay.Hud.dnv().dnx(new DrawCommand(StringTable.Text215, 23, (Controller)this), 1);
+                Gameplay.Hud.dkg = 1;
+                Gameplay.Hud.dnv().doj(0);
+                Gameplay.Hud.dnv().dob();
+                Gameplay.Hud.dnv().dok();
                 return;
             }
-            Hud.dnv().dnx(new string[]
+            Gameplay.Hud.dnv().dnx(new string[]
             {
                 StringTable.ExtraText8
             }, new ObjectList[]
@@ -3445,7 +3494,7 @@ namespace App.Dialogs
                         }
                     }
                 }
-                GameScreen.HudPanel.SetupAndLog(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 4 + 11, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() + 8 + 16 + 21 + 5, GameScreen.ScreenWidth / 2 - 22, 55, GameScreen.ScreenWidth / 2, 55 * offers.GetCount() * 2, Hud.djy, 55 * offers.GetCount(), offers.GetCount());
+                GameScreen.HudPanel.SetupAndLog(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 4 + 11, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() + 8 + 16 + 21 + 5, GameScreen.ScreenWidth / 2 - 22, 55, GameScreen.ScreenWidth / 2, 55 * offers.GetCount() * 2, Gameplay.Hud.djy, 55 * offers.GetCount(), offers.GetCount());
             }
         }
 
@@ -4391,25 +4440,25 @@ namespace App.Dialogs
 
             public override void Render(GuiPainter a, int x, int y)
             {
-                Events.hnt[this.index].Draw(a, 7, x + Hud.dka / 2, y + Hud.dka / 2, 3);
+                Events.hnt[this.index].Draw(a, 7, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 3);
             }
 
             public override void Execute()
             {
-                if (Hud.dlb && this.index == Hud.dko)
+                if (Gameplay.Hud.dlb && this.index == Gameplay.Hud.dko)
                 {
-                    Hud.doo();
-                    Hud.doa(Events.hnt[this.index].Tag + StringResources.ovt() + Events.hnt[this.index].OffsetX + StringTable.Text151 + StringResources.ovu());
-                    Hud.doa(StringTable.Text094 + GameScreen.FormatCountPair((int)Events.hnt[this.index].Bounds[0], (int)Events.hnt[this.index].Bounds[1], false));
-                    Hud.doa(StringTable.Text586 + StringResources.GetString86() + Events.hnt[this.index].Scale);
+                    Gameplay.Hud.doo();
+                    Gameplay.Hud.doa(Events.hnt[this.index].Tag + StringResources.ovt() + Events.hnt[this.index].OffsetX + StringTable.Text151 + StringResources.ovu());
+                    Gameplay.Hud.doa(StringTable.Text094 + GameScreen.FormatCountPair((int)Events.hnt[this.index].Bounds[0], (int)Events.hnt[this.index].Bounds[1], false));
+                    Gameplay.Hud.doa(StringTable.Text586 + StringResources.GetString86() + Events.hnt[this.index].Scale);
 
                     if (Events.hnt[this.index].UseAlternate)
                     {
                         Item item = TownScreen.FindItemDef((int)Events.hnt[this.index].Height);
-                        Hud.doa(StringTable.Text312 + StringResources.GetString86() + GameScreen.FormatNumber((int)Events.hnt[this.index].Width) + StringResources.GetString78() + item.Name);
+                        Gameplay.Hud.doa(StringTable.Text312 + StringResources.GetString86() + GameScreen.FormatNumber((int)Events.hnt[this.index].Width) + StringResources.GetString78() + item.Name);
                         return;
                     }
-                    Hud.doa(StringTable.Text312 + StringResources.GetString86() + GameScreen.FormatNumber((int)Events.hnt[this.index].Width));
+                    Gameplay.Hud.doa(StringTable.Text312 + StringResources.GetString86() + GameScreen.FormatNumber((int)Events.hnt[this.index].Width));
                 }
             }
 
@@ -4444,17 +4493,17 @@ namespace App.Dialogs
 
             public override void Render(GuiPainter a, int x, int y)
             {
-                ItemCatalog.gcy(a, (int)this.unitType.Range, x + Hud.dka / 2, y + Hud.dka / 2, 3);
+                ItemCatalog.gcy(a, (int)this.unitType.Range, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 3);
             }
 
             public override void Execute()
             {
-                if (Hud.dlb && this.index == Hud.dko - Events.hnt.Length)
+                if (Gameplay.Hud.dlb && this.index == Gameplay.Hud.dko - Events.hnt.Length)
                 {
-                    Hud.doo();
-                    Hud.doa(this.unitType.Texture + StringResources.ovt() + this.unitType.LifetimeMinutes + StringTable.Text151 + StringResources.ovu());
-                    Hud.doa(StringTable.Text094 + GameScreen.FormatCountPair(this.unitType.Stats[0], this.unitType.Stats[1], true));
-                    Hud.doa(this.unitType.Description);
+                    Gameplay.Hud.doo();
+                    Gameplay.Hud.doa(this.unitType.Texture + StringResources.ovt() + this.unitType.LifetimeMinutes + StringTable.Text151 + StringResources.ovu());
+                    Gameplay.Hud.doa(StringTable.Text094 + GameScreen.FormatCountPair(this.unitType.Stats[0], this.unitType.Stats[1], true));
+                    Gameplay.Hud.doa(this.unitType.Description);
                 }
             }
 
@@ -4497,16 +4546,16 @@ namespace App.Dialogs
 
             public override void Render(GuiPainter a, int x, int y)
             {
-                this.item.Draw(a, x + Hud.dka / 2, y + Hud.dka / 2, 0, 3);
+                this.item.Draw(a, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 0, 3);
             }
 
             public override void Execute()
             {
-                if (Hud.dlb && this.index == Hud.dko)
+                if (Gameplay.Hud.dlb && this.index == Gameplay.Hud.dko)
                 {
-                    Hud.doo();
-                    Hud.doa(this.item.Name);
-                    Hud.doa(StringTable.Text094 + GameScreen.FormatCountPair(this.item.Cols, this.item.RowCount, false));
+                    Gameplay.Hud.doo();
+                    Gameplay.Hud.doa(this.item.Name);
+                    Gameplay.Hud.doa(StringTable.Text094 + GameScreen.FormatCountPair(this.item.Cols, this.item.RowCount, false));
                 }
             }
         }
@@ -4567,32 +4616,32 @@ namespace App.Dialogs
             {
                 if (this.template.Id < 50)
                 {
-                    Events.hod((int)this.template.Id).Draw(a, 7, x + Hud.dka / 2, y + Hud.dka / 2, 3);
+                    Events.hod((int)this.template.Id).Draw(a, 7, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 3);
                 }
                 else
                 {
                     UnitTypeData unitType = Events.hoe((int)this.template.Id);
-                    ItemCatalog.gcy(a, (int)unitType.PrimaryTarget, x + Hud.dka / 2, y + Hud.dka / 2, 3);
+                    ItemCatalog.gcy(a, (int)unitType.PrimaryTarget, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 3);
                 }
-                Fonts.atc.avj(a, string.Concat(this.template.Value), (float)(x - 6 + Hud.dka), (float)(y + 3), 1);
+                Fonts.atc.avj(a, string.Concat(this.template.Value), (float)(x - 6 + Gameplay.Hud.dka), (float)(y + 3), 1);
             }
 
             public override void Execute()
             {
-                if (Hud.dlb && this.index == Hud.dko)
+                if (Gameplay.Hud.dlb && this.index == Gameplay.Hud.dko)
                 {
-                    Hud.doo();
+                    Gameplay.Hud.doo();
                     if (this.template.Id < 50)
                     {
-                        Hud.doa(this.template.Description);
+                        Gameplay.Hud.doa(this.template.Description);
                     }
                     else
                     {
-                        Hud.doa(Events.hoe((int)this.template.Id).Texture);
+                        Gameplay.Hud.doa(Events.hoe((int)this.template.Id).Texture);
                     }
-                    Hud.doa(StringTable.Text093 + this.template.Value);
-                    Hud.doa(StringTable.Text107 + GameScreen.FormatNumber(this.template.Costs[0] * this.template.Value) + StringTable.Text028);
-                    Hud.doa(MainScene.GetDefaultLabel());
+                    Gameplay.Hud.doa(StringTable.Text093 + this.template.Value);
+                    Gameplay.Hud.doa(StringTable.Text107 + GameScreen.FormatNumber(this.template.Costs[0] * this.template.Value) + StringTable.Text028);
+                    Gameplay.Hud.doa(MainScene.GetDefaultLabel());
                 }
             }
 
@@ -4636,26 +4685,26 @@ namespace App.Dialogs
 
             public override void Render(GuiPainter a, int x, int y)
             {
-                this.item.Draw(a, x + Hud.dka / 2, y + Hud.dka / 2, 0, 3);
-                Fonts.atc.avj(a, string.Concat(this.template.Value), (float)(x - 6 + Hud.dka), (float)(y + 3), 1);
+                this.item.Draw(a, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 0, 3);
+                Fonts.atc.avj(a, string.Concat(this.template.Value), (float)(x - 6 + Gameplay.Hud.dka), (float)(y + 3), 1);
             }
 
             public override void Execute()
             {
-                if (Hud.dlb && this.index == Hud.dko - TownScreen.shopGoods.GetCount())
+                if (Gameplay.Hud.dlb && this.index == Gameplay.Hud.dko - TownScreen.shopGoods.GetCount())
                 {
-                    Hud.doo();
-                    Hud.doa(this.item.Name);
+                    Gameplay.Hud.doo();
+                    Gameplay.Hud.doa(this.item.Name);
                     if (this.item.RowCount > 0)
                     {
-                        Hud.doa(StringTable.Text107 + GameScreen.FormatNumber(this.template.Value * this.item.RowCount) + StringTable.DefaultName + StringResources.ovt() + StringTable.Text030 + StringResources.ovu());
+                        Gameplay.Hud.doa(StringTable.Text107 + GameScreen.FormatNumber(this.template.Value * this.item.RowCount) + StringTable.DefaultName + StringResources.ovt() + StringTable.Text030 + StringResources.ovu());
                     }
                     else if (this.item.Cols > 0)
                     {
-                        Hud.doa(StringTable.Text107 + GameScreen.FormatNumber(this.template.Value * this.item.Cols) + StringTable.DefaultName);
+                        Gameplay.Hud.doa(StringTable.Text107 + GameScreen.FormatNumber(this.template.Value * this.item.Cols) + StringTable.DefaultName);
                     }
-                    Hud.doa(StringTable.Text093 + this.template.Value);
-                    Hud.doa(MainScene.GetDefaultLabel());
+                    Gameplay.Hud.doa(StringTable.Text093 + this.template.Value);
+                    Gameplay.Hud.doa(MainScene.GetDefaultLabel());
                 }
             }
         }
@@ -4677,17 +4726,17 @@ namespace App.Dialogs
 
             public override void Render(GuiPainter a, int x, int y)
             {
-                Events.hod((int)this.template.Id).Draw(a, 7, x + Hud.dka / 2, y + Hud.dka / 2, 3);
-                Fonts.atc.avj(a, string.Concat(this.template.Value), (float)(x - 6 + Hud.dka), (float)(y + 3), 1);
+                Events.hod((int)this.template.Id).Draw(a, 7, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 3);
+                Fonts.atc.avj(a, string.Concat(this.template.Value), (float)(x - 6 + Gameplay.Hud.dka), (float)(y + 3), 1);
             }
 
             public override void Execute()
             {
-                if (Hud.dlb && this.index == Hud.dko)
+                if (Gameplay.Hud.dlb && this.index == Gameplay.Hud.dko)
                 {
-                    Hud.doo();
-                    Hud.doa(this.template.Description);
-                    Hud.doa(StringTable.Text093 + this.template.Value);
+                    Gameplay.Hud.doo();
+                    Gameplay.Hud.doa(this.template.Description);
+                    Gameplay.Hud.doa(StringTable.Text093 + this.template.Value);
                 }
             }
 
@@ -4710,17 +4759,17 @@ namespace App.Dialogs
 
                 if (item != null)
                 {
-                    item.Draw(a, x + Hud.dka / 2, y + Hud.dka / 2, 0, 3);
-                    Fonts.atc.avj(a, string.Concat(this.template.Value), (float)(x - 6 + Hud.dka), (float)(y + 3), 1);
+                    item.Draw(a, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 0, 3);
+                    Fonts.atc.avj(a, string.Concat(this.template.Value), (float)(x - 6 + Gameplay.Hud.dka), (float)(y + 3), 1);
                 }
             }
 
             public override void Execute()
             {
-                if (Hud.dlb && this.index == Hud.dko - TownScreen.inventory.GetCount())
+                if (Gameplay.Hud.dlb && this.index == Gameplay.Hud.dko - TownScreen.inventory.GetCount())
                 {
-                    Hud.doo();
-                    Hud.doa(TownScreen.FindItemDef(this.template.Id).Name);
+                    Gameplay.Hud.doo();
+                    Gameplay.Hud.doa(TownScreen.FindItemDef(this.template.Id).Name);
                     Item item = TownScreen.FindItemDef(this.template.Id);
                     int amount = this.template.Value;
                     if (item.Tier == 4)
@@ -4731,7 +4780,7 @@ namespace App.Dialogs
                     {
                         amount -= TownScreen.launchedItems[0].GetCount();
                     }
-                    Hud.doa(StringTable.Text093 + amount);
+                    Gameplay.Hud.doa(StringTable.Text093 + amount);
                 }
             }
 
@@ -5045,10 +5094,10 @@ namespace App.Dialogs
             public override void Render(GuiPainter a, int x, int y)
             {
                 Item item = TownScreen.FindItemDef(this.recipe.Y);
-                Events.hob(a, (int)item.ImageId, x + Hud.dka / 2, y + Hud.dka / 2, 3);
+                Events.hob(a, (int)item.ImageId, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 3);
                 a.Translate(GridScroller.VerticalScroll, GridScroller.HorizontalScroll);
-                a.SetClip(0, 0, 6 * Hud.dka, Hud.djz);
-                if (this.index == Hud.dko && !Hud.dnv().IsPaused)
+                a.SetClip(0, 0, 6 * Gameplay.Hud.dka, Gameplay.Hud.djz);
+                if (this.index == Gameplay.Hud.dko && !Gameplay.Hud.dnv().IsPaused)
                 {
                     for (int i = 0; i < this.recipe.Frames.Length; i++)
                     {
@@ -5057,19 +5106,19 @@ namespace App.Dialogs
                         if (this.recipe.Frames[i] < 50)
                         {
                             template = TownScreen.FindShopById((int)this.recipe.Frames[i]);
-                            Events.hod((int)this.recipe.Frames[i]).Draw(a, 7, Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0), Hud.dka * 2 + 10 + Controller.box * 4 + ((Controller.Difficulty == 1) ? 15 : 0) + 5 + this.offsetY, 3);
+                            Events.hod((int)this.recipe.Frames[i]).Draw(a, 7, Gameplay.Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0), Gameplay.Hud.dka * 2 + 10 + Controller.box * 4 + ((Controller.Difficulty == 1) ? 15 : 0) + 5 + this.offsetY, 3);
                         }
                         else if (this.recipe.Frames[i] < 100)
                         {
                             template = TownScreen.FindShopById((int)this.recipe.Frames[i]);
                             UnitTypeData unitType = Events.hoe((int)this.recipe.Frames[i]);
-                            ItemCatalog.gcy(a, (int)unitType.PrimaryTarget, Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0), Hud.dka * 2 + 10 + Controller.box * 4 + ((Controller.Difficulty == 1) ? 15 : 0) + this.offsetY, 3);
+                            ItemCatalog.gcy(a, (int)unitType.PrimaryTarget, Gameplay.Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0), Gameplay.Hud.dka * 2 + 10 + Controller.box * 4 + ((Controller.Difficulty == 1) ? 15 : 0) + this.offsetY, 3);
                         }
                         else
                         {
                             template = TownScreen.FindStockById((int)this.recipe.Frames[i]);
                             Item ingredient = TownScreen.FindItemDef((int)this.recipe.Frames[i]);
-                            Events.hob(a, (int)ingredient.ImageId, Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0), Hud.dka * 2 + 10 + Controller.box * 4 + ((Controller.Difficulty == 1) ? 15 : 0) + this.offsetY, 3);
+                            Events.hob(a, (int)ingredient.ImageId, Gameplay.Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0), Gameplay.Hud.dka * 2 + 10 + Controller.box * 4 + ((Controller.Difficulty == 1) ? 15 : 0) + this.offsetY, 3);
                         }
 
                         font = Fonts.asv;
@@ -5077,35 +5126,35 @@ namespace App.Dialogs
                         {
                             font = Fonts.asu;
                         }
-                        font.avj(a, string.Concat(this.recipe.FrameTimes[i]), (float)(Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i - 1 + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0)), (float)(Hud.dka * 2 + 10 + Controller.box * 4 + 8 + ((Controller.Difficulty == 1) ? 15 : 0) + this.offsetY), 2);
+                        font.avj(a, string.Concat(this.recipe.FrameTimes[i]), (float)(Gameplay.Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i - 1 + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0)), (float)(Gameplay.Hud.dka * 2 + 10 + Controller.box * 4 + 8 + ((Controller.Difficulty == 1) ? 15 : 0) + this.offsetY), 2);
                         if (i != this.recipe.Frames.Length - 1)
                         {
-                            Fonts.asv.avj(a, StringResources.GetString226(), (float)(Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i + 25 + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0)), (float)(Hud.dka * 2 + 10 + Controller.box * 4 + ((Controller.Difficulty == 1) ? 15 : 0) + this.offsetY), 2);
+                            Fonts.asv.avj(a, StringResources.GetString226(), (float)(Gameplay.Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i + 25 + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0)), (float)(Gameplay.Hud.dka * 2 + 10 + Controller.box * 4 + ((Controller.Difficulty == 1) ? 15 : 0) + this.offsetY), 2);
                         }
                     }
                 }
 
-                a.SetClip(0, 0, 6 * Hud.dka, Hud.dkd * Hud.dka - Hud.dkq);
+                a.SetClip(0, 0, 6 * Gameplay.Hud.dka, Gameplay.Hud.dkd * Gameplay.Hud.dka - Gameplay.Hud.dkq);
                 a.Translate(-GridScroller.VerticalScroll, -GridScroller.HorizontalScroll);
             }
 
             public override void Execute()
             {
-                if (this.index == Hud.dko)
+                if (this.index == Gameplay.Hud.dko)
                 {
-                    Hud.doo();
-                    Hud.doa(this.recipe.Name);
-                    Hud.doa(StringTable.ExtraText6 + this.recipe.Width + StringTable.Text333);
+                    Gameplay.Hud.doo();
+                    Gameplay.Hud.doa(this.recipe.Name);
+                    Gameplay.Hud.doa(StringTable.ExtraText6 + this.recipe.Width + StringTable.Text333);
                     Item item = TownScreen.FindItemDef(this.recipe.Y);
                     if (item.Cols > 0)
                     {
-                        Hud.doa(StringTable.ExtraText3 + GameScreen.FormatNumber(item.Cols) + StringTable.Text028);
+                        Gameplay.Hud.doa(StringTable.ExtraText3 + GameScreen.FormatNumber(item.Cols) + StringTable.Text028);
                     }
                     else if (item.RowCount > 0)
                     {
-                        Hud.doa(StringTable.ExtraText3 + GameScreen.FormatNumber(item.RowCount) + StringTable.Text028);
+                        Gameplay.Hud.doa(StringTable.ExtraText3 + GameScreen.FormatNumber(item.RowCount) + StringTable.Text028);
                     }
-                    Hud.doa(StringTable.ExtraText4);
+                    Gameplay.Hud.doa(StringTable.ExtraText4);
                 }
             }
 
@@ -5156,7 +5205,7 @@ namespace App.Dialogs
                         return;
                     }
                 }
-                Hud.dnv().__n18a60e19163041bc27d05073();
+                Gameplay.Hud.dnv().__n18a60e19163041bc27d05073();
             }
 
             private ObjectData recipe;
@@ -5172,8 +5221,8 @@ namespace App.Dialogs
             {
                 ObjectData recipe = Events.hoc(TownScreen.levelId);
                 Item item = TownScreen.FindItemDef((int)recipe.Y);
-                Events.hob(a, (int)item.ImageId, GameScreen.HudPanel.ViewHeight / 2, Hud.djz / 2 - 30, 3);
-                Fonts.asv.avj(a, recipe.Name, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Hud.djz / 2 - 30 + 5 + (Events.hob(item.ImageId).csl) / 2 + Controller.bpa + 2), 2);
+                Events.hob(a, (int)item.ImageId, GameScreen.HudPanel.ViewHeight / 2, Gameplay.Hud.djz / 2 - 30, 3);
+                Fonts.asv.avj(a, recipe.Name, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 2 - 30 + 5 + (Events.hob(item.ImageId).csl) / 2 + Controller.bpa + 2), 2);
                 string text = StringResources.GetString5();
                 int hours = TownScreen.remainingSeconds / 3600;
                 Fonts font = Fonts.FontRenderer;
@@ -5194,7 +5243,7 @@ namespace App.Dialogs
                     text = StringTable.ExtraText5;
                     font = Fonts.asv;
                 }
-                font.avj(a, text, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Hud.djz / 2 - 30 + 5 + Events.hob(item.ImageId).csl / 2), 2);
+                font.avj(a, text, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 2 - 30 + 5 + Events.hob(item.ImageId).csl / 2), 2);
             }
         }
 
@@ -5206,21 +5255,21 @@ namespace App.Dialogs
 
             public override void Execute()
             {
-                if ((Hud.dnv().ItemDown) != null)
+                if ((Gameplay.Hud.dnv().ItemDown) != null)
                 {
-                    (Hud.dnv().ItemDown).OffsetX = GameScreen.ScreenWidth / 2 + ListMenu.reserveA;
-                    (Hud.dnv().ItemDown).OffsetY = Hud.djx + Hud.djz - ListMenu.reserveB;
+                    (Gameplay.Hud.dnv().ItemDown).OffsetX = GameScreen.ScreenWidth / 2 + ListMenu.reserveA;
+                    (Gameplay.Hud.dnv().ItemDown).OffsetY = Gameplay.Hud.djx + Gameplay.Hud.djz - ListMenu.reserveB;
                 }
-                if ((Hud.dnv().ItemUp) != null)
+                if ((Gameplay.Hud.dnv().ItemUp) != null)
                 {
-                    (Hud.dnv().ItemUp).OffsetX = GameScreen.ScreenWidth / 2 - ListMenu.reserveA;
-                    (Hud.dnv().ItemUp).OffsetY = Hud.djx + Hud.djz - ListMenu.reserveB;
+                    (Gameplay.Hud.dnv().ItemUp).OffsetX = GameScreen.ScreenWidth / 2 - ListMenu.reserveA;
+                    (Gameplay.Hud.dnv().ItemUp).OffsetY = Gameplay.Hud.djx + Gameplay.Hud.djz - ListMenu.reserveB;
                     return;
                 }
-                if ((Hud.dnv().ItemDown) != null)
+                if ((Gameplay.Hud.dnv().ItemDown) != null)
                 {
-                    (Hud.dnv().ItemDown).OffsetX = GameScreen.ScreenWidth / 2;
-                    (Hud.dnv().ItemDown).OffsetY = Hud.djx + Hud.djz - ListMenu.reserveB;
+                    (Gameplay.Hud.dnv().ItemDown).OffsetX = GameScreen.ScreenWidth / 2;
+                    (Gameplay.Hud.dnv().ItemDown).OffsetY = Gameplay.Hud.djx + Gameplay.Hud.djz - ListMenu.reserveB;
                 }
             }
 
@@ -5228,8 +5277,8 @@ namespace App.Dialogs
             {
                 ObjectData recipe = Events.hoc(TownScreen.levelId);
                 Item item = TownScreen.FindItemDef((int)recipe.Y);
-                Events.hob(a, (int)item.ImageId, GameScreen.HudPanel.ViewHeight / 2, Hud.djz / 3 - 25, 3);
-                Fonts.asv.avj(a, recipe.Name, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Hud.djz / 3 - 15 + 5 + (Events.hob(item.ImageId).csl) / 2 + Controller.bpa + 2), 2);
+                Events.hob(a, (int)item.ImageId, GameScreen.HudPanel.ViewHeight / 2, Gameplay.Hud.djz / 3 - 25, 3);
+                Fonts.asv.avj(a, recipe.Name, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 3 - 15 + 5 + (Events.hob(item.ImageId).csl) / 2 + Controller.bpa + 2), 2);
                 string text = StringResources.GetString5();
                 int hours = TownScreen.remainingSeconds / 3600;
                 Fonts font = Fonts.FontRenderer;
@@ -5250,7 +5299,7 @@ namespace App.Dialogs
                     text = StringTable.ExtraText5;
                     font = Fonts.asv;
                 }
-                font.avj(a, text, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Hud.djz / 3 - 20 + 5 + Events.hob(item.ImageId).csl / 2), 2);
+                font.avj(a, text, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 3 - 20 + 5 + Events.hob(item.ImageId).csl / 2), 2);
             }
         }
     }

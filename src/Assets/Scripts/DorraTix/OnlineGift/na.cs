@@ -262,7 +262,7 @@ namespace Gameplay
 			SetSellList(rewards);
 			UpdateScroller();
 		}
-		public override void HandleAction(int action, int value)
+		public override void OnPointer(int action, int value)
 		{
 			switch(action)
 			{
@@ -274,7 +274,7 @@ namespace Gameplay
 					InitializeLayout();
 					break;
 				case 2:
-					Compression.LogDebug(StringResources.HelpLog());
+					Logger.LogDebug(StringResources.HelpLog());
 					ShowHelp();
 					break;
 				case 3:
@@ -367,7 +367,7 @@ namespace Gameplay
 				}
 			}
 		}
-		public override void Render(GuiPainter g)
+		public override void Draw(GuiPainter g)
 		{
 			if(titleText != StringTable.ShopTitle.ToUpper())
 			{
@@ -662,7 +662,7 @@ namespace Gameplay
 		}
 		private void AnimateGold()
 		{
-			if(Compression.CurrentTimeMillis() - animationTime > 0L)
+			if(GameScreen.GetTicks() - animationTime > 0L)
 			{
 				displayedGold = (currentGold + displayedGold) / 2;
 				if(TrigMath.Abs(displayedGold - currentGold) < 2)
@@ -677,7 +677,7 @@ namespace Gameplay
 			{
 				value = 0;
 			}
-			animationTime = Compression.CurrentTimeMillis() + 500L;
+			animationTime = GameScreen.GetTicks() + 500L;
 			currentGold = value;
 		}
 		public void SetMessage(int kind, int id)
@@ -697,7 +697,7 @@ namespace Gameplay
 		}
 		public void OpenInventory()
 		{
-			Compression.LogInfo(StringResources.InventoryLog());
+			Logger.LogInfo(StringResources.InventoryLog());
 			PacketSender4.GetInstance().SendIntTg(3);
 			GameScreen.OpenHome();
 		}
@@ -746,7 +746,7 @@ namespace Gameplay
 		public void SelectItem(int index)
 		{
 			selectedIndex = index;
-			Compression.LogDebug(StringResources.SelectedIndexLog() + selectedIndex);
+			Logger.LogDebug(StringResources.SelectedIndexLog() + selectedIndex);
 			for(int milestoneIndex = 1; milestoneIndex < milestones.GetCount(); ++milestoneIndex)
 			{
 				MoveAgent milestone = (MoveAgent) milestones.GetAt(milestoneIndex);
@@ -760,7 +760,7 @@ namespace Gameplay
 					{
 						milestone.IsPaused = false;
 					}
-					Compression.LogDebug(milestoneIndex + StringResources.MilestoneLog() + selectedIndex + StringResources.PausedLog() + milestone.IsPaused.ToString());
+					Logger.LogDebug(milestoneIndex + StringResources.MilestoneLog() + selectedIndex + StringResources.PausedLog() + milestone.IsPaused.ToString());
 				}
 			}
 		}
@@ -769,14 +769,14 @@ namespace Gameplay
 			ObjectList items = new ObjectList();
 			bool allAvailable = true;
 			sbyte count = packet.GetPayload().ReadSByte();
-			Compression.LogDebug(StringResources.RequirementCountLog() + count + StringResources.GetString225() + packet.GetPayload().Available());
+			Logger.LogDebug(StringResources.RequirementCountLog() + count + StringResources.GetString225() + packet.GetPayload().Available());
 			for(int index = 0; index < count; ++index)
 			{
 				MoveAgent item = new MoveAgent();
 				item.Speed = packet.GetPayload().ReadShort();
-				Compression.LogDebug(index + StringResources.RequirementIdLog() + item.Speed + StringResources.GetString225() + packet.GetPayload().Available());
+				Logger.LogDebug(index + StringResources.RequirementIdLog() + item.Speed + StringResources.GetString225() + packet.GetPayload().Available());
 				int required = packet.GetPayload().ReadInt();
-				Compression.LogDebug(index + StringResources.RequirementAmountLog() + required + StringResources.GetString225() + packet.GetPayload().Available());
+				Logger.LogDebug(index + StringResources.RequirementAmountLog() + required + StringResources.GetString225() + packet.GetPayload().Available());
 				item.IsPaused = false;
 				item.Label = StringResources.GetString5();
 				Template shopDef = TownScreen.FindShopById((int)item.Speed);
@@ -828,18 +828,18 @@ namespace Gameplay
 		{
 			ObjectList items = new ObjectList();
 			int count = packet.GetPayload().ReadSByte();
-			Compression.LogDebug(StringResources.RewardCountLog() + count + StringResources.GetString225() + packet.GetPayload().Available());
+			Logger.LogDebug(StringResources.RewardCountLog() + count + StringResources.GetString225() + packet.GetPayload().Available());
 			for(int index = 0; index < count; ++index)
 			{
 				MoveAgent item = new MoveAgent();
 				item.Level = packet.GetPayload().ReadSByte();
-				Compression.LogDebug(index + StringResources.RewardTypeLog() + item.Level + StringResources.GetString225() + packet.GetPayload().Available());
+				Logger.LogDebug(index + StringResources.RewardTypeLog() + item.Level + StringResources.GetString225() + packet.GetPayload().Available());
 				if(item.Level == 4 || item.Level == 5)
 				{
 					item.Speed = packet.GetPayload().ReadShort();
-					Compression.LogDebug(index + StringResources.RewardIdLog() + item.Level + StringResources.RewardIdSuffix() + packet.GetPayload().Available());
+					Logger.LogDebug(index + StringResources.RewardIdLog() + item.Level + StringResources.RewardIdSuffix() + packet.GetPayload().Available());
 					int amount = packet.GetPayload().ReadInt();
-					Compression.LogDebug(index + StringResources.RewardAmountLog() + amount + StringResources.GetString225() + packet.GetPayload().Available());
+					Logger.LogDebug(index + StringResources.RewardAmountLog() + amount + StringResources.GetString225() + packet.GetPayload().Available());
 					if(item.Level == 4)
 					{
 						item.Label = amount + StringResources.GetString78() + StringTable.DaysSuffix;
@@ -855,7 +855,7 @@ namespace Gameplay
 				else
 				{
 					int amount = packet.GetPayload().ReadInt();
-					Compression.LogDebug(index + StringResources.RewardAmountLog() + amount + StringResources.GetString225() + packet.GetPayload().Available());
+					Logger.LogDebug(index + StringResources.RewardAmountLog() + amount + StringResources.GetString225() + packet.GetPayload().Available());
 					item.Label = amount.ToString();
 				}
 				items.Add(item);
@@ -866,25 +866,25 @@ namespace Gameplay
 		{
 			GameScreen.ResetTargets();
 			sbyte action = packet.GetPayload().ReadSByte();
-			Compression.LogDebug(StringResources.ActionLog() + action);
+			Logger.LogDebug(StringResources.ActionLog() + action);
 			if(action == 0)
 			{
 				int gold = packet.GetPayload().ReadInt();
-				Compression.LogDebug(StringResources.GoldLog() + gold + StringResources.GetString225() + packet.GetPayload().Available());
+				Logger.LogDebug(StringResources.GoldLog() + gold + StringResources.GetString225() + packet.GetPayload().Available());
 				sbyte selected = packet.GetPayload().ReadSByte();
 				SelectItem(selected);
 				ObjectList inventory = ReadInventoryItems(packet);
 				int level = packet.GetPayload().ReadInt();
-				Compression.LogDebug(StringResources.LevelLog() + level + StringResources.GetString225() + packet.GetPayload().Available());
+				Logger.LogDebug(StringResources.LevelLog() + level + StringResources.GetString225() + packet.GetPayload().Available());
 				ObjectList sellItems = ReadSellItems(packet);
 				sbyte kind = packet.GetPayload().ReadSByte();
-				Compression.LogDebug(StringResources.MessageKindLog() + kind);
+				Logger.LogDebug(StringResources.MessageKindLog() + kind);
 				int id = 0;
 				if(kind > 0)
 				{
 					id = packet.GetPayload().ReadInt();
 				}
-				Compression.LogDebug(StringResources.MessageIdLog() + id);
+				Logger.LogDebug(StringResources.MessageIdLog() + id);
 				ApplyServerState(gold, kind, id, level, inventory, sellItems);
 				return;
 			}
@@ -892,12 +892,12 @@ namespace Gameplay
 			{
 				ObjectList rewards = new ObjectList();
 				int count = packet.GetPayload().ReadSByte();
-				Compression.LogInfo(StringResources.ClaimCountLog() + count);
+				Logger.LogInfo(StringResources.ClaimCountLog() + count);
 				for(int index = 0; index < count; ++index)
 				{
 					MoveAgent reward = new MoveAgent();
 					int kind = packet.GetPayload().ReadSByte();
-					Compression.LogInfo(StringResources.ClaimTypeLog() + kind);
+					Logger.LogInfo(StringResources.ClaimTypeLog() + kind);
 					if(kind == 4 || kind == 5)
 					{
 						short id = packet.GetPayload().ReadShort();
@@ -914,7 +914,7 @@ namespace Gameplay
 							}
 							else
 							{
-								card = ItemCatalog.Cards[(int)element.tileIndex];
+								card = ItemCatalog.SpriteFrames[(int)element.tileIndex];
 								reward.FrontImage = card.GetImage(-1);
 							}
 						}
@@ -932,13 +932,13 @@ namespace Gameplay
 									}
 									else
 									{
-										if(ItemCatalog.Cards[(int)id].Variant == -1)
+										if(ItemCatalog.SpriteFrames[(int)id].Variant == -1)
 										{
-											reward.FrontImage = ItemCatalog.GetElement((int)ItemCatalog.Cards[(int)id].ElementId).Image;
+											reward.FrontImage = ItemCatalog.GetElement((int)ItemCatalog.SpriteFrames[(int)id].ElementId).Image;
 										}
 										else
 										{
-											reward.FrontImage = ItemCatalog.Cards[(int)id].GetImage(-1);
+											reward.FrontImage = ItemCatalog.SpriteFrames[(int)id].GetImage(-1);
 										}
 									}
 								}

@@ -7,5 +7,6 @@ namespace Core {
         public short Depth;
         public sbyte[] Data;
         public TextureImage Image;
+        public TextureImage bwd { get { return Image; } }
     }
 }

@@ -51,7 +51,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 	public int scrollDelta;
 	public int maxScroll;
 
-	public override void __n537257adfe56263f50e0da3d()
+	public override void Show()
 	{
 		Reset2();
 		this.Index = 0;
@@ -59,7 +59,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 		IsPaused = true;
 		Game.Screens.MarketMenu.GetInstance().sortedItems.Clear();
 		this.revealCount = 0;
-		base.__n537257adfe56263f50e0da3d();
+		base.Show();
 	}
 
 	public void ApplyMode()
@@ -318,7 +318,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 					this.lastSampleTick = this.tickCount;
 				}
 				this.flingVelocity = 0;
-				if (MathUtil.ami(i) < 5 && MathUtil.ami(j) < 5)
+				if (TrigMath.Abs(i) < 5 && TrigMath.Abs(j) < 5)
 				{
 					int row = (GameScreen.PointerY - (this.gridOriginY - this.cellSize / 2) + this.scrollPosition) / this.cellSize;
 					int col = (GameScreen.PointerX - (this.gridOriginX - this.cellSize / 2)) / this.cellSize;
@@ -364,7 +364,7 @@ public class ShopMenu : App.Dialogs.SlotBar
                     this.flingVelocity = distance / ticks * 10;
                 }
 				this.lastSampleTick = -1;
-                if (MathUtil.ami(i) < 5 && MathUtil.ami(j) < 5)
+                if (TrigMath.Abs(i) < 5 && TrigMath.Abs(j) < 5)
 				{
 					if (elapsed <= 4L)
 					{
@@ -571,7 +571,7 @@ public class ShopMenu : App.Dialogs.SlotBar
     {
         public virtual void Execute()
         {
-            l.PrizeLadder.GetInstance().BuildLayout();
+            Gameplay.PrizeLadder.GetInstance().BuildLayout();
         }
 
         internal CloseCallback()

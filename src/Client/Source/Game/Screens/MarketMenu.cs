@@ -65,9 +65,9 @@ public class MarketMenu : App.Dialogs.SlotBar
 	private bool isTracking;
 	private bool wasFlinging;
 
-	public override void __n537257adfe56263f50e0da3d()
+	public override void Show()
 	{
-		base.__n537257adfe56263f50e0da3d();
+		base.Show();
 		this.selectedIndex = 1;
 		App.Lobby.ShopMenu.GetInstance().items.Clear();
 		if (Core.Controller.Difficulty > 0)
@@ -355,7 +355,7 @@ public class MarketMenu : App.Dialogs.SlotBar
                     this.lastSampleTick = this.tickCount;
                 }
                 this.flingVelocity = 0;
-                if (Core.MathUtil.ami(i) < 10)
+                if (Core.TrigMath.Abs(i) < 10)
                 {
                     int li = (Core.GameScreen.PointerY - 50 + this.scrollPosition) / this.rowHeight;
                     if (li >= 0 && li < this.sortedItems.GetCount())
@@ -400,7 +400,7 @@ public class MarketMenu : App.Dialogs.SlotBar
                     this.flingVelocity = distance / ticks * 10;
                 }
                 this.lastSampleTick = -1;
-                if (Core.MathUtil.ami(i) < 10)
+                if (Core.TrigMath.Abs(i) < 10)
                 {
                     if (elapsed <= 4L)
                     {

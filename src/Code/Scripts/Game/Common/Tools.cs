@@ -84,7 +84,7 @@ namespace Core {
         public static int Atan2Degrees(int dx, int dy) {
             int angle;
             if (dx != 0) {
-                angle = FindAngleIndex(MathUtil.Abs((dy << 10) / dx));
+                angle = FindAngleIndex(TrigMath.Abs((dy << 10) / dx));
                 if (dy >= 0 && dx < 0) {
                     angle = 180 - angle;
                 }
@@ -221,7 +221,7 @@ namespace Core {
             do {
                 previous = estimate;
                 estimate = estimate / 2 + a / (2 * estimate);
-            } while (MathUtil.Abs(previous - estimate) > 1);
+            } while (TrigMath.Abs(previous - estimate) > 1);
 
             return estimate;
         }
@@ -281,8 +281,8 @@ namespace Core {
 
         public static void UpdateHash() {
             LoginScreen.savedLevel = 1;
-            for (int i = 0; i < TownScreen.GetInstance().Commands.Count(); i++) {
-                DrawCommand command = (DrawCommand)TownScreen.GetInstance().Commands.Get(i);
+            for (int i = 0; i < TownScreen.GetInstance().Commands.GetCount(); i++) {
+                DrawCommand command = (DrawCommand)TownScreen.GetInstance().Commands.GetAt(i);
                 LoginScreen.savedLevel += command.Label.GetHashCode();
             }
         }

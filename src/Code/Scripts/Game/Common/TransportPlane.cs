@@ -40,6 +40,14 @@ namespace Core {
             IsActive = false;
         }
 
+        public void Hide() { Stop(); }
+
+        public void Reset() { Stop(); }
+
+        public void bzj() { Stop(); }
+
+        public void bzj(int index) { SetTarget(index); }
+
         public void SetTarget(int index) {
             selectedIndex = index;
             ScrollToSelection();
@@ -53,7 +61,7 @@ namespace Core {
 
             if (IdleFrames > 0) {
                 IdleFrames--;
-                if (IdleFrames == 0 && GameScreen.CurrentScene != Hud.Instance) {
+                if (IdleFrames == 0 && GameScreen.CurrentScene != Gameplay.Hud.Instance) {
                     GameScreen.CurrentScene.SetIndex(selectedIndex, true);
                 }
 
@@ -186,7 +194,7 @@ namespace Core {
                             GameScreen.CurrentScene.SetPaused(false);
                         } else {
                             GameScreen.CurrentScene.SetIndex(selectedIndex, true);
-                            if (GameScreen.CurrentScene != Hud.Instance) {
+                            if (GameScreen.CurrentScene != Gameplay.Hud.Instance) {
                                 GameScreen.CurrentScene.SetPaused(true);
                             }
                         }
@@ -325,7 +333,7 @@ namespace Core {
 
             IsActive = true;
             frame = 0L;
-            Compression.Log($"{MaxScrollX}{StringResources.GetString225()}{contentWidth}{StringResources.GetString196()}{ViewWidth}");
+            Logger.Log($"{MaxScrollX}{StringResources.GetString225()}{contentWidth}{StringResources.GetString196()}{ViewWidth}");
         }
 
         public void AnimateAlt() {
@@ -402,7 +410,7 @@ namespace Core {
 
             if (IdleFrames > 0) {
                 IdleFrames--;
-                if (IdleFrames == 0 && GameScreen.CurrentScene != Hud.Instance) {
+                if (IdleFrames == 0 && GameScreen.CurrentScene != Gameplay.Hud.Instance) {
                     GameScreen.CurrentScene.SetIndex(selectedIndex, true);
                 }
 
@@ -535,7 +543,7 @@ namespace Core {
                             GameScreen.CurrentScene.SetPaused(false);
                         } else {
                             GameScreen.CurrentScene.SetIndex(selectedIndex, true);
-                            if (GameScreen.CurrentScene != Hud.Instance) {
+                            if (GameScreen.CurrentScene != Gameplay.Hud.Instance) {
                                 GameScreen.CurrentScene.SetPaused(true);
                             }
                         }

@@ -55,15 +55,15 @@ namespace App.Dialogs {
 
     public void SetParentScreen(BaseScreen screen) {
       parentScreen = screen;
-      base.__n537257adfe56263f50e0da3d();
+      base.Show();
     }
 
     public override void OnLoaded() {
       CameraViewport.GetShared().RecalculateBounds(70 + levelKind);
     }
 
-    public override void __n537257adfe56263f50e0da3d() {
-      base.__n537257adfe56263f50e0da3d();
+    public override void Show() {
+      base.Show();
       AudioManager.PlaySound(83);
     }
 
@@ -340,7 +340,7 @@ namespace App.Dialogs {
     public override void Tick() {
       base.Tick();
       if (!isPlacingRecipe && !isPlacingUnit && !isPaletteOpen) {
-        if (!EventBus.gie && Hud.dnv() != GameScreen.CurrentScene && UnityEngine.Input.touchCount <= 1 && !GameScreen.IsPinching) {
+        if (!EventBus.gie && Gameplay.Hud.dnv() != GameScreen.CurrentScene && UnityEngine.Input.touchCount <= 1 && !GameScreen.IsPinching) {
           GameScreen.ScreenLimits.iqt();
         }
         GameBootstrap.Connection.ResetIdle();
@@ -454,7 +454,7 @@ namespace App.Dialogs {
             if (unit.UseAltTable) {
               definition = GameState.irb(unit.TypeId);
             } else {
-              definition = ItemCatalog.gdc(unit.TypeId);
+              definition = ItemCatalog.GetDefinition(unit.TypeId);
             }
             SpriteFrame frame = ItemCatalog.gde(definition.SpriteId);
             if (frame.csm != -1 && GameScreen.PointInRectInt((int)((unit.Health + definition.OffsetX - CameraViewport.GetShared().ViewX) * Controller.Scale), (int)((unit.MaxHealth + definition.OffsetY - CameraViewport.GetShared().ViewY) * Controller.Scale), (int)(frame.csj.TileWidth() * Controller.Scale), (int)(frame.csj.TileHeight() * Controller.Scale))) {
@@ -473,7 +473,7 @@ namespace App.Dialogs {
           if (selected.UseAltTable) {
             definition = GameState.irb(selected.TypeId);
           } else {
-            definition = ItemCatalog.gdc(selected.TypeId);
+            definition = ItemCatalog.GetDefinition(selected.TypeId);
           }
           SpriteFrame frame = ItemCatalog.gde(definition.SpriteId);
           if (frame.csm == -1) {
@@ -528,7 +528,7 @@ namespace App.Dialogs {
       ItemDown = null;
       if (confirmPressed == 1) {
         confirmPressed = 0;
-        if (!IsPlacementBlocked(ItemCatalog.gdc(unit.TypeId), unit.Health, unit.MaxHealth)) {
+        if (!IsPlacementBlocked(ItemCatalog.GetDefinition(unit.TypeId), unit.Health, unit.MaxHealth)) {
           PacketSender.GetInstance().SendPartyOrder(unit.TypeId, selectedOriginX / 24, selectedOriginY / 24, (unit.Health + 12) / 24, (unit.MaxHealth + 12) / 24, unit.Tint);
           hoverUnitIndex = -1;
           selectedDefinitionIndex = -1;
@@ -638,7 +638,7 @@ namespace App.Dialogs {
       }
     }
 
-    public override void DrawLevel(GuiPainter painter) {
+    public override void Draw(GuiPainter painter) {
       DrawContent(painter);
       base.Draw(painter);
       GameScreen.FlushCanvas(painter);
@@ -680,7 +680,7 @@ namespace App.Dialogs {
       }
     }
 
-    public override void DrawSelection(GuiPainter painter) {
+    public override void DrawContent(GuiPainter painter) {
       UnityEngine.GUIUtility.ScaleAroundPivot(new UnityEngine.Vector2(Controller.Scale, Controller.Scale), UnityEngine.Vector2.zero);
       GameScreen.ScreenLimits.iqq(painter);
       if (isPaletteOpen && paletteTile != -1) {
@@ -714,7 +714,7 @@ namespace App.Dialogs {
       }
       if (selectedUnitIndex != -1 && isUnitSelected) {
         MapObject unit = (MapObject)units.GetAt(selectedUnitIndex);
-        DrawPlacementGrid(painter, ItemCatalog.gdc(unit.TypeId));
+        DrawPlacementGrid(painter, ItemCatalog.GetDefinition(unit.TypeId));
       } else if (isPlacingUnit && placingDefinitionIndex != -1) {
         ObjectDefinition definition = (ObjectDefinition)ItemCatalog.gcj.GetAt(placingDefinitionIndex);
         DrawPlacementGrid(painter, definition);
@@ -885,7 +885,7 @@ namespace App.Dialogs {
     }
 
     private bool IsBelowWall(MapObject unit) {
-      if (ItemCatalog.gdc(unit.TypeId).Level != 2 && ItemCatalog.gdc(unit.TypeId).Level != 4) {
+      if (ItemCatalog.GetDefinition(unit.TypeId).Level != 2 && ItemCatalog.GetDefinition(unit.TypeId).Level != 4) {
         int above = (unit.MaxHealth / 24 - 1) * GameState.imr + unit.Health / 24;
         if (GameState.imq[above] >= wallTileStart && GameState.imq[unit.MaxHealth / 24 * GameState.imr + unit.Health / 24] < wallTileStart) {
           return true;
@@ -986,7 +986,7 @@ namespace App.Dialogs {
           ShowTilePalette();
           break;
         case 8:
-          ChoiceDialog.GetInstance().Hide();
+          Gameplay.ChoiceDialog.GetInstance().Hide();
           break;
         case 9:
           ClearSelection();
@@ -1055,7 +1055,7 @@ namespace App.Dialogs {
         }
       }
       if (sharing == 1) {
-        ObjectDefinition definition = ItemCatalog.gdc(unit.TypeId);
+        ObjectDefinition definition = ItemCatalog.GetDefinition(unit.TypeId);
         for (int i = 0; i < definition.Effect.GetCount(); i++) {
           GridPoint offset = (GridPoint)definition.Effect.GetAt(i);
           GameState.imt[(unit.MaxHealth / 24 + offset.Y) * GameState.imr + (unit.Health / 24 + offset.X)] = 80;
@@ -1092,7 +1092,7 @@ namespace App.Dialogs {
     }
 
     public void ApplyUnitTiles(MapObject unit) {
-      ObjectDefinition definition = ItemCatalog.gdc(unit.TypeId);
+      ObjectDefinition definition = ItemCatalog.GetDefinition(unit.TypeId);
       sbyte mark = 88;
       if (definition.Category == unitTypeB) {
         mark = 112;
@@ -1128,7 +1128,7 @@ namespace App.Dialogs {
       }
       for (int i = 0; i < actors.GetCount(); i++) {
         Actor actor = (Actor)actors.GetAt(i);
-        Actor waiting = Waitlist.ihs(actor.Team);
+        Actor waiting = Resources2.ihs(actor.Team);
         if (actor != null && waiting != null) {
           waiting.PendingAction = actor.PendingAction;
         }
@@ -1137,47 +1137,49 @@ namespace App.Dialogs {
       ReturnToLevelList();
     }
 
-    public override void OnActionIndex(int index) {
+    public override void OnKey(int index) {
       EventBus.gio().gip(index, this);
       base.OnKey(index);
     }
+
+    public void __n52971bcba71a75792dbd36ac(string message) { ShowMessage(message); }
 
     public void ShowMessage(string message) {
       MainScene.jaw().jbf(message);
     }
 
     public void ReturnToLevelList() {
-      if (Waitlist.ifs == null) {
+      if (Resources2.ifs == null) {
         GameScreen.OpenHome();
         PacketSender2.GetInstance().SendNegativeCommand();
-        Waitlist.ifu = 2;
+        Resources2.ifu = 2;
         return;
       }
-      if (Waitlist.ifw) {
-        Waitlist.ifw = false;
+      if (Resources2.ifw) {
+        Resources2.ifw = false;
         GameScreen.OpenHome();
         PacketSender.GetInstance().SendSkillUse(1);
         return;
       }
       ObjectList matching = new ObjectList();
-      for (int i = 0; i < Waitlist.ifs.GetCount(); i++) {
-        Actor actor = (Actor)Waitlist.ifs.GetAt(i);
+      for (int i = 0; i < Resources2.ifs.GetCount(); i++) {
+        Actor actor = (Actor)Resources2.ifs.GetAt(i);
         if (actor.PendingAction == levelKind) {
           matching.Add(actor);
         }
       }
       if (matching.GetCount() == 0) {
-        if (GameScreen.CurrentScene == Waitlist.ihl()) {
-          Waitlist.ihl().ifm.__n537257adfe56263f50e0da3d();
+        if (GameScreen.CurrentScene == Resources2.ihl()) {
+          Resources2.ihl().ifm.__n537257adfe56263f50e0da3d();
         }
         GameScreen.OpenDialog(StringTable.Text288);
         return;
       }
-      Waitlist.ihl().__n537257adfe56263f50e0da3d();
-      Waitlist.ihl().igc = true;
-      Waitlist.WaitingList = matching;
-      Waitlist.ihl().ihm();
-      Waitlist.ihl().ifq = new DrawCommand(StringTable.Text042, 2, this);
+      Resources2.ihl().__n537257adfe56263f50e0da3d();
+      Resources2.ihl().igc = true;
+      Resources2.WaitingList = matching;
+      Resources2.ihl().ihm();
+      Resources2.ihl().ifq = new DrawCommand(StringTable.Text042, 2, this);
     }
 
     public void SelectUnitType(int kind) {
@@ -1192,7 +1194,7 @@ namespace App.Dialogs {
       ReturnToLevelList();
     }
 
-    public override void OnMenuChoice(int choice, int value) {
+    public override void OnPointer(int choice, int value) {
       Actor actor;
       ObjectList menu;
       TextField[] fields;
@@ -1206,7 +1208,7 @@ namespace App.Dialogs {
           ReturnToLevelList();
           break;
         case 2:
-          actor = (Actor)Waitlist.WaitingList.GetAt(Waitlist.ihl().ifx);
+          actor = (Actor)Resources2.WaitingList.GetAt(Resources2.ihl().ifx);
           PacketSender.GetInstance().SendEquip(actor.Team);
           GameScreen.OpenHome();
           break;
@@ -1246,7 +1248,7 @@ namespace App.Dialogs {
           MainScene.jaw().OnEnter();
           break;
         case 14:
-          Hud.dnv().__n18a60e19163041bc27d05073();
+          Gameplay.Hud.dnv().__n18a60e19163041bc27d05073();
           GameScreen.OpenDialogWith(StringTable.Text262, new ResetGameAction());
           break;
         case 15:
@@ -1257,10 +1259,10 @@ namespace App.Dialogs {
           }
           fields[0].SetFocus(true);
           confirm = new DrawCommand(StringTable.Text248, new ConfirmAction(fields));
-          Hud.dnv().__n18a60e19163041bc27d05073();
-          ChoiceDialog.GetInstance().ShowOptions(fields, StringTable.Text247, StringTable.TripleGroups, confirm, GameScreen.ViewHeight);
-          ChoiceDialog.GetInstance().Show();
-          ChoiceDialog.GetInstance().ItemUp = new DrawCommand(StringTable.Text003, 8);
+          Gameplay.Hud.dnv().__n18a60e19163041bc27d05073();
+          Gameplay.ChoiceDialog.GetInstance().ShowOptions(fields, StringTable.Text247, StringTable.TripleGroups, confirm, GameScreen.ViewHeight);
+          Gameplay.ChoiceDialog.GetInstance().Show();
+          Gameplay.ChoiceDialog.GetInstance().ItemUp = new DrawCommand(StringTable.Text003, 8);
           break;
         case 16: {
           if (selectedUnitIndex == -1) {
@@ -1291,7 +1293,7 @@ namespace App.Dialogs {
       }
     }
 
-    public override void OnToolAction(int action) {
+    public override void OnKeyUp(int action) {
       int unitIndex = -1;
       for (int i = 0; i < units.GetCount(); i++) {
         MapObject candidate = (MapObject)units.GetAt(i);
@@ -1366,15 +1368,15 @@ namespace App.Dialogs {
       if (GameScreen.CurrentScene == FormationEditor.instance) {
         return;
       }
-      Hud.dlc = true;
-      Hud.dnv().dnx(new string[]{StringTable.Text320, StringTable.Text218}, new ObjectList[]{leftItems, rightItems}, (ObjectList)null, (sbyte[])null);
+      Gameplay.Hud.dlc = true;
+      Gameplay.Hud.dnv().dnx(new string[]{StringTable.Text320, StringTable.Text218}, new ObjectList[]{leftItems, rightItems}, (ObjectList)null, (sbyte[])null);
       DrawCommand moveCommand = MainScene.jaw().__nabfbd10daf8965c8860b3582(left, 1, 1, false);
       DrawCommand closeCommand = new DrawCommand(StringTable.Text002, 4, this);
-      Hud.dnv().dnx(moveCommand, 0);
-      Hud.dnv().dnx(closeCommand, 1);
-      if (GameScreen.CurrentScene != Hud.dnv()) {
-        Hud.dnv().__n537257adfe56263f50e0da3d();
-        Hud.dlc = true;
+      Gameplay.Hud.dnv().dnx(moveCommand, 0);
+      Gameplay.Hud.dnv().dnx(closeCommand, 1);
+      if (GameScreen.CurrentScene != Gameplay.Hud.dnv()) {
+        Gameplay.Hud.dnv().__n537257adfe56263f50e0da3d();
+        Gameplay.Hud.dlc = true;
       }
     }
 
@@ -1387,8 +1389,8 @@ namespace App.Dialogs {
         GameScreen.OpenDialog(message);
         return;
       }
-      int tab = Hud.dkg;
-      int index = Hud.dko;
+      int tab = Gameplay.Hud.dkg;
+      int index = Gameplay.Hud.dko;
       if (tab == 0) {
         Item item = (Item)leftList.GetAt(index);
         rightList.Add(item);
@@ -1403,18 +1405,18 @@ namespace App.Dialogs {
     }
 
     public void RefreshSwapDialog() {
-      int tab = Hud.dkg;
-      int index = Hud.dko;
-      Hud.dnv().__n18a60e19163041bc27d05073();
+      int tab = Gameplay.Hud.dkg;
+      int index = Gameplay.Hud.dko;
+      Gameplay.Hud.dnv().__n18a60e19163041bc27d05073();
       ShowSwapDialog(leftList, rightList, swapContext, swapKind);
-      Hud.dkg = tab;
-      Hud.dnv().dob();
-      if (index >= Hud.dnv().dkh[tab].GetCount()) {
+      Gameplay.Hud.dkg = tab;
+      Gameplay.Hud.dnv().dob();
+      if (index >= Gameplay.Hud.dnv().dkh[tab].GetCount()) {
         index = 0;
       }
-      Hud.dko = index;
-      Hud.dnv().dok();
-      GameScreen.HudPanel.bzj(Hud.dko);
+      Gameplay.Hud.dko = index;
+      Gameplay.Hud.dnv().dok();
+      GameScreen.HudPanel.bzj(Gameplay.Hud.dko);
     }
 
     public void ShowUnitList(sbyte kind, string title, string[] names, short[] spritesA, short[] levels, string[] descriptions, string[] levelNames, int[] costs, short[] spritesB) {
@@ -1423,9 +1425,9 @@ namespace App.Dialogs {
         list.Add(new UnitButton(StringTable.Text042, new ShowLevelAction(kind, levels[i], levelNames[i]), i, names[i], spritesA[i], levels[i], descriptions[i], costs == null ? -1 : costs[i], levelNames[i], spritesB[i]));
       }
       if (list.GetCount() > 0) {
-        Hud.dnv().__n537257adfe56263f50e0da3d();
-        Hud.dlc = true;
-        Hud.dnv().dnx(new string[]{title}, new ObjectList[]{list}, (ObjectList)null, (sbyte[])null);
+        Gameplay.Hud.dnv().__n537257adfe56263f50e0da3d();
+        Gameplay.Hud.dlc = true;
+        Gameplay.Hud.dnv().dnx(new string[]{title}, new ObjectList[]{list}, (ObjectList)null, (sbyte[])null);
       }
     }
 
@@ -1640,7 +1642,7 @@ namespace App.Dialogs {
         if (MainScene.__nabfbd10daf8965c8860b3582(fields)) {
           PacketSender4.GetInstance().SendStringPairT(fields[0].GetText(), fields[1].GetText());
           GameScreen.OpenHome();
-          ChoiceDialog.GetInstance().Hide();
+          Gameplay.ChoiceDialog.GetInstance().Hide();
         }
       }
     }
@@ -1655,7 +1657,7 @@ namespace App.Dialogs {
       }
 
       public void Execute() {
-        if (owner.IsPlacementBlocked(ItemCatalog.gdc(unit.TypeId), owner.cursorX, owner.cursorY)) {
+        if (owner.IsPlacementBlocked(ItemCatalog.GetDefinition(unit.TypeId), owner.cursorX, owner.cursorY)) {
           return;
         }
         PacketSender.GetInstance().SendPartyOrder(owner.movingUnitOrigin.Z, owner.movingUnitOrigin.X, owner.movingUnitOrigin.Y, owner.cursorX / 24, owner.cursorY / 24, unit.Tint);
@@ -1712,8 +1714,8 @@ namespace App.Dialogs {
       }
 
       public override void Execute() {
-        if (Hud.dlb && index == Hud.dko) {
-          Hud.doo();
+        if (Gameplay.Hud.dlb && index == Gameplay.Hud.dko) {
+          Gameplay.Hud.doo();
           DrawableElement element = null;
           if (GameBootstrap.Connection.PowerLevel == 1) {
             element = ItemCatalog.gdb(spriteA);
@@ -1727,18 +1729,18 @@ namespace App.Dialogs {
               MainScene.__nabfbd10daf8965c8860b3582(element);
             }
           }
-          Hud.doa(name);
+          Gameplay.Hud.doa(name);
           if (description != null) {
-            Hud.doa(description);
+            Gameplay.Hud.doa(description);
           }
           if (cost >= 0) {
-            Hud.doa(StringTable.Text094 + GameScreen.FormatNumber(cost) + StringResources.rvg());
+            Gameplay.Hud.doa(StringTable.Text094 + GameScreen.FormatNumber(cost) + StringResources.rvg());
           }
         }
       }
 
       public override void Render(GuiPainter painter, int x, int y) {
-        ItemCatalog.gdb(spriteA).Draw(painter, x + Hud.dka / 2, y + Hud.dka / 2, 0, 3);
+        ItemCatalog.gdb(spriteA).Draw(painter, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 0, 3);
       }
     }
 

@@ -1155,7 +1155,7 @@ namespace Network
             {
                 writer.WriteUtf8String(GameScreen.SavedSubtitle);
                 writer.WriteUtf8String(GameScreen.SavedTitle);
-                writer.WriteSByte(ScrollScreen.itemIndex);
+                writer.WriteSByte((sbyte)ScrollScreen.itemIndex);
                 PrefsStorage.Save(StringResources.GetScreenStateKey(), writer.ReadSbytes());
             }
             catch (System.Exception exception)
@@ -1710,7 +1710,7 @@ namespace Network
             writer.WriteUtf8String(entry);
             entries[entries.Length - 1] = entry;
             ItemCatalog.history = entries;
-            GameState.ShowNotice(Hud.GetInstance().CreateNotice(entry));
+            GameState.ShowNotice(Gameplay.Hud.GetInstance().CreateNotice(entry));
             PrefsStorage.Save(StringResources.GetHistoryKey(), writer.ReadSbytes());
         }
 
@@ -1965,6 +1965,143 @@ namespace Network
             catch (System.Exception)
             {
             }
+        }
+
+        // the ids asked of the server: frames (-80) and sprites (-108)
+        public static ObjectList gco = new ObjectList();
+
+        public static ObjectList PendingIds = new ObjectList();
+
+        // the names callers use for the members above
+        public static CardInfo[] gbs { get { return ItemCatalog.SpriteFrames; } }
+
+        public static DrawableElement[] gbt { get { return ItemCatalog.Sprites; } }
+
+        public static DrawableElement[] Elements { get { return ItemCatalog.Sprites; } }
+
+        public static ObjectList gcj { get { return ItemCatalog.ObjectDefinitions; } }
+
+        public static HashStore Hashes { get { return ItemCatalog.FlippedImages; } set { ItemCatalog.FlippedImages = value; } }
+
+        public void gcy(ObjectList imageList, int framesVersion, int spritesVersion, int templatesVersion, int objectDefinitionsVersion, int mapObjectsVersion, int reserved) { this.Synchronize(imageList, framesVersion, spritesVersion, templatesVersion, objectDefinitionsVersion, mapObjectsVersion, reserved); }
+
+        public static void gcy() { ItemCatalog.ClearStorage(); }
+
+        public static void gcy(FrameData received) { ItemCatalog.OnImageReceived(received); }
+
+        public static void gcy(sbyte[] data) { ItemCatalog.OnSpritesReceived(data); }
+
+        public static void gcy(short expectedSum) { ItemCatalog.CheckCardVersions(expectedSum); }
+
+        public static void gcy(short namesVersion, short labelsVersion) { ItemCatalog.CheckNameVersions(namesVersion, labelsVersion); }
+
+        public static ResourceReader gcy(string key) { return ItemCatalog.OpenReader(key); }
+
+        public static void gcy(GuiPainter painter, int frameId, int x, int y, int anchor) { ItemCatalog.DrawFrame(painter, frameId, x, y, anchor); }
+
+        public static void gcy(GuiPainter painter, int imageId, int x, int y, int width, int height, float scaleX, float scaleY, int anchor, int flags) { ItemCatalog.DrawImage(painter, imageId, x, y, width, height, scaleX, scaleY, anchor, flags); }
+
+        public static Item gcy(int scale, ObjectList itemList) { return ItemCatalog.FindItemByScale(scale, itemList); }
+
+        public static TileRenderer gcy(ObjectList itemList, int scale) { return ItemCatalog.FindTileRendererByScale(itemList, scale); }
+
+        public static void gcz() { ItemCatalog.Reset(); }
+
+        public static CardInfo gcz(int cardId) { return ItemCatalog.GetCard((short)cardId); }
+
+        public static Item gcz(ObjectList itemList, int spriteId) { return ItemCatalog.FindItemBySprite(itemList, spriteId); }
+
+        public static Item FindItem(ObjectList itemList, int spriteId) { return ItemCatalog.FindItemBySprite(itemList, spriteId); }
+
+        public static string gda(DrawableElement element) { return ItemCatalog.GetDisplayName(element); }
+
+        public static void gda(string entry) { ItemCatalog.AddHistory(entry); }
+
+        public static DrawableElement gdb(short spriteId) { return ItemCatalog.GetSprite(spriteId); }
+
+        public static FrameData gdb(int imageId) { return ItemCatalog.GetImage(imageId); }
+
+        public static short gdc(short spriteId) { return ItemCatalog.ResolveSpriteId(spriteId); }
+
+        public static void gdc(string key) { ItemCatalog.DeleteKey(key); }
+
+        public static SpriteFrame gdd(int iconId) { return ItemCatalog.GetIcon((short)iconId); }
+
+        public static void gde(sbyte[] data) { ItemCatalog.OnTemplatesReceived(data); }
+
+        public static SpriteFrame gde(int frameId) { return ItemCatalog.GetFrame((short)frameId); }
+
+        public static SpriteAnimation gdf(short flags) { return ItemCatalog.FindAnimation(flags); }
+
+        public static void gdk(sbyte[] data) { ItemCatalog.OnSpriteFramesReceived(data); }
+
+        public static void gdm(sbyte[] data) { ItemCatalog.OnObjectDefinitionsReceived(data); }
+
+        public static void gdo(sbyte[] data) { ItemCatalog.OnMapObjectsReceived(data); }
+
+        public static void gdo() { ItemCatalog.SaveScreenState(); }
+
+        public static void gdr() { ItemCatalog.SaveCommandTable(); }
+
+        public static void gdv() { ItemCatalog.PurgeCaches(); }
+
+        public static DrawableElement GetItem(short spriteId) { return ItemCatalog.GetSprite(spriteId); }
+
+        public static DrawableElement GetElement(short spriteId) { return ItemCatalog.GetSprite(spriteId); }
+
+        public static FrameData GetElement(int imageId) { return ItemCatalog.GetImage(imageId); }
+
+        public static DrawableElement GetRenderer(short spriteId) { return ItemCatalog.GetSprite(spriteId); }
+
+        public static DrawableElement GetTemplate(short spriteId) { return ItemCatalog.GetSprite(spriteId); }
+
+        public static short GetItemType(short spriteId) { return ItemCatalog.ResolveSpriteId(spriteId); }
+
+        public static short Lookup(short spriteId) { return ItemCatalog.ResolveSpriteId(spriteId); }
+
+        public static string GetName(DrawableElement element) { return ItemCatalog.GetDisplayName(element); }
+
+        public static string GetDescription(DrawableElement element) { return ItemCatalog.GetDisplayName(element); }
+
+        public static SpriteFrame GetSpriteFrame(int iconId) { return ItemCatalog.GetIcon((short)iconId); }
+
+        public static SpriteFrame GetTileFrame(int iconId) { return ItemCatalog.GetIcon((short)iconId); }
+
+        public static SpriteFrame GetTileSet(int iconId) { return ItemCatalog.GetIcon((short)iconId); }
+
+        public static SpriteFrame GetIconSheet(int iconId) { return ItemCatalog.GetIcon((short)iconId); }
+
+        public static SpriteFrame GetItemFrame(short iconId) { return ItemCatalog.GetIcon(iconId); }
+
+        public static SpriteFrame GetEffectTemplate(short iconId) { return ItemCatalog.GetIcon(iconId); }
+
+        public static SpriteFrame GetUnitFrame(int frameId) { return ItemCatalog.GetFrame((short)frameId); }
+
+        public static void DrawIcon(GuiPainter painter, int frameId, int x, int y, int anchor) { ItemCatalog.DrawFrame(painter, frameId, x, y, anchor); }
+
+        public static void DrawUnitIcon(GuiPainter painter, int frameId, int x, int y, int anchor) { ItemCatalog.DrawFrame(painter, frameId, x, y, anchor); }
+
+        public static FrameData GetFrameData(int imageId) { return ItemCatalog.GetImage(imageId); }
+
+        public static CardInfo GetCardData(short cardId) { return ItemCatalog.GetCard(cardId); }
+
+        public static ObjectDefinition GetDefinition(int category) { return ItemCatalog.GetObjectDefinition(category); }
+
+        public static ResourceReader GetReader(string key) { return ItemCatalog.OpenReader(key); }
+
+        public static ResourceReader OpenResource(string key) { return ItemCatalog.OpenReader(key); }
+
+        public static ResourceReader OpenRecord(string key) { return ItemCatalog.OpenReader(key); }
+
+        public static sbyte[] LoadBytes(string key) { return ItemCatalog.LoadData(key); }
+
+        public static bool IsHidden(string entry) { return ItemCatalog.HasHistory(entry); }
+
+        // the price of a sprite's item template (0 if it has none)
+        public static int GetValue(DrawableElement element)
+        {
+            Template template = Template.FindById(ItemCatalog.Templates, (int)element.spriteId);
+            return (template == null) ? 0 : template.Costs[0];
         }
     }
 }

@@ -6,6 +6,8 @@ using Core;
 using Game.Screens;
 using Gameplay;
 using Network;
+using InventoryScreen = Game.Screens.InventoryScreen;
+using ItemInfo = Core.ItemInfo;
 
 namespace Game
 {
@@ -16,6 +18,7 @@ namespace Game
 			PacketDispatcher.GetInstance().Fallback = GameMessageHandler.Instance;
 		}
 
+		public override void __nabfbd10daf8965c8860b3582(Packet packet) { ProcessGameMessage(packet); }
 		public void ProcessGameMessage(Packet packet)
 		{
 			try
@@ -138,7 +141,7 @@ namespace Game
 					}
 					InventoryScreen.GetInstance().AllowReassign = true;
 					LobbyScreen.Instance.RemovePlayer(leavingId);
-					LobbyScreen.__n537257adfe56263f50e0da3d(remaining);
+					LobbyScreen.SetHost(remaining);
 					return;
 				}
 				case 16:
@@ -228,10 +231,10 @@ namespace Game
 					while ((int)packet.GetPayload().awv() > 0)
 					{
 						ReplyEntry entry = new ReplyEntry();
-						entry.dpn = (int)packet.GetPayload().awi();
-						entry.dpo = (int)packet.GetPayload().awi();
-						entry.dpp = (int)packet.GetPayload().awi();
-						entry.dpq = (int)packet.GetPayload().awi();
+						entry.dpn = packet.GetPayload().awi();
+						entry.dpo = packet.GetPayload().awi();
+						entry.dpp = packet.GetPayload().awi();
+						entry.dpq = packet.GetPayload().awi();
 						replies.Add(entry);
 					}
 					MarketMenu.GetInstance().LoadItems(replies);
@@ -264,7 +267,7 @@ namespace Game
 						info.Name = GameScreen.FormatNumber(info.Count);
 						items.Add(info);
 					}
-					ShopMenu.GetInstance().shopId = (int)shop;
+					ShopMenu.GetInstance().shopId = shop;
 					ShopMenu.GetInstance().LoadItems(items);
 					ShopMenu.GetInstance().ComputePageCount();
 					GameScreen.InputMode = -1;

@@ -6,6 +6,7 @@ using Core;
 using Game;
 using Gameplay;
 using UnityEngine;
+using MessageWindow = App.Dialogs.MessageWindow;
 
 namespace Network
 {
@@ -131,7 +132,7 @@ namespace Network
 			{
 				packet.GetBuffer().axb((short)tile);
 				packet.GetBuffer().axd((sbyte)option);
-				packet.GetBuffer().axd((sbyte)Hud.dnv().dng);
+				packet.GetBuffer().axd((sbyte)Gameplay.Hud.dnv().dng);
 				this.Send(packet);
 			}
 			catch (Exception)
@@ -142,7 +143,7 @@ namespace Network
 
 		public void SendSpecialCommand(short command, int value, byte flag)
 		{
-			Logger.mre(string.Concat(new object[]
+			Logger.Log(string.Concat(new object[]
 			{
 				StringResources.otb(),
 				command,

@@ -109,7 +109,7 @@ public class ScrollPanel: Controller{
 		panelWidth = 300;
 		panelHeight = 150;
 		panelX =  buttonX - panelWidth;
-		panelY =  buttonY - ChatState.gio().gid.kwi/2 - panelHeight - 10;
+		panelY =  buttonY - EventBus.gio().gid.Height/2 - panelHeight - 10;
 		tabWidth = 55;
 		tabHeight = 55;
 		
@@ -403,14 +403,14 @@ public class ScrollPanel: Controller{
 								prefix = StringResources.rav();
 							}
 							if( listener == null ){
-								ChatState.gic.gif.__n52971bcba71a75792dbd36ac( prefix + selectedIndex );
+								EventBus.gic.gif.__n52971bcba71a75792dbd36ac( prefix + selectedIndex );
 							}else{
 								listener.OnIndexChanged( 1 );
 								listener.OnCommand( prefix + selectedIndex );
 							}
 						}else if( insertCount < 5 ){
 							if( listener == null ){
-								ChatState.gic.gid.kyv( ChatState.gic.gid.kze() + StringResources.ovc() + selectedIndex + StringResources.GetString78() );
+								EventBus.gic.gid.SetText( EventBus.gic.gid.GetText() + StringResources.ovc() + selectedIndex + StringResources.GetString78() );
 							}else{
 								listener.OnIndexChanged( 0 );
 								listener.OnCommand( StringResources.ovc() + selectedIndex + StringResources.GetString78() );
@@ -435,7 +435,7 @@ public class ScrollPanel: Controller{
 					}
 					flickFrame = -1;
 					
-					if( MathUtil.ami( GameScreen.GetDragDeltaX() ) < 10 ){
+					if( TrigMath.Abs( GameScreen.GetDragDeltaX() ) < 10 ){
 						if( pressedTab != currentList ) LoadList( pressedTab );	
 						currentList = pressedTab;
 					}
@@ -555,7 +555,7 @@ public class ScrollPanel: Controller{
 	}
 
 
-	public override void Close() {
+	public override void Update() {
 		isOpen = false;
 	}
 	

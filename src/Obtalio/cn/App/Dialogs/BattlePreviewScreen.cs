@@ -70,8 +70,8 @@ public class BattlePreviewScreen : BaseScreen
 
 	public BattlePreviewScreen()
 	{
-		PanelWidth = Hud.djy;
-		PanelHeight = Hud.djz;
+		PanelWidth = Gameplay.Hud.djy;
+		PanelHeight = Gameplay.Hud.djz;
 		PartIcons = new TextureImage[5];
 		for (int i = 0; i < 5; i++)
 		{
@@ -88,7 +88,7 @@ public class BattlePreviewScreen : BaseScreen
 
 	public void Release()
 	{
-		previousScreen.Enter();
+		previousScreen.Show();
 		ItemDown = null;
 		opponent = null;
 		actor = null;
@@ -234,7 +234,7 @@ public class BattlePreviewScreen : BaseScreen
 		}
 	}
 
-	public virtual void Render(GuiPainter painter)
+	public override void Draw(GuiPainter painter)
 	{
 		previousScreen.DrawContent(painter);
 		GameScreen.BeginCameraTransform(painter);

@@ -63,7 +63,7 @@ public class SplashScreen : BaseScreen
 		}
 		if (FrameCount > 10)
 		{
-			ReelGame.GetInstance().Enter();
+			ReelGame.GetInstance().Show();
 			GameState.iqp(-1);
 		}
 		else if (FrameCount == 1)

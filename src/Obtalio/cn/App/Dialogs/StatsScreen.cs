@@ -80,10 +80,10 @@ public class StatsScreen : PanelBase
 		Fonts.atp.avj(painter, StringTable.Text531, centerX, centerY - panelHeight / 2 + 10, 2);
 		painter.Translate(centerX - panelWidth / 2, centerY - panelHeight / 2);
 		painter.Translate(10, 10 + Fonts.atp.avl());
-		Fonts.ats.avj(painter, item.name, (Hud.dka + 40) / 2, 0f, 2);
-		painter.DrawImageAt(Hud.dls[0], (Hud.dka + 35) / 2, (Hud.dka + 40) / 2, 3);
-		item.Draw(painter, (Hud.dka + 35) / 2, (Hud.dka + 40) / 2, 3);
-		painter.Translate(Hud.dka + 40, 10);
+		Fonts.ats.avj(painter, item.name, (Gameplay.Hud.dka + 40) / 2, 0f, 2);
+		painter.DrawImageAt(Gameplay.Hud.dls[0], (Gameplay.Hud.dka + 35) / 2, (Gameplay.Hud.dka + 40) / 2, 3);
+		item.Draw(painter, (Gameplay.Hud.dka + 35) / 2, (Gameplay.Hud.dka + 40) / 2, 3);
+		painter.Translate(Gameplay.Hud.dka + 40, 10);
 		ItemCatalog.gcz(actor.Inventory, actor.TargetItem);
 		Fonts.atr.avj(painter, StringTable.Text532);
 		Fonts.ats.avj(painter, firstValue, 0f, Fonts.atr.avl());
@@ -109,15 +109,15 @@ public class StatsScreen : PanelBase
 	{
 		if (GameScreen.IsTouchBegan)
 		{
-			if (GameScreen.PointInRectInt(centerX - panelWidth / 2 + 10 + Hud.dka + 40 + 65 + barFrame.TileWidth() + 10, centerY - panelHeight / 2 + 10 + Fonts.atp.avl() + 10 + 5 - 2, plusIcon.TileWidth(), plusIcon.TileHeight()))
+			if (GameScreen.PointInRectInt(centerX - panelWidth / 2 + 10 + Gameplay.Hud.dka + 40 + 65 + barFrame.TileWidth() + 10, centerY - panelHeight / 2 + 10 + Fonts.atp.avl() + 10 + 5 - 2, plusIcon.TileWidth(), plusIcon.TileHeight()))
 			{
 				GameScreen.IsTouchBegan = false;
 			}
-			if (GameScreen.PointInRectInt(centerX - panelWidth / 2 + 10 + Hud.dka + 40 + 65 + barFrame.TileWidth() + 10, centerY - panelHeight / 2 + 10 + Fonts.atp.avl() + 10 + 5 - 2 + Fonts.atr.avl() * 2 + 5, plusIcon.TileWidth(), plusIcon.TileHeight()))
+			if (GameScreen.PointInRectInt(centerX - panelWidth / 2 + 10 + Gameplay.Hud.dka + 40 + 65 + barFrame.TileWidth() + 10, centerY - panelHeight / 2 + 10 + Fonts.atp.avl() + 10 + 5 - 2 + Fonts.atr.avl() * 2 + 5, plusIcon.TileWidth(), plusIcon.TileHeight()))
 			{
 				GameScreen.IsTouchBegan = false;
 			}
-			if (GameScreen.PointInRectInt(centerX - panelWidth / 2 + 10 + Hud.dka + 40 + 65 + barFrame.TileWidth() + 10, centerY - panelHeight / 2 + 10 + Fonts.atp.avl() + 10 + 5 - 2 + Fonts.atr.avl() * 4 + 10, plusIcon.TileWidth(), plusIcon.TileHeight()))
+			if (GameScreen.PointInRectInt(centerX - panelWidth / 2 + 10 + Gameplay.Hud.dka + 40 + 65 + barFrame.TileWidth() + 10, centerY - panelHeight / 2 + 10 + Fonts.atp.avl() + 10 + 5 - 2 + Fonts.atr.avl() * 4 + 10, plusIcon.TileWidth(), plusIcon.TileHeight()))
 			{
 				GameScreen.IsTouchBegan = false;
 			}

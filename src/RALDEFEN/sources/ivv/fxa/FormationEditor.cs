@@ -74,11 +74,11 @@ public class FormationEditor : BaseScreen {
 		}
 		return instance = new FormationEditor ();
 	}
-	public override void __n537257adfe56263f50e0da3d () {
+	public override void Show () {
 		if (GameScreen.CurrentScene != this) {
 			this.previousScreen = GameScreen.CurrentScene;
 		}
-		base.__n537257adfe56263f50e0da3d ();
+		base.Show ();
 		this.isSettled = true;
 	}
 
@@ -625,7 +625,7 @@ public class FormationEditor : BaseScreen {
 		this.isSettled = true;
 	}
 
-	public override void OnDraw (GuiPainter painter) {
+	public override void Draw (GuiPainter painter) {
 		this.previousScreen.DrawContent (painter);
 		GameScreen.BeginFixedTransform (painter);
 		GameScreen.Backdrop.__n52971bcba71a75792dbd36ac (painter);

@@ -190,9 +190,9 @@ namespace Game.Screens
 			}
 		}
 
-		public override void RecalculateLayout()
+		public override void InitLayout()
 		{
-			base.RecalculateLayout();
+			base.InitLayout();
 			if (!scaledSprites)
 			{
 				if (GameScreen.ViewHeight > 250)
@@ -243,7 +243,7 @@ namespace Game.Screens
 			{
 				playerMoved = true;
 			}
-			RecalculateLayout();
+			InitLayout();
 			LobbyScreen.IsPlaying = true;
 			ApplyLayout();
 			swapSource = -1;
@@ -346,7 +346,7 @@ namespace Game.Screens
 			if (!LobbyScreen.IsPlaying && !LobbyScreen.IsPaused3)
 			{
 				ItemLeft = null;
-				UpdateWaiting();
+				UpdateTimer();
 				return;
 			}
 			if (Controller.Difficulty == 2 && GameScreen.ScreenHeight > 480)
@@ -997,15 +997,15 @@ namespace Game.Screens
 			}
 		}
 
-		public override void DrawAll(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			DrawContent(painter);
 			base.Draw(painter);
 		}
 
-		public override void DrawScene(GuiPainter painter)
+		public override void DrawContent(GuiPainter painter)
 		{
-			DrawContent(painter);
+			base.DrawContent(painter);
 			if (LobbyScreen.IsPlaying)
 			{
 				GameScreen.BeginFixedTransform(painter);

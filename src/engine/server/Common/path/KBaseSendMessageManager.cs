@@ -26,7 +26,7 @@ namespace App.Core
 			}
 			catch (System.Exception ex)
 			{
-				Compression.Log(App.Localization.StringResources.SendStatusError() + ex);
+				Logger.Log(App.Localization.StringResources.SendStatusError() + ex);
 			}
 		}
 	}

@@ -6,7 +6,7 @@ using Network;
 
 namespace App.Dialogs
 {
-	public class ItemSelectMenu : ScreenBase
+	public class ItemSelectMenu : App.Core.ScreenBase
 	{
 		public static ItemSelectMenu Instance;
 
@@ -162,7 +162,7 @@ namespace App.Dialogs
 			frameImage = null;
 		}
 
-		public override void Draw20(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			GameScreen.BeginCameraTransform(painter);
 			painter.DrawImageAt(frameImage, (float)frameX, (float)(19 + GameScreen.HintAlpha), 0);

@@ -6,7 +6,7 @@ using Network;
 
 namespace App.Dialogs
 {
-	public class ScrollPanel : ScreenBase
+	public class ScrollPanel : App.Core.ScreenBase
 	{
 		public static ScrollPanel Instance;
 
@@ -168,7 +168,7 @@ namespace App.Dialogs
 						flingStartFrame = frameCounter;
 					}
 					flingVelocity = 0;
-					if (MathUtil.Abs(deltaY) < 10)
+					if (TrigMath.Abs(deltaY) < 10)
 					{
 						int listTop = panelY + listY + 10;
 						int step = rowHeight;
@@ -214,7 +214,7 @@ namespace App.Dialogs
 						flingVelocity = distance / elapsed * 10;
 					}
 					flingStartFrame = -1L;
-					if (MathUtil.Abs(deltaY) < 10)
+					if (TrigMath.Abs(deltaY) < 10)
 					{
 						if (heldFrames <= 4)
 						{
@@ -252,7 +252,7 @@ namespace App.Dialogs
 			command.Invoke();
 		}
 
-		public override void Draw21(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			GameScreen.BeginCameraTransform(painter);
 			GameScreen.Backdrop.DrawFrame(painter, panelX, panelY, panelWidth, panelHeight, -1, false);

@@ -6,7 +6,7 @@ using Network;
 
 namespace App.Dialogs
 {
-	public class ScrollableListMenu : ScreenBase
+	public class ScrollableListMenu : App.Core.ScreenBase
 	{
 		public static ScrollableListMenu Instance;
 
@@ -397,7 +397,7 @@ namespace App.Dialogs
 					flingStart = GameScreen.PointerY;
 					flingStartFrame = frameCounter;
 					flingVelocity = 0;
-					if (MathUtil.Abs(deltaY) < 10)
+					if (TrigMath.Abs(deltaY) < 10)
 					{
 						int listTop = menuY + 10;
 						int row = (scrollTarget + GameScreen.PointerY - listTop) / itemSize;
@@ -448,7 +448,7 @@ namespace App.Dialogs
 						handled = 1;
 					}
 					flingStartFrame = -1L;
-					if (MathUtil.Abs(deltaY) < 10)
+					if (TrigMath.Abs(deltaY) < 10)
 					{
 						if (heldFrames <= 4)
 						{
@@ -482,7 +482,7 @@ namespace App.Dialogs
 					crossFlingStart = GameScreen.PointerX;
 					flingStartFrame = frameCounter;
 					crossFlingVelocity = 0;
-					if (MathUtil.Abs(deltaX) < 10)
+					if (TrigMath.Abs(deltaX) < 10)
 					{
 						int slotWidth = PathWalker.LoadSprite((short)6003).Texture.TileWidth() * 2 / 3 - 5;
 						int slotStep = PathWalker.LoadSprite((short)6003).Texture.TileWidth() * 2 / 3 - 5;
@@ -542,7 +542,7 @@ namespace App.Dialogs
 						handled = 1;
 					}
 					flingStartFrame = -1L;
-					if (MathUtil.Abs(deltaX) < 10)
+					if (TrigMath.Abs(deltaX) < 10)
 					{
 						if (heldFrames <= 4)
 						{
@@ -574,7 +574,7 @@ namespace App.Dialogs
 			}
 		}
 
-		public override void Draw19(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			GameScreen.BeginCameraTransform(painter);
 			if (!isExpanded)

@@ -129,6 +129,19 @@ namespace Game {
 		public void Send(global::Network.Packet packet) {
 			this.sendQueue.Enqueue(packet);
 		}
+		public void Enqueue(global::Network.Packet packet) { Send(packet); }
+		public void HandleMessage(global::Network.Packet packet) { Send(packet); }
+		public bool IsReady() { return IsConnected(); }
+		public bool __nabfbd10daf8965c8860b3582() { return IsConnected(); }
+		public void __nabfbd10daf8965c8860b3582(global::Network.IPlayerController listener) { SetListener(listener); }
+		public void __nabfbd10daf8965c8860b3582(string address, int port) { Connect(address, port); }
+		public void fby() { Disconnect(); }
+		public void fbw() { ClearPending(); }
+		public bool fbc { get { return connectPending; } set { connectPending = value; } }
+		public long fbs { get { return connectStamp; } set { connectStamp = value; } }
+		public TcpClient fay { get { return tcpClient; } }
+		public string fat { get { return speedText; } set { speedText = value; } }
+		public string fbo { get { return sizeText; } set { sizeText = value; } }
 		private void WritePacket(global::Network.Packet packet) {
 			sendStep = global::App.Localization.StringResources.GetString5();
 			try {
@@ -149,13 +162,18 @@ namespace Game {
 						int low = EncryptByte((sbyte)(length & 255));
 						writer.Write((sbyte)low);
 					} else {
-						writer.Write((ushort)length);
+						writer.Write((sbyte)(length >> 8));
+						writer.Write((sbyte)(length & 255));
 					}
 					sendStep = 3.ToString() + global::App.Localization.StringResources.GetString78() + packet.Code;
 					if (encrypted) {
 						for (int index = 0; index < payload.Length; index++) {
 							sbyte value = EncryptByte(payload[index]);
 							writer.Write(value);
+						}
+					} else {
+						for (int index = 0; index < payload.Length; index++) {
+							writer.Write(payload[index]);
 						}
 					}
 					sendStep = 4.ToString() + global::App.Localization.StringResources.GetString78() + packet.Code;

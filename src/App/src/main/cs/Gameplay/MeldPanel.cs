@@ -40,10 +40,10 @@ namespace Gameplay
 			if ((Instance != null))  return Instance;
 			return (Instance=new MeldPanel());
 		}
-		public override void __n537257adfe56263f50e0da3d()
+		public override void Show()
 		{
 			if (GameScreen.CurrentScene!=this) this.PreviousScreen=GameScreen.CurrentScene;
-			base.__n537257adfe56263f50e0da3d();
+			base.Show();
 			PacketSender4.GetInstance().SendIntQ(GameBootstrap.Connection.fxq);
 		}
 		public void Initialize()
@@ -73,7 +73,7 @@ namespace Gameplay
 			this.leftScroller.SetupAndLog(this.centerX-this.panelWidth/2+10, this.centerY-this.panelHeight/2+5+Fonts.atq.avl()+5+10, Hud.dls[0].TileWidth()+5, Hud.dls[0].TileHeight()+5, (this.panelWidth-20)/2-8, ((slotCount/4+(slotCount%4==0 ? 0 : 1))*(Hud.dls[0].TileHeight()+5)), (this.panelWidth-20)/2-8, 4*(Hud.dls[0].TileHeight()+5), slotCount);
 			this.rightScroller.SetupAndLog(this.centerX-this.panelWidth/2+10+this.panelWidth-20-5-(this.panelWidth-20)/2+8, this.centerY-this.panelHeight/2+5+Fonts.atq.avl()+5+10, Hud.dls[0].TileWidth()+5, Hud.dls[0].TileHeight()+5, (this.panelWidth-20)/2-8, ((right.GetCount()/4+(right.GetCount()%4==0 ? 0 : 1))*(Hud.dls[0].TileHeight()+5)), (this.panelWidth-20)/2-8, 4*(Hud.dls[0].TileHeight()+5), right.GetCount());
 		}
-		public override void Draw7(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			if (this.PreviousScreen!=null)
 				this.PreviousScreen.Draw(painter);

@@ -188,7 +188,7 @@ namespace App.Dialogs
 			}
 		}
 
-		public override void HandleSelection(int index, bool selected)
+		public override void SetIndex(int index, bool selected)
 		{
 			if (selected && Index == index)
 			{
@@ -252,7 +252,7 @@ namespace App.Dialogs
 			}
 		}
 
-		public override void Leave()
+		public override void OnClose()
 		{
 			GameScreen.HudPanel.Stop();
 			previousScreen.__n537257adfe56263f50e0da3d();
@@ -312,7 +312,7 @@ namespace App.Dialogs
 			RefreshLayout();
 		}
 
-		public override void DrawScreen(GuiPainter graphics)
+		public override void Draw(GuiPainter graphics)
 		{
 			GameScreen.BeginCameraTransform(graphics);
 			if (ReelGame.isReady)
@@ -324,7 +324,7 @@ namespace App.Dialogs
 			{
 				previousScreen.DrawContent(graphics);
 			}
-			if (ChoiceDialog.Instance != null && (object)GameScreen.ActiveWindow == ChoiceDialog.Instance)
+			if (Gameplay.ChoiceDialog.Instance != null && (object)GameScreen.ActiveWindow == Gameplay.ChoiceDialog.Instance)
 			{
 				return;
 			}
@@ -537,7 +537,7 @@ namespace App.Dialogs
 			ListMenu.GetInstance().SelectLabel(text, Page);
 		}
 
-		public override void HandleKey(int key)
+		public override void OnKey(int key)
 		{
 			if (isEditing)
 			{
@@ -867,7 +867,7 @@ namespace App.Dialogs
 			public void Execute()
 			{
 				owner.RefreshLayout();
-				ChoiceDialog.GetInstance().Hide();
+				Gameplay.ChoiceDialog.GetInstance().Hide();
 				TextField.HideKeyboardIfVisible();
 			}
 		}

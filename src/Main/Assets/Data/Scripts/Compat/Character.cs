@@ -71,8 +71,8 @@ namespace Game
             if (Health == TargetX && MaxHealth == TargetY) {
 				return -1;
 			}
-			if (MathUtil.Abs((TargetX - Health) / 2) <= 1
-					&& MathUtil.Abs((TargetY - MaxHealth) / 2) <= 1) {
+			if (TrigMath.Abs((TargetX - Health) / 2) <= 1
+					&& TrigMath.Abs((TargetY - MaxHealth) / 2) <= 1) {
 				Health = TargetX;
                 MaxHealth = TargetY;
 				return 0;
@@ -91,15 +91,21 @@ namespace Game
 		}
         // View
 
-        public override void Refresh()
+        public override void Activate()
 		{
             SceneRenderer.Update();
 		}
 
-        public override void Refresh(GuiPainter g)
+        public override void Paint(GuiPainter g)
 		{
             SceneRenderer.Draw(g, Health, MaxHealth);
 		}
+
+        public override void Place(short x, short y, int valueA, int valueB)
+        {
+            this.Health = x;
+            this.MaxHealth = y;
+        }
 
 		public void AdvanceTick() {
 			MoveCount++;

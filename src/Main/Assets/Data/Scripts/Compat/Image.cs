@@ -323,6 +323,10 @@ namespace Core
             return this.Width / GuiPainter.Scale;
         }
 
+        public int alz() {
+            return this.TileWidth();
+        }
+
         /** Get the image height. */
         public int TileHeight() {
             return this.Height / GuiPainter.Scale;

@@ -209,6 +209,20 @@ namespace App.Dialogs
 			}
 		}
 
+		public void Show(string message, DrawCommand centerButton) { Open(message, centerButton); }
+
+		public void Show(string message, DrawCommand leftButton, DrawCommand rightButton) { Open(message, leftButton, rightButton); }
+
+		public void ShowConfirm(string message, DrawCommand leftButton, DrawCommand rightButton) { Open(message, leftButton, rightButton); }
+
+		public void kds(string message, DrawCommand centerButton) { Open(message, centerButton); }
+
+		public void kds(string message, DrawCommand leftButton, DrawCommand rightButton) { Open(message, leftButton, rightButton); }
+
+		public void kds(string message, DrawCommand leftButton, DrawCommand centerButton, DrawCommand rightButton) { Open(message, leftButton, centerButton, rightButton); }
+
+		public bool IsOpen { get { return GameScreen.ActiveModal == this; } }
+
 		public void OpenLines(string[] lines, DrawCommand centerButton)
 		{
 			this.IsSpeaking = false;
@@ -442,7 +456,7 @@ namespace App.Dialogs
 			this.speakStart = GameScreen.GetSeconds();
 		}
 
-		public override void Draw12(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			GameScreen.BeginCameraTransform(painter);
 			if (this.IsSpeaking && GameScreen.GetTicks() / 100L - this.OpenTimeTicks < 4L)

@@ -45,7 +45,7 @@ namespace App.Dialogs
 		{
 			GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(this.ItemUp, this.ItemDown, this.ItemLeft, this.ItemRight);
 		}
-		public override void Draw13(GuiPainter painter)
+		public override void Draw(GuiPainter painter)
 		{
 			GameScreen.BeginCameraTransform(painter);
 			if (!this.isVisible)

@@ -635,7 +635,8 @@ namespace Network
         ValueSetY,
         ValueSetZ,
         ValueSetAA,
-        InfoLabels;
+        InfoLabels,
+        HandKindNames;
         public static string[][] TripleGroups;
         public static string[][] MappedGroups;
         public static string[][] PairedGroups;
@@ -729,6 +730,7 @@ namespace Network
                 StringResources.GetString366(),
                 StringResources.GetString367()
             };
+            HandKindNames = new string[] { StringResources.GetHandSingle(), StringResources.GetHandStraight(), StringResources.GetHandPair(), StringResources.GetHandTriple(), StringResources.GetHandThreePairs(), StringResources.GetHandFourPairs(), StringResources.GetHandFourOfAKind() };
             ValueSetK = new string[] { StringResources.GetString368(), StringResources.GetString369(), StringResources.GetString370(), StringResources.GetString371(), StringResources.GetString372(), StringResources.GetString373(), StringResources.GetString374(), StringResources.GetString375() };
             ValueSetL = new string[] { StringResources.GetString376(), StringResources.GetString377(), StringResources.GetString378(), StringResources.GetString379(), StringResources.GetString380() };
             ValueSetI = new string[] { StringResources.GetString381(), StringResources.GetString382(), StringResources.GetString383(), StringResources.GetString384() };

@@ -50,7 +50,7 @@ namespace Network
 			}
 			catch (System.Exception ex)
 			{
-				Core.Compression.Log(App.Localization.StringResources.AddItemsError() + ex);
+				Core.Logger.Log(App.Localization.StringResources.AddItemsError() + ex);
 			}
 		}
 		public static void HandleSetItem(Packet packet)
@@ -64,7 +64,7 @@ namespace Network
 			}
 			catch (System.Exception ex)
 			{
-				Core.Compression.Log(App.Localization.StringResources.SetItemError() + ex);
+				Core.Logger.Log(App.Localization.StringResources.SetItemError() + ex);
 			}
 		}
 		public static void HandleRemoveItem(Packet packet)
@@ -73,11 +73,11 @@ namespace Network
 			{
 				int targetId = packet.GetPayload().ReadInt();
 				sbyte slot = packet.GetPayload().ReadSByte();
-				Game.Screens.TrainingScreen.Instance().ReleaseSlot(targetId, (int)slot);
+				Game.Screens.TrainingScreen.Instance().AssignTarget(targetId, (int)slot);
 			}
 			catch (System.Exception ex)
 			{
-				Core.Compression.Log(App.Localization.StringResources.RemoveItemError() + ex);
+				Core.Logger.Log(App.Localization.StringResources.RemoveItemError() + ex);
 			}
 		}
 		public static void HandleCloseStorage(Packet packet)
@@ -89,7 +89,7 @@ namespace Network
 			}
 			catch (System.Exception ex)
 			{
-				Core.Compression.Log(App.Localization.StringResources.CloseStorageError() + ex);
+				Core.Logger.Log(App.Localization.StringResources.CloseStorageError() + ex);
 			}
 		}
 	}

@@ -7,6 +7,7 @@ using App.Dialogs;
 using Gameplay;
 using Game.Enemies;
 using Game.Screens;
+using MessageWindow = Gameplay.MessageWindow;
 namespace Game
 {
 	public class ServerPacketHandler3 : PacketHandlerBase
@@ -24,6 +25,7 @@ namespace Game
 			PacketDispatcher.GetInstance().Fallback = ServerPacketHandler3.instance;
 		}
 
+		public override void __nabfbd10daf8965c8860b3582(Packet packet) { HandlePacket(packet); }
 		public void HandlePacket(Packet packet)
 		{
 			try
@@ -273,7 +275,7 @@ namespace Game
 					if (packet.GetPayload().ReadSByte() == 0)
 					{
 						string confirmText = packet.GetPayload().ReadUTF();
-						GameScreen.MessageBox.ShowConfirm(confirmText, new DrawCommand(StringTable.Accept, new ServerPacketHandler3.ConfirmCallback(0)), new DrawCommand(StringTable.Cancel, new ServerPacketHandler3.ConfirmCallback(1)), GameScreen.CloseAction);
+						GameScreen.MessageBox.Open(confirmText, new DrawCommand(StringTable.Accept, new ServerPacketHandler3.ConfirmCallback(0)), new DrawCommand(StringTable.Cancel, new ServerPacketHandler3.ConfirmCallback(1)), GameScreen.CloseAction);
 					}
 					else
 					{
@@ -313,7 +315,7 @@ namespace Game
 					if (packet.GetPayload().ReadSByte() == 0)
 					{
 						string upgradeText = packet.GetPayload().ReadUTF();
-						GameScreen.MessageBox.ShowConfirm(upgradeText, new DrawCommand(StringTable.Accept, 9, TownScreen.Instance), new DrawCommand(StringTable.Cancel, 10, TownScreen.Instance), GameScreen.CloseAction);
+						GameScreen.MessageBox.Open(upgradeText, new DrawCommand(StringTable.Accept, 9, TownScreen.Instance), new DrawCommand(StringTable.Cancel, 10, TownScreen.Instance), GameScreen.CloseAction);
 					}
 					else
 					{
@@ -446,7 +448,7 @@ namespace Game
 						if (packet.GetPayload().ReadSByte() == 0)
 						{
 							string waveText = packet.GetPayload().ReadUTF();
-							GameScreen.MessageBox.ShowConfirm(waveText, new DrawCommand(StringTable.Accept, 13, TownScreen.Instance), new DrawCommand(StringTable.Cancel, 14, TownScreen.Instance), GameScreen.CloseAction);
+							GameScreen.MessageBox.Open(waveText, new DrawCommand(StringTable.Accept, 13, TownScreen.Instance), new DrawCommand(StringTable.Cancel, 14, TownScreen.Instance), GameScreen.CloseAction);
 						}
 						else
 						{
@@ -615,7 +617,7 @@ namespace Game
 					if (packet.GetPayload().ReadSByte() == 0)
 					{
 						string choiceText = packet.GetPayload().ReadUTF();
-						GameScreen.MessageBox.ShowConfirm(choiceText, new DrawCommand(StringTable.Accept, new ServerPacketHandler3.ChoiceCallback(0)), new DrawCommand(StringTable.Cancel, new ServerPacketHandler3.ChoiceCallback(1)), GameScreen.CloseAction);
+						GameScreen.MessageBox.Open(choiceText, new DrawCommand(StringTable.Accept, new ServerPacketHandler3.ChoiceCallback(0)), new DrawCommand(StringTable.Cancel, new ServerPacketHandler3.ChoiceCallback(1)), GameScreen.CloseAction);
 					}
 					else
 					{
@@ -789,7 +791,7 @@ namespace Game
 			sbyte fill = packet.GetPayload().ReadSByte();
 			TownScreen.UpdateProgress((int)overlay.BarFill, (int)fill, overlay, null);
 			overlay.BarFill = fill;
-			overlay.CompletionPercent = (int)packet.GetPayload().ReadSByte();
+			overlay.CompletionPercent = packet.GetPayload().ReadSByte();
 			overlay.IsSelected = packet.GetPayload().ReadFlag();
 			overlay.HasLeftIcon = packet.GetPayload().ReadFlag();
 			overlay.HasRightIcon = packet.GetPayload().ReadFlag();
@@ -801,7 +803,7 @@ namespace Game
 			sbyte health = packet.GetPayload().ReadSByte();
 			TownScreen.UpdateProgress(unit.HealthPercent, (int)health, null, unit);
 			unit.HealthPercent = health;
-			unit.SpawnOffsetY = (int)packet.GetPayload().ReadSByte();
+			unit.SpawnOffsetY = packet.GetPayload().ReadSByte();
 			unit.Reward = (int)packet.GetPayload().ReadSByte();
 			unit.CanPursue = packet.GetPayload().ReadFlag();
 			unit.StatusIcons[0] = packet.GetPayload().ReadFlag();
@@ -895,7 +897,7 @@ namespace Game
 				packet.GetPayload().ReadShort();
 				for (int k = 0; k < (int)tileCount; k++)
 				{
-					((TileOverlay)tiles.GetAt(k)).Number = (int)packet.GetPayload().ReadSByte();
+					((TileOverlay)tiles.GetAt(k)).Number = packet.GetPayload().ReadSByte();
 				}
 				short level = 0;
 				int seconds = 0;

@@ -2576,5 +2576,12 @@ namespace App.Localization
         public static string rwa() { return Cache[3220] ?? DecodeString(3220, 52019, 12); }
         public static string rwb() { return Cache[3221] ?? DecodeString(3221, 52031, 21); }
         public static string rwc() { return Cache[3222] ?? DecodeString(3222, 52052, 24); }
+        public static string GetHandSingle() { return Cache[3223] ?? DecodeString(3223, 52076, 6); }
+        public static string GetHandStraight() { return Cache[3224] ?? DecodeString(3224, 52082, 8); }
+        public static string GetHandPair() { return Cache[3225] ?? DecodeString(3225, 52090, 4); }
+        public static string GetHandTriple() { return Cache[3226] ?? DecodeString(3226, 52094, 15); }
+        public static string GetHandThreePairs() { return Cache[3227] ?? DecodeString(3227, 52109, 20); }
+        public static string GetHandFourPairs() { return Cache[3228] ?? DecodeString(3228, 52129, 19); }
+        public static string GetHandFourOfAKind() { return Cache[3229] ?? DecodeString(3229, 52148, 14); }
     }
 }

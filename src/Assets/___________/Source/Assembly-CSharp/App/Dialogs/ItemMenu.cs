@@ -6,7 +6,7 @@ using Network;
 
 namespace App.Dialogs
 {
-	public class ItemMenu : ScreenBase
+	public class ItemMenu : App.Core.ScreenBase
 	{
 		public static ItemMenu instance;
 
@@ -249,7 +249,7 @@ namespace App.Dialogs
 				}
 				else if (ItemMenu.pressedItem.Layout != null)
 				{
-					ItemMenu.pressedItem.Layout.Execute(ItemMenu.pressedItem.Code, ItemMenu.pressedItem.Argument);
+					ItemMenu.pressedItem.Layout.OnPointer(ItemMenu.pressedItem.Code, ItemMenu.pressedItem.Argument);
 				}
 				else
 				{
@@ -263,7 +263,7 @@ namespace App.Dialogs
 			}
 			else if (command.Layout != null)
 			{
-				command.Layout.Execute(command.Code, command.Argument);
+				command.Layout.OnPointer(command.Code, command.Argument);
 			}
 			else
 			{
@@ -347,7 +347,7 @@ namespace App.Dialogs
 								this.lastMoveTick = this.tickCount;
 							}
 							this.flingVelocity = 0;
-							if (MathUtil.Abs(num) < 10)
+							if (TrigMath.Abs(num) < 10)
 							{
 								int num3 = this.top + 8;
 								int num4 = this.itemHeight;
@@ -397,7 +397,7 @@ namespace App.Dialogs
 								this.flingVelocity = num10 / num9 * 10;
 							}
 							this.lastMoveTick = -1L;
-							if (MathUtil.Abs(num) < 10)
+							if (TrigMath.Abs(num) < 10)
 							{
 								if (num2 <= 4L)
 								{
@@ -474,7 +474,7 @@ namespace App.Dialogs
 							}
 							this.lastMoveTick = this.tickCount;
 							this.flingVelocity = 0;
-							if (MathUtil.Abs(num12) < 10)
+							if (TrigMath.Abs(num12) < 10)
 							{
 								int num14 = this.listTop;
 								int num15 = this.itemHeight;
@@ -526,7 +526,7 @@ namespace App.Dialogs
 								this.flingVelocity = num18 / num17 * 10;
 							}
 							this.lastMoveTick = -1L;
-							if (MathUtil.Abs(num12) < 10)
+							if (TrigMath.Abs(num12) < 10)
 							{
 								if (num13 <= 4L)
 								{
@@ -573,7 +573,7 @@ namespace App.Dialogs
 			}
 		}
 
-		public override void Draw18(GuiPainter a)
+		public override void Draw(GuiPainter a)
 		{
 			a.Translate(0, this.slideOffset);
 			this.DrawMenu(a);

@@ -1,0 +1,21 @@
+namespace App.Dialogs
+{
+	public class hj
+	{
+		public int Health;
+
+		public int MaxHealth;
+
+		public short dql;
+
+		public int dqm;
+
+		public int dqp;
+
+		public int[] dqt = new int[0];
+
+		public int[] dqu = new int[0];
+
+		public int Revision;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Network
+{
+	public class he
+	{
+		public string doy;
+	}
+}

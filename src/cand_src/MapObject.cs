@@ -1,0 +1,86 @@
+using App.Dialogs;
+using Core;
+using Network;
+
+namespace Game
+{
+	// A thing placed on the map that is not a walker: furniture, markers, dropped items, tile overlays.
+	// Health/MaxHealth (from EntityBase) are its x/y on the map, PosY its width, Direction 1 marks it as an object.
+	public class MapObject : EntityBase
+	{
+		public sbyte Variant;
+
+		// what kind of object this is: -9 a guide arrow, -3 a cursor, -2 a passing mark, else the sprite frame it shows
+		public int ObjectType;
+
+		public int drg
+		{
+			get
+			{
+				return ObjectType;
+			}
+			set
+			{
+				ObjectType = value;
+			}
+		}
+
+		public MapObject()
+		{
+			Direction = 1;
+		}
+
+		public MapObject(int type, int x, int y, int width)
+		{
+			Direction = 1;
+			ObjectType = type;
+			Health = x;
+			MaxHealth = y;
+			PosY = (short)width;
+		}
+
+		public override void Activate()
+		{
+			Update();
+		}
+
+		public override void Paint(GuiPainter painter)
+		{
+			Draw(painter);
+		}
+
+		public override void Place(short x, short y, int valueA, int valueB)
+		{
+			Health = x;
+			MaxHealth = y;
+		}
+
+		public virtual void Update()
+		{
+		}
+
+		public virtual void Draw(GuiPainter painter)
+		{
+			if (Health + PosY < CameraViewport.GetShared().ViewX || Health - PosY > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth)
+			{
+				return;
+			}
+			if (ObjectType == -9)
+			{
+				if (MainScene.FocusArrow != null)
+				{
+					painter.DrawImageAt(MainScene.FocusArrow, (float)Health, (float)(MaxHealth - GameScreen.FrameCounter % 10 / 2), 3);
+				}
+				return;
+			}
+			if (ObjectType >= 0)
+			{
+				SpriteFrame frame = ItemCatalog.GetFrame((short)ObjectType);
+				if (frame != null && frame.Image != null)
+				{
+					painter.DrawImageAt(frame.Image, (float)Health, (float)MaxHealth, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Network
+{
+	public class ClientConfig
+	{
+		public static sbyte ChatChannel;
+	}
+}

@@ -1,0 +1,242 @@
+using System;
+using Core;
+using Game;
+using Gameplay;
+using Network;
+using App.Dialogs;
+
+namespace App.Core
+{
+	public class PacketDispatcher : IPlayerController
+	{
+		private static PacketDispatcher instance;
+
+		public PacketHandlerBase Fallback;
+
+		public static PacketDispatcher GetInstance()
+		{
+			if (instance == null)
+			{
+				instance = new PacketDispatcher();
+			}
+			return instance;
+		}
+
+		public void HandleMessage(Packet packet)
+		{
+			try
+			{
+				switch (packet.Code)
+				{
+				case -33:
+				case -32:
+					if (packet.GetPayload().ReadSByte() == 0)
+					{
+						GameScreen.OpenDialog(packet.GetPayload().ReadUTF());
+						break;
+					}
+					GameBootstrap.Connection.Team = packet.GetPayload().ReadInt();
+					GameBootstrap.Connection.SetName(packet.GetPayload().ReadUTF());
+					LoginScreen.GetInstance().SaveSession();
+					break;
+				case -42:
+				{
+					string accountId = packet.GetPayload().ReadUTF();
+					string token = packet.GetPayload().ReadUTF();
+					LoginScreen.GetInstance().LoginWithCredentials(accountId, token);
+					break;
+				}
+				case -91:
+					if (packet.GetPayload().ReadSByte() == 0)
+					{
+						GameScreen.OpenDialog(packet.GetPayload().ReadUTF());
+						break;
+					}
+					LoginScreen.GetInstance().SetCredentials(packet.GetPayload().ReadUTF(), packet.GetPayload().ReadUTF());
+					break;
+				case 80:
+				{
+					sbyte mapId = packet.GetPayload().ReadSByte();
+					packet.GetPayload().ReadSByte();
+					short x = packet.GetPayload().ReadShort();
+					short y = packet.GetPayload().ReadShort();
+					ObjectList actors = PacketDispatcher.ReadUnitList(packet);
+					GameScreen.ScreenLimits.iqp((int)mapId, false);
+					Actor player = GameBootstrap.Connection;
+					player.Health = player.StartX = x;
+					player.MaxHealth = player.StartY = y;
+					GameState.iqq(player);
+					for (int i = 0; i < actors.GetCount(); i++)
+					{
+						Actor actor = (Actor)actors.GetAt(i);
+						if (actor.Team != player.Team)
+						{
+							GameState.iqq(actor);
+						}
+					}
+					MainScene.pendingSceneId = mapId;
+					SceneUpdateHandler.Register();
+					MainScene.GetInstance().Show();
+					GameScreen.ResetTargets();
+					break;
+				}
+				case -51:
+					PacketDispatcher.HandleDataAnswer(packet);
+					break;
+				case -69:
+				{
+					sbyte clipId = packet.GetPayload().ReadSByte();
+					short version = packet.GetPayload().ReadShort();
+					byte[] clip = ByteConverter.ToBytes(PacketDispatcher.ReadRest(packet));
+					AudioManager.StorePair((short)clipId, version, clip);
+					AudioManager.CacheClip(clip, clipId);
+					LoadingScreen.GetInstance().CountAnswer();
+					break;
+				}
+				default:
+					if (this.Fallback != null)
+					{
+						this.Fallback.__nabfbd10daf8965c8860b3582(packet);
+					}
+					break;
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+
+		// the answers to the -51 requests of the loading screen; the first byte repeats the request's
+		private static void HandleDataAnswer(Packet packet)
+		{
+			sbyte kind = packet.GetPayload().ReadSByte();
+			switch (kind)
+			{
+			case 0:
+			{
+				sbyte imageId = packet.GetPayload().ReadSByte();
+				short frameId = packet.GetPayload().ReadShort();
+				short version = packet.GetPayload().ReadShort();
+				ItemCatalog.SaveFrameImage(imageId, frameId, version, PacketDispatcher.ReadRest(packet));
+				break;
+			}
+			case 1:
+				AudioManager.ApplyPairs(PacketDispatcher.ReadPairs(packet));
+				break;
+			case 2:
+				ItemCatalog.UpdateCardVersions(PacketDispatcher.ReadPairs(packet));
+				break;
+			case 3:
+				PathWalker.SaveStageCounts(PacketDispatcher.ReadPairs(packet));
+				break;
+			case 8:
+				ItemCatalog.OnNamesReceived(PacketDispatcher.ReadRest(packet));
+				break;
+			case 9:
+				ItemCatalog.OnLabelsReceived(PacketDispatcher.ReadRest(packet));
+				break;
+			case 22:
+			{
+				short cardId = packet.GetPayload().ReadShort();
+				ItemCatalog.SaveCard(cardId, PacketDispatcher.ReadRest(packet));
+				break;
+			}
+			case 23:
+			{
+				short stageId = packet.GetPayload().ReadShort();
+				PathWalker.SaveStageData(stageId, PacketDispatcher.ReadRest(packet));
+				break;
+			}
+			case 26:
+			{
+				short key = packet.GetPayload().ReadShort();
+				short value = packet.GetPayload().ReadShort();
+				AudioManager.StorePair(key, value, ByteConverter.ToBytes(PacketDispatcher.ReadRest(packet)));
+				break;
+			}
+			case 27:
+				if (packet.GetPayload().ReadSByte() == 3)
+				{
+					ItemCatalog.OnTemplateTextsReceived(PacketDispatcher.ReadRest(packet));
+				}
+				return;
+			}
+			LoadingScreen.GetInstance().CountAnswer();
+		}
+
+		private static short[][] ReadPairs(Packet packet)
+		{
+			short[][] pairs = new short[packet.GetPayload().ReadShort()][];
+			for (int i = 0; i < pairs.Length; i++)
+			{
+				pairs[i] = new short[2];
+				pairs[i][0] = packet.GetPayload().ReadShort();
+				pairs[i][1] = packet.GetPayload().ReadShort();
+			}
+			return pairs;
+		}
+
+		private static sbyte[] ReadRest(Packet packet)
+		{
+			sbyte[] data = new sbyte[packet.GetPayload().Available()];
+			packet.GetPayload().ReadFully(ref data);
+			return data;
+		}
+
+		// the player's money, fullness and moves (56, 84)
+		public static void HandleCounterUpdate(Packet packet)
+		{
+			int money = packet.GetPayload().ReadInt();
+			int fullness = packet.GetPayload().ReadInt();
+			int moves = packet.GetPayload().ReadInt();
+			GameBootstrap.Connection.SyncStats(money, fullness, moves);
+		}
+
+		// what a player said (77, 85): a bubble over that player
+		public static void HandleNamedUpdate(Packet packet)
+		{
+			int actorId = packet.GetPayload().ReadInt();
+			string text = packet.GetPayload().ReadUTF();
+			Actor actor = actorId == GameBootstrap.Connection.Team ? GameBootstrap.Connection : GameState.ird(actorId);
+			if (actor != null)
+			{
+				actor.AddProjectile(100, text, 0);
+			}
+		}
+
+		// a byte count, then that many players as SceneUpdateHandler.ReadObject reads them
+		public static ObjectList ReadUnitList(Packet packet)
+		{
+			ObjectList actors = new ObjectList();
+			sbyte count = packet.GetPayload().ReadSByte();
+			for (int i = 0; i < count; i++)
+			{
+				Actor actor = SceneUpdateHandler.ReadObject(packet);
+				if (actor != null)
+				{
+					actors.Add(actor);
+				}
+			}
+			return actors;
+		}
+
+		// connecting has begun
+		public void ClearQueue()
+		{
+		}
+
+		// the connection could not be made
+		public void FlushPending()
+		{
+			Main.sessionGame.fby();
+			Main.sessionData.fby();
+			GameScreen.ShowDialog(StringTable.Text321, new SceneController.ReturnToMainCallback());
+		}
+
+		// the connection was lost
+		public void FlushAll()
+		{
+			GameScreen.ShowDialog(StringTable.Text321, new SceneController.ReturnToMainCallback());
+		}
+	}
+}

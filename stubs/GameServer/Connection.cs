@@ -1,0 +1,194 @@
+// Stand-in for the game's server: one client connection in the client's frame format (Game.SocketConnection).
+// The client opens with -27 in plain text ([cmd][2 length bytes], no payload); the server answers -27 in plain text with
+// [keyLen:1][key], and from then on every byte both ways (code, length, payload) is XORed with the running key
+// (key[i] ^= key[i-1]), with one index for reading and one for writing. A frame is [cmd:1][len:2 big-endian][payload];
+// the frames the server writes for the script's 'long' codes carry a 4-byte length instead.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+
+namespace GameServer
+{
+	public class Connection
+	{
+		private const sbyte KeyCode = -27;
+
+		private readonly int id;
+		private readonly TcpClient client;
+		private readonly NetworkStream stream;
+		private readonly Script script;
+		private readonly object writeLock = new object();
+		private byte[] key;
+		private int readIndex;
+		private int writeIndex;
+
+		public Connection(int id, TcpClient client, Script script)
+		{
+			this.id = id;
+			this.client = client;
+			this.stream = client.GetStream();
+			this.script = script;
+		}
+
+		public void Run()
+		{
+			Program.Log("[" + id + "] connected from " + client.Client.RemoteEndPoint);
+			try
+			{
+				while (true)
+				{
+					int first = stream.ReadByte();
+					if (first < 0)
+					{
+						break;
+					}
+					sbyte code;
+					byte[] payload;
+					if (key == null)
+					{
+						// Before the key the client writes only [cmd][length] (little-endian, and no payload follows).
+						code = (sbyte)first;
+						ReadExactly(2);
+						payload = new byte[0];
+					}
+					else
+					{
+						code = (sbyte)Decrypt((byte)first);
+						byte[] length = Decrypt(ReadExactly(2));
+						payload = Decrypt(ReadExactly(length[0] << 8 | length[1]));
+					}
+					Handle(code, payload);
+				}
+			}
+			catch (IOException)
+			{
+			}
+			catch (ObjectDisposedException)
+			{
+			}
+			Program.Closed(this);
+			client.Close();
+			Program.Log("[" + id + "] closed");
+		}
+
+		private void Handle(sbyte code, byte[] payload)
+		{
+			Program.Log("[" + id + "] recv " + code + " (" + payload.Length + " bytes): " + script.Describe(code, payload));
+			if (code == KeyCode && key == null)
+			{
+				SendKey();
+			}
+			else
+			{
+				Rule reply = script.FindReply(code, payload);
+				if (reply != null)
+				{
+					Send(reply.Message, reply.Line);
+				}
+			}
+			foreach (Rule push in script.FindPushes(code, payload))
+			{
+				if (push.Broadcast)
+				{
+					Program.Broadcast(push.Message, push.Line);
+				}
+				else
+				{
+					Send(push.Message, push.Line);
+				}
+			}
+		}
+
+		private void SendKey()
+		{
+			lock (writeLock)
+			{
+				byte[] frame = new byte[4 + script.Key.Length];
+				frame[0] = unchecked((byte)KeyCode);
+				frame[1] = (byte)((1 + script.Key.Length) >> 8);
+				frame[2] = (byte)(1 + script.Key.Length);
+				frame[3] = (byte)script.Key.Length;
+				Array.Copy(script.Key, 0, frame, 4, script.Key.Length);
+				stream.Write(frame, 0, frame.Length);
+				byte[] running = (byte[])script.Key.Clone();
+				for (int index = 1; index < running.Length; index++)
+				{
+					running[index] ^= running[index - 1];
+				}
+				readIndex = 0;
+				writeIndex = 0;
+				key = running;
+			}
+			Program.Log("[" + id + "] send -27 key " + Script.Hex(script.Key, 0) + " (plain text; XOR from here on)");
+		}
+
+		public void Send(Message message, int line)
+		{
+			byte[] payload = message.Payload();
+			bool longLength = script.LongCodes.Contains(message.Code);
+			if (!longLength && payload.Length > 65535)
+			{
+				Program.Log("[" + id + "] NOT sent " + message.Code + " (script line " + line + "): " + payload.Length + " bytes do not fit a 2-byte length");
+				return;
+			}
+			List<byte> frame = new List<byte>();
+			frame.Add(unchecked((byte)message.Code));
+			if (longLength)
+			{
+				frame.Add((byte)(payload.Length >> 24));
+				frame.Add((byte)(payload.Length >> 16));
+			}
+			frame.Add((byte)(payload.Length >> 8));
+			frame.Add((byte)payload.Length);
+			frame.AddRange(payload);
+			byte[] bytes = frame.ToArray();
+			lock (writeLock)
+			{
+				if (key == null)
+				{
+					Program.Log("[" + id + "] NOT sent " + message.Code + " (script line " + line + "): the client has no key yet");
+					return;
+				}
+				for (int index = 0; index < bytes.Length; index++)
+				{
+					bytes[index] ^= key[writeIndex];
+					writeIndex = (writeIndex + 1) % key.Length;
+				}
+				try
+				{
+					stream.Write(bytes, 0, bytes.Length);
+				}
+				catch (Exception exception) when (exception is IOException || exception is ObjectDisposedException)
+				{
+					Program.Log("[" + id + "] NOT sent " + message.Code + " (script line " + line + "): " + exception.Message);
+					return;
+				}
+			}
+			Program.Log("[" + id + "] send " + message.Code + " (" + payload.Length + " bytes, script line " + line + "): " + Script.Hex(payload, 0));
+		}
+
+		private byte Decrypt(byte value)
+		{
+			byte result = (byte)(value ^ key[readIndex]);
+			readIndex = (readIndex + 1) % key.Length;
+			return result;
+		}
+
+		private byte[] Decrypt(byte[] data)
+		{
+			for (int index = 0; index < data.Length; index++)
+			{
+				data[index] = Decrypt(data[index]);
+			}
+			return data;
+		}
+
+		private byte[] ReadExactly(int count)
+		{
+			byte[] data = new byte[count];
+			stream.ReadExactly(data, 0, count);
+			return data;
+		}
+	}
+}
