@@ -171,11 +171,14 @@ namespace UnityEngine
                 return new TextAsset(File.ReadAllBytes(file)) { name = path };
             if (systemTypeInstance == typeof(TextAsset))
                 return IsImage(path) ? new TextAsset(BlankPng) { name = path } : null;
-            return new Texture2D(1, 1) { name = path };
+            return new Texture2D(Placeholder, Placeholder) { name = path };
         }
 
-        /// <summary>A 1x1 transparent PNG: the placeholder for art stored as bytes.</summary>
-        static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
+        /// <summary>The size of the blank placeholder that stands for missing art.</summary>
+        public const int Placeholder = 48;
+
+        /// <summary>A blank 48x48 PNG: the placeholder for art stored as bytes.</summary>
+        static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAADAAAAAwCAYAAABXAvmHAAAAH0lEQVR42u3BAQEAAACCIP+vbkhAAQAAAAAAAAAALwYkMAABdG+8JQAAAABJRU5ErkJggg==");
 
         static bool IsImage(string path)
         {

@@ -27,7 +27,7 @@ public class Actor : Walker
   public string Title = StringResources.GetString5();
   public sbyte PowerLevel;
   public sbyte AttackWindow;
-  public ObjectList Inventory;
+  public ObjectList Inventory = new ObjectList();
   public ObjectList Orders;
   public ObjectList Commands = new ObjectList();
   public sbyte VerticalOffset;

@@ -1209,6 +1209,7 @@ namespace Network
             {
                 return;
             }
+            App.Dialogs.LoadingScreen.GetInstance().IsWaiting = true;
             ItemCatalog.SaveVersions();
             ItemCatalog.SaveImages();
             for (int count = ItemCatalog.images.GetCount(), index = 0; index < count; index++)
