@@ -73,7 +73,7 @@ namespace UnityPlayer
 
 		/// <summary>The scene: the object the game finds by name holding Main (off until ProcessToGame turns it on) and the
 		/// AudioSource Main plays through, the canvas, and the splash object with ProcessToGame and its images and text.</summary>
-		private static void BuildScene()
+		public static void BuildScene()
 		{
 			// AudioPlayer looks this object up with GameObject.Find(StringResources.GetString36()); StringResources is internal.
 			string mainName = (string)typeof(global::Main).Assembly.GetType("App.Localization.StringResources").GetMethod("GetString36").Invoke(null, null);
@@ -130,7 +130,7 @@ namespace UnityPlayer
 			for (int i = 0; i < count && !stopping; i++) Frame();
 		}
 
-		private static void Run(string line)
+		public static void Run(string line)
 		{
 			int hash = line.IndexOf('#');
 			if (hash >= 0) line = line.Substring(0, hash);

@@ -1,0 +1,69 @@
+using System.Text;
+using UnityEngine.Host;
+using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+// Tests that run the game share one game: it starts once, as the player starts it, against the stand-in server on
+// 127.0.0.1 with the shipped script, and each test goes on from where the game is.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCaseOrderer("GameOrder", "Tests")]
+
+public static class GameHost
+{
+    static readonly StringBuilder serverLog = new StringBuilder();
+    static bool started;
+
+    /// <summary>The labels of the first frame that drew LoadingScreen, the game's first screen.</summary>
+    public static List<string> LoadingScreenLabels { get; private set; }
+
+    /// <summary>What the stand-in server has logged: every message it got and sent.</summary>
+    public static string ServerLog { get { lock (serverLog) return serverLog.ToString(); } }
+
+    public static void Start()
+    {
+        if (started) return;
+        started = true;
+        Console.SetOut(new LogWriter());
+        UnityEngine.Application.persistentDataPath = Directory.CreateTempSubdirectory("program-test").FullName;
+        string script = Path.Combine(AppContext.BaseDirectory, "start-to-world.txt");
+        new Thread(() => GameServer.Program.Main(new[] { script })) { IsBackground = true }.Start();
+        UnityPlayer.Player.BuildScene();
+        RunUntil(() => Core.GameScreen.CurrentScene == App.Dialogs.LoadingScreen.GetInstance() && PlayerLoop.LastFrame.Labels.Count > 0);
+        LoadingScreenLabels = Labels.ToList();
+    }
+
+    /// <summary>Runs commands of the host's input script ("wait 500ms", "tap 425 300", "type alice", ...).</summary>
+    public static void Run(params string[] lines)
+    {
+        foreach (string line in lines) UnityPlayer.Player.Run(line);
+    }
+
+    /// <summary>Runs frames until the condition holds or the time runs out; tells whether it holds.</summary>
+    public static bool RunUntil(Func<bool> condition, int milliseconds = 15000)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (clock.ElapsedMilliseconds > milliseconds) return false;
+            Run("wait 1");
+        }
+        return true;
+    }
+
+    public static IEnumerable<string> Labels => PlayerLoop.LastFrame.Labels.Select(l => l.Text);
+
+    sealed class LogWriter : TextWriter
+    {
+        public override Encoding Encoding => Encoding.UTF8;
+        public override void Write(char value) { lock (serverLog) serverLog.Append(value); }
+        public override void Write(string value) { lock (serverLog) serverLog.Append(value); }
+    }
+}
+
+/// <summary>Runs the tests of a class in the order they are written, so a test goes on from where the one before left the game.</summary>
+public class GameOrder : ITestCaseOrderer
+{
+    public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase =>
+        testCases.OrderBy(t => t.TestMethod.Method.ToRuntimeMethod().MetadataToken);
+}
