@@ -8,6 +8,7 @@ using Xunit.Sdk;
 // 127.0.0.1 with the shipped script, and each test goes on from where the game is.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 [assembly: TestCaseOrderer("GameOrder", "Tests")]
+[assembly: TestCollectionOrderer("GameOrder", "Tests")]
 
 public static class GameHost
 {
@@ -53,6 +54,24 @@ public static class GameHost
 
     public static IEnumerable<string> Labels => PlayerLoop.LastFrame.Labels.Select(l => l.Text);
 
+    /// <summary>Brings the game into the world, logging in from the login screen as a player does the first time.</summary>
+    public static void EnterWorld()
+    {
+        Start();
+        if (Game.GameBootstrap.Connection == null || Game.GameBootstrap.Connection.Team != 1)
+        {
+            RunUntil(() => Core.GameScreen.CurrentScene == App.Dialogs.LoginScreen.GetInstance());
+            Run("wait 5");
+            if (App.Dialogs.LoginScreen.isInLobby) Run("tap 425 300", "wait 5");
+            Run("tap 300 175", "wait 5", "type bob", "wait 5", "tap 300 245", "wait 5", "type secret", "wait 5", "tap 380 292", "wait 3", "tap 300 340");
+        }
+        else if (Core.GameScreen.CurrentScene != App.Dialogs.MainScene.GetInstance())
+        {
+            App.Dialogs.MainScene.GetInstance().Show();
+        }
+        RunUntil(() => Core.GameScreen.CurrentScene == App.Dialogs.MainScene.GetInstance());
+    }
+
     sealed class LogWriter : TextWriter
     {
         public override Encoding Encoding => Encoding.UTF8;
@@ -61,9 +80,13 @@ public static class GameHost
     }
 }
 
-/// <summary>Runs the tests of a class in the order they are written, so a test goes on from where the one before left the game.</summary>
-public class GameOrder : ITestCaseOrderer
+/// <summary>Runs the test classes by name and the tests of a class in the order they are written, so a test goes on from
+/// where the one before left the game (GameTests first: start, loading, login).</summary>
+public class GameOrder : ITestCaseOrderer, ITestCollectionOrderer
 {
+    public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections) =>
+        collections.OrderBy(c => c.DisplayName.Contains("GameTests") ? "" : c.DisplayName, StringComparer.Ordinal);
+
     public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase =>
         testCases.OrderBy(t => t.TestMethod.Method.ToRuntimeMethod().MetadataToken);
 }
