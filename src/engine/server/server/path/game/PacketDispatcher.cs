@@ -83,6 +83,29 @@ namespace App.Core
 				case -51:
 					PacketDispatcher.HandleDataAnswer(packet);
 					break;
+				// the frames (-80) and icons (-109) drawing asks for by id (ItemCatalog.GetFrame / GetIcon):
+				// [short id][short length][image], as the town's sprites come (ServerPacketHandler3 82)
+				case -80:
+				case -109:
+				{
+					short id = packet.GetPayload().ReadShort();
+					sbyte[] image = new sbyte[packet.GetPayload().ReadShort()];
+					packet.GetPayload().ReadFully(ref image);
+					(packet.Code == -80 ? ItemCatalog.FrameCache : ItemCatalog.IconCache).Set(id + "", new SpriteFrame(TextureImage.FromBytes(ByteConverter.ToBytes(image))));
+					if (packet.Code == -80)
+					{
+						ItemCatalog.gco.Remove(id);
+					}
+					break;
+				}
+				// a sprite from 2000 on (ItemCatalog.GetExtendedSprite), one as ParseSprites reads it
+				case -108:
+				{
+					DrawableElement sprite = (DrawableElement)ItemCatalog.ParseSprites(PacketDispatcher.ReadRest(packet), true).GetAt(0);
+					ItemCatalog.ExtendedSprites.Set(sprite.spriteId + "", sprite);
+					ItemCatalog.PendingIds.Remove(sprite.spriteId);
+					break;
+				}
 				case -69:
 				{
 					sbyte clipId = packet.GetPayload().ReadSByte();
