@@ -56,8 +56,8 @@ namespace App.Dialogs
 			input = new TextField(StringResources.GetString5(), this, null);
 			sendCommand = new DrawCommand(StringTable.Text130, 0, this);
 			closeCommand = new DrawCommand(StringTable.Text215, 1, this);
-			ItemLeft = sendCommand;
-			ItemRight = closeCommand;
+			ItemUp = sendCommand;
+			ItemLeft = closeCommand;
 			jwk(GameScreen.ScreenHeight);
 		}
 
@@ -77,7 +77,7 @@ namespace App.Dialogs
 		{
 			input.PosX = 10;
 			input.Width = GameScreen.ScreenWidth - 20;
-			inputY = height - BaseScreen.TopBarHeight - input.Height - 10;
+			inputY = height - Controller.Stage - 3 - input.Height - 10;
 			input.PosY = inputY;
 		}
 

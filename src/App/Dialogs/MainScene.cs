@@ -102,7 +102,7 @@ namespace App.Dialogs
 			chatCommand = new DrawCommand(StringTable.Text129, -2, this);
 			retryButton = new DrawCommand(StringTable.Text081, -3, this);
 			ItemLeft = GameState.ini;
-			ItemRight = chatCommand;
+			ItemUp = chatCommand;
 		}
 
 		// ---- switching in ----
@@ -116,7 +116,7 @@ namespace App.Dialogs
 				CameraViewport.GetShared().FocusTarget = player;
 			}
 			ItemLeft = GameState.ini;
-			ItemRight = chatCommand;
+			ItemUp = chatCommand;
 			base.Show();
 			OnLoaded();
 		}

@@ -1,0 +1,48 @@
+using App.Dialogs;
+using Core;
+using Network;
+using UnityEngine.Host;
+using Xunit;
+
+// Screens shown with Show()/__n537257adfe56263f50e0da3d() in the world: they become the current screen, draw, and take
+// presses on their bottom-bar commands.
+public class ScreenTests
+{
+    public ScreenTests() { GameHost.EnterWorld(); }
+
+    // taps the middle of a label the last frame drew, as the player taps a command's text
+    static void Tap(string label)
+    {
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(label), 3000), label + " is not drawn");
+        var place = PlayerLoop.LastFrame.Labels.Last(l => l.Text == label).Place;
+        GameHost.Run($"tap {(int)(place.x + place.width / 2)} {(int)place.y + 16}", "wait 8");
+    }
+
+    [Fact]
+    public void TheWorldMenuShowsTheMessagesScreenWhoseCloseReturnsToTheWorld()
+    {
+        Tap(StringTable.Text002); // Menu
+        Tap(StringTable.Text185); // the messages: MainScene.OnRetry -> Hud.__n537257adfe56263f50e0da3d()
+        Assert.Same(Hud.GetInstance(), GameScreen.CurrentScene);
+        Assert.Contains(StringTable.Text130, GameHost.Labels); // Send, drawn by Hud.Draw
+        Tap(StringTable.Text215); // Close: Hud.OnPointer(1) shows the screen it came from
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
+    public void EachBottomBarCommandHasItsOwnPlaceAndRunsAlone()
+    {
+        // the world's Chat (left) opens the chat line, not the menu (right); F2 closes it
+        Tap(StringTable.Text129);
+        Assert.True(App.Core.EventBus.IsOpen);
+        Assert.Null(GameScreen.OverlayScreen);
+        GameHost.Run("key F2", "wait 3");
+        Assert.False(App.Core.EventBus.IsOpen);
+        // the options, shown as the login screen shows them, over the world: OK at its own place goes back
+        OptionsScreen.GetInstance().__n537257adfe56263f50e0da3d();
+        GameHost.Run("wait 3");
+        Assert.Contains(StringTable.MappedGroups[6][^1], GameHost.Labels); // a row OptionsScreen.DrawContent draws
+        Tap(StringTable.OkText);
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+}
