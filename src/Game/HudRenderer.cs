@@ -1242,7 +1242,8 @@ namespace Game
 					{
 					}
 				}
-				painter.DrawImageAt(HudRenderer.SpeakerIcons[this.speakerState], (float)(GameScreen.ScreenWidth / 2), (float)(18 + GameScreen.HintAlpha), 3);
+				if (HudRenderer.SpeakerIcons != null)
+					painter.DrawImageAt(HudRenderer.SpeakerIcons[this.speakerState], (float)(GameScreen.ScreenWidth / 2), (float)(18 + GameScreen.HintAlpha), 3);
 			}
 			if (GameScreen.CanOpenMenu() && GameScreen.CanOpenShop())
 			{
@@ -1385,7 +1386,7 @@ namespace Game
 						}
 					}
 				}
-				else if (GameScreen.CanSave() && GameScreen.PointInRectInt(GameScreen.ScreenWidth / 2 - HudRenderer.SpeakerIcons[0].TileWidth() / 2, 0, HudRenderer.SpeakerIcons[0].TileWidth(), 35 + GameScreen.HintAlpha))
+				else if (GameScreen.CanSave() && HudRenderer.SpeakerIcons != null && GameScreen.PointInRectInt(GameScreen.ScreenWidth / 2 - HudRenderer.SpeakerIcons[0].TileWidth() / 2, 0, HudRenderer.SpeakerIcons[0].TileWidth(), 35 + GameScreen.HintAlpha))
 				{
 					this.speakerState = 1;
 				}

@@ -10,7 +10,7 @@ namespace App.Dialogs
 	// The world screen: the map the player walks on with the other players, their pets and the things
 	// lying there (kept in Network.GameState), the player's own objects (iyr) and the world menu.
 	// SceneUpdateHandler puts the server's world messages here (AddActor, RemoveObject, MoveObject...).
-	public class MainScene : BaseScreen
+	public class MainScene : BaseScreen, IGameScreen
 	{
 		public static MainScene Instance;
 
@@ -102,7 +102,7 @@ namespace App.Dialogs
 			chatCommand = new DrawCommand(StringTable.Text129, -2, this);
 			retryButton = new DrawCommand(StringTable.Text081, -3, this);
 			ItemLeft = GameState.ini;
-			ItemRight = chatCommand;
+			ItemUp = chatCommand;
 		}
 
 		// ---- switching in ----
@@ -116,7 +116,7 @@ namespace App.Dialogs
 				CameraViewport.GetShared().FocusTarget = player;
 			}
 			ItemLeft = GameState.ini;
-			ItemRight = chatCommand;
+			ItemUp = chatCommand;
 			base.Show();
 			OnLoaded();
 		}
@@ -380,6 +380,15 @@ namespace App.Dialogs
 		public static void __nabfbd10daf8965c8860b3582(short state)
 		{
 			NetworkSender.GetInstance().SendAction((sbyte)state);
+		}
+
+		// the chat box's text: what the player says to the map
+		public void __n52971bcba71a75792dbd36ac(string text)
+		{
+			if (text.Trim().Length > 0)
+			{
+				NetworkSender.GetInstance().SendChat(text);
+			}
 		}
 
 		// tells where the player is now
