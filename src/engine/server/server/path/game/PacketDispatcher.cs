@@ -83,6 +83,15 @@ namespace App.Core
 				case -51:
 					PacketDispatcher.HandleDataAnswer(packet);
 					break;
+				case -80:
+				{
+					// the answer to ItemCatalog.GetFrame's request: [short frame id][short length][image], laid out as the town's sprite answer (ServerPacketHandler3, 82)
+					short frameId = packet.GetPayload().ReadShort();
+					sbyte[] image = new sbyte[packet.GetPayload().ReadShort()];
+					packet.GetPayload().ReadFully(ref image);
+					ItemCatalog.FrameCache.Set(frameId + string.Empty, new SpriteFrame(TrigMath.ToAd(ByteConverter.ToBytes(image))));
+					break;
+				}
 				case -69:
 				{
 					sbyte clipId = packet.GetPayload().ReadSByte();

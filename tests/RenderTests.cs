@@ -1,0 +1,85 @@
+using App.Core;
+using App.Dialogs;
+using Core;
+using Network;
+using UnityEngine.Host;
+using Xunit;
+
+// What the screens draw: text through Fonts to the painter, and the frames ItemCatalog fetches from the server.
+public class RenderTests
+{
+    public RenderTests() { GameHost.EnterWorld(); }
+
+    // screen pixels per logical unit: the painter's scale times the screen scaler's
+    static float Scale => GuiPainter.Scale * ScreenScaler.Scale;
+
+    // a message as the server sends it, handed to the dispatcher as SocketConnection hands on what it reads
+    static void Receive(sbyte code, Action<ByteWriter> payload)
+    {
+        var w = new ByteWriter();
+        payload(w);
+        PacketDispatcher.GetInstance().HandleMessage(new Packet(code, w.ToArray()));
+    }
+
+    [Fact]
+    public void TheWorldsSoftKeyIsDrawnThroughFontsCentredOnItsSlotAndAsWideAsFontsMeasuresIt()
+    {
+        Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == null && PlayerLoop.LastFrame.Labels.Count > 0));
+        string menu = MainScene.GetInstance().ItemLeft.Label;
+        LabelRecord label = PlayerLoop.LastFrame.Labels.First(l => l.Text == menu);
+        Assert.Equal((GameScreen.Slots[2].X + BaseScreen.SlotSize / 2) * Scale, label.Place.x + label.Place.width / 2, 2);
+        Assert.Equal(Fonts.atn.avk(menu) * Scale, label.Place.width, 2);
+    }
+
+    // draws through the game's painter in the game's frame, as the widgets of GameScreen.Actors do
+    sealed class Probe : Widget
+    {
+        public Action<GuiPainter> Paint;
+        public override void Update() { }
+        public override void Draw(GuiPainter painter) { Paint(painter); }
+    }
+
+    [Fact]
+    public void AlignedTextHasItsLeftOrItsRightEdgeAtX()
+    {
+        var probe = new Probe { Paint = p => { Fonts.asu.avj(p, "left edge", 100, 50, Fonts.AnchorLeft); Fonts.Bold.avj(p, "right edge", 100, 80, Fonts.AnchorRight); } };
+        probe.Register();
+        GameHost.Run("wait 2");
+        probe.Unregister();
+        LabelRecord left = PlayerLoop.LastFrame.Labels.First(l => l.Text == "left edge");
+        LabelRecord right = PlayerLoop.LastFrame.Labels.First(l => l.Text == "right edge");
+        Assert.Equal(100 * Scale, left.Place.x, 2);
+        Assert.Equal(Fonts.asu.avk("left edge") * Scale, left.Place.width, 2);
+        Assert.Equal(100 * Scale, right.Place.x + right.Place.width, 2);
+        Assert.Equal(Fonts.Bold.avk("right edge") * Scale, right.Place.width, 2);
+    }
+
+    [Fact]
+    public void TextIsWrappedAtLineBreaksThenBetweenWordsAndALongWordByCharacters()
+    {
+        string[] lines = Fonts.asu.avn("one two three\nfour abcdefghijkl", 5 * Fonts.asu.CharWidth);
+        Assert.Equal(new[] { "one", "two", "three", "four", "abcde", "fghij", "kl" }, lines);
+    }
+
+    [Fact]
+    public void AFrameTheServerSendsIsDrawnByTheBoardThatAskedForIt()
+    {
+        // 89: one of the player's objects, named and without an icon, so its picture is frame 0;
+        // the board (what the top bar's board button opens) shows it and asks the server for frame 0 (-80)
+        Receive(89, w => { w.WriteInt32(701); w.WriteInt32(Game.GameBootstrap.Connection.Team); w.WriteInt16(-1); w.WriteUtf8String("Lamp"); });
+        MainScene.jaw().jbf(GameScreen.ScreenWidth - 10, 30);
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv -80 (2 bytes): 0000")));
+        GameHost.Run("wait 3");
+        Assert.Equal(-1, ItemCatalog.GetFrame(0).LastUsed);
+        int images = PlayerLoop.LastFrame.Images;
+
+        // the answer: [short frame id][short length][a 200x200 PNG] (big enough to show through the placeholder board's clip)
+        byte[] png = new byte[33];
+        new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 200, 0, 0, 0, 200 }.CopyTo(png, 0);
+        Receive(-80, w => { w.WriteInt16(0); w.WriteInt16((short)png.Length); w.WriteByteArray(png); });
+        GameHost.Run("wait 3");
+        Assert.Equal(200, ItemCatalog.GetFrame(0).Image.Texture.width);
+        Assert.Equal(images + 1, PlayerLoop.LastFrame.Images);
+        GameScreen.OverlayScreen = null; // closed, as a tap outside the board closes it
+    }
+}
