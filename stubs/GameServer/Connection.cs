@@ -47,10 +47,10 @@ namespace GameServer
 					byte[] payload;
 					if (key == null)
 					{
-						// Before the key the client writes only [cmd][length] (little-endian, and no payload follows).
+						// Before the key the client writes [cmd][length, big-endian][payload] in plain text (only -27, empty, comes then).
 						code = (sbyte)first;
-						ReadExactly(2);
-						payload = new byte[0];
+						byte[] length = ReadExactly(2);
+						payload = ReadExactly(length[0] << 8 | length[1]);
 					}
 					else
 					{
