@@ -8,10 +8,11 @@
 //   on -41 reply -41 byte 0 short 1 when -41 comes, answer with one -41 frame made of these fields
 //   after -33 push 12 int 1         after -33 (and its reply) send this message too; several 'after' lines send several
 //   after -33 broadcast 5 byte 1    the same, but to every open connection
+//   include town.txt                the rules of another script (path relative to this one), as if written here
 //
 // A code may be followed by byte values the payload must start with: "on -51 27 3 reply ..." answers only -51 messages
-// whose payload starts 27, 3 (the same goes for 'log' and 'after'). For one message the first matching 'on' line
-// answers, then every matching 'after' line sends, in file order.
+// whose payload starts 27, 3 (the same goes for 'log' and 'after'). For one message the matching 'on' line with the
+// longest prefix answers (the first of them in file order), then every matching 'after' line sends, in file order.
 // Fields: byte N, short N, int N, long N, bool true|false, utf "text" (a [u16 length][UTF-8] string; a bare word needs no
 // quotes; \" \\ \n \t inside quotes), bytes HEX (raw bytes, e.g. bytes 0aff00), file PATH (a file's bytes, the path
 // relative to the script). Numbers are decimal or 0x hex.
@@ -120,14 +121,15 @@ namespace GameServer
 
 		public Rule FindReply(sbyte code, byte[] payload)
 		{
+			Rule found = null;
 			foreach (Rule rule in Rules)
 			{
-				if (rule.Kind == "on" && rule.Matches(code, payload))
+				if (rule.Kind == "on" && rule.Matches(code, payload) && (found == null || rule.Prefix.Length > found.Prefix.Length))
 				{
-					return rule;
+					found = rule;
 				}
 			}
-			return null;
+			return found;
 		}
 
 		public List<Rule> FindPushes(sbyte code, byte[] payload)
@@ -234,8 +236,11 @@ namespace GameServer
 					}
 					script.Rules.Add(rule);
 					break;
+				case "include":
+					script.Rules.AddRange(Load(System.IO.Path.Combine(folder, Expect(tokens, position, number).Text)).Rules);
+					break;
 				default:
-					throw new FormatException("line " + number + ": unknown rule '" + word + "' (key, long, log, on, after)");
+					throw new FormatException("line " + number + ": unknown rule '" + word + "' (key, long, log, on, after, include)");
 				}
 			}
 			return script;
