@@ -81,11 +81,11 @@ public static class GameHost
 }
 
 /// <summary>Runs the test classes by name and the tests of a class in the order they are written, so a test goes on from
-/// where the one before left the game (GameTests first: start, loading, login).</summary>
+/// where the one before left the game (GameTests first: start, loading, login; then LoginTests, the login screen's jobs).</summary>
 public class GameOrder : ITestCaseOrderer, ITestCollectionOrderer
 {
     public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections) =>
-        collections.OrderBy(c => c.DisplayName.Contains("GameTests") ? "" : c.DisplayName, StringComparer.Ordinal);
+        collections.OrderBy(c => c.DisplayName.Contains("GameTests") ? "" : c.DisplayName.Contains("LoginTests") ? "\u0001" : c.DisplayName, StringComparer.Ordinal);
 
     public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase =>
         testCases.OrderBy(t => t.TestMethod.Method.ToRuntimeMethod().MetadataToken);

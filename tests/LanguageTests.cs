@@ -33,7 +33,8 @@ public class LanguageTests
         GameHost.Run("wait 5");
         Assert.Contains(StringTable.MappedGroups[0][2], GameHost.Labels);
         Assert.DoesNotContain(nameRow, GameHost.Labels);
-        // Show puts the language back to 0 on a device that is not compact; OK brings the base back
+        // the base language chosen again (the device is compact, so Show keeps the choice); OK brings the base back
+        OptionsScreen.GetInstance().settings[5] = 0;
         GameHost.Run("tap 399 455", "wait 5");
         Assert.Equal(0, Game.GameBootstrap.ReleaseStage);
         Assert.Contains(restartText, Shown);

@@ -85,6 +85,10 @@ namespace GameServer
 				if (reply != null)
 				{
 					Send(reply.Message, reply.Line);
+					if (reply.Refuse)
+					{
+						return;
+					}
 				}
 			}
 			foreach (Rule push in script.FindPushes(code, payload))

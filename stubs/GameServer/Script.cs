@@ -6,6 +6,7 @@
 //   log -47 byte int utf int        how to show a client message's payload in the log (the types cover the payload
 //                                   from its start; the rest is shown in hex)
 //   on -41 reply -41 byte 0 short 1 when -41 comes, answer with one -41 frame made of these fields
+//   on -33 0 3 98 97 100 refuse -33 byte 0 utf "No"   answer as 'reply' does, and send none of the 'after' lines
 //   after -33 push 12 int 1         after -33 (and its reply) send this message too; several 'after' lines send several
 //   after -33 broadcast 5 byte 1    the same, but to every open connection
 //   include town.txt                the rules of another script (path relative to this one), as if written here
@@ -93,6 +94,7 @@ namespace GameServer
 		public Message Message;
 		public List<FieldType> Types;
 		public bool Broadcast;
+		public bool Refuse;
 		public int Line;
 
 		public bool Matches(sbyte code, byte[] payload)
@@ -222,7 +224,7 @@ namespace GameServer
 					else
 					{
 						string verb = Expect(tokens, position++, number).Text;
-						if (word == "on" && verb != "reply" || word == "after" && verb != "push" && verb != "broadcast")
+						if (word == "on" && verb != "reply" && verb != "refuse" || word == "after" && verb != "push" && verb != "broadcast")
 						{
 							throw new FormatException("line " + number + ": '" + word + " CODE' is followed by " + (word == "on" ? "'reply'" : "'push' or 'broadcast'"));
 						}
@@ -233,6 +235,7 @@ namespace GameServer
 							rule.Message.Fields.Add(ParseField(tokens, ref position, folder, number));
 						}
 						rule.Broadcast = verb == "broadcast";
+						rule.Refuse = verb == "refuse";
 					}
 					script.Rules.Add(rule);
 					break;

@@ -19,7 +19,7 @@ public class Main : MonoBehaviour
 
 	public static SocketConnection sessionData;
 
-	public static bool isCompactDevice;
+	public static bool isCompactDevice = true;
 
 	public static int hdtype = 1;
 
@@ -54,6 +54,7 @@ public class Main : MonoBehaviour
 		Main.sessionGame = new SocketConnection(StringResources.GetDefaultCommand());
 		Main.sessionData = new SocketConnection(StringResources.GetString191());
 		this.painter = new GuiPainter();
+		AudioManager.Initialize();
 		LoadingScreen.GetInstance().Show();
 	}
 

@@ -114,6 +114,8 @@ namespace App.Core
 					AudioManager.StorePair((short)clipId, version, clip);
 					AudioManager.CacheClip(clip, clipId);
 					LoadingScreen.GetInstance().CountAnswer();
+					// counting clears IsWaiting; with the catalog's tables all in, set it again as their answers do
+					ItemCatalog.FinishLoading();
 					break;
 				}
 				default:
@@ -185,6 +187,7 @@ namespace App.Core
 				return;
 			}
 			LoadingScreen.GetInstance().CountAnswer();
+			ItemCatalog.FinishLoading();
 		}
 
 		private static short[][] ReadPairs(Packet packet)
