@@ -30,6 +30,9 @@ public class LoginTests
         GameHost.Run($"tap {(int)(place.x + place.width / 2)} {(int)place.y + 8}", "wait 5");
     }
 
+    // taps a point of the game's canvas (the host's 800x480 window shows it scaled)
+    static void TapGame(int x, int y) => GameHost.Run($"tap {x * 800 / GameScreen.ScreenWidth} {y * 480 / GameScreen.ScreenHeight}", "wait 3");
+
     static void ToTheLobby()
     {
         Login.Show(); // as LoadingScreen.ReturnToMenu shows it
@@ -119,5 +122,82 @@ public class LoginTests
         var next = new LoginScreen();
         next.LoadSession();
         Assert.Equal(("alice", "secret"), (next.UserNameField.GetText(), next.PasswordField.GetText()));
+    }
+
+    [Fact]
+    public void ResetWipesTheLocalDataAndTheGameSyncsItAgain()
+    {
+        ToTheLobby();
+        int synced = Count("recv -46 ");
+        GameHost.Run("tap 20 460", "wait 5"); // Reset: the data is wiped at once, the dialog restarts the loading
+        Assert.Null(PrefsStorage.Load("versions"));
+        Assert.Null(PrefsStorage.Load("login_session"));
+        Tap("OK");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == LoadingScreen.GetInstance(), 3000));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == Login && LoginScreen.isInLobby));
+        Assert.Equal(synced + 1, Count("recv -46 ")); // the tables are asked for again
+    }
+
+    [Fact]
+    public void PlayNowOnADeviceWithoutAnAccountLogsInAsAGuestAndTheNextStartByDevice()
+    {
+        // a start with nothing remembered (the data was wiped): the lobby's left button is Play Now
+        LoginScreen.Instance = null;
+        Login.LoadSession();
+        ToTheLobby();
+        Assert.Contains(StringTable.Text506, GameHost.Labels);
+        int byDevice = Count("recv -32 ");
+        GameHost.Run("tap 380 300"); // Play Now: -87 [1]; the server's guest account (-42) logs in by device id (-32)
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
+        Assert.Contains("recv -87 (1 bytes): byte 1", GameHost.ServerLog);
+        Assert.Equal(byDevice + 1, Count("recv -32 "));
+
+        // the next start remembers the guest account: its lobby says Play, which logs in by device again
+        LoginScreen.Instance = null;
+        Login.LoadSession();
+        ToTheLobby();
+        Assert.Contains(StringTable.Text507, GameHost.Labels);
+        GameHost.Run("tap 380 300");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
+        Assert.Equal(byDevice + 2, Count("recv -32 "));
+        Assert.Equal(1, Game.GameBootstrap.Connection.Team);
+    }
+
+    [Fact]
+    public void TheOptionsLanguagePickerSetsTheLanguageAndTheSettingsAreKeptForTheNextStart()
+    {
+        var options = OptionsScreen.GetInstance();
+        options.Show();
+        GameHost.Run("wait 5");
+        options.settings[5] = 1; // English, whose picker lets the player choose again
+        GameHost.Run("tap 399 455", "wait 5"); // OK
+        GameScreen.ResetTargets();
+        options.Show();
+        GameHost.Run("wait 15");
+        int w = options.valueSprites[0].TileWidth(), h = options.valueSprites[0].TileHeight();
+        TapGame((options.panelX + 70 + options.panelX + options.panelWidth - 32) / 2 + 2, options.panelY + 6 * options.rowHeight - 20 + h / 2 + 2);
+        Assert.True(options.isDraggingSlot); // the languages are listed
+        // the third language's row (each row's place reaches down into the next one's)
+        TapGame(options.panelX + options.panelWidth - 23 - w + 2, options.panelY + options.rowHeight * 3 + h / 2 + h + 6);
+        Assert.Contains(StringTable.ChangeLanguagePrompt + StringTable.MappedGroups[5][2], Shown); // change to it?
+        Tap(StringTable.Text004);
+        GameScreen.ResetTargets();
+        Assert.Equal(2, options.settings[5]); // DismissHandler hands the picked index on
+        GameHost.Run("tap 399 455", "wait 5"); // OK: the pack runs
+        Assert.Equal(2, Game.GameBootstrap.ReleaseStage);
+        GameScreen.ResetTargets();
+        // kept: the next start's options read the language back
+        var next = new OptionsScreen();
+        next.LoadSettings();
+        Assert.Equal(2, next.settings[5]);
+        options.Show();
+        GameHost.Run("wait 5");
+        options.settings[5] = 0;
+        GameHost.Run("tap 399 455", "wait 5");
+        GameScreen.ResetTargets();
+        GameScreen.Backdrop.Refresh();
+        GameHost.Run("wait 3");
+        Assert.Equal(0, Game.GameBootstrap.ReleaseStage);
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
 }

@@ -16,6 +16,7 @@ namespace App.Core
 		public void Execute()
 		{
 			OptionsScreen.GetInstance().isDraggingSlot = false;
+			OptionsScreen.GetInstance().settings[5] = this.index;
 			GameScreen.OpenDialog(StringResources.RestartRequiredText());
 		}
 	}
