@@ -139,7 +139,7 @@ public class LoginTests
     }
 
     [Fact]
-    public void PlayNowOnADeviceWithoutAnAccountLogsInAsAGuestAndTheNextStartByDevice()
+    public void PlayNowOnADeviceWithoutAnAccountLogsInAsAGuestAndTheNextStartPicksAServerAndLogsInByDevice()
     {
         // a start with nothing remembered (the data was wiped): the lobby's left button is Play Now
         LoginScreen.Instance = null;
@@ -152,13 +152,20 @@ public class LoginTests
         Assert.Contains("recv -87 (1 bytes): byte 1", GameHost.ServerLog);
         Assert.Equal(byDevice + 1, Count("recv -32 "));
 
-        // the next start remembers the guest account: its lobby says Play, which logs in by device again
+        // the next start remembers the guest account: its lobby says Play, which downloads the server list (GET /servers
+        // from the hosts' URL); the player picks the second server and logs in by device again
         LoginScreen.Instance = null;
         Login.LoadSession();
         ToTheLobby();
         Assert.Contains(StringTable.Text507, GameHost.Labels);
         GameHost.Run("tap 380 300");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ScrollScreen.GetInstance() && GameHost.Labels.Contains("South"), 5000), Shown);
+        Assert.Contains("GET /servers: 77 bytes", GameHost.ServerLog);
+        Assert.Equal(new[] { "North", "South" }, Game.GameBootstrap.ResourceTable[0][0].Skip(1));
+        Assert.Equal(new[] { 19129, 19129 }, Game.GameBootstrap.CommandArgs[0][0]); // the CR cut off, not a digit
+        Tap("South");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
+        Assert.Equal((0, 1), (ScrollScreen.lineIndex, ScrollScreen.charIndex));
         Assert.Equal(byDevice + 2, Count("recv -32 "));
         Assert.Equal(1, Game.GameBootstrap.Connection.Team);
     }

@@ -122,7 +122,7 @@ namespace Game
 			{
 				StringResources.GetPrimaryServerUrl(), StringResources.GetSecondaryServerUrl()
 			};
-			GameBootstrap.SegmentNames = new string[2][];
+			GameBootstrap.SegmentNames = new string[][] { GameBootstrap.ServerUrls, GameBootstrap.ServerUrls };
 			GameBootstrap.MaxConcurrentRequests = 8;
 			GameBootstrap.DebugLevel = 0;
 			GameBootstrap.BuildChannel = StringResources.GetString58();

@@ -45,6 +45,11 @@ namespace GameServer
 					}
 					sbyte code;
 					byte[] payload;
+					if (key == null && first == 'G')
+					{
+						ServeGet();
+						break;
+					}
 					if (key == null)
 					{
 						// Before the key the client writes [cmd][length, big-endian][payload] in plain text (only -27, empty, comes then).
@@ -125,6 +130,29 @@ namespace GameServer
 				key = running;
 			}
 			Program.Log("[" + id + "] send -27 key " + Script.Hex(script.Key, 0) + " (plain text; XOR from here on)");
+		}
+
+		// A plain HTTP GET on the game's port (the client's UnityWebRequest downloads, e.g. the server list): answered with
+		// the script's 'get PATH' file, or 404.
+		private void ServeGet()
+		{
+			string request = "G";
+			while (!request.EndsWith("\r\n\r\n") && request.Length < 8192)
+			{
+				int next = stream.ReadByte();
+				if (next < 0)
+				{
+					break;
+				}
+				request += (char)next;
+			}
+			string path = request.Split(' ').Length > 1 ? request.Split(' ')[1] : "";
+			Rule rule = script.FindGet(path);
+			byte[] body = rule == null ? new byte[0] : rule.Message.Payload();
+			Program.Log("[" + id + "] GET " + path + (rule == null ? ": 404" : ": " + body.Length + " bytes, script line " + rule.Line));
+			byte[] head = System.Text.Encoding.ASCII.GetBytes((rule == null ? "HTTP/1.0 404 Not Found" : "HTTP/1.0 200 OK") + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+			stream.Write(head, 0, head.Length);
+			stream.Write(body, 0, body.Length);
 		}
 
 		public void Send(Message message, int line)

@@ -9,6 +9,7 @@
 //   on -33 0 3 98 97 100 refuse -33 byte 0 utf "No"   answer as 'reply' does, and send none of the 'after' lines
 //   after -33 push 12 int 1         after -33 (and its reply) send this message too; several 'after' lines send several
 //   after -33 broadcast 5 byte 1    the same, but to every open connection
+//   get /servers file servers.txt   a plain HTTP GET of this path on the game's port answers these fields' bytes
 //   include town.txt                the rules of another script (path relative to this one), as if written here
 //
 // A code may be followed by byte values the payload must start with: "on -51 27 3 reply ..." answers only -51 messages
@@ -95,6 +96,7 @@ namespace GameServer
 		public List<FieldType> Types;
 		public bool Broadcast;
 		public bool Refuse;
+		public string Path;
 		public int Line;
 
 		public bool Matches(sbyte code, byte[] payload)
@@ -145,6 +147,11 @@ namespace GameServer
 				}
 			}
 			return found;
+		}
+
+		public Rule FindGet(string path)
+		{
+			return Rules.Find(rule => rule.Kind == "get" && rule.Path == path);
 		}
 
 		public Rule FindLog(sbyte code, byte[] payload)
@@ -239,11 +246,23 @@ namespace GameServer
 					}
 					script.Rules.Add(rule);
 					break;
+				case "get":
+					Rule get = new Rule();
+					get.Kind = word;
+					get.Line = number;
+					get.Path = Expect(tokens, position++, number).Text;
+					get.Message = new Message();
+					while (position < tokens.Count)
+					{
+						get.Message.Fields.Add(ParseField(tokens, ref position, folder, number));
+					}
+					script.Rules.Add(get);
+					break;
 				case "include":
 					script.Rules.AddRange(Load(System.IO.Path.Combine(folder, Expect(tokens, position, number).Text)).Rules);
 					break;
 				default:
-					throw new FormatException("line " + number + ": unknown rule '" + word + "' (key, long, log, on, after, include)");
+					throw new FormatException("line " + number + ": unknown rule '" + word + "' (key, long, log, on, after, get, include)");
 				}
 			}
 			return script;

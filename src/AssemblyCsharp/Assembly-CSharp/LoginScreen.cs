@@ -580,7 +580,7 @@ namespace App.Dialogs {
                 this.PasswordField.GetText();
                 if (lower1.ToLower().Equals(StringResources.rlm()))
                     GameScreen.OpenDialog(UnityEngine.SystemInfo.deviceUniqueIdentifier ?? StringResources.GetString5());
-                if (GameBootstrap.CommandNames == null)
+                if (GameBootstrap.CommandNames == null || GameBootstrap.IsSetupComplete)
                     ScrollScreen.GetInstance().PlayCurrentLine();
                 else if ((GameBootstrap.CommandNames[0][0].Length > 1 || GameBootstrap.CommandNames[0].Length > 1 && GameBootstrap.CommandNames[0][1] != null) && GetInstance().isReady)
                     ScrollScreen.GetInstance().__n537257adfe56263f50e0da3d();
