@@ -109,6 +109,32 @@ public class LoginTests
     }
 
     [Fact]
+    public void TheKeyboardsDoneKeyAndTheModalPromptHandTheTypedCodeToTheLoginScreen()
+    {
+        var urls = UnityEngine.Application.openedUrls;
+        // the login menu's promo code entry (OnPointer 4) opens the keyboard; Done with nothing typed hands nothing on
+        Login.OnPointer(4, -1);
+        GameHost.Run("wait 3", "done", "wait 40");
+        int opened = urls.Count;
+        Login.OnPointer(4, -1);
+        GameHost.Run("wait 3", "type GIFT1", "done", "wait 40");
+        // TextEntryHandler got the code: the login screen's notice opens the support page
+        Assert.Equal(opened + 1, urls.Count);
+        Assert.Equal("http://127.0.0.1:19129/support", urls[^1]);
+        // the modal prompt (MessageBox) asking for the login screen's command 100: Done is its OK, and the screen
+        // reads the typed text back with GetText
+        GameScreen.ModalScreen.Show(StringTable.Text164, 100, TouchKeyboard.SingleLineMode, Login);
+        var field = GameScreen.ModalScreen.TextInput;
+        GameHost.Run("wait 3");
+        TapGame(field.PosX + field.Width / 2, field.PosY + field.Height / 2); // its text field opens the keyboard
+        GameHost.Run("type GIFT2", "done", "wait 40");
+        Assert.Equal("GIFT2", GameScreen.ModalScreen.GetText());
+        Assert.Equal(opened + 2, urls.Count);
+        GameScreen.ResetTargets();
+        GameHost.Run("wait 3");
+    }
+
+    [Fact]
     public void TheLoginRemembersTheUserAndPasswordForTheNextStart()
     {
         var remember = typeof(LoginScreen).GetField("rememberCredentials", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);

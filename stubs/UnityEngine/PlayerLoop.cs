@@ -107,6 +107,15 @@ namespace UnityEngine.Host
             return true;
         }
 
+        /// <summary>Presses the open on-screen keyboard's Done key (it closes); false when none is open.</summary>
+        public static bool Done()
+        {
+            if (!TouchScreenKeyboard.visible) return false;
+            TouchScreenKeyboard.current.done = true;
+            TouchScreenKeyboard.current.active = false;
+            return true;
+        }
+
         public static void Pause(bool paused)
         {
             foreach (MonoBehaviour b in Behaviours()) Send(b, "OnApplicationPause", paused);

@@ -7,6 +7,7 @@
 //   tap X Y         touch and let go at X,Y (screen pixels from the top-left corner)
 //   drag X1 Y1 X2 Y2 [N]   touch at X1,Y1, move to X2,Y2 over N frames (default 5), let go
 //   type TEXT       type TEXT into the open on-screen keyboard
+//   done            press the on-screen keyboard's Done key
 //   print           print the screen: the current screen, the last frame's labels (text and place) and image count
 //   pause | resume  the application goes to the background / comes back
 //   quit            the application quits and the host stops
@@ -183,6 +184,10 @@ namespace UnityPlayer
 					break;
 				case "type":
 					if (!PlayerLoop.Type(rest)) Console.Error.WriteLine("type: no on-screen keyboard is open");
+					Frame();
+					break;
+				case "done":
+					if (!PlayerLoop.Done()) Console.Error.WriteLine("done: no on-screen keyboard is open");
 					Frame();
 					break;
 				case "print":

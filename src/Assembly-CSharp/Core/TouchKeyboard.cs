@@ -77,6 +77,11 @@ namespace Core
 				TouchKeyboard.timerRunning = false;
 				if (TouchKeyboard.Keyboard.done)
 				{
+					// Done hands the typed text to the screen that opened the keyboard
+					if (TouchKeyboard.MessageSink != null)
+					{
+						TouchKeyboard.MessageSink.Invoke(TouchKeyboard.Keyboard.text);
+					}
 					TouchKeyboard.Close();
 				}
 			}
