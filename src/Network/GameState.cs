@@ -651,7 +651,7 @@ namespace Network
 			{
 				try
 				{
-					short[] tiles = new short[reader.ReadUInt()];
+					short[] tiles = new short[reader.ReadInt()];
 					for (int i = 0; i < tiles.Length; i++)
 					{
 						tiles[i] = (short)(byte)reader.ReadSbyte();

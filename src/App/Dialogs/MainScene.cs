@@ -134,6 +134,8 @@ namespace App.Dialogs
 
 		public override void OnLoaded()
 		{
+			// the camera starts on the player (it follows him only with the keys; by touch the player moves it)
+			CameraViewport.GetShared().FocusOnTarget();
 			CameraViewport.GetShared().RecalculateBounds(GameState.imm);
 		}
 

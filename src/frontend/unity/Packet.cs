@@ -26,6 +26,8 @@ namespace Network {
         }
 
         public sbyte[] GetBytes() {
+            // a message that came in: the bytes of its payload not read yet
+            if (this.writer == null) { sbyte[] rest = new sbyte[this.reader.Available()]; this.reader.ReadFully(ref rest); return rest; }
             return this.writer.ToArray();
         }
 

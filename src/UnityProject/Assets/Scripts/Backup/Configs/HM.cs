@@ -1617,7 +1617,7 @@ namespace Network
             {
             }
         }
-        public void LoadSettingsFile(Packet a)
+        public static void LoadSettingsFile(Packet a)
         {
             try
             {

@@ -183,6 +183,11 @@ namespace App.Core
 					ItemCatalog.OnTemplateTextsReceived(PacketDispatcher.ReadRest(packet));
 				}
 				return;
+			// a named file the server pushes: [utf name][the file], kept under its name (the maps' layouts "map" + id,
+			// the speaker icons, the title logo, the info URL)
+			case 28:
+				StringTable.LoadSettingsFile(packet);
+				return;
 			}
 			LoadingScreen.GetInstance().CountAnswer();
 		}

@@ -1,0 +1,57 @@
+using App.Core;
+using App.Dialogs;
+using Core;
+using Network;
+using Xunit;
+
+// The map the world stands on and the named files the server pushes with the sync answer (world.txt): the layout
+// "map24" is stored under its name and loaded when the server puts the player on map 24; the path-finding walks a tap
+// round the wall; the speaker icons, the title logo and the info URL are read where the HUD and login screen want them.
+public class WorldMapTests
+{
+    public WorldMapTests() { GameHost.EnterWorld(); }
+
+    static Gameplay.Actor Player => Game.GameBootstrap.Connection;
+
+    // taps map point (x, y) as the player does: through the camera and the host's screen scale
+    static void TapMap(int x, int y)
+    {
+        var camera = CameraViewport.GetShared();
+        float host = (float)UnityEngine.Screen.width / GameScreen.ScreenWidth;
+        GameHost.Run($"tap {(int)((x - camera.ViewX) * Controller.Scale * host)} {(int)(((y - camera.ViewY) * Controller.Scale + GameScreen.TopOffset) * host)}");
+    }
+
+    static void EnterTown(int x, int y)
+    {
+        var payload = new ByteWriter();
+        payload.WriteSByte(24); payload.WriteSByte(0); payload.WriteInt16((short)x); payload.WriteInt16((short)y); payload.WriteSByte(0);
+        PacketDispatcher.GetInstance().HandleMessage(new Packet(80, payload.ToArray()));
+        GameHost.Run("wait 3");
+    }
+
+    [Fact]
+    public void ATapBeyondTheWallWalksThePlayerRoundItOnTheStoredMap()
+    {
+        // 80 puts the player on the town at (520, 100), right of the wall (column 18, rows 0-14)
+        EnterTown(520, 100);
+        Assert.Equal((36, 20), ((int)GameState.imr, (int)GameState.ims));
+        Assert.Equal(GameState.TileWall, GameState.imt[5 * 36 + 18]);
+
+        TapMap(120, 120);
+        int lowest = 0;
+        Assert.True(GameHost.RunUntil(() => { lowest = Math.Max(lowest, Player.MaxHealth); return Player.State2 == 0; }, 20000));
+        Assert.InRange(Player.Health, 119, 121);
+        Assert.InRange(Player.MaxHealth, 119, 121);
+        Assert.True(lowest >= 15 * 24, "went below the wall's end: " + lowest);
+        EnterTown(120, 120); // where the login puts him, the camera on him
+    }
+
+    [Fact]
+    public void TheNamedFilesPushedWithTheSyncAreReadWhereTheyAreWanted()
+    {
+        Assert.NotNull(Game.HudRenderer.SpeakerIcons);
+        Assert.NotNull(Game.HudRenderer.SpeakerIcons[1]);
+        Assert.Equal("http://127.0.0.1/info", Network2.mrg("Ly90eHQvaW5mb191cmwudHh0"));
+        Assert.StartsWith("iVBORw0KGgo", Network2.mrg("Ly9naWYvbG9nby5naWY="));
+    }
+}
