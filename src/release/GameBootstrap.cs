@@ -80,7 +80,7 @@ namespace Game
 
 		public static GameSession Session;
 
-		public static ObjectList Roster;
+		public static ObjectList Roster = new ObjectList();
 
 		public static int RetryCount;
 

@@ -1,0 +1,47 @@
+using App.Dialogs;
+using Core;
+using Network;
+using Xunit;
+
+// The world menu (the Menu soft key): its bag shows the player's outfit and bag, its zones item asks the server how
+// full the map's zones are (80 with zone -1, answered by 90) and takes the player into the one he taps.
+public class WorldMenuTests
+{
+    public WorldMenuTests() { GameHost.EnterWorld(); }
+
+    static string TapOn(string text)
+    {
+        var place = UnityEngine.Host.PlayerLoop.LastFrame.Labels.First(l => l.Text == text).Place;
+        return $"tap {(int)(place.x + place.width / 2)} {(int)(place.y + 8)}";
+    }
+
+    static void OpenMenuAndPick(string item)
+    {
+        GameHost.Run(TapOn(StringTable.Text002), "wait 5");
+        GameHost.Run(TapOn(item), "wait 10");
+    }
+
+    [Fact]
+    public void TheBagOpensOnThePlayersOutfitAndBag()
+    {
+        OpenMenuAndPick(StringTable.Text182);
+        Assert.Same(Gameplay.Hud.dnv(), GameScreen.CurrentScene);
+        Assert.Contains(StringTable.Text389, GameHost.Labels);
+        Assert.Contains(StringTable.Text347, GameHost.Labels);
+        MainScene.GetInstance().Show();
+        GameHost.Run("wait 3");
+    }
+
+    [Fact]
+    public void TheZonesItemListsTheServersZonesAndEntersThePickedOne()
+    {
+        OpenMenuAndPick(StringTable.Text183);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ItemGridScreen.GetInstance(), 3000));
+        GameHost.Run("wait 3");
+        Assert.Contains("2", GameHost.Labels);
+        GameHost.Run(TapOn("1"), "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 80 (6 bytes): byte 24, byte 1,"), 3000), string.Join("\n", GameHost.ServerLog.Split('\n').Where(l => l.Contains(" 80 ") || l.Contains(" 90 "))));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
+        Assert.Equal(24, GameState.CurrentMap);
+    }
+}
