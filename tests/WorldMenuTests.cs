@@ -3,7 +3,7 @@ using Core;
 using Network;
 using Xunit;
 
-// The world menu (the Menu soft key): its bag shows the player's outfit and bag, its zones item asks the server how
+// The world menu (the Menu soft key): its bag shows the player's outfit and bag with its two soft keys, its zones item asks the server how
 // full the map's zones are (80 with zone -1, answered by 90) and takes the player into the one he taps.
 public class WorldMenuTests
 {
@@ -17,6 +17,7 @@ public class WorldMenuTests
 
     static void OpenMenuAndPick(string item)
     {
+        GameHost.Run("wait 2");
         GameHost.Run(TapOn(StringTable.Text002), "wait 5");
         GameHost.Run(TapOn(item), "wait 10");
     }
@@ -27,9 +28,14 @@ public class WorldMenuTests
         OpenMenuAndPick(StringTable.Text182);
         Assert.Same(Gameplay.Hud.dnv(), GameScreen.CurrentScene);
         Assert.Contains(StringTable.Text389, GameHost.Labels);
-        Assert.Contains(StringTable.Text347, GameHost.Labels);
-        MainScene.GetInstance().Show();
-        GameHost.Run("wait 3");
+        // the bag's tab: Select on the left soft key, Close beside it, which asks first, then goes back to the world
+        GameHost.Run(TapOn(StringTable.Text347), "wait 5");
+        Assert.Contains(StringTable.Text042, GameHost.Labels);
+        GameHost.Run(TapOn(StringTable.Text215), "wait 5");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+        Assert.Same(GameScreen.MessageBox, GameScreen.ActiveModal);
+        GameHost.Run(TapOn(StringTable.Text015), "wait 5");
+        Assert.Null(GameScreen.ActiveModal);
     }
 
     [Fact]

@@ -194,7 +194,7 @@ namespace Gameplay
 			}
 			if (tab == dkg)
 			{
-				ItemLeft = command;
+				ItemUp = command;
 			}
 		}
 
@@ -207,7 +207,7 @@ namespace Gameplay
 			}
 			if (tab == dkg)
 			{
-				ItemRight = command;
+				ItemDown = command;
 			}
 		}
 
@@ -229,8 +229,8 @@ namespace Gameplay
 			{
 				dko = 0;
 			}
-			ItemLeft = dkg < leftCommands.Length ? leftCommands[dkg] : null;
-			ItemRight = dkg < rightCommands.Length ? rightCommands[dkg] : null;
+			ItemUp = dkg < leftCommands.Length ? leftCommands[dkg] : null;
+			ItemDown = dkg < rightCommands.Length ? rightCommands[dkg] : null;
 			scrollRow = 0;
 		}
 

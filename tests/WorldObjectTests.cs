@@ -1,0 +1,55 @@
+using App.Core;
+using App.Dialogs;
+using Core;
+using Gameplay;
+using Network;
+using Xunit;
+
+// What SceneUpdateHandler takes besides the players that come and go (WorldTests): 87 an actor's state, 88 one of the
+// player's objects with its state, 84 the counters the top bar shows, -111 a player's result shown over the world.
+public class WorldObjectTests
+{
+    public WorldObjectTests() { GameHost.EnterWorld(); }
+
+    static Gameplay.Actor Player => Game.GameBootstrap.Connection;
+
+    static void Receive(int code, Action<ByteWriter> write)
+    {
+        var payload = new ByteWriter();
+        write(payload);
+        PacketDispatcher.GetInstance().HandleMessage(new Packet((sbyte)code, payload.ToArray()));
+    }
+
+    [Fact]
+    public void StatesObjectsCountersAndAResultLandInTheWorldAndItsDrawing()
+    {
+        // 87: the player sits (state 2), then stands again (0)
+        Receive(87, w => { w.WriteInt32(Player.Team); w.WriteSByte(2); });
+        Assert.Equal(2, Player.State);
+        Receive(87, w => { w.WriteInt32(Player.Team); w.WriteSByte(0); });
+        Assert.Equal(0, Player.State);
+
+        // 88: the player's object 600, "cat", named here (icon -1), in state 1
+        Receive(88, w => { w.WriteInt32(600); w.WriteInt32(Player.Team); w.WriteInt16(-1); w.WriteUtf8String("cat"); w.WriteInt32(5); w.WriteSByte(1); w.WriteInt32(1); w.WriteInt32(2); w.WriteInt32(3); });
+        var cat = Enumerable.Range(0, MainScene.iyr.GetCount()).Select(i => (ItemRecord)MainScene.iyr.GetAt(i)).Single(r => r.drb == 600);
+        Assert.Equal(("cat", 1), (cat.dqw, cat.drg));
+        Receive(83, w => w.WriteInt32(600));
+
+        // 84: money, fullness and moves; each change floats over the player
+        int money = Player.Stats[0];
+        Receive(84, w => { w.WriteInt32(money + 77); w.WriteInt32(50); w.WriteInt32(20); });
+        GameHost.Run("wait 3");
+        Assert.Equal(money + 77, Player.Stats[0]);
+        Assert.Contains("77 " + StringTable.Text028, GameHost.Labels);
+
+        // -111: the player's result (rank 1 of 3, score 100) over the world, which the stand-in sends when the player
+        // says "result" (it has no close command: closed here)
+        GameHost.Run("key r", "wait 2", "type result", "wait 2", "key Return");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == Gameplay.Hud.dnv(), 3000));
+        GameHost.Run("wait 3");
+        Assert.Contains(StringTable.ScoreLabel + 100, GameHost.Labels);
+        Gameplay.Hud.dnv().__n18a60e19163041bc27d05073();
+        GameHost.Run("wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+}
