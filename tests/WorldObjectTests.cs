@@ -52,4 +52,13 @@ public class WorldObjectTests
         GameHost.Run("wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
+
+    [Fact]
+    public void TheMessageBannerShowsTheTextGivenToGameScreenOverTheWorldForAWhile()
+    {
+        GameScreen.ShowMessage("the market opens");
+        GameHost.Run("wait 2");
+        Assert.Contains("the market opens", GameHost.Labels);
+        Assert.True(GameHost.RunUntil(() => !GameHost.Labels.Contains("the market opens"), 5000));
+    }
 }

@@ -851,7 +851,7 @@ namespace Core
 				}
 				else if (GameScreen.CurrentScene != Gameplay.ConfigScreen.GetInstance() && GameScreen.CurrentScene != Gameplay.ShopScreen.GetInstance() && GameScreen.CurrentScene != App.Dialogs.EffectManager.jyz() && GameScreen.CurrentScene != App.Dialogs.OptionsScreen.GetInstance() && GameScreen.MessageTimer > 0 && GameScreen.CurrentScene != App.Dialogs.LoadingScreen.GetInstance())
 				{
-					this.DrawMessage(canvas, ((Network.he) App.Dialogs.EffectManager.jyz().jxc.GetAt(App.Dialogs.EffectManager.jyz().jxk)).doy);
+					this.DrawMessage(canvas, GameScreen.MessageText);
 				}
 				if (this.isSpeechShown)
 				{
