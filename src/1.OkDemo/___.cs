@@ -551,6 +551,7 @@ namespace Core
 					{
 						if (GameScreen.InputMode != 0 && App.Core.EventBus.gie)
 						{
+							App.Core.ScrollPanel.GetInstance().Tick();
 							App.Core.EventBus.gio().__n21c067dc6baf8054608a6d16();
 						}
 						this.UpdateHintBubble();

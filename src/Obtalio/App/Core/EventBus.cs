@@ -85,6 +85,7 @@ namespace App.Core
 			gie = true;
 			gim(GameScreen.ViewHeight);
 			gid.SetFocusAndShowKeyboard(true);
+			ScrollPanel.GetInstance().Open(gid.PosX + gid.Width - gid.Height / 2, gid.PosY + gid.Height / 2);
 		}
 
 		public void Dispatch(int key, IGameScreen parent)
@@ -160,6 +161,7 @@ namespace App.Core
 		public void __nabfbd10daf8965c8860b3582(GuiPainter painter)
 		{
 			gid.Draw(painter);
+			ScrollPanel.GetInstance().Draw(painter, gid.PosX + gid.Width - gid.Height / 2, gid.PosY + gid.Height / 2);
 		}
 	}
 }
