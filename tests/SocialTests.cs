@@ -18,6 +18,13 @@ public class SocialTests
         GameHost.Run($"tap {(int)(x * scale + scale / 2)} {(int)(y * scale + scale / 2)}", "wait 3");
     }
 
+    // a tap on a label drawn in the last frame (dx, dy pixels from its middle)
+    static void TapLabel(string text, int dx = 0, int dy = 0)
+    {
+        var place = UnityEngine.Host.PlayerLoop.LastFrame.Labels.Last(l => l.Text == text).Place;
+        GameHost.Run($"tap {(int)(place.x + place.width / 2) + dx} {(int)place.y + 10 + dy}", "wait 3");
+    }
+
     static bool Logged(string text) => GameHost.RunUntil(() => GameHost.ServerLog.Contains(text), 3000);
 
     [Fact]
@@ -39,5 +46,28 @@ public class SocialTests
         Assert.True(Logged("recv 85 (5 bytes): 0002686900"));
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("hello player"), 3000));
         Assert.False(EventBus.IsOpen);
+    }
+
+    [Fact]
+    public void APrivateMessageIsWrittenSentReceivedAndRead()
+    {
+        // saying "mail" has the server open the form (-88 mode 0); recipient and text are typed, Send sends them
+        GameHost.Run("key h", "wait 2", "type mail", "key Return", "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == OptionsDialog.GetInstance(), 3000));
+        TapLabel("Recipient:", 80);
+        GameHost.Run("type carol", "wait 3");
+        TapLabel("Message:", 0, 40);
+        GameHost.Run("type see you", "wait 3");
+        TapLabel("Send");
+        Assert.True(Logged("recv -88 (23 bytes): byte 0, byte 0, int 7, utf \"carol\", utf \"see you\", byte 0"));
+
+        // carol's answer waits while the form is open; Cancel closes it and shows her message, a tap outside closes that
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("send -88 (36 bytes"), 3000));
+        TapLabel("Cancel");
+        Assert.Same(OptionsDialog.GetInstance(), GameScreen.CurrentScene);
+        Assert.Contains("Thanks for your mail!", GameHost.Labels);
+        Assert.Contains("carol", GameHost.Labels);
+        GameHost.Run("tap 400 440", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
 }

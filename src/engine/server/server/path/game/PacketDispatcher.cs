@@ -116,6 +116,11 @@ namespace App.Core
 					LoadingScreen.GetInstance().CountAnswer();
 					break;
 				}
+				// a private message (OptionsDialog.Open): [int player id][utf name][utf text][byte mode][byte flag];
+				// mode 1 shows one received, mode 0 opens the form to write to that player
+				case -88:
+					OptionsDialog.GetInstance().Open(packet.GetPayload().ReadInt(), packet.GetPayload().ReadUTF(), packet.GetPayload().ReadUTF(), packet.GetPayload().ReadSByte(), packet.GetPayload().ReadSByte());
+					break;
 				default:
 					if (this.Fallback != null)
 					{
