@@ -22,7 +22,7 @@ namespace Game
 
 		public static void RegisterHandler()
 		{
-			PacketDispatcher.GetInstance().Fallback = ServerPacketHandler2.instance;
+			PacketDispatcher.GetInstance().Handlers[-112] = ServerPacketHandler2.GetInstance();
 		}
 
 		public override void __nabfbd10daf8965c8860b3582(Packet packet) { HandleServerPacket(packet); }

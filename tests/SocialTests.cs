@@ -70,4 +70,26 @@ public class SocialTests
         GameHost.Run("tap 400 440", "wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
+
+    [Fact]
+    public void GroupMessagesReachServerPacketHandler2AndTheWorldKeepsItsOwn()
+    {
+        // saying "guild" has the server send -112 12; ServerPacketHandler2 asks for the group (-112 1 [5]) and shows
+        // the answer on PlayerStore; the group's message (9) lands in the messages screen, unread
+        GameHost.Run("key h", "wait 2", "type guild", "key Return", "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == PlayerStore.grm(), 3000));
+        Assert.True(Logged("recv -112 (5 bytes): byte 1 | rest 00000005"));
+        Assert.Contains("Lake Club", GameHost.Labels);
+        Assert.Contains("carol", GameHost.Labels);
+        Assert.True(GameHost.RunUntil(() => App.Dialogs.Hud.jwj().jvm, 3000));
+
+        // the world's handler still takes its codes: 84 sets the player's money
+        var money = new ByteWriter();
+        money.WriteInt32(1234); money.WriteInt32(100); money.WriteInt32(50);
+        PacketDispatcher.GetInstance().HandleMessage(new Packet(84, money.ToArray()));
+        Assert.Equal(1234, Game.GameBootstrap.Connection.Stats[0]);
+
+        TapLabel(StringTable.Text215);
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
 }

@@ -13,6 +13,9 @@ namespace App.Core
 
 		public PacketHandlerBase Fallback;
 
+		// handlers registered for codes of their own (ServerPacketHandler2: -112), next to the Fallback that takes the rest
+		public readonly System.Collections.Generic.Dictionary<sbyte, PacketHandlerBase> Handlers = new System.Collections.Generic.Dictionary<sbyte, PacketHandlerBase>();
+
 		public static PacketDispatcher GetInstance()
 		{
 			if (instance == null)
@@ -76,6 +79,7 @@ namespace App.Core
 					}
 					MainScene.pendingSceneId = mapId;
 					SceneUpdateHandler.Register();
+					ServerPacketHandler2.RegisterHandler();
 					MainScene.GetInstance().Show();
 					GameScreen.ResetTargets();
 					break;
@@ -122,7 +126,11 @@ namespace App.Core
 					OptionsDialog.GetInstance().Open(packet.GetPayload().ReadInt(), packet.GetPayload().ReadUTF(), packet.GetPayload().ReadUTF(), packet.GetPayload().ReadSByte(), packet.GetPayload().ReadSByte());
 					break;
 				default:
-					if (this.Fallback != null)
+					if (this.Handlers.ContainsKey(packet.Code))
+					{
+						this.Handlers[packet.Code].__nabfbd10daf8965c8860b3582(packet);
+					}
+					else if (this.Fallback != null)
 					{
 						this.Fallback.__nabfbd10daf8965c8860b3582(packet);
 					}
