@@ -92,4 +92,23 @@ public class SocialTests
         TapLabel(StringTable.Text215);
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
+
+    [Fact]
+    public void TheOnlineGiftsShowTheirProgressAndAReachedGiftIsClaimed()
+    {
+        // saying "gift" has the server send the progress (-87 action 0): the screen shows over the world
+        GameHost.Run("key h", "wait 2", "type gift", "key Return", "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopScreen.GetInstance(), 3000));
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("60") && ShopScreen.GetInstance().displayedGold == 60, 3000));
+
+        // the gift at 60 is reached and not taken: a tap claims it (-87 [4][3]), the rewards come (action 2) and are
+        // acknowledged (-87 [4][0])
+        TapLabel("60", 0, -38);
+        Assert.True(Logged("recv -87 (2 bytes): byte 4 | rest 03"));
+        Assert.True(Logged("recv -87 (2 bytes): byte 4 | rest 00"));
+
+        // a tap beside the panel goes back to the world
+        GameHost.Run("tap 10 300", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
 }

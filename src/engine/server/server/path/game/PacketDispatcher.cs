@@ -125,6 +125,11 @@ namespace App.Core
 				case -88:
 					OptionsDialog.GetInstance().Open(packet.GetPayload().ReadInt(), packet.GetPayload().ReadUTF(), packet.GetPayload().ReadUTF(), packet.GetPayload().ReadSByte(), packet.GetPayload().ReadSByte());
 					break;
+				// the online gifts' progress (Gameplay.ShopScreen): [byte action]... as its HandleServerPacket reads; the screen's
+				// own requests go as -87 [4][action]
+				case -87:
+					Gameplay.ShopScreen.GetInstance().HandleServerPacket(packet);
+					break;
 				default:
 					if (this.Handlers.ContainsKey(packet.Code))
 					{
