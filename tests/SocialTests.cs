@@ -111,4 +111,27 @@ public class SocialTests
         GameHost.Run("tap 10 300", "wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
+
+    [Fact]
+    public void ARewardIsPickedFromTheTimedOffer()
+    {
+        // saying "offer" has the server make one (-14): the dialog counts its seconds down, the HUD's button runs meanwhile
+        GameHost.Run("key h", "wait 2", "type offer", "key Return", "wait 5");
+        var dialog = App.Dialogs.ChoiceDialog.GetInstance();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == dialog, 3000));
+        Assert.True(dialog.IsOpen);
+        Assert.Contains(GameScreen.FormatTime(dialog.TargetIndex), GameHost.Labels);
+
+        // the items' sprites come (-108); a tap on the second item selects it, its command sends the pick (-14 [1][1])
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("fishing rod"), 3000));
+        var grid = GameScreen.HudPanel;
+        Tap(grid.StartX + grid.CellHeight * 3 / 2, grid.OriginY + grid.CellWidth / 2);
+        Assert.Equal(1, dialog.Index);
+        Tap(dialog.ItemDown.OffsetX, dialog.ItemDown.OffsetY + ListMenu.reserveB / 2);
+        Assert.True(Logged("recv -14 (2 bytes): 0101"));
+
+        // a tap outside closes it
+        GameHost.Run("tap 10 460", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
 }

@@ -130,6 +130,27 @@ namespace App.Core
 				case -87:
 					Gameplay.ShopScreen.GetInstance().HandleServerPacket(packet);
 					break;
+				// the timed pick-one-reward offer (ChoiceDialog; the HUD's side button shown while it runs asks again with -14 [0],
+				// a pick sends -14 [1][byte index]): [int seconds][int count][byte n]{[short item id][byte m]{[utf line]}}
+				case -14:
+				{
+					int seconds = packet.GetPayload().ReadInt();
+					int count = packet.GetPayload().ReadInt();
+					ObjectList choices = new ObjectList();
+					for (int n = packet.GetPayload().ReadSByte(); n > 0; n--)
+					{
+						short itemId = packet.GetPayload().ReadShort();
+						string[] lines = new string[packet.GetPayload().ReadSByte()];
+						for (int i = 0; i < lines.Length; i++)
+						{
+							lines[i] = packet.GetPayload().ReadUTF();
+						}
+						choices.Add(new App.Dialogs.ChoiceDialog.ChoiceItem(itemId, lines));
+					}
+					App.Dialogs.ChoiceDialog.GetInstance().IsOpen = true;
+					App.Dialogs.ChoiceDialog.GetInstance().Open(seconds, count, choices);
+					break;
+				}
 				default:
 					if (this.Handlers.ContainsKey(packet.Code))
 					{
