@@ -13,6 +13,9 @@ namespace App.Core
 
 		public PacketHandlerBase Fallback;
 
+		// handlers registered for codes of their own (ServerPacketHandler2: -112), next to the Fallback that takes the rest
+		public readonly System.Collections.Generic.Dictionary<sbyte, PacketHandlerBase> Handlers = new System.Collections.Generic.Dictionary<sbyte, PacketHandlerBase>();
+
 		public static PacketDispatcher GetInstance()
 		{
 			if (instance == null)
@@ -76,6 +79,7 @@ namespace App.Core
 					}
 					MainScene.pendingSceneId = mapId;
 					SceneUpdateHandler.Register();
+					ServerPacketHandler2.RegisterHandler();
 					MainScene.GetInstance().Show();
 					GameScreen.ResetTargets();
 					break;
@@ -118,8 +122,43 @@ namespace App.Core
 					ItemCatalog.FinishLoading();
 					break;
 				}
+				// a private message (OptionsDialog.Open): [int player id][utf name][utf text][byte mode][byte flag];
+				// mode 1 shows one received, mode 0 opens the form to write to that player
+				case -88:
+					OptionsDialog.GetInstance().Open(packet.GetPayload().ReadInt(), packet.GetPayload().ReadUTF(), packet.GetPayload().ReadUTF(), packet.GetPayload().ReadSByte(), packet.GetPayload().ReadSByte());
+					break;
+				// the online gifts' progress (Gameplay.ShopScreen): [byte action]... as its HandleServerPacket reads; the screen's
+				// own requests go as -87 [4][action]
+				case -87:
+					Gameplay.ShopScreen.GetInstance().HandleServerPacket(packet);
+					break;
+				// the timed pick-one-reward offer (ChoiceDialog; the HUD's side button shown while it runs asks again with -14 [0],
+				// a pick sends -14 [1][byte index]): [int seconds][int count][byte n]{[short item id][byte m]{[utf line]}}
+				case -14:
+				{
+					int seconds = packet.GetPayload().ReadInt();
+					int count = packet.GetPayload().ReadInt();
+					ObjectList choices = new ObjectList();
+					for (int n = packet.GetPayload().ReadSByte(); n > 0; n--)
+					{
+						short itemId = packet.GetPayload().ReadShort();
+						string[] lines = new string[packet.GetPayload().ReadSByte()];
+						for (int i = 0; i < lines.Length; i++)
+						{
+							lines[i] = packet.GetPayload().ReadUTF();
+						}
+						choices.Add(new App.Dialogs.ChoiceDialog.ChoiceItem(itemId, lines));
+					}
+					App.Dialogs.ChoiceDialog.GetInstance().IsOpen = true;
+					App.Dialogs.ChoiceDialog.GetInstance().Open(seconds, count, choices);
+					break;
+				}
 				default:
-					if (this.Fallback != null)
+					if (this.Handlers.ContainsKey(packet.Code))
+					{
+						this.Handlers[packet.Code].__nabfbd10daf8965c8860b3582(packet);
+					}
+					else if (this.Fallback != null)
 					{
 						this.Fallback.__nabfbd10daf8965c8860b3582(packet);
 					}

@@ -1,0 +1,137 @@
+using App.Core;
+using App.Dialogs;
+using Core;
+using Gameplay;
+using Network;
+using Xunit;
+
+// Chat, private messages, group/guild, gifts, item menus, NPC talk, trade and sound, from the world (issue 15); the
+// server's side is stubs/GameServer/social.txt.
+public class SocialTests
+{
+    public SocialTests() { GameHost.EnterWorld(); }
+
+    // a tap at a point of the game's canvas (the screen's pixels are scaled to it)
+    static void Tap(int x, int y)
+    {
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
+        GameHost.Run($"tap {(int)(x * scale + scale / 2)} {(int)(y * scale + scale / 2)}", "wait 3");
+    }
+
+    // a tap on a label drawn in the last frame (dx, dy pixels from its middle)
+    static void TapLabel(string text, int dx = 0, int dy = 0)
+    {
+        var place = UnityEngine.Host.PlayerLoop.LastFrame.Labels.Last(l => l.Text == text).Place;
+        GameHost.Run($"tap {(int)(place.x + place.width / 2) + dx} {(int)place.y + 10 + dy}", "wait 3");
+    }
+
+    static bool Logged(string text) => GameHost.RunUntil(() => GameHost.ServerLog.Contains(text), 3000);
+
+    [Fact]
+    public void TheChatBoxHasItsEmoticonPickerAndShowsWhatOthersSay()
+    {
+        // a letter opens the chat box with the picker's button at its right end; a tap on it opens the panel, a tap
+        // outside closes it
+        GameHost.Run("key h", "wait 2");
+        TextField field = EventBus.gio().gid;
+        int x = field.PosX + field.Width - field.Height / 2, y = field.PosY + field.Height / 2;
+        Tap(x, y);
+        Assert.True(App.Core.ScrollPanel.GetInstance().IsPanelOpen());
+        Tap(x, 20);
+        Assert.False(App.Core.ScrollPanel.GetInstance().IsPanelOpen());
+
+        // opening the panel hid the on-screen keyboard; the keys go on: "hi" is sent (85), and the server has carol
+        // walk up and answer, shown over her
+        GameHost.Run("key h", "key i", "wait 2", "key Return", "wait 3");
+        Assert.True(Logged("recv 85 (5 bytes): 0002686900"));
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("hello player"), 3000));
+        Assert.False(EventBus.IsOpen);
+    }
+
+    [Fact]
+    public void APrivateMessageIsWrittenSentReceivedAndRead()
+    {
+        // saying "mail" has the server open the form (-88 mode 0); recipient and text are typed, Send sends them
+        GameHost.Run("key h", "wait 2", "type mail", "key Return", "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == OptionsDialog.GetInstance(), 3000));
+        TapLabel("Recipient:", 80);
+        GameHost.Run("type carol", "wait 3");
+        TapLabel("Message:", 0, 40);
+        GameHost.Run("type see you", "wait 3");
+        TapLabel("Send");
+        Assert.True(Logged("recv -88 (23 bytes): byte 0, byte 0, int 7, utf \"carol\", utf \"see you\", byte 0"));
+
+        // carol's answer waits while the form is open; Cancel closes it and shows her message, a tap outside closes that
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("send -88 (36 bytes"), 3000));
+        TapLabel("Cancel");
+        Assert.Same(OptionsDialog.GetInstance(), GameScreen.CurrentScene);
+        Assert.Contains("Thanks for your mail!", GameHost.Labels);
+        Assert.Contains("carol", GameHost.Labels);
+        GameHost.Run("tap 400 440", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
+    public void GroupMessagesReachServerPacketHandler2AndTheWorldKeepsItsOwn()
+    {
+        // saying "guild" has the server send -112 12; ServerPacketHandler2 asks for the group (-112 1 [5]) and shows
+        // the answer on PlayerStore; the group's message (9) lands in the messages screen, unread
+        GameHost.Run("key h", "wait 2", "type guild", "key Return", "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == PlayerStore.grm(), 3000));
+        Assert.True(Logged("recv -112 (5 bytes): byte 1 | rest 00000005"));
+        Assert.Contains("Lake Club", GameHost.Labels);
+        Assert.Contains("carol", GameHost.Labels);
+        Assert.True(GameHost.RunUntil(() => App.Dialogs.Hud.jwj().jvm, 3000));
+
+        // the world's handler still takes its codes: 84 sets the player's money
+        var money = new ByteWriter();
+        money.WriteInt32(1234); money.WriteInt32(100); money.WriteInt32(50);
+        PacketDispatcher.GetInstance().HandleMessage(new Packet(84, money.ToArray()));
+        Assert.Equal(1234, Game.GameBootstrap.Connection.Stats[0]);
+
+        TapLabel(StringTable.Text215);
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
+    public void TheOnlineGiftsShowTheirProgressAndAReachedGiftIsClaimed()
+    {
+        // saying "gift" has the server send the progress (-87 action 0): the screen shows over the world
+        GameHost.Run("key h", "wait 2", "type gift", "key Return", "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopScreen.GetInstance(), 3000));
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("60") && ShopScreen.GetInstance().displayedGold == 60, 3000));
+
+        // the gift at 60 is reached and not taken: a tap claims it (-87 [4][3]), the rewards come (action 2) and are
+        // acknowledged (-87 [4][0])
+        TapLabel("60", 0, -38);
+        Assert.True(Logged("recv -87 (2 bytes): byte 4 | rest 03"));
+        Assert.True(Logged("recv -87 (2 bytes): byte 4 | rest 00"));
+
+        // a tap beside the panel goes back to the world
+        GameHost.Run("tap 10 300", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
+    public void ARewardIsPickedFromTheTimedOffer()
+    {
+        // saying "offer" has the server make one (-14): the dialog counts its seconds down, the HUD's button runs meanwhile
+        GameHost.Run("key h", "wait 2", "type offer", "key Return", "wait 5");
+        var dialog = App.Dialogs.ChoiceDialog.GetInstance();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == dialog, 3000));
+        Assert.True(dialog.IsOpen);
+        Assert.Contains(GameScreen.FormatTime(dialog.TargetIndex), GameHost.Labels);
+
+        // the items' sprites come (-108); a tap on the second item selects it, its command sends the pick (-14 [1][1])
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("fishing rod"), 3000));
+        var grid = GameScreen.HudPanel;
+        Tap(grid.StartX + grid.CellHeight * 3 / 2, grid.OriginY + grid.CellWidth / 2);
+        Assert.Equal(1, dialog.Index);
+        Tap(dialog.ItemDown.OffsetX, dialog.ItemDown.OffsetY + ListMenu.reserveB / 2);
+        Assert.True(Logged("recv -14 (2 bytes): 0101"));
+
+        // a tap outside closes it
+        GameHost.Run("tap 10 460", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+}
