@@ -11,7 +11,7 @@ public class ScreenTests
     public ScreenTests() { GameHost.EnterWorld(); }
 
     // taps the middle of a label the last frame drew, as the player taps a command's text
-    static void Tap(string label)
+    internal static void Tap(string label)
     {
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(label), 3000), label + " is not drawn");
         var place = PlayerLoop.LastFrame.Labels.Last(l => l.Text == label).Place;

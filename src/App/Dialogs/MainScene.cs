@@ -218,6 +218,7 @@ namespace App.Dialogs
 			menu.Add(new DrawCommand(StringTable.Text183, -6, this));
 			menu.Add(new DrawCommand(StringTable.Text230, -7, this));
 			menu.Add(retryButton);
+			menu.Add(new DrawCommand(StringTable.Text290, -8, this));
 			ScrollableListMenu.GetInstance().Open(menu);
 		}
 
@@ -247,6 +248,13 @@ namespace App.Dialogs
 			case -7:
 				isTutorialShown = true;
 				jbs();
+				return;
+			case -8:
+				// the player's house: its kind and tileset first (-53 [0], LevelScreen.ApplyMenuResult), then the house itself (-55)
+				lastSelectedSlot = GameBootstrap.Connection.Team;
+				App.Core.ServerPacketHandler.Register();
+				GameScreen.OpenHome();
+				PacketSender.GetInstance().SendSkillUse(0);
 				return;
 			}
 			Actor actor = GameState.ird(objectId);
