@@ -21,9 +21,9 @@ public class HouseTests
         else GameHost.Run("tap 10 15", "wait 8");
     }
 
+    // each test starts in the world (GameHost.EnterWorld), so the house comes fresh from the server
     static void EnterHouse()
     {
-        if (GameScreen.CurrentScene == LevelScreen.GetInstance()) return;
         OpenMenu();
         Tap(StringTable.Text290); // My House
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == LevelScreen.GetInstance(), 5000));
@@ -57,5 +57,45 @@ public class HouseTests
         Assert.Contains(StringTable.Text276, GameHost.Labels);
         Tap(StringTable.Text023);
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    // Decorate > Floor & Walls: the palette (-13), a tile picked from it painted on a floor cell, Done sends the tiles (-16)
+    static void Repaint(string cellTap)
+    {
+        EnterHouse();
+        OpenMenu();
+        Tap(StringTable.Text276); // Decorate
+        Tap(StringTable.Text278); // Floor & Walls
+        Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == ItemMenu.GetInstance(), 3000));
+        GameHost.Run("tap 330 330", "wait 8"); // Stone floor
+        Assert.True(LevelScreen.isPaletteOpen);
+        GameHost.Run(cellTap, "wait 8");
+        Tap(StringTable.Text248); // Done
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text014), 3000)); // the server's question
+    }
+
+    [Fact]
+    public void APaintedFloorTileGoesToTheServerAndStaysWhenThePlayerConfirms()
+    {
+        Repaint("tap 362 384"); // the floor cell (1, 1)
+        Assert.True(Logged("recv -13 (0 bytes)"));
+        Assert.True(Logged("recv -16 (28 bytes): short 0, short 20 | rest 0202020202000101"));
+        Tap(StringTable.Text014); // Yes: -16 [1]
+        Assert.True(Logged("recv -16 (28 bytes): short 1, short 20 | rest 0202020202000101"));
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("The house is repainted."), 3000));
+        Tap(StringTable.Text025);
+        Assert.Equal(1, GameState.imq[6]);
+        Assert.False(LevelScreen.isPaletteOpen);
+    }
+
+    [Fact]
+    public void RefusingTheRepaintPutsTheOldTilesBack()
+    {
+        Repaint("tap 438 384"); // the floor cell (3, 1)
+        Assert.Equal(1, GameState.imq[8]);
+        Tap(StringTable.Text015); // No
+        Assert.Equal(0, GameState.imq[8]);
+        Assert.Null(GameScreen.ActiveModal);
+        LeaveHouse();
     }
 }

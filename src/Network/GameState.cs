@@ -996,8 +996,8 @@ namespace Network
 			{
 				player.Health = player.StartX = imr * imv / 2;
 				player.MaxHealth = player.StartY = ims * imv / 2;
+				CameraViewport.GetShared().RecalculateBounds(imm);
 			}
-			CameraViewport.GetShared().RecalculateBounds(imm);
 		}
 
 		// ---- drawing (map space; each part sets the camera itself) ----

@@ -1042,8 +1042,8 @@ namespace App.Dialogs {
 
     public void SetTileTypes(LabelInfo[] types) {
       tileTypes = types;
-      ShowTilePalette();
       GameScreen.ResetTargets();
+      ShowTilePalette();
     }
 
     private void ClearUnitTiles(MapObject unit) {
