@@ -1,0 +1,101 @@
+using App.Core;
+using App.Dialogs;
+using Core;
+using Network;
+using Xunit;
+
+// The house editor (LevelScreen, its messages through App.Core.ServerPacketHandler): the world menu's My House asks
+// for the house's kind and tileset (-53, -73), then the house (-55); the house's own menu (the top bar's tab) edits it.
+public class HouseTests
+{
+    public HouseTests() { GameHost.EnterWorld(); }
+
+    static void Tap(string label) => ScreenTests.Tap(label);
+
+    static bool Logged(string line) => GameHost.RunUntil(() => GameHost.ServerLog.Contains(line), 3000);
+
+    // the top bar's tab opens the menu of the screen shown (HudRenderer.UpdateTopBar -> OnIndexReset)
+    static void OpenMenu()
+    {
+        if (GameScreen.CurrentScene == MainScene.GetInstance()) Tap(StringTable.Text002);
+        else GameHost.Run("tap 10 15", "wait 8");
+    }
+
+    // each test starts in the world (GameHost.EnterWorld), so the house comes fresh from the server
+    static void EnterHouse()
+    {
+        OpenMenu();
+        Tap(StringTable.Text290); // My House
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == LevelScreen.GetInstance(), 5000));
+        GameHost.Run("wait 3");
+    }
+
+    static void LeaveHouse()
+    {
+        OpenMenu();
+        Tap(StringTable.Text023); // Exit >
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
+    public void MyHouseInTheWorldMenuLoadsTheTilesetAndOpensThePlayersHouse()
+    {
+        EnterHouse();
+        Assert.True(Logged("recv -53 (1 bytes): byte 0"));
+        Assert.True(Logged("recv -73 (0 bytes)"));
+        Assert.True(Logged("recv -55 (4 bytes): int 1"));
+        // the house of the script: 5 columns, 4 rows, the walls on top, the way out (21) in the middle of the bottom row
+        Assert.Equal((5, 4), ((int)GameState.Columns, (int)GameState.Rows));
+        Assert.Equal(68, GameState.CurrentMap);
+        Assert.Equal(new sbyte[] { 88, 88, 88, 88, 88, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 21, 80, 80 }, GameState.imt);
+        // the player stands above the way out and tells the server so (-89: facing, x, y)
+        Assert.Equal((60, 66), (Game.GameBootstrap.Connection.Health, Game.GameBootstrap.Connection.MaxHealth));
+        Assert.True(Logged("recv -89 (5 bytes): 02003c0042"));
+        // the house's own menu: the owner's entries
+        OpenMenu();
+        Assert.Contains(StringTable.Text218, GameHost.Labels);
+        Assert.Contains(StringTable.Text276, GameHost.Labels);
+        Tap(StringTable.Text023);
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    // Decorate > Floor & Walls: the palette (-13), a tile picked from it painted on a floor cell, Done sends the tiles (-16)
+    static void Repaint(string cellTap)
+    {
+        EnterHouse();
+        OpenMenu();
+        Tap(StringTable.Text276); // Decorate
+        Tap(StringTable.Text278); // Floor & Walls
+        Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == ItemMenu.GetInstance(), 3000));
+        GameHost.Run("tap 330 330", "wait 8"); // Stone floor
+        Assert.True(LevelScreen.isPaletteOpen);
+        GameHost.Run(cellTap, "wait 8");
+        Tap(StringTable.Text248); // Done
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text014), 3000)); // the server's question
+    }
+
+    [Fact]
+    public void APaintedFloorTileGoesToTheServerAndStaysWhenThePlayerConfirms()
+    {
+        Repaint("tap 362 384"); // the floor cell (1, 1)
+        Assert.True(Logged("recv -13 (0 bytes)"));
+        Assert.True(Logged("recv -16 (28 bytes): short 0, short 20 | rest 0202020202000101"));
+        Tap(StringTable.Text014); // Yes: -16 [1]
+        Assert.True(Logged("recv -16 (28 bytes): short 1, short 20 | rest 0202020202000101"));
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("The house is repainted."), 3000));
+        Tap(StringTable.Text025);
+        Assert.Equal(1, GameState.imq[6]);
+        Assert.False(LevelScreen.isPaletteOpen);
+    }
+
+    [Fact]
+    public void RefusingTheRepaintPutsTheOldTilesBack()
+    {
+        Repaint("tap 438 384"); // the floor cell (3, 1)
+        Assert.Equal(1, GameState.imq[8]);
+        Tap(StringTable.Text015); // No
+        Assert.Equal(0, GameState.imq[8]);
+        Assert.Null(GameScreen.ActiveModal);
+        LeaveHouse();
+    }
+}
