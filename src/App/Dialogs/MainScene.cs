@@ -217,6 +217,7 @@ namespace App.Dialogs
 			menu.Add(new DrawCommand(StringTable.Text185, -5, this));
 			menu.Add(new DrawCommand(StringTable.Text183, -6, this));
 			menu.Add(new DrawCommand(StringTable.Text230, -7, this));
+			menu.Add(new DrawCommand(StringTable.Text269, -8, this));
 			menu.Add(retryButton);
 			ScrollableListMenu.GetInstance().Open(menu);
 		}
@@ -247,6 +248,10 @@ namespace App.Dialogs
 			case -7:
 				isTutorialShown = true;
 				jbs();
+				return;
+			case -8:
+				// the farm: the server asks (102 [0 text]) or lets the player in (102 [1 ...], ServerPacketHandler3)
+				PacketSender3.GetInstance().SendOptionalPairCode102(0, -1);
 				return;
 			}
 			Actor actor = GameState.ird(objectId);

@@ -2404,6 +2404,17 @@ namespace App.Dialogs
             {
                 levelOffset = Wanderer.DefaultSpeed + (int)upperExtra;
                 scoreOffset = Chaser.Difficulty2 + (int)lowerExtra;
+                // the town's places come with its map (71, Events): the four fields (cells), then in pixels the upper and lower
+                // yards, the two pens and the owner's sign
+                for (int i = 0; i < spawnAreas.Length; i++)
+                {
+                    spawnAreas[i] = new GridPoint(Events.MapPointsX[i], Events.MapPointsY[i]);
+                }
+                upperBound = new GridPoint(Events.MapPointsX[4], Events.MapPointsY[4]);
+                lowerBound = new GridPoint(Events.MapPointsX[5], Events.MapPointsY[5]);
+                Wanderer2.Center = new GridPoint(Events.MapPointsX[6], Events.MapPointsY[6]);
+                Chaser.ExitPoint = new GridPoint(Events.MapPointsX[7], Events.MapPointsY[7]);
+                labelCell = new GridPoint(Events.MapPointsX[8], Events.MapPointsY[8]);
                 int upperColumn = upperBound.X / 24;
                 int lowerColumn = lowerBound.X / 24 + 2;
                 ResourceReader reader = GameState.iqw(25);
@@ -2694,6 +2705,7 @@ namespace App.Dialogs
         public void RequestCity(int cityId, bool rebuild)
         {
             rebuildOnLoad = rebuild;
+            Game.ServerPacketHandler3.Register();
             PacketSender3.GetInstance().SendIntCode69(cityId);
             PacketSender3.GetInstance().SendCode70();
         }

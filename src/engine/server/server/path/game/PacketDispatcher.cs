@@ -11,7 +11,23 @@ namespace App.Core
 	{
 		private static PacketDispatcher instance;
 
-		public PacketHandlerBase Fallback;
+		// the handlers registered (a Register() sets Fallback), the last registered first; null clears them
+		private ObjectList handlers = new ObjectList();
+
+		public PacketHandlerBase Fallback
+		{
+			get { return handlers.GetCount() == 0 ? null : (PacketHandlerBase)handlers.GetAt(0); }
+			set
+			{
+				if (value == null)
+				{
+					handlers.Clear();
+					return;
+				}
+				handlers.Remove(value);
+				handlers.InsertAt(value, 0);
+			}
+		}
 
 		public static PacketDispatcher GetInstance()
 		{
@@ -75,6 +91,7 @@ namespace App.Core
 						}
 					}
 					MainScene.pendingSceneId = mapId;
+					ServerPacketHandler3.Register();
 					SceneUpdateHandler.Register();
 					MainScene.GetInstance().Show();
 					GameScreen.ResetTargets();
@@ -117,9 +134,11 @@ namespace App.Core
 					break;
 				}
 				default:
-					if (this.Fallback != null)
+					// the message goes on down the handlers until one of them reads it (one that has no case for a code reads nothing)
+					int size = packet.GetPayload().Available();
+					for (int i = 0; i < handlers.GetCount() && (i == 0 || packet.GetPayload().Available() == size); i++)
 					{
-						this.Fallback.__nabfbd10daf8965c8860b3582(packet);
+						((PacketHandlerBase)handlers.GetAt(i)).__nabfbd10daf8965c8860b3582(packet);
 					}
 					break;
 				}

@@ -58,6 +58,8 @@ namespace Network
 			GameState.ims = rows;
 			GameState.imq = map;
 			GameState.imt = types;
+			// the town's tiles are kept as map 25's, which TownScreen.ExpandMap reads whole (ResourceReader.ReadUInt = the bytes left)
+			PrefsStorage.Save("map25", tiles);
 		}
 
 		public static void LoadCardData(sbyte[] data)
