@@ -4,6 +4,7 @@ using Core;
 using Game;
 using Gameplay;
 using Network;
+using System.Reflection;
 using Xunit;
 
 // The town/farm (TownScreen, ServerPacketHandler3 answering PacketSender3), from the world's menu, against town.txt.
@@ -22,6 +23,8 @@ public class TownTests : IDisposable
         PacketDispatcher.GetInstance().HandleMessage(new Packet(80, payload.ToArray()));
         GameHost.Run("wait 3");
     }
+
+    static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(owner)!;
 
     // taps the middle of a label the last frame drew, as the player taps a command's text
     static void Tap(string label)
@@ -59,5 +62,47 @@ public class TownTests : IDisposable
         Assert.Equal((2, 3), (first.TileX, first.TileY));
         Assert.Contains("recv 102 (2 bytes): byte 1, byte 0", GameHost.ServerLog);
         Assert.Contains("recv 69 (4 bytes): int 1", GameHost.ServerLog);
+    }
+
+    [Fact]
+    public void TheMarketStallShowsItsSlotsCollectsASoldOneListsAnItemAndCloses()
+    {
+        EnterTown();
+        GameHost.Run("tap 23 18", "wait 5");
+        Dispose();
+        Tap("Menu");
+        Tap(StringTable.ItemBoxTitles[0]);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ItemBoxWindow.GetInstance(), 3000));
+        var stall = ItemBoxWindow.GetInstance();
+        var slots = Field<ObjectList>(stall, "items");
+        Assert.Contains("Wheat", GameHost.Labels);
+        Assert.Contains("Fertiliser", GameHost.Labels);
+        // 103/0 sends 'sold' first and 'expired' only for a slot not sold: the sold one is locked, the other marked
+        var sold = (ItemBoxWindow.ItemSlot)slots.GetAt(0);
+        var expired = (ItemBoxWindow.ItemSlot)slots.GetAt(1);
+        Assert.True(sold.IsLocked && !sold.IsMarked);
+        Assert.True(expired.IsMarked && !expired.IsLocked);
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 103 (1 bytes): byte 8"), 3000));
+
+        // the sold slot, picked as the window opens, collects at a tap (103 [int 0]); 103/4 empties it
+        GameHost.Run("tap 160 100", "wait 3");
+        Assert.True(GameHost.RunUntil(() => slots.GetAt(0) == null, 3000));
+        Assert.Contains("recv 103 (4 bytes): int 0", GameHost.ServerLog);
+
+        // an empty slot opens the sale window on the first of the goods, with that item's limits (6 owned, price 5)
+        // (the first tap on a slot picks it, the next one uses it)
+        GameHost.Run("tap 170 150", "wait 3", "tap 170 150", "wait 3");
+        var sale = TradeWindow.GetInstance();
+        Assert.Same(sale, GameScreen.ActiveModal);
+        Assert.Equal(6, Field<int[]>(sale, "maxValues")[0]);
+        Assert.Equal(5, Field<int[]>(sale, "maxValues")[1]);
+        Tap(StringTable.ConfirmLabel);
+        Tap(StringTable.ConfirmLabel);
+        Assert.True(GameHost.RunUntil(() => slots.GetAt(2) is ItemBoxWindow.ItemSlot listed && listed.ItemId == 1, 3000));
+        Assert.Contains("recv 103 (11 bytes): byte 2, short 1", GameHost.ServerLog);
+
+        // a tap outside closes the stall
+        GameHost.Run("tap 20 300", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
 }

@@ -218,6 +218,8 @@ namespace App.Dialogs
 			menu.Add(new DrawCommand(StringTable.Text183, -6, this));
 			menu.Add(new DrawCommand(StringTable.Text230, -7, this));
 			menu.Add(new DrawCommand(StringTable.Text269, -8, this));
+			menu.Add(new DrawCommand(StringTable.ItemBoxTitles[0], -9, this));
+			menu.Add(new DrawCommand(StringTable.PanelTitle, -10, this));
 			menu.Add(retryButton);
 			ScrollableListMenu.GetInstance().Open(menu);
 		}
@@ -252,6 +254,13 @@ namespace App.Dialogs
 			case -8:
 				// the farm: the server asks (102 [0 text]) or lets the player in (102 [1 ...], ServerPacketHandler3)
 				PacketSender3.GetInstance().SendOptionalPairCode102(0, -1);
+				return;
+			case -9:
+				// the market stall (103 [0]) and the workshop (91 [0]): the server opens them (ServerPacketHandler3 103, 91)
+				PacketSender3.GetInstance().SendOptionalCode103(0, -1, -1);
+				return;
+			case -10:
+				PacketSender3.GetInstance().SendZeroCode91();
 				return;
 			}
 			Actor actor = GameState.ird(objectId);

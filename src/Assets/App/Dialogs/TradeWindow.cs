@@ -95,8 +95,10 @@ namespace App.Dialogs
 			}
 			this.fields[0].SetFocus(true);
 			this.RebuildEntries();
-			this.selectedIndex = 0;
+			this.selectedIndex = -1;
 			GameScreen.ActiveModal = this;
+			// the first item is picked as the others are, with its amount and price limits
+			this.SelectItem(0, true);
 		}
 
 		public void SetPriceTable(ObjectList table)

@@ -310,6 +310,8 @@ namespace App.Dialogs
 
         public override void Show()
         {
+            // in the town the town's handler takes its messages first (81, 83, 90, 92 mean other things in the world)
+            Game.ServerPacketHandler3.Register();
             if (GameState.imw == 1)
             {
                 EnemyWave wave = new EnemyWave(4, false, 0);
@@ -411,7 +413,7 @@ namespace App.Dialogs
             for (int i = 0; i < storage.GetCount(); i++)
             {
                 Item item = FindItemDef(id);
-                if (item.Level == id)
+                if (((Template)storage.GetAt(i)).Id == id)
                 {
                     Template template = (Template)storage.GetAt(i);
                     template.Description = item.Name;
@@ -2449,7 +2451,7 @@ namespace App.Dialogs
                 GameState.imr += (short)(upperExtra + lowerExtra);
                 GameState.imq = expanded;
                 GameState.imy.Clear();
-                GameScreen.ScreenLimits.iqp((ResourceReader)null, GameState.imm + 1, true);
+                GameScreen.ScreenLimits.iqp((ResourceReader)null, GameState.imm - 1, true);
                 GameBootstrap.Connection.Health += (int)lowerExtra * 24;
                 GameState.iqq(849, upperBound.X + 12 + TrigMath.RandomUpTo(levelOffset - 2) * 24, upperBound.Y + 12 + TrigMath.RandomUpTo(3) * 24, -1);
             }
@@ -2705,7 +2707,6 @@ namespace App.Dialogs
         public void RequestCity(int cityId, bool rebuild)
         {
             rebuildOnLoad = rebuild;
-            Game.ServerPacketHandler3.Register();
             PacketSender3.GetInstance().SendIntCode69(cityId);
             PacketSender3.GetInstance().SendCode70();
         }

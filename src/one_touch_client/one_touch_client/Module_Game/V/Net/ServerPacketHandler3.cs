@@ -355,7 +355,7 @@ namespace Game
 							short ingredientId = packet.GetPayload().ReadShort();
 							int ingredientNeeded = packet.GetPayload().ReadInt();
 							int ingredientOwned = packet.GetPayload().ReadInt();
-							ingredients.Add(new CraftingPanel.IngredientRow(ingredientId, ingredientNeeded, ingredientOwned));
+							ingredients.Add(new CraftingPanel.IngredientRow(ingredientId, ingredientOwned, ingredientNeeded));
 						}
 						bool firstFilter = packet.GetPayload().ReadBool();
 						bool secondFilter = packet.GetPayload().ReadBool();
@@ -656,7 +656,7 @@ namespace Game
 								{
 									boxItemMarked = packet.GetPayload().ReadBool();
 								}
-								boxSlots.Add(new ItemBoxWindow.ItemSlot(boxItemId, boxItemCount, boxItemValue, boxItemLocked, boxItemMarked));
+								boxSlots.Add(new ItemBoxWindow.ItemSlot(boxItemId, boxItemCount, boxItemValue, boxItemMarked, boxItemLocked));
 							}
 							else
 							{
