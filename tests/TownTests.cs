@@ -12,16 +12,12 @@ public class TownTests : IDisposable
 {
     public TownTests() { GameHost.EnterWorld(); }
 
-    // the town's home button (the header's first icon) asks for the world (-1 [8]); the stand-in cannot tell that from
-    // the start's -1 [8], so the world's 80 comes from here, as the server sends it
+    // the town's home button (the header's first icon) asks for the world again (-1 [8]); the server sends it (80)
     public void Dispose()
     {
         if (GameScreen.CurrentScene != TownScreen.GetInstance()) return;
-        GameHost.Run("tap 23 18", "wait 5");
-        var payload = new ByteWriter();
-        payload.WriteSByte(21); payload.WriteSByte(0); payload.WriteInt16(120); payload.WriteInt16(120); payload.WriteSByte(0);
-        PacketDispatcher.GetInstance().HandleMessage(new Packet(80, payload.ToArray()));
-        GameHost.Run("wait 3");
+        GameHost.Run("tap 23 18");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
     }
 
     static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(owner)!;

@@ -72,6 +72,9 @@ namespace GameServer
 			Program.Log("[" + id + "] closed");
 		}
 
+		// the codes this connection has had ('on CODE again' answers only from the second message with that code on)
+		private readonly HashSet<sbyte> seenCodes = new HashSet<sbyte>();
+
 		private void Handle(sbyte code, byte[] payload)
 		{
 			Program.Log("[" + id + "] recv " + code + " (" + payload.Length + " bytes): " + script.Describe(code, payload));
@@ -81,7 +84,7 @@ namespace GameServer
 			}
 			else
 			{
-				Rule reply = script.FindReply(code, payload);
+				Rule reply = script.FindReply(code, payload, !seenCodes.Add(code));
 				if (reply != null)
 				{
 					Send(reply.Message, reply.Line);

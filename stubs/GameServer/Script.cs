@@ -6,6 +6,7 @@
 //   log -47 byte int utf int        how to show a client message's payload in the log (the types cover the payload
 //                                   from its start; the rest is shown in hex)
 //   on -41 reply -41 byte 0 short 1 when -41 comes, answer with one -41 frame made of these fields
+//   on -1 8 again reply 80 byte 21  the same, but only when this connection has had a -1 before
 //   after -33 push 12 int 1         after -33 (and its reply) send this message too; several 'after' lines send several
 //   after -33 broadcast 5 byte 1    the same, but to every open connection
 //   include town.txt                the rules of another script (path relative to this one), as if written here
@@ -93,6 +94,7 @@ namespace GameServer
 		public Message Message;
 		public List<FieldType> Types;
 		public bool Broadcast;
+		public bool Again;
 		public int Line;
 
 		public bool Matches(sbyte code, byte[] payload)
@@ -119,12 +121,12 @@ namespace GameServer
 		public List<Rule> Rules = new List<Rule>();
 		public string Path;
 
-		public Rule FindReply(sbyte code, byte[] payload)
+		public Rule FindReply(sbyte code, byte[] payload, bool again = false)
 		{
 			Rule found = null;
 			foreach (Rule rule in Rules)
 			{
-				if (rule.Kind == "on" && rule.Matches(code, payload) && (found == null || rule.Prefix.Length > found.Prefix.Length))
+				if (rule.Kind == "on" && rule.Matches(code, payload) && (again || !rule.Again) && (found == null || rule.Prefix.Length > found.Prefix.Length))
 				{
 					found = rule;
 				}
@@ -221,6 +223,7 @@ namespace GameServer
 					}
 					else
 					{
+						rule.Again = word == "on" && !tokens[position].Quoted && tokens[position].Text == "again" && position++ > 0;
 						string verb = Expect(tokens, position++, number).Text;
 						if (word == "on" && verb != "reply" || word == "after" && verb != "push" && verb != "broadcast")
 						{
