@@ -7,6 +7,7 @@
 //                                   from its start; the rest is shown in hex)
 //   on -41 reply -41 byte 0 short 1 when -41 comes, answer with one -41 frame made of these fields
 //   on -33 0 3 98 97 100 refuse -33 byte 0 utf "No"   answer as 'reply' does, and send none of the 'after' lines
+//   on -1 8 again reply 80 byte 21  the same, but only when this connection has had a -1 before
 //   after -33 push 12 int 1         after -33 (and its reply) send this message too; several 'after' lines send several
 //   after -33 broadcast 5 byte 1    the same, but to every open connection
 //   get /servers file servers.txt   a plain HTTP GET of this path on the game's port answers these fields' bytes
@@ -97,6 +98,7 @@ namespace GameServer
 		public bool Broadcast;
 		public bool Refuse;
 		public string Path;
+		public bool Again;
 		public int Line;
 
 		public bool Matches(sbyte code, byte[] payload)
@@ -123,12 +125,12 @@ namespace GameServer
 		public List<Rule> Rules = new List<Rule>();
 		public string Path;
 
-		public Rule FindReply(sbyte code, byte[] payload)
+		public Rule FindReply(sbyte code, byte[] payload, bool again = false)
 		{
 			Rule found = null;
 			foreach (Rule rule in Rules)
 			{
-				if (rule.Kind == "on" && rule.Matches(code, payload) && (found == null || rule.Prefix.Length > found.Prefix.Length))
+				if (rule.Kind == "on" && rule.Matches(code, payload) && (again || !rule.Again) && (found == null || rule.Prefix.Length > found.Prefix.Length))
 				{
 					found = rule;
 				}
@@ -230,6 +232,7 @@ namespace GameServer
 					}
 					else
 					{
+						rule.Again = word == "on" && !tokens[position].Quoted && tokens[position].Text == "again" && position++ > 0;
 						string verb = Expect(tokens, position++, number).Text;
 						if (word == "on" && verb != "reply" && verb != "refuse" || word == "after" && verb != "push" && verb != "broadcast")
 						{

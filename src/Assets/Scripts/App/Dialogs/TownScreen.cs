@@ -310,6 +310,8 @@ namespace App.Dialogs
 
         public override void Show()
         {
+            // in the town the town's handler takes its messages first (81, 83, 90, 92 mean other things in the world)
+            Game.ServerPacketHandler3.Register();
             if (GameState.imw == 1)
             {
                 EnemyWave wave = new EnemyWave(4, false, 0);
@@ -411,7 +413,7 @@ namespace App.Dialogs
             for (int i = 0; i < storage.GetCount(); i++)
             {
                 Item item = FindItemDef(id);
-                if (item.Level == id)
+                if (((Template)storage.GetAt(i)).Id == id)
                 {
                     Template template = (Template)storage.GetAt(i);
                     template.Description = item.Name;
@@ -2404,6 +2406,17 @@ namespace App.Dialogs
             {
                 levelOffset = Wanderer.DefaultSpeed + (int)upperExtra;
                 scoreOffset = Chaser.Difficulty2 + (int)lowerExtra;
+                // the town's places come with its map (71, Events): the four fields (cells), then in pixels the upper and lower
+                // yards, the two pens and the owner's sign
+                for (int i = 0; i < spawnAreas.Length; i++)
+                {
+                    spawnAreas[i] = new GridPoint(Events.MapPointsX[i], Events.MapPointsY[i]);
+                }
+                upperBound = new GridPoint(Events.MapPointsX[4], Events.MapPointsY[4]);
+                lowerBound = new GridPoint(Events.MapPointsX[5], Events.MapPointsY[5]);
+                Wanderer2.Center = new GridPoint(Events.MapPointsX[6], Events.MapPointsY[6]);
+                Chaser.ExitPoint = new GridPoint(Events.MapPointsX[7], Events.MapPointsY[7]);
+                labelCell = new GridPoint(Events.MapPointsX[8], Events.MapPointsY[8]);
                 int upperColumn = upperBound.X / 24;
                 int lowerColumn = lowerBound.X / 24 + 2;
                 ResourceReader reader = GameState.iqw(25);
@@ -2438,7 +2451,7 @@ namespace App.Dialogs
                 GameState.imr += (short)(upperExtra + lowerExtra);
                 GameState.imq = expanded;
                 GameState.imy.Clear();
-                GameScreen.ScreenLimits.iqp((ResourceReader)null, GameState.imm + 1, true);
+                GameScreen.ScreenLimits.iqp((ResourceReader)null, GameState.imm - 1, true);
                 GameBootstrap.Connection.Health += (int)lowerExtra * 24;
                 GameState.iqq(849, upperBound.X + 12 + TrigMath.RandomUpTo(levelOffset - 2) * 24, upperBound.Y + 12 + TrigMath.RandomUpTo(3) * 24, -1);
             }

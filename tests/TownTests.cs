@@ -1,0 +1,104 @@
+using App.Core;
+using App.Dialogs;
+using Core;
+using Game;
+using Gameplay;
+using Network;
+using System.Reflection;
+using Xunit;
+
+// The town/farm (TownScreen, ServerPacketHandler3 answering PacketSender3), from the world's menu, against town.txt.
+public class TownTests : IDisposable
+{
+    public TownTests() { GameHost.EnterWorld(); }
+
+    // the town's home button (the header's first icon) asks for the world again (-1 [8]); the server sends it (80)
+    public void Dispose()
+    {
+        if (GameScreen.CurrentScene != TownScreen.GetInstance()) return;
+        GameHost.Run("tap 23 18");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
+    }
+
+    static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(owner)!;
+
+    // taps the middle of a label the last frame drew, as the player taps a command's text
+    static void Tap(string label)
+    {
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(label), 3000), label + " is not drawn");
+        var place = UnityEngine.Host.PlayerLoop.LastFrame.Labels.Last(l => l.Text == label).Place;
+        GameHost.Run($"tap {(int)(place.x + place.width / 2)} {(int)place.y + 16}", "wait 8");
+    }
+
+    // the world's Menu soft key, then Farm; the server asks (102) and OK lets the player into the town
+    static void EnterTown()
+    {
+        if (GameScreen.CurrentScene == TownScreen.GetInstance()) return;
+        Tap("Menu");
+        Tap(StringTable.Text269);
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Go into your farm?"), 3000));
+        Tap("Yes, I accept");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == TownScreen.GetInstance() && TownScreen.mapCells.GetCount() > 0, 5000));
+    }
+
+    [Fact]
+    public void TheWorldMenusFarmAsksThenOpensThePlayersTownWithTheCityTheServerSends()
+    {
+        Tap("Menu");
+        Tap(StringTable.Text269);
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Go into your farm?"), 3000));
+        Tap("Yes, I accept");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == TownScreen.GetInstance(), 5000));
+        GameHost.Run("wait 5");
+        Assert.Equal(Game.GameBootstrap.Connection.Team, TownScreen.activeCityId);
+        Assert.Equal(4, TownScreen.mapCells.GetCount());
+        Assert.False(TownScreen.isBattleMode);
+        // the fields stand where the town's places (71) put them, on the tiles 74 brought
+        TileOverlay first = (TileOverlay)TownScreen.mapCells.GetAt(0);
+        Assert.Equal((2, 3), (first.TileX, first.TileY));
+        Assert.Contains("recv 102 (2 bytes): byte 1, byte 0", GameHost.ServerLog);
+        Assert.Contains("recv 69 (4 bytes): int 1", GameHost.ServerLog);
+    }
+
+    [Fact]
+    public void TheMarketStallShowsItsSlotsCollectsASoldOneListsAnItemAndCloses()
+    {
+        EnterTown();
+        GameHost.Run("tap 23 18", "wait 5");
+        Dispose();
+        Tap("Menu");
+        Tap(StringTable.ItemBoxTitles[0]);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ItemBoxWindow.GetInstance(), 3000));
+        var stall = ItemBoxWindow.GetInstance();
+        var slots = Field<ObjectList>(stall, "items");
+        Assert.Contains("Wheat", GameHost.Labels);
+        Assert.Contains("Fertiliser", GameHost.Labels);
+        // 103/0 sends 'sold' first and 'expired' only for a slot not sold: the sold one is locked, the other marked
+        var sold = (ItemBoxWindow.ItemSlot)slots.GetAt(0);
+        var expired = (ItemBoxWindow.ItemSlot)slots.GetAt(1);
+        Assert.True(sold.IsLocked && !sold.IsMarked);
+        Assert.True(expired.IsMarked && !expired.IsLocked);
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 103 (1 bytes): byte 8"), 3000));
+
+        // the sold slot, picked as the window opens, collects at a tap (103 [int 0]); 103/4 empties it
+        GameHost.Run("tap 160 100", "wait 3");
+        Assert.True(GameHost.RunUntil(() => slots.GetAt(0) == null, 3000));
+        Assert.Contains("recv 103 (4 bytes): int 0", GameHost.ServerLog);
+
+        // an empty slot opens the sale window on the first of the goods, with that item's limits (6 owned, price 5)
+        // (the first tap on a slot picks it, the next one uses it)
+        GameHost.Run("tap 170 150", "wait 3", "tap 170 150", "wait 3");
+        var sale = TradeWindow.GetInstance();
+        Assert.Same(sale, GameScreen.ActiveModal);
+        Assert.Equal(6, Field<int[]>(sale, "maxValues")[0]);
+        Assert.Equal(5, Field<int[]>(sale, "maxValues")[1]);
+        Tap(StringTable.ConfirmLabel);
+        Tap(StringTable.ConfirmLabel);
+        Assert.True(GameHost.RunUntil(() => slots.GetAt(2) is ItemBoxWindow.ItemSlot listed && listed.ItemId == 1, 3000));
+        Assert.Contains("recv 103 (11 bytes): byte 2, short 1", GameHost.ServerLog);
+
+        // a tap outside closes the stall
+        GameHost.Run("tap 20 300", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+}
