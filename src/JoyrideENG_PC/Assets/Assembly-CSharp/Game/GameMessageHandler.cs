@@ -15,7 +15,15 @@ namespace Game
 	{
 		public static void Register()
 		{
+			// joined in front of the handler registered before, which gets what neither the lobby nor its game takes
+			if (PacketDispatcher.GetInstance().Fallback != GameMessageHandler.Instance)
+			{
+				GameMessageHandler.Instance.Next = PacketDispatcher.GetInstance().Fallback;
+			}
 			PacketDispatcher.GetInstance().Fallback = GameMessageHandler.Instance;
+			// the world opens (80): no table game is on and the game hall (96 set it) is left
+			GameMessageHandler.Instance.FallbackHandler = null;
+			ReelGame.isReady = false;
 		}
 
 		public override void __nabfbd10daf8965c8860b3582(Packet packet) { ProcessGameMessage(packet); }
@@ -276,7 +284,7 @@ namespace Game
 					return;
 				}
 				default:
-					this.FallbackHandler.__nabfbd10daf8965c8860b3582(packet);
+					(this.FallbackHandler ?? this.Next).__nabfbd10daf8965c8860b3582(packet);
 					return;
 				}
 			}
@@ -290,6 +298,8 @@ namespace Game
 		}
 
 		public PacketHandlerBase FallbackHandler;
+
+		public PacketHandlerBase Next;
 
 		public static LobbyScreen State;
 

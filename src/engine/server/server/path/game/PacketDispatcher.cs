@@ -76,6 +76,7 @@ namespace App.Core
 					}
 					MainScene.pendingSceneId = mapId;
 					SceneUpdateHandler.Register();
+					GameMessageHandler.Register();
 					MainScene.GetInstance().Show();
 					GameScreen.ResetTargets();
 					break;

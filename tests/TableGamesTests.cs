@@ -1,0 +1,83 @@
+using App.Core;
+using App.Dialogs;
+using App.Lobby;
+using Core;
+using Game;
+using Game.Screens;
+using Gameplay;
+using Network;
+using Xunit;
+
+// The table games: through a game hall's door in the world to the rooms (MarketMenu), a room's tables (ShopMenu) and a
+// table's seats (LobbyScreen), then each game; the stand-in server answers from table-games.txt.
+public class TableGamesTests : IDisposable
+{
+    readonly short[] tiles = GameState.imq;
+    readonly sbyte[] kinds = GameState.imt;
+    readonly short columns = GameState.imr;
+
+    public TableGamesTests() { GameHost.EnterWorld(); }
+
+    // out of the hall by its own exit: the server brings the world back (80), which takes the game's handler off
+    public void Dispose()
+    {
+        if (GameScreen.CurrentScene != MainScene.GetInstance())
+        {
+            GameScreen.OpenHome();
+            MarketMenu.GetInstance().OnCommand(2);
+            GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance() && GameScreen.ActiveModal == null, 5000);
+        }
+        (GameState.imq, GameState.imt, GameState.imr) = (tiles, kinds, columns);
+        GameScreen.ScreenLimits.iqp(null, GameState.CurrentMap, false);
+    }
+
+    static bool Logged(string line) => GameHost.RunUntil(() => GameHost.ServerLog.Contains(line), 3000);
+
+    // the map the world stands on, floor all over, with a game hall's door (tile type door) at column 8, row 5; the
+    // player reaches it and asks for the door's map (80 [door][-1]), the server answers 111 with the hall's game
+    static void EnterHall(int door)
+    {
+        GameState.imr = 20;
+        GameState.imq = new short[20 * 12];
+        GameState.imt = Enumerable.Repeat(GameState.TileFloor, 20 * 12).ToArray();
+        GameState.imt[5 * 20 + 8] = (sbyte)door;
+        GameScreen.ScreenLimits.iqp(null, GameState.CurrentMap, false);
+        Assert.True(GameScreen.ScreenLimits.iqp(8 * 24 + 12, 5 * 24 + 12));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MarketMenu.GetInstance(), 5000));
+    }
+
+    // rooms, room 1's tables, table 1
+    static void SitAtTable(int door)
+    {
+        EnterHall(door);
+        GameHost.Run("wait 3", "tap 300 171");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
+        GameHost.Run("wait 3", "tap 128 102");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene is LobbyScreen, 5000));
+        GameHost.Run("wait 3");
+    }
+
+    [Fact]
+    public void AHallsDoorShowsItsRoomsARoomItsTablesATableItsSeats()
+    {
+        EnterHall(73);
+        Assert.True(Logged("send 111 (1 bytes"));
+        Assert.Same(GameMessageHandler.State, MahjongTable.GetInstance());
+        GameHost.Run("wait 3");
+        Assert.Contains("9", GameHost.Labels);
+        GameHost.Run("tap 300 171");
+        Assert.True(Logged("recv 97 (1 bytes): byte 1"));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
+        GameHost.Run("wait 3");
+        Assert.Equal(3, ShopMenu.GetInstance().items.GetCount());
+        Assert.Contains("500", GameHost.Labels);
+        GameHost.Run("tap 128 102");
+        Assert.True(Logged("recv 98 (4 bytes): byte 1, byte 1, utf \"\""));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MahjongTable.GetInstance(), 5000));
+        GameHost.Run("wait 3");
+        Assert.Equal(1, LobbyScreen.HostId);
+        Assert.Contains("carol", GameHost.Labels);
+        Assert.Contains("player", GameHost.Labels);
+        Assert.True(LobbyScreen.FindPlayer(7).IsLocked);
+    }
+}
