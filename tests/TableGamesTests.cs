@@ -31,7 +31,7 @@ public class TableGamesTests : IDisposable
         GameScreen.ScreenLimits.iqp(null, GameState.CurrentMap, false);
     }
 
-    static bool Logged(string line) => GameHost.RunUntil(() => GameHost.ServerLog.Contains(line), 3000);
+    static void Logged(string line) => Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains(line), 3000), line + " not in:\n" + string.Join("\n", GameHost.ServerLog.Split('\n').Where(l => l.Contains("recv ") || l.Contains("send ")).TakeLast(6)));
 
     // the map the world stands on, floor all over, with a game hall's door (tile type door) at column 8, row 5; the
     // player reaches it and asks for the door's map (80 [door][-1]), the server answers 111 with the hall's game
@@ -61,23 +61,52 @@ public class TableGamesTests : IDisposable
     public void AHallsDoorShowsItsRoomsARoomItsTablesATableItsSeats()
     {
         EnterHall(73);
-        Assert.True(Logged("send 111 (1 bytes"));
+        Logged("send 111 (1 bytes");
         Assert.Same(GameMessageHandler.State, MahjongTable.GetInstance());
         GameHost.Run("wait 3");
         Assert.Contains("9", GameHost.Labels);
         GameHost.Run("tap 300 171");
-        Assert.True(Logged("recv 97 (1 bytes): byte 1"));
+        Logged("recv 97 (1 bytes): byte 1");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
         GameHost.Run("wait 3");
         Assert.Equal(3, ShopMenu.GetInstance().items.GetCount());
         Assert.Contains("500", GameHost.Labels);
         GameHost.Run("tap 128 102");
-        Assert.True(Logged("recv 98 (4 bytes): byte 1, byte 1, utf \"\""));
+        Logged("recv 98 (4 bytes): byte 1, byte 1, utf \"\"");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MahjongTable.GetInstance(), 5000));
         GameHost.Run("wait 3");
         Assert.Equal(1, LobbyScreen.HostId);
         Assert.Contains("carol", GameHost.Labels);
         Assert.Contains("player", GameHost.Labels);
         Assert.True(LobbyScreen.FindPlayer(7).IsLocked);
+    }
+
+    [Fact]
+    public void TheTablesRefreshFromTheServer()
+    {
+        EnterHall(73);
+        GameHost.Run("wait 3", "tap 300 171");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
+        int asked = GameHost.ServerLog.Split("recv 97 ").Length;
+        ShopMenu.GetInstance().OnKeyUp(1);
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split("recv 97 ").Length > asked, 3000));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance() && ShopMenu.GetInstance().items.GetCount() == 3, 3000));
+    }
+
+    [Fact]
+    public void TheSeatsReadyAndKickThroughTheServer()
+    {
+        SitAtTable(73);
+        LobbyScreen table = LobbyScreen.Instance;
+        Assert.Same(MahjongTable.GetInstance(), table);
+        // ready: 16 [room][table][true]; the server's 16 marks the player ready
+        table.OnCommand(5);
+        Logged("recv 16 (3 bytes): byte 1, byte 1, bool true");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.FindPlayer(1).IsLocked, 3000));
+        // kick: the menu lists carol; 11 [room][table][int id]; the server's 11 takes her seat
+        table.OnPointer(2, 0);
+        GameHost.Run("wait 5", "tap 380 110", "wait 5");
+        Logged("recv 11 (6 bytes): byte 1, byte 1, int 7");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.FindPlayer(7) == null, 3000));
     }
 }

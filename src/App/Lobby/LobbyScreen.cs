@@ -56,6 +56,13 @@ namespace App.Lobby
 			RetrySession();
 		}
 
+		// a table shown (98) becomes the lobby's Instance through OnShow, which nothing else calls
+		public override void Show()
+		{
+			base.Show();
+			OnShow();
+		}
+
 		public override void OnShow()
 		{
 			GameScreen.ClearKeyDown();
