@@ -82,11 +82,18 @@ public class TableGamesTests : IDisposable
     }
 
     [Fact]
-    public void TheTablesRefreshFromTheServer()
+    public void ATableWithAPasswordTakesItAndTheTablesRefresh()
     {
         EnterHall(73);
         GameHost.Run("wait 3", "tap 300 171");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
+        // table 2 wants a password: the keyboard opens, what is typed goes with 98
+        GameHost.Run("wait 3", "tap 304 102");
+        Assert.True(GameHost.RunUntil(() => UnityEngine.TouchScreenKeyboard.visible, 3000));
+        GameHost.Run("type pw", "key Return", "wait 70");
+        Logged("recv 98 (6 bytes): byte 1, byte 2, utf \"pw\"");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MahjongTable.GetInstance(), 3000));
+        ShopMenu.GetInstance().Show();
         int asked = GameHost.ServerLog.Split("recv 97 ").Length;
         ShopMenu.GetInstance().OnKeyUp(1);
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split("recv 97 ").Length > asked, 3000));
@@ -94,7 +101,7 @@ public class TableGamesTests : IDisposable
     }
 
     [Fact]
-    public void TheSeatsReadyAndKickThroughTheServer()
+    public void TheSeatsReadyBetChatAndKickThroughTheServer()
     {
         SitAtTable(73);
         LobbyScreen table = LobbyScreen.Instance;
@@ -103,6 +110,21 @@ public class TableGamesTests : IDisposable
         table.OnCommand(5);
         Logged("recv 16 (3 bytes): byte 1, byte 1, bool true");
         Assert.True(GameHost.RunUntil(() => LobbyScreen.FindPlayer(1).IsLocked, 3000));
+        // bet: 29 [room][table][int]; the server's 29 sets the table's credits
+        table.OnPointer(10, 0);
+        Assert.True(GameHost.RunUntil(() => UnityEngine.TouchScreenKeyboard.visible, 3000));
+        GameHost.Run("type 300", "key Return", "wait 70");
+        Logged("recv 29 (6 bytes): byte 1, byte 1, int 300");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.Credits == 300, 3000));
+        // chat: 28 [room][table][text]; the server's 99 shows it over the player
+        table.OnPointer(12, 0);
+        Assert.True(GameHost.RunUntil(() => UnityEngine.TouchScreenKeyboard.visible, 3000));
+        GameHost.Run("type hi", "key Return", "wait 70");
+        Logged("recv 28 (6 bytes): byte 1, byte 1, utf \"hi\"");
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("hello table"), 3000));
+        Assert.Contains("Message was sent.", GameHost.Labels);
+        GameHost.Run("tap 400 450", "wait 5");
+        Assert.Null(GameScreen.ActiveModal);
         // kick: the menu lists carol; 11 [room][table][int id]; the server's 11 takes her seat
         table.OnPointer(2, 0);
         GameHost.Run("wait 5", "tap 380 110", "wait 5");

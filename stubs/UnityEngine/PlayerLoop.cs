@@ -91,6 +91,7 @@ namespace UnityEngine.Host
         public static void KeyDown(KeyCode key, char character)
         {
             events.Add(new Event { type = EventType.KeyDown, keyCode = key, mousePosition = GuiMouse() });
+            if (key == KeyCode.Return && TouchScreenKeyboard.visible) TouchScreenKeyboard.current.done = true; // the keyboard's Done
             if (character != '\0') events.Add(new Event { type = EventType.KeyDown, keyCode = KeyCode.None, character = character, mousePosition = GuiMouse() });
         }
 

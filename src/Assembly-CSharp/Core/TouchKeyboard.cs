@@ -77,7 +77,13 @@ namespace Core
 				TouchKeyboard.timerRunning = false;
 				if (TouchKeyboard.Keyboard.done)
 				{
+					// the prompt opened with the keyboard gets what was typed (nothing handed it on)
+					string typed = TouchKeyboard.Keyboard.text;
 					TouchKeyboard.Close();
+					if (TouchKeyboard.MessageSink != null)
+					{
+						TouchKeyboard.MessageSink.Invoke(typed);
+					}
 				}
 			}
 		}
