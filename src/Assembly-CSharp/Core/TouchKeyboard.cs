@@ -77,12 +77,13 @@ namespace Core
 				TouchKeyboard.timerRunning = false;
 				if (TouchKeyboard.Keyboard.done)
 				{
-					// Done hands the typed text to the screen that opened the keyboard
+					// the prompt opened with the keyboard gets what was typed (nothing handed it on)
+					string typed = TouchKeyboard.Keyboard.text;
+					TouchKeyboard.Close();
 					if (TouchKeyboard.MessageSink != null)
 					{
-						TouchKeyboard.MessageSink.Invoke(TouchKeyboard.Keyboard.text);
+						TouchKeyboard.MessageSink.Invoke(typed);
 					}
-					TouchKeyboard.Close();
 				}
 			}
 		}

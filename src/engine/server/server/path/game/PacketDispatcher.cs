@@ -97,6 +97,7 @@ namespace App.Core
 					ServerPacketHandler3.Register();
 					SceneUpdateHandler.Register();
 					ServerPacketHandler2.RegisterHandler();
+					GameMessageHandler.Register();
 					MainScene.GetInstance().Show();
 					GameScreen.ResetTargets();
 					break;

@@ -1,0 +1,134 @@
+using App.Core;
+using App.Dialogs;
+using App.Lobby;
+using Core;
+using Game;
+using Game.Screens;
+using Gameplay;
+using Network;
+using Xunit;
+
+// The table games: through a game hall's door in the world to the rooms (MarketMenu), a room's tables (ShopMenu) and a
+// table's seats (LobbyScreen), then each game; the stand-in server answers from table-games.txt.
+public class TableGamesTests : IDisposable
+{
+    readonly short[] tiles = GameState.imq;
+    readonly sbyte[] kinds = GameState.imt;
+    readonly short columns = GameState.imr;
+
+    public TableGamesTests() { GameHost.EnterWorld(); }
+
+    // out of the hall by its own exit: the server brings the world back (80), which takes the game's handler off
+    public void Dispose()
+    {
+        if (GameScreen.CurrentScene != MainScene.GetInstance())
+        {
+            GameScreen.OpenHome();
+            MarketMenu.GetInstance().OnCommand(2);
+            GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance() && GameScreen.ActiveModal == null, 5000);
+        }
+        (GameState.imq, GameState.imt, GameState.imr) = (tiles, kinds, columns);
+        GameScreen.ScreenLimits.iqp(null, GameState.CurrentMap, false);
+    }
+
+    static void Logged(string line) => Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains(line), 3000), line + " not in:\n" + string.Join("\n", GameHost.ServerLog.Split('\n').Where(l => l.Contains("recv ") || l.Contains("send ")).TakeLast(6)));
+
+    // the map the world stands on, floor all over, with a game hall's door (tile type door) at column 8, row 5; the
+    // player reaches it and asks for the door's map (80 [door][-1]), the server answers 111 with the hall's game
+    static void EnterHall(int door)
+    {
+        GameState.imr = 20;
+        GameState.imq = new short[20 * 12];
+        GameState.imt = Enumerable.Repeat(GameState.TileFloor, 20 * 12).ToArray();
+        GameState.imt[5 * 20 + 8] = (sbyte)door;
+        GameScreen.ScreenLimits.iqp(null, GameState.CurrentMap, false);
+        Assert.True(GameScreen.ScreenLimits.iqp(8 * 24 + 12, 5 * 24 + 12));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MarketMenu.GetInstance(), 5000));
+    }
+
+    // rooms, room 1's tables, table 1
+    static void SitAtTable(int door)
+    {
+        EnterHall(door);
+        GameHost.Run("wait 3", "tap 300 171");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
+        GameHost.Run("wait 3", "tap 128 102");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene is LobbyScreen, 5000));
+        GameHost.Run("wait 3");
+    }
+
+    [Fact]
+    public void AHallsDoorShowsItsRoomsARoomItsTablesATableItsSeats()
+    {
+        EnterHall(73);
+        Logged("send 111 (1 bytes");
+        Assert.Same(GameMessageHandler.State, MahjongTable.GetInstance());
+        GameHost.Run("wait 3");
+        Assert.Contains("9", GameHost.Labels);
+        GameHost.Run("tap 300 171");
+        Logged("recv 97 (1 bytes): byte 1");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
+        GameHost.Run("wait 3");
+        Assert.Equal(3, ShopMenu.GetInstance().items.GetCount());
+        Assert.Contains("500", GameHost.Labels);
+        GameHost.Run("tap 128 102");
+        Logged("recv 98 (4 bytes): byte 1, byte 1, utf \"\"");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MahjongTable.GetInstance(), 5000));
+        GameHost.Run("wait 3");
+        Assert.Equal(1, LobbyScreen.HostId);
+        Assert.Contains("carol", GameHost.Labels);
+        Assert.Contains("player", GameHost.Labels);
+        Assert.True(LobbyScreen.FindPlayer(7).IsLocked);
+    }
+
+    [Fact]
+    public void ATableWithAPasswordTakesItAndTheTablesRefresh()
+    {
+        EnterHall(73);
+        GameHost.Run("wait 3", "tap 300 171");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
+        // table 2 wants a password: the keyboard opens, what is typed goes with 98
+        GameHost.Run("wait 3", "tap 304 102");
+        Assert.True(GameHost.RunUntil(() => UnityEngine.TouchScreenKeyboard.visible, 3000));
+        GameHost.Run("type pw", "key Return", "wait 70");
+        Logged("recv 98 (6 bytes): byte 1, byte 2, utf \"pw\"");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MahjongTable.GetInstance(), 3000));
+        ShopMenu.GetInstance().Show();
+        int asked = GameHost.ServerLog.Split("recv 97 ").Length;
+        ShopMenu.GetInstance().OnKeyUp(1);
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split("recv 97 ").Length > asked, 3000));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance() && ShopMenu.GetInstance().items.GetCount() == 3, 3000));
+    }
+
+    [Fact]
+    public void TheSeatsReadyBetChatAndKickThroughTheServer()
+    {
+        SitAtTable(73);
+        LobbyScreen table = LobbyScreen.Instance;
+        Assert.Same(MahjongTable.GetInstance(), table);
+        // ready: 16 [room][table][true]; the server's 16 marks the player ready
+        table.OnCommand(5);
+        Logged("recv 16 (3 bytes): byte 1, byte 1, bool true");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.FindPlayer(1).IsLocked, 3000));
+        // bet: 29 [room][table][int]; the server's 29 sets the table's credits
+        table.OnPointer(10, 0);
+        Assert.True(GameHost.RunUntil(() => UnityEngine.TouchScreenKeyboard.visible, 3000));
+        GameHost.Run("type 300", "key Return", "wait 70");
+        Logged("recv 29 (6 bytes): byte 1, byte 1, int 300");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.Credits == 300, 3000));
+        // chat: 28 [room][table][text]; the server's 99 shows it over the player
+        table.OnPointer(12, 0);
+        Assert.True(GameHost.RunUntil(() => UnityEngine.TouchScreenKeyboard.visible, 3000));
+        GameHost.Run("type hi", "key Return", "wait 70");
+        Logged("recv 28 (6 bytes): byte 1, byte 1, utf \"hi\"");
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("hello table"), 3000));
+        Assert.Contains("Message was sent.", GameHost.Labels);
+        GameHost.Run("tap 400 450", "wait 5");
+        Assert.Null(GameScreen.ActiveModal);
+        // kick: the menu lists carol; 11 [room][table][int id]; the server's 11 takes her seat
+        table.OnPointer(2, 0);
+        GameHost.Run("wait 5", "tap 380 110", "wait 5");
+        Logged("recv 11 (6 bytes): byte 1, byte 1, int 7");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.FindPlayer(7) == null, 3000));
+    }
+}
