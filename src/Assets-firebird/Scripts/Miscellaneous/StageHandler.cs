@@ -323,6 +323,7 @@ namespace App.Core {
 			public InfoPanel() {
 				panelWidth = 200;
 				panelHeight = (short)(Controller.LineHeight * 11);
+				ItemDown = new DrawCommand(StringTable.CloseText, 0, this);
 			}
 
 			public override void OnPointer(int command, int arg) {

@@ -116,6 +116,10 @@ namespace App.Core
 					LoadingScreen.GetInstance().CountAnswer();
 					break;
 				}
+				// the pen race begins (PlayScreen): its handler takes this message and the race's next ones
+				case 1:
+					StageHandler.Initialize();
+					goto default;
 				default:
 					if (this.Fallback != null)
 					{

@@ -1,0 +1,44 @@
+using App.Core;
+using App.Dialogs;
+using Core;
+using Network;
+using Xunit;
+
+// The mini-games, the top-up, the screens nothing else opens and the device services (issue 19), from the world as the
+// player reaches them; the stand-in server answers from stubs/GameServer/minigames.txt.
+public class MinigameTests
+{
+    public MinigameTests() { GameHost.EnterWorld(); }
+
+    static void Say(string text)
+    {
+        var chat = UnityEngine.Host.PlayerLoop.LastFrame.Labels.First(l => l.Text == StringTable.Text129).Place;
+        GameHost.Run($"tap {chat.x + chat.width / 2} {chat.y + 10}", "wait 3", "type " + text, "wait 2", "key Return");
+    }
+
+    [Fact]
+    public void ThePenRaceOpensTakesABetShowsTheResultAndLeavesForTheTown()
+    {
+        // "race" in the chat: the server lines up six pens (1 mode 0); StageHandler takes it and opens the bet board
+        Say("race");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == PlayScreen.GetInstance(), 5000));
+        Assert.Same(StageHandler.Instance, PacketDispatcher.GetInstance().Fallback);
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Brownie"), 3000)); // 2: the first pen's info
+        Assert.Equal(7, GameHost.Labels.Count(l => l == StringTable.BetText)); // the title and each pen's button
+
+        // the third pen's bet button, then 500: 5 goes out, the race runs and its result panel shows
+        GameHost.Run("tap 540 222", "wait 10", "tap 400 215");
+        Assert.True(GameHost.RunUntil(() => GameScreen.ActiveWindow is StageHandler.InfoPanel, 5000));
+        Assert.Contains("recv 5 (5 bytes): byte 13, int 500", GameHost.ServerLog);
+        GameHost.Run("wait 2");
+        Assert.Contains("Pen 3 wins", GameHost.Labels);
+
+        // the panel's Close, then the top-left menu's "go home": 98, and the server puts the player back in the town
+        var close = UnityEngine.Host.PlayerLoop.LastFrame.Labels.First(l => l.Text == StringTable.CloseText).Place;
+        GameHost.Run($"tap {close.x + close.width / 2} {close.y + 5}", "wait 10");
+        Assert.Null(GameScreen.ActiveWindow);
+        GameHost.Run("tap 15 15", "wait 10", "tap 390 110");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 5000));
+        Assert.Same(SceneUpdateHandler.Instance, PacketDispatcher.GetInstance().Fallback);
+    }
+}
