@@ -82,6 +82,7 @@ namespace UnityPlayer
 			main.enabled = false;
 			mainObject.AddComponent<AudioSource>();
 			mainObject.AddComponent<AntiCheat>();
+			mainObject.AddComponent<FirebaseInit>();
 
 			GameObject canvasObject = new GameObject("Canvas");
 			canvasObject.AddComponent<RectTransform>();
