@@ -41,6 +41,33 @@ public class MinigameTests
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 5000));
         Assert.Same(SceneUpdateHandler.Instance, PacketDispatcher.GetInstance().Fallback);
     }
+    [Fact]
+    public void TheTopUpBuysThroughTheStoreWhichDeclinesUnlessTheTestApprovesThenReportsTheReceipt()
+    {
+        // the list as MatchScreen takes it (nothing in src opens it or sends the list): store packs (category 4)
+        var packs = new ObjectList();
+        for (int i = 0; i < 2; i++) packs.Add(new ResourceInfo { Difficulty = 4, Title = "Pack " + i, Tags = new[] { "0.99", "1000", "12" } });
+        MatchScreen.GetInstance().SetCards(packs);
+        MatchScreen.GetInstance().Enter(MainScene.GetInstance());
+        GameHost.Run("wait 5");
+        Assert.Equal(2, GameHost.Labels.Count(l => l == "0.99: 1000 12"));
+
+        // the first pack, tapped twice (select, buy): the store stand-in declines and the game says so
+        GameHost.Run("tap 330 125", "wait 5", "tap 330 125", "wait 5");
+        Assert.Contains(StringTable.PurchaseFailedMessage, GameHost.Labels);
+        Assert.Contains("PaymentDeclined", GameHost.Labels);
+        GameHost.Run("tap 400 300", "wait 5");
+        Assert.Null(GameScreen.ActiveModal);
+
+        // approved by this test: the receipt goes to the server (-87 10: product, order id, 0) and to the report URL
+        UnityEngine.Purchasing.Store.ApproveNextPurchase("""{"Json":"{\"PayloadData\":\"{\\\"orderId\\\":\\\"GPA.1\\\"}\"}"}""");
+        GameHost.Run("tap 330 125", "wait 5", "tap 330 125", "wait 5");
+        string receipt = "recv -87 (22 bytes): byte 10 | rest 000b" + Convert.ToHexString("gold_pack_1"u8).ToLowerInvariant() + "0005" + Convert.ToHexString("GPA.1"u8).ToLowerInvariant() + "00";
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains(receipt), 3000), receipt);
+        Assert.Contains(GameHost.Labels, l => StringTable.Text378.StartsWith(l)); // "processing, please wait" while the report is posted
+        GameHost.Run("tap 400 300", "wait 2");
+        GameHost.EnterWorld();
+    }
 }
 
 // The device services through their stand-ins.
