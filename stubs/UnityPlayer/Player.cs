@@ -83,6 +83,7 @@ namespace UnityPlayer
 			main.enabled = false;
 			mainObject.AddComponent<AudioSource>();
 			mainObject.AddComponent<AntiCheat>();
+			mainObject.AddComponent<FirebaseInit>();
 
 			GameObject canvasObject = new GameObject("Canvas");
 			canvasObject.AddComponent<RectTransform>();

@@ -171,6 +171,10 @@ namespace App.Core
 					App.Dialogs.ChoiceDialog.GetInstance().Open(seconds, count, choices);
 					break;
 				}
+				// the pen race begins (PlayScreen): its handler takes this message and the race's next ones
+				case 1:
+					StageHandler.Initialize();
+					goto default;
 				default:
 					if (this.Handlers.ContainsKey(packet.Code))
 					{

@@ -1,0 +1,88 @@
+using App.Core;
+using App.Dialogs;
+using Core;
+using Network;
+using Xunit;
+
+// The mini-games, the top-up, the screens nothing else opens and the device services (issue 19), from the world as the
+// player reaches them; the stand-in server answers from stubs/GameServer/minigames.txt.
+public class MinigameTests
+{
+    public MinigameTests() { GameHost.EnterWorld(); }
+
+    static void Say(string text)
+    {
+        var chat = UnityEngine.Host.PlayerLoop.LastFrame.Labels.First(l => l.Text == StringTable.Text129).Place;
+        GameHost.Run($"tap {chat.x + chat.width / 2} {chat.y + 10}", "wait 3", "type " + text, "wait 2", "key Return");
+    }
+
+    [Fact]
+    public void ThePenRaceOpensTakesABetShowsTheResultAndLeavesForTheTown()
+    {
+        // "race" in the chat: the server lines up six pens (1 mode 0); StageHandler takes it and opens the bet board
+        Say("race");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == PlayScreen.GetInstance(), 5000));
+        Assert.Same(StageHandler.Instance, PacketDispatcher.GetInstance().Fallback);
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Brownie"), 3000)); // 2: the first pen's info
+        Assert.Equal(7, GameHost.Labels.Count(l => l == StringTable.BetText)); // the title and each pen's button
+
+        // the third pen's bet button, then 500: 5 goes out, the race runs and its result panel shows
+        GameHost.Run("tap 540 222", "wait 10", "tap 400 215");
+        Assert.True(GameHost.RunUntil(() => GameScreen.ActiveWindow is StageHandler.InfoPanel, 5000));
+        Assert.Contains("recv 5 (5 bytes): byte 13, int 500", GameHost.ServerLog);
+        GameHost.Run("wait 2");
+        Assert.Contains("Pen 3 wins", GameHost.Labels);
+
+        // the panel's Close, then the top-left menu's "go home": 98, and the server puts the player back in the town
+        var close = UnityEngine.Host.PlayerLoop.LastFrame.Labels.First(l => l.Text == StringTable.CloseText).Place;
+        GameHost.Run($"tap {close.x + close.width / 2} {close.y + 5}", "wait 10");
+        Assert.Null(GameScreen.ActiveWindow);
+        GameHost.Run("tap 15 15", "wait 10", "tap 390 110");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 5000));
+        Assert.Same(SceneUpdateHandler.Instance, PacketDispatcher.GetInstance().Fallback);
+    }
+    [Fact]
+    public void TheTopUpBuysThroughTheStoreWhichDeclinesUnlessTheTestApprovesThenReportsTheReceipt()
+    {
+        // the list as MatchScreen takes it (nothing in src opens it or sends the list): store packs (category 4)
+        var packs = new ObjectList();
+        for (int i = 0; i < 2; i++) packs.Add(new ResourceInfo { Difficulty = 4, Title = "Pack " + i, Tags = new[] { "0.99", "1000", "12" } });
+        MatchScreen.GetInstance().SetCards(packs);
+        MatchScreen.GetInstance().Enter(MainScene.GetInstance());
+        GameHost.Run("wait 5");
+        Assert.Equal(2, GameHost.Labels.Count(l => l == "0.99: 1000 12"));
+
+        // the first pack, tapped twice (select, buy): the store stand-in declines and the game says so
+        GameHost.Run("tap 330 125", "wait 5", "tap 330 125", "wait 5");
+        Assert.Contains(StringTable.PurchaseFailedMessage, GameHost.Labels);
+        Assert.Contains("PaymentDeclined", GameHost.Labels);
+        GameHost.Run("tap 400 300", "wait 5");
+        Assert.Null(GameScreen.ActiveModal);
+
+        // approved by this test: the receipt goes to the server (-87 10: product, order id, 0) and to the report URL
+        UnityEngine.Purchasing.Store.ApproveNextPurchase("""{"Json":"{\"PayloadData\":\"{\\\"orderId\\\":\\\"GPA.1\\\"}\"}"}""");
+        GameHost.Run("tap 330 125", "wait 5", "tap 330 125", "wait 5");
+        string receipt = "recv -87 (22 bytes): byte 10 | rest 000b" + Convert.ToHexString("gold_pack_1"u8).ToLowerInvariant() + "0005" + Convert.ToHexString("GPA.1"u8).ToLowerInvariant() + "00";
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains(receipt), 3000), receipt);
+        Assert.Contains(GameHost.Labels, l => StringTable.Text378.StartsWith(l)); // "processing, please wait" while the report is posted
+        GameHost.Run("tap 400 300", "wait 2");
+        GameHost.EnterWorld();
+    }
+}
+
+// The device services through their stand-ins.
+public class MinigameTestsDevices
+{
+    public MinigameTestsDevices() { GameHost.EnterWorld(); }
+
+    [Fact]
+    public void FirebaseStartsWithTheSceneAndListensForMessagingTokensAndMessages()
+    {
+        // FirebaseInit.Start: the dependency check answers available, then it subscribes to both messaging events
+        static Delegate Handlers(string name) => (Delegate)typeof(Firebase.Messaging.FirebaseMessaging)
+            .GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null)!;
+        Assert.True(GameHost.RunUntil(() => Handlers("MessageReceived") != null, 3000));
+        Assert.IsType<FirebaseInit>(Handlers("MessageReceived").Target);
+        Assert.IsType<FirebaseInit>(Handlers("TokenReceived").Target);
+    }
+}
