@@ -134,4 +134,30 @@ public class SocialTests
         GameHost.Run("tap 10 460", "wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
+
+    [Fact]
+    public void ATradeIsLockedAndMadeOrCancelled()
+    {
+        // saying "trade" has carol start one (127 [0]); the player's lock is 127 [0], carol locks too (127 [1])
+        GameHost.Run("key h", "wait 2", "type trade", "key Return", "wait 5");
+        var trade = TradePanel.GetInstance();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == trade && GameHost.Labels.Contains("carol"), 3000));
+        TapLabel(StringTable.LockLabel);
+        Assert.True(Logged("recv 127 (1 bytes): 00"));
+        Assert.True(trade.PurchaseStarted);
+        Assert.True(GameHost.RunUntil(() => trade.PurchaseReady, 3000));
+
+        // the trade is 127 [1]; the server ends it (127 [2]) and the world is back
+        TapLabel(StringTable.TradeLabel);
+        Assert.True(Logged("recv 127 (1 bytes): 01"));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
+
+        // a tap beside the panel asks whether to cancel; yes sends 127 [2]
+        GameHost.Run("key h", "wait 2", "type trade", "key Return", "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == trade, 3000));
+        GameHost.Run("tap 790 240", "wait 3");
+        TapLabel(StringTable.YesLabel);
+        Assert.True(Logged("recv 127 (1 bytes): 02"));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance() && GameScreen.ActiveModal == null, 3000));
+    }
 }

@@ -704,6 +704,7 @@ public void SendEmptyW()
 Packet _pbCmd = new Packet(127);
 try
 {
+_pbCmd.GetBuffer().Put(0);
 Send(_pbCmd);
 }
 catch (System.IO.IOException)
@@ -716,6 +717,7 @@ public void SendEmptyX()
 Packet _pbCmd = new Packet(127);
 try
 {
+_pbCmd.GetBuffer().Put(1);
 Send(_pbCmd);
 }
 catch (System.IO.IOException)
@@ -742,6 +744,7 @@ public void SendEmptyY()
 Packet _pbCmd = new Packet(127);
 try
 {
+_pbCmd.GetBuffer().Put(2);
 Send(_pbCmd);
 }
 catch (System.IO.IOException)

@@ -151,6 +151,26 @@ namespace App.Core
 					App.Dialogs.ChoiceDialog.GetInstance().Open(seconds, count, choices);
 					break;
 				}
+				// a trade with another player (TradePanel, whose lock, trade and cancel send 127 [0], [1], [2]): [byte 0][utf partner]
+				// opens it on the player's items, [byte 1] the partner has locked his offer, [byte 2] the trade is over
+				case 127:
+					switch (packet.GetPayload().ReadSByte())
+					{
+					case 0:
+						TradePanel.GetInstance().SetPageItemsWithTitle(GameBootstrap.Connection.Inventory, packet.GetPayload().ReadUTF());
+						TradePanel.GetInstance().SetSellerItems(new ObjectList());
+						TradePanel.GetInstance().SetBuyerItems(new ObjectList());
+						TradePanel.GetInstance().PurchaseStarted = TradePanel.GetInstance().PurchaseReady = false;
+						TradePanel.GetInstance().Show();
+						break;
+					case 1:
+						TradePanel.GetInstance().PurchaseReady = true;
+						break;
+					case 2:
+						MainScene.GetInstance().Show();
+						break;
+					}
+					break;
 				default:
 					if (this.Handlers.ContainsKey(packet.Code))
 					{
