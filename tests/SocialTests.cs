@@ -160,4 +160,52 @@ public class SocialTests
         Assert.True(Logged("recv 127 (1 bytes): 02"));
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance() && GameScreen.ActiveModal == null, 3000));
     }
+
+    [Fact]
+    public void SoundPlaysAsTheStoredSettingsSayAndServerClipsAreReadAsWav()
+    {
+        // the stand-in is not a compact device, so Main's AudioManager.Initialize made no channels; on one it makes them
+        Assert.Null(AudioManager.Channels);
+        Main.isCompactDevice = true;
+        var options = App.Dialogs.OptionsScreen.GetInstance();
+        try
+        {
+            AudioManager.Initialize();
+            var music = (SoundChannel)AudioManager.Channels[89];
+            var click = (SoundChannel)AudioManager.Channels[7];
+            AudioManager.PlaySound(89);
+            Assert.True(music.IsBusy());
+
+            // music and effects stored off: the options screen applies them when shown; the music stops and stays off
+            options.settings[2] = options.settings[3] = 1;
+            options.SaveSettings(100);
+            options.Show();
+            MainScene.GetInstance().Show();
+            Assert.False(music.IsBusy());
+            Assert.True(music.Disabled && click.Disabled);
+            AudioManager.PlaySound(89);
+            Assert.False(music.IsBusy());
+
+            // stored on again: the music plays
+            options.settings[2] = options.settings[3] = 0;
+            options.SaveSettings(100);
+            options.Show();
+            MainScene.GetInstance().Show();
+            Assert.False(music.Disabled || click.Disabled);
+            AudioManager.PlaySound(89);
+            Assert.True(music.IsBusy());
+        }
+        finally
+        {
+            Main.isCompactDevice = false;
+        }
+
+        // saying "music" has the server send clip 5 (-69), a WAV: its samples are in the clip
+        GameHost.Run("key h", "wait 2", "type music", "key Return", "wait 5");
+        Assert.True(GameHost.RunUntil(() => AudioManager.FindClipIndex("5") != -1, 3000));
+        UnityEngine.AudioClip clip = AudioManager.GetClip(null, 5);
+        Assert.Equal((1, 8000, 4), (clip.channels, clip.frequency, clip.samples));
+        Assert.Equal(new[] { 0f, 0.5f, -0.5f, 32767 / 32768f }, clip.data);
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
 }

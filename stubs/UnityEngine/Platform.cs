@@ -214,7 +214,21 @@ namespace UnityEngine
 
     public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
 
-    public class AudioClip : Object { }
+    /// <summary>A clip: its samples are kept (channels interleaved), nothing is played.</summary>
+    public class AudioClip : Object
+    {
+        public int samples, channels, frequency;
+        public float[] data = new float[0];
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
+
+        public bool SetData(float[] data, int offsetSamples)
+        {
+            Array.Copy(data, 0, this.data, offsetSamples * channels, Math.Min(data.Length, this.data.Length - offsetSamples * channels));
+            return true;
+        }
+    }
 
     /// <summary>Sound is not played: the source only keeps its state.</summary>
     public class AudioSource : Behaviour

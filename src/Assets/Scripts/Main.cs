@@ -54,6 +54,8 @@ public class Main : MonoBehaviour
 		Main.sessionGame = new SocketConnection(StringResources.GetDefaultCommand());
 		Main.sessionData = new SocketConnection(StringResources.GetString191());
 		this.painter = new GuiPainter();
+		// the sound channels (made on a compact device), once Main hosts them
+		AudioManager.Initialize();
 		LoadingScreen.GetInstance().Show();
 	}
 

@@ -278,7 +278,21 @@ namespace Core
 			request = new WWW (App.Localization.StringResources.GetString135 () + path) ;
 			for (; !request.isDone; )
 				;
-			clips.Add (request.GetAudioClip (false, false, AudioType.MPEG)) ;
+			clips.Add (ToClip (new WavReader (data), "" + id)) ;
+		}
+
+		// a clip the server sent (-69), read by WavReader: its samples, the channels interleaved
+		static AudioClip ToClip (WavReader wav, string name)
+		{
+			float[] samples = new float[wav.GetFrameCount () * wav.GetChannels ()] ;
+			for (int frame = 0; frame < wav.GetFrameCount (); frame++) {
+				samples [frame * wav.GetChannels ()] = wav.GetLeft () [frame] ;
+				if (wav.GetChannels () == 2)
+					samples [frame * 2 + 1] = wav.GetRight () [frame] ;
+			}
+			AudioClip clip = AudioClip.Create (name, wav.GetFrameCount (), wav.GetChannels (), wav.GetSampleRate (), false) ;
+			clip.SetData (samples, 0) ;
+			return clip ;
 		}
 
 		public static void PlayMusic (short id, int loop)
