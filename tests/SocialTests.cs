@@ -177,20 +177,21 @@ public class SocialTests
             Assert.True(music.IsBusy());
 
             // music and effects stored off: the options screen applies them when shown; the music stops and stays off
-            options.settings[2] = options.settings[3] = 1;
-            options.SaveSettings(100);
-            options.Show();
-            MainScene.GetInstance().Show();
+            void Store(int off)
+            {
+                options.settings[2] = options.settings[3] = off;
+                options.SaveSettings(100);
+                options.Show();
+                MainScene.GetInstance().Show();
+            }
+            Store(1);
             Assert.False(music.IsBusy());
             Assert.True(music.Disabled && click.Disabled);
             AudioManager.PlaySound(89);
             Assert.False(music.IsBusy());
 
             // stored on again: the music plays
-            options.settings[2] = options.settings[3] = 0;
-            options.SaveSettings(100);
-            options.Show();
-            MainScene.GetInstance().Show();
+            Store(0);
             Assert.False(music.Disabled || click.Disabled);
             AudioManager.PlaySound(89);
             Assert.True(music.IsBusy());
