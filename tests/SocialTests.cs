@@ -113,6 +113,21 @@ public class SocialTests
     }
 
     [Fact]
+    public void TheWorldMenuListsItsCommandsAndRunsThePickedOne()
+    {
+        // the Menu soft key opens the world's list (ScrollableListMenu over the world); a row runs its command: the
+        // messages screen, whose Close goes back
+        TapLabel(StringTable.Text002);
+        Assert.Same(ScrollableListMenu.GetInstance(), GameScreen.OverlayScreen);
+        Assert.Contains(StringTable.Text185, GameHost.Labels);
+        TapLabel(StringTable.Text185);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == App.Dialogs.Hud.jwj(), 3000));
+        Assert.Null(GameScreen.OverlayScreen);
+        TapLabel(StringTable.Text215);
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
     public void ARewardIsPickedFromTheTimedOffer()
     {
         // saying "offer" has the server make one (-14): the dialog counts its seconds down, the HUD's button runs meanwhile
