@@ -113,6 +113,21 @@ public class SocialTests
     }
 
     [Fact]
+    public void TheWorldMenuListsItsCommandsAndRunsThePickedOne()
+    {
+        // the Menu soft key opens the world's list (ScrollableListMenu over the world); a row runs its command: the
+        // messages screen, whose Close goes back
+        TapLabel(StringTable.Text002);
+        Assert.Same(ScrollableListMenu.GetInstance(), GameScreen.OverlayScreen);
+        Assert.Contains(StringTable.Text185, GameHost.Labels);
+        TapLabel(StringTable.Text185);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == App.Dialogs.Hud.jwj(), 3000));
+        Assert.Null(GameScreen.OverlayScreen);
+        TapLabel(StringTable.Text215);
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
     public void ARewardIsPickedFromTheTimedOffer()
     {
         // saying "offer" has the server make one (-14): the dialog counts its seconds down, the HUD's button runs meanwhile
@@ -132,6 +147,81 @@ public class SocialTests
 
         // a tap outside closes it
         GameHost.Run("tap 10 460", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
+    public void ATradeIsLockedAndMadeOrCancelled()
+    {
+        // saying "trade" has carol start one (127 [0]); the player's lock is 127 [0], carol locks too (127 [1])
+        GameHost.Run("key h", "wait 2", "type trade", "key Return", "wait 5");
+        var trade = TradePanel.GetInstance();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == trade && GameHost.Labels.Contains("carol"), 3000));
+        TapLabel(StringTable.LockLabel);
+        Assert.True(Logged("recv 127 (1 bytes): 00"));
+        Assert.True(trade.PurchaseStarted);
+        Assert.True(GameHost.RunUntil(() => trade.PurchaseReady, 3000));
+
+        // the trade is 127 [1]; the server ends it (127 [2]) and the world is back
+        TapLabel(StringTable.TradeLabel);
+        Assert.True(Logged("recv 127 (1 bytes): 01"));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
+
+        // a tap beside the panel asks whether to cancel; yes sends 127 [2]
+        GameHost.Run("key h", "wait 2", "type trade", "key Return", "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == trade, 3000));
+        GameHost.Run("tap 790 240", "wait 3");
+        TapLabel(StringTable.YesLabel);
+        Assert.True(Logged("recv 127 (1 bytes): 02"));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance() && GameScreen.ActiveModal == null, 3000));
+    }
+
+    [Fact]
+    public void SoundPlaysAsTheStoredSettingsSayAndServerClipsAreReadAsWav()
+    {
+        // the stand-in is not a compact device, so Main's AudioManager.Initialize made no channels; on one it makes them
+        Assert.Null(AudioManager.Channels);
+        Main.isCompactDevice = true;
+        var options = App.Dialogs.OptionsScreen.GetInstance();
+        try
+        {
+            AudioManager.Initialize();
+            var music = (SoundChannel)AudioManager.Channels[89];
+            var click = (SoundChannel)AudioManager.Channels[7];
+            AudioManager.PlaySound(89);
+            Assert.True(music.IsBusy());
+
+            // music and effects stored off: the options screen applies them when shown; the music stops and stays off
+            void Store(int off)
+            {
+                options.settings[2] = options.settings[3] = off;
+                options.SaveSettings(100);
+                options.Show();
+                MainScene.GetInstance().Show();
+            }
+            Store(1);
+            Assert.False(music.IsBusy());
+            Assert.True(music.Disabled && click.Disabled);
+            AudioManager.PlaySound(89);
+            Assert.False(music.IsBusy());
+
+            // stored on again: the music plays
+            Store(0);
+            Assert.False(music.Disabled || click.Disabled);
+            AudioManager.PlaySound(89);
+            Assert.True(music.IsBusy());
+        }
+        finally
+        {
+            Main.isCompactDevice = false;
+        }
+
+        // saying "music" has the server send clip 5 (-69), a WAV: its samples are in the clip
+        GameHost.Run("key h", "wait 2", "type music", "key Return", "wait 5");
+        Assert.True(GameHost.RunUntil(() => AudioManager.FindClipIndex("5") != -1, 3000));
+        UnityEngine.AudioClip clip = AudioManager.GetClip(null, 5);
+        Assert.Equal((1, 8000, 4), (clip.channels, clip.frequency, clip.samples));
+        Assert.Equal(new[] { 0f, 0.5f, -0.5f, 32767 / 32768f }, clip.data);
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
 }
