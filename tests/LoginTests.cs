@@ -233,4 +233,32 @@ public class LoginTests
         Assert.Equal(0, Game.GameBootstrap.ReleaseStage);
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
+
+    [Fact]
+    public void AnAccountWithoutAnAvatarMakesOneInTheCharacterCreationAndEntersTheWorld()
+    {
+        ToTheLobby();
+        GameHost.Run("tap 425 300", "wait 5"); // Other account
+        Assert.Contains(StringTable.Text515, Shown); // the guest account (Play Now) will be lost
+        Tap("Yes");
+        Login.UserNameField.SetText("newbie");
+        Login.PasswordField.SetText("secret");
+        GameHost.Run("tap 300 340", "wait 5"); // log in: the server list (downloaded before) comes first
+        Tap("North");
+        // the login answers 2: no avatar yet
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == StartScreen.GetInstance(), 5000), Shown);
+        var start = StartScreen.GetInstance();
+        Assert.Contains(StringTable.Text202, GameHost.Labels);
+        TapGame(start.ActionButton.PosX + start.ActionButton.Width / 2, start.ActionButton.PosY + 4); // the name
+        GameHost.Run("type Kim", "wait 3");
+        Assert.Equal("Kim", start.ActionButton.GetText());
+        // the first row's right arrow: the next of the two scale-50 parts (Hair 1, Hat 5)
+        TapGame(start.centerX + start.panelWidth / 2 - 12 - start.HoverRightIcons[0].TileWidth() / 2, start.centerY + start.panelHeight / 2 - 12 - start.titleIcon.TileHeight() + 4);
+        Assert.Equal(1, start.tier50Index);
+        Tap(StringTable.Text201); // Done: -5 with the name and the parts; 1 = made, then the first scene
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
+        Assert.Contains("recv -5 (17 bytes): utf \"Kim\", byte 1, byte 5, short 0, short 0, short 2, short 4, short 5", GameHost.ServerLog);
+        Assert.Contains("recv 80 (6 bytes): 15", GameHost.ServerLog); // MainScene.LoadBoard: area 21
+        Assert.Equal(1, Game.GameBootstrap.Connection.Team);
+    }
 }

@@ -90,7 +90,7 @@ namespace GameServer
 				if (reply != null)
 				{
 					Send(reply.Message, reply.Line);
-					if (reply.Refuse)
+					if (reply.Alone)
 					{
 						return;
 					}

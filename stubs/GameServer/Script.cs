@@ -6,11 +6,12 @@
 //   log -47 byte int utf int        how to show a client message's payload in the log (the types cover the payload
 //                                   from its start; the rest is shown in hex)
 //   on -41 reply -41 byte 0 short 1 when -41 comes, answer with one -41 frame made of these fields
-//   on -33 0 3 98 97 100 refuse -33 byte 0 utf "No"   answer as 'reply' does, and send none of the 'after' lines
+//   on -33 0 3 98 97 100 only -33 byte 0 utf "No"   answer as 'reply' does, and send none of the 'after' lines
 //   after -33 push 12 int 1         after -33 (and its reply) send this message too; several 'after' lines send several
 //   after -33 broadcast 5 byte 1    the same, but to every open connection
 //   get /servers file servers.txt   a plain HTTP GET of this path on the game's port answers these fields' bytes
 //   include town.txt                the rules of another script (path relative to this one), as if written here
+//   ... \                           a line ending in a backslash goes on on the next line
 //
 // A code may be followed by byte values the payload must start with: "on -51 27 3 reply ..." answers only -51 messages
 // whose payload starts 27, 3 (the same goes for 'log' and 'after'). For one message the matching 'on' line with the
@@ -95,7 +96,7 @@ namespace GameServer
 		public Message Message;
 		public List<FieldType> Types;
 		public bool Broadcast;
-		public bool Refuse;
+		public bool Alone;
 		public string Path;
 		public int Line;
 
@@ -175,7 +176,12 @@ namespace GameServer
 			bool longCodesSet = false;
 			for (int number = 1; number <= lines.Length; number++)
 			{
-				List<Token> tokens = Tokenize(lines[number - 1], number);
+				string text = lines[number - 1];
+				while (text.EndsWith("\\") && number < lines.Length)
+				{
+					text = text.Substring(0, text.Length - 1) + " " + lines[number++];
+				}
+				List<Token> tokens = Tokenize(text, number);
 				if (tokens.Count == 0)
 				{
 					continue;
@@ -231,7 +237,7 @@ namespace GameServer
 					else
 					{
 						string verb = Expect(tokens, position++, number).Text;
-						if (word == "on" && verb != "reply" && verb != "refuse" || word == "after" && verb != "push" && verb != "broadcast")
+						if (word == "on" && verb != "reply" && verb != "only" || word == "after" && verb != "push" && verb != "broadcast")
 						{
 							throw new FormatException("line " + number + ": '" + word + " CODE' is followed by " + (word == "on" ? "'reply'" : "'push' or 'broadcast'"));
 						}
@@ -242,7 +248,7 @@ namespace GameServer
 							rule.Message.Fields.Add(ParseField(tokens, ref position, folder, number));
 						}
 						rule.Broadcast = verb == "broadcast";
-						rule.Refuse = verb == "refuse";
+						rule.Alone = verb == "only";
 					}
 					script.Rules.Add(rule);
 					break;

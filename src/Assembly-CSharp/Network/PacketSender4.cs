@@ -479,11 +479,11 @@ try
 {
 _pbCmd.GetBuffer().Append(App.Dialogs.StartScreen.GetInstance().ActionButton.GetText());
 _pbCmd.GetBuffer().Write(Game.GameBootstrap.Connection.CurrentId);
-int count = Game.GameBootstrap.Connection.Items.Access();
+int count = Game.GameBootstrap.Connection.Inventory.Access();
 _pbCmd.GetBuffer().Write((sbyte)count);
 for (int i = 0; i < count; i++)
 {
-Core.Item item = (Core.Item)Game.GameBootstrap.Connection.Items.Access(i);
+Core.Item item = (Core.Item)Game.GameBootstrap.Connection.Inventory.Access(i);
 _pbCmd.GetBuffer().Put(item.Id);
 } 
 Send(_pbCmd);

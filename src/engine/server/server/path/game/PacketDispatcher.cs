@@ -30,7 +30,9 @@ namespace App.Core
 				{
 				case -33:
 				case -32:
-					if (packet.GetPayload().ReadSByte() == 0)
+				{
+					sbyte result = packet.GetPayload().ReadSByte();
+					if (result == 0)
 					{
 						GameScreen.OpenDialog(packet.GetPayload().ReadUTF());
 						break;
@@ -38,6 +40,17 @@ namespace App.Core
 					GameBootstrap.Connection.Team = packet.GetPayload().ReadInt();
 					GameBootstrap.Connection.SetName(packet.GetPayload().ReadUTF());
 					LoginScreen.GetInstance().SaveSession();
+					// 2: the account has no avatar yet: the character creation (StartScreen), whose Done sends -5
+					if (result == 2)
+					{
+						StartScreen.GetInstance().Show();
+						GameScreen.ResetTargets();
+					}
+					break;
+				}
+				// the answer to the avatar StartScreen sent (-5): [byte 1 = made]
+				case -5:
+					StartScreen.GetInstance().ConfirmExit(packet.GetPayload().ReadSByte() == 1);
 					break;
 				case -42:
 				{
