@@ -74,10 +74,15 @@ public class LoginTests
     [Fact]
     public void RegisteringChecksTheFieldsThenTheServerRefusesOrAcceptsTheAccount()
     {
+        Login.UserNameField.SetText("");
+        Login.OnCommand(3); // register
+        GameHost.Run("wait 3");
+        Assert.Contains(StringTable.ValueSetI[0], Shown); // no user name
+        GameScreen.ResetTargets();
         Login.UserNameField.SetText("taken");
         Login.PasswordField.SetText("secret");
         Login.ConfirmField.SetText("");
-        Login.OnCommand(3); // register
+        Login.OnCommand(3);
         GameHost.Run("wait 3");
         Assert.Contains(StringTable.ValueSetI[2], Shown); // no confirmation
         GameScreen.ResetTargets();
@@ -142,6 +147,12 @@ public class LoginTests
         Assert.True((bool)remember.GetValue(Login));
         Login.UserNameField.SetText("alice");
         Login.PasswordField.SetText("secret");
+        // the keyboard opened on the filled field holds its text once: what the player types is added to it
+        GameHost.Run("tap 300 175", "wait 5");
+        Assert.Equal("alice", TouchKeyboard.Keyboard.text);
+        GameHost.Run("type x", "wait 3", "done", "wait 40");
+        Assert.Equal("alicex", Login.UserNameField.GetText());
+        Login.UserNameField.SetText("alice");
         GameHost.Run("tap 300 340"); // log in
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
         // the next start's LoginScreen reads them back (LoadSession) and its lobby offers to play as alice
