@@ -74,10 +74,15 @@ public class LoginTests
     [Fact]
     public void RegisteringChecksTheFieldsThenTheServerRefusesOrAcceptsTheAccount()
     {
+        Login.UserNameField.SetText("");
+        Login.OnCommand(3); // register
+        GameHost.Run("wait 3");
+        Assert.Contains(StringTable.ValueSetI[0], Shown); // no user name
+        GameScreen.ResetTargets();
         Login.UserNameField.SetText("taken");
         Login.PasswordField.SetText("secret");
         Login.ConfirmField.SetText("");
-        Login.OnCommand(3); // register
+        Login.OnCommand(3);
         GameHost.Run("wait 3");
         Assert.Contains(StringTable.ValueSetI[2], Shown); // no confirmation
         GameScreen.ResetTargets();
@@ -142,6 +147,12 @@ public class LoginTests
         Assert.True((bool)remember.GetValue(Login));
         Login.UserNameField.SetText("alice");
         Login.PasswordField.SetText("secret");
+        // the keyboard opened on the filled field holds its text once: what the player types is added to it
+        GameHost.Run("tap 300 175", "wait 5");
+        Assert.Equal("alice", TouchKeyboard.Keyboard.text);
+        GameHost.Run("type x", "wait 3", "done", "wait 40");
+        Assert.Equal("alicex", Login.UserNameField.GetText());
+        Login.UserNameField.SetText("alice");
         GameHost.Run("tap 300 340"); // log in
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
         // the next start's LoginScreen reads them back (LoadSession) and its lobby offers to play as alice
@@ -232,5 +243,33 @@ public class LoginTests
         GameHost.Run("wait 3");
         Assert.Equal(0, Game.GameBootstrap.ReleaseStage);
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
+    public void AnAccountWithoutAnAvatarMakesOneInTheCharacterCreationAndEntersTheWorld()
+    {
+        ToTheLobby();
+        GameHost.Run("tap 425 300", "wait 5"); // Other account
+        Assert.Contains(StringTable.Text515, Shown); // the guest account (Play Now) will be lost
+        Tap("Yes");
+        Login.UserNameField.SetText("newbie");
+        Login.PasswordField.SetText("secret");
+        GameHost.Run("tap 300 340", "wait 5"); // log in: the server list (downloaded before) comes first
+        Tap("North");
+        // the login answers 2: no avatar yet
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == StartScreen.GetInstance(), 5000), Shown);
+        var start = StartScreen.GetInstance();
+        Assert.Contains(StringTable.Text202, GameHost.Labels);
+        TapGame(start.ActionButton.PosX + start.ActionButton.Width / 2, start.ActionButton.PosY + 4); // the name
+        GameHost.Run("type Kim", "wait 3");
+        Assert.Equal("Kim", start.ActionButton.GetText());
+        // the first row's right arrow: the next of the two scale-50 parts (Hair 1, Hat 5)
+        TapGame(start.centerX + start.panelWidth / 2 - 12 - start.HoverRightIcons[0].TileWidth() / 2, start.centerY + start.panelHeight / 2 - 12 - start.titleIcon.TileHeight() + 4);
+        Assert.Equal(1, start.tier50Index);
+        Tap(StringTable.Text201); // Done: -5 with the name and the parts; 1 = made, then the first scene
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
+        Assert.Contains("recv -5 (17 bytes): utf \"Kim\", byte 1, byte 5, short 0, short 0, short 2, short 4, short 5", GameHost.ServerLog);
+        Assert.Contains("recv 80 (6 bytes): 15", GameHost.ServerLog); // MainScene.LoadBoard: area 21
+        Assert.Equal(1, Game.GameBootstrap.Connection.Team);
     }
 }

@@ -93,7 +93,7 @@ namespace GameServer
 				if (reply != null)
 				{
 					Send(reply.Message, reply.Line);
-					if (reply.Refuse)
+					if (reply.Alone)
 					{
 						return;
 					}
