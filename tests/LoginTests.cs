@@ -269,7 +269,7 @@ public class LoginTests
         Tap(StringTable.Text201); // Done: -5 with the name and the parts; 1 = made, then the first scene
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
         Assert.Contains("recv -5 (17 bytes): utf \"Kim\", byte 1, byte 5, short 0, short 0, short 2, short 4, short 5", GameHost.ServerLog);
-        Assert.Contains("recv 80 (6 bytes): 15", GameHost.ServerLog); // MainScene.LoadBoard: area 21
+        Assert.Contains("recv 80 (6 bytes): byte 21", GameHost.ServerLog); // MainScene.LoadBoard: area 21
         Assert.Equal(1, Game.GameBootstrap.Connection.Team);
     }
 }
