@@ -49,6 +49,34 @@ public class SocialTests
     }
 
     [Fact]
+    public void AnEmoticonPickedGoesIntoTheChatOrIsSent()
+    {
+        // the picker's faces (emoticon/face_N, GIF animations) load when it opens; a tap on the first puts its mark in
+        // the field, drawn where the keyboard leaves room; Return sends it (85 "#0 ")
+        GameHost.Run("key h", "wait 2");
+        TextField field = EventBus.gio().gid;
+        int x = field.PosX + field.Width - field.Height / 2, y = field.PosY + field.Height / 2;
+        int contentX = x - 300 + 11, contentY = y - field.Height / 2 - 160 + 65;
+        Tap(x, y);
+        GameHost.Run("wait 5");
+        Tap(contentX + 5, contentY + 5);
+        Assert.Equal("#0 ", field.GetText());
+        Assert.Contains("#0 ", GameHost.Labels);
+        GameHost.Run("key Return", "wait 3");
+        Assert.True(Logged("recv 85 (6 bytes): 000323302000"));
+
+        // the second tab's pets are sent at once when picked ("$pet1")
+        GameHost.Run("key h", "wait 2");
+        Tap(x, y);
+        Tap(x - 300 + 57 + 57 / 2 + 57 / 2, contentY - 30);
+        GameHost.Run("wait 5");
+        Tap(contentX + 29 + 5, contentY + 5);
+        Assert.True(Logged("recv 85 (8 bytes): 0005247065743100"));
+        GameHost.Run("key F2", "wait 3");
+        Assert.False(EventBus.IsOpen);
+    }
+
+    [Fact]
     public void APrivateMessageIsWrittenSentReceivedAndRead()
     {
         // saying "mail" has the server open the form (-88 mode 0); recipient and text are typed, Send sends them

@@ -170,7 +170,7 @@ namespace UnityEngine
             if (file != null && (systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object)))
                 return new TextAsset(File.ReadAllBytes(file)) { name = path };
             if (systemTypeInstance == typeof(TextAsset))
-                return IsImage(path) ? new TextAsset(BlankPng) { name = path } : null;
+                return IsImage(path) ? new TextAsset(BlankPng) { name = path } : path.Contains("emoticon/") ? new TextAsset(BlankGif) { name = path } : null;
             return new Texture2D(Placeholder, Placeholder) { name = path };
         }
 
@@ -179,6 +179,10 @@ namespace UnityEngine
 
         /// <summary>A blank 48x48 PNG: the placeholder for art stored as bytes.</summary>
         static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAADAAAAAwCAYAAABXAvmHAAAAH0lEQVR42u3BAQEAAACCIP+vbkhAAQAAAAAAAAAALwYkMAABdG+8JQAAAABJRU5ErkJggg==");
+
+        /// <summary>A blank 16x16 GIF: the placeholder for the emoticons, GIF animations kept as bytes without an extension
+        /// (emoticon/face_1).</summary>
+        static readonly byte[] BlankGif = Convert.FromBase64String("R0lGODlhEAAQAIAAAAAAAP///ywAAAAAEAAQAAACkQQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgQIECBAgAABAgUAOw==");
 
         static bool IsImage(string path)
         {
@@ -243,13 +247,24 @@ namespace UnityEngine
     }
 
     /// <summary>Android's Java bridge: there is no Java here, every call answers the type's default.</summary>
+    /// <summary>Java objects answer defaults, but for the Unity player's view the game asks for the part of the window the
+    /// on-screen keyboard leaves visible (UnityPlayer.currentActivity.mUnityPlayer.getView().getWindowVisibleDisplayFrame(Rect)).</summary>
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
-        public T Get<T>(string fieldName) => default;
-        public T Call<T>(string methodName, params object[] args) => default;
-        public void Call(string methodName, params object[] args) { }
-        public T GetStatic<T>(string fieldName) => default;
+        readonly string className;
+        int height; // an android.graphics.Rect's height
+
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+        public T Get<T>(string fieldName) => fieldName == "mUnityPlayer" ? Java<T>("com.unity3d.player.UnityPlayer") : default;
+        public T Call<T>(string methodName, params object[] args) =>
+            methodName == "getView" ? Java<T>("android.view.View") : methodName == "height" && className == "android.graphics.Rect" ? (T)(object)height : default;
+        public void Call(string methodName, params object[] args)
+        {
+            if (methodName == "getWindowVisibleDisplayFrame" && args[0] is AndroidJavaObject rect)
+                rect.height = Screen.height - (int)TouchScreenKeyboard.area.height;
+        }
+        public T GetStatic<T>(string fieldName) => fieldName == "currentActivity" ? Java<T>("android.app.Activity") : default;
+        static T Java<T>(string className) => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className) : default;
         public T CallStatic<T>(string methodName, params object[] args) => default;
         public void CallStatic(string methodName, params object[] args) { }
         public void Dispose() { }

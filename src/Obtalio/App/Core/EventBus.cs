@@ -160,8 +160,8 @@ namespace App.Core
 
 		public void __nabfbd10daf8965c8860b3582(GuiPainter painter)
 		{
-			ScrollPanel.GetInstance().Draw(painter, gid.PosX + gid.Width - gid.Height / 2, gid.PosY + gid.Height / 2);
 			gid.Draw(painter);
+			ScrollPanel.GetInstance().Draw(painter, gid.PosX + gid.Width - gid.Height / 2, gid.PosY + gid.Height / 2);
 		}
 	}
 }

@@ -170,7 +170,7 @@ public class ScrollPanel: Controller{
 				
 				index++;
 				
-				if( animation.Player.State != FrameAnimation.PlaybackState.Loaded ){
+				if( animation.Player.State != FrameAnimation.PlaybackState.Loading ){
 					 break;
 				}
 				
