@@ -77,6 +77,23 @@ public class SocialTests
     }
 
     [Fact]
+    public void AtMostFiveFacesGoIntoOneChatLine()
+    {
+        // each pick closes the picker; the sixth face picked for the same line is left out
+        GameHost.Run("key h", "wait 2");
+        TextField field = EventBus.gio().gid;
+        int x = field.PosX + field.Width - field.Height / 2, y = field.PosY + field.Height / 2;
+        for (int i = 0; i < 6; i++)
+        {
+            Tap(x, y);
+            Tap(x - 300 + 11 + 5, y - field.Height / 2 - 160 + 65 + 5);
+        }
+        Assert.Equal("#0 #0 #0 #0 #0 ", field.GetText());
+        GameHost.Run("key F2", "wait 3");
+        Assert.False(EventBus.IsOpen);
+    }
+
+    [Fact]
     public void APrivateMessageIsWrittenSentReceivedAndRead()
     {
         // saying "mail" has the server open the form (-88 mode 0); recipient and text are typed, Send sends them
