@@ -44,7 +44,7 @@ namespace App.Dialogs
 			{
 				return Instance;
 			}
-			return new ItemSelectMenu();
+			return Instance = new ItemSelectMenu();
 		}
 
 		public ItemSelectMenu()
