@@ -224,8 +224,9 @@ public class SocialTests
     [Fact]
     public void SoundPlaysAsTheStoredSettingsSayAndServerClipsAreReadAsWav()
     {
-        // the stand-in is not a compact device, so Main's AudioManager.Initialize made no channels; on one it makes them
-        Assert.Null(AudioManager.Channels);
+        // Main's AudioManager.Initialize made the channels only on a compact device; on one it makes them
+        Assert.Equal(Main.isCompactDevice, AudioManager.Channels != null);
+        bool compact = Main.isCompactDevice;
         Main.isCompactDevice = true;
         var options = App.Dialogs.OptionsScreen.GetInstance();
         try
@@ -258,7 +259,7 @@ public class SocialTests
         }
         finally
         {
-            Main.isCompactDevice = false;
+            Main.isCompactDevice = compact;
         }
 
         // saying "music" has the server send clip 5 (-69), a WAV: its samples are in the clip
