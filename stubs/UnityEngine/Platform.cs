@@ -246,9 +246,8 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
     }
 
-    /// <summary>Android's Java bridge: there is no Java here, every call answers the type's default.</summary>
-    /// <summary>Java objects answer defaults, but for the Unity player's view the game asks for the part of the window the
-    /// on-screen keyboard leaves visible (UnityPlayer.currentActivity.mUnityPlayer.getView().getWindowVisibleDisplayFrame(Rect)).</summary>
+    /// <summary>Android's Java bridge: there is no Java here, every call answers the type's default, but for the
+    /// Unity player's view the game asks for the part of the window the on-screen keyboard leaves visible (UnityPlayer.currentActivity.mUnityPlayer.getView().getWindowVisibleDisplayFrame(Rect)).</summary>
     public class AndroidJavaObject : IDisposable
     {
         readonly string className;
