@@ -898,7 +898,7 @@ namespace Network
 			int start = iqt(player.Health, player.MaxHealth);
 			int goal = iqt(inp.X, inp.Y);
 			player.CanPush = goal != -1 && imt[goal] != TileFloor;
-			doorAhead = player.CanPush && GameScreen.Backdrop.GetStatusText(inp.X, inp.Y) != null;
+			doorAhead = player.CanPush && (GameScreen.Backdrop.GetStatusText(inp.X, inp.Y) != null || imt[goal] == 17);
 			if (start == -1 || goal == -1 || start == goal)
 			{
 				player.SetTarget(inp.X, inp.Y);
@@ -969,6 +969,11 @@ namespace Network
 		public bool iqp(int x, int y)
 		{
 			int type = iqs(x, y);
+			// a fishing spot (17, "Fishing spot" in the English pack): the player casts there (BattleScreen, the fishing round)
+			if (type == 17)
+			{
+				return BattleScreen.GetInstance().BeginMove(x, y);
+			}
 			if (type == TileNone || type == TileFloor || GameScreen.Backdrop.GetStatusText(x, y) == null)
 			{
 				return false;

@@ -89,7 +89,12 @@ namespace GameServer
 			}
 			foreach (Rule push in script.FindPushes(code, payload))
 			{
-				if (push.Broadcast)
+				if (push.Delay > 0)
+				{
+					Rule later = push;
+					System.Threading.Tasks.Task.Delay(push.Delay).ContinueWith(task => { if (later.Broadcast) Program.Broadcast(later.Message, later.Line); else Send(later.Message, later.Line); });
+				}
+				else if (push.Broadcast)
 				{
 					Program.Broadcast(push.Message, push.Line);
 				}

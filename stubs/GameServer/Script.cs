@@ -8,6 +8,7 @@
 //   on -41 reply -41 byte 0 short 1 when -41 comes, answer with one -41 frame made of these fields
 //   after -33 push 12 int 1         after -33 (and its reply) send this message too; several 'after' lines send several
 //   after -33 broadcast 5 byte 1    the same, but to every open connection
+//   after 45 wait 2000 push 79 ...  the same, this many milliseconds later (as a server's timer would)
 //   include town.txt                the rules of another script (path relative to this one), as if written here
 //
 // A code may be followed by byte values the payload must start with: "on -51 27 3 reply ..." answers only -51 messages
@@ -93,6 +94,7 @@ namespace GameServer
 		public Message Message;
 		public List<FieldType> Types;
 		public bool Broadcast;
+		public int Delay;
 		public int Line;
 
 		public bool Matches(sbyte code, byte[] payload)
@@ -222,6 +224,11 @@ namespace GameServer
 					else
 					{
 						string verb = Expect(tokens, position++, number).Text;
+						if (word == "after" && verb == "wait")
+						{
+							rule.Delay = (int)ParseNumber(Expect(tokens, position++, number), 0, 600000, number);
+							verb = Expect(tokens, position++, number).Text;
+						}
 						if (word == "on" && verb != "reply" || word == "after" && verb != "push" && verb != "broadcast")
 						{
 							throw new FormatException("line " + number + ": '" + word + " CODE' is followed by " + (word == "on" ? "'reply'" : "'push' or 'broadcast'"));

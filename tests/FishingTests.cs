@@ -1,0 +1,61 @@
+using App.Dialogs;
+using Core;
+using Gameplay;
+using Network;
+using Xunit;
+
+// Fishing (BattleScreen, its line a SegmentChain in MainScene.ActivePanels, the server's 45/41/79/43/44 through
+// SceneUpdateHandler): a tap on a fishing spot walks the player there and casts.
+public class FishingTests
+{
+    public FishingTests() { GameHost.EnterWorld(); }
+
+    static Actor Player => Game.GameBootstrap.Connection;
+
+    static SegmentChain Line => BattleScreen.GetInstance().CurrentEncounter;
+
+    // No message brings the world's map yet, so the test lays one as the game loads a map: 10 x 8 floor tiles, a
+    // fishing spot (17) at column 7, row 5; then taps the spot's middle (180, 132) on the screen.
+    static void TapAFishingSpot()
+    {
+        GameState.TileMap = new short[80];
+        GameState.Columns = 10;
+        GameScreen.ScreenLimits.iqp(24, false);
+        GameState.SetTile(7, 5, 17);
+        GameHost.Run("wait 60");
+        var camera = CameraViewport.GetShared();
+        float toScreen = Controller.Scale * GuiPainter.Scale * UnityEngine.Screen.width / ScreenScaler.DesignWidth;
+        GameHost.Run($"tap {(int)((180 - camera.ViewX) * toScreen)} {(int)((132 - camera.ViewY) * toScreen)}");
+    }
+
+    [Fact]
+    public void ATapOnAFishingSpotCastsTheLineWhichMovesAndIsDrawnUntilThePlayerStops()
+    {
+        TapAFishingSpot();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == BattleScreen.GetInstance(), 5000));
+        Assert.Equal((180, 132), (Player.Health, Player.MaxHealth));
+        Assert.Contains("recv 45 (0 bytes)", GameHost.ServerLog);
+        // 41: the player's line goes out; the player tells the server he fishes (90 [13])
+        Assert.True(GameHost.RunUntil(() => MainScene.ActivePanels.GetCount() == 1 && Line.Owner == Player, 3000));
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 90 (1 bytes): 0d"), 3000));
+        // SegmentChain.Tick swings the rod (the player's state 2 and 13 in turn), then throws the line out
+        Assert.True(GameHost.RunUntil(() => Player.State == 2, 1000));
+        Assert.True(GameHost.RunUntil(() => Player.State == 13, 1000));
+        int before = UnityEngine.Host.PlayerLoop.LastFrame.Images;
+        Assert.True(GameHost.RunUntil(() => Line.FlipTimer == -1, 3000));
+        int tipY = Line.Segments[Line.SegmentCount - 1].Y;
+        GameHost.Run("wait 3");
+        Assert.NotEqual(tipY, Line.Segments[Line.SegmentCount - 1].Y); // the line falls
+        Assert.True(UnityEngine.Host.PlayerLoop.LastFrame.Images > before); // SegmentChain.Draw: the float
+        // the bite (79) comes while the line, with no rod's tip to hang from, is still in the air: no round starts
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("send 79 "), 5000));
+        GameHost.Run("wait 3");
+        Assert.Equal(0, Line.Mode);
+        Assert.False(Line.Boosting);
+        // Retry stops (44); the server takes the line out (44) and the player is back in the world
+        ScreenTests.Tap(StringTable.Retry);
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 44 (0 bytes)"), 3000));
+        Assert.Equal(0, MainScene.ActivePanels.GetCount());
+    }
+}
