@@ -98,4 +98,17 @@ public class HouseTests
         Assert.Null(GameScreen.ActiveModal);
         LeaveHouse();
     }
+
+    [Fact]
+    public void TheNameTypedForTheHouseGoesToTheServer()
+    {
+        EnterHouse();
+        OpenMenu();
+        Tap(StringTable.Text019); // Edit name and intro: the keyboard
+        GameHost.Run("type Rose Cottage", "wait 3", "key Return", "wait 5");
+        // -75: 0 (the house's name), the text
+        Assert.True(Logged("recv -75 (15 bytes): byte 0, utf \"Rose Cottage\""));
+        Assert.Same(LevelScreen.GetInstance(), GameScreen.CurrentScene);
+        LeaveHouse();
+    }
 }

@@ -3,7 +3,8 @@
 // plain script, read from a file or from standard input, one command a line ('#' starts a comment):
 //
 //   wait N          run N frames            wait Nms    run frames for N milliseconds
-//   key NAME        press and release a key (a KeyCode name such as Return, F1, UpArrow or A, or one character)
+//   key NAME        press and release a key (a KeyCode name such as Return, F1, UpArrow or A, or one character);
+//                   Return also ends the open on-screen keyboard (its Done)
 //   tap X Y         touch and let go at X,Y (screen pixels from the top-left corner)
 //   drag X1 Y1 X2 Y2 [N]   touch at X1,Y1, move to X2,Y2 over N frames (default 5), let go
 //   type TEXT       type TEXT into the open on-screen keyboard
@@ -157,6 +158,7 @@ namespace UnityPlayer
 					break;
 				case "key":
 					KeyCode key = ParseKey(rest);
+					if (key == KeyCode.Return && TouchScreenKeyboard.visible) TouchScreenKeyboard.current.done = true;
 					PlayerLoop.KeyDown(key, Character(key, rest));
 					Frame();
 					PlayerLoop.KeyUp(key);

@@ -77,7 +77,15 @@ namespace Core
 				TouchKeyboard.timerRunning = false;
 				if (TouchKeyboard.Keyboard.done)
 				{
+					// the text typed goes to whoever opened the keyboard for it
+					string text = TouchKeyboard.Keyboard.text;
+					IMessageSink sink = TouchKeyboard.MessageSink;
+					TouchKeyboard.MessageSink = null;
 					TouchKeyboard.Close();
+					if (sink != null)
+					{
+						sink.Invoke(text);
+					}
 				}
 			}
 		}
