@@ -111,4 +111,28 @@ public class HouseTests
         Assert.Same(LevelScreen.GetInstance(), GameScreen.CurrentScene);
         LeaveHouse();
     }
+
+    // Decorate > Buy Furniture > Chairs > Wooden chair: the chair stands where the player stood, its ✓ handle buys it
+    [Fact]
+    public void AChairBoughtFromTheShopIsPlacedAndTheHouseComesBackWithIt()
+    {
+        EnterHouse();
+        OpenMenu();
+        Tap(StringTable.Text276); // Decorate
+        Tap(StringTable.Text277); // Buy Furniture: the categories of the furniture (-10)
+        Tap("Chairs");
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Wooden chair"), 3000));
+        GameHost.Run("tap 390 390", "wait 8");
+        Assert.True(LevelScreen.isPlacingUnit);
+        Assert.True(Logged("recv -80 (2 bytes): 0032")); // its picture
+        GameHost.Run("tap 362 394", "wait 8"); // the ✓ handle, left of the chair's top
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text014), 3000));
+        Tap(StringTable.Text014); // Yes, for 1000 coins
+        // -74: the chair, column 2, row 2, coins (1); the server's house has it there and the cell is taken
+        Assert.True(Logged("recv -74 (5 bytes): short 500, byte 2, byte 2, byte 1"));
+        Assert.True(GameHost.RunUntil(() => GameState.imt[12] == 88, 3000));
+        Assert.False(LevelScreen.isPlacingUnit);
+        Assert.Contains(Enumerable.Range(0, GameState.Entities.GetCount()).Select(GameState.Entities.GetAt), o => o is Gameplay.MapObject m && m.TypeId == 500 && (m.Health, m.MaxHealth) == (48, 48));
+        LeaveHouse();
+    }
 }

@@ -13,15 +13,16 @@ namespace Game
 		// what kind of object this is: -9 a guide arrow, -3 a cursor, -2 a passing mark, else the sprite frame it shows
 		public int ObjectType;
 
+		// the currency a placed object is bought with (Gameplay.MapObject's variant: 1 coins, 2 gold), as PacketSender sends it
 		public int drg
 		{
 			get
 			{
-				return ObjectType;
+				return Variant;
 			}
 			set
 			{
-				ObjectType = value;
+				Variant = (sbyte)value;
 			}
 		}
 
