@@ -113,8 +113,7 @@ public class HouseTests
     }
 
     // Decorate > Buy Furniture > Chairs > Wooden chair: the chair stands where the player stood, its ✓ handle buys it
-    [Fact]
-    public void AChairBoughtFromTheShopIsPlacedAndTheHouseComesBackWithIt()
+    static void BuyAChair()
     {
         EnterHouse();
         OpenMenu();
@@ -132,7 +131,56 @@ public class HouseTests
         Assert.True(Logged("recv -74 (5 bytes): short 500, byte 2, byte 2, byte 1"));
         Assert.True(GameHost.RunUntil(() => GameState.imt[12] == 88, 3000));
         Assert.False(LevelScreen.isPlacingUnit);
-        Assert.Contains(Enumerable.Range(0, GameState.Entities.GetCount()).Select(GameState.Entities.GetAt), o => o is Gameplay.MapObject m && m.TypeId == 500 && (m.Health, m.MaxHealth) == (48, 48));
+    }
+
+    static Gameplay.MapObject Chair => Enumerable.Range(0, GameState.Entities.GetCount()).Select(GameState.Entities.GetAt).OfType<Gameplay.MapObject>().FirstOrDefault(m => m.TypeId == 500);
+
+    [Fact]
+    public void AChairBoughtFromTheShopIsPlacedAndTheHouseComesBackWithIt()
+    {
+        BuyAChair();
+        Assert.Equal((48, 48), (Chair.Health, Chair.MaxHealth));
+        LeaveHouse();
+    }
+
+    // Decorate > Arrange: a tap picks the chair, a drag moves it a cell right, its ✓ handle tells the server (-71)
+    [Fact]
+    public void AChairDraggedToAnotherCellIsMovedThere()
+    {
+        BuyAChair();
+        OpenMenu();
+        Tap(StringTable.Text276); // Decorate
+        Tap(StringTable.Text279); // Arrange
+        Assert.True(LevelScreen.isPlacingRecipe);
+        GameHost.Run("tap 400 422", "wait 5"); // the chair
+        GameHost.Run("drag 400 422 440 422 8", "wait 5");
+        Assert.True(GameHost.RunUntil(() => Chair.Health == 73, 2000), Chair.Health + "," + Chair.MaxHealth);
+        GameHost.Run("tap 382 365", "wait 8"); // its ✓ handle, left of its top
+        // -71: the chair, from column 2, row 2 to column 3, row 2, not turned; the cells it left and took
+        Assert.True(Logged("recv -71 (7 bytes): short 500, byte 2, byte 2, byte 3, byte 2, byte 0"));
+        Assert.Equal(80, GameState.imt[12]);
+        Assert.Equal(88, GameState.imt[13]);
+        Tap(StringTable.Text248); // Done
+        Assert.False(LevelScreen.isPlacingRecipe);
+        LeaveHouse();
+    }
+
+    // Arrange, a tap on the chair, then Move away (the top key): asked, the chair goes back to the server (-54) and out
+    [Fact]
+    public void AChairPutAwayLeavesTheHouse()
+    {
+        BuyAChair();
+        OpenMenu();
+        Tap(StringTable.Text276);
+        Tap(StringTable.Text279);
+        GameHost.Run("tap 400 422", "wait 5");
+        Tap(StringTable.Text137);
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text014), 3000), string.Join("|", GameHost.Labels));
+        Tap(StringTable.Text014);
+        Assert.True(Logged("recv -54 (5 bytes): short 500, byte 2, byte 2, byte 0"));
+        Assert.True(GameHost.RunUntil(() => Chair == null, 3000));
+        Assert.Equal(80, GameState.imt[12]);
+        Tap(StringTable.Text248); // Done
         LeaveHouse();
     }
 }
