@@ -160,6 +160,10 @@ public class HouseTests
         Assert.True(Logged("recv -71 (7 bytes): short 500, byte 2, byte 2, byte 3, byte 2, byte 0"));
         Assert.Equal(80, GameState.imt[12]);
         Assert.Equal(88, GameState.imt[13]);
+        // picked again, its turn handle (above it) turns it: -71 at the player's cell with the turn 2
+        GameHost.Run("tap 438 422", "wait 5", "tap 421 325", "wait 8");
+        Assert.True(Logged("recv -71 (7 bytes): short 500, byte 2, byte 2, byte 2, byte 2, byte 2"));
+        Assert.Equal(2, Chair.Tint);
         Tap(StringTable.Text248); // Done
         Assert.False(LevelScreen.isPlacingRecipe);
         LeaveHouse();
@@ -181,6 +185,20 @@ public class HouseTests
         Assert.True(GameHost.RunUntil(() => Chair == null, 3000));
         Assert.Equal(80, GameState.imt[12]);
         Tap(StringTable.Text248); // Done
+        LeaveHouse();
+    }
+
+    // the house's menu lists the players visiting (Workers); one picked is sent out (-51) and the server takes him away
+    [Fact]
+    public void AVisitorPickedFromTheHouseMenuIsSentOut()
+    {
+        EnterHouse();
+        Assert.NotNull(GameState.ird(7));
+        OpenMenu();
+        Tap(StringTable.Text021); // Workers
+        Tap("dave");
+        Assert.True(Logged("recv -51 (4 bytes): byte 0, byte 0, short 7")); // the player's id, 7
+        Assert.True(GameHost.RunUntil(() => GameState.ird(7) == null, 3000));
         LeaveHouse();
     }
 }
