@@ -36,7 +36,7 @@ public class FishingTests
         Assert.Equal((180, 132), (Player.Health, Player.MaxHealth));
         Assert.Contains("recv 45 (0 bytes)", GameHost.ServerLog);
         // 41: the player's line goes out; the player tells the server he fishes (90 [13])
-        Assert.True(GameHost.RunUntil(() => MainScene.ActivePanels.GetCount() == 1 && Line.Owner == Player, 3000));
+        Assert.True(GameHost.RunUntil(() => Line.Owner == Player && BattleScreen.FindEntry(Player.Team) == Line, 3000));
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 90 (1 bytes): 0d"), 3000));
         // SegmentChain.Tick swings the rod (the player's state 2 and 13 in turn), then throws the line out
         Assert.True(GameHost.RunUntil(() => Player.State == 2, 1000));
@@ -52,6 +52,14 @@ public class FishingTests
         GameHost.Run("wait 3");
         Assert.Equal(0, Line.Mode);
         Assert.False(Line.Boosting);
+        // dave fishing beside the spot (46): his line is in the water, his bite (79) starts his round, 43 ends it, 44 takes
+        // his line out; his line is ticked and drawn all along
+        SegmentChain dave = BattleScreen.FindEntry(7);
+        Assert.NotNull(dave);
+        Assert.Equal(1, dave.Mode);
+        Assert.True(GameHost.RunUntil(() => dave.Boosting, 3000)); // 79
+        Assert.True(GameHost.RunUntil(() => dave.Reversed, 3000)); // 43
+        Assert.True(GameHost.RunUntil(() => BattleScreen.FindEntry(7) == null, 3000)); // 44
         // Retry stops (44); the server takes the line out (44) and the player is back in the world
         ScreenTests.Tap(StringTable.Retry);
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
