@@ -98,4 +98,107 @@ public class HouseTests
         Assert.Null(GameScreen.ActiveModal);
         LeaveHouse();
     }
+
+    [Fact]
+    public void TheNameTypedForTheHouseGoesToTheServer()
+    {
+        EnterHouse();
+        OpenMenu();
+        Tap(StringTable.Text019); // Edit name and intro: the keyboard
+        GameHost.Run("type Rose Cottage", "wait 3", "key Return", "wait 5");
+        // -75: 0 (the house's name), the text
+        Assert.True(Logged("recv -75 (15 bytes): byte 0, utf \"Rose Cottage\""));
+        Assert.Same(LevelScreen.GetInstance(), GameScreen.CurrentScene);
+        LeaveHouse();
+    }
+
+    // Decorate > Buy Furniture > Chairs > Wooden chair: the chair stands where the player stood, its ✓ handle buys it
+    static void BuyAChair()
+    {
+        EnterHouse();
+        OpenMenu();
+        Tap(StringTable.Text276); // Decorate
+        Tap(StringTable.Text277); // Buy Furniture: the categories of the furniture (-10)
+        Tap("Chairs");
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Wooden chair"), 3000));
+        GameHost.Run("tap 390 390", "wait 8");
+        Assert.True(LevelScreen.isPlacingUnit);
+        Assert.True(Logged("recv -80 (2 bytes): 0032")); // its picture
+        GameHost.Run("tap 362 394", "wait 8"); // the ✓ handle, left of the chair's top
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text014), 3000));
+        Tap(StringTable.Text014); // Yes, for 1000 coins
+        // -74: the chair, column 2, row 2, coins (1); the server's house has it there and the cell is taken
+        Assert.True(Logged("recv -74 (5 bytes): short 500, byte 2, byte 2, byte 1"));
+        Assert.True(GameHost.RunUntil(() => GameState.imt[12] == 88, 3000));
+        Assert.False(LevelScreen.isPlacingUnit);
+    }
+
+    static Gameplay.MapObject Chair => Enumerable.Range(0, GameState.Entities.GetCount()).Select(GameState.Entities.GetAt).OfType<Gameplay.MapObject>().FirstOrDefault(m => m.TypeId == 500);
+
+    [Fact]
+    public void AChairBoughtFromTheShopIsPlacedAndTheHouseComesBackWithIt()
+    {
+        BuyAChair();
+        Assert.Equal((48, 48), (Chair.Health, Chair.MaxHealth));
+        LeaveHouse();
+    }
+
+    // Decorate > Arrange: a tap picks the chair, a drag moves it a cell right, its ✓ handle tells the server (-71)
+    [Fact]
+    public void AChairDraggedToAnotherCellIsMovedThere()
+    {
+        BuyAChair();
+        OpenMenu();
+        Tap(StringTable.Text276); // Decorate
+        Tap(StringTable.Text279); // Arrange
+        Assert.True(LevelScreen.isPlacingRecipe);
+        GameHost.Run("tap 400 422", "wait 5"); // the chair
+        GameHost.Run("drag 400 422 440 422 8", "wait 5");
+        Assert.True(GameHost.RunUntil(() => Chair.Health == 73, 2000), Chair.Health + "," + Chair.MaxHealth);
+        GameHost.Run("tap 382 365", "wait 8"); // its ✓ handle, left of its top
+        // -71: the chair, from column 2, row 2 to column 3, row 2, not turned; the cells it left and took
+        Assert.True(Logged("recv -71 (7 bytes): short 500, byte 2, byte 2, byte 3, byte 2, byte 0"));
+        Assert.Equal(80, GameState.imt[12]);
+        Assert.Equal(88, GameState.imt[13]);
+        // picked again, its turn handle (above it) turns it: -71 at the player's cell with the turn 2
+        GameHost.Run("tap 438 422", "wait 5", "tap 421 325", "wait 8");
+        Assert.True(Logged("recv -71 (7 bytes): short 500, byte 2, byte 2, byte 2, byte 2, byte 2"));
+        Assert.Equal(2, Chair.Tint);
+        Tap(StringTable.Text248); // Done
+        Assert.False(LevelScreen.isPlacingRecipe);
+        LeaveHouse();
+    }
+
+    // Arrange, a tap on the chair, then Move away (the top key): asked, the chair goes back to the server (-54) and out
+    [Fact]
+    public void AChairPutAwayLeavesTheHouse()
+    {
+        BuyAChair();
+        OpenMenu();
+        Tap(StringTable.Text276);
+        Tap(StringTable.Text279);
+        GameHost.Run("tap 400 422", "wait 5");
+        Tap(StringTable.Text137);
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text014), 3000), string.Join("|", GameHost.Labels));
+        Tap(StringTable.Text014);
+        Assert.True(Logged("recv -54 (5 bytes): short 500, byte 2, byte 2, byte 0"));
+        Assert.True(GameHost.RunUntil(() => Chair == null, 3000));
+        Assert.Equal(80, GameState.imt[12]);
+        Tap(StringTable.Text248); // Done
+        LeaveHouse();
+    }
+
+    // the house's menu lists the players visiting (Workers); one picked is sent out (-51) and the server takes him away
+    [Fact]
+    public void AVisitorPickedFromTheHouseMenuIsSentOut()
+    {
+        EnterHouse();
+        Assert.NotNull(GameState.ird(7));
+        OpenMenu();
+        Tap(StringTable.Text021); // Workers
+        Tap("dave");
+        Assert.True(Logged("recv -51 (4 bytes): byte 0, byte 0, short 7")); // the player's id, 7
+        Assert.True(GameHost.RunUntil(() => GameState.ird(7) == null, 3000));
+        LeaveHouse();
+    }
 }

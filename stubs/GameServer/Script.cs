@@ -10,6 +10,7 @@
 //   on -1 8 again reply 80 byte 21  the same, but only when this connection has had a -1 before
 //   after -33 push 12 int 1         after -33 (and its reply) send this message too; several 'after' lines send several
 //   after -33 broadcast 5 byte 1    the same, but to every open connection
+//   after 45 wait 2000 push 79 ...  the same, this many milliseconds later (as a server's timer would)
 //   get /servers file servers.txt   a plain HTTP GET of this path on the game's port answers these fields' bytes
 //   include town.txt                the rules of another script (path relative to this one), as if written here
 //   ... \                           a line ending in a backslash goes on on the next line
@@ -100,6 +101,7 @@ namespace GameServer
 		public bool Alone;
 		public string Path;
 		public bool Again;
+		public int Delay;
 		public int Line;
 
 		public bool Matches(sbyte code, byte[] payload)
@@ -240,6 +242,11 @@ namespace GameServer
 					{
 						rule.Again = word == "on" && !tokens[position].Quoted && tokens[position].Text == "again" && position++ > 0;
 						string verb = Expect(tokens, position++, number).Text;
+						if (word == "after" && verb == "wait")
+						{
+							rule.Delay = (int)ParseNumber(Expect(tokens, position++, number), 0, 600000, number);
+							verb = Expect(tokens, position++, number).Text;
+						}
 						if (word == "on" && verb != "reply" && verb != "only" || word == "after" && verb != "push" && verb != "broadcast")
 						{
 							throw new FormatException("line " + number + ": '" + word + " CODE' is followed by " + (word == "on" ? "'reply'" : "'push' or 'broadcast'"));

@@ -77,12 +77,14 @@ namespace Core
 				TouchKeyboard.timerRunning = false;
 				if (TouchKeyboard.Keyboard.done)
 				{
-					// the prompt opened with the keyboard gets what was typed (nothing handed it on)
-					string typed = TouchKeyboard.Keyboard.text;
+					// the text typed goes to whoever opened the keyboard for it
+					string text = TouchKeyboard.Keyboard.text;
+					IMessageSink sink = TouchKeyboard.MessageSink;
+					TouchKeyboard.MessageSink = null;
 					TouchKeyboard.Close();
-					if (TouchKeyboard.MessageSink != null)
+					if (sink != null)
 					{
-						TouchKeyboard.MessageSink.Invoke(typed);
+						sink.Invoke(text);
 					}
 				}
 			}
