@@ -14,18 +14,25 @@ public class WorldMapTests
     static Gameplay.Actor Player => Game.GameBootstrap.Connection;
 
     // taps map point (x, y) as the player does: through the camera and the host's screen scale
-    static void TapMap(int x, int y)
+    internal static void TapMap(int x, int y)
     {
         var camera = CameraViewport.GetShared();
         float host = (float)UnityEngine.Screen.width / GameScreen.ScreenWidth;
         GameHost.Run($"tap {(int)((x - camera.ViewX) * Controller.Scale * host)} {(int)(((y - camera.ViewY) * Controller.Scale + GameScreen.TopOffset) * host)}");
     }
 
-    static void EnterTown(int x, int y)
+    // a server message handed to the dispatcher as SocketConnection hands them on
+    internal static void Receive(int code, Action<ByteWriter> write)
     {
         var payload = new ByteWriter();
-        payload.WriteSByte(24); payload.WriteSByte(0); payload.WriteInt16((short)x); payload.WriteInt16((short)y); payload.WriteSByte(0);
-        PacketDispatcher.GetInstance().HandleMessage(new Packet(80, payload.ToArray()));
+        write(payload);
+        PacketDispatcher.GetInstance().HandleMessage(new Packet((sbyte)code, payload.ToArray()));
+    }
+
+    // 80: the town, the player at (x, y)
+    internal static void EnterTown(int x, int y)
+    {
+        Receive(80, w => { w.WriteSByte(24); w.WriteSByte(0); w.WriteInt16((short)x); w.WriteInt16((short)y); w.WriteSByte(0); });
         GameHost.Run("wait 3");
     }
 

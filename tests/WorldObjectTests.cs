@@ -13,31 +13,24 @@ public class WorldObjectTests
 
     static Gameplay.Actor Player => Game.GameBootstrap.Connection;
 
-    static void Receive(int code, Action<ByteWriter> write)
-    {
-        var payload = new ByteWriter();
-        write(payload);
-        PacketDispatcher.GetInstance().HandleMessage(new Packet((sbyte)code, payload.ToArray()));
-    }
-
     [Fact]
     public void StatesObjectsCountersAndAResultLandInTheWorldAndItsDrawing()
     {
         // 87: the player sits (state 2), then stands again (0)
-        Receive(87, w => { w.WriteInt32(Player.Team); w.WriteSByte(2); });
+        WorldMapTests.Receive(87, w => { w.WriteInt32(Player.Team); w.WriteSByte(2); });
         Assert.Equal(2, Player.State);
-        Receive(87, w => { w.WriteInt32(Player.Team); w.WriteSByte(0); });
+        WorldMapTests.Receive(87, w => { w.WriteInt32(Player.Team); w.WriteSByte(0); });
         Assert.Equal(0, Player.State);
 
         // 88: the player's object 600, "cat", named here (icon -1), in state 1
-        Receive(88, w => { w.WriteInt32(600); w.WriteInt32(Player.Team); w.WriteInt16(-1); w.WriteUtf8String("cat"); w.WriteInt32(5); w.WriteSByte(1); w.WriteInt32(1); w.WriteInt32(2); w.WriteInt32(3); });
+        WorldMapTests.Receive(88, w => { w.WriteInt32(600); w.WriteInt32(Player.Team); w.WriteInt16(-1); w.WriteUtf8String("cat"); w.WriteInt32(5); w.WriteSByte(1); w.WriteInt32(1); w.WriteInt32(2); w.WriteInt32(3); });
         var cat = Enumerable.Range(0, MainScene.iyr.GetCount()).Select(i => (ItemRecord)MainScene.iyr.GetAt(i)).Single(r => r.drb == 600);
         Assert.Equal(("cat", 1), (cat.dqw, cat.drg));
-        Receive(83, w => w.WriteInt32(600));
+        WorldMapTests.Receive(83, w => w.WriteInt32(600));
 
         // 84: money, fullness and moves; each change floats over the player
         int money = Player.Stats[0];
-        Receive(84, w => { w.WriteInt32(money + 77); w.WriteInt32(50); w.WriteInt32(20); });
+        WorldMapTests.Receive(84, w => { w.WriteInt32(money + 77); w.WriteInt32(50); w.WriteInt32(20); });
         GameHost.Run("wait 3");
         Assert.Equal(money + 77, Player.Stats[0]);
         Assert.Contains("77 " + StringTable.Text028, GameHost.Labels);

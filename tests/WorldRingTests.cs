@@ -12,15 +12,6 @@ public class WorldRingTests
 {
     public WorldRingTests() { GameHost.EnterWorld(); }
 
-    static Actor Player => Game.GameBootstrap.Connection;
-
-    static void Receive(int code, Action<ByteWriter> write)
-    {
-        var payload = new ByteWriter();
-        write(payload);
-        PacketDispatcher.GetInstance().HandleMessage(new Packet((sbyte)code, payload.ToArray()));
-    }
-
     static string TapAt(UnityEngine.Rect place, float below) => $"tap {(int)(place.x + place.width / 2)} {(int)(place.y + below)}";
 
     static UnityEngine.Rect Place(string text) => UnityEngine.Host.PlayerLoop.LastFrame.Labels.First(l => l.Text == text).Place;
@@ -29,16 +20,15 @@ public class WorldRingTests
     public void ATapOnAPlayerBesideOpensTheRingAndItsProfileItemShowsHim()
     {
         // the town again, the player at (120, 120) and anna beside him (as the login's 81 brings her)
-        Receive(80, w => { w.WriteSByte(24); w.WriteSByte(0); w.WriteInt16(120); w.WriteInt16(120); w.WriteSByte(0); });
-        Receive(81, w => { w.WriteInt32(2); w.WriteUtf8String("anna"); w.WriteSByte(0); w.WriteInt16(145); w.WriteInt16(125); w.WriteSByte(0); w.WriteSByte(-1); w.WriteSByte(0); w.WriteInt16(-1); w.WriteSByte(0); w.WriteSByte(0); w.WriteInt16(-1); w.WriteInt16(-1); w.WriteInt16(0); w.WriteSByte(0); });
-        GameHost.Run("wait 3");
-        var camera = CameraViewport.GetShared();
-        float host = (float)UnityEngine.Screen.width / GameScreen.ScreenWidth;
-        GameHost.Run($"tap {(int)((145 - camera.ViewX) * Controller.Scale * host)} {(int)(((110 - camera.ViewY) * Controller.Scale + GameScreen.TopOffset) * host)}", "wait 10");
+        WorldMapTests.EnterTown(120, 120);
+        WorldMapTests.Receive(81, w => { w.WriteInt32(2); w.WriteUtf8String("anna"); w.WriteSByte(0); w.WriteInt16(145); w.WriteInt16(125); w.WriteSByte(0); w.WriteSByte(-1); w.WriteSByte(0); w.WriteInt16(-1); w.WriteSByte(0); w.WriteSByte(0); w.WriteInt16(-1); w.WriteInt16(-1); w.WriteInt16(0); w.WriteSByte(0); });
+        WorldMapTests.TapMap(145, 110);
+        GameHost.Run("wait 10");
         Assert.Same(FormationEditor.GetInstance(), GameScreen.CurrentScene);
         Assert.Contains("anna", GameHost.Labels);
 
         // an item's icon sits under its label
+        float host = (float)UnityEngine.Screen.width / GameScreen.ScreenWidth;
         GameHost.Run(TapAt(Place(StringTable.Text024), (ItemMenu.cursorStyle.TileHeight + 10) * host + 8), "wait 15");
         Assert.Same(Gameplay.Hud.dnv(), GameScreen.CurrentScene);
         Assert.Contains("anna", GameHost.Labels);
