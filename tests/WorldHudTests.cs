@@ -1,0 +1,36 @@
+using App.Dialogs;
+using Core;
+using Network;
+using Xunit;
+
+// The HUD over the world: in the joystick control mode (OptionsScreen's settings[4], kept in soundEnabled) the virtual
+// joystick is drawn bottom left and a drag from it walks the player that way.
+public class WorldHudTests
+{
+    public WorldHudTests() { GameHost.EnterWorld(); }
+
+    static Gameplay.Actor Player => Game.GameBootstrap.Connection;
+
+    [Fact]
+    public void InTheJoystickModeADragFromTheJoystickWalksThePlayer()
+    {
+        WorldMapTests.EnterTown(120, 120);
+        GameHost.Run("wait 3");
+        int touchImages = UnityEngine.Host.PlayerLoop.LastFrame.Images;
+        OptionsScreen.soundEnabled = true;
+        try
+        {
+            GameHost.Run("wait 3");
+            Assert.Equal(touchImages + 2, UnityEngine.Host.PlayerLoop.LastFrame.Images); // its base and knob
+            GameHost.Run("drag 100 400 220 400 40", "wait 5");
+            Assert.True(Player.Health > 200, "walked right to " + Player.Health);
+            Assert.InRange(Player.MaxHealth, 110, 130);
+        }
+        finally
+        {
+            OptionsScreen.soundEnabled = false;
+            CameraViewport.SkipAutoCenter = true;
+        }
+        WorldMapTests.EnterTown(120, 120);
+    }
+}
