@@ -34,6 +34,10 @@ namespace App.Core
 				case 81:
 					HandleAddObject(packet);
 					break;
+				// a zone on the map (a building or stand the player taps for its menu); the code is our inference
+				case 86:
+					ItemCatalog.OnZoneAdded(packet);
+					break;
 				case 84:
 					PacketDispatcher.HandleCounterUpdate(packet);
 					break;
