@@ -4,7 +4,8 @@ using Network;
 using Xunit;
 
 // The world menu (the Menu soft key): its bag shows the player's outfit and bag with its two soft keys, its zones item asks the server how
-// full the map's zones are (80 with zone -1, answered by 90) and takes the player into the one he taps.
+// full the map's zones are (80 with zone -1, answered by 90) and takes the player into the one he taps; its help starts
+// the tutorial guide (IntroScreen).
 public class WorldMenuTests
 {
     public WorldMenuTests() { GameHost.EnterWorld(); }
@@ -49,5 +50,20 @@ public class WorldMenuTests
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 80 (6 bytes): byte 24, byte 1,"), 3000), string.Join("\n", GameHost.ServerLog.Split('\n').Where(l => l.Contains(" 80 ") || l.Contains(" 90 "))));
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
         Assert.Equal(24, GameState.CurrentMap);
+    }
+
+    [Fact]
+    public void TheHelpItemStartsTheTutorialGuideWhichCanBeSkipped()
+    {
+        OpenMenuAndPick(StringTable.Text230);
+        Assert.True(Game.IntroScreen.PageVisible);
+        Assert.Contains(StringTable.SkipLabel, GameHost.Labels);
+        GameHost.Run(TapOn(StringTable.SkipLabel), "wait 10");
+        Assert.Same(GameScreen.MessageBox, GameScreen.ActiveModal);
+        GameHost.Run(TapOn(StringTable.Text014), "wait 10");
+        Assert.Null(GameScreen.ActiveModal);
+        Assert.Null(GameScreen.Tutorial);
+        Assert.DoesNotContain(StringTable.SkipLabel, GameHost.Labels);
+        WorldMapTests.EnterTown(120, 120); // the camera back on the player
     }
 }
