@@ -16,7 +16,11 @@ public class TownTests : IDisposable
     public void Dispose()
     {
         if (GameScreen.CurrentScene != TownScreen.GetInstance()) return;
+        int worlds = GameHost.ServerLog.Split("recv -1 ").Length;
         GameHost.Run("tap 23 18");
+        // both sessions ask (-1 goes to both) and both get the world
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split("recv -1 ").Length == worlds + 2, 3000));
+        GameHost.Run("wait 5");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
     }
 
@@ -99,6 +103,54 @@ public class TownTests : IDisposable
 
         // a tap outside closes the stall
         GameHost.Run("tap 20 300", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    // a point of the workshop's slot row (row -1) or recipe grid (rows 0, 1), as CraftingPanel lays them out
+    static string CraftTap(int row, int column)
+    {
+        int left = GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth * 5 / 6 / 2 + 15, top = GameScreen.ViewHeight / 2 - GameScreen.ViewHeight * 7 / 8 / 2 + Fonts.HeaderFont.LineHeight();
+        int w = Gameplay.Hud.SlotFrames[0].TileWidth(), h = Gameplay.Hud.SlotFrames[0].TileHeight();
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
+        return $"tap {(int)((left + (w + 5) * column + w / 2) * scale)} {(int)(((row < 0 ? top + 15 : top + h + 32 + (h + 5) * row) + h / 2) * scale)}";
+    }
+
+    [Fact]
+    public void TheWorkshopCraftsInAFreeSlotCancelsAndCollectsAFinishedJob()
+    {
+        EnterTown();
+        Dispose();
+        Tap("Menu");
+        GameHost.Run("drag 400 380 400 180 5", "wait 10"); // the menu's last entries
+        Tap(StringTable.PanelTitle);
+        var workshop = CraftingPanel.GetInstance();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == workshop, 3000));
+        // 91/0 sends a row's needed count before the owned one
+        var row = (CraftingPanel.IngredientRow)Field<ObjectList>(workshop, "ingredients").GetAt(0);
+        Assert.Equal((2, 6), (row.required, row.owned));
+
+        // the first slot, then the bread recipe: Craft sends 91 [2 0 5]; 91/1 queues it for a second, with a notice for when it is done
+        GameHost.Run(CraftTap(-1, 0), "wait 3", CraftTap(0, 0), "wait 3");
+        Tap(StringTable.CraftLabel);
+        Assert.True(GameHost.RunUntil(() => ((CraftingPanel.SlotData)Field<ObjectList>(workshop, "slots").GetAt(0)).RecipeId == 5, 3000));
+        Assert.Contains("recv 91 (4 bytes): byte 2, byte 0, short 5", GameHost.ServerLog);
+        Assert.True(Unity.Notifications.Android.AndroidNotificationCenter.Scheduled.ContainsKey(5));
+
+        // the busy slot shows its progress (91 [0 0]) and Cancel (91 [2 0 -1]) frees it
+        Tap(StringTable.CancelLabel);
+        Tap(StringTable.YesText);
+        Assert.True(GameHost.RunUntil(() => ((CraftingPanel.SlotData)Field<ObjectList>(workshop, "slots").GetAt(0)).RecipeId == -1, 3000));
+
+        // crafted again and left to finish, a tap on the slot collects it (91 [4 0] -> 91/2)
+        GameHost.Run(CraftTap(-1, 0), "wait 3", CraftTap(0, 0), "wait 3");
+        Tap(StringTable.CraftLabel);
+        Assert.True(GameHost.RunUntil(() => ((CraftingPanel.SlotData)Field<ObjectList>(workshop, "slots").GetAt(0)).IsComplete, 5000));
+        GameHost.Run(CraftTap(-1, 0), "wait 3");
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 91 (2 bytes): byte 4, byte 0"), 3000));
+        Assert.True(GameHost.RunUntil(() => ((CraftingPanel.SlotData)Field<ObjectList>(workshop, "slots").GetAt(0)).RecipeId == -1, 3000));
+
+        // a tap outside closes it
+        GameHost.Run("tap 790 240", "wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
 }

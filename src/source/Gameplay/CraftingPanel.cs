@@ -410,6 +410,8 @@ namespace Gameplay
 				recipeButtons.Add(new RecipeButton(StringTable.CraftLabel, new CraftHandler(recipe), recipe));
 			}
 			unlockedSlots = slotList.GetCount();
+			// the slot row is drawn and tapped over slotCount slots (nothing else sets it)
+			slotCount = slotList.GetCount();
 			showRecipes = true;
 			Index = -1;
 			ItemDown = (ItemUp = null);
