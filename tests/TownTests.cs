@@ -64,6 +64,64 @@ public class TownTests : IDisposable
         Assert.Contains("recv 69 (4 bytes): int 1", GameHost.ServerLog);
     }
 
+    // the middle of item i of the popup action bar (ItemMenu), in screen pixels
+    static string BarTap(int i)
+    {
+        var bar = ItemMenu.GetInstance();
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
+        return $"tap {(int)((bar.left + Controller.Lives / 4 + i * bar.itemWidth + bar.itemWidth / 2) * scale)} {(int)((bar.listTop + bar.height / 2 + GameScreen.TopOffset) * scale)}";
+    }
+
+    // a town field in screen pixels
+    static string FieldTap(TileOverlay field)
+    {
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth * Controller.Scale;
+        return $"tap {(int)((field.Health - CameraViewport.GetShared().ViewX) * scale)} {(int)((field.MaxHealth - CameraViewport.GetShared().ViewY) * scale)}";
+    }
+
+    // a tap on a field opens its action bar
+    static void OpenBar(TileOverlay field)
+    {
+        GameHost.Run(FieldTap(field));
+        Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == ItemMenu.GetInstance(), 3000));
+        GameHost.Run("wait 8");
+    }
+
+    [Fact]
+    public void AFieldIsPlantedTendedAndHarvestedThroughItsActionBar()
+    {
+        EnterTown();
+        var field = (TileOverlay)TownScreen.mapCells.GetAt(0);
+        // an empty field's bar: the warehouse (the seeds), then a seed, then the fields to sow; 66 [1 0 1] plants it
+        OpenBar(field);
+        GameHost.Run(BarTap(0), "wait 10");
+        Assert.Contains("Wheat (3)", GameHost.Labels);
+        GameHost.Run(BarTap(0), "wait 10", FieldTap(field), "wait 10");
+        Assert.True(GameHost.RunUntil(() => field.EventId == 1, 3000));
+        Assert.Equal(2, ((Template)TownScreen.inventory.GetAt(0)).Value);
+        // a notice for when it is ripe (an hour less five minutes)
+        Assert.True(Unity.Notifications.Android.AndroidNotificationCenter.Scheduled.ContainsKey(1));
+        // 100: an hour on the field is ripe and has weeds
+        Assert.True(GameHost.RunUntil(() => field.Variant == 5 && field.HasLeftIcon, 3000));
+        Tap(StringTable.Text248);
+
+        // a planted field's bar ends with the tools in store: the watering can (65 [1 0 101]) is used up by one
+        var can = Template.FindById(TownScreen.storage, 101);
+        OpenBar(field);
+        GameHost.Run(BarTap(6), "wait 10");
+        Assert.True(GameHost.RunUntil(() => can.Value == 1, 3000));
+        Assert.Contains("recv 65 (12 bytes): int 1, int 0, int 101", GameHost.ServerLog);
+
+        // Harvest (the bar's fifth) picks the ripe fields to collect: 64 [1 0]; 64/4 crops go to the stock, the field is free again
+        Assert.True(GameHost.RunUntil(() => TownScreen.pendingAction == -1, 3000));
+        OpenBar(field);
+        GameHost.Run(BarTap(4), "wait 10", FieldTap(field), "wait 10");
+        Assert.True(GameHost.RunUntil(() => field.EventId == -1, 3000));
+        Assert.Contains("recv 64 (8 bytes): int 1, int 0", GameHost.ServerLog);
+        Assert.Equal(4, TownScreen.FindStockById(1).Value);
+        Tap(StringTable.Text248);
+    }
+
     [Fact]
     public void TheMarketStallShowsItsSlotsCollectsASoldOneListsAnItemAndCloses()
     {
