@@ -211,4 +211,28 @@ public class TownTests : IDisposable
         GameHost.Run("tap 790 240", "wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
+
+    [Fact]
+    public void TheTownsEventWindowCountsDownAndJoins()
+    {
+        EnterTown();
+        // 95 as the server announces an event: two countdowns (1 and 2 minutes) and Join
+        var payload = new ByteWriter();
+        foreach (int value in new[] { 1, 2, 10, 5, 1 }) payload.WriteInt32(value);
+        payload.WriteUtf8String("Harvest festival: bring your best crops to the town square and win seeds, tools and gold");
+        PacketDispatcher.GetInstance().HandleMessage(new Packet(95, payload.ToArray()));
+        var window = Gameplay.MessageWindow.GetInstance();
+        Assert.Same(window, GameScreen.ActiveWindow);
+        Assert.Equal(new[] { 60, 120 }, Gameplay.MessageWindow.Timers);
+        GameHost.Run("wait 5");
+        Assert.Contains(GameHost.Labels, l => l.Contains("Harvest festival"));
+        Assert.True(GameHost.RunUntil(() => Gameplay.MessageWindow.Timers[0] == 59, 3000));
+        // Join: 96 [0]; the server's note is shown
+        Tap(StringTable.ToTitleCaseText(StringTable.JoinLabel));
+        Assert.Null(GameScreen.ActiveWindow);
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("You are in the festival"), 3000));
+        Assert.Contains("recv 96 (4 bytes): 00000000", GameHost.ServerLog);
+        Tap("OK");
+        Assert.DoesNotContain("You are in the festival", GameHost.Labels);
+    }
 }
