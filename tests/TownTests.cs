@@ -16,7 +16,11 @@ public class TownTests : IDisposable
     public void Dispose()
     {
         if (GameScreen.CurrentScene != TownScreen.GetInstance()) return;
+        int worlds = GameHost.ServerLog.Split("recv -1 ").Length;
         GameHost.Run("tap 23 18");
+        // both sessions ask (-1 goes to both) and both get the world
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split("recv -1 ").Length == worlds + 2, 3000));
+        GameHost.Run("wait 5");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
     }
 
@@ -60,6 +64,64 @@ public class TownTests : IDisposable
         Assert.Contains("recv 69 (4 bytes): int 1", GameHost.ServerLog);
     }
 
+    // the middle of item i of the popup action bar (ItemMenu), in screen pixels
+    static string BarTap(int i)
+    {
+        var bar = ItemMenu.GetInstance();
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
+        return $"tap {(int)((bar.left + Controller.Lives / 4 + i * bar.itemWidth + bar.itemWidth / 2) * scale)} {(int)((bar.listTop + bar.height / 2 + GameScreen.TopOffset) * scale)}";
+    }
+
+    // a town field in screen pixels
+    static string FieldTap(TileOverlay field)
+    {
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth * Controller.Scale;
+        return $"tap {(int)((field.Health - CameraViewport.GetShared().ViewX) * scale)} {(int)((field.MaxHealth - CameraViewport.GetShared().ViewY) * scale)}";
+    }
+
+    // a tap on a field opens its action bar
+    static void OpenBar(TileOverlay field)
+    {
+        GameHost.Run(FieldTap(field));
+        Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == ItemMenu.GetInstance(), 3000));
+        GameHost.Run("wait 8");
+    }
+
+    [Fact]
+    public void AFieldIsPlantedTendedAndHarvestedThroughItsActionBar()
+    {
+        EnterTown();
+        var field = (TileOverlay)TownScreen.mapCells.GetAt(0);
+        // an empty field's bar: the warehouse (the seeds), then a seed, then the fields to sow; 66 [1 0 1] plants it
+        OpenBar(field);
+        GameHost.Run(BarTap(0), "wait 10");
+        Assert.Contains("Wheat (3)", GameHost.Labels);
+        GameHost.Run(BarTap(0), "wait 10", FieldTap(field), "wait 10");
+        Assert.True(GameHost.RunUntil(() => field.EventId == 1, 3000));
+        Assert.Equal(2, ((Template)TownScreen.inventory.GetAt(0)).Value);
+        // a notice for when it is ripe (an hour less five minutes)
+        Assert.True(Unity.Notifications.Android.AndroidNotificationCenter.Scheduled.ContainsKey(1));
+        // 100: an hour on the field is ripe and has weeds
+        Assert.True(GameHost.RunUntil(() => field.Variant == 5 && field.HasLeftIcon, 3000));
+        Tap(StringTable.Text248);
+
+        // a planted field's bar ends with the tools in store: the watering can (65 [1 0 101]) is used up by one
+        var can = Template.FindById(TownScreen.storage, 101);
+        OpenBar(field);
+        GameHost.Run(BarTap(6), "wait 10");
+        Assert.True(GameHost.RunUntil(() => can.Value == 1, 3000));
+        Assert.Contains("recv 65 (12 bytes): int 1, int 0, int 101", GameHost.ServerLog);
+
+        // Harvest (the bar's fifth) picks the ripe fields to collect: 64 [1 0]; 64/4 crops go to the stock, the field is free again
+        Assert.True(GameHost.RunUntil(() => TownScreen.pendingAction == -1, 3000));
+        OpenBar(field);
+        GameHost.Run(BarTap(4), "wait 10", FieldTap(field), "wait 10");
+        Assert.True(GameHost.RunUntil(() => field.EventId == -1, 3000));
+        Assert.Contains("recv 64 (8 bytes): int 1, int 0", GameHost.ServerLog);
+        Assert.Equal(4, TownScreen.FindStockById(1).Value);
+        Tap(StringTable.Text248);
+    }
+
     [Fact]
     public void TheMarketStallShowsItsSlotsCollectsASoldOneListsAnItemAndCloses()
     {
@@ -100,5 +162,77 @@ public class TownTests : IDisposable
         // a tap outside closes the stall
         GameHost.Run("tap 20 300", "wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    // a point of the workshop's slot row (row -1) or recipe grid (rows 0, 1), as CraftingPanel lays them out
+    static string CraftTap(int row, int column)
+    {
+        int left = GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth * 5 / 6 / 2 + 15, top = GameScreen.ViewHeight / 2 - GameScreen.ViewHeight * 7 / 8 / 2 + Fonts.HeaderFont.LineHeight();
+        int w = Gameplay.Hud.SlotFrames[0].TileWidth(), h = Gameplay.Hud.SlotFrames[0].TileHeight();
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
+        return $"tap {(int)((left + (w + 5) * column + w / 2) * scale)} {(int)(((row < 0 ? top + 15 : top + h + 32 + (h + 5) * row) + h / 2) * scale)}";
+    }
+
+    [Fact]
+    public void TheWorkshopCraftsInAFreeSlotCancelsAndCollectsAFinishedJob()
+    {
+        EnterTown();
+        Dispose();
+        Tap("Menu");
+        GameHost.Run("drag 400 380 400 180 5", "wait 10"); // the menu's last entries
+        Tap(StringTable.PanelTitle);
+        var workshop = CraftingPanel.GetInstance();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == workshop, 3000));
+        // 91/0 sends a row's needed count before the owned one
+        var row = (CraftingPanel.IngredientRow)Field<ObjectList>(workshop, "ingredients").GetAt(0);
+        Assert.Equal((2, 6), (row.required, row.owned));
+
+        // the first slot, then the bread recipe: Craft sends 91 [2 0 5]; 91/1 queues it for a second, with a notice for when it is done
+        GameHost.Run(CraftTap(-1, 0), "wait 3", CraftTap(0, 0), "wait 3");
+        Tap(StringTable.CraftLabel);
+        Assert.True(GameHost.RunUntil(() => ((CraftingPanel.SlotData)Field<ObjectList>(workshop, "slots").GetAt(0)).RecipeId == 5, 3000));
+        Assert.Contains("recv 91 (4 bytes): byte 2, byte 0, short 5", GameHost.ServerLog);
+        Assert.True(Unity.Notifications.Android.AndroidNotificationCenter.Scheduled.ContainsKey(5));
+
+        // the busy slot shows its progress (91 [0 0]) and Cancel (91 [2 0 -1]) frees it
+        Tap(StringTable.CancelLabel);
+        Tap(StringTable.YesText);
+        Assert.True(GameHost.RunUntil(() => ((CraftingPanel.SlotData)Field<ObjectList>(workshop, "slots").GetAt(0)).RecipeId == -1, 3000));
+
+        // crafted again and left to finish, a tap on the slot collects it (91 [4 0] -> 91/2)
+        GameHost.Run(CraftTap(-1, 0), "wait 3", CraftTap(0, 0), "wait 3");
+        Tap(StringTable.CraftLabel);
+        Assert.True(GameHost.RunUntil(() => ((CraftingPanel.SlotData)Field<ObjectList>(workshop, "slots").GetAt(0)).IsComplete, 5000));
+        GameHost.Run(CraftTap(-1, 0), "wait 3");
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 91 (2 bytes): byte 4, byte 0"), 3000));
+        Assert.True(GameHost.RunUntil(() => ((CraftingPanel.SlotData)Field<ObjectList>(workshop, "slots").GetAt(0)).RecipeId == -1, 3000));
+
+        // a tap outside closes it
+        GameHost.Run("tap 790 240", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
+    public void TheTownsEventWindowCountsDownAndJoins()
+    {
+        EnterTown();
+        // 95 as the server announces an event: two countdowns (1 and 2 minutes) and Join
+        var payload = new ByteWriter();
+        foreach (int value in new[] { 1, 2, 10, 5, 1 }) payload.WriteInt32(value);
+        payload.WriteUtf8String("Harvest festival: bring your best crops to the town square and win seeds, tools and gold");
+        PacketDispatcher.GetInstance().HandleMessage(new Packet(95, payload.ToArray()));
+        var window = Gameplay.MessageWindow.GetInstance();
+        Assert.Same(window, GameScreen.ActiveWindow);
+        Assert.Equal(new[] { 60, 120 }, Gameplay.MessageWindow.Timers);
+        GameHost.Run("wait 5");
+        Assert.Contains(GameHost.Labels, l => l.Contains("Harvest festival"));
+        Assert.True(GameHost.RunUntil(() => Gameplay.MessageWindow.Timers[0] == 59, 3000));
+        // Join: 96 [0]; the server's note is shown
+        Tap(StringTable.ToTitleCaseText(StringTable.JoinLabel));
+        Assert.Null(GameScreen.ActiveWindow);
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("You are in the festival"), 3000));
+        Assert.Contains("recv 96 (4 bytes): 00000000", GameHost.ServerLog);
+        Tap("OK");
+        Assert.DoesNotContain("You are in the festival", GameHost.Labels);
     }
 }
