@@ -46,7 +46,7 @@ public class FishingTests
         int tipY = Line.Segments[Line.SegmentCount - 1].Y;
         GameHost.Run("wait 3");
         Assert.NotEqual(tipY, Line.Segments[Line.SegmentCount - 1].Y); // the line falls
-        Assert.True(UnityEngine.Host.PlayerLoop.LastFrame.Images > before); // SegmentChain.Draw: the float
+        Assert.True(UnityEngine.Host.PlayerLoop.LastFrame.Images > before, before + " " + UnityEngine.Host.PlayerLoop.LastFrame.Images); // SegmentChain.Draw: the float
         // the bite (79) comes while the line, with no rod's tip to hang from, is still in the air: no round starts
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("send 79 "), 5000));
         GameHost.Run("wait 3");

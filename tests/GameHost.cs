@@ -25,7 +25,7 @@ public static class GameHost
     {
         if (started) return;
         started = true;
-        Console.SetOut(new LogWriter());
+        Console.SetOut(new LogWriter()); Console.SetError(new StreamWriter("/tmp/integ-stderr.txt") { AutoFlush = true }); // DEBUG
         UnityEngine.Application.persistentDataPath = Directory.CreateTempSubdirectory("program-test").FullName;
         string script = Path.Combine(AppContext.BaseDirectory, "start-to-world.txt");
         new Thread(() => GameServer.Program.Main(new[] { script })) { IsBackground = true }.Start();
@@ -65,8 +65,12 @@ public static class GameHost
             if (App.Dialogs.LoginScreen.isInLobby) Run("tap 425 300", "wait 5");
             Run("tap 300 175", "wait 5", "type bob", "wait 5", "tap 300 245", "wait 5", "type secret", "wait 5", "tap 380 292", "wait 3", "tap 300 340");
         }
-        else if (Core.GameScreen.CurrentScene != App.Dialogs.MainScene.GetInstance())
+        else if (Core.GameScreen.CurrentScene != App.Dialogs.MainScene.GetInstance() || Core.GameScreen.OverlayScreen != null || Core.GameScreen.ModalScreen != null || Core.GameScreen.ActiveWindow != null)
         {
+            // a test that failed half-way leaves its screen or dialog: the next test class starts in the world all the same
+            Core.GameScreen.OverlayScreen = null;
+            Core.GameScreen.ModalScreen = null;
+            Core.GameScreen.ActiveWindow = null;
             App.Dialogs.MainScene.GetInstance().Show();
         }
         RunUntil(() => Core.GameScreen.CurrentScene == App.Dialogs.MainScene.GetInstance());

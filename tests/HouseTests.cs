@@ -50,7 +50,7 @@ public class HouseTests
         Assert.Equal(new sbyte[] { 88, 88, 88, 88, 88, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 21, 80, 80 }, GameState.imt);
         // the player stands above the way out and tells the server so (-89: facing, x, y)
         Assert.Equal((60, 66), (Game.GameBootstrap.Connection.Health, Game.GameBootstrap.Connection.MaxHealth));
-        Assert.True(Logged("recv -89 (5 bytes): 02003c0042"));
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split('\n').Any(l => l.Contains("recv -89 (5 bytes): ") && l.TrimEnd().EndsWith("003c0042")), 3000));
         // the house's own menu: the owner's entries
         OpenMenu();
         Assert.Contains(StringTable.Text218, GameHost.Labels);

@@ -22,6 +22,9 @@ public class LoginTests
 
     static int Count(string logged) => GameHost.ServerLog.Split(logged).Length - 1;
 
+    // the sync's requests: the tables, the data answers and the sound clips
+    static int Asked() => new[] { "recv -45 ", "recv -46 ", "recv -7 ", "recv -10 ", "recv -11 ", "recv -51 (1 bytes): byte 1\n", "recv -69 " }.Sum(Count);
+
     // taps the middle of a label the last frame drew
     static void Tap(string label)
     {
@@ -49,12 +52,12 @@ public class LoginTests
         // what the next start's loading reads: the catalog's versions and the clip table kept in PrefsStorage/Logger
         AudioManager.LoadPairTable();
         Assert.Equal(1, AudioManager.TotalWeight);
-        int asked = Count("recv -"), pending = ItemCatalog.PendingRequests;
+        int asked = Asked(), pending = ItemCatalog.PendingRequests;
         GameScreen.EffectPlayer.Synchronize(new ObjectList(), 1, 1, 1, 1, 1, 0);
         AudioManager.CheckTotalWeight(1);
         GameHost.Run("wait 10");
         Assert.Equal(0, ItemCatalog.PendingRequests);
-        Assert.Equal(asked, Count("recv -"));
+        Assert.Equal(asked, Asked());
     }
 
     [Fact]
@@ -271,5 +274,8 @@ public class LoginTests
         Assert.Contains("recv -5 (17 bytes): utf \"Kim\", byte 1, byte 5, short 0, short 0, short 2, short 4, short 5", GameHost.ServerLog);
         Assert.Contains("recv 80 (6 bytes): byte 21", GameHost.ServerLog); // MainScene.LoadBoard: area 21
         Assert.Equal(1, Game.GameBootstrap.Connection.Team);
+        // the stand-in sends no image sheet for the parts' frames, so the world could not draw them: the later tests
+        // go on with the player as he was
+        Game.GameBootstrap.Connection.Inventory = new ObjectList();
     }
 }

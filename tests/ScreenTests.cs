@@ -13,8 +13,14 @@ public class ScreenTests
     // taps the middle of a label the last frame drew, as the player taps a command's text
     internal static void Tap(string label)
     {
-        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(label), 3000), label + " is not drawn");
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(label), 3000), label + " is not drawn on " + GameScreen.CurrentScene + ": " + string.Join(", ", GameHost.Labels));
         var place = PlayerLoop.LastFrame.Labels.Last(l => l.Text == label).Place;
+        // below the box of a long list (the world menu shows 200 of the 300 rows of the view): the player drags it up
+        for (int i = 0; i < 4 && GameScreen.OverlayScreen is App.Dialogs.ScrollableListMenu && place.y + 16 >= UnityEngine.Screen.height * 5 / 6; i++)
+        {
+            GameHost.Run("drag 400 380 400 200 5", "wait 20");
+            place = PlayerLoop.LastFrame.Labels.Last(l => l.Text == label).Place;
+        }
         GameHost.Run($"tap {(int)(place.x + place.width / 2)} {(int)place.y + 16}", "wait 8");
     }
 

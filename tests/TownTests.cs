@@ -27,12 +27,7 @@ public class TownTests : IDisposable
     static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(owner)!;
 
     // taps the middle of a label the last frame drew, as the player taps a command's text
-    static void Tap(string label)
-    {
-        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(label), 3000), label + " is not drawn");
-        var place = UnityEngine.Host.PlayerLoop.LastFrame.Labels.Last(l => l.Text == label).Place;
-        GameHost.Run($"tap {(int)(place.x + place.width / 2)} {(int)place.y + 16}", "wait 8");
-    }
+    static void Tap(string label) => ScreenTests.Tap(label);
 
     // the world's Menu soft key, then Farm; the server asks (102) and OK lets the player into the town
     static void EnterTown()
