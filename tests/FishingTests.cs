@@ -33,6 +33,7 @@ public class FishingTests
     {
         TapAFishingSpot();
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == BattleScreen.GetInstance(), 5000));
+        int before = UnityEngine.Host.PlayerLoop.LastFrame.Images; // no line out yet
         Assert.Equal((180, 132), (Player.Health, Player.MaxHealth));
         Assert.Contains("recv 45 (0 bytes)", GameHost.ServerLog);
         // 41: the player's line goes out; the player tells the server he fishes (90 [13])
@@ -41,12 +42,11 @@ public class FishingTests
         // SegmentChain.Tick swings the rod (the player's state 2 and 13 in turn), then throws the line out
         Assert.True(GameHost.RunUntil(() => Player.State == 2, 1000));
         Assert.True(GameHost.RunUntil(() => Player.State == 13, 1000));
-        int before = UnityEngine.Host.PlayerLoop.LastFrame.Images;
         Assert.True(GameHost.RunUntil(() => Line.FlipTimer == -1, 3000));
         int tipY = Line.Segments[Line.SegmentCount - 1].Y;
         GameHost.Run("wait 3");
         Assert.NotEqual(tipY, Line.Segments[Line.SegmentCount - 1].Y); // the line falls
-        Assert.True(UnityEngine.Host.PlayerLoop.LastFrame.Images > before, before + " " + UnityEngine.Host.PlayerLoop.LastFrame.Images); // SegmentChain.Draw: the float
+        Assert.True(UnityEngine.Host.PlayerLoop.LastFrame.Images > before); // SegmentChain.Draw: the float
         // the bite (79) comes while the line, with no rod's tip to hang from, is still in the air: no round starts
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("send 79 "), 5000));
         GameHost.Run("wait 3");

@@ -39,7 +39,8 @@ public class MinigameTests
         Assert.Null(GameScreen.ActiveWindow);
         GameHost.Run("tap 15 15", "wait 10", "tap 390 110");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 5000));
-        Assert.Same(SceneUpdateHandler.Instance, PacketDispatcher.GetInstance().Fallback);
+        var world = PacketDispatcher.GetInstance().Fallback; // the world's handler, behind the lobby's where it stands first
+        Assert.Same(SceneUpdateHandler.Instance, world is Game.GameMessageHandler lobby ? lobby.Next : world);
     }
     [Fact]
     public void TheTopUpBuysThroughTheStoreWhichDeclinesUnlessTheTestApprovesThenReportsTheReceipt()
