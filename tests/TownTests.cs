@@ -77,6 +77,7 @@ public class TownTests : IDisposable
     // a tap on a field opens its action bar
     static void OpenBar(TileOverlay field)
     {
+        GameHost.Run("wait 30"); // the camera settles on the town
         GameHost.Run(FieldTap(field));
         Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == ItemMenu.GetInstance(), 3000));
         GameHost.Run("wait 8");

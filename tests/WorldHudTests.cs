@@ -20,8 +20,7 @@ public class WorldHudTests
         OptionsScreen.soundEnabled = true;
         try
         {
-            GameHost.Run("wait 3");
-            Assert.True(UnityEngine.Host.PlayerLoop.LastFrame.Images >= touchImages + 2); // its base and knob
+            Assert.True(GameHost.RunUntil(() => UnityEngine.Host.PlayerLoop.LastFrame.Images >= touchImages + 2, 2000)); // its base and knob
             GameHost.Run("drag 100 400 220 400 40", "wait 5");
             Assert.True(Player.Health > 200, "walked right to " + Player.Health);
             Assert.InRange(Player.MaxHealth, 110, 130);
