@@ -25,7 +25,7 @@ public static class GameHost
     {
         if (started) return;
         started = true;
-        Console.SetOut(new LogWriter()); Console.SetError(new StreamWriter("/tmp/integ-stderr.txt") { AutoFlush = true }); // DEBUG
+        Console.SetOut(new LogWriter());
         UnityEngine.Application.persistentDataPath = Directory.CreateTempSubdirectory("program-test").FullName;
         string script = Path.Combine(AppContext.BaseDirectory, "start-to-world.txt");
         new Thread(() => GameServer.Program.Main(new[] { script })) { IsBackground = true }.Start();

@@ -227,7 +227,7 @@ public class TownTests : IDisposable
         Tap(StringTable.ToTitleCaseText(StringTable.JoinLabel));
         Assert.Null(GameScreen.ActiveWindow);
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("You are in the festival"), 3000));
-        Assert.Contains("recv 96 (4 bytes): 00000000", GameHost.ServerLog);
+        Assert.Contains("recv 96 (4 bytes): bytes 00000000", GameHost.ServerLog);
         Tap("OK");
         Assert.DoesNotContain("You are in the festival", GameHost.Labels);
     }

@@ -865,9 +865,8 @@ namespace Core
 					Fonts.ata.avj(canvas, Network.StringTable.Text591, (float) (4 + GameScreen.Caption.TileWidth()), 1f, 0);
 				}
 			}
-			catch (System.Exception e__DEBUG)
+			catch (System.Exception)
 			{
-				UnityEngine.Debug.LogError(e__DEBUG);
 			}
 			if (ScreenScaler.Scale != 1.0f)
 			{

@@ -651,7 +651,14 @@ namespace Network
 			{
 				try
 				{
-					short[] tiles = new short[reader.ReadInt()];
+					// [int n][n tiles][short columns][n tile types]; the town's map 25 is kept as its bare tiles
+					// (TownScreen.ExpandMap reads it so), which leaves the tiles and columns as they were set
+					int count = reader.ReadInt();
+					short[] tiles = new short[reader.ReadUInt() == count * 2 + 2 ? count : 0];
+					if (tiles.Length == 0)
+					{
+						throw new FormatException();
+					}
 					for (int i = 0; i < tiles.Length; i++)
 					{
 						tiles[i] = (short)(byte)reader.ReadSbyte();
@@ -1001,6 +1008,11 @@ namespace Network
 			{
 				player.Health = player.StartX = imr * imv / 2;
 				player.MaxHealth = player.StartY = ims * imv / 2;
+				CameraViewport.GetShared().RecalculateBounds(imm);
+			}
+			else if (GameScreen.CurrentScene != App.Dialogs.LevelScreen.GetInstance())
+			{
+				// the town keeps its camera inside the map; the house editor sets its own
 				CameraViewport.GetShared().RecalculateBounds(imm);
 			}
 		}
