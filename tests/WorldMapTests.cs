@@ -5,7 +5,7 @@ using Network;
 using Xunit;
 
 // The map the world stands on and the named files the server pushes with the sync answer (world.txt): the layout
-// "map24" is stored under its name and loaded when the server puts the player on map 24; the path-finding walks a tap
+// "map21" is stored under its name and loaded when the server puts the player on map 21; the path-finding walks a tap
 // round the wall; the speaker icons, the title logo and the info URL are read where the HUD and login screen want them.
 public class WorldMapTests
 {
@@ -32,7 +32,7 @@ public class WorldMapTests
     // 80: the town, the player at (x, y)
     internal static void EnterTown(int x, int y)
     {
-        Receive(80, w => { w.WriteSByte(24); w.WriteSByte(0); w.WriteInt16((short)x); w.WriteInt16((short)y); w.WriteSByte(0); });
+        Receive(80, w => { w.WriteSByte(21); w.WriteSByte(0); w.WriteInt16((short)x); w.WriteInt16((short)y); w.WriteSByte(0); });
         GameHost.Run("wait 3");
     }
 

@@ -47,9 +47,9 @@ public class WorldMenuTests
         GameHost.Run("wait 3");
         Assert.Contains("2", GameHost.Labels);
         GameHost.Run(TapOn("1"), "wait 5");
-        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 80 (6 bytes): byte 24, byte 1,"), 3000), string.Join("\n", GameHost.ServerLog.Split('\n').Where(l => l.Contains(" 80 ") || l.Contains(" 90 "))));
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 80 (6 bytes): byte 21, byte 1,"), 3000), string.Join("\n", GameHost.ServerLog.Split('\n').Where(l => l.Contains(" 80 ") || l.Contains(" 90 "))));
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
-        Assert.Equal(24, GameState.CurrentMap);
+        Assert.Equal(21, GameState.CurrentMap);
     }
 
     [Fact]
