@@ -14,7 +14,7 @@ public class FishingTests
 
     static SegmentChain Line => BattleScreen.GetInstance().CurrentEncounter;
 
-    // No message brings the world's map yet, so the test lays one as the game loads a map: 10 x 8 floor tiles, a
+    // The world's map (world.txt) has no fishing spot, so the test lays one as the game loads a map: 10 x 8 floor tiles, a
     // fishing spot (17) at column 7, row 5; then taps the spot's middle (180, 132) on the screen.
     static void TapAFishingSpot()
     {

@@ -48,7 +48,7 @@ public class LoginTests
     {
         // the first start asked for the clip list (-51 [1]) and the one clip (-69 [5]), counted like the other answers
         Assert.Contains("recv -69 (1 bytes): byte 5", GameHost.ServerLog);
-        Assert.Equal(LoadingScreen.Answered, 0); // the loading screen ended with every answer counted
+        Assert.Equal(0, LoadingScreen.Answered); // the loading screen ended with every answer counted
         // what the next start's loading reads: the catalog's versions and the clip table kept in PrefsStorage/Logger
         AudioManager.LoadPairTable();
         Assert.Equal(1, AudioManager.TotalWeight);
