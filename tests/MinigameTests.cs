@@ -39,8 +39,10 @@ public class MinigameTests
         Assert.Null(GameScreen.ActiveWindow);
         GameHost.Run("tap 15 15", "wait 10", "tap 390 110");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 5000));
-        var world = PacketDispatcher.GetInstance().Fallback; // the world's handler, behind the lobby's where it stands first
-        Assert.Same(SceneUpdateHandler.Instance, world is Game.GameMessageHandler lobby ? lobby.Next : world);
+        // the lobby's handler stands first, the world's behind it takes its codes (84: the money), not the race's
+        Assert.Same(Game.GameMessageHandler.Instance, PacketDispatcher.GetInstance().Fallback);
+        WorldMapTests.Receive(84, w => { w.WriteInt32(2468); w.WriteInt32(100); w.WriteInt32(50); });
+        Assert.Equal(2468, Game.GameBootstrap.Connection.Stats[0]);
     }
     [Fact]
     public void TheTopUpBuysThroughTheStoreWhichDeclinesUnlessTheTestApprovesThenReportsTheReceipt()

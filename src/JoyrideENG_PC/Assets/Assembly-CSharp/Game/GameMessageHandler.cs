@@ -15,11 +15,7 @@ namespace Game
 	{
 		public static void Register()
 		{
-			// joined in front of the handler registered before, which gets what neither the lobby nor its game takes
-			if (PacketDispatcher.GetInstance().Fallback != GameMessageHandler.Instance)
-			{
-				GameMessageHandler.Instance.Next = PacketDispatcher.GetInstance().Fallback;
-			}
+			// in front of the handlers registered before: the dispatcher hands them what neither the lobby nor its game reads
 			PacketDispatcher.GetInstance().Fallback = GameMessageHandler.Instance;
 			// the world opens (80): no table game is on and the game hall (96 set it) is left
 			GameMessageHandler.Instance.FallbackHandler = null;
@@ -284,7 +280,7 @@ namespace Game
 					return;
 				}
 				default:
-					(this.FallbackHandler ?? this.Next).__nabfbd10daf8965c8860b3582(packet);
+					this.FallbackHandler.__nabfbd10daf8965c8860b3582(packet);
 					return;
 				}
 			}
@@ -298,8 +294,6 @@ namespace Game
 		}
 
 		public PacketHandlerBase FallbackHandler;
-
-		public PacketHandlerBase Next;
 
 		public static LobbyScreen State;
 
