@@ -131,4 +131,43 @@ public class TableGamesTests : IDisposable
         Logged("recv 11 (6 bytes): byte 1, byte 1, int 7");
         Assert.True(GameHost.RunUntil(() => LobbyScreen.FindPlayer(7) == null, 3000));
     }
+
+    static Tile[] Hand => (Tile[])typeof(MahjongTable).GetField("hand", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(MahjongTable.GetInstance())!;
+
+    // a tap on the hand's card with this code, near its top (the soft key sits over the middle of the hand): it rises
+    static void TapCard(int code)
+    {
+        Tile card = Hand.First(t => t.code == code);
+        float scale = ScreenScaler.Scale * GuiPainter.Scale;
+        GameHost.Run("wait 20", $"tap {(int)(card.targetX * scale)} {(int)((card.targetY - LobbyScreen.SlotHeight / 2 + 4) * scale)}", "wait 5");
+    }
+
+    // Phỏm: the host starts (30), carol discards the 3 of suit 2 (14); the player takes the 3s of suits 0 and 1 and
+    // eats it (114); lays his three melds down (115); discards his last card (31); after carol's discard he draws (113)
+    // the 10 of suit 0, which goes onto his run 7-8-9 of suit 0 (116)
+    [Fact]
+    public void PhomEatsLaysDownAndSendsToAMeld()
+    {
+        SitAtTable(73);
+        MahjongTable table = MahjongTable.GetInstance();
+        table.OnCommand(2); // Start
+        Logged("recv 30 (2 bytes): byte 1, byte 1");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.IsPlaying && table.ItemLeft != null, 3000)); // carol's discard: Eat and Draw
+        TapCard(12);
+        TapCard(13);
+        table.OnCommand(7); // Eat
+        Logged("recv 114 (8 bytes): byte 1, byte 1, bytes 0c0dffffff00");
+        Assert.True(GameHost.RunUntil(() => Hand.Count(t => t.kind == 1) == 3 && Hand.Any(t => t.code == 14), 3000));
+        table.OnCommand(9); // Show
+        Logged("recv 115 (13 bytes): byte 1, byte 1, bytes 141516ff1c2024ff0d0c0e");
+        Assert.True(GameHost.RunUntil(() => Hand.Count(t => t.code != -1) == 1, 3000));
+        TapCard(1);
+        table.OnCommand(4); // the discard key
+        Logged("recv 31 (3 bytes): byte 1, byte 1, bytes 01");
+        Assert.True(GameHost.RunUntil(() => table.ItemLeft != null, 3000));
+        table.OnCommand(8); // Draw
+        Logged("recv 113 (2 bytes): byte 1, byte 1");
+        Logged("recv 116 (6 bytes): byte 1, byte 1, bytes 1c202428");
+        Assert.True(GameHost.RunUntil(() => Hand.All(t => t.code == -1), 3000));
+    }
 }
