@@ -170,4 +170,51 @@ public class TableGamesTests : IDisposable
         Logged("recv 116 (6 bytes): byte 1, byte 1, bytes 1c202428");
         Assert.True(GameHost.RunUntil(() => Hand.All(t => t.code == -1), 3000));
     }
+
+    // the 13-card table's rules: a card is rank * 4 + suit, rank 12 the 2
+    [Fact]
+    public void HandRulesClassifyHandsAndSayWhatBeatsWhat()
+    {
+        Assert.Equal(HandRules.Sequence, HandRules.Classify(new sbyte[] { 0, 5, 9 }));
+        Assert.Equal(-1, HandRules.Classify(new sbyte[] { 40, 44, 48 }));                  // a run may not end on a 2
+        Assert.Equal(HandRules.Pair, HandRules.Classify(new sbyte[] { 8, 11 }));
+        Assert.Equal(HandRules.ConsecutivePairs3, HandRules.Classify(new sbyte[] { 0, 1, 4, 5, 8, 9 }));
+        Assert.Equal(HandRules.Quad, HandRules.Classify(new sbyte[] { 20, 21, 22, 23 }));
+        Assert.Equal(-1, HandRules.Classify(new sbyte[] { 0, 9 }));
+        Assert.True(HandRules.CanBeat(new sbyte[] { 9 }, HandRules.Single, new sbyte[] { 8 }, HandRules.Single));
+        Assert.False(HandRules.CanBeat(new sbyte[] { 7 }, HandRules.Single, new sbyte[] { 8 }, HandRules.Single));
+        Assert.False(HandRules.CanBeat(new sbyte[] { 4, 8, 12, 16 }, HandRules.Sequence, new sbyte[] { 0, 4, 8 }, HandRules.Sequence));
+        Assert.True(HandRules.CanBeat(new sbyte[] { 4, 8, 13 }, HandRules.Sequence, new sbyte[] { 0, 4, 8 }, HandRules.Sequence));
+        // a quad cuts a 2; a red 2 (suit 2, 3) scores the whole base
+        HandRules.BaseScore = 10;
+        Assert.True(HandRules.CanBeat(new sbyte[] { 20, 21, 22, 23 }, HandRules.Quad, new sbyte[] { 51 }, HandRules.Single));
+        Assert.Equal(10, HandRules.LastScore);
+        Assert.True(HandRules.CanBeat(new sbyte[] { 20, 21, 22, 23 }, HandRules.Quad, new sbyte[] { 48 }, HandRules.Single));
+        Assert.Equal(5, HandRules.LastScore);
+        Assert.False(HandRules.CanBeat(new sbyte[] { 20, 21, 22, 23 }, HandRules.Quad, new sbyte[] { 44 }, HandRules.Single));
+    }
+
+    // the gem duel's board: three alike in a line; a swap of one cell into a line of two makes a match
+    [Fact]
+    public void TheGemBoardFindsAMoveAndAMatch()
+    {
+        var board = new GemBoardScreen();
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        var cells = (MoveAgent[][])typeof(GemBoardScreen).GetField("cells", flags)!.GetValue(board)!;
+        bool Has(string method, params object[] args) => (bool)typeof(GemBoardScreen).GetMethod(method, flags)!.Invoke(board, args)!;
+        // a board with no two alike side by side: kinds 0..4 by (row + 2 * column) % 5
+        for (int row = 0; row < 8; row++)
+            for (int col = 0; col < 8; col++)
+                cells[row][col] = new MoveAgent(0, 0, (row + 2 * col) % 5);
+        Assert.False(Has("HasPossibleMove"));
+        // row 3: kind 7 at columns 0 and 1, and at column 3 of row 4: a move (down-left of the line)
+        cells[3][0].Speed = cells[3][1].Speed = cells[4][2].Speed = 7;
+        Assert.True(Has("HasPossibleMove"));
+        // the cell swapped into (3, 2) makes three in the row; cell (4, 2) where it stands makes none
+        typeof(GemBoardScreen).GetField("swapSource", flags)!.SetValue(board, 3 * 8 + 2);
+        typeof(GemBoardScreen).GetField("settling", flags)!.SetValue(board, false);
+        cells[3][2].Speed = 7;
+        Assert.True(Has("FormsMatch", 3 * 8 + 2));
+        Assert.False(Has("FormsMatch", 4 * 8 + 3));
+    }
 }
