@@ -88,4 +88,31 @@ public class MinigameTestsDevices
         Assert.IsType<FirebaseInit>(Handlers("MessageReceived").Target);
         Assert.IsType<FirebaseInit>(Handlers("TokenReceived").Target);
     }
+
+    [Fact]
+    public void InTheJoystickModeTheMovementCheckReportsThePlayerAwayFromHisStartPoint()
+    {
+        // the options' joystick row (the fifth) switched on with its right arrow, then OK
+        WorldMapTests.EnterTown(120, 120);
+        OptionsScreen.GetInstance().Show();
+        GameHost.Run("wait 5", "tap 512 280", "wait 5", "tap 399 455", "wait 5");
+        Assert.True(OptionsScreen.soundEnabled);
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+
+        // a joystick walk keeps the player within 5 pixels of the point he walks to: nothing is reported
+        const string report = "recv -87 (2 bytes): byte 14 | rest 01";
+        int seen = GameHost.ServerLog.Length;
+        GameHost.Run("drag 100 400 220 400 40", "wait 5");
+        Assert.True(Game.GameBootstrap.Connection.Health > 200);
+        Assert.DoesNotContain(report, GameHost.ServerLog.Substring(seen));
+        // a position moved behind the game's back (as a memory editor would): AntiCheat.CheckMovement sends -87 14, kind 1
+        Game.GameBootstrap.Connection.Health += 40;
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Substring(seen).Contains(report), 3000));
+
+        // the row off again with its left arrow, as the player found it
+        OptionsScreen.GetInstance().Show();
+        GameHost.Run("wait 5", "tap 384 280", "wait 5", "tap 399 455", "wait 5");
+        Assert.False(OptionsScreen.soundEnabled);
+        WorldMapTests.EnterTown(120, 120);
+    }
 }
