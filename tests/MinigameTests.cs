@@ -28,7 +28,16 @@ public class MinigameTests
 
         // the third pen's bet button, then 500: 5 goes out, the race runs and its result panel shows
         GameHost.Run("tap 540 222", "wait 10", "tap 400 215");
-        Assert.True(GameHost.RunUntil(() => GameScreen.ActiveWindow is StageHandler.InfoPanel, 5000));
+        // the pens run their second leg, 40 ticks (GameState.Round/RoundLength: up to the map's width and a tile), pen 13 the farthest
+        int third = 0, first = 0;
+        Assert.True(GameHost.RunUntil(() =>
+        {
+            var pens = PlayScreen.GetInstance().Pens;
+            if (pens != null && GameScreen.ActiveWindow == null) (third, first) = (pens[2].Health, pens[0].Health);
+            return GameScreen.ActiveWindow is StageHandler.InfoPanel;
+        }, 5000));
+        Assert.Equal(20 + 40 * 4, third);
+        Assert.Equal(20 + 40 * 2, first);
         Assert.Contains("recv 5 (5 bytes): byte 13, int 500", GameHost.ServerLog);
         GameHost.Run("wait 2");
         Assert.Contains("Pen 3 wins", GameHost.Labels);

@@ -75,9 +75,16 @@ namespace Network
 
 		public static bool ReplaceSprites;
 
-		public static int Round;
+		// the race's pens run no further than the map's width and a tile (StageHandler.BattleActor)
+		public static int Round
+		{
+			get { return imr; }
+		}
 
-		public static int RoundLength;
+		public static int RoundLength
+		{
+			get { return imv; }
+		}
 
 		public static ObjectList Zones = new ObjectList();
 
