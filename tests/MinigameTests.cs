@@ -23,12 +23,22 @@ public class MinigameTests
         Say("race");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == PlayScreen.GetInstance(), 5000));
         Assert.Same(StageHandler.Instance, PacketDispatcher.GetInstance().Fallback);
+        Assert.Equal(40, (int)GameState.imr); // the track, "map108", is the map the race stands on
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Brownie"), 3000)); // 2: the first pen's info
         Assert.Equal(7, GameHost.Labels.Count(l => l == StringTable.BetText)); // the title and each pen's button
 
         // the third pen's bet button, then 500: 5 goes out, the race runs and its result panel shows
         GameHost.Run("tap 540 222", "wait 10", "tap 400 215");
-        Assert.True(GameHost.RunUntil(() => GameScreen.ActiveWindow is StageHandler.InfoPanel, 5000));
+        // the pens run their second leg, 40 ticks (GameState.Round/RoundLength: up to the map's width and a tile), pen 13 the farthest
+        int third = 0, first = 0;
+        Assert.True(GameHost.RunUntil(() =>
+        {
+            var pens = PlayScreen.GetInstance().Pens;
+            if (pens != null && GameScreen.ActiveWindow == null) (third, first) = (pens[2].Health, pens[0].Health);
+            return GameScreen.ActiveWindow is StageHandler.InfoPanel;
+        }, 5000));
+        Assert.Equal(20 + 40 * 4, third);
+        Assert.Equal(20 + 40 * 2, first);
         Assert.Contains("recv 5 (5 bytes): byte 13, int 500", GameHost.ServerLog);
         GameHost.Run("wait 2");
         Assert.Contains("Pen 3 wins", GameHost.Labels);
@@ -87,5 +97,32 @@ public class MinigameTestsDevices
         Assert.True(GameHost.RunUntil(() => Handlers("MessageReceived") != null, 3000));
         Assert.IsType<FirebaseInit>(Handlers("MessageReceived").Target);
         Assert.IsType<FirebaseInit>(Handlers("TokenReceived").Target);
+    }
+
+    [Fact]
+    public void InTheJoystickModeTheMovementCheckReportsThePlayerAwayFromHisStartPoint()
+    {
+        // the options' joystick row (the fifth) switched on with its right arrow, then OK
+        WorldMapTests.EnterTown(120, 120);
+        OptionsScreen.GetInstance().Show();
+        GameHost.Run("wait 5", "tap 512 280", "wait 5", "tap 399 455", "wait 5");
+        Assert.True(OptionsScreen.soundEnabled);
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+
+        // a joystick walk keeps the player within 5 pixels of the point he walks to: nothing is reported
+        const string report = "recv -87 (2 bytes): byte 14 | rest 01";
+        int seen = GameHost.ServerLog.Length;
+        GameHost.Run("drag 100 400 220 400 40", "wait 5");
+        Assert.True(Game.GameBootstrap.Connection.Health > 200);
+        Assert.DoesNotContain(report, GameHost.ServerLog.Substring(seen));
+        // a position moved behind the game's back (as a memory editor would): AntiCheat.CheckMovement sends -87 14, kind 1
+        Game.GameBootstrap.Connection.Health += 40;
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Substring(seen).Contains(report), 3000));
+
+        // the row off again with its left arrow, as the player found it
+        OptionsScreen.GetInstance().Show();
+        GameHost.Run("wait 5", "tap 384 280", "wait 5", "tap 399 455", "wait 5");
+        Assert.False(OptionsScreen.soundEnabled);
+        WorldMapTests.EnterTown(120, 120);
     }
 }
