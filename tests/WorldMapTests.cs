@@ -54,6 +54,32 @@ public class WorldMapTests
     }
 
     [Fact]
+    public void TheMapsFloorIsDrawnFromTheGamesTileImageAgainAfterTheHouse()
+    {
+        // the house editor (HouseTests, before) puts the house's own tiles; the town loaded anew takes the game's again
+        EnterTown(120, 120);
+        Assert.Same(GameState.imn, GameState.imp.Texture);
+        GameHost.Run("wait 3");
+        // a placeholder image is one tile: each floor tile in view is one image (the world drew 6 without them)
+        Assert.True(UnityEngine.Host.PlayerLoop.LastFrame.Images > 100, "images: " + UnityEngine.Host.PlayerLoop.LastFrame.Images);
+    }
+
+    [Fact]
+    public void ATappedDoorTheHudNamesIsWalkedIntoAndAsksForItsMapsZones()
+    {
+        // the HUD's tile texts (HudRenderer.InitStringTables at the start) tell the map's door (world.txt: type 21, the
+        // home map's zones, column 34, row 2) from the floor
+        EnterTown(780, 60);
+        Assert.NotNull(Game.HudRenderer.TextReserved);
+        Assert.Equal(Game.HudRenderer.TextReserved, GameScreen.Backdrop.GetStatusText(34 * 24 + 12, 2 * 24 + 12));
+        Assert.Null(GameScreen.Backdrop.GetStatusText(32 * 24 + 12, 2 * 24 + 12));
+        TapMap(34 * 24 + 12, 2 * 24 + 12);
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 80 (6 bytes): byte 21, byte -1,"), 5000), string.Join("\n", GameHost.ServerLog.Split('\n').Where(l => l.Contains(" 80 "))));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ItemGridScreen.GetInstance(), 3000));
+        EnterTown(120, 120);
+    }
+
+    [Fact]
     public void TheNamedFilesPushedWithTheSyncAreReadWhereTheyAreWanted()
     {
         Assert.NotNull(Game.HudRenderer.SpeakerIcons);

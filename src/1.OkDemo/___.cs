@@ -154,6 +154,7 @@ namespace Core
 			GameScreen.Labels = new Network.StringTable();
 			Fonts.avk();
 			GameScreen.Backdrop = new Game.HudRenderer();
+			GameScreen.Backdrop.InitStringTables();
 			App.Core.BaseScreen.BorderSize = Fonts.asq.avl() + 6;
 			Controller.box = (sbyte) Fonts.asv.avl();
 			Controller.boy = (sbyte) Fonts.ast.avl();

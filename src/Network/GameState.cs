@@ -690,6 +690,11 @@ namespace Network
 				}
 			}
 			imm = mapId;
+			// the map's floor is drawn from the game's tile image (the house editor puts the house's own after loading)
+			if (imn != null)
+			{
+				imp = new TileSheet(imn, imv, imv);
+			}
 			imx = mapId >= 0 && mapId < MapKinds.Length ? MapKinds[mapId] : -1;
 			InteriorScrollable = scrollable;
 			bool playerHere = GameBootstrap.Connection != null && Contains(imz, GameBootstrap.Connection);
