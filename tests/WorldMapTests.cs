@@ -68,12 +68,11 @@ public class WorldMapTests
     public void ATappedDoorTheHudNamesIsWalkedIntoAndAsksForItsMapsZones()
     {
         // the HUD's tile texts (HudRenderer.InitStringTables at the start) tell the map's door (world.txt: type 21, the
-        // home map's zones, column 34, row 2) from the floor
-        EnterTown(780, 60);
+        // home map's zones, column 3, row 7) from the floor; the player stands where the login puts him
         Assert.NotNull(Game.HudRenderer.TextReserved);
-        Assert.Equal(Game.HudRenderer.TextReserved, GameScreen.Backdrop.GetStatusText(34 * 24 + 12, 2 * 24 + 12));
-        Assert.Null(GameScreen.Backdrop.GetStatusText(32 * 24 + 12, 2 * 24 + 12));
-        TapMap(34 * 24 + 12, 2 * 24 + 12);
+        Assert.Equal(Game.HudRenderer.TextReserved, GameScreen.Backdrop.GetStatusText(3 * 24 + 12, 7 * 24 + 12));
+        Assert.Null(GameScreen.Backdrop.GetStatusText(5 * 24 + 12, 7 * 24 + 12));
+        TapMap(3 * 24 + 12, 7 * 24 + 12);
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 80 (6 bytes): byte 21, byte -1,"), 5000), string.Join("\n", GameHost.ServerLog.Split('\n').Where(l => l.Contains(" 80 "))));
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ItemGridScreen.GetInstance(), 3000));
         EnterTown(120, 120);
