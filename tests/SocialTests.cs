@@ -196,6 +196,32 @@ public class SocialTests
     }
 
     [Fact]
+    public void ATapOnAnNpcOpensHisTalkAndAnOptionAnswersHim()
+    {
+        // the player where the login puts him (120, 120); saying "tom" brings the NPC Tom (id above 2,000,000,000) beside him
+        WorldMapTests.EnterTown(120, 120);
+        GameHost.Run("key h", "wait 2", "type tom", "key Return", "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Tom"), 3000));
+
+        // a tap on him asks for his talk (-59 [id]); the answer shows it in the ScrollPanel
+        WorldMapTests.TapMap(100, 112);
+        GameHost.Run("wait 3");
+        Assert.True(Logged("recv -59 (4 bytes): int 2000000001"));
+        var panel = App.Dialogs.ScrollPanel.GetInstance();
+        Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == panel && GameHost.Labels.Contains("Where can I fish?"), 3000));
+        Assert.Contains("Fine weather for fishing today!", GameHost.Labels);
+
+        // the first option sends its id and waits for his next words; Goodbye sends its own and closes the panel
+        TapLabel("Where can I fish?");
+        Assert.True(Logged("recv -59 (4 bytes): int 1"));
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Try the lake beyond the wall."), 3000));
+        TapLabel("Goodbye");
+        Assert.True(Logged("recv -59 (4 bytes): int 2"));
+        Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == null && GameScreen.ActiveModal == null, 3000));
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
     public void ATradeIsLockedAndMadeOrCancelled()
     {
         // saying "trade" has carol start one (127 [0]); the player's lock is 127 [0], carol locks too (127 [1])

@@ -184,6 +184,25 @@ namespace App.Core
 					App.Dialogs.ChoiceDialog.GetInstance().Open(seconds, count, choices);
 					break;
 				}
+				// an NPC's talk, the answer to the -59 [int id] a tap on it sent (HudRenderer.EntityClickAction, which opened the
+				// waiting box): [int actor id][utf name][utf text][byte n]{[utf option][int option id][bool waits]}; the
+				// ScrollPanel shows it, an option picked sends its id (-59), one that waits opens the waiting box again
+				case -59:
+				{
+					int actorId = packet.GetPayload().ReadInt();
+					string name = packet.GetPayload().ReadUTF();
+					string text = packet.GetPayload().ReadUTF();
+					ObjectList options = new ObjectList();
+					bool[] waits = new bool[packet.GetPayload().ReadSByte()];
+					for (int i = 0; i < waits.Length; i++)
+					{
+						options.Add(new DrawCommand(packet.GetPayload().ReadUTF(), new TalkOption(packet.GetPayload().ReadInt())));
+						waits[i] = packet.GetPayload().ReadBoolean();
+					}
+					GameScreen.ResetTargets();
+					App.Dialogs.ScrollPanel.GetInstance().Show(options, actorId, name, text, waits);
+					break;
+				}
 				// the pen race begins (PlayScreen): its handler takes this message and the race's next ones
 				case 1:
 					StageHandler.Initialize();
@@ -346,6 +365,22 @@ namespace App.Core
 				}
 			}
 			return actors;
+		}
+
+		// an option of an NPC's talk (-59): sends its id
+		private class TalkOption : IResettable
+		{
+			private int id;
+
+			public TalkOption(int id)
+			{
+				this.id = id;
+			}
+
+			public void Execute()
+			{
+				PacketSender4.GetInstance().SendIntY(id);
+			}
 		}
 
 		// connecting has begun
