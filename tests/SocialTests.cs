@@ -173,6 +173,24 @@ public class SocialTests
     }
 
     [Fact]
+    public void TheTopBarsTabOpensTheWorldCommandsAsIconsUnderIt()
+    {
+        // a tap on the tab (top left) opens the ItemSelectMenu under it, an icon a command, its rows sharing the frame's
+        // height; the eighth icon runs its command: whether to leave the world, No stays
+        Tap(10, 10);
+        var menu = ItemSelectMenu.GetInstance();
+        Assert.Same(menu, GameScreen.OverlayScreen);
+        Assert.Equal(9, menu.items.GetCount());
+        int rowHeight = (TextureImage.LoadResource(StringTable.GetDefaultLabel() + "select/frame").TileHeight() - 11) / 9;
+        Tap(33, 28 + GameScreen.HintAlpha + 7 * rowHeight + rowHeight / 2);
+        Assert.Null(GameScreen.OverlayScreen);
+        Assert.Contains(StringTable.Text044, GameHost.Labels);
+        TapLabel(StringTable.Text015);
+        Assert.True(GameHost.RunUntil(() => GameScreen.ActiveModal == null, 3000));
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
     public void ARewardIsPickedFromTheTimedOffer()
     {
         // saying "offer" has the server make one (-14): the dialog counts its seconds down, the HUD's button runs meanwhile

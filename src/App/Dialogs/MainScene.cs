@@ -211,8 +211,19 @@ namespace App.Dialogs
 			}
 		}
 
-		// the world menu
+		// the top bar's tab: the world's commands as icons in the ItemSelectMenu under it (each its own icon)
 		public override void OnIndexReset()
+		{
+			ObjectList menu = WorldCommands();
+			for (int i = 0; i < menu.GetCount(); i++)
+			{
+				((DrawCommand)menu.GetAt(i)).Flags = (sbyte)i;
+			}
+			ItemSelectMenu.GetInstance().Open(menu);
+		}
+
+		// the world's commands; the Menu soft key lists them (ScrollableListMenu)
+		private ObjectList WorldCommands()
 		{
 			ObjectList menu = new ObjectList();
 			menu.Add(new DrawCommand(StringTable.Text182, -4, this));
@@ -224,7 +235,7 @@ namespace App.Dialogs
 			menu.Add(new DrawCommand(StringTable.PanelTitle, -10, this));
 			menu.Add(retryButton);
 			menu.Add(new DrawCommand(StringTable.Text290, -11, this));
-			ScrollableListMenu.GetInstance().Open(menu);
+			return menu;
 		}
 
 		// the world's commands (negative codes), and server 87: actor objectId takes state value (sits, lies, jumps...)
@@ -233,7 +244,7 @@ namespace App.Dialogs
 			switch (objectId)
 			{
 			case -1:
-				OnIndexReset();
+				ScrollableListMenu.GetInstance().Open(WorldCommands());
 				return;
 			case -2:
 				EventBus.GetInstance().Open();
