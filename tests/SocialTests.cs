@@ -229,13 +229,14 @@ public class SocialTests
         Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == panel && GameHost.Labels.Contains("Where can I fish?"), 3000));
         Assert.Contains("Fine weather for fishing today!", GameHost.Labels);
 
-        // the first option sends its id and waits for his next words; Goodbye sends its own and closes the panel
+        // the first option sends its id and waits for his next words; Goodbye sends its own and closes the panel, and Tom
+        // goes (83)
         TapLabel("Where can I fish?");
         Assert.True(Logged("recv -59 (4 bytes): int 1"));
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Try the lake beyond the wall."), 3000));
         TapLabel("Goodbye");
         Assert.True(Logged("recv -59 (4 bytes): int 2"));
-        Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == null && GameScreen.ActiveModal == null, 3000));
+        Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == null && GameScreen.ActiveModal == null && !GameHost.Labels.Contains("Tom"), 3000));
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
 
@@ -306,12 +307,32 @@ public class SocialTests
             Main.isCompactDevice = compact;
         }
 
-        // saying "music" has the server send clip 5 (-69), a WAV: its samples are in the clip
-        GameHost.Run("key h", "wait 2", "type music", "key Return", "wait 5");
-        Assert.True(GameHost.RunUntil(() => AudioManager.FindClipIndex("5") != -1, 3000));
+        // the top bar's speaker icon switches the music off; saying "music" has the server send clip 5 (-69), a WAV: its
+        // samples are in the clip, which is not played
+        var source = Main.MainBehaviour.GetComponent<UnityEngine.AudioSource>();
+        int found = options.settings[2];
+        string speaker = $"tap {GameScreen.ScreenWidth / 2 * UnityEngine.Screen.width / GameScreen.ScreenWidth} 20";
+        GameHost.Run(speaker, "wait 3");
+        if (options.settings[2] == 0) GameHost.Run(speaker, "wait 3");
+        void SayMusic()
+        {
+            int sent = GameHost.ServerLog.Split("send -69").Length;
+            GameHost.Run("key h", "wait 2", "type music", "key Return", "wait 5");
+            Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split("send -69").Length > sent, 3000));
+            GameHost.Run("wait 3");
+        }
+        SayMusic();
         UnityEngine.AudioClip clip = AudioManager.GetClip(null, 5);
         Assert.Equal((1, 8000, 4), (clip.channels, clip.frequency, clip.samples));
         Assert.Equal(new[] { 0f, 0.5f, -0.5f, 32767 / 32768f }, clip.data);
+        Assert.False(source.isPlaying);
+
+        // switched on again, the clip the server sends is played
+        GameHost.Run(speaker, "wait 3");
+        SayMusic();
+        Assert.True(source.isPlaying);
+        Assert.Same(clip, source.clip);
+        if (options.settings[2] != found) GameHost.Run(speaker, "wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
 }

@@ -151,6 +151,12 @@ namespace App.Core
 					LoadingScreen.GetInstance().CountAnswer();
 					// counting clears IsWaiting; with the catalog's tables all in, set it again as their answers do
 					ItemCatalog.FinishLoading();
+					// one sent in the game, not asked for by the loading's sync, is played (AudioManager.PlayStoredClip: when the
+					// music is on; one it asked for, missing, comes here too)
+					if (GameScreen.CurrentScene != LoadingScreen.GetInstance())
+					{
+						AudioManager.PlayStoredClip("" + clipId, clipId);
+					}
 					break;
 				}
 				// a private message (OptionsDialog.Open): [int player id][utf name][utf text][byte mode][byte flag];
