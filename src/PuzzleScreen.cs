@@ -402,7 +402,7 @@ namespace Game.Screens
                     a.SetColor(16777215);
                     if (GameScreen.FrameCounter % 20 > 10)
                     {
-                        a.DrawSolidRect((float)(this.boardLeft + (int)this.firstSlot % 3 * (PuzzleScreen.slotWidth + 10)), (float)(this.boardTop + (int)this.firstSlot / 3 * (PuzzleScreen.slotHeight + 8)), (float)PuzzleScreen.slotWidth, (float)PuzzleScreen.slotHeight);
+                        a.DrawSolidRect((float)(this.boardLeft + (int)this.firstSlot % 3 * (PuzzleScreen.slotWidth + 5)), (float)(this.boardTop + (int)this.firstSlot / 3 * (PuzzleScreen.slotHeight + 4)), (float)PuzzleScreen.slotWidth, (float)PuzzleScreen.slotHeight);
                     }
                 }
                 if (this.secondSlot != -1)
@@ -410,7 +410,7 @@ namespace Game.Screens
                     a.SetColor(1112500);
                     if (GameScreen.FrameCounter % 20 > 10)
                     {
-                        a.DrawSolidRect((float)(this.boardLeft + (int)this.secondSlot % 3 * (PuzzleScreen.slotWidth + 10)), (float)(this.boardTop + (int)this.secondSlot / 3 * (PuzzleScreen.slotHeight + 8)), (float)PuzzleScreen.slotWidth, (float)PuzzleScreen.slotHeight);
+                        a.DrawSolidRect((float)(this.boardLeft + (int)this.secondSlot % 3 * (PuzzleScreen.slotWidth + 5)), (float)(this.boardTop + (int)this.secondSlot / 3 * (PuzzleScreen.slotHeight + 4)), (float)PuzzleScreen.slotWidth, (float)PuzzleScreen.slotHeight);
                     }
                 }
                 for (int i = 0; i < this.slots.GetCount(); i++)
@@ -418,7 +418,7 @@ namespace Game.Screens
                     Slot slot = (Slot)this.slots.GetAt(i);
                     if (ItemCatalog.GetFrame(872).Id != -1)
                     {
-                        a.DrawImageAligned(ItemCatalog.GetFrame(872).Image, 0, slot.Row * PuzzleScreen.slotHeight, PuzzleScreen.slotWidth, PuzzleScreen.slotHeight, 0, this.boardLeft + i % 3 * (PuzzleScreen.slotWidth + 10), this.boardTop + i / 3 * (PuzzleScreen.slotHeight + 8), 0);
+                        a.DrawImageAligned(ItemCatalog.GetFrame(872).Image, 0, slot.Row * PuzzleScreen.slotHeight, PuzzleScreen.slotWidth, PuzzleScreen.slotHeight, 0, this.boardLeft + i % 3 * (PuzzleScreen.slotWidth + 5), this.boardTop + i / 3 * (PuzzleScreen.slotHeight + 4), 0);
                     }
                 }
             }
@@ -544,7 +544,7 @@ namespace Game.Screens
                 }
                 if (GameBootstrap.Connection.Team != LobbyScreen.HostId && LobbyScreen.IsPlaying && this.cells.GetCount() == 0)
                 {
-                    a.DrawImageAt(PuzzleScreen.overlayImage, (float)(this.boardLeft + PuzzleScreen.slotWidth / 2 + (int)this.pressedSlot % 3 * (PuzzleScreen.slotWidth + 10)), (float)(this.boardTop + PuzzleScreen.slotHeight / 2 + (int)this.pressedSlot / 3 * (PuzzleScreen.slotHeight + 8) + GameScreen.FrameCounter % 4 + 5), 3);
+                    a.DrawImageAt(PuzzleScreen.overlayImage, (float)(this.boardLeft + PuzzleScreen.slotWidth / 2 + (int)this.pressedSlot % 3 * (PuzzleScreen.slotWidth + 5)), (float)(this.boardTop + PuzzleScreen.slotHeight / 2 + (int)this.pressedSlot / 3 * (PuzzleScreen.slotHeight + 4) + GameScreen.FrameCounter % 4 + 5), 3);
                 }
                 this.DrawPlayers(a);
             }
