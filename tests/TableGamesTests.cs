@@ -217,4 +217,80 @@ public class TableGamesTests : IDisposable
         Assert.True(Has("FormsMatch", 3 * 8 + 2));
         Assert.False(Has("FormsMatch", 4 * 8 + 3));
     }
+
+    // the puzzle party (door 76) at room 9's table 3, which carol hosts (table-games.txt): the player's ready brings the
+    // host's start (30); he taps slot 0 twice and slot 4 once and skips the time left: his counts go as 31, come back as
+    // his lane (31) with the host's roll (27) and his turn to move (103); he drags slot 0's count onto slot 2 (115), says
+    // OK (49), and the server's result (51) takes 100 from carol to him
+    [Fact]
+    public void PuzzlePartyTapsSlotsSwapsACountAndEndsWithTheResult()
+    {
+        EnterHall(76);
+        GameHost.Run("wait 3", "tap 300 363");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
+        GameHost.Run("wait 3", "tap 480 102");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == PuzzleScreen.GetInstance(), 5000));
+        GameHost.Run("wait 3", "tap 356 446"); // I'm ready
+        Logged("recv 16 (3 bytes): byte 9, byte 3, bool true");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.IsPlaying, 3000));
+        // slots 0 and 4 at (315, 192) and (400, 275) on the screen; Skip
+        GameHost.Run("tap 315 192", "wait 5", "tap 315 192", "wait 5", "tap 400 275", "wait 5", "tap 707 446");
+        Logged("recv 31 (8 bytes): byte 9, byte 3, bytes 020000000100");
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Confirm"), 3000));
+        GameHost.Run("drag 315 192 485 192 5", "wait 5");
+        Logged("recv 115 (4 bytes): byte 9, byte 3, bytes 0002");
+        Assert.True(GameHost.RunUntil(() => PuzzleScreen.Instance3.laneSpecs[1][2] == 2, 3000));
+        GameHost.Run("tap 707 446"); // Confirm
+        Logged("recv 49 (2 bytes): 0903");
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("1100 $") && GameHost.Labels.Contains("700 $"), 3000));
+        GameHost.Run("tap 376 446", "wait 3"); // Reset: the round is over
+        Assert.False(LobbyScreen.IsPlaying);
+    }
+
+    // the puzzle's moves on a board of its own (room 0, table 0: the server has no rule for it), the player at seat 1
+    // beside the host: a tap counts on the slot it hits, six a round, none between slots; a drag swaps only from a slot
+    // holding a count to another slot; the server's swap (115) lands only a count on another slot
+    [Fact]
+    public void PuzzleTapsCountOnTheSlotHitAndASwapMovesACountToAnotherSlot()
+    {
+        var kept = (PuzzleScreen.Instance3, LobbyScreen.Slots2, LobbyScreen.SlotCount, LobbyScreen.HostId);
+        try
+        {
+            var board = PuzzleScreen.Instance3 = new PuzzleScreen();
+            var seats = new ObjectList();
+            foreach (int id in new[] { 7, GameBootstrap.Connection.Team, -1, -1, -1 }) seats.Add(new Actor { Team = id });
+            (LobbyScreen.Slots2, LobbyScreen.SlotCount, LobbyScreen.HostId) = (seats, 5, 7);
+            LobbyScreen.LevelMajor = LobbyScreen.LevelMinor = 0;
+            board.StartLevel(0, 0, 90);
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var slots = (ObjectList)typeof(PuzzleScreen).GetField("slots", flags)!.GetValue(board)!;
+            void Input() => typeof(PuzzleScreen).GetMethod("HandleInput", flags)!.Invoke(board, null);
+            int X(int slot) => board.boardLeft + slot % 3 * (PuzzleScreen.slotWidth + 5) + PuzzleScreen.slotWidth / 2;
+            int Y(int slot) => board.boardTop + slot / 3 * (PuzzleScreen.slotHeight + 4) + PuzzleScreen.slotHeight / 2;
+            void Touch(int x, int y) { GameScreen.Instance.BeginTouch(x, y); Input(); }
+            void Drag(int from, int to) { Touch(X(from), Y(from)); GameScreen.Instance.BeginDrag(X(to), Y(to)); Input(); }
+            foreach (int slot in new[] { 0, 0, 4, 5, 5, 5, 5 }) Touch(X(slot), Y(slot));
+            Touch(X(0) + PuzzleScreen.slotWidth / 2 + 2, Y(0));
+            Assert.Equal(new[] { 2, 0, 0, 0, 1, 3 }, Enumerable.Range(0, 6).Select(i => ((Network.Slot)slots.GetAt(i)).Count));
+            // the server's 31 gives seat 1 its lane, 103 its turn to move
+            var handler = new GridStateHandler();
+            handler.ProcessGridPacket(new Packet((sbyte)31, new sbyte[] { 0, 0, 1, 2, 0, 0, 0, 1, 3 }));
+            handler.ProcessGridPacket(new Packet((sbyte)103, new sbyte[] { 0, 0, 1 }));
+            Drag(1, 2);
+            Drag(0, 0);
+            Assert.False(board.isBusy);
+            Drag(0, 2);
+            Assert.True(board.isBusy && board.firstSlot == 0 && board.secondSlot == 2);
+            handler.ProcessGridPacket(new Packet((sbyte)115, new sbyte[] { 0, 0, 1, 0, 2, 0 }));
+            handler.ProcessGridPacket(new Packet((sbyte)115, new sbyte[] { 0, 0, 1, 2, 2, 5 }));
+            Assert.Equal(new sbyte[] { 2, 0, 0, 0, 1, 3 }, board.laneSpecs[1]);
+            handler.ProcessGridPacket(new Packet((sbyte)115, new sbyte[] { 0, 0, 1, 0, 2, 2 }));
+            Assert.Equal(new sbyte[] { 2, 0, 2, 0, 1, 3 }, board.laneSpecs[1]);
+        }
+        finally
+        {
+            (PuzzleScreen.Instance3, LobbyScreen.Slots2, LobbyScreen.SlotCount, LobbyScreen.HostId) = kept;
+            LobbyScreen.IsPlaying = LobbyScreen.IsPaused3 = false;
+        }
+    }
 }
