@@ -225,6 +225,8 @@ public class TableGamesTests : IDisposable
     [Fact]
     public void PuzzlePartyTapsSlotsSwapsACountAndEndsWithTheResult()
     {
+        // a round the tests before left without the table's Leave (which ends it) is over
+        LobbyScreen.IsPlaying = LobbyScreen.IsPaused3 = false;
         EnterHall(76);
         GameHost.Run("wait 3", "tap 300 363");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
@@ -253,13 +255,14 @@ public class TableGamesTests : IDisposable
     [Fact]
     public void PuzzleTapsCountOnTheSlotHitAndASwapMovesACountToAnotherSlot()
     {
-        var kept = (PuzzleScreen.Instance3, LobbyScreen.Slots2, LobbyScreen.SlotCount, LobbyScreen.HostId);
+        var kept = (LobbyScreen.Slots2, LobbyScreen.SlotCount, LobbyScreen.HostId);
         try
         {
-            var board = PuzzleScreen.Instance3 = new PuzzleScreen();
             var seats = new ObjectList();
             foreach (int id in new[] { 7, GameBootstrap.Connection.Team, -1, -1, -1 }) seats.Add(new Actor { Team = id });
             (LobbyScreen.Slots2, LobbyScreen.SlotCount, LobbyScreen.HostId) = (seats, 5, 7);
+            LobbyScreen.IsPlaying = LobbyScreen.IsPaused3 = false;
+            var board = (PuzzleScreen)PuzzleScreen.GetInstance();
             LobbyScreen.LevelMajor = LobbyScreen.LevelMinor = 0;
             board.StartLevel(0, 0, 90);
             var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
@@ -289,7 +292,7 @@ public class TableGamesTests : IDisposable
         }
         finally
         {
-            (PuzzleScreen.Instance3, LobbyScreen.Slots2, LobbyScreen.SlotCount, LobbyScreen.HostId) = kept;
+            (LobbyScreen.Slots2, LobbyScreen.SlotCount, LobbyScreen.HostId) = kept;
             LobbyScreen.IsPlaying = LobbyScreen.IsPaused3 = false;
         }
     }
