@@ -2306,8 +2306,8 @@ namespace Game
         public void Tick() { this.RecalculateLayout(); }
         public void Update2() { this.ReleaseAssets(); }
         public void Update3() { this.OnCreated(); }
-        public void Reset() { this.UnloadCellSprites(); }
-        public void OnRefresh() { this.LoadCellSprites(); }
+        public void Reset() { this.LoadCellSprites(); }
+        public void OnRefresh() { this.UnloadCellSprites(); }
         public void OnCommand(int language) { this.ApplyLanguage(language); }
 		private class MarkerItem : DrawCommand
 		{
