@@ -217,4 +217,57 @@ public class TableGamesTests : IDisposable
         Assert.True(Has("FormsMatch", 3 * 8 + 2));
         Assert.False(Has("FormsMatch", 4 * 8 + 3));
     }
+
+    // the 13-card table (door 72: FormationHandler, Game.Screens.InventoryScreen), room 2, table 3: the host starts
+    // (30), the deal's 13 cards come in order; a drag reorders the hand; the player taps the pair of 3s and plays them
+    // (31), carol beats them with the pair of 5s (shown); the player passes (49, confirmed); carol plays her last card,
+    // the round is over: the player's cards left shown (50), places, scores and money (51)
+    [Fact]
+    public void ThirteenCardsDealPlayReorderPassAndTheRoundsResult()
+    {
+        EnterHall(72);
+        GameHost.Run("wait 3", "tap 300 235");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
+        GameHost.Run("wait 3", "tap 128 102");
+        var table = Game.Screens.InventoryScreen.GetInstance();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == table, 5000));
+        GameHost.Run("wait 10", "tap 400 450"); // Start match
+        Logged("recv 30 (2 bytes): byte 2, byte 3");
+        Logged("recv 53 (2 bytes): byte 2, byte 3");
+        sbyte[] Hand() => Enumerable.Range(0, table.PlacedItems.GetCount()).Select(i => ((Tile)table.PlacedItems.GetAt(i)).code).ToArray();
+        bool Settled() => LobbyScreen.IsPlaying && Enumerable.Range(0, table.PlacedItems.GetCount()).Select(i => (Tile)table.PlacedItems.GetAt(i)).All(c => c.posX == c.targetX && c.posY == c.targetY);
+        Assert.True(GameHost.RunUntil(Settled, 5000));
+        Assert.Equal(new sbyte[] { 0, 1, 6, 9, 13, 17, 22, 26, 30, 35, 40, 44, 50 }, Hand());
+        Assert.Contains("Skip my turn", GameHost.Labels); // the soft keys are drawn after the cards' faces
+        // a card's left edge (the cards overlap from the left), near its top; the last card dragged onto the third
+        string At(int index, int down = 0) => $"{(int)((72 + 32 * index - 32) * 1.6)} {(int)((252 + down) * 1.6)}";
+        GameHost.Run($"drag {At(12)} {At(2, 10)} 10", "wait 10");
+        Assert.Equal(new sbyte[] { 0, 1, 50, 6, 9, 13, 17, 22, 26, 30, 35, 40, 44 }, Hand());
+        Assert.True(GameHost.RunUntil(Settled, 5000));
+        GameHost.Run($"tap {At(0)}", "wait 5", $"tap {At(1)}", "wait 5");
+        Assert.Same(LobbyScreen.WatchButton, table.ItemDown);
+        GameHost.Run("tap 400 450"); // the play key
+        Logged("recv 31 (5 bytes): byte 2, byte 3, bytes 020001");
+        Assert.True(GameHost.RunUntil(() => table.PreviewCodes.SequenceEqual(new sbyte[] { 10, 11 }) && table.ScrollOffset == 1, 3000));
+        Assert.Equal(new sbyte[] { 50, 6, 9, 13, 17, 22, 26, 30, 35, 40, 44 }, Hand());
+        Assert.Equal(HandRules.Pair, table.PreviewIndex);
+        GameHost.Run("wait 5", "tap 720 450", "wait 5"); // Skip my turn: the confirm's Yes
+        Assert.Contains("Yes", GameHost.Labels);
+        GameHost.Run("tap 70 450");
+        Logged("recv 49 (2 bytes): byte 2, byte 3");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.FindPlayer(7).GetTotalScore() == 810 && LobbyScreen.FindPlayer(1).GetTotalScore() == 990, 3000));
+        Assert.Equal(new sbyte[] { 51 }, table.PreviewCodes);
+        Assert.Equal(11, table.ExtraItems.GetCount());
+        Assert.Equal(900, LobbyScreen.FindPlayer(1).Score);
+        Assert.Equal(900, LobbyScreen.FindPlayer(7).Score);
+        Assert.Same(LobbyScreen.LeaveButton, table.ItemDown);
+        GameHost.Run("wait 3");
+        Assert.Contains("990 $", GameHost.Labels);
+        Assert.Contains("810 $", GameHost.Labels);
+        // the tip's OK: the round's state is cleared and the rooms are asked for again (96)
+        int asked = GameHost.ServerLog.Split("recv 96 ").Length;
+        GameHost.Run("tap 400 450");
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split("recv 96 ").Length > asked && GameScreen.CurrentScene == MarketMenu.GetInstance(), 3000));
+        Assert.False(LobbyScreen.IsPlaying || LobbyScreen.IsReplay);
+    }
 }
