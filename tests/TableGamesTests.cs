@@ -243,7 +243,7 @@ public class TableGamesTests : IDisposable
         Logged("recv 115 (4 bytes): byte 9, byte 3, bytes 0002");
         Assert.True(GameHost.RunUntil(() => PuzzleScreen.Instance3.laneSpecs[1][2] == 2, 3000));
         GameHost.Run("tap 707 446"); // Confirm
-        Logged("recv 49 (2 bytes): 0903");
+        Logged("recv 49 (2 bytes): byte 9, byte 3");
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("1100 $") && GameHost.Labels.Contains("700 $"), 3000));
         GameHost.Run("tap 376 446", "wait 3"); // Reset: the round is over
         Assert.False(LobbyScreen.IsPlaying);
