@@ -201,4 +201,45 @@ public class HouseTests
         Assert.True(GameHost.RunUntil(() => GameState.ird(7) == null, 3000));
         LeaveHouse();
     }
+
+    // Menu > Visit Friends (LevelScreen.SelectUnitType, for the kind of the player's own house), Visit Friends: the players
+    // (-48) and their houses' kinds (-53 [1]); those of the player's kind are listed (Resources2); one picked and Select
+    // opens his house (-55)
+    [Fact]
+    public void AFriendPickedFromTheHouseListHasHisHouseOpened()
+    {
+        EnterHouse(); // the player's house kind (0) and the tileset
+        LeaveHouse();
+        OpenMenu();
+        Tap(StringTable.Text291);
+        Tap(StringTable.Text291);
+        Assert.True(Logged("recv -48 (0 bytes)"));
+        Assert.True(Logged("recv -53 (1 bytes): byte 1"));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == Resources2.ihl(), 3000));
+        Assert.Equal(new[] { "erin" }, Enumerable.Range(0, Resources2.WaitingList.GetCount()).Select(i => ((Gameplay.Actor)Resources2.WaitingList.GetAt(i)).Label));
+        Tap("erin");
+        Tap(StringTable.Text042); // Select
+        Assert.True(Logged("recv -55 (4 bytes): int 9"));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == LevelScreen.GetInstance() && LevelScreen.GetInstance().levelId == 9, 3000));
+        Assert.Equal((5, 3), ((int)GameState.Columns, (int)GameState.Rows));
+        // a visitor's menu has only the way out
+        OpenMenu();
+        Assert.DoesNotContain(StringTable.Text276, GameHost.Labels);
+        Tap(StringTable.Text023);
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    // LevelScreen's menu 4 (nothing in src opens it; the test does): Reset house, Yes: -88 [2][0], the house comes back bare
+    [Fact]
+    public void ResettingTheHouseAsksTheServerWhichSendsTheHouseBareAgain()
+    {
+        BuyAChair();
+        LevelScreen.GetInstance().OnPointer(4, 0);
+        Tap(StringTable.Text300); // Reset house
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text014), 3000), string.Join("|", GameHost.Labels));
+        Tap(StringTable.Text014);
+        Assert.True(Logged("recv -88 (2 bytes): byte 2, byte 0"));
+        Assert.True(GameHost.RunUntil(() => Chair == null && GameState.imt[12] == 80, 3000));
+        LeaveHouse();
+    }
 }

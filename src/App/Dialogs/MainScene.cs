@@ -224,6 +224,7 @@ namespace App.Dialogs
 			menu.Add(new DrawCommand(StringTable.PanelTitle, -10, this));
 			menu.Add(retryButton);
 			menu.Add(new DrawCommand(StringTable.Text290, -11, this));
+			menu.Add(new DrawCommand(StringTable.Text291, -12, this));
 			ScrollableListMenu.GetInstance().Open(menu);
 		}
 
@@ -260,6 +261,12 @@ namespace App.Dialogs
 				App.Core.ServerPacketHandler.Register();
 				GameScreen.OpenHome();
 				PacketSender.GetInstance().SendSkillUse(0);
+				return;
+			case -12:
+				// the houses of the kind of the player's own (-53 [0] told it): LevelScreen.SelectUnitType's menu, whose Visit Friends
+				// asks for the players (-48) and their houses' kinds (-53 [1]) and lists them (Resources2)
+				App.Core.ServerPacketHandler.Register();
+				LevelScreen.GetInstance().SelectUnitType(GameBootstrap.Connection.PendingAction);
 				return;
 			case -8:
 				// the farm: the server asks (102 [0 text]) or lets the player in (102 [1 ...], ServerPacketHandler3)

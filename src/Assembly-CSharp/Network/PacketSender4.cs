@@ -1017,6 +1017,16 @@ catch (System.IO.IOException)
 
 public void SendIntZ(int value)
 {
+Packet _pbCmd = new Packet(-88);
+try
+{
+_pbCmd.GetBuffer().Put(2);
+_pbCmd.GetBuffer().Put(value);
+Send(_pbCmd);
+}
+catch (System.Exception)
+{
+} 
 } 
 
 public void SendStringSbyte(string text, sbyte value)

@@ -100,6 +100,26 @@ namespace App.Core
 					App.Dialogs.LevelScreen.GetInstance().ApplyMenuResult(choice, option, value, actors);
 					break;
 				}
+				// the players whose houses can be visited (the answer to -48, LevelScreen.ReturnToLevelList): [short n][n x (int player, utf name)];
+				// their houses' kinds come with -53 [1]
+				case -48:
+				{
+					App.Dialogs.Resources2.ifs = new ObjectList();
+					for (short count = packet.GetPayload().ReadShort(); count > 0; count--)
+					{
+						Actor actor = new Actor();
+						actor.Team = packet.GetPayload().ReadInt();
+						actor.SetName(packet.GetPayload().ReadUTF());
+						App.Dialogs.Resources2.ifs.Add(actor);
+					}
+					App.Dialogs.Resources2.ifw = true;
+					if (App.Dialogs.Resources2.ifu == 2)
+					{
+						App.Dialogs.Resources2.ifu = 0;
+						App.Dialogs.LevelScreen.GetInstance().ReturnToLevelList();
+					}
+					break;
+				}
 				case -73:
 				{
 					int levelId = packet.GetPayload().ReadShort();
