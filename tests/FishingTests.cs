@@ -14,13 +14,14 @@ public class FishingTests
 
     static SegmentChain Line => BattleScreen.GetInstance().CurrentEncounter;
 
-    // The world's map (world.txt) has no fishing spot, so the test lays one as the game loads a map: 10 x 8 floor tiles, a
-    // fishing spot (17) at column 7, row 5; then taps the spot's middle (180, 132) on the screen.
+    // The world's map (world.txt) has no fishing spot, so the test lays one as the game loads the home map 21 (the farm's
+    // maps 24 and 53 draw no rod, whose drawing brings its picture): 10 x 8 floor tiles, a fishing spot (17) at column 7,
+    // row 5; then taps the spot's middle (180, 132) on the screen.
     static void TapAFishingSpot()
     {
         GameState.TileMap = new short[80];
         GameState.Columns = 10;
-        GameScreen.ScreenLimits.iqp(24, false);
+        GameScreen.ScreenLimits.iqp(21, false);
         GameState.SetTile(7, 5, 17);
         GameHost.Run("wait 60");
         var camera = CameraViewport.GetShared();
@@ -47,11 +48,9 @@ public class FishingTests
         GameHost.Run("wait 3");
         Assert.NotEqual(tipY, Line.Segments[Line.SegmentCount - 1].Y); // the line falls
         Assert.True(UnityEngine.Host.PlayerLoop.LastFrame.Images > before); // SegmentChain.Draw: the float
-        // the bite (79) comes while the line, with no rod's tip to hang from, is still in the air: no round starts
-        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("send 79 "), 5000));
-        GameHost.Run("wait 3");
-        Assert.Equal(0, Line.Mode);
-        Assert.False(Line.Boosting);
+        // the player's rod (81 gives him item 4001, a sprite of kind 70): the line hangs from its tip and lands in the water
+        Assert.NotNull(ItemCatalog.gcy(Player.Inventory, 70));
+        Assert.True(GameHost.RunUntil(() => Line.Mode == 1, 5000));
         // dave fishing beside the spot (46): his line is in the water, his bite (79) starts his round, 43 ends it, 44 takes
         // his line out; his line is ticked and drawn all along
         SegmentChain dave = BattleScreen.FindEntry(7);
@@ -60,6 +59,31 @@ public class FishingTests
         Assert.True(GameHost.RunUntil(() => dave.Boosting, 3000)); // 79
         Assert.True(GameHost.RunUntil(() => dave.Reversed, 3000)); // 43
         Assert.True(GameHost.RunUntil(() => BattleScreen.FindEntry(7) == null, 3000)); // 44
+        // the bite (79) starts the round: three pieces to drag, one by one, onto the slots' bar; the order goes to the server (43)
+        Assert.True(GameHost.RunUntil(() => Line.Boosting, 5000));
+        GameHost.Run("wait 5");
+        var screen = BattleScreen.GetInstance();
+        var pieces = (Core.ObjectList)typeof(BattleScreen).GetField("pieces", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(screen)!;
+        Assert.Equal(3, pieces.GetCount());
+        float toPixels = (float)GuiPainter.Scale * UnityEngine.Screen.width / ScreenScaler.DesignWidth;
+        int barY = (int)((GameScreen.ViewHeight - Controller.Stage - 90 + 10) * toPixels);
+        int barX = (int)(GameScreen.ScreenWidth / 2 * toPixels);
+        var camera = CameraViewport.GetShared();
+        for (int i = 0; i < 3; i++)
+        {
+            object tile = pieces.GetAt(i);
+            int x = (int)((int)tile.GetType().GetField("PosX")!.GetValue(tile)! - camera.ViewX);
+            int y = (int)((int)tile.GetType().GetField("PosY")!.GetValue(tile)! - camera.ViewY);
+            GameHost.Run($"drag {(int)(x * toPixels)} {(int)(y * toPixels)} {barX} {barY} 6", "wait 5");
+        }
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 43 (5 bytes): bool true, byte 3"), 3000));
+        // 43 the catch (7) comes in, 44 the line is out of the water, -111 the result
+        Assert.True(GameHost.RunUntil(() => BattleScreen.FindEntry(Player.Team) == null, 8000));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == Gameplay.Hud.dnv(), 3000));
+        GameHost.Run("wait 3");
+        Assert.Contains(StringTable.ScoreLabel + 120, GameHost.Labels);
+        Gameplay.Hud.dnv().__n18a60e19163041bc27d05073(); // the result panel has no close command of its own
+        GameHost.Run("wait 3");
         // Retry stops (44); the server takes the line out (44) and the player is back in the world
         ScreenTests.Tap(StringTable.Retry);
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);

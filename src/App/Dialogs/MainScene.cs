@@ -297,6 +297,8 @@ namespace App.Dialogs
 			{
 				player.Health = player.StartX = actor.Health;
 				player.MaxHealth = player.StartY = actor.MaxHealth;
+				// what the player wears and holds (his fishing rod: SegmentChain.InitAnchors hangs the line from it)
+				player.Inventory = actor.Inventory;
 				return;
 			}
 			actor.StartX = actor.Health;
