@@ -242,4 +242,30 @@ public class HouseTests
         Assert.True(GameHost.RunUntil(() => Chair == null && GameState.imt[12] == 80, 3000));
         LeaveHouse();
     }
+
+    // LevelScreen's menu 4 again: Edit house info, the form of three labelled fields (Gameplay.ChoiceDialog): the password,
+    // the new one and the new one again; each field tapped takes what is typed; Done (Return in the last) sends
+    // -88 [1][current][new]
+    [Fact]
+    public void ThePasswordFormSendsTheCurrentAndTheNewPassword()
+    {
+        EnterHouse();
+        LevelScreen.GetInstance().OnPointer(4, 0);
+        Tap(StringTable.Text019);
+        var form = Gameplay.ChoiceDialog.GetInstance();
+        Assert.True(GameHost.RunUntil(() => form.Options != null && GameHost.Labels.Contains(StringTable.TripleGroups[2][0]), 3000));
+        float toPixels = (float)GuiPainter.Scale * UnityEngine.Screen.width / ScreenScaler.DesignWidth;
+        string[] typed = { "old1", "new2", "new2" };
+        for (int i = 0; i < 3; i++)
+        {
+            var field = form.Options[i];
+            GameHost.Run($"tap {(int)((field.PosX + field.Width / 2) * toPixels)} {(int)((field.PosY + field.Height / 2) * toPixels)}", "wait 10", "type " + typed[i], "wait 2", "key Return", "wait 5");
+            Assert.Equal(typed[i], field.GetText());
+        }
+        // Return in the last field is the form's Done
+        Assert.True(Logged("recv -88 (13 bytes): byte 1"));
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("The password is changed."), 3000));
+        Tap(StringTable.Text025);
+        LeaveHouse();
+    }
 }
