@@ -180,8 +180,8 @@ public class SocialTests
         Tap(10, 10);
         var menu = ItemSelectMenu.GetInstance();
         Assert.Same(menu, GameScreen.OverlayScreen);
-        Assert.Equal(9, menu.items.GetCount());
-        int rowHeight = (TextureImage.LoadResource(StringTable.GetDefaultLabel() + "select/frame").TileHeight() - 11) / 9;
+        Assert.Equal(10, menu.items.GetCount());
+        int rowHeight = (TextureImage.LoadResource(StringTable.GetDefaultLabel() + "select/frame").TileHeight() - 11) / 10;
         Tap(33, 28 + GameScreen.HintAlpha + 7 * rowHeight + rowHeight / 2);
         Assert.Null(GameScreen.OverlayScreen);
         Assert.Contains(StringTable.Text044, GameHost.Labels);
