@@ -217,4 +217,37 @@ public class TableGamesTests : IDisposable
         Assert.True(Has("FormsMatch", 3 * 8 + 2));
         Assert.False(Has("FormsMatch", 4 * 8 + 3));
     }
+
+    // the gem duel (door 77) at room 9, table 3: the host starts (30) and the server's board is shown; the player drags
+    // the gem of cell 50 down onto 58, three of kind 5 in the bottom row: the swap goes as 31, the cells matched as 114,
+    // the server's 114 refills them and the turn ends (49); carol's swap (31) and match (114), then the result (51)
+    [Fact]
+    public void TheGemDuelShowsTheBoardSendsTheSwapAndPlaysTheOpponents()
+    {
+        EnterHall(77);
+        GameHost.Run("wait 3", "tap 300 363");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
+        GameHost.Run("wait 3", "tap 480 102");
+        GemBoardScreen board = GemBoardScreen.GetInstance();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == board, 5000));
+        GameHost.Run("wait 3", "tap 347 446"); // Start match
+        Logged("recv 30 (2 bytes): byte 9, byte 3");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.IsPlaying && board.ItemLeft != null, 3000)); // settled: End turn
+        Logged("recv -80 (2 bytes): 036b"); // the gems' picture, for drawing them
+        var cells = (MoveAgent[][])typeof(GemBoardScreen).GetField("cells", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(board)!;
+        short[] Row(int row) => cells[row].Select(c => c.Speed).ToArray();
+        Assert.Equal(new short[] { 0, 2, 4, 1, 3, 0, 5, 5 }, Row(0));
+        Assert.Equal(new short[] { 5, 5, 1, 3, 0, 2, 4, 1 }, Row(7));
+        // the board at 266, 42 of the game's 24-pixel cells, 1.6 screen pixels each; a drag only after the turn's first second
+        GameHost.Run("wait 1000ms", "drag 522 317 522 360", "wait 30");
+        Logged("recv 31 (4 bytes): byte 9, byte 3, bytes 323a");
+        Logged("recv 114 (5 bytes): byte 9, byte 3, bytes 38393a");
+        Logged("recv 49 (2 bytes): byte 9, byte 3");
+        Assert.True(GameHost.RunUntil(() => board.ItemLeft == LobbyScreen.LeaveButton, 5000)); // the duel is over
+        Assert.Equal(new short[] { 3, 4, 0, 1, 3, 2, 4, 1 }, Row(0)); // both matches refilled as the server said
+        Assert.Equal(new short[] { 1, 3, 1, 3, 0, 2, 4, 1 }, Row(7));
+        Assert.Equal(0, cells[1][5].Speed); // carol's swap, 13 up to 5
+        Assert.Equal(900, GameBootstrap.Connection.GetTotalScore());
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("-100"), 2000));
+    }
 }
