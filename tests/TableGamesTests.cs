@@ -249,5 +249,8 @@ public class TableGamesTests : IDisposable
         Assert.Equal(0, cells[1][5].Speed); // carol's swap, 13 up to 5
         Assert.Equal(900, GameBootstrap.Connection.GetTotalScore());
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("-100"), 2000));
+        // the hit paused both players (GemBoardScreen.Update2) and nothing in src unpauses them: the world would not
+        // draw the player (Actor.Paint) in the tests after this one
+        GameBootstrap.Connection.IsPaused = false;
     }
 }
