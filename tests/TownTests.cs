@@ -118,6 +118,56 @@ public class TownTests : IDisposable
         Tap(StringTable.Text248);
     }
 
+    // a point of the town's map (pixels) in screen pixels
+    static string MapTap(int x, int y)
+    {
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth * Controller.Scale;
+        return $"tap {(int)((x - CameraViewport.GetShared().ViewX) * scale)} {(int)((y - CameraViewport.GetShared().ViewY) * scale)}";
+    }
+
+    // a tap just above an animal's feet opens its bar (ItemMenu): the medicine first, then the feed, then selling it
+    static void OpenAnimalBar(CreatureUnit cow)
+    {
+        Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == null && TownScreen.pendingAction == -1, 3000));
+        GameHost.Run(MapTap(cow.Health, cow.MaxHealth - 10));
+        Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == ItemMenu.GetInstance() && ItemMenu.GetInstance().isHorizontal, 3000));
+    }
+
+    [Fact]
+    public void AnAnimalIsFedAndHealedFromItsBarAndItsPensSignCollectsItsProducts()
+    {
+        EnterTown();
+        GameHost.Run("wait 30");
+        var cow = (CreatureUnit)TownScreen.units.GetAt(0);
+        Assert.Equal((50, 50, true), (cow.UnitType, cow.HealthPercent, cow.CanPursue));
+
+        // the player walks to open ground (a tap on the floor); a tap on the cow opens its bar: the medicine, the feed, selling
+        // it; the feed is thrown before the player, the hungry cow walks to it and eats it (65 [1 0 105]); 101: fed
+        var player = GameBootstrap.Connection;
+        GameHost.Run(MapTap(240, 168));
+        Assert.True(GameHost.RunUntil(() => System.Math.Abs(player.Health - 240) <= 2 && System.Math.Abs(player.MaxHealth - 168) <= 2 && player.State == 0, 5000));
+        OpenAnimalBar(cow);
+        Assert.Equal("Medicine (1)", ((DrawCommand)ItemMenu.GetInstance().items.GetAt(0)).Label);
+        Assert.Equal("Cow feed (4)", ((DrawCommand)ItemMenu.GetInstance().items.GetAt(1)).Label);
+        GameHost.Run(BarTap(1), "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 65 (12 bytes): int 1, int 0, int 105"), 40000));
+        Assert.True(GameHost.RunUntil(() => !cow.CanPursue && Template.FindById(TownScreen.storage, 105).Value == 3, 3000));
+
+        // the medicine (the bar's first): 65 [1 0 106] uses it up; 101 brings the cow back to health
+        OpenAnimalBar(cow);
+        GameHost.Run(BarTap(0), "wait 5");
+        Assert.True(GameHost.RunUntil(() => cow.HealthPercent == 100, 3000));
+        Assert.Contains("recv 65 (12 bytes): int 1, int 0, int 106", GameHost.ServerLog);
+        Assert.Null(Template.FindById(TownScreen.storage, 106));
+
+        // its pen's sign (tile 87 where the town's places put the first pen): a tap walks there and collects (54 [1 0]); 54
+        // brings its 3 products to the goods
+        var sign = (GridPoint)TownScreen.leftPanel.GetAt(0);
+        GameHost.Run(MapTap(sign.X + 12, sign.Y + 12));
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 54 (8 bytes): int 1, int 0"), 10000));
+        Assert.True(GameHost.RunUntil(() => Template.FindById(TownScreen.shopGoods, 50) is Template milk && milk.Value == 3, 3000));
+    }
+
     [Fact]
     public void TheMarketStallShowsItsSlotsCollectsASoldOneListsAnItemAndCloses()
     {

@@ -905,7 +905,7 @@ namespace Network
 			int start = iqt(player.Health, player.MaxHealth);
 			int goal = iqt(inp.X, inp.Y);
 			player.CanPush = goal != -1 && imt[goal] != TileFloor;
-			doorAhead = player.CanPush && (GameScreen.Backdrop.GetStatusText(inp.X, inp.Y) != null || imt[goal] == 17);
+			doorAhead = player.CanPush && (GameScreen.Backdrop.GetStatusText(inp.X, inp.Y) != null || imt[goal] == 17 || imt[goal] == 86 || imt[goal] == 87);
 			if (start == -1 || goal == -1 || start == goal)
 			{
 				player.SetTarget(inp.X, inp.Y);
@@ -980,6 +980,19 @@ namespace Network
 			if (type == 17)
 			{
 				return BattleScreen.GetInstance().BeginMove(x, y);
+			}
+			// a pen's sign in the town (87 the first pen's, 86 the second's, TownScreen.PlaceUnitMarkers): collects what its animals made
+			if ((type == 87 || type == 86) && GameScreen.CurrentScene == TownScreen.GetInstance())
+			{
+				ObjectList markers = type == 87 ? TownScreen.leftPanel : TownScreen.rightPanel;
+				for (int i = 0; i < markers.GetCount(); i++)
+				{
+					if (iqt(((GridPoint)markers.GetAt(i)).X, ((GridPoint)markers.GetAt(i)).Y) == iqt(x, y))
+					{
+						TownScreen.GetInstance().CollectMarker(type == 87 ? 1 : 2, i, markers);
+					}
+				}
+				return true;
 			}
 			if (type == TileNone || type == TileFloor || GameScreen.Backdrop.GetStatusText(x, y) == null)
 			{

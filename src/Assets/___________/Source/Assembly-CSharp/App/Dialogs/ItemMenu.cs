@@ -203,6 +203,7 @@ namespace App.Dialogs
 			}
 			this.overscrollLimit = this.width;
 			ItemMenu.pressedItem = null;
+			this.touchStarted = false;
 			this.holdTicks = 0;
 			this.activeOverlay = null;
 			this.targetOffset = 0;
