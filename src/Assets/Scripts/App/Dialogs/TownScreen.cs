@@ -1443,8 +1443,12 @@ namespace App.Dialogs
             }
             this.HandleInput();
             base.Tick();
-            // the map's own input, as the world and the house have it: a tap on an animal or a pen's sign (TryOpenPopup)
-            GameScreen.ScreenLimits.iqt();
+            // the map's own input, as the world and the house have it: a tap on an animal or a pen's sign (TryOpenPopup); not
+            // through an open window (the event's)
+            if (GameScreen.ActiveWindow == null)
+            {
+                GameScreen.ScreenLimits.iqt();
+            }
             GameScreen.ScreenLimits.iqq();
             if (pendingAction == -1)
             {
