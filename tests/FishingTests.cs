@@ -14,19 +14,12 @@ public class FishingTests
 
     static SegmentChain Line => BattleScreen.GetInstance().CurrentEncounter;
 
-    // The world's map (world.txt) has no fishing spot, so the test lays one as the game loads the home map 21 (the farm's
-    // maps 24 and 53 draw no rod, whose drawing brings its picture): 10 x 8 floor tiles, a fishing spot (17) at column 7,
-    // row 5; then taps the spot's middle (180, 132) on the screen.
+    // The fishing spot on the world's map (world.txt: map 21, column 7, row 2): the player, where the login puts him, taps
+    // its middle (180, 60) and walks there
     static void TapAFishingSpot()
     {
-        GameState.TileMap = new short[80];
-        GameState.Columns = 10;
-        GameScreen.ScreenLimits.iqp(21, false);
-        GameState.SetTile(7, 5, 17);
-        GameHost.Run("wait 60");
-        var camera = CameraViewport.GetShared();
-        float toScreen = Controller.Scale * GuiPainter.Scale * UnityEngine.Screen.width / ScreenScaler.DesignWidth;
-        GameHost.Run($"tap {(int)((180 - camera.ViewX) * toScreen)} {(int)((132 - camera.ViewY) * toScreen)}");
+        WorldMapTests.EnterTown(120, 120);
+        WorldMapTests.TapMap(180, 60);
     }
 
     [Fact]
@@ -36,7 +29,7 @@ public class FishingTests
         TapAFishingSpot();
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == BattleScreen.GetInstance(), 5000));
         int before = UnityEngine.Host.PlayerLoop.LastFrame.Images; // no line out yet
-        Assert.Equal(GameState.iqt(180, 132), GameState.iqt(Player.Health, Player.MaxHealth)); // on the spot
+        Assert.Equal(GameState.iqt(180, 60), GameState.iqt(Player.Health, Player.MaxHealth)); // on the spot
         Assert.Contains("recv 45 (0 bytes)", GameHost.ServerLog);
         // 41: the player's line goes out; the player tells the server he fishes (90 [13])
         Assert.True(GameHost.RunUntil(() => Line.Owner == Player && BattleScreen.FindEntry(Player.Team) == Line, 3000));

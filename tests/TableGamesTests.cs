@@ -12,10 +12,6 @@ using Xunit;
 // table's seats (LobbyScreen), then each game; the stand-in server answers from table-games.txt.
 public class TableGamesTests : IDisposable
 {
-    readonly short[] tiles = GameState.imq;
-    readonly sbyte[] kinds = GameState.imt;
-    readonly short columns = GameState.imr;
-
     public TableGamesTests() { GameHost.EnterWorld(); }
 
     // out of the hall by its own exit: the server brings the world back (80), which takes the game's handler off
@@ -27,22 +23,19 @@ public class TableGamesTests : IDisposable
             MarketMenu.GetInstance().OnCommand(2);
             GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance() && GameScreen.ActiveModal == null, 5000);
         }
-        (GameState.imq, GameState.imt, GameState.imr) = (tiles, kinds, columns);
-        GameScreen.ScreenLimits.iqp(null, GameState.CurrentMap, false);
     }
 
     static void Logged(string line) => Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains(line), 3000), line + " not in:\n" + string.Join("\n", GameHost.ServerLog.Split('\n').Where(l => l.Contains("recv ") || l.Contains("send ")).TakeLast(6)));
 
-    // the map the world stands on, floor all over, with a game hall's door (tile type door) at column 8, row 5; the
-    // player reaches it and asks for the door's map (80 [door][-1]), the server answers 111 with the hall's game
+    // the game halls' doors on the world's map (world.txt: map 21, row 9, columns 4, 6, 8, 10): the player, where the login
+    // puts him, taps the door, walks there and asks for the door's map (80 [door][-1]); the server answers 111 with the
+    // hall's game
     static void EnterHall(int door)
     {
-        GameState.imr = 20;
-        GameState.imq = new short[20 * 12];
-        GameState.imt = Enumerable.Repeat(GameState.TileFloor, 20 * 12).ToArray();
-        GameState.imt[5 * 20 + 8] = (sbyte)door;
-        GameScreen.ScreenLimits.iqp(null, GameState.CurrentMap, false);
-        Assert.True(GameScreen.ScreenLimits.iqp(8 * 24 + 12, 5 * 24 + 12));
+        int column = door == 72 ? 4 : door == 73 ? 6 : door == 76 ? 8 : 10;
+        WorldMapTests.EnterTown(120, 120);
+        WorldMapTests.TapMap(column * 24 + 12, 9 * 24 + 12);
+        Logged($"recv 80 (6 bytes): byte {door}, byte -1,");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MarketMenu.GetInstance(), 5000));
     }
 
