@@ -229,7 +229,7 @@ public class HouseTests
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
 
-    // LevelScreen's menu 4 (nothing in src opens it; the test does): Reset house, Yes: -88 [2][0], the house comes back bare
+    // LevelScreen's menu 4 (only the swap lists' Menu opens it, and nothing opens those; the test does): Reset house, Yes: -88 [2][0], the house comes back bare
     [Fact]
     public void ResettingTheHouseAsksTheServerWhichSendsTheHouseBareAgain()
     {
