@@ -284,8 +284,9 @@ namespace App.Dialogs
 				PacketSender3.GetInstance().SendOptionalPairCode102(0, -1);
 				return;
 			case -9:
-				// the market stall (103 [0]) and the workshop (91 [0]): the server opens them (ServerPacketHandler3 103, 91)
-				PacketSender3.GetInstance().SendOptionalCode103(0, -1, -1);
+				// the market stall's prompt (ItemBoxWindow.ShowPrompt): the market (103 [1 0]) or the player's own stall (103 [0]);
+				// the server opens them, as it opens the workshop (91 [0]) (ServerPacketHandler3 103, 91)
+				ItemBoxWindow.GetInstance().ShowPrompt();
 				return;
 			case -10:
 				PacketSender3.GetInstance().SendZeroCode91();

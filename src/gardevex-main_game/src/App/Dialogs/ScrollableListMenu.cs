@@ -326,12 +326,13 @@ namespace App.Dialogs
 		{
 			isDraggingVertical = false;
 			GameScreen.OverlayScreen = null;
+			// closed before its command runs: a command that opens this menu again as a row of icons (ItemBoxWindow.ShowPrompt) keeps it
+			isExpanded = false;
 			if (selectedIndex < items.GetCount() && selectedIndex != -1)
 			{
 				DrawCommand command = (DrawCommand)items.GetAt(selectedIndex);
 				command.Invoke();
 			}
-			isExpanded = false;
 		}
 
 		public override void Tick()
