@@ -215,7 +215,8 @@ namespace App.Dialogs
 
         public static sbyte waveKind;
 
-        public static int waveIndex;
+        // the weather the server sends (70's last int, 94): GameState.imw, which the town's Show (leaves) and the palette read
+        public static int waveIndex { get { return GameState.imw; } set { GameState.imw = value; } }
 
         public static bool isLoaded = false;
 
