@@ -1217,6 +1217,8 @@ namespace Game
 							painter.DrawImageAt(HeaderIconA, 23f, (float)(18 + GameScreen.HintAlpha), 3);
 							painter.DrawImageAt(HeaderIconB, (float)(23 + HeaderIconA.TileWidth() + spacing), (float)(18 + GameScreen.HintAlpha), 3);
 							painter.DrawImageAt(HeaderIconC, (float)(23 + (HeaderIconA.TileWidth() + spacing) * 2), (float)(18 + GameScreen.HintAlpha), 3);
+							// the town's event (TownScreen 17), after its three header icons
+							painter.DrawImageAt(TownScreen.timeSprite, (float)(23 + (HeaderIconA.TileWidth() + spacing) * 3), (float)(18 + GameScreen.HintAlpha), 3);
 						}
 					}
 					else
@@ -1467,6 +1469,13 @@ namespace Game
 					else if (GameScreen.PointInRectInt(23 + spacing * 2 + HudRenderer.HeaderIconA.TileWidth() * 3 / 2, 18 + GameScreen.HintAlpha - HudRenderer.HeaderIconA.TileHeight() / 2, HudRenderer.HeaderIconA.TileWidth(), HudRenderer.HeaderIconA.TileHeight()))
 					{
 						new TownScreen.TradeCommand(StringTable.Text582, new TownScreen.OpenTradeAction()).Invoke();
+						GameScreen.IsTouchBegan = false;
+						GameScreen.IsDragging = true;
+						GameScreen.IsTouchActive = false;
+					}
+					else if (GameScreen.PointInRectInt(23 + spacing * 3 + HudRenderer.HeaderIconA.TileWidth() * 5 / 2, 18 + GameScreen.HintAlpha - HudRenderer.HeaderIconA.TileHeight() / 2, HudRenderer.HeaderIconA.TileWidth(), HudRenderer.HeaderIconA.TileHeight()))
+					{
+						new DrawCommand(StringTable.EventTitle, 17, (Controller)TownScreen.hss()).Invoke();
 						GameScreen.IsTouchBegan = false;
 						GameScreen.IsDragging = true;
 						GameScreen.IsTouchActive = false;
