@@ -174,8 +174,7 @@ public class TownTests : IDisposable
         EnterTown();
         GameHost.Run("tap 23 18", "wait 5");
         Dispose();
-        Tap("Menu");
-        Tap(StringTable.ItemBoxTitles[0]);
+        OpenStallPrompt(1);
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ItemBoxWindow.GetInstance(), 3000));
         var stall = ItemBoxWindow.GetInstance();
         var slots = Field<ObjectList>(stall, "items");
@@ -280,5 +279,141 @@ public class TownTests : IDisposable
         Assert.Contains("recv 96 (4 bytes): bytes 00000000", GameHost.ServerLog);
         Tap("OK");
         Assert.DoesNotContain("You are in the festival", GameHost.Labels);
+    }
+
+    // ---- round 2 (16b): the market, an extra stall slot, the weather, the town's event icon ----
+
+    // the world menu's stall opens its prompt (ItemBoxWindow.ShowPrompt, a row of icons): 0 the market, 1 the player's own stall
+    static void OpenStallPrompt(int icon)
+    {
+        Tap("Menu");
+        Tap(StringTable.ItemBoxTitles[0]);
+        var prompt = ScrollableListMenu.GetInstance();
+        Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == prompt && prompt.isExpanded, 3000));
+        int size = Field<int>(prompt, "itemSize"), x = Field<int>(prompt, "menuX") - size - 5 + icon * (size + 5) + size / 2;
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
+        GameHost.Run($"tap {(int)(x * scale)} {(int)((Field<int>(prompt, "menuY") + GameScreen.TopOffset) * scale)}", "wait 10");
+    }
+
+    // slot i of the stall's or the market's grid (two a row), in screen pixels
+    static string SlotTap(int i)
+    {
+        var box = ItemBoxWindow.GetInstance();
+        var image = Field<TextureImage>(box, "slotImage");
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
+        int x = Field<int>(box, "listX") + 5 + i % 2 * (image.TileWidth() + 5) + image.TileWidth() / 2;
+        int y = Field<int>(box, "listY") + 5 + i / 2 * (image.TileHeight() + 5) + image.TileHeight() / 2;
+        return $"tap {(int)(x * scale)} {(int)((y + GameScreen.TopOffset) * scale)}";
+    }
+
+    // a button of the window's header: the refresh (right) or the back arrow (left), 23 pixels each
+    static string HeaderTap(bool refresh)
+    {
+        var box = ItemBoxWindow.GetInstance();
+        int centerX = Field<int>(box, "centerX"), top = Field<int>(box, "centerY") - Field<int>(box, "height") / 2, width = Field<int>(box, "width");
+        int x = refresh ? centerX + width / 2 - 15 - 23 + 11 : centerX - width / 2 + 10 + 11;
+        int y = refresh ? top + Fonts.TitleFont.GetHeight() + 10 + 11 : top + 7 + 11;
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
+        return $"tap {(int)(x * scale)} {(int)((y + GameScreen.TopOffset) * scale)}";
+    }
+
+    static int Count(string line) => GameHost.ServerLog.Split(line).Length - 1;
+
+    [Fact]
+    public void TheMarketListsItemsShowsAnItemsOffersBuysOneGoesBackAndRefreshes()
+    {
+        EnterTown(); // the catalogue
+        Dispose();
+        // the prompt's first icon: the market (103 [1 0]), its items with the time to its next refresh
+        OpenStallPrompt(0);
+        var market = ItemBoxWindow.GetInstance();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == market && Field<string>(market, "title") == StringTable.ItemBoxTitles[1], 3000));
+        Assert.Contains("recv 103 (2 bytes): byte 1, byte 0", GameHost.ServerLog);
+        Assert.InRange(Field<int>(market, "remainingSeconds"), 85, 90);
+        GameHost.Run("wait 3");
+        Assert.Contains("Wheat", GameHost.Labels);
+        Assert.Contains("Fertiliser", GameHost.Labels);
+
+        // an item (a tap picks it, the next one uses it) asks its offers (103 [1 1 short 1]): the window takes its name
+        int offers = Count("recv 103 (4 bytes): byte 1, byte 1, byte 0 | rest 01");
+        GameHost.Run(SlotTap(0), "wait 3", SlotTap(0), "wait 3");
+        Assert.True(GameHost.RunUntil(() => Field<string>(market, "title") == "WHEAT", 3000));
+        var offer = (ItemBoxWindow.ItemSlot)Field<ObjectList>(market, "items").GetAt(0);
+        Assert.Equal((7, (short)1, 2, 4), (offer.Kind, offer.ItemId, offer.Quantity, offer.UnitPrice));
+
+        // an offer asks to buy its 2 for 8 gold; OK sends 103 [int offer, short slot]; 103/5 asks the item's offers again
+        GameHost.Run(SlotTap(0), "wait 3", SlotTap(0), "wait 3");
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Any(l => l.Contains("total of 8")), 3000));
+        Tap(StringTable.ConfirmLabel);
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 103 (6 bytes): int 7 | rest 0003"), 3000));
+        Assert.True(GameHost.RunUntil(() => Count("recv 103 (4 bytes): byte 1, byte 1, byte 0 | rest 01") == offers + 2, 3000));
+
+        // the back arrow: the market again (103 [1 0]); its refresh, paid, sends 103 [7]; 103/7 asks the market again
+        int lists = Count("recv 103 (2 bytes): byte 1, byte 0");
+        GameHost.Run("wait 5", HeaderTap(false), "wait 5");
+        Assert.True(GameHost.RunUntil(() => Count("recv 103 (2 bytes): byte 1, byte 0") == lists + 1 && Field<string>(market, "title") == StringTable.ItemBoxTitles[1], 3000));
+        GameHost.Run("wait 5", HeaderTap(true), "wait 5");
+        Tap(StringTable.ConfirmLabel);
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 103 (1 bytes): byte 7"), 3000));
+        Assert.True(GameHost.RunUntil(() => Count("recv 103 (2 bytes): byte 1, byte 0") == lists + 2, 3000));
+        Assert.False(Field<bool>(market, "canRefresh"));
+
+        GameHost.Run("tap 20 300", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
+    public void TheStallsLastSlotBuysAnExtraSlotAtThePriceTheServerAsks()
+    {
+        EnterTown();
+        Dispose();
+        OpenStallPrompt(1);
+        var stall = ItemBoxWindow.GetInstance();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == stall && stall.IsSelectMode, 3000));
+        // after the four slots, the one to buy (the stall's 103/0 said there are more): it asks with 103 [0], answered by the stall
+        int asks = Count("recv 103 (1 bytes): byte 0");
+        GameHost.Run("wait 5", SlotTap(4), "wait 3", SlotTap(4), "wait 3");
+        Assert.True(GameHost.RunUntil(() => Count("recv 103 (1 bytes): byte 0") == asks + 1, 3000));
+        GameHost.Run("wait 10");
+        // the price (103 [2 0 gold, 50]): OK buys it (103 [1]); 103 [2 1 5 false]: five slots, none more to buy
+        var price = new ByteWriter();
+        price.WriteSByte(2); price.WriteSByte(0); price.WriteSByte(0); price.WriteInt32(50);
+        PacketDispatcher.GetInstance().HandleMessage(new Packet(103, price.ToArray()));
+        Tap(StringTable.ConfirmLabel);
+        Assert.True(GameHost.RunUntil(() => stall.EnabledSlots == 5 && !Field<bool>(stall, "canExpand"), 3000));
+        Assert.Contains("recv 103 (1 bytes): byte 1", GameHost.ServerLog);
+        GameHost.Run("tap 20 300", "wait 3");
+        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+    }
+
+    [Fact]
+    public void TheTownsWeatherFromTheServerBlowsLeavesOverIt()
+    {
+        // 70's weather (1): the town's Show registers the leaves (EnemyWave kind 4)
+        EnterTown();
+        Assert.Equal(1, GameState.imw);
+        bool leaves = false;
+        for (int i = 0; i < GameScreen.Actors.GetCount(); i++)
+        {
+            leaves |= GameScreen.Actors.GetAt(i) is EnemyWave wave && Field<sbyte>(wave, "particleKind") == 4;
+        }
+        Assert.True(leaves);
+    }
+
+    [Fact]
+    public void TheTownsEventIconAsksTheServerWhoseAnswerOpensTheEventWindow()
+    {
+        // the town header's fourth icon (TownScreen 17) asks 95; its answer opens the window, counting down; Join sends 96 [0]
+        EnterTown();
+        GameHost.Run("wait 10");
+        int events = Count("recv 95 (0 bytes)");
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
+        GameHost.Run($"tap {(int)((23 + (HudRenderer.HeaderIconA.TileWidth() + 5) * 3) * scale)} {(int)((18 + GameScreen.HintAlpha + GameScreen.TopOffset) * scale)}");
+        Assert.True(GameHost.RunUntil(() => GameScreen.ActiveWindow == Gameplay.MessageWindow.GetInstance(), 3000));
+        Assert.Equal(events + 1, Count("recv 95 (0 bytes)"));
+        Assert.InRange(Gameplay.MessageWindow.Timers[1], 110, 120);
+        Tap(StringTable.ToTitleCaseText(StringTable.JoinLabel));
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("You are in the festival"), 3000));
+        Tap("OK");
     }
 }
