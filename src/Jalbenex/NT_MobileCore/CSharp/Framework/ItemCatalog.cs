@@ -1215,7 +1215,11 @@ namespace Network
             for (int count = ItemCatalog.images.GetCount(), index = 0; index < count; index++)
             {
                 FrameData image = (FrameData)ItemCatalog.images.GetAt(index);
-                image.Image = TrigMath.ToAd(ByteConverter.ToBytes(image.Data));
+                // each later answer comes here again: an image made the first time has its data dropped below
+                if (image.Image == null)
+                {
+                    image.Image = TrigMath.ToAd(ByteConverter.ToBytes(image.Data));
+                }
             }
             for (int index = 0; index < ItemCatalog.images.GetCount(); index++)
             {
