@@ -6,7 +6,8 @@ using Xunit;
 
 // The map the world stands on and the named files the server pushes with the sync answer (world.txt): the layout
 // "map21" is stored under its name and loaded when the server puts the player on map 21; the path-finding walks a tap
-// round the wall; the speaker icons, the title logo and the info URL are read where the HUD and login screen want them.
+// round the wall; the map's objects in the sync's catalog (-11) are placed and drawn; the speaker icons, the title logo
+// and the info URL are read where the HUD and login screen want them.
 public class WorldMapTests
 {
     public WorldMapTests() { GameHost.EnterWorld(); }
@@ -62,6 +63,25 @@ public class WorldMapTests
         GameHost.Run("wait 3");
         // a placeholder image is one tile: each floor tile in view is one image (the world drew 6 without them)
         Assert.True(UnityEngine.Host.PlayerLoop.LastFrame.Images > 100, "images: " + UnityEngine.Host.PlayerLoop.LastFrame.Images);
+    }
+
+    // the map's objects the sync's catalog (-11) holds for map 21, as GameState places them when the map loads
+    static List<Gameplay.MapObject> Trees() => Enumerable.Range(0, GameState.imy.GetCount()).Select(i => GameState.imy.GetAt(i)).OfType<Gameplay.MapObject>().ToList();
+
+    [Fact]
+    public void TheMapsObjectsFromTheSyncsCatalogStandOnTheLoadedMapAndAreDrawn()
+    {
+        // world.txt: two trees (definition 510, frame 1 of image sheet 1, which the sync asked for) at column 1 and 14, row 2
+        Assert.Contains("recv -44 (2 bytes): short 1", GameHost.ServerLog);
+        EnterTown(120, 120);
+        Assert.Equal(new[] { (24, 48), (336, 48) }, Trees().Select(t => (t.Health, t.MaxHealth)).OrderBy(p => p.Item1));
+        GameHost.Run("wait 3");
+        int drawn = UnityEngine.Host.PlayerLoop.LastFrame.Images;
+        foreach (var tree in Trees()) GameState.Remove(tree);
+        GameHost.Run("wait 3");
+        Assert.Equal(drawn - 2, UnityEngine.Host.PlayerLoop.LastFrame.Images); // each tree is one image
+        EnterTown(120, 120); // the map loaded anew places them again
+        Assert.Equal(2, Trees().Count);
     }
 
     [Fact]
