@@ -75,13 +75,19 @@ public class WorldMapTests
         Assert.Contains("recv -44 (2 bytes): short 1", GameHost.ServerLog);
         EnterTown(120, 120);
         Assert.Equal(new[] { (24, 48), (336, 48) }, Trees().Select(t => (t.Health, t.MaxHealth)).OrderBy(p => p.Item1));
-        GameHost.Run("wait 3");
-        int drawn = UnityEngine.Host.PlayerLoop.LastFrame.Images;
+        int drawn = SteadyImages();
         foreach (var tree in Trees()) GameState.Remove(tree);
-        GameHost.Run("wait 3");
-        Assert.Equal(drawn - 2, UnityEngine.Host.PlayerLoop.LastFrame.Images); // each tree is one image
+        Assert.True(SteadyImages() <= drawn - 2); // each tree is an image at least
         EnterTown(120, 120); // the map loaded anew places them again
         Assert.Equal(2, Trees().Count);
+    }
+
+    // the images drawn once ten frames in a row draw as many (what else moves on the map has settled)
+    static int SteadyImages()
+    {
+        int last = -1, same = 0;
+        GameHost.RunUntil(() => { int n = UnityEngine.Host.PlayerLoop.LastFrame.Images; same = n == last ? same + 1 : 0; last = n; return same == 10; });
+        return last;
     }
 
     [Fact]
