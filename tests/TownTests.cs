@@ -281,4 +281,37 @@ public class TownTests : IDisposable
         Tap("OK");
         Assert.DoesNotContain("You are in the festival", GameHost.Labels);
     }
+
+    // ===== issue 16a: selling an animal, the trade list, a visit to another player's town (town.txt's last section) =====
+
+    // the index of a command on the open action bar (ItemMenu)
+    static int BarIndex(string label)
+    {
+        var items = ItemMenu.GetInstance().items;
+        for (int i = 0; i < items.GetCount(); i++) if (((DrawCommand)items.GetAt(i)).Label == label) return i;
+        return -1;
+    }
+
+    // the cow's bar ends with Sell (TownScreen.OnPointer 3): 52 [1 0]; the server asks (52) and OK answers 53 [1 code]; 53
+    // takes the cow away, sets the player's gold and opens the trade list on the animals left; a tap outside closes it
+    [Fact]
+    public void TheCowsBarSellsItOnceTheServerAsksAndTheTradeListShowsWhatIsLeft()
+    {
+        EnterTown();
+        GameHost.Run("wait 30");
+        var cow = (CreatureUnit)TownScreen.units.GetAt(0);
+        OpenAnimalBar(cow);
+        GameHost.Run(BarTap(BarIndex(StringTable.Text137)), "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Sell the cow for 60 gold?"), 3000));
+        Assert.Contains("recv 52 (8 bytes): int 1, int 0", GameHost.ServerLog);
+        Tap(StringTable.Text014);
+        Assert.True(GameHost.RunUntil(() => TownScreen.units.GetCount() == 0, 3000));
+        Assert.Contains("recv 53 (5 bytes): int 1, byte 1", GameHost.ServerLog);
+        Assert.Equal(60, GameBootstrap.Connection.Stats[1]);
+        var town = TownScreen.GetInstance();
+        Assert.True(town.isTradeOpen);
+        Assert.Equal(0, town.tradeOffers.GetCount());
+        GameHost.Run("tap 10 240", "wait 3");
+        Assert.False(town.isTradeOpen);
+    }
 }
