@@ -314,4 +314,36 @@ public class TownTests : IDisposable
         GameHost.Run("tap 10 240", "wait 3");
         Assert.False(town.isTradeOpen);
     }
+
+    // the town's header (HudRenderer: home, Auto build, the trade list) drawn around y 18: its third icon opens the trade list
+    // (TownScreen.OpenTradeAction, "Trade with other towns"): a row for each animal, whose gold button sells it (52 [1 0]: the
+    // server asks, Cancel keeps it); each kind's icon above the rows picks the kinds shown; a tap outside closes the list
+    [Fact]
+    public void TheHeadersTradeIconListsTheAnimalsWhoseRowSellsAndWhoseKindIconsFilter()
+    {
+        EnterTown();
+        GameHost.Run("wait 30");
+        var town = TownScreen.GetInstance();
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
+        int icon = Game.HudRenderer.HeaderIconA.TileWidth();
+        GameHost.Run($"tap {(int)((33 + icon * 2) * scale)} {(int)((18 + GameScreen.HintAlpha) * scale)}", "wait 5");
+        Assert.True(town.isTradeOpen);
+        Assert.Same(TownScreen.units.GetAt(0), town.tradeOffers.GetAt(0));
+
+        // the first kind's icon: only the cow's kind is shown
+        int left = GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3, top = GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl();
+        GameHost.Run($"tap {(int)((left + 11 + 6 + 8) * scale)} {(int)((top + 3 + 20 + 8) * scale)}", "wait 5");
+        Assert.True(TownScreen.selectedFlags[0]);
+        Assert.Equal(1, town.filteredOffers.GetCount());
+
+        // the row's gold button
+        int row = top + 8 + 16 + 21 + 5;
+        GameHost.Run($"tap {(int)((GameScreen.ScreenWidth / 2 + (GameScreen.ScreenWidth * 2 / 3 - 22) / 2 - 25) * scale)} {(int)((row + 25) * scale)}", "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Sell the cow for 60 gold?"), 3000));
+        Tap(StringTable.Text015);
+        Assert.Equal(1, TownScreen.units.GetCount());
+        GameHost.Run($"tap {(int)((left + 11 + 6 + 8) * scale)} {(int)((top + 3 + 20 + 8) * scale)}", "wait 5");
+        GameHost.Run("tap 10 240", "wait 3");
+        Assert.False(town.isTradeOpen);
+    }
 }
