@@ -301,6 +301,7 @@ public class TownTests : IDisposable
         GameHost.Run("wait 30");
         var cow = (CreatureUnit)TownScreen.units.GetAt(0);
         OpenAnimalBar(cow);
+        GameHost.Run("wait 8");
         GameHost.Run(BarTap(BarIndex(StringTable.Text137)), "wait 5");
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Sell the cow for 60 gold?"), 3000));
         Assert.Contains("recv 52 (8 bytes): int 1, int 0", GameHost.ServerLog);
@@ -345,5 +346,60 @@ public class TownTests : IDisposable
         GameHost.Run($"tap {(int)((left + 11 + 6 + 8) * scale)} {(int)((top + 3 + 20 + 8) * scale)}", "wait 5");
         GameHost.Run("tap 10 240", "wait 3");
         Assert.False(town.isTradeOpen);
+    }
+
+    // a visit to another player's town: nothing in the town asks for one by a player's id (RequestCity only refreshes the town
+    // shown); the event's Join (96 [0]) is what the server answers with the event's town: 96 [1][true][short gold][utf][the
+    // city as 69]. Its owner must be among the players the world's Visit Friends brought (-48, Resources2), else "The owner of
+    // this town is not here". The visit costs the gold; its soft keys: Next > (Join again), Return (home: 80 [25 0]), Steal
+    [Fact]
+    public void TheEventsTownOfAFriendOpensAsAVisitWithItsSoftKeysAndReturnEndsIt()
+    {
+        Tap(StringTable.Text002);
+        Tap(StringTable.Text291);
+        Tap(StringTable.Text291);
+        // the players of the house's kind are listed, or none is found
+        Assert.True(GameHost.RunUntil(() => Resources2.ihs(9) != null && (GameScreen.CurrentScene == Resources2.ihl() || GameHost.Labels.Contains(StringTable.Text288)), 3000));
+        if (GameHost.Labels.Contains(StringTable.Text288)) Tap("OK");
+        GameHost.EnterWorld();
+        EnterTown();
+        GameHost.Run("wait 30");
+        int gold = GameBootstrap.Connection.Stats[1];
+
+        // the server's answer to a Join (the stand-in's own answer is the event test's note): erin's town (9), her cow in it
+        var visit = new ByteWriter();
+        visit.WriteSByte(1);
+        visit.WriteBool(true);
+        visit.WriteInt16(5);
+        visit.WriteUtf8String("Welcome to erin's farm");
+        visit.WriteInt32(9);
+        visit.WriteSByte(4);
+        for (int i = 0; i < 4; i++) visit.WriteSByte(-1);
+        visit.WriteSByte(1);
+        visit.WriteSByte(50);
+        visit.WriteInt32(0);
+        foreach (sbyte b in new sbyte[] { 50, 0, 3, 1, 0, 0, 0, 0 }) visit.WriteSByte(b);
+        for (int i = 0; i < 7; i++) visit.WriteInt16(0);
+        for (int i = 0; i < 4; i++) visit.WriteSByte(0);
+        visit.WriteInt16(1);
+        visit.WriteInt16(0);
+        visit.WriteInt16(0);
+        PacketDispatcher.GetInstance().HandleMessage(new Packet(96, visit.ToArray()));
+        var town = TownScreen.GetInstance();
+        Assert.Equal(9, TownScreen.activeCityId);
+        Assert.True(TownScreen.isBattleMode);
+        Assert.Equal("erin", Field<string>(town, "ownerName"));
+        Assert.Equal(gold - 5, GameBootstrap.Connection.Stats[1]);
+        GameHost.Run("wait 5");
+        Assert.Equal((town.moveButton, town.repairButton, town.sellButton), (town.ItemUp, town.ItemLeft, town.ItemDown));
+        Assert.Contains("erin", GameHost.Labels);
+        int homes = GameHost.ServerLog.Split("recv 80 (6 bytes): byte 25, byte 0").Length;
+        Tap(StringTable.Text003);
+        Assert.False(TownScreen.isBattleMode);
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split("recv 80 (6 bytes): byte 25, byte 0").Length == homes + 1, 3000));
+        // the server sends the player's own town back (69)
+        Assert.True(GameHost.RunUntil(() => TownScreen.activeCityId == GameBootstrap.Connection.Team, 3000));
+        GameHost.Run("wait 5");
+        Assert.Null(town.ItemLeft);
     }
 }

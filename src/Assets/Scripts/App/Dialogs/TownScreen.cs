@@ -2349,6 +2349,7 @@ namespace App.Dialogs
                 GameBootstrap.Connection.MaxHealth = GameBootstrap.Connection.StartY = savedY;
                 savedX = (savedY = -1);
             }
+            this.OnCommand(5);
             if (isBattleMode)
             {
                 ItemUp = moveButton;
@@ -2367,7 +2368,6 @@ namespace App.Dialogs
                 ItemLeft = null;
                 ItemDown = null;
             }
-            this.OnCommand(5);
             CameraViewport.GetShared().FocusOnTarget();
         }
 
