@@ -300,8 +300,11 @@ public class TownTests : IDisposable
         EnterTown();
         GameHost.Run("wait 30");
         var cow = (CreatureUnit)TownScreen.units.GetAt(0);
+        // the player stands still on open ground first (the end of a walk lets go of the animal picked)
+        var player = GameBootstrap.Connection;
+        GameHost.Run(MapTap(240, 168));
+        Assert.True(GameHost.RunUntil(() => System.Math.Abs(player.Health - 240) <= 2 && System.Math.Abs(player.MaxHealth - 168) <= 2 && player.State == 0, 5000));
         OpenAnimalBar(cow);
-        GameHost.Run("wait 8");
         GameHost.Run(BarTap(BarIndex(StringTable.Text137)), "wait 5");
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Sell the cow for 60 gold?"), 3000));
         Assert.Contains("recv 52 (8 bytes): int 1, int 0", GameHost.ServerLog);
