@@ -2350,6 +2350,7 @@ namespace App.Dialogs
                 GameBootstrap.Connection.MaxHealth = GameBootstrap.Connection.StartY = savedY;
                 savedX = (savedY = -1);
             }
+            this.OnCommand(5);
             if (isBattleMode)
             {
                 ItemUp = moveButton;
@@ -2368,7 +2369,6 @@ namespace App.Dialogs
                 ItemLeft = null;
                 ItemDown = null;
             }
-            this.OnCommand(5);
             CameraViewport.GetShared().FocusOnTarget();
         }
 
