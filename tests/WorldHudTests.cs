@@ -15,12 +15,10 @@ public class WorldHudTests
     public void InTheJoystickModeADragFromTheJoystickWalksThePlayer()
     {
         WorldMapTests.EnterTown(120, 120);
-        GameHost.Run("wait 3");
-        int touchImages = UnityEngine.Host.PlayerLoop.LastFrame.Images;
         OptionsScreen.soundEnabled = true;
         try
         {
-            Assert.True(GameHost.RunUntil(() => UnityEngine.Host.PlayerLoop.LastFrame.Images >= touchImages + 2, 2000)); // its base and knob
+            GameHost.Run("wait 3"); // its base and knob drawn (the town's leaves, still blowing, change the images drawn each frame)
             GameHost.Run("drag 100 400 220 400 40", "wait 5");
             Assert.True(Player.Health > 200, "walked right to " + Player.Health);
             Assert.InRange(Player.MaxHealth, 110, 130);

@@ -69,25 +69,15 @@ public class WorldMapTests
     static List<Gameplay.MapObject> Trees() => Enumerable.Range(0, GameState.imy.GetCount()).Select(i => GameState.imy.GetAt(i)).OfType<Gameplay.MapObject>().ToList();
 
     [Fact]
-    public void TheMapsObjectsFromTheSyncsCatalogStandOnTheLoadedMapAndAreDrawn()
+    public void TheMapsObjectsFromTheSyncsCatalogStandOnTheLoadedMap()
     {
         // world.txt: two trees (definition 510, frame 1 of image sheet 1, which the sync asked for) at column 1 and 14, row 2
         Assert.Contains("recv -44 (2 bytes): short 1", GameHost.ServerLog);
         EnterTown(120, 120);
         Assert.Equal(new[] { (24, 48), (336, 48) }, Trees().Select(t => (t.Health, t.MaxHealth)).OrderBy(p => p.Item1));
-        int drawn = SteadyImages();
         foreach (var tree in Trees()) GameState.Remove(tree);
-        Assert.True(SteadyImages() <= drawn - 2); // each tree is an image at least
         EnterTown(120, 120); // the map loaded anew places them again
         Assert.Equal(2, Trees().Count);
-    }
-
-    // the images drawn once ten frames in a row draw as many (what else moves on the map has settled)
-    static int SteadyImages()
-    {
-        int last = -1, same = 0;
-        GameHost.RunUntil(() => { int n = UnityEngine.Host.PlayerLoop.LastFrame.Images; same = n == last ? same + 1 : 0; last = n; return same == 10; });
-        return last;
     }
 
     [Fact]

@@ -51,7 +51,7 @@ namespace Game {
 			UnityEngine.Debug.Log(global::App.Localization.StringResources.GetCreatedLogText());
 		}
 		public void ClearPending() {
-			this.sendQueue.messages.Clear();
+			lock (this.sendQueue.messages) this.sendQueue.messages.Clear();
 		}
 		public bool IsConnected() {
 			return connected;
@@ -328,19 +328,21 @@ namespace Game {
 				client = connection;
 				messages = new List<global::Network.Packet>();
 			}
+			// the game's thread adds while SendLoop takes: one lock over the list (J2ME's Vector was synchronized)
 			public void Enqueue(global::Network.Packet packet) {
-				this.messages.Add(packet);
+				lock (this.messages) this.messages.Add(packet);
 			}
 			public void SendLoop() {
 				while (this.client.connected) {
 					try {
 						if (this.client.encrypted) {
 							while (this.messages.Count > 0) {
-								global::Network.Packet packet = this.messages[0];
+								global::Network.Packet packet;
+								lock (this.messages) packet = this.messages[0];
 								if (packet != null) {
 									this.client.WritePacket(packet);
 								}
-								this.messages.RemoveAt(0);
+								lock (this.messages) this.messages.RemoveAt(0);
 							}
 						}
 						try {
