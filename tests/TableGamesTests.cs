@@ -39,13 +39,13 @@ public class TableGamesTests : IDisposable
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MarketMenu.GetInstance(), 5000));
     }
 
-    // rooms, room 1's tables, table 1
-    static void SitAtTable(int door)
+    // rooms, a room's tables (room 1's by default), a table (the first by default)
+    static void SitAtTable(int door, string room = "tap 300 171", string table = "tap 128 102")
     {
         EnterHall(door);
-        GameHost.Run("wait 3", "tap 300 171");
+        GameHost.Run("wait 3", room);
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
-        GameHost.Run("wait 3", "tap 128 102");
+        GameHost.Run("wait 3", table);
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene is LobbyScreen, 5000));
         GameHost.Run("wait 3");
     }
@@ -220,12 +220,9 @@ public class TableGamesTests : IDisposable
     {
         // a round the tests before left without the table's Leave (which ends it) is over
         LobbyScreen.IsPlaying = LobbyScreen.IsPaused3 = false;
-        EnterHall(76);
-        GameHost.Run("wait 3", "tap 300 363");
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
-        GameHost.Run("wait 3", "tap 480 102");
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == PuzzleScreen.GetInstance(), 5000));
-        GameHost.Run("wait 3", "tap 356 446"); // I'm ready
+        SitAtTable(76, "tap 300 363", "tap 480 102");
+        Assert.Same(PuzzleScreen.GetInstance(), GameScreen.CurrentScene);
+        GameHost.Run("tap 356 446"); // I'm ready
         Logged("recv 16 (3 bytes): byte 9, byte 3, bool true");
         Assert.True(GameHost.RunUntil(() => LobbyScreen.IsPlaying, 3000));
         // slots 0 and 4 at (315, 192) and (400, 275) on the screen; Skip
@@ -297,13 +294,10 @@ public class TableGamesTests : IDisposable
     [Fact]
     public void ThirteenCardsDealPlayReorderPassAndTheRoundsResult()
     {
-        EnterHall(72);
-        GameHost.Run("wait 3", "tap 300 235");
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
-        GameHost.Run("wait 3", "tap 128 102");
+        SitAtTable(72, "tap 300 235");
         var table = Game.Screens.InventoryScreen.GetInstance();
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == table, 5000));
-        GameHost.Run("wait 10", "tap 400 450"); // Start match
+        Assert.Same(table, GameScreen.CurrentScene);
+        GameHost.Run("wait 7", "tap 400 450"); // Start match
         Logged("recv 30 (2 bytes): byte 2, byte 3");
         Logged("recv 53 (2 bytes): byte 2, byte 3");
         sbyte[] Hand() => Enumerable.Range(0, table.PlacedItems.GetCount()).Select(i => ((Tile)table.PlacedItems.GetAt(i)).code).ToArray();
@@ -349,13 +343,10 @@ public class TableGamesTests : IDisposable
     [Fact]
     public void TheGemDuelShowsTheBoardSendsTheSwapAndPlaysTheOpponents()
     {
-        EnterHall(77);
-        GameHost.Run("wait 3", "tap 300 363");
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 5000));
-        GameHost.Run("wait 3", "tap 128 102");
+        SitAtTable(77, "tap 300 363");
         GemBoardScreen board = GemBoardScreen.GetInstance();
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == board, 5000));
-        GameHost.Run("wait 3", "tap 347 446"); // Start match
+        Assert.Same(board, GameScreen.CurrentScene);
+        GameHost.Run("tap 347 446"); // Start match
         Logged("recv 30 (2 bytes): byte 9, byte 1");
         Assert.True(GameHost.RunUntil(() => LobbyScreen.IsPlaying && board.ItemLeft != null, 3000)); // settled: End turn
         Logged("recv -80 (2 bytes): 036b"); // the gems' picture, for drawing them
