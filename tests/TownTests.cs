@@ -152,6 +152,10 @@ public class TownTests : IDisposable
         GameHost.Run(BarTap(1), "wait 5");
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 65 (12 bytes): int 1, int 0, int 105"), 40000));
         Assert.True(GameHost.RunUntil(() => !cow.CanPursue && Template.FindById(TownScreen.storage, 105).Value == 3, 3000));
+        // the other feed thrown stays on the ground: the cow, hungry again when the town is next loaded, would eat it and the
+        // server's 101 closes any dialog then open (Network2.EndRequest), so the tests after this one go on without it
+        TownScreen.Drops[0].Clear();
+        TownScreen.Drops[1].Clear();
 
         // the medicine (the bar's first): 65 [1 0 106] uses it up; 101 brings the cow back to health
         OpenAnimalBar(cow);

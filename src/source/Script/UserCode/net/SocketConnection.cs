@@ -224,18 +224,19 @@ namespace Game {
 				this.listener.HandleMessage(packet);
 				return;
 			}
-			this.outbox.Add(packet);
+			lock (this.outbox) this.outbox.Add(packet);
 		}
 		public void ProcessOutbox() {
 			try {
 				while (this.outbox.GetCount() != 0) {
-					global::Network.Packet packet = (global::Network.Packet)this.outbox.GetAt(0);
+					global::Network.Packet packet;
+					lock (this.outbox) packet = (global::Network.Packet)this.outbox.GetAt(0);
 					if (packet == null) {
-						this.outbox.RemoveAt(0);
+						lock (this.outbox) this.outbox.RemoveAt(0);
 						break;
 					}
 					this.listener.HandleMessage(packet);
-					if (this.outbox.GetCount() != 0) {
+					lock (this.outbox) if (this.outbox.GetCount() != 0) {
 						this.outbox.RemoveAt(0);
 					}
 				}
@@ -244,7 +245,7 @@ namespace Game {
 		}
 		public void Disconnect() {
 			global::Network.Audio.Session.Stop();
-			this.outbox.Clear();
+			lock (this.outbox) this.outbox.Clear();
 			this.CloseSocket();
 			connectPending = false;
 			this.listener = null;
