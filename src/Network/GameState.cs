@@ -997,9 +997,11 @@ namespace Network
 			if ((type == 87 || type == 86) && GameScreen.CurrentScene == TownScreen.GetInstance())
 			{
 				ObjectList markers = type == 87 ? TownScreen.leftPanel : TownScreen.rightPanel;
+				int cell = iqt(x, y);
 				for (int i = 0; i < markers.GetCount(); i++)
 				{
-					if (iqt(((GridPoint)markers.GetAt(i)).X, ((GridPoint)markers.GetAt(i)).Y) == iqt(x, y))
+					GridPoint marker = (GridPoint)markers.GetAt(i);
+					if (iqt(marker.X, marker.Y) == cell)
 					{
 						TownScreen.GetInstance().CollectMarker(type == 87 ? 1 : 2, i, markers);
 					}
