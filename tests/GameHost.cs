@@ -21,6 +21,9 @@ public static class GameHost
     /// <summary>What the stand-in server has logged: every message it got and sent.</summary>
     public static string ServerLog { get { lock (serverLog) return serverLog.ToString(); } }
 
+    /// <summary>How many times the server's log holds the text.</summary>
+    public static int Count(string logged) => ServerLog.Split(logged).Length - 1;
+
     public static void Start()
     {
         if (started) return;

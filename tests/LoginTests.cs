@@ -20,10 +20,8 @@ public class LoginTests
 
     static string Shown => string.Join(" ", GameHost.Labels);
 
-    static int Count(string logged) => GameHost.ServerLog.Split(logged).Length - 1;
-
     // the sync's requests: the tables, the data answers and the sound clips
-    static int Asked() => new[] { "recv -45 ", "recv -46 ", "recv -7 ", "recv -10 ", "recv -11 ", "recv -51 (1 bytes): byte 1\n", "recv -69 " }.Sum(Count);
+    static int Asked() => new[] { "recv -45 ", "recv -46 ", "recv -7 ", "recv -10 ", "recv -11 ", "recv -51 (1 bytes): byte 1\n", "recv -69 " }.Sum(GameHost.Count);
 
     // taps the middle of a label the last frame drew
     static void Tap(string label)
@@ -94,7 +92,7 @@ public class LoginTests
         GameHost.Run("wait 3");
         Assert.Contains(StringTable.ValueSetI[3], Shown); // password and confirmation differ
         GameScreen.ResetTargets();
-        Assert.Equal(0, Count("recv -91"));
+        Assert.Equal(0, GameHost.Count("recv -91"));
 
         Login.ConfirmField.SetText("secret");
         Login.OnCommand(3);
@@ -168,14 +166,14 @@ public class LoginTests
     public void ResetWipesTheLocalDataAndTheGameSyncsItAgain()
     {
         ToTheLobby();
-        int synced = Count("recv -46 ");
+        int synced = GameHost.Count("recv -46 ");
         GameHost.Run("tap 20 460", "wait 5"); // Reset: the data is wiped at once, the dialog restarts the loading
         Assert.Null(PrefsStorage.Load("versions"));
         Assert.Null(PrefsStorage.Load("login_session"));
         Tap("OK");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == LoadingScreen.GetInstance(), 3000));
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == Login && LoginScreen.isInLobby));
-        Assert.Equal(synced + 1, Count("recv -46 ")); // the tables are asked for again
+        Assert.Equal(synced + 1, GameHost.Count("recv -46 ")); // the tables are asked for again
     }
 
     [Fact]
@@ -186,11 +184,11 @@ public class LoginTests
         Login.LoadSession();
         ToTheLobby();
         Assert.Contains(StringTable.Text506, GameHost.Labels);
-        int byDevice = Count("recv -32 ");
+        int byDevice = GameHost.Count("recv -32 ");
         GameHost.Run("tap 380 300"); // Play Now: -87 [1]; the server's guest account (-42) logs in by device id (-32)
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
         Assert.Contains("recv -87 (1 bytes): byte 1", GameHost.ServerLog);
-        Assert.Equal(byDevice + 1, Count("recv -32 "));
+        Assert.Equal(byDevice + 1, GameHost.Count("recv -32 "));
 
         // the next start remembers the guest account: its lobby says Play, which downloads the server list (GET /servers
         // from the hosts' URL); the player picks the second server and logs in by device again
@@ -206,7 +204,7 @@ public class LoginTests
         Tap("South");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
         Assert.Equal((0, 1), (ScrollScreen.lineIndex, ScrollScreen.charIndex));
-        Assert.Equal(byDevice + 2, Count("recv -32 "));
+        Assert.Equal(byDevice + 2, GameHost.Count("recv -32 "));
         Assert.Equal(1, Game.GameBootstrap.Connection.Team);
     }
 

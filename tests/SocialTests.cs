@@ -316,9 +316,9 @@ public class SocialTests
         if (options.settings[2] == 0) GameHost.Run(speaker, "wait 3");
         void SayMusic()
         {
-            int sent = GameHost.ServerLog.Split("send -69").Length;
+            int sent = GameHost.Count("send -69");
             GameHost.Run("key h", "wait 2", "type music", "key Return", "wait 5");
-            Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split("send -69").Length > sent, 3000));
+            Assert.True(GameHost.RunUntil(() => GameHost.Count("send -69") > sent, 3000));
             GameHost.Run("wait 3");
         }
         SayMusic();

@@ -331,9 +331,9 @@ public class TableGamesTests : IDisposable
         Assert.Contains("990 $", GameHost.Labels);
         Assert.Contains("810 $", GameHost.Labels);
         // the tip's OK: the round's state is cleared and the rooms are asked for again (96)
-        int asked = GameHost.ServerLog.Split("recv 96 ").Length;
+        int asked = GameHost.Count("recv 96 ");
         GameHost.Run("tap 400 450");
-        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split("recv 96 ").Length > asked && GameScreen.CurrentScene == MarketMenu.GetInstance(), 3000));
+        Assert.True(GameHost.RunUntil(() => GameHost.Count("recv 96 ") > asked && GameScreen.CurrentScene == MarketMenu.GetInstance(), 3000));
         Assert.False(LobbyScreen.IsPlaying || LobbyScreen.IsReplay);
     }
 

@@ -321,7 +321,6 @@ public class TownTests : IDisposable
         return $"tap {(int)(x * scale)} {(int)((y + GameScreen.TopOffset) * scale)}";
     }
 
-    static int Count(string line) => GameHost.ServerLog.Split(line).Length - 1;
 
     [Fact]
     public void TheMarketListsItemsShowsAnItemsOffersBuysOneGoesBackAndRefreshes()
@@ -339,7 +338,7 @@ public class TownTests : IDisposable
         Assert.Contains("Fertiliser", GameHost.Labels);
 
         // an item (a tap picks it, the next one uses it) asks its offers (103 [1 1 short 1]): the window takes its name
-        int offers = Count("recv 103 (4 bytes): byte 1, byte 1, byte 0 | rest 01");
+        int offers = GameHost.Count("recv 103 (4 bytes): byte 1, byte 1, byte 0 | rest 01");
         GameHost.Run(SlotTap(0), "wait 3", SlotTap(0), "wait 3");
         Assert.True(GameHost.RunUntil(() => Field<string>(market, "title") == "WHEAT", 3000));
         var offer = (ItemBoxWindow.ItemSlot)Field<ObjectList>(market, "items").GetAt(0);
@@ -350,16 +349,16 @@ public class TownTests : IDisposable
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Any(l => l.Contains("total of 8")), 3000));
         Tap(StringTable.ConfirmLabel);
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 103 (6 bytes): int 7 | rest 0003"), 3000));
-        Assert.True(GameHost.RunUntil(() => Count("recv 103 (4 bytes): byte 1, byte 1, byte 0 | rest 01") == offers + 2, 3000));
+        Assert.True(GameHost.RunUntil(() => GameHost.Count("recv 103 (4 bytes): byte 1, byte 1, byte 0 | rest 01") == offers + 2, 3000));
 
         // the back arrow: the market again (103 [1 0]); its refresh, paid, sends 103 [7]; 103/7 asks the market again
-        int lists = Count("recv 103 (2 bytes): byte 1, byte 0");
+        int lists = GameHost.Count("recv 103 (2 bytes): byte 1, byte 0");
         GameHost.Run("wait 5", HeaderTap(false), "wait 5");
-        Assert.True(GameHost.RunUntil(() => Count("recv 103 (2 bytes): byte 1, byte 0") == lists + 1 && Field<string>(market, "title") == StringTable.ItemBoxTitles[1], 3000));
+        Assert.True(GameHost.RunUntil(() => GameHost.Count("recv 103 (2 bytes): byte 1, byte 0") == lists + 1 && Field<string>(market, "title") == StringTable.ItemBoxTitles[1], 3000));
         GameHost.Run("wait 5", HeaderTap(true), "wait 5");
         Tap(StringTable.ConfirmLabel);
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 103 (1 bytes): byte 7"), 3000));
-        Assert.True(GameHost.RunUntil(() => Count("recv 103 (2 bytes): byte 1, byte 0") == lists + 2, 3000));
+        Assert.True(GameHost.RunUntil(() => GameHost.Count("recv 103 (2 bytes): byte 1, byte 0") == lists + 2, 3000));
         Assert.False(Field<bool>(market, "canRefresh"));
 
         GameHost.Run("tap 20 300", "wait 3");
@@ -375,9 +374,9 @@ public class TownTests : IDisposable
         var stall = ItemBoxWindow.GetInstance();
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == stall && stall.IsSelectMode, 3000));
         // after the four slots, the one to buy (the stall's 103/0 said there are more): it asks with 103 [0], answered by the stall
-        int asks = Count("recv 103 (1 bytes): byte 0");
+        int asks = GameHost.Count("recv 103 (1 bytes): byte 0");
         GameHost.Run("wait 5", SlotTap(4), "wait 3", SlotTap(4), "wait 3");
-        Assert.True(GameHost.RunUntil(() => Count("recv 103 (1 bytes): byte 0") == asks + 1, 3000));
+        Assert.True(GameHost.RunUntil(() => GameHost.Count("recv 103 (1 bytes): byte 0") == asks + 1, 3000));
         GameHost.Run("wait 10");
         // the price (103 [2 0 gold, 50]): OK buys it (103 [1]); 103 [2 1 5 false]: five slots, none more to buy
         var price = new ByteWriter();
@@ -410,11 +409,11 @@ public class TownTests : IDisposable
         // the town header's fourth icon (TownScreen 17) asks 95; its answer opens the window, counting down; Join sends 96 [0]
         EnterTown();
         GameHost.Run("wait 10");
-        int events = Count("recv 95 (0 bytes)");
+        int events = GameHost.Count("recv 95 (0 bytes)");
         float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
         GameHost.Run($"tap {(int)((23 + (HudRenderer.HeaderIconA.TileWidth() + 5) * 3) * scale)} {(int)((18 + GameScreen.HintAlpha + GameScreen.TopOffset) * scale)}");
         Assert.True(GameHost.RunUntil(() => GameScreen.ActiveWindow == Gameplay.MessageWindow.GetInstance(), 3000));
-        Assert.Equal(events + 1, Count("recv 95 (0 bytes)"));
+        Assert.Equal(events + 1, GameHost.Count("recv 95 (0 bytes)"));
         Assert.InRange(Gameplay.MessageWindow.Timers[1], 110, 120);
         Tap(StringTable.ToTitleCaseText(StringTable.JoinLabel));
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("You are in the festival"), 3000));
@@ -535,10 +534,10 @@ public class TownTests : IDisposable
         GameHost.Run("wait 5");
         Assert.Equal((town.moveButton, town.repairButton, town.sellButton), (town.ItemUp, town.ItemLeft, town.ItemDown));
         Assert.Contains("erin", GameHost.Labels);
-        int homes = GameHost.ServerLog.Split("recv 80 (6 bytes): byte 25, byte 0").Length;
+        int homes = GameHost.Count("recv 80 (6 bytes): byte 25, byte 0");
         Tap(StringTable.Text003);
         Assert.False(TownScreen.isBattleMode);
-        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split("recv 80 (6 bytes): byte 25, byte 0").Length == homes + 1, 3000));
+        Assert.True(GameHost.RunUntil(() => GameHost.Count("recv 80 (6 bytes): byte 25, byte 0") == homes + 1, 3000));
         // the server sends the player's own town back (69)
         Assert.True(GameHost.RunUntil(() => TownScreen.activeCityId == GameBootstrap.Connection.Team, 3000));
         GameHost.Run("wait 5");
