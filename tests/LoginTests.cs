@@ -264,12 +264,14 @@ public class LoginTests
         TapGame(start.ActionButton.PosX + start.ActionButton.Width / 2, start.ActionButton.PosY + 4); // the name
         GameHost.Run("type Kim", "wait 3");
         Assert.Equal("Kim", start.ActionButton.GetText());
-        // the first row's right arrow: the next of the two scale-50 parts (Hair 1, Hat 5)
-        TapGame(start.centerX + start.panelWidth / 2 - 12 - start.HoverRightIcons[0].TileWidth() / 2, start.centerY + start.panelHeight / 2 - 12 - start.titleIcon.TileHeight() + 4);
-        Assert.Equal(1, start.tier50Index);
+        // the first row's right arrow, twice: the third of the scale-50 parts (Hair 1, Hat 5, the crowd's 10), drawn
+        for (int i = 0; i < 2; i++)
+            TapGame(start.centerX + start.panelWidth / 2 - 12 - start.HoverRightIcons[0].TileWidth() / 2, start.centerY + start.panelHeight / 2 - 12 - start.titleIcon.TileHeight() + 4);
+        Assert.Equal(2, start.tier50Index);
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text099 + " 2"), 1000), Shown);
         Tap(StringTable.Text201); // Done: -5 with the name and the parts; 1 = made, then the first scene
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
-        Assert.Contains("recv -5 (17 bytes): utf \"Kim\", byte 1, byte 5, short 0, short 0, short 2, short 4, short 5", GameHost.ServerLog);
+        Assert.Contains("recv -5 (17 bytes): utf \"Kim\", byte 1, byte 5, short 0, short 0, short 2, short 4, short 10", GameHost.ServerLog);
         Assert.Contains("recv 80 (6 bytes): byte 21", GameHost.ServerLog); // MainScene.LoadBoard: area 21
         Assert.Equal(1, Game.GameBootstrap.Connection.Team);
         // the stand-in sends no image sheet for the parts' frames, so the world could not draw them: the later tests
