@@ -56,6 +56,8 @@ namespace App.Dialogs
 		
 		public override void Show ()
 		{
+			Main.sessionGame.fby ();
+			Main.sessionData.fby ();
 			base.Show ();
 			ComputeLayout ();
 			sourceIndex = 0;

@@ -191,7 +191,8 @@ public class LoginTests
         Assert.Equal(byDevice + 1, GameHost.Count("recv -32 "));
 
         // the next start remembers the guest account: its lobby says Play, which downloads the server list (GET /servers
-        // from the hosts' URL); the player picks the second server and logs in by device again
+        // from the hosts' URL); the player picks the second server, a second stand-in on 19130, and logs in there by device
+        new Thread(() => GameServer.Program.Main(new[] { Path.Combine(AppContext.BaseDirectory, "start-to-world.txt"), "19130" })) { IsBackground = true }.Start();
         LoginScreen.Instance = null;
         Login.LoadSession();
         ToTheLobby();
@@ -200,9 +201,10 @@ public class LoginTests
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ScrollScreen.GetInstance() && GameHost.Labels.Contains("South"), 5000), Shown);
         Assert.Contains("GET /servers: 77 bytes", GameHost.ServerLog);
         Assert.Equal(new[] { "North", "South" }, Game.GameBootstrap.ResourceTable[0][0].Skip(1));
-        Assert.Equal(new[] { 19129, 19129 }, Game.GameBootstrap.CommandArgs[0][0]); // the CR cut off, not a digit
+        Assert.Equal(new[] { 19129, 19130 }, Game.GameBootstrap.CommandArgs[0][0]); // the CR cut off, not a digit
         Tap("South");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
+        Assert.Equal(19130, ((System.Net.IPEndPoint)Main.sessionGame.fay.Client.RemoteEndPoint).Port);
         Assert.Equal((0, 1), (ScrollScreen.lineIndex, ScrollScreen.charIndex));
         Assert.Equal(byDevice + 2, GameHost.Count("recv -32 "));
         Assert.Equal(1, Game.GameBootstrap.Connection.Team);
