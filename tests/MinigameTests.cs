@@ -30,13 +30,17 @@ public class MinigameTests
         // the third pen's bet button, then 500: 5 goes out, the race runs and its result panel shows
         GameHost.Run("tap 540 222", "wait 10", "tap 400 215");
         // the pens run their second leg, 40 ticks (GameState.Round/RoundLength: up to the map's width and a tile), pen 13 the farthest
+        // 99: one of the crowd along the track (the map's Direction-11 walkers) in view says it
         int third = 0, first = 0;
+        bool cheered = false;
         Assert.True(GameHost.RunUntil(() =>
         {
             var pens = PlayScreen.GetInstance().Pens;
             if (pens != null && GameScreen.ActiveWindow == null) (third, first) = (pens[2].Health, pens[0].Health);
+            cheered |= Enumerable.Range(0, GameState.Entities.GetCount()).Any(i => GameState.Entities.GetAt(i) is Gameplay.Actor a && a.Direction == 11 && a.Projectile2?.Text == "Go, go!");
             return GameScreen.ActiveWindow is StageHandler.InfoPanel;
         }, 5000));
+        Assert.True(cheered);
         Assert.Equal(20 + 40 * 4, third);
         Assert.Equal(20 + 40 * 2, first);
         Assert.Contains("recv 5 (5 bytes): byte 13, int 500", GameHost.ServerLog);

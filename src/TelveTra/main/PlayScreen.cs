@@ -206,9 +206,9 @@ namespace App.Dialogs
                     GameState.Remove(GameState.Entities);
                     GetInstance().Show();
                     GameState.SelectedIndex = -1;
+                    GameScreen.ScreenLimits.Load(108, true);
                     SpawnSpectators(1);
                     SpawnSpectators(2);
-                    GameScreen.ScreenLimits.Load(108, true);
                     GameState.Add(GameBootstrap.Connection);
                     GetInstance().RefreshPlayer();
                     CameraViewport.SkipAutoCenter = false;
@@ -335,7 +335,11 @@ namespace App.Dialogs
                 item5.TemplateId = ((DrawableElement)tier5.GetAt(TrigMath.RandomUpTo(tier5.GetCount()))).spriteId;
                 actor.AddItem(item5);
                 actor.SortItems();
+                actor.Direction = 11;
+                actor.Health = actor.StartX = TrigMath.RandomUpTo(GameState.MapWidth * GameState.TileSize);
+                actor.MaxHealth = actor.StartY = GameState.TileSize * (team == 1 ? 2 : 7);
                 Spectators.Add(actor);
+                GameState.Entities.Add(actor);
             }
         }
         public void RefreshPlayer()
