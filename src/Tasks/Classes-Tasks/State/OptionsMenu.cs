@@ -179,8 +179,8 @@ namespace App.Dialogs
 				this.senderName = b;
 				this.targetId = a;
 				this.checkboxEnabled = (r == 1);
+				Show();
 			}
-			Show();
 		}
 
 		public override void Draw(GuiPainter a)
