@@ -23,6 +23,8 @@ namespace Network
 		public int Height;
 		public sbyte Style;
 		private string[] lines;
+		// each line as ScrollPanel.ParseMarkup splits it: its texts (an emoticon's place between two) and its emoticons
+		private ObjectList[][] parts;
 		private int ticks;
 
 		public static Bubble GetInstance()
@@ -54,10 +56,13 @@ namespace Network
 				maxWidth = GameScreen.ScreenWidth / 3;
 			}
 			this.lines = Fonts.BodyFont.avn(text, maxWidth);
+			this.parts = new ObjectList[this.lines.Length][];
 			this.Width = 0;
 			for (int i = 0; i < this.lines.Length; i++)
 			{
-				int width = Fonts.BodyFont.avk(this.lines[i]);
+				this.parts[i] = new ObjectList[] { new ObjectList(), new ObjectList() };
+				App.Core.ScrollPanel.GetInstance().ParseMarkup(this.lines[i], this.parts[i]);
+				int width = this.LineWidth(i);
 				if (width > this.Width)
 				{
 					this.Width = width;
@@ -119,8 +124,38 @@ namespace Network
 			}
 			for (int i = 0; i < this.lines.Length; i++)
 			{
-				Fonts.BodyFont.avj(painter, this.lines[i], (float)this.X, (float)(top + (int)gha + i * Fonts.BodyFont.avl()), 2);
+				int x = this.X - this.LineWidth(i) / 2;
+				int y = top + (int)gha + i * Fonts.BodyFont.avl();
+				for (int j = 0; j < this.parts[i][0].GetCount(); j++)
+				{
+					string segment = (string)this.parts[i][0].GetAt(j);
+					if (j % 2 == 1 && j / 2 < this.parts[i][1].GetCount())
+					{
+						FrameAnimationController face = (FrameAnimationController)this.parts[i][1].GetAt(j / 2);
+						face.Advance();
+						if (face.Player.CurrentFrame != null)
+						{
+							face.Draw(painter, x + Fonts.BodyFont.avk(segment) / 2, y + Fonts.BodyFont.avl() / 2, GuiPainter.AlignCenterX | GuiPainter.AlignCenterY);
+						}
+					}
+					else
+					{
+						Fonts.BodyFont.avj(painter, segment, (float)x, (float)y, 0);
+					}
+					x += Fonts.BodyFont.avk(segment);
+				}
 			}
+		}
+
+		// the width of a line with its emoticons
+		private int LineWidth(int line)
+		{
+			int width = 0;
+			for (int j = 0; j < this.parts[line][0].GetCount(); j++)
+			{
+				width += Fonts.BodyFont.avk((string)this.parts[line][0].GetAt(j));
+			}
+			return width;
 		}
 
 		public void ghq(GuiPainter painter)
