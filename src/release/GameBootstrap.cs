@@ -80,7 +80,7 @@ namespace Game
 
 		public static GameSession Session;
 
-		public static ObjectList Roster = new ObjectList();
+		public static ObjectList Roster { get { return Connection.Inventory; } }
 
 		public static int RetryCount;
 

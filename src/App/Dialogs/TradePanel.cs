@@ -131,7 +131,7 @@ public class TradePanel : BaseScreen
 				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[1], left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + Fonts.HeaderFont.GetHeight() + 5);
 			else
 				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[0], left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + Fonts.HeaderFont.GetHeight() + 5);
-			if (items.GetCount() > 0)
+			if (y < items.GetCount())
 			{
 				Item item = (Item)items.GetAt(y);
 				DrawableElement template = ItemCatalog.GetTemplate(item.TemplateId);
@@ -160,7 +160,7 @@ public class TradePanel : BaseScreen
 				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[1], left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + y / (height / Gameplay.Hud.SlotSize - 1) * Gameplay.Hud.SlotSize + x);
 			else
 				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[0], left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + y / (height / Gameplay.Hud.SlotSize - 1) * Gameplay.Hud.SlotSize + x);
-			if (this.pageItems!=null && this.pageItems.GetCount() > 0)
+			if (this.pageItems!=null && y < this.pageItems.GetCount())
 			{
 				Item item = (Item)this.pageItems.GetAt(y);
 				DrawableElement template = ItemCatalog.GetTemplate(item.TemplateId);
