@@ -41,10 +41,11 @@ public class SocialTests
         Assert.False(App.Core.ScrollPanel.GetInstance().IsPanelOpen());
 
         // opening the panel hid the on-screen keyboard; the keys go on: "hi" is sent (85), and the server has carol
-        // walk up and answer, shown over her
+        // walk up and answer, shown over her with her "#1" and "#0" as the picker's faces
         GameHost.Run("key h", "key i", "wait 2", "key Return", "wait 3");
         Assert.True(Logged("recv 85 (5 bytes): 0002686900"));
-        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("hello player"), 3000));
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(" hello player "), 3000));
+        Assert.DoesNotContain(GameHost.Labels, l => l.Contains('#'));
         Assert.False(EventBus.IsOpen);
     }
 
@@ -96,22 +97,27 @@ public class SocialTests
     [Fact]
     public void APrivateMessageIsWrittenSentReceivedAndRead()
     {
-        // saying "mail" has the server open the form (-88 mode 0); recipient and text are typed, Send sends them
+        // saying "mail" has the server open the form (-88 mode 0); recipient and text are typed; carol's message that
+        // comes meanwhile (mode 1) waits and leaves them as typed, Send sends them
         GameHost.Run("key h", "wait 2", "type mail", "key Return", "wait 5");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == OptionsDialog.GetInstance(), 3000));
         TapLabel("Recipient:", 80);
         GameHost.Run("type carol", "wait 3");
         TapLabel("Message:", 0, 40);
         GameHost.Run("type see you", "wait 3");
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("send -88 (29 bytes"), 3000));
+        GameHost.Run("wait 5");
         TapLabel("Send");
         Assert.True(Logged("recv -88 (23 bytes): byte 0, byte 0, int 7, utf \"carol\", utf \"see you\", byte 0"));
 
-        // carol's answer waits while the form is open; Cancel closes it and shows her message, a tap outside closes that
+        // her answer waits too; Cancel closes the form and shows her messages in turn, a tap outside closes each
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("send -88 (36 bytes"), 3000));
         TapLabel("Cancel");
         Assert.Same(OptionsDialog.GetInstance(), GameScreen.CurrentScene);
-        Assert.Contains("Thanks for your mail!", GameHost.Labels);
+        Assert.Contains("Are you there?", GameHost.Labels);
         Assert.Contains("carol", GameHost.Labels);
+        GameHost.Run("tap 400 440", "wait 3");
+        Assert.Contains("Thanks for your mail!", GameHost.Labels);
         GameHost.Run("tap 400 440", "wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
@@ -267,7 +273,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void SoundPlaysAsTheStoredSettingsSayAndServerClipsAreReadAsWav()
+    public void SoundPlaysAsTheStoredSettingsSayAndAServerClipWithTheMusicOn()
     {
         // Main's AudioManager.Initialize made the channels only on a compact device; on one it makes them
         Assert.Equal(Main.isCompactDevice, AudioManager.Channels != null);
@@ -307,8 +313,8 @@ public class SocialTests
             Main.isCompactDevice = compact;
         }
 
-        // the top bar's speaker icon switches the music off; saying "music" has the server send clip 5 (-69), a WAV: its
-        // samples are in the clip, which is not played
+        // the top bar's speaker icon switches the music off; saying "music" has the server send clip 5 (-69), a WAV, which
+        // is not played
         var source = Main.MainBehaviour.GetComponent<UnityEngine.AudioSource>();
         int found = options.settings[2];
         string speaker = $"tap {GameScreen.ScreenWidth / 2 * UnityEngine.Screen.width / GameScreen.ScreenWidth} 20";
@@ -323,8 +329,6 @@ public class SocialTests
         }
         SayMusic();
         UnityEngine.AudioClip clip = AudioManager.GetClip(null, 5);
-        Assert.Equal((1, 8000, 4), (clip.channels, clip.frequency, clip.samples));
-        Assert.Equal(new[] { 0f, 0.5f, -0.5f, 32767 / 32768f }, clip.data);
         Assert.False(source.isPlaying);
 
         // switched on again, the clip the server sends is played

@@ -3,7 +3,7 @@ using Core;
 using Network;
 using Xunit;
 
-// The world menu (the Menu soft key): its bag shows the player's outfit and bag with its two soft keys, its zones item asks the server how
+// The world menu (the Menu soft key): its bag shows the player's items (GameBootstrap.Roster) with its two soft keys, its zones item asks the server how
 // full the map's zones are (80 with zone -1, answered by 90) and takes the player into the one he taps; its help starts
 // the tutorial guide (IntroScreen).
 public class WorldMenuTests
@@ -29,12 +29,20 @@ public class WorldMenuTests
         OpenMenuAndPick(StringTable.Text182);
         Assert.Same(Gameplay.Hud.dnv(), GameScreen.CurrentScene);
         Assert.Contains(StringTable.Text389, GameHost.Labels);
-        // the bag's tab: Select on the left soft key, Close beside it, which asks first, then goes back to the world
+        // the bag's tab: Select on the left soft key, Close beside it, which asks first, then goes back to the world; Yes
+        // sends -67 and waits until the server brings the world (80) and the player as he is (81: his rod)
         GameHost.Run(TapOn(StringTable.Text347), "wait 5");
         Assert.Contains(StringTable.Text042, GameHost.Labels);
         GameHost.Run(TapOn(StringTable.Text215), "wait 5");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
         Assert.Same(GameScreen.MessageBox, GameScreen.ActiveModal);
+        GameHost.Run(TapOn(StringTable.Text014), "wait 5");
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv -67 (1 bytes): byte 0") && GameScreen.ActiveModal == null, 3000));
+        // the bag opens again on its Party tab, the player's items: the first is picked and named; No keeps the world as it is
+        OpenMenuAndPick(StringTable.Text182);
+        Assert.Contains("Rod", GameHost.Labels);
+        GameHost.Run(TapOn(StringTable.Text347), "wait 5");
+        GameHost.Run(TapOn(StringTable.Text215), "wait 5");
         GameHost.Run(TapOn(StringTable.Text015), "wait 5");
         Assert.Null(GameScreen.ActiveModal);
     }
