@@ -108,6 +108,7 @@ public class MinigameTestsDevices
         GameHost.Run("wait 5", "tap 512 280", "wait 5", "tap 399 455", "wait 5");
         Assert.True(OptionsScreen.soundEnabled);
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+        Assert.Equal(2, Joystick()); // its base and knob, bottom left
 
         // a joystick walk keeps the player within 5 pixels of the point he walks to: nothing is reported
         const string report = "recv -87 (2 bytes): byte 14 | rest 01";
@@ -123,6 +124,10 @@ public class MinigameTestsDevices
         OptionsScreen.GetInstance().Show();
         GameHost.Run("wait 5", "tap 384 280", "wait 5", "tap 399 455", "wait 5");
         Assert.False(OptionsScreen.soundEnabled);
+        Assert.Equal(0, Joystick());
         WorldMapTests.EnterTown(120, 120);
     }
+
+    // the joystick's images the last frame drew (its art: gui/joy_base0, gui/joy_knob0)
+    static int Joystick() => UnityEngine.Host.PlayerLoop.LastFrame.Textures.Count(t => t?.name?.EndsWith("/gui/joy_base0") == true || t?.name?.EndsWith("/gui/joy_knob0") == true);
 }

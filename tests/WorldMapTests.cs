@@ -69,13 +69,18 @@ public class WorldMapTests
     static List<Gameplay.MapObject> Trees() => Enumerable.Range(0, GameState.imy.GetCount()).Select(i => GameState.imy.GetAt(i)).OfType<Gameplay.MapObject>().ToList();
 
     [Fact]
-    public void TheMapsObjectsFromTheSyncsCatalogStandOnTheLoadedMap()
+    public void TheMapsObjectsFromTheSyncsCatalogStandOnTheLoadedMapAndAreDrawn()
     {
         // world.txt: two trees (definition 510, frame 1 of image sheet 1, which the sync asked for) at column 1 and 14, row 2
         Assert.Contains("recv -44 (2 bytes): short 1", GameHost.ServerLog);
         EnterTown(120, 120);
         Assert.Equal(new[] { (24, 48), (336, 48) }, Trees().Select(t => (t.Health, t.MaxHealth)).OrderBy(p => p.Item1));
-        foreach (var tree in Trees()) GameState.Remove(tree);
+        // each tree is drawn from image sheet 1, whatever else the frame draws
+        var tree = ItemCatalog.GetImage(1).Image.Texture;
+        Assert.Equal(2, UnityEngine.Host.PlayerLoop.LastFrame.Textures.Count(t => t == tree));
+        foreach (var t in Trees()) GameState.Remove(t);
+        GameHost.Run("wait 2");
+        Assert.DoesNotContain(tree, UnityEngine.Host.PlayerLoop.LastFrame.Textures);
         EnterTown(120, 120); // the map loaded anew places them again
         Assert.Equal(2, Trees().Count);
     }

@@ -11,8 +11,6 @@ namespace UnityEngine
         public KeyCode keyCode;
         public char character;
         public Vector2 mousePosition;
-        public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
-        public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag;
     }
 
     public enum KeyCode

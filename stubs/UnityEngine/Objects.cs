@@ -23,8 +23,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DontDestroyOnLoad(Object target) { }
-
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = ReferenceEquals(a, null) || a.destroyed;
@@ -58,7 +56,6 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public bool activeSelf { get; private set; } = true;
-        public void SetActive(bool value) { activeSelf = value; }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -119,7 +116,6 @@ namespace UnityEngine
         public Vector2 sizeDelta;
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 offsetMin;
-        public Vector2 offsetMax;
     }
 
     public class Behaviour : Component
@@ -205,12 +201,6 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in coroutines) c.done = true;
-            coroutines.Clear();
-        }
-
         public void Invoke(string methodName, float time)
         {
             invokes.Add(new InvokeEntry { method = methodName, at = Time.time + time, repeat = -1f });
@@ -223,7 +213,6 @@ namespace UnityEngine
 
         public void CancelInvoke() { invokes.Clear(); }
         public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-        public bool IsInvoking(string methodName) => invokes.Exists(i => i.method == methodName);
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -35,7 +35,6 @@ namespace UnityEngine
     {
         public Vector2 position;
         public TouchPhase phase;
-        public int fingerId;
     }
 
     public enum LocationServiceStatus { Stopped = 0, Initializing = 1, Running = 2, Failed = 3 }
@@ -66,12 +65,6 @@ namespace UnityEngine
         public static int touchCount => touches.Count;
         public static Touch GetTouch(int index) => touches[index];
         public static bool GetKey(KeyCode key) => keysHeld.Contains(key);
-
-        // The left mouse button (the finger), fed by the host through UnityEngine.Host.PlayerLoop.
-        internal static bool mouseHeld, mouseDownThisFrame, mouseUpThisFrame;
-        public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
-        public static bool GetMouseButtonDown(int button) => button == 0 && mouseDownThisFrame;
-        public static bool GetMouseButtonUp(int button) => button == 0 && mouseUpThisFrame;
     }
 
     public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4 }
@@ -151,9 +144,6 @@ namespace UnityEngine
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
         }
-
-        /// <summary>Forgets what was read, so the file is read again (a new run).</summary>
-        public static void Reload() { values = null; }
     }
 
     /// <summary>Resources: art is missing, so every texture is a blank placeholder; bytes come from a folder the host names.</summary>
@@ -171,11 +161,17 @@ namespace UnityEngine
                 return new TextAsset(File.ReadAllBytes(file)) { name = path };
             if (systemTypeInstance == typeof(TextAsset))
                 return IsImage(path) ? new TextAsset(BlankPng) { name = path } : path.Contains("emoticon/") ? new TextAsset(BlankGif) { name = path } : null;
+            foreach (var (art, width, height) in CutArt)
+                if (path.Contains(art)) return new Texture2D(width, height) { name = path };
             return new Texture2D(Placeholder, Placeholder) { name = path };
         }
 
         /// <summary>The size of the blank placeholder that stands for missing art.</summary>
         public const int Placeholder = 48;
+
+        /// <summary>Art the screens cut into more pieces than the placeholder holds, with its size: LoadingScreen cuts
+        /// loading/bar_0 and bar_1 into three 24x32 pieces.</summary>
+        static readonly (string Art, int Width, int Height)[] CutArt = { ("loading/bar_", 72, 32) };
 
         /// <summary>A blank 48x48 PNG: the placeholder for art stored as bytes.</summary>
         static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAADAAAAAwCAYAAABXAvmHAAAAH0lEQVR42u3BAQEAAACCIP+vbkhAAQAAAAAAAAAALwYkMAABdG+8JQAAAABJRU5ErkJggg==");

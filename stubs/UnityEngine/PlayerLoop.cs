@@ -21,6 +21,8 @@ namespace UnityEngine.Host
         public int Frame;
         public readonly List<LabelRecord> Labels = new List<LabelRecord>();
         public int Images;
+        /// <summary>The texture of each image drawn, in drawing order.</summary>
+        public readonly List<Texture> Textures = new List<Texture>();
     }
 
     public static class PlayerLoop
@@ -60,16 +62,12 @@ namespace UnityEngine.Host
             LastFrame = recording;
             recording = null;
             Event.current = null;
-            Input.mouseDownThisFrame = false;
-            Input.mouseUpThisFrame = false;
         }
 
         /// <summary>The finger goes down at (x, y), in screen pixels from the top-left corner.</summary>
         public static void MouseDown(float x, float y)
         {
             MoveMouse(x, y);
-            Input.mouseHeld = true;
-            Input.mouseDownThisFrame = true;
             events.Add(new Event { type = EventType.MouseDown, mousePosition = new Vector2(x, y) });
         }
 
@@ -82,8 +80,6 @@ namespace UnityEngine.Host
         public static void MouseUp(float x, float y)
         {
             MoveMouse(x, y);
-            Input.mouseHeld = false;
-            Input.mouseUpThisFrame = true;
             events.Add(new Event { type = EventType.MouseUp, mousePosition = new Vector2(x, y) });
         }
 
@@ -136,9 +132,9 @@ namespace UnityEngine.Host
             recording.Labels.Add(new LabelRecord { Text = text, Place = new Rect(p.x, p.y, position.width * m.m00, position.height * m.m11) });
         }
 
-        internal static void RecordImage()
+        internal static void RecordImage(Texture texture)
         {
-            if (recording != null) recording.Images++;
+            if (recording != null) { recording.Images++; recording.Textures.Add(texture); }
         }
 
         internal static void BeginGroup(Rect position)

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): textures, sprites, materials and the immediate-mode GUI.
 // Nothing is rendered: textures keep their pixels in memory; during a Repaint the GUI/Graphics draw calls are recorded
-// (each label's text and place on the screen, how many images) so the host can print what a frame shows.
+// (each label's text and place on the screen, each image's texture) so the host can print what a frame shows.
 using System;
 
 namespace UnityEngine
@@ -159,11 +159,10 @@ namespace UnityEngine
     {
         public static Matrix4x4 matrix = Matrix4x4.identity;
         public static Color color = Color.white;
-        public static int depth;
 
         public static void Label(Rect position, string text, GUIStyle style) { Host.PlayerLoop.RecordLabel(position, text); }
         public static void Label(Rect position, string text) { Host.PlayerLoop.RecordLabel(position, text); }
-        public static void DrawTexture(Rect position, Texture image) { Host.PlayerLoop.RecordImage(); }
+        public static void DrawTexture(Rect position, Texture image) { Host.PlayerLoop.RecordImage(image); }
         public static void BeginGroup(Rect position) { Host.PlayerLoop.BeginGroup(position); }
         public static void EndGroup() { Host.PlayerLoop.EndGroup(); }
     }
@@ -189,8 +188,8 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void DrawTexture(Rect screenRect, Texture texture) { Host.PlayerLoop.RecordImage(); }
-        public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder) { Host.PlayerLoop.RecordImage(); }
+        public static void DrawTexture(Rect screenRect, Texture texture) { Host.PlayerLoop.RecordImage(texture); }
+        public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder) { Host.PlayerLoop.RecordImage(texture); }
     }
 
     public static class GL
@@ -202,7 +201,6 @@ namespace UnityEngine
         public static void End() { }
         public static void Color(Color c) { }
         public static void Vertex(Vector3 v) { }
-        public static void Vertex3(float x, float y, float z) { }
     }
 
     public class Canvas : Behaviour { }
