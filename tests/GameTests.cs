@@ -41,7 +41,7 @@ public partial class GameTests
     {
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == LoginScreen.GetInstance() && !LoginScreen.isInLobby));
         GameHost.Run("tap 300 175", "wait 5", "type alice", "wait 5");
-        LoginScreen.GetInstance().OnCommand(3); // the register button's command
+        LoginScreen.GetInstance().OnCommand(3); // the register button's command (the login panel never places the button)
         GameHost.Run("wait 5");
         Assert.Contains(Network.StringTable.ValueSetI[1], string.Join(" ", GameHost.Labels));
         Assert.DoesNotContain("recv -91", GameHost.ServerLog);

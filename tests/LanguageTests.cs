@@ -18,7 +18,7 @@ public class LanguageTests
     public void PickingEnglishInTheOptionsRunsItsPackAndTheScreensShowItsText()
     {
         string restartText = StringTable.Text342, nameRow = StringTable.MappedGroups[0][2];
-        OptionsScreen.GetInstance().Show(); // from the world, as the login menu's Options entry opens it
+        OptionsScreen.GetInstance().Show(); // from the world (nothing a player taps opens the settings in this build)
         GameHost.Run("wait 5");
         Assert.Contains(nameRow, GameHost.Labels);
         // the language row's choice (its picker is drawn on compact devices only): English

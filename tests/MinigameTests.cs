@@ -72,12 +72,13 @@ public class MinigameTests
         GameHost.Run("tap 400 300", "wait 5");
         Assert.Null(GameScreen.ActiveModal);
 
-        // approved by this test: the receipt goes to the server (-87 10: product, order id, 0) and to the report URL
+        // approved by this test: the receipt goes to the server (-87 10: product, order id, 0); SubmitIfLoggedIn posts it
+        // nowhere, as nothing sets the player's report URL (Actor.fxr)
         UnityEngine.Purchasing.Store.ApproveNextPurchase("""{"Json":"{\"PayloadData\":\"{\\\"orderId\\\":\\\"GPA.1\\\"}\"}"}""");
         GameHost.Run("tap 330 125", "wait 5", "tap 330 125", "wait 5");
         string receipt = "recv -87 (22 bytes): byte 10 | rest 000b" + Convert.ToHexString("gold_pack_1"u8).ToLowerInvariant() + "0005" + Convert.ToHexString("GPA.1"u8).ToLowerInvariant() + "00";
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains(receipt), 3000), receipt);
-        Assert.Contains(GameHost.Labels, l => StringTable.Text378.StartsWith(l)); // "processing, please wait" while the report is posted
+        Assert.Contains(GameHost.Labels, l => StringTable.Text378.StartsWith(l)); // "processing, please wait", which Submit opens
         GameHost.Run("tap 400 300", "wait 2");
         GameHost.EnterWorld();
     }
@@ -102,7 +103,7 @@ public class MinigameTestsDevices
     [Fact]
     public void InTheJoystickModeTheMovementCheckReportsThePlayerAwayFromHisStartPoint()
     {
-        // the options' joystick row (the fifth) switched on with its right arrow, then OK
+        // the options (which nothing a player taps opens): the joystick row (the fifth) switched on with its right arrow, then OK
         WorldMapTests.EnterTown(120, 120);
         OptionsScreen.GetInstance().Show();
         GameHost.Run("wait 5", "tap 512 280", "wait 5", "tap 399 455", "wait 5");
