@@ -8,7 +8,8 @@ using Xunit;
 // for the house's kind and tileset (-53, -73), then the house (-55); the house's own menu (the top bar's tab) edits it.
 public class HouseTests
 {
-    public HouseTests() { GameHost.EnterWorld(); }
+    // a test that leaves a chair in the house is followed by one that goes on with it
+    public HouseTests() { if (GameScreen.CurrentScene != LevelScreen.GetInstance() || Chair == null) GameHost.EnterWorld(); }
 
     static void Tap(string label) => ScreenTests.Tap(label);
 
@@ -21,7 +22,7 @@ public class HouseTests
         else GameHost.Run("tap 10 15", "wait 8");
     }
 
-    // each test starts in the world (GameHost.EnterWorld), so the house comes fresh from the server
+    // from the world, the house comes fresh from the server
     static void EnterHouse()
     {
         OpenMenu();
@@ -140,6 +141,23 @@ public class HouseTests
     {
         BuyAChair();
         Assert.Equal((48, 48), (Chair.Health, Chair.MaxHealth));
+    }
+
+    // the chair just bought, Arrange, a tap on it, then Move away (the top key): asked, the chair goes back to the server (-54) and out
+    [Fact]
+    public void AChairPutAwayLeavesTheHouse()
+    {
+        OpenMenu();
+        Tap(StringTable.Text276);
+        Tap(StringTable.Text279);
+        GameHost.Run("tap 400 422", "wait 5");
+        Tap(StringTable.Text137);
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text014), 3000), string.Join("|", GameHost.Labels));
+        Tap(StringTable.Text014);
+        Assert.True(Logged("recv -54 (5 bytes): short 500, byte 2, byte 2, byte 0"));
+        Assert.True(GameHost.RunUntil(() => Chair == null, 3000));
+        Assert.Equal(80, GameState.imt[12]);
+        Tap(StringTable.Text248); // Done
         LeaveHouse();
     }
 
@@ -166,25 +184,6 @@ public class HouseTests
         Assert.Equal(2, Chair.Tint);
         Tap(StringTable.Text248); // Done
         Assert.False(LevelScreen.isPlacingRecipe);
-        LeaveHouse();
-    }
-
-    // Arrange, a tap on the chair, then Move away (the top key): asked, the chair goes back to the server (-54) and out
-    [Fact]
-    public void AChairPutAwayLeavesTheHouse()
-    {
-        BuyAChair();
-        OpenMenu();
-        Tap(StringTable.Text276);
-        Tap(StringTable.Text279);
-        GameHost.Run("tap 400 422", "wait 5");
-        Tap(StringTable.Text137);
-        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text014), 3000), string.Join("|", GameHost.Labels));
-        Tap(StringTable.Text014);
-        Assert.True(Logged("recv -54 (5 bytes): short 500, byte 2, byte 2, byte 0"));
-        Assert.True(GameHost.RunUntil(() => Chair == null, 3000));
-        Assert.Equal(80, GameState.imt[12]);
-        Tap(StringTable.Text248); // Done
         LeaveHouse();
     }
 

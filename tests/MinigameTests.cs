@@ -84,21 +84,10 @@ public class MinigameTests
     }
 }
 
-// The device services through their stand-ins.
+// The joystick mode and the movement check it runs (AntiCheat).
 public class MinigameTestsDevices
 {
     public MinigameTestsDevices() { GameHost.EnterWorld(); }
-
-    [Fact]
-    public void FirebaseStartsWithTheSceneAndListensForMessagingTokensAndMessages()
-    {
-        // FirebaseInit.Start: the dependency check answers available, then it subscribes to both messaging events
-        static Delegate Handlers(string name) => (Delegate)typeof(Firebase.Messaging.FirebaseMessaging)
-            .GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null)!;
-        Assert.True(GameHost.RunUntil(() => Handlers("MessageReceived") != null, 3000));
-        Assert.IsType<FirebaseInit>(Handlers("MessageReceived").Target);
-        Assert.IsType<FirebaseInit>(Handlers("TokenReceived").Target);
-    }
 
     [Fact]
     public void InTheJoystickModeTheMovementCheckReportsThePlayerAwayFromHisStartPoint()

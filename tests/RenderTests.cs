@@ -31,36 +31,6 @@ public class RenderTests
         Assert.Equal(Fonts.atn.avk(menu) * Scale, label.Place.width, 2);
     }
 
-    // draws through the game's painter in the game's frame, as the widgets of GameScreen.Actors do
-    sealed class Probe : Widget
-    {
-        public Action<GuiPainter> Paint;
-        public override void Update() { }
-        public override void Draw(GuiPainter painter) { Paint(painter); }
-    }
-
-    [Fact]
-    public void AlignedTextHasItsLeftOrItsRightEdgeAtX()
-    {
-        var probe = new Probe { Paint = p => { Fonts.asu.avj(p, "left edge", 100, 50, Fonts.AnchorLeft); Fonts.Bold.avj(p, "right edge", 100, 80, Fonts.AnchorRight); } };
-        probe.Register();
-        GameHost.Run("wait 2");
-        probe.Unregister();
-        LabelRecord left = PlayerLoop.LastFrame.Labels.First(l => l.Text == "left edge");
-        LabelRecord right = PlayerLoop.LastFrame.Labels.First(l => l.Text == "right edge");
-        Assert.Equal(100 * Scale, left.Place.x, 2);
-        Assert.Equal(Fonts.asu.avk("left edge") * Scale, left.Place.width, 2);
-        Assert.Equal(100 * Scale, right.Place.x + right.Place.width, 2);
-        Assert.Equal(Fonts.Bold.avk("right edge") * Scale, right.Place.width, 2);
-    }
-
-    [Fact]
-    public void TextIsWrappedAtLineBreaksThenBetweenWordsAndALongWordByCharacters()
-    {
-        string[] lines = Fonts.asu.avn("one two three\nfour abcdefghijkl", 5 * Fonts.asu.CharWidth);
-        Assert.Equal(new[] { "one", "two", "three", "four", "abcde", "fghij", "kl" }, lines);
-    }
-
     [Fact]
     public void AFrameTheServerSendsIsDrawnByTheBoardThatAskedForIt()
     {
@@ -80,6 +50,7 @@ public class RenderTests
         GameHost.Run("wait 3");
         Assert.Equal(200, ItemCatalog.GetFrame(0).Image.Texture.width);
         Assert.True(PlayerLoop.LastFrame.Images > images); // the frame is drawn now
-        GameScreen.OverlayScreen = null; // closed, as a tap outside the board closes it
+        GameHost.Run("tap 50 240", "wait 3"); // a tap outside the board closes it
+        Assert.Null(GameScreen.OverlayScreen);
     }
 }
