@@ -34,7 +34,7 @@ namespace App.Core
 				case 81:
 					HandleAddObject(packet);
 					break;
-				// a zone on the map (a building or stand the player taps for its menu); the code is our inference
+				// a zone on the map (a building or stand the player taps for its menu)
 				case 86:
 					ItemCatalog.OnZoneAdded(packet);
 					break;

@@ -329,7 +329,7 @@ namespace Game {
 				client = connection;
 				messages = new List<global::Network.Packet>();
 			}
-			// the game's thread adds while SendLoop takes: one lock over the list (J2ME's Vector was synchronized)
+			// the game's thread adds while SendLoop takes: one lock over the list
 			public void Enqueue(global::Network.Packet packet) {
 				lock (this.messages) this.messages.Add(packet);
 			}
