@@ -143,29 +143,10 @@ public class HouseTests
         Assert.Equal((48, 48), (Chair.Health, Chair.MaxHealth));
     }
 
-    // the chair just bought, Arrange, a tap on it, then Move away (the top key): asked, the chair goes back to the server (-54) and out
-    [Fact]
-    public void AChairPutAwayLeavesTheHouse()
-    {
-        OpenMenu();
-        Tap(StringTable.Text276);
-        Tap(StringTable.Text279);
-        GameHost.Run("tap 400 422", "wait 5");
-        Tap(StringTable.Text137);
-        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text014), 3000), string.Join("|", GameHost.Labels));
-        Tap(StringTable.Text014);
-        Assert.True(Logged("recv -54 (5 bytes): short 500, byte 2, byte 2, byte 0"));
-        Assert.True(GameHost.RunUntil(() => Chair == null, 3000));
-        Assert.Equal(80, GameState.imt[12]);
-        Tap(StringTable.Text248); // Done
-        LeaveHouse();
-    }
-
-    // Decorate > Arrange: a tap picks the chair, a drag moves it a cell right, its ✓ handle tells the server (-71)
+    // the chair just bought, Decorate > Arrange: a tap picks it, a drag moves it a cell right, its ✓ handle tells the server (-71)
     [Fact]
     public void AChairDraggedToAnotherCellIsMovedThere()
     {
-        BuyAChair();
         OpenMenu();
         Tap(StringTable.Text276); // Decorate
         Tap(StringTable.Text279); // Arrange
@@ -184,6 +165,23 @@ public class HouseTests
         Assert.Equal(2, Chair.Tint);
         Tap(StringTable.Text248); // Done
         Assert.False(LevelScreen.isPlacingRecipe);
+    }
+
+    // the chair moved and turned, Arrange, a tap on it, then Move away (the top key): asked, the chair goes back to the server (-54) and out
+    [Fact]
+    public void AChairPutAwayLeavesTheHouse()
+    {
+        OpenMenu();
+        Tap(StringTable.Text276);
+        Tap(StringTable.Text279);
+        GameHost.Run("tap 458 441", "wait 5");
+        Tap(StringTable.Text137);
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text014), 3000), string.Join("|", GameHost.Labels));
+        Tap(StringTable.Text014);
+        Assert.True(Logged("recv -54 (5 bytes): short 500, byte 3, byte 2, byte 2"));
+        Assert.True(GameHost.RunUntil(() => Chair == null, 3000));
+        Assert.Equal(80, GameState.imt[13]);
+        Tap(StringTable.Text248); // Done
         LeaveHouse();
     }
 
