@@ -61,8 +61,9 @@ public class WorldMapTests
         EnterTown(120, 120);
         Assert.Same(GameState.imn, GameState.imp.Texture);
         GameHost.Run("wait 3");
-        // a placeholder image is one tile: each floor tile in view is one image (the world drew 6 without them)
-        Assert.True(UnityEngine.Host.PlayerLoop.LastFrame.Images > 100, "images: " + UnityEngine.Host.PlayerLoop.LastFrame.Images);
+        // each floor tile in view is drawn as one of the tile image's tiles
+        var tiles = GameState.imp.Tiles.Select(t => t?.Texture).ToHashSet();
+        Assert.True(UnityEngine.Host.PlayerLoop.LastFrame.Textures.Count(tiles.Contains) > 100, "images: " + UnityEngine.Host.PlayerLoop.LastFrame.Images);
     }
 
     // the map's objects the sync's catalog (-11) holds for map 21, as GameState places them when the map loads
