@@ -41,7 +41,6 @@ public class RenderTests
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv -80 (2 bytes): 0000")));
         GameHost.Run("wait 3");
         Assert.Equal(-1, ItemCatalog.GetFrame(0).LastUsed);
-        int images = PlayerLoop.LastFrame.Images;
 
         // the answer: [short frame id][short length][a 200x200 PNG] (big enough to show through the placeholder board's clip)
         byte[] png = new byte[33];
@@ -49,7 +48,7 @@ public class RenderTests
         Receive(-80, w => { w.WriteInt16(0); w.WriteInt16((short)png.Length); w.WriteByteArray(png); });
         GameHost.Run("wait 3");
         Assert.Equal(200, ItemCatalog.GetFrame(0).Image.Texture.width);
-        Assert.True(PlayerLoop.LastFrame.Images > images); // the frame is drawn now
+        Assert.Contains(ItemCatalog.GetFrame(0).Image.Texture, PlayerLoop.LastFrame.Textures); // the frame is drawn now
         GameHost.Run("tap 50 240", "wait 3"); // a tap outside the board closes it
         Assert.Null(GameScreen.OverlayScreen);
     }
