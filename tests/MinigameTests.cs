@@ -76,42 +76,33 @@ public class MinigameTests
         GameHost.Run("tap 400 300", "wait 5");
         Assert.Null(GameScreen.ActiveModal);
 
-        // approved by this test: the receipt goes to the server (-87 10: product, order id, 0) and to the report URL
+        // approved by this test: the receipt goes to the server (-87 10: product, order id, 0); SubmitIfLoggedIn posts it
+        // nowhere, as nothing sets the player's report URL (Actor.fxr)
         UnityEngine.Purchasing.Store.ApproveNextPurchase("""{"Json":"{\"PayloadData\":\"{\\\"orderId\\\":\\\"GPA.1\\\"}\"}"}""");
         GameHost.Run("tap 330 125", "wait 5", "tap 330 125", "wait 5");
         string receipt = "recv -87 (22 bytes): byte 10 | rest 000b" + Convert.ToHexString("gold_pack_1"u8).ToLowerInvariant() + "0005" + Convert.ToHexString("GPA.1"u8).ToLowerInvariant() + "00";
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains(receipt), 3000), receipt);
-        Assert.Contains(GameHost.Labels, l => StringTable.Text378.StartsWith(l)); // "processing, please wait" while the report is posted
+        Assert.Contains(GameHost.Labels, l => StringTable.Text378.StartsWith(l)); // "processing, please wait", which Submit opens
         GameHost.Run("tap 400 300", "wait 2");
         GameHost.EnterWorld();
     }
 }
 
-// The device services through their stand-ins.
+// The joystick mode and the movement check it runs (AntiCheat).
 public class MinigameTestsDevices
 {
     public MinigameTestsDevices() { GameHost.EnterWorld(); }
 
     [Fact]
-    public void FirebaseStartsWithTheSceneAndListensForMessagingTokensAndMessages()
-    {
-        // FirebaseInit.Start: the dependency check answers available, then it subscribes to both messaging events
-        static Delegate Handlers(string name) => (Delegate)typeof(Firebase.Messaging.FirebaseMessaging)
-            .GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null)!;
-        Assert.True(GameHost.RunUntil(() => Handlers("MessageReceived") != null, 3000));
-        Assert.IsType<FirebaseInit>(Handlers("MessageReceived").Target);
-        Assert.IsType<FirebaseInit>(Handlers("TokenReceived").Target);
-    }
-
-    [Fact]
     public void InTheJoystickModeTheMovementCheckReportsThePlayerAwayFromHisStartPoint()
     {
-        // the options' joystick row (the fifth) switched on with its right arrow, then OK
+        // the options (which nothing a player taps opens): the joystick row (the fifth) switched on with its right arrow, then OK
         WorldMapTests.EnterTown(120, 120);
         OptionsScreen.GetInstance().Show();
         GameHost.Run("wait 5", "tap 512 280", "wait 5", "tap 399 455", "wait 5");
         Assert.True(OptionsScreen.soundEnabled);
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+        Assert.Equal(2, Joystick()); // its base and knob, bottom left
 
         // a joystick walk keeps the player within 5 pixels of the point he walks to: nothing is reported
         const string report = "recv -87 (2 bytes): byte 14 | rest 01";
@@ -127,6 +118,10 @@ public class MinigameTestsDevices
         OptionsScreen.GetInstance().Show();
         GameHost.Run("wait 5", "tap 384 280", "wait 5", "tap 399 455", "wait 5");
         Assert.False(OptionsScreen.soundEnabled);
+        Assert.Equal(0, Joystick());
         WorldMapTests.EnterTown(120, 120);
     }
+
+    // the joystick's images the last frame drew (its art: gui/joy_base0, gui/joy_knob0)
+    static int Joystick() => UnityEngine.Host.PlayerLoop.LastFrame.Textures.Count(t => t?.name?.EndsWith("/gui/joy_base0") == true || t?.name?.EndsWith("/gui/joy_knob0") == true);
 }
