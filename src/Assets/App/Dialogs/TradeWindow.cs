@@ -97,7 +97,6 @@ namespace App.Dialogs
 			this.RebuildEntries();
 			this.selectedIndex = -1;
 			GameScreen.ActiveModal = this;
-			// the first item is picked as the others are, with its amount and price limits
 			this.SelectItem(0, true);
 		}
 

@@ -215,7 +215,6 @@ namespace App.Dialogs
 
         public static sbyte waveKind;
 
-        // the weather the server sends (70's last int, 94): GameState.imw, which the town's Show (leaves) and the palette read
         public static int waveIndex { get { return GameState.imw; } set { GameState.imw = value; } }
 
         public static bool isLoaded = false;
@@ -311,7 +310,6 @@ namespace App.Dialogs
 
         public override void Show()
         {
-            // in the town the town's handler takes its messages first (81, 83, 90, 92 mean other things in the world)
             Game.ServerPacketHandler3.Register();
             if (GameState.imw == 1)
             {
@@ -1444,8 +1442,6 @@ namespace App.Dialogs
             }
             this.HandleInput();
             base.Tick();
-            // the map's own input, as the world and the house have it: a tap on an animal or a pen's sign (TryOpenPopup); not
-            // through an open window (the event's)
             if (GameScreen.ActiveWindow == null)
             {
                 GameScreen.ScreenLimits.iqt();
@@ -2413,8 +2409,6 @@ namespace App.Dialogs
             {
                 levelOffset = Wanderer.DefaultSpeed + (int)upperExtra;
                 scoreOffset = Chaser.Difficulty2 + (int)lowerExtra;
-                // the town's places come with its map (71, Events): the four fields (cells), then in pixels the upper and lower
-                // yards, the two pens and the owner's sign
                 for (int i = 0; i < spawnAreas.Length; i++)
                 {
                     spawnAreas[i] = new GridPoint(Events.MapPointsX[i], Events.MapPointsY[i]);
