@@ -262,7 +262,7 @@ public class TownTests : IDisposable
     }
 
     [Fact]
-    public void TheTownsEventWindowCountsDownAndJoins()
+    public void TheTownsEventWindowCountsDownAndCloses()
     {
         EnterTown();
         // 95 as the server announces an event: two countdowns (1 and 2 minutes) and Join
@@ -276,13 +276,10 @@ public class TownTests : IDisposable
         GameHost.Run("wait 5");
         Assert.Contains(GameHost.Labels, l => l.Contains("Harvest festival"));
         Assert.True(GameHost.RunUntil(() => Gameplay.MessageWindow.Timers[0] == 59, 3000));
-        // Join: 96 [0]; the server's note is shown
-        Tap(StringTable.ToTitleCaseText(StringTable.JoinLabel));
+        // its close button (the top right corner) closes it
+        float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
+        GameHost.Run($"tap {(int)((GameScreen.ScreenWidth - 25) * scale)} {(int)((30 + GameScreen.TopOffset) * scale)}", "wait 5");
         Assert.Null(GameScreen.ActiveWindow);
-        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("You are in the festival"), 3000));
-        Assert.Contains("recv 96 (4 bytes): bytes 00000000", GameHost.ServerLog);
-        Tap("OK");
-        Assert.DoesNotContain("You are in the festival", GameHost.Labels);
     }
 
     // ---- round 2 (16b): the market, an extra stall slot, the weather, the town's event icon ----
@@ -403,21 +400,42 @@ public class TownTests : IDisposable
         Assert.True(leaves);
     }
 
+    // the town header's fourth icon (TownScreen 17) asks 95; its answer opens the window, counting down; Join sends 96 [0],
+    // which the server answers with erin's town (96 [1][true][short gold][utf][the city as 69]): a visit (its owner among
+    // the players Visit Friends brought), her cow in it, for 5 gold, its soft keys Next > (Join again), Return, Steal.
+    // Return (80 [25 0]) lets the player into his own town again (102 [1]: 69), with his own cow, and no wait left open
     [Fact]
-    public void TheTownsEventIconAsksTheServerWhoseAnswerOpensTheEventWindow()
+    public void TheTownsEventIconOpensTheEventWhoseJoinVisitsAFriendsTownAndReturnBringsBackTheOwn()
     {
-        // the town header's fourth icon (TownScreen 17) asks 95; its answer opens the window, counting down; Join sends 96 [0]
+        Tap(StringTable.Text002);
+        Tap(StringTable.Text291);
+        Tap(StringTable.Text291);
+        Assert.True(GameHost.RunUntil(() => Resources2.ihs(9) != null && (GameScreen.CurrentScene == Resources2.ihl() || GameHost.Labels.Contains(StringTable.Text288)), 3000));
+        if (GameHost.Labels.Contains(StringTable.Text288)) Tap("OK");
+        GameHost.EnterWorld();
         EnterTown();
         GameHost.Run("wait 10");
-        int events = GameHost.Count("recv 95 (0 bytes)");
+        int events = GameHost.Count("recv 95 (0 bytes)"), gold = GameBootstrap.Connection.Stats[1];
         float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth;
         GameHost.Run($"tap {(int)((23 + (HudRenderer.HeaderIconA.TileWidth() + 5) * 3) * scale)} {(int)((18 + GameScreen.HintAlpha + GameScreen.TopOffset) * scale)}");
         Assert.True(GameHost.RunUntil(() => GameScreen.ActiveWindow == Gameplay.MessageWindow.GetInstance(), 3000));
         Assert.Equal(events + 1, GameHost.Count("recv 95 (0 bytes)"));
         Assert.InRange(Gameplay.MessageWindow.Timers[1], 110, 120);
         Tap(StringTable.ToTitleCaseText(StringTable.JoinLabel));
-        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("You are in the festival"), 3000));
-        Tap("OK");
+        var town = TownScreen.GetInstance();
+        Assert.True(GameHost.RunUntil(() => TownScreen.activeCityId == 9 && TownScreen.units.GetCount() == 1, 3000));
+        Assert.Equal(100, ((CreatureUnit)TownScreen.units.GetAt(0)).HealthPercent);
+        Assert.True(TownScreen.isBattleMode);
+        Assert.Equal(gold - 5, GameBootstrap.Connection.Stats[1]);
+        GameHost.Run("wait 5");
+        Assert.Equal((town.moveButton, town.repairButton, town.sellButton), (town.ItemUp, town.ItemLeft, town.ItemDown));
+        Assert.Contains("erin", GameHost.Labels);
+        Tap(StringTable.Text003);
+        Assert.True(GameHost.RunUntil(() => TownScreen.activeCityId == GameBootstrap.Connection.Team && TownScreen.units.GetCount() == 1 && GameScreen.ActiveModal == null, 3000));
+        Assert.Equal(50, ((CreatureUnit)TownScreen.units.GetAt(0)).HealthPercent);
+        Assert.False(TownScreen.isBattleMode);
+        Assert.Contains("recv 80 (6 bytes): byte 25, byte 0", GameHost.ServerLog);
+        Assert.Null(town.ItemLeft);
     }
 
     // ===== issue 16a: selling an animal, the trade list, a visit to another player's town (town.txt's last section) =====
@@ -487,60 +505,5 @@ public class TownTests : IDisposable
         GameHost.Run($"tap {(int)((left + 11 + 6 + 8) * scale)} {(int)((top + 3 + 20 + 8) * scale)}", "wait 5");
         GameHost.Run("tap 10 240", "wait 3");
         Assert.False(town.isTradeOpen);
-    }
-
-    // a visit to another player's town: nothing in the town asks for one by a player's id (RequestCity only refreshes the town
-    // shown); the event's Join (96 [0]) is what the server answers with the event's town: 96 [1][true][short gold][utf][the
-    // city as 69]. Its owner must be among the players the world's Visit Friends brought (-48, Resources2), else "The owner of
-    // this town is not here". The visit costs the gold; its soft keys: Next > (Join again), Return (home: 80 [25 0]), Steal
-    [Fact]
-    public void TheEventsTownOfAFriendOpensAsAVisitWithItsSoftKeysAndReturnEndsIt()
-    {
-        Tap(StringTable.Text002);
-        Tap(StringTable.Text291);
-        Tap(StringTable.Text291);
-        // the players of the house's kind are listed, or none is found
-        Assert.True(GameHost.RunUntil(() => Resources2.ihs(9) != null && (GameScreen.CurrentScene == Resources2.ihl() || GameHost.Labels.Contains(StringTable.Text288)), 3000));
-        if (GameHost.Labels.Contains(StringTable.Text288)) Tap("OK");
-        GameHost.EnterWorld();
-        EnterTown();
-        GameHost.Run("wait 30");
-        int gold = GameBootstrap.Connection.Stats[1];
-
-        // the server's answer to a Join (the stand-in's own answer is the event test's note): erin's town (9), her cow in it
-        var visit = new ByteWriter();
-        visit.WriteSByte(1);
-        visit.WriteBool(true);
-        visit.WriteInt16(5);
-        visit.WriteUtf8String("Welcome to erin's farm");
-        visit.WriteInt32(9);
-        visit.WriteSByte(4);
-        for (int i = 0; i < 4; i++) visit.WriteSByte(-1);
-        visit.WriteSByte(1);
-        visit.WriteSByte(50);
-        visit.WriteInt32(0);
-        foreach (sbyte b in new sbyte[] { 50, 0, 3, 1, 0, 0, 0, 0 }) visit.WriteSByte(b);
-        for (int i = 0; i < 7; i++) visit.WriteInt16(0);
-        for (int i = 0; i < 4; i++) visit.WriteSByte(0);
-        visit.WriteInt16(1);
-        visit.WriteInt16(0);
-        visit.WriteInt16(0);
-        PacketDispatcher.GetInstance().HandleMessage(new Packet(96, visit.ToArray()));
-        var town = TownScreen.GetInstance();
-        Assert.Equal(9, TownScreen.activeCityId);
-        Assert.True(TownScreen.isBattleMode);
-        Assert.Equal("erin", Field<string>(town, "ownerName"));
-        Assert.Equal(gold - 5, GameBootstrap.Connection.Stats[1]);
-        GameHost.Run("wait 5");
-        Assert.Equal((town.moveButton, town.repairButton, town.sellButton), (town.ItemUp, town.ItemLeft, town.ItemDown));
-        Assert.Contains("erin", GameHost.Labels);
-        int homes = GameHost.Count("recv 80 (6 bytes): byte 25, byte 0");
-        Tap(StringTable.Text003);
-        Assert.False(TownScreen.isBattleMode);
-        Assert.True(GameHost.RunUntil(() => GameHost.Count("recv 80 (6 bytes): byte 25, byte 0") == homes + 1, 3000));
-        // the server sends the player's own town back (69)
-        Assert.True(GameHost.RunUntil(() => TownScreen.activeCityId == GameBootstrap.Connection.Team, 3000));
-        GameHost.Run("wait 5");
-        Assert.Null(town.ItemLeft);
     }
 }

@@ -2287,7 +2287,7 @@ namespace App.Dialogs
                 this.ownerName = GameBootstrap.Connection.ShortName;
             }
             TownScreen.mapCells = cells;
-            if (GameState.imm != 24 && GameState.imm != 53 && units.GetCount() == 0)
+            if (GameState.imm != 24 && GameState.imm != 53 || units.GetCount() == 0)
             {
                 TownScreen.units = cityUnits;
             }
