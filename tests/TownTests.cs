@@ -195,14 +195,18 @@ public class TownTests : IDisposable
         GameHost.Run("tap 160 100", "wait 3");
         Assert.True(GameHost.RunUntil(() => slots.GetAt(0) == null, 3000));
         Assert.Contains("recv 103 (4 bytes): int 0", GameHost.ServerLog);
+        // the expired slot (a tap picks it, the next one uses it) takes its item back (103 [int 1]); 103/4 empties it
+        GameHost.Run(SlotTap(1), "wait 3", SlotTap(1), "wait 3");
+        Assert.True(GameHost.RunUntil(() => slots.GetAt(1) == null, 3000));
 
-        // an empty slot opens the sale window on the first of the goods, with that item's limits (6 owned, price 5)
+        // an empty slot opens the sale window on the first of the goods, with that item's limits (6 owned, price up to 10,
+        // starting at 5)
         // (the first tap on a slot picks it, the next one uses it)
         GameHost.Run("tap 170 150", "wait 3", "tap 170 150", "wait 3");
         var sale = TradeWindow.GetInstance();
         Assert.Same(sale, GameScreen.ActiveModal);
         Assert.Equal(6, Field<int[]>(sale, "maxValues")[0]);
-        Assert.Equal(5, Field<int[]>(sale, "maxValues")[1]);
+        Assert.Equal((10, 5), (Field<int[]>(sale, "maxValues")[1], Field<int[]>(sale, "values")[1]));
         Tap(StringTable.ConfirmLabel);
         Tap(StringTable.ConfirmLabel);
         Assert.True(GameHost.RunUntil(() => slots.GetAt(2) is ItemBoxWindow.ItemSlot listed && listed.ItemId == 1, 3000));
@@ -467,7 +471,8 @@ public class TownTests : IDisposable
         Tap(StringTable.Text014);
         Assert.True(GameHost.RunUntil(() => TownScreen.units.GetCount() == 0, 3000));
         Assert.Contains("recv 53 (5 bytes): int 1, byte 1", GameHost.ServerLog);
-        Assert.Equal(60, GameBootstrap.Connection.Stats[1]);
+        Assert.Equal(560, GameBootstrap.Connection.Stats[1]);
+        Assert.Contains("+60", GameHost.Labels);
         var town = TownScreen.GetInstance();
         Assert.True(town.isTradeOpen);
         Assert.Equal(0, town.tradeOffers.GetCount());
