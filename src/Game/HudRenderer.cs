@@ -1217,7 +1217,6 @@ namespace Game
 							painter.DrawImageAt(HeaderIconA, 23f, (float)(18 + GameScreen.HintAlpha), 3);
 							painter.DrawImageAt(HeaderIconB, (float)(23 + HeaderIconA.TileWidth() + spacing), (float)(18 + GameScreen.HintAlpha), 3);
 							painter.DrawImageAt(HeaderIconC, (float)(23 + (HeaderIconA.TileWidth() + spacing) * 2), (float)(18 + GameScreen.HintAlpha), 3);
-							// the town's event (TownScreen 17), after its three header icons
 							painter.DrawImageAt(TownScreen.timeSprite, (float)(23 + (HeaderIconA.TileWidth() + spacing) * 3), (float)(18 + GameScreen.HintAlpha), 3);
 						}
 					}
