@@ -76,8 +76,7 @@ public class FishingTests
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == Gameplay.Hud.dnv(), 3000));
         GameHost.Run("wait 3");
         Assert.Contains(StringTable.ScoreLabel + 120, GameHost.Labels);
-        Gameplay.Hud.dnv().__n18a60e19163041bc27d05073(); // the result panel has no close command of its own
-        GameHost.Run("wait 3");
+        ScreenTests.Tap(StringTable.Text215); // the result's Close: back to the fishing
         // Retry stops (44); the server takes the line out (44) and the player is back in the world
         ScreenTests.Tap(StringTable.Retry);
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);

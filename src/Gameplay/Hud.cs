@@ -183,6 +183,7 @@ namespace Gameplay
 		public void Open(string[] names, ObjectList[] lists, ObjectList commands, sbyte[] icons)
 		{
 			dnx(names, lists, commands, icons);
+			dnx(new DrawCommand(StringTable.Text215, new MainScene.CloseHudAction()), 0);
 		}
 
 		// the left command of tab

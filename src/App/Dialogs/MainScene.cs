@@ -761,7 +761,7 @@ namespace App.Dialogs
 			}
 		}
 
-		private class CloseHudAction : IResettable
+		public class CloseHudAction : IResettable
 		{
 			public void Execute()
 			{
