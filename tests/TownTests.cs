@@ -415,6 +415,8 @@ public class TownTests : IDisposable
         Assert.True(GameHost.RunUntil(() => GameScreen.ActiveWindow == Gameplay.MessageWindow.GetInstance(), 3000));
         Assert.Equal(events + 1, GameHost.Count("recv 95 (0 bytes)"));
         Assert.InRange(Gameplay.MessageWindow.Timers[1], 110, 120);
+        GameHost.Run("wait 2"); // each countdown drawn after its line (MessageWindow.Draw: the lines 95 starts with "0")
+        Assert.Contains(GameHost.Labels, l => l.StartsWith(StringTable.EventRunning + " ") && l.Contains(':'));
         Tap(StringTable.ToTitleCaseText(StringTable.JoinLabel));
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("You are in the festival"), 3000));
         Tap("OK");

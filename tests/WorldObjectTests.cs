@@ -36,12 +36,13 @@ public class WorldObjectTests
         Assert.Contains("77 " + StringTable.Text028, GameHost.Labels);
 
         // -111: the player's result (rank 1 of 3, score 100) over the world, which the stand-in sends when the player
-        // says "result" (it has no close command: closed here)
+        // says "result"; its Close goes back to the world
         GameHost.Run("key r", "wait 2", "type result", "wait 2", "key Return");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == Gameplay.Hud.dnv(), 3000));
         GameHost.Run("wait 3");
         Assert.Contains(StringTable.ScoreLabel + 100, GameHost.Labels);
-        Gameplay.Hud.dnv().__n18a60e19163041bc27d05073();
+        Assert.Contains(StringTable.InfoLabels[3] + "1/3", GameHost.Labels);
+        ScreenTests.Tap(StringTable.Text215);
         GameHost.Run("wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }

@@ -61,7 +61,7 @@ public class PrizeLadder : PanelBase
 		}
 		try
 		{
-			tileSheet = new TileSheet(TextureImage.LoadResource(StringTable.FallbackLabels[Controller.Difficulty - 1] + StringResources.GetSuffix()), 65, (Controller.Difficulty == 2) ? 37 : 18);
+			tileSheet = new TileSheet(TextureImage.LoadResource(StringTable.FallbackLabels[Controller.Difficulty - 1] + StringResources.GetPrizeGridPath()), 65, (Controller.Difficulty == 2) ? 37 : 18);
 		}
 		catch (System.Exception)
 		{
