@@ -64,9 +64,11 @@ public class RenderTests
     [Fact]
     public void AFrameTheServerSendsIsDrawnByTheBoardThatAskedForIt()
     {
-        // 89: one of the player's objects, named and without an icon, so its picture is frame 0;
+        // 89 (saying "kite"): one of the player's objects, named and without an icon, so its picture is frame 0;
         // the board (what the top bar's board button opens) shows it and asks the server for frame 0 (-80)
-        Receive(89, w => { w.WriteInt32(701); w.WriteInt32(Game.GameBootstrap.Connection.Team); w.WriteInt16(-1); w.WriteUtf8String("Lamp"); });
+        GameHost.Run("key r", "wait 2", "type kite", "wait 2", "key Return");
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 85 (7 bytes): 00046b69746500")));
+        GameHost.Run("wait 3");
         MainScene.jaw().jbf(GameScreen.ScreenWidth - 10, 30);
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv -80 (2 bytes): 0000")));
         GameHost.Run("wait 3");

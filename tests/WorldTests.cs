@@ -59,21 +59,20 @@ public class WorldTests
         Assert.Contains("carol", GameHost.Labels);
         Assert.Contains("player", GameHost.Labels);
 
-        // 81: dave comes; 81 about the player moves the player and adds no one
-        Receive(81, w => WriteActor(w, 8, "dave", 150, 110));
+        // 81 about the player moves the player and adds no one; saying "walk" (world.txt): dave comes (81) and walks right
+        // to (190, 110) (93); 83 while he walks: he leaves once he stops
         Receive(81, w => WriteActor(w, Player.Team, "player", 130, 125));
         GameHost.Run("wait 3");
+        Assert.Equal((130, 125), (Player.Health, Player.MaxHealth));
+        GameHost.Run("key r", "wait 2", "type walk", "wait 2", "key Return");
+        Assert.True(GameHost.RunUntil(() => GameState.ird(8) is Actor walker && walker.Health > 150, 3000));
         Actor dave = GameState.ird(8);
         Assert.Equal("dave", dave.Label);
         Assert.Equal(3, GameState.Actors.GetCount());
-        Assert.Equal((130, 125), (Player.Health, Player.MaxHealth));
-        Assert.Contains("dave", GameHost.Labels);
-
-        // 93: dave walks right to (190, 110); 83 while he walks: he leaves once he stops
-        Receive(93, w => { w.WriteInt32(8); w.WriteInt32(190 << 16 | 110); });
         Receive(83, w => w.WriteInt32(8));
         GameHost.Run("wait 3");
         Assert.Same(dave, GameState.ird(8));
+        Assert.Contains("dave", GameHost.Labels);
         Assert.InRange(dave.Health, 151, 189);
         Assert.Equal(Walker.DefaultLayer, dave.Layer);
         Assert.True(GameHost.RunUntil(() => GameState.ird(8) == null, 3000));
@@ -82,9 +81,9 @@ public class WorldTests
         Assert.DoesNotContain("dave", GameHost.Labels);
         Assert.Contains("carol", GameHost.Labels);
 
-        // 89 names one of the player's own objects (kept by MainScene); 83 takes it away
-        Receive(89, w => { w.WriteInt32(500); w.WriteInt32(Player.Team); w.WriteInt16(-1); w.WriteUtf8String("kite"); });
-        Assert.Contains(Records(), r => r.drb == 500 && r.dqw == "kite");
+        // saying "kite": 89 names one of the player's own objects (kept by MainScene); 83 takes it away
+        GameHost.Run("key r", "wait 2", "type kite", "wait 2", "key Return");
+        Assert.True(GameHost.RunUntil(() => Records().Any(r => r.drb == 500 && r.dqw == "kite"), 3000));
         Receive(83, w => w.WriteInt32(500));
         Assert.DoesNotContain(Records(), r => r.drb == 500);
 
