@@ -425,6 +425,8 @@ public class TownTests : IDisposable
         Assert.True(GameHost.RunUntil(() => GameScreen.ActiveWindow == Gameplay.MessageWindow.GetInstance(), 3000));
         Assert.Equal(events + 1, GameHost.Count("recv 95 (0 bytes)"));
         Assert.InRange(Gameplay.MessageWindow.Timers[1], 110, 120);
+        GameHost.Run("wait 2"); // each countdown drawn after its line (MessageWindow.Draw: the lines 95 starts with "0")
+        Assert.Contains(GameHost.Labels, l => l.StartsWith(StringTable.EventRunning + " ") && l.Contains(':'));
         Tap(StringTable.ToTitleCaseText(StringTable.JoinLabel));
         var town = TownScreen.GetInstance();
         Assert.True(GameHost.RunUntil(() => TownScreen.activeCityId == 9 && TownScreen.units.GetCount() == 1, 3000));
