@@ -80,6 +80,9 @@ namespace GameServer
 		// the codes this connection has had ('on CODE again' answers only from the second message with that code on)
 		private readonly HashSet<sbyte> seenCodes = new HashSet<sbyte>();
 
+		// the payload of the last message of each code sent to this connection ('while' rules)
+		private readonly System.Collections.Concurrent.ConcurrentDictionary<sbyte, byte[]> lastSent = new System.Collections.Concurrent.ConcurrentDictionary<sbyte, byte[]>();
+
 		private void Handle(sbyte code, byte[] payload)
 		{
 			Program.Log("[" + id + "] recv " + code + " (" + payload.Length + " bytes): " + script.Describe(code, payload));
@@ -89,7 +92,7 @@ namespace GameServer
 			}
 			else
 			{
-				Rule reply = script.FindReply(code, payload, !seenCodes.Add(code));
+				Rule reply = script.FindReply(code, payload, !seenCodes.Add(code), lastSent);
 				if (reply != null)
 				{
 					Send(reply.Message, reply.Line);
@@ -99,7 +102,7 @@ namespace GameServer
 					}
 				}
 			}
-			foreach (Rule push in script.FindPushes(code, payload))
+			foreach (Rule push in script.FindPushes(code, payload, lastSent))
 			{
 				if (push.Delay > 0)
 				{
@@ -204,6 +207,7 @@ namespace GameServer
 					Program.Log("[" + id + "] NOT sent " + message.Code + " (script line " + line + "): " + exception.Message);
 					return;
 				}
+				lastSent[message.Code] = payload;
 			}
 			Program.Log("[" + id + "] send " + message.Code + " (" + payload.Length + " bytes, script line " + line + "): " + Script.Hex(payload, 0));
 		}

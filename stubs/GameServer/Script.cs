@@ -8,6 +8,7 @@
 //   on -41 reply -41 byte 0 short 1 when -41 comes, answer with one -41 frame made of these fields
 //   on -33 0 3 98 97 100 only -33 byte 0 utf "No"   answer as 'reply' does, and send none of the 'after' lines
 //   on -1 8 again reply 80 byte 21  the same, but only when this connection has had a -1 before
+//   on 127 0 while 127 0 reply ...  the same, but only while the last 127 this connection was sent starts 0 (also 'after')
 //   after -33 push 12 int 1         after -33 (and its reply) send this message too; several 'after' lines send several
 //   after -33 broadcast 5 byte 1    the same, but to every open connection
 //   after 45 wait 2000 push 79 ...  the same, this many milliseconds later (as a server's timer would)
@@ -103,6 +104,12 @@ namespace GameServer
 		public bool Again;
 		public int Delay;
 		public int Line;
+		public Rule While;
+
+		public bool Holds(IDictionary<sbyte, byte[]> sent)
+		{
+			return While == null || sent.TryGetValue(While.Code, out byte[] payload) && While.Matches(While.Code, payload);
+		}
 
 		public bool Matches(sbyte code, byte[] payload)
 		{
@@ -128,12 +135,12 @@ namespace GameServer
 		public List<Rule> Rules = new List<Rule>();
 		public string Path;
 
-		public Rule FindReply(sbyte code, byte[] payload, bool again = false)
+		public Rule FindReply(sbyte code, byte[] payload, bool again = false, IDictionary<sbyte, byte[]> sent = null)
 		{
 			Rule found = null;
 			foreach (Rule rule in Rules)
 			{
-				if (rule.Kind == "on" && rule.Matches(code, payload) && (again || !rule.Again) && (found == null || rule.Prefix.Length > found.Prefix.Length))
+				if (rule.Kind == "on" && rule.Matches(code, payload) && (again || !rule.Again) && (sent == null || rule.Holds(sent)) && (found == null || rule.Prefix.Length > found.Prefix.Length))
 				{
 					found = rule;
 				}
@@ -141,12 +148,12 @@ namespace GameServer
 			return found;
 		}
 
-		public List<Rule> FindPushes(sbyte code, byte[] payload)
+		public List<Rule> FindPushes(sbyte code, byte[] payload, IDictionary<sbyte, byte[]> sent = null)
 		{
 			List<Rule> found = new List<Rule>();
 			foreach (Rule rule in Rules)
 			{
-				if (rule.Kind == "after" && rule.Matches(code, payload))
+				if (rule.Kind == "after" && rule.Matches(code, payload) && (sent == null || rule.Holds(sent)))
 				{
 					found.Add(rule);
 				}
@@ -224,12 +231,14 @@ namespace GameServer
 					rule.Kind = word;
 					rule.Line = number;
 					rule.Code = (sbyte)ParseNumber(Expect(tokens, position++, number), -128, 127, number);
-					List<sbyte> prefix = new List<sbyte>();
-					while (position < tokens.Count && !tokens[position].Quoted && IsNumber(tokens[position].Text))
+					rule.Prefix = ParsePrefix(tokens, ref position, number);
+					if (word != "log" && position < tokens.Count && !tokens[position].Quoted && tokens[position].Text == "while")
 					{
-						prefix.Add((sbyte)ParseNumber(tokens[position++], -128, 255, number));
+						position++;
+						rule.While = new Rule();
+						rule.While.Code = (sbyte)ParseNumber(Expect(tokens, position++, number), -128, 127, number);
+						rule.While.Prefix = ParsePrefix(tokens, ref position, number);
 					}
-					rule.Prefix = prefix.ToArray();
 					if (word == "log")
 					{
 						rule.Types = new List<FieldType>();
@@ -282,6 +291,16 @@ namespace GameServer
 				}
 			}
 			return script;
+		}
+
+		private static sbyte[] ParsePrefix(List<Token> tokens, ref int position, int number)
+		{
+			List<sbyte> prefix = new List<sbyte>();
+			while (position < tokens.Count && !tokens[position].Quoted && IsNumber(tokens[position].Text))
+			{
+				prefix.Add((sbyte)ParseNumber(tokens[position++], -128, 255, number));
+			}
+			return prefix.ToArray();
 		}
 
 		private static Field ParseField(List<Token> tokens, ref int position, string folder, int number)

@@ -576,6 +576,10 @@ namespace Game.Screens
 					{
 						duelTimer = -1;
 						actor.State2 = 0;
+						for (int j = 0; j < 2; j++)
+						{
+							((Actor)LobbyScreen.Slots2.GetAt(j)).IsPaused = false;
+						}
 						if (actor.Team == playerSide)
 						{
 							actor.SetMode(10);
