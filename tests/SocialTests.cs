@@ -19,7 +19,7 @@ public class SocialTests
     }
 
     // a tap on a label drawn in the last frame (dx, dy pixels from its middle)
-    static void TapLabel(string text, int dx = 0, int dy = 0)
+    internal static void TapLabel(string text, int dx = 0, int dy = 0)
     {
         var place = UnityEngine.Host.PlayerLoop.LastFrame.Labels.Last(l => l.Text == text).Place;
         GameHost.Run($"tap {(int)(place.x + place.width / 2) + dx} {(int)place.y + 10 + dy}", "wait 3");

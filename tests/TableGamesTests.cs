@@ -162,6 +162,68 @@ public class TableGamesTests : IDisposable
         Logged("recv 113 (2 bytes): byte 1, byte 1");
         Logged("recv 116 (6 bytes): byte 1, byte 1, bytes 1c202428");
         Assert.True(GameHost.RunUntil(() => Hand.All(t => t.code == -1), 3000));
+        // the round is over (51): the tip's OK clears it and the rooms come back
+        Assert.True(GameHost.RunUntil(() => GameScreen.ActiveModal != null, 3000));
+        GameHost.Run("wait 5", "tap 400 450");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MarketMenu.GetInstance() && !LobbyScreen.IsPlaying, 3000));
+    }
+
+    // the table's menu: its entry of command 5 (RetrySession) leaves the table
+    static void LeaveTable()
+    {
+        LobbyScreen.Instance.OnCommand(0);
+        GameHost.Run("wait 5");
+        SocialTests.TapLabel(StringTable.ReadyText);
+    }
+
+    // "bye" said at the table: carol leaves (14); the options menu's Leave (15) brings the room's tables (97), the
+    // player keeps his name and hosts the table he sits at next; room 1's table 3 is mid-round: its state comes (112)
+    [Fact]
+    public void LeavingTheTableKeepsThePlayerAndAMidRoundTableShowsItsRound()
+    {
+        SitAtTable(73);
+        LobbyScreen table = LobbyScreen.Instance;
+        table.OnPointer(12, 0);
+        Assert.True(GameHost.RunUntil(() => UnityEngine.TouchScreenKeyboard.visible, 3000));
+        GameHost.Run("type bye", "key Return", "wait 70", "tap 400 450", "wait 5");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.FindPlayer(7) == null, 3000));
+        LeaveTable();
+        Logged("recv 15 (2 bytes): byte 1, byte 1");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 3000));
+        Assert.Equal("player", GameBootstrap.Connection.Label);
+        GameHost.Run("wait 3", "tap 128 102");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.FindPlayer(1) == GameBootstrap.Connection && LobbyScreen.FindPlayer(7) != null, 3000));
+        Assert.Equal(1, LobbyScreen.HostId);
+        LeaveTable();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance(), 3000));
+        GameHost.Run("wait 3", "tap 480 102");
+        Logged("send 112 (");
+        Assert.True(GameHost.RunUntil(() => LobbyScreen.IsPlaying && LobbyScreen.IsPaused3 && MahjongTable.GetInstance().ScrollOffset == 8, 3000));
+        LeaveTable();
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == ShopMenu.GetInstance() && !LobbyScreen.IsPlaying, 3000));
+    }
+
+    // the rooms' Menu: its third entry asks for the map (127 [0]): the world (80); Join a room (18) seats the player
+    // (98); at the table, Menu > Table info (24) shows it again (98)
+    [Fact]
+    public void TheRoomsMenuGoesToTheMapOrJoinsATableAndTableInfoShowsIt()
+    {
+        EnterHall(73);
+        GameHost.Run("wait 3", "tap 707 446", "wait 5");
+        SocialTests.TapLabel(StringTable.Text076);
+        Logged("recv 127 (1 bytes): 00");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance() && !GameScreen.MessageBox.IsSpeaking, 5000));
+        EnterHall(73);
+        GameHost.Run("wait 3", "tap 707 446", "wait 5");
+        SocialTests.TapLabel(StringTable.Text008);
+        Logged("recv 18 (0 bytes)");
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MahjongTable.GetInstance() && !GameScreen.MessageBox.IsSpeaking, 3000));
+        int shown = GameHost.Count("send 98 ");
+        MahjongTable.GetInstance().OnCommand(0);
+        GameHost.Run("wait 5");
+        SocialTests.TapLabel(StringTable.InfoText);
+        Logged("recv 24 (4 bytes)");
+        Assert.True(GameHost.RunUntil(() => GameHost.Count("send 98 ") > shown && !GameScreen.MessageBox.IsSpeaking, 3000));
     }
 
     // the 13-card table's rules: a card is rank * 4 + suit, rank 12 the 2
@@ -218,8 +280,6 @@ public class TableGamesTests : IDisposable
     [Fact]
     public void PuzzlePartyTapsSlotsSwapsACountAndEndsWithTheResult()
     {
-        // a round the tests before left without the table's Leave (which ends it) is over
-        LobbyScreen.IsPlaying = LobbyScreen.IsPaused3 = false;
         SitAtTable(76, "tap 300 363", "tap 480 102");
         Assert.Same(PuzzleScreen.GetInstance(), GameScreen.CurrentScene);
         GameHost.Run("tap 356 446"); // I'm ready
@@ -365,8 +425,10 @@ public class TableGamesTests : IDisposable
         Assert.Equal(0, cells[1][5].Speed); // carol's swap, 13 up to 5
         Assert.Equal(900, GameBootstrap.Connection.GetTotalScore());
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("-100"), 2000));
-        // the hit paused both players (GemBoardScreen.Update2) and nothing in src unpauses them: the world would not
-        // draw the player (Actor.Paint) in the tests after this one
-        GameBootstrap.Connection.IsPaused = false;
+        // the table's Leave ends the duel; out of the hall, the world draws the player
+        SocialTests.TapLabel(StringTable.LeaveCaption);
+        Assert.False(LobbyScreen.IsPlaying);
+        Dispose();
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("player"), 3000));
     }
 }
