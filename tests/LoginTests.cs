@@ -276,8 +276,11 @@ public class LoginTests
         Assert.Contains("recv -5 (17 bytes): utf \"Kim\", byte 1, byte 5, short 0, short 0, short 2, short 4, short 10", GameHost.ServerLog);
         Assert.Contains("recv 80 (6 bytes): byte 21", GameHost.ServerLog); // MainScene.LoadBoard: area 21
         Assert.Equal(1, Game.GameBootstrap.Connection.Team);
-        // the stand-in sends no image sheet for the parts' frames, so the world could not draw them: the later tests
-        // go on with the player as he was
-        Game.GameBootstrap.Connection.Inventory = new ObjectList();
+        // the world draws him in his five parts (their frames cut from image sheet 0) facing either way: here walking left
+        var sheet = ItemCatalog.GetImage(0)?.Image.Texture;
+        WorldMapTests.TapMap(60, 120);
+        Assert.True(GameHost.RunUntil(() => Game.GameBootstrap.Connection.Layer == App.Core.Walker.BaseLayer, 3000));
+        GameHost.Run("wait 2");
+        Assert.Equal(5, UnityEngine.Host.PlayerLoop.LastFrame.Textures.Count(t => t == sheet));
     }
 }
