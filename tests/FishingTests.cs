@@ -25,7 +25,6 @@ public class FishingTests
     [Fact]
     public void ATapOnAFishingSpotCastsTheLineWhichMovesAndIsDrawnUntilThePlayerStops()
     {
-        var items = Player.Inventory; // the rod the server hands the player is taken back for the tests after this one
         TapAFishingSpot();
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == BattleScreen.GetInstance(), 5000));
         int before = UnityEngine.Host.PlayerLoop.LastFrame.Images; // no line out yet
@@ -83,6 +82,5 @@ public class FishingTests
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv 44 (0 bytes)"), 3000));
         Assert.Equal(0, MainScene.ActivePanels.GetCount());
-        Player.Inventory = items;
     }
 }
