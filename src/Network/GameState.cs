@@ -546,10 +546,6 @@ namespace Network
 					return actor;
 				}
 			}
-			if (GameBootstrap.Connection != null && GameBootstrap.Connection.Team == id)
-			{
-				return GameBootstrap.Connection;
-			}
 			return null;
 		}
 
@@ -918,7 +914,13 @@ namespace Network
 			int goal = iqt(inp.X, inp.Y);
 			player.CanPush = goal != -1 && imt[goal] != TileFloor;
 			doorAhead = player.CanPush && (GameScreen.Backdrop.GetStatusText(inp.X, inp.Y) != null || imt[goal] == 17 || imt[goal] == 86 || imt[goal] == 87);
-			if (start == -1 || goal == -1 || start == goal)
+			if (goal == -1 || imt[goal] == TileWall)
+			{
+				player.State2 = 0;
+				ipl = 0;
+				return;
+			}
+			if (start == -1 || start == goal)
 			{
 				player.SetTarget(inp.X, inp.Y);
 				ipl = 0;

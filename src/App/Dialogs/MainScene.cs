@@ -123,7 +123,7 @@ namespace App.Dialogs
 
 		public void OnEnter()
 		{
-			Show();
+			LoadBoard();
 		}
 
 		public void ResumeGame()
