@@ -30,10 +30,29 @@ public class HouseTests
         GameHost.Run("wait 3");
     }
 
+    // Exit >: the world's map comes from the server (80), as at the world's first entry
     static void LeaveHouse()
     {
         OpenMenu();
-        Tap(StringTable.Text023); // Exit >
+        Tap(StringTable.Text023);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
+    }
+
+    static Gameplay.Actor Player => Game.GameBootstrap.Connection;
+
+    // Menu > Visit Friends, Visit Friends before My House was ever opened: the login told the player's house kind
+    // (-53 [0]), so the houses of his kind are listed; Close goes back to the world
+    [Fact]
+    public void VisitFriendsListsTheHousesOfThePlayersKindFromTheStart()
+    {
+        Assert.True(Logged("send -73")); // the tileset that answer asked for
+        GameHost.Run("wait 5");
+        OpenMenu();
+        Tap(StringTable.Text291);
+        Tap(StringTable.Text291);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == Resources2.ihl(), 3000));
+        Assert.Contains("erin", GameHost.Labels);
+        Tap(StringTable.CloseLabel);
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
 
@@ -56,7 +75,38 @@ public class HouseTests
         Assert.Contains(StringTable.Text218, GameHost.Labels);
         Assert.Contains(StringTable.Text276, GameHost.Labels);
         Tap(StringTable.Text023);
-        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
+    }
+
+    // a tap on the house's wall (row 0) or above the house walks the player nowhere: he stays on his floor cell (no -89)
+    [Fact]
+    public void ATapOnTheWallOrOutsideTheHouseLeavesThePlayerWhereHeStands()
+    {
+        int told = GameHost.Count("recv -89");
+        EnterHouse();
+        Assert.True(GameHost.RunUntil(() => GameHost.Count("recv -89") > told, 3000));
+        told = GameHost.Count("recv -89");
+        var stands = (Player.Health, Player.MaxHealth);
+        WorldMapTests.TapMap(60, 12);
+        GameHost.Run("wait 60");
+        WorldMapTests.TapMap(60, -48);
+        GameHost.Run("wait 60");
+        Assert.Equal(stands, (Player.Health, Player.MaxHealth));
+        Assert.Equal(told, GameHost.Count("recv -89"));
+        LeaveHouse();
+    }
+
+    // Exit >: the world's map comes back (80 [21 0], answered with the map) and the house's visitor with the house's map goes
+    [Fact]
+    public void LeavingTheHouseBringsTheWorldsMapBack()
+    {
+        EnterHouse();
+        Assert.NotNull(GameState.ird(7));
+        int asked = GameHost.Count("recv 80 (6 bytes): byte 21, byte 0");
+        LeaveHouse();
+        Assert.Equal(asked + 1, GameHost.Count("recv 80 (6 bytes): byte 21, byte 0"));
+        Assert.Equal((21, 36), (GameState.imm, (int)GameState.imr));
+        Assert.Null(GameState.ird(7));
     }
 
     // Decorate > Floor & Walls: the palette (-13), a tile picked from it painted on a floor cell, Done sends the tiles (-16)
@@ -143,6 +193,15 @@ public class HouseTests
         LeaveHouse();
     }
 
+    // the chair bought, the editing is over and the player stands in the house again, drawn
+    [Fact]
+    public void ThePlayerStandsInTheHouseAgainOnceTheChairIsBought()
+    {
+        BuyAChair();
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(Player.Label), 3000), string.Join("|", GameHost.Labels));
+        LeaveHouse();
+    }
+
     // Decorate > Arrange: a tap picks the chair, a drag moves it a cell right, its ✓ handle tells the server (-71)
     [Fact]
     public void AChairDraggedToAnotherCellIsMovedThere()
@@ -208,8 +267,6 @@ public class HouseTests
     [Fact]
     public void AFriendPickedFromTheHouseListHasHisHouseOpened()
     {
-        EnterHouse(); // the player's house kind (0) and the tileset
-        LeaveHouse();
         OpenMenu();
         Tap(StringTable.Text291);
         Tap(StringTable.Text291);
@@ -226,7 +283,7 @@ public class HouseTests
         OpenMenu();
         Assert.DoesNotContain(StringTable.Text276, GameHost.Labels);
         Tap(StringTable.Text023);
-        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
     }
 
     // LevelScreen's menu 4 (only the swap lists' Menu opens it, and nothing opens those; the test does): Reset house, Yes: -88 [2][0], the house comes back bare
