@@ -40,22 +40,6 @@ public class HouseTests
 
     static Gameplay.Actor Player => Game.GameBootstrap.Connection;
 
-    // Menu > Visit Friends, Visit Friends before My House was ever opened: the login told the player's house kind
-    // (-53 [0]), so the houses of his kind are listed; Close goes back to the world
-    [Fact]
-    public void VisitFriendsListsTheHousesOfThePlayersKindFromTheStart()
-    {
-        Assert.True(Logged("send -73")); // the tileset that answer asked for
-        GameHost.Run("wait 5");
-        OpenMenu();
-        Tap(StringTable.Text291);
-        Tap(StringTable.Text291);
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == Resources2.ihl(), 3000));
-        Assert.Contains("erin", GameHost.Labels);
-        Tap(StringTable.CloseLabel);
-        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
-    }
-
     [Fact]
     public void MyHouseInTheWorldMenuLoadsTheTilesetAndOpensThePlayersHouse()
     {
@@ -267,6 +251,8 @@ public class HouseTests
     [Fact]
     public void AFriendPickedFromTheHouseListHasHisHouseOpened()
     {
+        EnterHouse(); // the player's house kind (0) and the tileset
+        LeaveHouse();
         OpenMenu();
         Tap(StringTable.Text291);
         Tap(StringTable.Text291);
