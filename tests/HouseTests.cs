@@ -31,12 +31,15 @@ public class HouseTests
         GameHost.Run("wait 3");
     }
 
+    // Exit >: the world's map comes from the server (80), as at the world's first entry
     static void LeaveHouse()
     {
         OpenMenu();
-        Tap(StringTable.Text023); // Exit >
-        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+        Tap(StringTable.Text023);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
     }
+
+    static Gameplay.Actor Player => Game.GameBootstrap.Connection;
 
     [Fact]
     public void MyHouseInTheWorldMenuLoadsTheTilesetAndOpensThePlayersHouse()
@@ -57,7 +60,38 @@ public class HouseTests
         Assert.Contains(StringTable.Text218, GameHost.Labels);
         Assert.Contains(StringTable.Text276, GameHost.Labels);
         Tap(StringTable.Text023);
-        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
+    }
+
+    // a tap on the house's wall (row 0) or above the house walks the player nowhere: he stays on his floor cell (no -89)
+    [Fact]
+    public void ATapOnTheWallOrOutsideTheHouseLeavesThePlayerWhereHeStands()
+    {
+        int told = GameHost.Count("recv -89");
+        EnterHouse();
+        Assert.True(GameHost.RunUntil(() => GameHost.Count("recv -89") > told, 3000));
+        told = GameHost.Count("recv -89");
+        var stands = (Player.Health, Player.MaxHealth);
+        WorldMapTests.TapMap(60, 12);
+        GameHost.Run("wait 60");
+        WorldMapTests.TapMap(60, -48);
+        GameHost.Run("wait 60");
+        Assert.Equal(stands, (Player.Health, Player.MaxHealth));
+        Assert.Equal(told, GameHost.Count("recv -89"));
+        LeaveHouse();
+    }
+
+    // Exit >: the world's map comes back (80 [21 0], answered with the map) and the house's visitor with the house's map goes
+    [Fact]
+    public void LeavingTheHouseBringsTheWorldsMapBack()
+    {
+        EnterHouse();
+        Assert.NotNull(GameState.ird(7));
+        int asked = GameHost.Count("recv 80 (6 bytes): byte 21, byte 0");
+        LeaveHouse();
+        Assert.Equal(asked + 1, GameHost.Count("recv 80 (6 bytes): byte 21, byte 0"));
+        Assert.Equal((21, 36), (GameState.imm, (int)GameState.imr));
+        Assert.Null(GameState.ird(7));
     }
 
     // Decorate > Floor & Walls: the palette (-13), a tile picked from it painted on a floor cell, Done sends the tiles (-16)
@@ -141,6 +175,8 @@ public class HouseTests
     {
         BuyAChair();
         Assert.Equal((48, 48), (Chair.Health, Chair.MaxHealth));
+        // the editing is over and the player stands in the house again, drawn
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(Player.Label), 3000), string.Join("|", GameHost.Labels));
     }
 
     // the chair just bought, Decorate > Arrange: a tap picks it, a drag moves it a cell right, its ✓ handle tells the server (-71)
@@ -223,7 +259,7 @@ public class HouseTests
         OpenMenu();
         Assert.DoesNotContain(StringTable.Text276, GameHost.Labels);
         Tap(StringTable.Text023);
-        Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
     }
 
     // LevelScreen's menu 4 (only the swap lists' Menu opens it, and nothing opens those; the test does): Reset house, Yes: -88 [2][0], the house comes back bare
