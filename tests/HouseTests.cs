@@ -41,6 +41,31 @@ public class HouseTests
 
     static Gameplay.Actor Player => Game.GameBootstrap.Connection;
 
+    // Menu > Visit Friends before My House was ever opened (LevelScreen.SelectUnitType, for the kind of the player's own
+    // house, which the login told: -53 [0]), Visit Friends: the players (-48) and their houses' kinds (-53 [1]); those of
+    // the player's kind are listed (Resources2); one picked and Select opens his house (-55)
+    [Fact]
+    public void AFriendPickedFromTheHouseListHasHisHouseOpened()
+    {
+        OpenMenu();
+        Tap(StringTable.Text291);
+        Tap(StringTable.Text291);
+        Assert.True(Logged("recv -48 (0 bytes)"));
+        Assert.True(Logged("recv -53 (1 bytes): byte 1"));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == Resources2.ihl(), 3000));
+        Assert.Equal(new[] { "erin" }, Enumerable.Range(0, Resources2.WaitingList.GetCount()).Select(i => ((Gameplay.Actor)Resources2.WaitingList.GetAt(i)).Label));
+        Tap("erin");
+        Tap(StringTable.Text042); // Select
+        Assert.True(Logged("recv -55 (4 bytes): int 9"));
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == LevelScreen.GetInstance() && LevelScreen.GetInstance().levelId == 9, 3000));
+        Assert.Equal((5, 3), ((int)GameState.Columns, (int)GameState.Rows));
+        // a visitor's menu has only the way out
+        OpenMenu();
+        Assert.DoesNotContain(StringTable.Text276, GameHost.Labels);
+        Tap(StringTable.Text023);
+        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
+    }
+
     [Fact]
     public void MyHouseInTheWorldMenuLoadsTheTilesetAndOpensThePlayersHouse()
     {
@@ -233,33 +258,6 @@ public class HouseTests
         Assert.True(Logged("recv -51 (4 bytes): byte 0, byte 0, short 7")); // the player's id, 7
         Assert.True(GameHost.RunUntil(() => GameState.ird(7) == null, 3000));
         LeaveHouse();
-    }
-
-    // Menu > Visit Friends (LevelScreen.SelectUnitType, for the kind of the player's own house), Visit Friends: the players
-    // (-48) and their houses' kinds (-53 [1]); those of the player's kind are listed (Resources2); one picked and Select
-    // opens his house (-55)
-    [Fact]
-    public void AFriendPickedFromTheHouseListHasHisHouseOpened()
-    {
-        EnterHouse(); // the player's house kind (0) and the tileset
-        LeaveHouse();
-        OpenMenu();
-        Tap(StringTable.Text291);
-        Tap(StringTable.Text291);
-        Assert.True(Logged("recv -48 (0 bytes)"));
-        Assert.True(Logged("recv -53 (1 bytes): byte 1"));
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == Resources2.ihl(), 3000));
-        Assert.Equal(new[] { "erin" }, Enumerable.Range(0, Resources2.WaitingList.GetCount()).Select(i => ((Gameplay.Actor)Resources2.WaitingList.GetAt(i)).Label));
-        Tap("erin");
-        Tap(StringTable.Text042); // Select
-        Assert.True(Logged("recv -55 (4 bytes): int 9"));
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == LevelScreen.GetInstance() && LevelScreen.GetInstance().levelId == 9, 3000));
-        Assert.Equal((5, 3), ((int)GameState.Columns, (int)GameState.Rows));
-        // a visitor's menu has only the way out
-        OpenMenu();
-        Assert.DoesNotContain(StringTable.Text276, GameHost.Labels);
-        Tap(StringTable.Text023);
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance(), 3000));
     }
 
     // LevelScreen's menu 4 (only the swap lists' Menu opens it, and nothing opens those; the test does): Reset house, Yes: -88 [2][0], the house comes back bare

@@ -34,6 +34,9 @@ public class LoginTests
     // taps a point of the game's canvas (the host's 800x480 window shows it scaled)
     static void TapGame(int x, int y) => GameHost.Run($"tap {x * 800 / GameScreen.ScreenWidth} {y * 480 / GameScreen.ScreenHeight}", "wait 3");
 
+    // the world is open (80) and its burst handled, up to the player's house kind (-53 [0]), which shows the world again
+    static bool InTheWorld() => GameScreen.CurrentScene == MainScene.GetInstance() && Game.GameBootstrap.Connection.PendingAction != -1;
+
     static void ToTheLobby()
     {
         Login.Show(); // as LoadingScreen.ReturnToMenu shows it
@@ -155,7 +158,7 @@ public class LoginTests
         Assert.Equal("alicex", Login.UserNameField.GetText());
         Login.UserNameField.SetText("alice");
         GameHost.Run("tap 300 340"); // log in
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
+        Assert.True(GameHost.RunUntil(InTheWorld));
         // the next start's LoginScreen reads them back (LoadSession) and its lobby offers to play as alice
         var next = new LoginScreen();
         next.LoadSession();
@@ -186,7 +189,7 @@ public class LoginTests
         Assert.Contains(StringTable.Text506, GameHost.Labels);
         int byDevice = GameHost.Count("recv -32 ");
         GameHost.Run("tap 380 300"); // Play Now: -87 [1]; the server's guest account (-42) logs in by device id (-32)
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
+        Assert.True(GameHost.RunUntil(InTheWorld));
         Assert.Contains("recv -87 (1 bytes): byte 1", GameHost.ServerLog);
         Assert.Equal(byDevice + 1, GameHost.Count("recv -32 "));
 
@@ -203,7 +206,7 @@ public class LoginTests
         Assert.Equal(new[] { "North", "South" }, Game.GameBootstrap.ResourceTable[0][0].Skip(1));
         Assert.Equal(new[] { 19129, 19130 }, Game.GameBootstrap.CommandArgs[0][0]); // the CR cut off, not a digit
         Tap("South");
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
+        Assert.True(GameHost.RunUntil(InTheWorld));
         Assert.Equal(19130, ((System.Net.IPEndPoint)Main.sessionGame.fay.Client.RemoteEndPoint).Port);
         Assert.Equal((0, 1), (ScrollScreen.lineIndex, ScrollScreen.charIndex));
         Assert.Equal(byDevice + 2, GameHost.Count("recv -32 "));
@@ -272,7 +275,7 @@ public class LoginTests
         Assert.Equal(2, start.tier50Index);
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(StringTable.Text099 + " 2"), 1000), Shown);
         Tap(StringTable.Text201); // Done: -5 with the name and the parts; 1 = made, then the first scene
-        Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance()));
+        Assert.True(GameHost.RunUntil(InTheWorld));
         Assert.Contains("recv -5 (17 bytes): utf \"Kim\", byte 1, byte 5, short 0, short 0, short 2, short 4, short 10", GameHost.ServerLog);
         Assert.Contains("recv 80 (6 bytes): byte 21", GameHost.ServerLog); // MainScene.LoadBoard: area 21
         Assert.Equal(1, Game.GameBootstrap.Connection.Team);

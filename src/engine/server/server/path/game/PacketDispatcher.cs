@@ -107,6 +107,7 @@ namespace App.Core
 						}
 					}
 					MainScene.pendingSceneId = mapId;
+					ServerPacketHandler.Register();
 					ServerPacketHandler3.Register();
 					SceneUpdateHandler.Register();
 					ServerPacketHandler2.RegisterHandler();
