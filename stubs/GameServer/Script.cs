@@ -135,12 +135,12 @@ namespace GameServer
 		public List<Rule> Rules = new List<Rule>();
 		public string Path;
 
-		public Rule FindReply(sbyte code, byte[] payload, bool again = false, IDictionary<sbyte, byte[]> sent = null)
+		public Rule FindReply(sbyte code, byte[] payload, bool again, IDictionary<sbyte, byte[]> sent)
 		{
 			Rule found = null;
 			foreach (Rule rule in Rules)
 			{
-				if (rule.Kind == "on" && rule.Matches(code, payload) && (again || !rule.Again) && (sent == null || rule.Holds(sent)) && (found == null || rule.Prefix.Length > found.Prefix.Length))
+				if (rule.Kind == "on" && rule.Matches(code, payload) && (again || !rule.Again) && rule.Holds(sent) && (found == null || rule.Prefix.Length > found.Prefix.Length))
 				{
 					found = rule;
 				}
@@ -148,12 +148,12 @@ namespace GameServer
 			return found;
 		}
 
-		public List<Rule> FindPushes(sbyte code, byte[] payload, IDictionary<sbyte, byte[]> sent = null)
+		public List<Rule> FindPushes(sbyte code, byte[] payload, IDictionary<sbyte, byte[]> sent)
 		{
 			List<Rule> found = new List<Rule>();
 			foreach (Rule rule in Rules)
 			{
-				if (rule.Kind == "after" && rule.Matches(code, payload) && (sent == null || rule.Holds(sent)))
+				if (rule.Kind == "after" && rule.Matches(code, payload) && rule.Holds(sent))
 				{
 					found.Add(rule);
 				}
