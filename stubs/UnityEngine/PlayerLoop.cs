@@ -20,9 +20,9 @@ namespace UnityEngine.Host
     {
         public int Frame;
         public readonly List<LabelRecord> Labels = new List<LabelRecord>();
-        public int Images;
         /// <summary>The texture of each image drawn, in drawing order.</summary>
         public readonly List<Texture> Textures = new List<Texture>();
+        public int Images => Textures.Count;
     }
 
     public static class PlayerLoop
@@ -134,7 +134,7 @@ namespace UnityEngine.Host
 
         internal static void RecordImage(Texture texture)
         {
-            if (recording != null) { recording.Images++; recording.Textures.Add(texture); }
+            if (recording != null) recording.Textures.Add(texture);
         }
 
         internal static void BeginGroup(Rect position)
