@@ -214,9 +214,11 @@ namespace Network
 			this.SendOptional(102, first, second, -1);
 		}
 
+		// the stall's extra slot (ItemBoxWindow.ModeAction): 0 asks its price, 1 buys it; its answer is 103 [2 mode ...], and
+		// the stall's open (0), market (1), refresh (7) and price table (8) start with their answers' kinds too
 		public void SendSByteCode103(sbyte mode)
 		{
-			this.SendBytes(103, mode);
+			this.SendBytes(103, 2, mode);
 		}
 
 		public void SendCode103Seven()

@@ -374,18 +374,12 @@ public class TownTests : IDisposable
         OpenStallPrompt(1);
         var stall = ItemBoxWindow.GetInstance();
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == stall && stall.IsSelectMode, 3000));
-        // after the four slots, the one to buy (the stall's 103/0 said there are more): it asks with 103 [0], answered by the stall
-        int asks = GameHost.Count("recv 103 (1 bytes): byte 0");
+        // after the four slots, the one to buy (the stall's 103/0 said there are more) asks its price (103 [2 0]): 50 gold;
+        // OK buys it (103 [2 1]); 103 [2 1 5 false]: five slots, none more to buy
         GameHost.Run("wait 5", SlotTap(4), "wait 3", SlotTap(4), "wait 3");
-        Assert.True(GameHost.RunUntil(() => GameHost.Count("recv 103 (1 bytes): byte 0") == asks + 1, 3000));
-        GameHost.Run("wait 10");
-        // the price (103 [2 0 gold, 50]): OK buys it (103 [1]); 103 [2 1 5 false]: five slots, none more to buy
-        var price = new ByteWriter();
-        price.WriteSByte(2); price.WriteSByte(0); price.WriteSByte(0); price.WriteInt32(50);
-        PacketDispatcher.GetInstance().HandleMessage(new Packet(103, price.ToArray()));
+        Assert.True(GameHost.RunUntil(() => GameScreen.MessageBox.IsOpen && GameHost.Labels.Any(l => l.Contains(" 50")), 3000));
         Tap(StringTable.ConfirmLabel);
         Assert.True(GameHost.RunUntil(() => stall.EnabledSlots == 5 && !Field<bool>(stall, "canExpand"), 3000));
-        Assert.Contains("recv 103 (1 bytes): byte 1", GameHost.ServerLog);
         GameHost.Run("tap 20 300", "wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
     }
