@@ -76,7 +76,9 @@ public static class GameHost
             Core.GameScreen.ActiveWindow = null;
             App.Dialogs.MainScene.GetInstance().Show();
         }
-        RunUntil(() => Core.GameScreen.CurrentScene == App.Dialogs.MainScene.GetInstance());
+        // the world's burst ends with the player's house kind (-53); a first start asks for its tileset (-73), whose answer
+        // closes what is open (LevelScreen.SaveLevelData)
+        RunUntil(() => Core.GameScreen.CurrentScene == App.Dialogs.MainScene.GetInstance() && App.Dialogs.LevelScreen.GetInstance().levelData?.Image != null);
     }
 
     sealed class LogWriter : TextWriter

@@ -31,9 +31,8 @@ public class WorldObjectTests
         // 84: money, fullness and moves; each change floats over the player
         int money = Player.Stats[0];
         WorldMapTests.Receive(84, w => { w.WriteInt32(money + 77); w.WriteInt32(50); w.WriteInt32(20); });
-        GameHost.Run("wait 3");
         Assert.Equal(money + 77, Player.Stats[0]);
-        Assert.Contains("77 " + StringTable.Text028, GameHost.Labels);
+        Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("77 " + StringTable.Text028), 5000)); // after the login's own
 
         // -111: the player's result (rank 1 of 3, score 100) over the world, which the stand-in sends when the player
         // says "result"; its Close goes back to the world
