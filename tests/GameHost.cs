@@ -29,7 +29,7 @@ public static class GameHost
         if (started) return;
         started = true;
         Console.SetOut(new LogWriter());
-        UnityEngine.Application.persistentDataPath = Directory.CreateTempSubdirectory("program-test").FullName;
+        UnityEngine.Application.persistentDataPath = Path.Combine(Directory.CreateTempSubdirectory("program-test").FullName, "program-data"); // a first start: no data folder yet
         string script = Path.Combine(AppContext.BaseDirectory, "start-to-world.txt");
         new Thread(() => GameServer.Program.Main(new[] { script })) { IsBackground = true }.Start();
         UnityPlayer.Player.BuildScene();

@@ -15,6 +15,11 @@ public partial class GameTests
         // GameHost.Start ran frames until LoadingScreen was current and a frame drew it
         Assert.Contains(GameHost.LoadingScreenLabels, l => l.Length > 0);
         Assert.True(Main.sessionGame != null && Main.sessionData != null);
+        // the handshake after -79 makes the device's random id, keeps it in the data folder and sends it with -86
+        Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains("recv -86 ")));
+        string id = File.ReadAllText(Path.Combine(Application.persistentDataPath, "device_id"));
+        Assert.Matches("^[0-9a-z]{8}$", id);
+        Assert.Contains($"recv -86 (49 bytes): byte 2, byte 13, utf \"0123456789abcdef\", utf \"Stand-in device\", utf \"{id}\", bool false, byte 0", GameHost.ServerLog);
     }
 
     [Fact]

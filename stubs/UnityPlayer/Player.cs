@@ -77,6 +77,7 @@ namespace UnityPlayer
 		/// AudioSource Main plays through, the canvas, and the splash object with ProcessToGame and its images and text.</summary>
 		public static void BuildScene()
 		{
+			Directory.CreateDirectory(Application.persistentDataPath); // Unity makes the data folder before the game runs
 			// AudioPlayer looks this object up with GameObject.Find(StringResources.GetString36()); StringResources is internal.
 			string mainName = (string)typeof(global::Main).Assembly.GetType("App.Localization.StringResources").GetMethod("GetString36").Invoke(null, null);
 			GameObject mainObject = new GameObject(mainName);
