@@ -141,7 +141,6 @@ namespace UnityEngine
 
         public static void Save()
         {
-            Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
         }
     }
