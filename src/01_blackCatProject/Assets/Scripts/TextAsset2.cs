@@ -156,7 +156,7 @@ namespace Core
 		{
 			if (position < Data.Length)
 			{
-				return ReadSignedByte();
+				return ReadUnsignedByte();
 			}
 			return -1;
 		}
