@@ -225,7 +225,7 @@ namespace Gameplay
 				}
 				else if (scrollOffset > maxScroll)
 				{
-					if (scrollOffset < maxScroll + viewHeight / 2)
+					if (scrollOffset > maxScroll + viewHeight / 2)
 					{
 						scrollOffset = maxScroll + viewHeight / 2;
 						targetOffset = maxScroll;

@@ -232,7 +232,7 @@ namespace App.Dialogs
 				}
 				else if (scrollY > scrollMax)
 				{
-					if (scrollY < scrollMax + overscroll / 2)
+					if (scrollY > scrollMax + overscroll / 2)
 					{
 						scrollY = scrollMax + overscroll / 2;
 						scrollTarget = scrollMax;

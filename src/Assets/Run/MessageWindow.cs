@@ -514,7 +514,7 @@ namespace Gameplay
 				}
 				else if (ScrollOffset > MaxScroll)
 				{
-					if (ScrollOffset < MaxScroll + range / 2)
+					if (ScrollOffset > MaxScroll + range / 2)
 					{
 						ScrollOffset = MaxScroll + range / 2;
 						ScrollTarget = MaxScroll;

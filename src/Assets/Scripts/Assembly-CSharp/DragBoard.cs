@@ -298,7 +298,7 @@ namespace App.Dialogs
 				}
 				else if (ScrollX > MaxScrollX)
 				{
-					if (ScrollX < MaxScrollX + OverscrollX / 2)
+					if (ScrollX > MaxScrollX + OverscrollX / 2)
 					{
 						ScrollX = MaxScrollX + OverscrollX / 2;
 						TargetScrollX = MaxScrollX;

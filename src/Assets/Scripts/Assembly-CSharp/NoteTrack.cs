@@ -364,7 +364,7 @@ namespace App.Dialogs
 				}
 				else if (ScrollPosition > MaxScroll)
 				{
-					if (ScrollPosition < MaxScroll + overscrollLimit / 2)
+					if (ScrollPosition > MaxScroll + overscrollLimit / 2)
 					{
 						ScrollPosition = MaxScroll + overscrollLimit / 2;
 						ScrollTarget = MaxScroll;

@@ -452,7 +452,7 @@ public class ShopMenu : App.Dialogs.SlotBar
             {
                 if (this.scrollOffset > this.maxScroll)
                 {
-                    if (this.scrollOffset < this.maxScroll + this.viewportHeight / 2)
+                    if (this.scrollOffset > this.maxScroll + this.viewportHeight / 2)
                     {
                         this.scrollOffset = this.maxScroll + this.viewportHeight / 2;
                         this.scrollPosition = this.maxScroll;

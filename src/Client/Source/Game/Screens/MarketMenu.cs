@@ -461,7 +461,7 @@ public class MarketMenu : App.Dialogs.SlotBar
             {
                 if (this.scrollOffset > this.maxScroll)
                 {
-                    if (this.scrollOffset < this.maxScroll + this.viewportHeight / 2)
+                    if (this.scrollOffset > this.maxScroll + this.viewportHeight / 2)
                     {
                         this.scrollOffset = this.maxScroll + this.viewportHeight / 2;
                         this.scrollPosition = this.maxScroll;

@@ -579,7 +579,7 @@ public class ScrollPanel: Controller{
 				}
 			}
 			else if( scroll > scrollMax ){
-				if( scroll < scrollMax + overscroll / 2 ){
+				if( scroll > scrollMax + overscroll / 2 ){
 					scroll = scrollMax + overscroll / 2;
 					scrollTarget = scrollMax;
 					scrollVelocity = 0;

@@ -490,7 +490,7 @@ public class FormationEditor : BaseScreen {
 					this.scrollMomentum = 0;
 				}
 			} else if (this.scrollPos > this.maxScroll) {
-				if (this.scrollPos < this.maxScroll + this.viewWidth / 2) {
+				if (this.scrollPos > this.maxScroll + this.viewWidth / 2) {
 					this.scrollPos = this.maxScroll + this.viewWidth / 2;
 					this.scrollTarget = this.maxScroll;
 					this.scrollMomentum = 0;

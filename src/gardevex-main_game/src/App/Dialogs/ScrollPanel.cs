@@ -333,7 +333,7 @@ namespace App.Dialogs
 				}
 				else if (scrollTarget > scrollLimit)
 				{
-					if (scrollTarget < scrollLimit + listHeight / 2)
+					if (scrollTarget > scrollLimit + listHeight / 2)
 					{
 						scrollTarget = scrollLimit + listHeight / 2;
 						scrollPosition = scrollLimit;

@@ -226,7 +226,7 @@ namespace App.Dialogs
 				}
 				else if (scrollPosition > scrollLimit)
 				{
-					if (scrollPosition < scrollLimit + scrollMargin / 2)
+					if (scrollPosition > scrollLimit + scrollMargin / 2)
 					{
 						scrollPosition = scrollLimit + scrollMargin / 2;
 						scrollTarget = scrollLimit;
@@ -284,7 +284,7 @@ namespace App.Dialogs
 				}
 				else if (crossScrollPosition > crossScrollLimit)
 				{
-					if (crossScrollPosition < crossScrollLimit + crossScrollMargin / 2)
+					if (crossScrollPosition > crossScrollLimit + crossScrollMargin / 2)
 					{
 						crossScrollPosition = crossScrollLimit + crossScrollMargin / 2;
 						crossScrollTarget = crossScrollLimit;

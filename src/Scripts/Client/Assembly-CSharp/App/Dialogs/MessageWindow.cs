@@ -723,7 +723,7 @@ namespace App.Dialogs
 				}
 				else if (this.scrollOffset > this.scrollMax)
 				{
-					if (this.scrollOffset < this.scrollMax + this.scrollOverflow / 2)
+					if (this.scrollOffset > this.scrollMax + this.scrollOverflow / 2)
 					{
 						this.scrollOffset = this.scrollMax + this.scrollOverflow / 2;
 						this.scrollTarget = this.scrollMax;
