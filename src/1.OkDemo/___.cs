@@ -443,7 +443,7 @@ namespace Core
 					}
 					if (Input.touchCount > 1 || Input.GetKey(KeyCode.UpArrow) || Input.GetKey(KeyCode.DownArrow))
 					{
-						if (GameScreen.ActiveModal == null && GameScreen.OverlayScreen == null && GameScreen.CurrentScene != App.Dialogs.Resources2.ifl && GameScreen.CurrentScene != Gameplay.Hud.djt)
+						if (Input.touchCount > 1 && GameScreen.ActiveModal == null && GameScreen.OverlayScreen == null && GameScreen.CurrentScene != App.Dialogs.Resources2.ifl && GameScreen.CurrentScene != Gameplay.Hud.djt)
 						{
 							Touch touch = Input.GetTouch(0);
 							Touch touch2 = Input.GetTouch(1);
@@ -933,7 +933,6 @@ namespace Core
 
 		public void UpdateFlash()
 		{
-			GameScreen.InputMode = -1;
 			if (GameScreen.InputMode == 1)
 			{
 				this.flashOffset += 15;
