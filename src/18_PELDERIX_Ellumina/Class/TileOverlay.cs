@@ -109,7 +109,7 @@ namespace Gameplay
 				progress = 30;
 			}
 			painter.DrawTextureFlippedInt(HudRenderer.MenuTextures[0], cursorX * 24 - 3, cursorY * 24 - 32, 31, 4, 0);
-			painter.DrawTextureFlippedInt(HudRenderer.MenuTextures[2], cursorX * 24 - 3, cursorY * 24 - 32, progress * 31 / 100, 4, 0);
+			painter.DrawTextureFlippedInt(HudRenderer.MenuTextures[2], cursorX * 24 - 3, cursorY * 24 - 32, progress * 31 / 30, 4, 0);
 			int shift;
 			shift = 0;
 			if (HasRightIcon)
