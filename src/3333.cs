@@ -204,7 +204,7 @@ namespace Game.Screens
 					q2.IsVisible = false;
 					this.startX = q2.Health;
 					this.startY = q2.MaxHealth;
-					this.lastSlotIndex = l;
+					this.lastSlotIndex = this.slots.GetCount();
 				}
 				this.slots.Add(q2);
 			}
@@ -304,7 +304,7 @@ namespace Game.Screens
 						{
 							if (!q.IsPaused)
 							{
-								if (GameScreen.IsPointInRectFloat((float)(q.Health - this.slotWidth / 2), (float)(q.MaxHealth - this.slotHeight - CameraViewport.GetShared().ViewY), (float)this.slotWidth, (float)this.slotHeight))
+								if (GameScreen.IsPointInRectFloat((float)(q.Health - this.slotWidth / 2 - CameraViewport.GetShared().ViewX), (float)(q.MaxHealth - this.slotHeight - CameraViewport.GetShared().ViewY), (float)this.slotWidth, (float)this.slotHeight))
 								{
 									if (GameScreen.IsDragging)
 									{
