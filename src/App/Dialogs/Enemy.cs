@@ -308,7 +308,16 @@ namespace App.Dialogs
             {
                 CardInfo card = ItemCatalog.SpriteFrames[(int)renderer.TileIds[Enemy.frameSequences[this.State][this.Timer]]];
                 gl.DrawImageAt(Enemy.Materials[this.airborne ? 0 : 1], (float)x, (float)(y - 1), 3);
-                gl.DrawImageAligned(ItemCatalog.GetFrameData((int)card.ImageId).Image, (int)card.SourceX, (int)card.SourceY, (int)card.Width, (int)card.Height, (int)this.Layer, x + renderer.TileOffsetsX[Enemy.frameSequences[this.State][this.Timer]] - ((this.Layer == Walker.BaseLayer) ? (renderer.TileOffsetsX[Enemy.frameSequences[this.State][this.Timer]] * 2 + card.Width) : 0), num + this.bobOffset, 0);
+                FrameData frameData = ItemCatalog.GetFrameData((int)card.ImageId);
+                if (frameData == null)
+                {
+                    return;
+                }
+                if (frameData.Image == null)
+                {
+                    frameData.Image = TrigMath.ToAd(ByteConverter.ToBytes(frameData.Data));
+                }
+                gl.DrawImageAligned(frameData.Image, (int)card.SourceX, (int)card.SourceY, (int)card.Width, (int)card.Height, (int)this.Layer, x + renderer.TileOffsetsX[Enemy.frameSequences[this.State][this.Timer]] - ((this.Layer == Walker.BaseLayer) ? (renderer.TileOffsetsX[Enemy.frameSequences[this.State][this.Timer]] * 2 + card.Width) : 0), num + this.bobOffset, 0);
             }
         }
 
