@@ -157,14 +157,14 @@ public class TradePanel : BaseScreen
 		for (int y = 0; y < width / Gameplay.Hud.SlotSize * (height / Gameplay.Hud.SlotSize - 1); y++)
 		{
 			if (y == pageSelected&&pageSelected!=-1)
-				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[1], left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + y / (height / Gameplay.Hud.SlotSize - 1) * Gameplay.Hud.SlotSize + x);
+				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[1], left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + y / (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x);
 			else
-				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[0], left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + y / (height / Gameplay.Hud.SlotSize - 1) * Gameplay.Hud.SlotSize + x);
+				painter.DrawImageTopLeft(Gameplay.Hud.SlotImages[0], left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + y / (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x);
 			if (this.pageItems!=null && y < this.pageItems.GetCount())
 			{
 				Item item = (Item)this.pageItems.GetAt(y);
 				DrawableElement template = ItemCatalog.GetTemplate(item.TemplateId);
-				template.Draw(painter, left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + y / (height / Gameplay.Hud.SlotSize - 1) * Gameplay.Hud.SlotSize + x, 3);
+				template.Draw(painter, left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, top + y / (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + x, 3);
 				if (item.Quantity > 0)
 				{
 					Fonts.CountFont.DrawString(painter, "" + item.Quantity, left + y % (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize - 6 + Gameplay.Hud.SlotSize + x, top + y / (width / Gameplay.Hud.SlotSize) * Gameplay.Hud.SlotSize + 3 + x, 1);
