@@ -34,8 +34,10 @@ namespace Core
 		private static void LoadClip(string path, int index)
 		{
 			AudioPlayer.Clips[index] = (AudioClip)Resources.Load(path, typeof(AudioClip));
-			GameObject.Find(StringResources.GetString36()).AddComponent<AudioSource>();
-			AudioPlayer.Sources[index] = GameObject.Find(StringResources.GetString36());
+			GameObject gameObject = new GameObject();
+			gameObject.transform.SetParent(GameObject.Find(StringResources.GetString36()).transform);
+			gameObject.AddComponent<AudioSource>();
+			AudioPlayer.Sources[index] = gameObject;
 		}
 		public static void Play(float volume, int index)
 		{
