@@ -456,7 +456,7 @@ namespace App.Dialogs
 				{
 					itemId = -1;
 				}
-				else if (((ItemBoxWindow.ItemSlot)this.items.GetAt(0)).Kind == -1)
+				else if (this.items.GetAt(0) == null || ((ItemBoxWindow.ItemSlot)this.items.GetAt(0)).Kind == -1)
 				{
 					itemId = -1;
 				}
