@@ -235,7 +235,7 @@ namespace App.Dialogs
 
 		public void SelectItem(int index, bool confirmed)
 		{
-			if (index == this.selectedIndex || index == -1 || !confirmed)
+			if (index == this.selectedIndex || index == -1 || !confirmed || index >= this.entries.GetCount())
 			{
 				return;
 			}
