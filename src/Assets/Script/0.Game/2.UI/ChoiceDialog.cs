@@ -125,6 +125,7 @@ namespace Gameplay
             ItemDown = confirm;
             ItemUp = new DrawCommand(StringTable.CloseLabel, 0);
             useHeader = withHeader;
+            optionLabels = null;
             panelHeight = 155;
             bool visible = TouchScreenKeyboard.visible;
             if (!visible)
@@ -170,6 +171,7 @@ namespace Gameplay
             ItemDown = confirm;
             ItemUp = cancel;
             useHeader = withHeader;
+            optionLabels = null;
             panelHeight = 155;
             bool visible = TouchScreenKeyboard.visible;
             if (!visible)
@@ -272,19 +274,22 @@ namespace Gameplay
                 for (int i = 0; i < Options.Length; i++)
                 {
                     g.SetClip(panelX + 4, panelY, panelWidth - 8, panelHeight);
-                    int x = Options[i].PosX - Fonts.Regular.MeasureWidth(optionLabels[i][0]) - 5;
-                    if (x > panelX + 20)
+                    if (optionLabels != null)
                     {
-                        x = panelX + 20;
-                    }
-                    int lines = 2;
-                    if (optionLabels[i][1].Equals(StringResources.GetString5()))
-                    {
-                        lines = 1;
-                    }
-                    for (int j = 0; j < lines; j++)
-                    {
-                        Fonts.Regular.DrawText(g, optionLabels[i][j], (float)x, (float)(Options[i].PosY + Options[i].Height / 2 - Controller.LineSpacing * lines / 2 + Controller.LineSpacing * j), 0);
+                        int x = Options[i].PosX - Fonts.Regular.MeasureWidth(optionLabels[i][0]) - 5;
+                        if (x > panelX + 20)
+                        {
+                            x = panelX + 20;
+                        }
+                        int lines = 2;
+                        if (optionLabels[i][1].Equals(StringResources.GetString5()))
+                        {
+                            lines = 1;
+                        }
+                        for (int j = 0; j < lines; j++)
+                        {
+                            Fonts.Regular.DrawText(g, optionLabels[i][j], (float)x, (float)(Options[i].PosY + Options[i].Height / 2 - Controller.LineSpacing * lines / 2 + Controller.LineSpacing * j), 0);
+                        }
                     }
                     Options[i].Draw(g);
                 }
