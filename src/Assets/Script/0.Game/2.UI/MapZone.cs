@@ -38,6 +38,7 @@ namespace App.Dialogs
             touchArea = touchRect;
             gridArea = gridRect;
             PosX = (short)(Range - (gridRect.Y + (int)gridRect.Flags / 2));
+            int step = PosY;
             for (int x = 0; x < GameState.Zones.GetCount(); x++)
             {
                 try
@@ -46,11 +47,12 @@ namespace App.Dialogs
                     bool flag = zone.Health == Health && zone.MaxHealth == MaxHealth;
                     if (flag)
                     {
-                        int nextX = Health + PosY;
+                        int nextX = Health + step;
                         bool flag2 = nextX > GameState.MapWidth * GameState.TileSize;
                         if (flag2)
                         {
-                            nextX = Health - PosY;
+                            step = -PosY;
+                            nextX = Health + step;
                         }
                         Health = nextX / GameState.TileSize * GameState.TileSize;
                         x = -1;
