@@ -240,7 +240,7 @@ namespace App.Dialogs
 				}
 				else if (ScrollY > MaxScrollY)
 				{
-					if (ScrollY < MaxScrollY + OverscrollY / 2)
+					if (ScrollY > MaxScrollY + OverscrollY / 2)
 					{
 						ScrollY = MaxScrollY + OverscrollY / 2;
 						TargetScrollY = MaxScrollY;
@@ -372,7 +372,7 @@ namespace App.Dialogs
 						pressTick = tickCount;
 						inTopRow = true;
 					}
-					if (GameScreen.PointInRectInt(anchorX - panelWidth, anchorY, panelWidth, panelHeight))
+					else if (GameScreen.PointInRectInt(anchorX - panelWidth, anchorY, panelWidth, panelHeight))
 					{
 						lastPointerY = GameScreen.PointerY;
 						dragStartScroll = TargetScrollY;
