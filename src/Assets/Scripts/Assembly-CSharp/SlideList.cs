@@ -177,6 +177,10 @@ namespace App.Dialogs
 					flingSpeed = 0;
 					int row = (TargetScrollY + GameScreen.PointerY - OriginY) / ItemHeight;
 					SelectedIndex = row;
+					if (row < 0 || row >= Items.GetCount())
+					{
+						tapAllowed = false;
+					}
 					if (TrigMath.Abs(GameScreen.GetDragDeltaY()) >= 10)
 					{
 						IsPaused = true;
