@@ -148,7 +148,7 @@ namespace Gameplay
 		}
 		private void UpdateScroller()
 		{
-			if(requirementRows > 1 || rewardRows > 1)
+			if((requirementRows > 1 || rewardRows > 1) && shopItems.GetCount() > 0)
 			{
 				tooltip = new GridScroller();
 				int overflow = TrigMath.Abs(((MoveAgent)shopItems.GetAt(shopItems.GetCount() - 1)).MaxHealth + (slotImage.TileHeight() + rowSpacing) + 5 - (listY + listHeight));
@@ -384,7 +384,9 @@ namespace Gameplay
 			if(buttonText != StringTable.OkLabel.ToUpper())
 			{
 				buttonText = StringTable.OkLabel.ToUpper();
-				leaveButton = new DrawCommand(buttonText, 1, this);
+				bool disabled = ItemDown != null && ItemDown.IsVisible;
+				leaveButton = new DrawCommand(buttonText, 0, this);
+				leaveButton.IsVisible = disabled;
 				int buttonMargin = 5;
 				leaveButton.OffsetX = listX + listWidth - ListMenu.reserveA / 2 - buttonMargin;
 				leaveButton.OffsetY = listY + listHeight - Controller.Stage - buttonMargin;
