@@ -203,6 +203,10 @@ public class ShopMenu : App.Dialogs.SlotBar
 
 	protected void BuySelected()
 	{
+		if (this.Index >= this.items.GetCount())
+		{
+			return;
+		}
 		ItemInfo item = (ItemInfo)this.items.GetAt((int)this.Index);
 		if (item.IsLocked)
 		{
@@ -322,12 +326,12 @@ public class ShopMenu : App.Dialogs.SlotBar
 				{
 					int row = (GameScreen.PointerY - (this.gridOriginY - this.cellSize / 2) + this.scrollPosition) / this.cellSize;
 					int col = (GameScreen.PointerX - (this.gridOriginX - this.cellSize / 2)) / this.cellSize;
-                    if (row >= 0 && row < this.items.GetCount() && GameScreen.PointInRectInt(this.gridOriginX - this.cellSize / 2, 0, GameScreen.ScreenWidth - (this.gridOriginX - this.cellSize / 2) * 2, this.viewportHeight))
+                    if (row >= 0 && GameScreen.PointInRectInt(this.gridOriginX - this.cellSize / 2, 0, GameScreen.ScreenWidth - (this.gridOriginX - this.cellSize / 2) * 2, this.viewportHeight))
 					{
 						this.Index = row * this.columns + col;
 					}
 				}
-				if (TrigMath.Abs(GameScreen.GetDragDeltaY()) >= 5 && TrigMath.Abs(GameScreen.GetDragDeltaX()) >= 5)
+				if (TrigMath.Abs(GameScreen.GetDragDeltaY()) >= 5 || TrigMath.Abs(GameScreen.GetDragDeltaX()) >= 5)
 				{
 					IsPaused = true;
 				}
