@@ -13,7 +13,7 @@ namespace Core {
             for (int i = 0; i <= 90; i++) {
                 CosTable[i] = SinTable[90 - i];
                 if (CosTable[i] == 0) {
-                    TanTable[i] = short.MaxValue;
+                    TanTable[i] = int.MaxValue;
                 } else {
                     TanTable[i] = (SinTable[i] << 10) / CosTable[i];
                 }
