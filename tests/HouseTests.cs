@@ -220,9 +220,9 @@ public class HouseTests
         Assert.True(Logged("recv -71 (7 bytes): short 500, byte 2, byte 2, byte 3, byte 2, byte 0"));
         Assert.Equal(80, GameState.imt[12]);
         Assert.Equal(88, GameState.imt[13]);
-        // picked again, its turn handle (above it) turns it: -71 at the player's cell with the turn 2
+        // picked again, its turn handle (above it) turns it: -71 at the chair's cell (column 3, row 2) with the turn 2
         GameHost.Run("tap 438 422", "wait 5", "tap 421 325", "wait 8");
-        Assert.True(Logged("recv -71 (7 bytes): short 500, byte 2, byte 2, byte 2, byte 2, byte 2"));
+        Assert.True(Logged("recv -71 (7 bytes): short 500, byte 3, byte 2, byte 3, byte 2, byte 2"));
         Assert.Equal(2, Chair.Tint);
         Tap(StringTable.Text248); // Done
         Assert.False(LevelScreen.isPlacingRecipe);

@@ -378,7 +378,7 @@ namespace App.Dialogs {
             int column = (int)(GameScreen.PointerX / Controller.Scale + CameraViewport.GetShared().ViewX) / 24;
             int row = (int)(GameScreen.PointerY / Controller.Scale + CameraViewport.GetShared().ViewY) / 24;
             int cell = row * GameState.imr + column;
-            if (paletteTile < wallTileStart && GameState.imq[cell] < wallTileStart || paletteTile >= wallTileStart && GameState.imq[cell] >= wallTileStart) {
+            if (column >= 0 && column < GameState.imr && row >= 0 && row < GameState.ims && GameState.imq[cell] != -1 && (paletteTile < wallTileStart && GameState.imq[cell] < wallTileStart || paletteTile >= wallTileStart && GameState.imq[cell] >= wallTileStart)) {
               if (tileTypes[GameState.imq[cell]].Y != -1 || tileTypes[GameState.imq[cell]].X != -1) {
                 GameState.imq[row * GameState.imr + column] = (short)paletteTile;
               }
@@ -664,7 +664,7 @@ namespace App.Dialogs {
       if (definition.Level == 2 || definition.Level == 4) {
         for (int row = firstRow; row < lastRow; row++) {
           for (int column = firstColumn; column < lastColumn; column++) {
-            if (GameState.imq[row * GameState.imr + column] != -1 && GameState.imt[row * GameState.imr + column] == 80 && GameState.imq[row * GameState.imr + column] < wallTileStart && GameState.imq[row * GameState.imr + column - GameState.imr] >= wallTileStart) {
+            if (row > 0 && GameState.imq[row * GameState.imr + column] != -1 && GameState.imt[row * GameState.imr + column] == 80 && GameState.imq[row * GameState.imr + column] < wallTileStart && GameState.imq[row * GameState.imr + column - GameState.imr] >= wallTileStart) {
               DrawCell(painter, 2 + column * 24, 2 + row * 24, 0, 20);
             }
           }
@@ -1274,10 +1274,13 @@ namespace App.Dialogs {
           } else {
             unit.Tint = 0;
           }
-          PacketSender.GetInstance().SendPartyOrder(unit.TypeId, cursorX / 24, cursorY / 24, cursorX / 24, cursorY / 24, unit.Tint);
+          PacketSender.GetInstance().SendPartyOrder(unit.TypeId, selectedOriginX / 24, selectedOriginY / 24, selectedOriginX / 24, selectedOriginY / 24, unit.Tint);
           break;
         }
         case 17: {
+          if (selectedUnitIndex == -1) {
+            break;
+          }
           MapObject unit = (MapObject)units.GetAt(selectedUnitIndex);
           if (unit.TypeId != unitTypeA) {
             GameScreen.OpenDialogWith(StringTable.Text284, new UnitMenuAction(unit));
