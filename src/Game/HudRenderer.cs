@@ -226,8 +226,9 @@ namespace Game
 				BorderTextures[index] = TextureImage.LoadResource(string.Concat(new object[]
 				{
 				StringTable.GetDefaultLabel(),
-				"/gui/bot_close.png",
-				index
+				"/gui/bot_close",
+				index,
+				".png"
 				}));
             }
 			PanelLargeSprite = new TileSheet(TextureImage.LoadResource(StringTable.GetDefaultLabel() + "/gui/captialcastle_ico.png"), 100, 50);
@@ -1280,10 +1281,6 @@ namespace Game
 								painter.DrawImageAt(slot.LoadImage(slot.Index), (float)slot.X, (float)slot.Y, 0);
 								shown++;
 							}
-							else
-							{
-								shown--;
-							}
 						}
 						else if (slot.IsSelected)
 						{
@@ -1291,10 +1288,6 @@ namespace Game
 							slot.Y = 18 - HudRenderer.TopBarIcons[0].TileHeight() / 2 + GameScreen.HintAlpha;
 							painter.DrawImageAt(slot.LoadImage(slot.Index), (float)slot.X, (float)slot.Y, 0);
 							shown++;
-						}
-						else
-						{
-							shown--;
 						}
 					}
 					catch
