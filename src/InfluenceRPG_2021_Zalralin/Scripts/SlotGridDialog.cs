@@ -22,7 +22,7 @@ namespace Gameplay
 			this.slots = items;
 			this.ownerName = ownerName;
 			this.Layout();
-			GameScreen.HudPanel.Setup(this.CenterX - this.PanelWidth / 2 + 20, this.CenterY - this.PanelHeight / 2 + 15 + Fonts.Title.GetLineHeight() + 10, Theme.SlotFrames[0].TileWidth() + 15, Theme.SlotFrames[0].TileHeight() + 25, this.Columns * (Theme.SlotFrames[0].TileWidth() + 15), this.slots.GetCount() / this.Columns * (Theme.SlotFrames[0].TileHeight() + 25), this.PanelWidth - 40, this.VisibleRows * (Theme.SlotFrames[0].TileHeight() + 25), this.slots.GetCount());
+			GameScreen.HudPanel.Setup(this.CenterX - this.PanelWidth / 2 + 20, this.CenterY - this.PanelHeight / 2 + 15 + Fonts.Title.GetLineHeight() + 10, Theme.SlotFrames[0].TileWidth() + 15, Theme.SlotFrames[0].TileHeight() + 25, this.Columns * (Theme.SlotFrames[0].TileWidth() + 15), (this.slots.GetCount() + this.Columns - 1) / this.Columns * (Theme.SlotFrames[0].TileHeight() + 25), this.PanelWidth - 40, this.VisibleRows * (Theme.SlotFrames[0].TileHeight() + 25), this.slots.GetCount());
 		}
 
 		public override void Show()
