@@ -126,7 +126,7 @@ namespace Game
 					StepX = 0;
 				} else {
 					int direction = 1;
-                    if (Health < TargetX) {
+                    if (Health > TargetX) {
 						direction = -1;
 					}
                     Health += StepX * direction;
