@@ -120,6 +120,8 @@ namespace Core
         /** Create an image (in Loading Method) */
         public static TextureImage LoadFromUrl(string var) {
             WWW request = new WWW(var);
+            while (!request.isDone) {
+            }
             TextureImage image = new TextureImage();
             Texture2D texture = request.texture;
             if (texture == null) {
@@ -173,6 +175,9 @@ namespace Core
 			Color[] colors = new Color[pixels.Length];
 			for (int i = 0; i < colors.Length; i++) {
 				colors[i] = ColorFromArgb(pixels[i]);
+				if (hasTransparency) {
+					colors[i].a = ((float)((pixels[i] >> 24) & 0xff)) / 255;
+				}
 			}
             image.Texture.SetPixels(0, 0, width, height, colors);
             image.Texture.Apply();
@@ -184,9 +189,9 @@ namespace Core
 			int blue = (a & 0xff);
 			int green = ((a >> 8) & 0xff);
 			int red = ((a >> 16) & 0xff);
-			float b = ((float)blue) / 256;
-			float g = ((float)green) / 256;
-			float r = ((float)red) / 256;
+			float b = ((float)blue) / 255;
+			float g = ((float)green) / 255;
+			float r = ((float)red) / 255;
 			return new Color(r,g,b);
 		}
 
@@ -362,11 +367,14 @@ namespace Core
 		public void ReadPixels(ref int[] pixels, int offset,
 				int scanLength, int x, int y,
 				int width, int height) {
-            Color[] colors = Texture.GetPixels(x, Height - 1 - y, width, height);
+            Color[] colors = Texture.GetPixels(x, Height - y - height, width, height);
 
-			for(int i = 0;i<colors.Length;i++)
+			for(int r = 0;r<height;r++)
 			{
-                pixels[i] = GuiPainter.ColorToInt(colors[i]);
+				for(int c = 0;c<width;c++)
+				{
+                    pixels[offset + r * scanLength + c] = GuiPainter.ColorToInt(colors[(height - 1 - r) * width + c]);
+				}
 			}
 		}
     }
