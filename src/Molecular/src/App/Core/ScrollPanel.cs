@@ -497,15 +497,18 @@ public class ScrollPanel: Controller{
 			if( lists[0] == null ){
 				LoadList( 0 );
 			}
-			return (FrameAnimationController)lists[0].GetAt( int.Parse( key ) );
+			int index;
+			if( !int.TryParse( key, out index ) || index < 0 || index >= lists[0].GetCount() ) return null;
+			return (FrameAnimationController)lists[0].GetAt( index );
 		}else if ( prefix.Equals( StringResources.GetString519() ) ){
 			int number = 0;
 			int digitAt = 0;
-			while ( int.TryParse( key.Substring( digitAt , 1 ),out number ) == false ){
+			while ( digitAt < key.Length && int.TryParse( key.Substring( digitAt , 1 ),out number ) == false ){
 				digitAt++;
 			}
+			if( digitAt >= key.Length ) return null;
 			string name = key.Substring( 0, digitAt );			
-			number = int.Parse( key.Substring( digitAt , key.Length - digitAt ) );
+			if( !int.TryParse( key.Substring( digitAt , key.Length - digitAt ), out number ) ) return null;
 			int list = -1;//-1  unsupported list type
 			if( name.IndexOf( StringResources.raw() ) != -1 ) {
 				list = 1;
@@ -516,6 +519,7 @@ public class ScrollPanel: Controller{
 				if( lists[list] == null ){
 					LoadList( list );
 				}
+				if( number < 0 || number >= lists[list].GetCount() ) return null;
 				return (FrameAnimationController)lists[list].GetAt( number );
 			}
 		}
