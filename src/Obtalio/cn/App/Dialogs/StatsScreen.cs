@@ -65,6 +65,11 @@ public class StatsScreen : PanelBase
 		{
 			item = ItemCatalog.gdb(GameBootstrap.Connection.TargetItem);
 		}
+		else
+		{
+			item = null;
+			return;
+		}
 		Layout();
 		GameScreen.ActiveModal = this;
 	}
