@@ -329,6 +329,7 @@ namespace Game.Screens
         }
         public void RefreshLaneCells()
         {
+            this.tokens.Clear();
             for (int i = 0; i < 6; i++)
             {
                 Slot slot = (Slot)this.slots.GetAt(i);
