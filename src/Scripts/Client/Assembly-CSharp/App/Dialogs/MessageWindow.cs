@@ -377,10 +377,14 @@ namespace App.Dialogs
 			{
 				this.WindowWidth = GameScreen.CenterX;
 			}
+			this.MessageList = new ObjectList();
 			for (int i = 0; i < this.textLines.Length; i++)
 			{
 				ObjectList lines = Fonts.atf.avj(this.textLines[i], this.WindowWidth - 40);
-				this.MessageList.Add(lines);
+				for (int k = 0; k < lines.GetCount(); k++)
+				{
+					this.MessageList.Add(lines.GetAt(k));
+				}
 			}
 			this.WindowHeight = Controller.Stage / 2 + 10 + this.MessageList.GetCount() * Fonts.atf.avl() + 30;
 			if (this.WindowHeight > GameScreen.ViewHeight)
@@ -820,7 +824,10 @@ namespace App.Dialogs
 					GameScreen.Backdrop.__n2c40b6fe0743c77103277e46();
 				}
 			}
-			base.Tick();
+			if (ReelGame.isReady)
+			{
+				base.Tick();
+			}
 		}
 
 		static  MessageWindow()
