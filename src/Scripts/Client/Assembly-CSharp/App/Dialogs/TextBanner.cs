@@ -27,8 +27,8 @@ namespace App.Dialogs
 			if (text.Equals(StringTable.Text001))
 			{
 				this.isVisible = false;
-				rightButton = centerButton;
-				centerButton = null;
+				this.ItemLeft = centerButton;
+				this.ItemDown = null;
 			}
 			else
 			{
