@@ -183,7 +183,7 @@ namespace App.Dialogs
 		{
 			GameScreen.OpenHome ();
 			MessageWindow.IsLayoutPending = false;
-			if (sourceIndex < GameBootstrap.SegmentNames.Length) {
+			if (sourceIndex < GameBootstrap.SegmentNames[OptionsScreen.GetInstance ().settings[4]].Length) {
 				UnityEngine.Debug.LogError (GameBootstrap.SegmentNames[OptionsScreen.GetInstance ().settings[4]][sourceIndex]);
 				WebDownloader.BeginDownload (GameBootstrap.SegmentNames[OptionsScreen.GetInstance ().settings[4]][sourceIndex], this);
 				return;
