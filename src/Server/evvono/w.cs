@@ -38,6 +38,8 @@ namespace Gameplay {
 
     string titleText = StringResources.GetString5();
 
+    string keyboardText = StringResources.GetString5();
+
     public int Quantity = 1;
 
     public static BuildPlacer GetInstance () {
@@ -161,7 +163,7 @@ namespace Gameplay {
       }
       ItemUp = new DrawCommand (label, new BuildPlacer.UseItemAction (itemId, source));
       if (Mode == 2) {
-        ItemDown = new DrawCommand (StringTable.Text062 + StringResources.GetString78() + StringTable.Text029, new BuildPlacer.UseItemAction (itemId, source));
+        ItemDown = new DrawCommand (StringTable.Text062 + StringResources.GetString78() + StringTable.Text029, new BuildPlacer.UseItemAction (itemId, source, true));
       } else {
         ItemDown = null;
       }
@@ -188,7 +190,7 @@ namespace Gameplay {
       }
       ItemUp = new DrawCommand (label, new BuildPlacer.BuyItemAction (recipeId));
       if (Mode == 2) {
-        ItemDown = new DrawCommand (StringTable.Text062 + StringResources.GetString78() + StringTable.Text029, new BuildPlacer.BuyItemAction (recipeId));
+        ItemDown = new DrawCommand (StringTable.Text062 + StringResources.GetString78() + StringTable.Text029, new BuildPlacer.BuyItemAction (recipeId, true));
       } else {
         ItemDown = null;
       }
@@ -303,7 +305,13 @@ namespace Gameplay {
         plusState = 0;
       }
       quantityField.Update ();
-      Quantity = ((object) TouchKeyboard.Keyboard == null || TouchKeyboard.Keyboard.text.Equals(StringResources.GetString5())) ? Quantity : int.Parse(TouchKeyboard.Keyboard.text);
+      if ((object) TouchKeyboard.Keyboard != null && !TouchKeyboard.Keyboard.text.Equals(keyboardText)) {
+        keyboardText = TouchKeyboard.Keyboard.text;
+        int typed;
+        if (int.TryParse(keyboardText, out typed)) {
+          Quantity = typed > maxQuantity ? maxQuantity : (typed < 1 ? 1 : typed);
+        }
+      }
       ConfigureLabel (ItemName, Columns * Quantity, Rows * Quantity);
       base.Tick ();
     }
@@ -343,11 +351,12 @@ namespace Gameplay {
 
     public class QuantityInputHandler: IMessageSink {
       public void Invoke(string text) {
-        if (text.Equals(StringResources.GetString5())) {
+        int typed;
+        if (text.Equals(StringResources.GetString5()) || !int.TryParse(text, out typed)) {
           return;
         }
-        BuildPlacer.GetInstance().Quantity = int.Parse(text);
-        BuildPlacer.GetInstance().Quantity = BuildPlacer.GetInstance().Quantity > BuildPlacer.GetInstance().maxQuantity ? BuildPlacer.GetInstance().maxQuantity : int.Parse(text);
+        BuildPlacer.GetInstance().Quantity = typed;
+        BuildPlacer.GetInstance().Quantity = BuildPlacer.GetInstance().Quantity > BuildPlacer.GetInstance().maxQuantity ? BuildPlacer.GetInstance().maxQuantity : typed;
         BuildPlacer.GetInstance().Quantity = BuildPlacer.GetInstance().Quantity < 1 ? 1 : BuildPlacer.GetInstance().Quantity;
         BuildPlacer.GetInstance().ConfigureLabel(BuildPlacer.GetInstance().ItemName, BuildPlacer.GetInstance().Columns * BuildPlacer.GetInstance().Quantity, BuildPlacer.GetInstance().Rows * BuildPlacer.GetInstance().Quantity);
       }
@@ -357,6 +366,11 @@ namespace Gameplay {
       private int itemId;
       public BuyItemAction (int id) {
         itemId = id;
+      }
+
+      private bool secondCost;
+      public BuyItemAction (int id, bool second) : this (id) {
+        secondCost = second;
       }
 
       public void Execute() {
@@ -370,7 +384,7 @@ namespace Gameplay {
             PacketSender3.GetInstance().SendCode68((short)itemId, (sbyte)BuildPlacer.GetInstance().Quantity, 2, BuildPlacer.GetInstance().Rows * BuildPlacer.GetInstance().Quantity);
           }
         } else {
-          PacketSender3.GetInstance().SendCode68((short)itemId, (sbyte)BuildPlacer.GetInstance().Quantity, 2, BuildPlacer.GetInstance().Rows * BuildPlacer.GetInstance().Quantity);
+          PacketSender3.GetInstance().SendCode68((short)itemId, (sbyte)BuildPlacer.GetInstance().Quantity, secondCost ? 2 : 1, secondCost ? BuildPlacer.GetInstance().Rows * BuildPlacer.GetInstance().Quantity : BuildPlacer.GetInstance().Columns * BuildPlacer.GetInstance().Quantity);
         }
       }
     }
@@ -405,6 +419,11 @@ namespace Gameplay {
         itemId = id;
       }
 
+      private bool secondCost;
+      public UseItemAction (int id, int kind, bool second) : this (id, kind) {
+        secondCost = second;
+      }
+
       public void Execute() {
         TownScreen.FindStorageById(itemId);
         if (BuildPlacer.GetInstance().ItemDown == null) {
@@ -414,7 +433,7 @@ namespace Gameplay {
             PacketSender3.GetInstance().SendCode68((short)itemId, (sbyte)BuildPlacer.GetInstance().Quantity, 2, BuildPlacer.GetInstance().Rows * BuildPlacer.GetInstance().Quantity);
           }
         } else {
-          PacketSender3.GetInstance().SendCode68((short)itemId, (sbyte)BuildPlacer.GetInstance().Quantity, 2, BuildPlacer.GetInstance().Rows * BuildPlacer.GetInstance().Quantity);
+          PacketSender3.GetInstance().SendCode68((short)itemId, (sbyte)BuildPlacer.GetInstance().Quantity, secondCost ? 2 : 1, secondCost ? BuildPlacer.GetInstance().Rows * BuildPlacer.GetInstance().Quantity : BuildPlacer.GetInstance().Columns * BuildPlacer.GetInstance().Quantity);
         }
       }
     }

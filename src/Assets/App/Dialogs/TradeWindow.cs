@@ -56,6 +56,8 @@ namespace App.Dialogs
 
 		private TextField[] fields;
 
+		private string keyboardText = StringResources.GetString5();
+
 		public static TradeWindow GetInstance()
 		{
 			if (TradeWindow.Instance != null)
@@ -223,9 +225,14 @@ namespace App.Dialogs
 			}
 			for (int k = 0; k < this.fields.Length; k++)
 			{
-				if (TouchKeyboard.Keyboard != null && this.fields[k].IsFocused() && !TouchKeyboard.Keyboard.text.Equals(StringResources.GetString5()))
+				if (TouchKeyboard.Keyboard != null && this.fields[k].IsFocused() && !TouchKeyboard.Keyboard.text.Equals(this.keyboardText))
 				{
-					this.values[k] = Int32.Parse(TouchKeyboard.Keyboard.text);
+					this.keyboardText = TouchKeyboard.Keyboard.text;
+					int typed;
+					if (Int32.TryParse(this.keyboardText, out typed))
+					{
+						this.values[k] = typed;
+					}
 					this.fields[k].Update();
 				}
 			}

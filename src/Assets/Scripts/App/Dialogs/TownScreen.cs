@@ -4329,11 +4329,11 @@ namespace App.Dialogs
 
             public void Invoke(string text)
             {
-                if (text.Equals(StringResources.GetString5()))
+                int quantity;
+                if (text.Equals(StringResources.GetString5()) || !int.TryParse(text, out quantity))
                 {
                     return;
                 }
-                int quantity = int.Parse(text);
                 int goldPrice = 0;
                 FrameSequence sequence = Events.hof(this.sequenceId);
                 short coinPrice = sequence.Bounds[0];
@@ -4404,11 +4404,11 @@ namespace App.Dialogs
 
             public void Invoke(string text)
             {
-                if (text.Equals(StringResources.GetString5()))
+                int quantity;
+                if (text.Equals(StringResources.GetString5()) || !int.TryParse(text, out quantity))
                 {
                     return;
                 }
-                int quantity = int.Parse(text);
                 int coinPrice = 0;
                 int goldPrice = 0;
                 if (this.kind == 0)
@@ -4602,11 +4602,11 @@ namespace App.Dialogs
 
             public void Invoke(string text)
             {
-                if (text.Equals(StringResources.GetString5()))
+                int quantity;
+                if (text.Equals(StringResources.GetString5()) || !int.TryParse(text, out quantity))
                 {
                     return;
                 }
-                int quantity = int.Parse(text);
                 if (quantity != 0)
                 {
                     this.screen.ConfirmSale(this.itemId, quantity);
