@@ -74,6 +74,7 @@ namespace Core
 		public static Hashtable TextureCache = new Hashtable();
 
 		private int lastColor;
+		private bool lastColorValid;
 		private Vector2 anchorPosition = new Vector2(0f, 0f);
 		public Vector2 ElementSize = new Vector2(128f, 128f);
 		public Vector2 BaseOffset = new Vector2(0f, 0f);
@@ -389,6 +390,7 @@ namespace Core
 			this.green = (float)k / 256f;
 			this.red = (float)l / 256f;
 			this.alpha = 255f;
+			this.lastColorValid = false;
 		}
 		//---
 		public void SetColor(Color a)
@@ -396,14 +398,16 @@ namespace Core
 			this.blue = a.b;
 			this.green = a.g;
 			this.red = a.r;
+			this.lastColorValid = false;
 		}
 
 		//--
 		public void SetColorCached(int a)
 		{
-			if (a != this.lastColor)
+			if (a != this.lastColor || !this.lastColorValid)
 			{
 				this.lastColor = a;
+				this.lastColorValid = true;
 				this.blue = (float)(a & 255) / 256f;
 				this.green = (float)((a >> 8) & 255) / 256f;
 				this.red = (float)((a >> 16) & 255) / 256f;
@@ -495,6 +499,7 @@ namespace Core
 			this.green = (float)((a >> 8) & 255) / 256f;
 			this.red = (float)((a >> 16) & 255) / 256f;
 			this.alpha = b;
+			this.lastColorValid = false;
 		}
 
 		private void UpdateAnchor(int a)
@@ -1411,9 +1416,9 @@ i -	对齐方式(锚点)
 			float y = ((float)x.b) * 255;
 
 			Color k = ColorFromInt(b);
-			float r = (i + k.r) * a + k.r;
-			float s = (j + k.g) * a + k.g;
-			float w = (y + k.b) * a + k.b;
+			float r = (i - k.r * 255) * a + k.r * 255;
+			float s = (j - k.g * 255) * a + k.g * 255;
+			float w = (y - k.b * 255) * a + k.b * 255;
 
             if (r > 255f)
                 r = 255f;
