@@ -54,6 +54,8 @@ namespace Core
 
 		public static short GetPairValue (short key)
 		{
+			if (Pairs == null)
+				return -1 ;
 			for (
 			int
 			index = 0; index < Pairs.Length; index++) {
@@ -255,7 +257,7 @@ namespace Core
 				for (; !request.isDone; )
 					;
 				clipBytes.Add (request.bytes) ;
-				clips.Add (request.GetAudioClip (false, false, AudioType.MPEG)) ;
+				clips.Add (ToClip (new WavReader (request.bytes), "" + id)) ;
 				return clipNames.GetCount () - 1 ;
 			}
 
@@ -331,7 +333,10 @@ namespace Core
 
 		public static AudioClip GetClip (byte[] data, int id)
 		{
-			return (AudioClip)clips.GetAt (FindClipIndex ("" + id)) ;
+			int index = FindClipIndex ("" + id) ;
+			if (index == -1)
+				return null ;
+			return (AudioClip)clips.GetAt (index) ;
 		}
 		
 		static float[] ToFloatSamples (byte[] data)
