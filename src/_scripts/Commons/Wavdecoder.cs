@@ -64,8 +64,13 @@ namespace Core
 				position += 4 + chunkSize ;
 			}
 
-			position += 8 ;
-			this._frameCount = (data.Length - position) / 2 ;
+			position += 4 ;
+			int
+			dataSize = WavReader.ReadInt32 (data, position) ;
+			position += 4 ;
+			int
+			dataEnd = (dataSize < 0 || dataSize > data.Length - position) ? data.Length : position + dataSize ;
+			this._frameCount = (dataEnd - position) / 2 ;
 			if (this._channels == 2) {
 				this._frameCount /= 2 ;
 			}
@@ -79,7 +84,7 @@ namespace Core
 
 			int
 			frame = 0 ;
-			while (position < data.Length) {
+			while (frame < this._frameCount) {
 				this._left [frame] = WavReader.ToSample (data [position], data [position + 1]) ;
 				position += 2 ;
 				if (this._channels == 2) {
