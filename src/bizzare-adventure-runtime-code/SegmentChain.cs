@@ -571,7 +571,7 @@ namespace Network
                                       this.handOffset * ((this.Owner.Layer == App.Core.Walker.DefaultLayer ? -1 : 0)),
                                         this.DisplaySegments[index].Y,
                                         (float)(this.DisplaySegments[index + 1].X + 
-                                               (int)Core.ScreenScaler.ToScaledX(UnityEngine.Screen.safeArea.xMin * 2f) / 2 * ((this.Owner.Layer == App.Core.Walker.DefaultLayer ? -1 : 0))),
+                                               this.handOffset * ((this.Owner.Layer == App.Core.Walker.DefaultLayer ? -1 : 0))),
                                         (float)this.DisplaySegments[index + 1].Y);
                             }
                         }
