@@ -28,12 +28,14 @@ namespace Core {
 
     public ChatLine (string title, string text) {
       Id = -1;
+      Lines = new ObjectList ();
       Title = title;
       Text = text;
     }
 
     public ChatLine (string title, string text, sbyte tag) {
       Id = -1;
+      Lines = new ObjectList ();
       Title = title;
       Text = text;
       this.Tag = tag;
