@@ -206,7 +206,7 @@ namespace Core {
           bounceLife[i] = 6;
         }
         frames[i]++;
-        if (frames[i] == 6) frames[i] = 0;
+        if (frames[i] >= 6) frames[i] = 0;
         offsetsX[i] += directions[i] * 2;
         if (directions[i] == 1) {
           if (offsetsX[i] > 10 - TrigMath.Abs(offsetsY[i] / 10)) {
@@ -534,7 +534,7 @@ namespace Game {
     }
     public void SendLocation(float latitude, float longitude) {
       string url = App.Localization.StringResources.GetLocationUrlPrefix();
-      url += latitude + App.Localization.StringResources.GetString250() + longitude + App.Localization.StringResources.GetLocationUrlSuffix();
+      url += latitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + App.Localization.StringResources.GetString250() + longitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + App.Localization.StringResources.GetLocationUrlSuffix();
       Core.WebDownloader.BeginDownload(url, this);
     }
 
