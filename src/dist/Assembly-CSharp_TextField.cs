@@ -218,7 +218,7 @@ namespace Network
 				UpdateMaskedText();
 				if (TouchKeyboard.Keyboard != null)
 				{
-					TouchKeyboard.Keyboard.text = StringResources.GetString5();
+					TouchKeyboard.Keyboard.text = text;
 				}
 			}
 		}
@@ -493,7 +493,7 @@ namespace Network
 			}
 			string head = text.Substring(0, cyclePosition);
 			string tail = text.Substring(cyclePosition + 1);
-			string replacement = cycleChars.Substring(cycleBase + cycleStep, 1);
+			string replacement = cycleChars.Substring(cycleBase - cycleBase % 6 + (cycleBase % 6 + cycleStep) % 6, 1);
 			text = head + replacement + tail;
 		}
 
