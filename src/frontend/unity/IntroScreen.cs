@@ -417,6 +417,9 @@ namespace Game {
             battleIndex = 0;
             introIndex = 0;
             WarningIndex = 0;
+            victoryIndex = 0;
+            endingIndex = 0;
+            creditIndex = 0;
             Skipping = false;
             PageVisible = false;
         }
