@@ -111,6 +111,7 @@ namespace App.Dialogs
 				iconImage = TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.GetPanelIconImage());
 			}
 			items = commands;
+			selectedIndex = -1;
 			closesToHome = homeFlags;
 			actorId = actor;
 			scrollLimit = commands.GetCount() * rowHeight - (listHeight - 20);
@@ -240,6 +241,10 @@ namespace App.Dialogs
 
 		private void SelectItem()
 		{
+			if (selectedIndex < 0)
+			{
+				return;
+			}
 			if (!closesToHome[selectedIndex])
 			{
 				GameScreen.OverlayScreen = null;
