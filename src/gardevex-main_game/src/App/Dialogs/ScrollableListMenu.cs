@@ -162,6 +162,7 @@ namespace App.Dialogs
 			menuY = GameScreen.ViewHeight / 2;
 			items = commands;
 			hideSelection = true;
+			selectedIndex = -1;
 			menuWidth = GameScreen.ScreenWidth;
 			if (!expanded)
 			{
