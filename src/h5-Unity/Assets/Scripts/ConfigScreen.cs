@@ -188,7 +188,7 @@ namespace Gameplay
 				icon = iconStateThree;
 			}
 			painter.DrawImageAt(icon, left + 10 + Fonts.atr.avk(StringTable.Text517 + StringResources.GetString86() + Rank) + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing + Fonts.atr.avl() - 3, 0);
-			Fonts.atr.avj(painter, StringResources.owa() + StringTable.Text518, left + 10 + Fonts.atr.avk(StringTable.Text517 + StringResources.GetString86() + Rank) + 3 + icon.TileWidth() + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing + Fonts.atr.avl(), 0);
+			Fonts.atr.avj(painter, StringResources.owa() + StringTable.Text518, left + 10 + Fonts.atr.avk(StringTable.Text517 + StringResources.GetString86() + Rank) + 3 + (icon != null ? icon.TileWidth() : 0) + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.avl() + timeFont.avl() + spacing + Fonts.atr.avl(), 0);
 			Fonts.atr.avj(painter, StringTable.Text519, rangeFields[0].PosX + rangeFields[0].Width + 25, rangeFields[0].PosY + 5, 2);
 			levelField.Draw(painter);
 			for (int fieldIndex = 0; fieldIndex < rangeFields.Length; fieldIndex++)
