@@ -439,7 +439,10 @@ namespace Gameplay
 			SlotData slot = new SlotData(recipeId, seconds);
 			slots.SetAt(slot, slotIndex);
 			SetSlots(slots);
-			SelectSlot(selectedIndex);
+			if (selectedIndex != -1)
+			{
+				SelectSlot(selectedIndex);
+			}
 			if (recipeId != -1)
 			{
 				NotificationService.GetInstance().Show(slot.RecipeId, new TimeSpan(0, 0, seconds), StringResources.GetNotificationTitle(), StringTable.CraftReadyPrefix + StringResources.GetString78() + Events.FindRecipe((short)slot.RecipeId).Name + StringResources.GetString78() + StringTable.ReadyText.ToLower());
