@@ -114,6 +114,8 @@ namespace Game {
 				connecting = false;
 				WritePacket(new global::Network.Packet(-27));
 			} catch (Exception) {
+				connected = false;
+				connecting = false;
 				if (listener != null) {
 					listener.FlushPending();
 				}
@@ -241,6 +243,9 @@ namespace Game {
 					}
 				}
 			} catch (Exception) {
+				lock (this.outbox) if (this.outbox.GetCount() != 0) {
+					this.outbox.RemoveAt(0);
+				}
 			}
 		}
 		public void Disconnect() {
@@ -339,11 +344,11 @@ namespace Game {
 						if (this.client.encrypted) {
 							while (this.messages.Count > 0) {
 								global::Network.Packet packet;
-								lock (this.messages) packet = this.messages[0];
+								lock (this.messages) packet = this.messages.Count > 0 ? this.messages[0] : null;
 								if (packet != null) {
 									this.client.WritePacket(packet);
 								}
-								lock (this.messages) this.messages.RemoveAt(0);
+								lock (this.messages) if (this.messages.Count > 0 && this.messages[0] == packet) this.messages.RemoveAt(0);
 							}
 						}
 						try {
