@@ -207,9 +207,9 @@ public class Actor : Walker
                 if (tile >= 0)
                 {
                   if ((int) GameState.imq[tile] == 217 || (int) GameState.imq[tile] == 219)
-                    GameBootstrap.Connection.Layer = Walker.DefaultLayer;
+                    this.Layer = Walker.DefaultLayer;
                   else if ((int) GameState.imq[tile] == 218 || (int) GameState.imq[tile] == 220)
-                    GameBootstrap.Connection.Layer = Walker.BaseLayer;
+                    this.Layer = Walker.BaseLayer;
                   element.Draw(graphics, this.Timer, this.Health, this.MaxHealth + (int) this.Speed + (int) this.VerticalOffset, (int) this.Layer, 0);
                 }
               }
