@@ -158,6 +158,10 @@ public class SocialTests
         Assert.True(Logged("recv -87 (2 bytes): byte 4 | rest 03"));
         Assert.True(Logged("recv -87 (2 bytes): byte 4 | rest 00"));
 
+        // its OK leaves (-87 [4][2]), answered with an empty action 1
+        TapLabel("OK");
+        Assert.True(Logged("recv -87 (2 bytes): byte 4 | rest 02"));
+
         // a tap beside the panel goes back to the world
         GameHost.Run("tap 10 300", "wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
@@ -240,6 +244,12 @@ public class SocialTests
         TapLabel("Where can I fish?");
         Assert.True(Logged("recv -59 (4 bytes): int 1"));
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Try the lake beyond the wall."), 3000));
+        // a tap on the empty rows below his one option picks nothing
+        int asked = GameHost.Count("recv -59");
+        TapLabel("Goodbye", 0, (int)(60 * GuiPainter.Scale * UnityEngine.Screen.width / ScreenScaler.DesignWidth));
+        GameHost.Run("wait 8");
+        Assert.Equal(asked, GameHost.Count("recv -59"));
+        Assert.Same(panel, GameScreen.OverlayScreen);
         TapLabel("Goodbye");
         Assert.True(Logged("recv -59 (4 bytes): int 2"));
         Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == null && GameScreen.ActiveModal == null && !GameHost.Labels.Contains("Tom"), 3000));

@@ -64,6 +64,10 @@ public class TableGamesTests : IDisposable
         GameHost.Run("wait 3");
         Assert.Equal(3, ShopMenu.GetInstance().items.GetCount());
         Assert.Contains("500", GameHost.Labels);
+        // a slow drag straight down the list joins no table
+        int joined = GameHost.Count("recv 98");
+        GameHost.Run("drag 128 102 128 140 20", "wait 20");
+        Assert.Equal(joined, GameHost.Count("recv 98"));
         GameHost.Run("tap 128 102");
         Logged("recv 98 (4 bytes): byte 1, byte 1, utf \"\"");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == MahjongTable.GetInstance(), 5000));
