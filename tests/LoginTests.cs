@@ -4,7 +4,7 @@ using Network;
 using UnityEngine.Host;
 using Xunit;
 
-// The loading and login screens (issue 13), right after GameTests: what a start keeps for the next one, the login
+// The loading and login screens, right after GameTests: what a start keeps for the next one, the login
 // screen's buttons, every way to log in, and the checks the screen makes. It ends logged in, in the world.
 public class LoginTests
 {

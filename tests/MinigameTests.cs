@@ -4,7 +4,7 @@ using Core;
 using Network;
 using Xunit;
 
-// The mini-games, the top-up, the screens nothing else opens and the device services (issue 19), from the world as the
+// The mini-games, the top-up, the screens nothing else opens and the device services, from the world as the
 // player reaches them; the stand-in server answers from stubs/GameServer/minigames.txt.
 public class MinigameTests
 {

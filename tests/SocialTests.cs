@@ -5,7 +5,7 @@ using Gameplay;
 using Network;
 using Xunit;
 
-// Chat, private messages, group/guild, gifts, item menus, NPC talk, trade and sound, from the world (issue 15); the
+// Chat, private messages, group/guild, gifts, item menus, NPC talk, trade and sound, from the world; the
 // server's side is stubs/GameServer/social.txt.
 public class SocialTests
 {

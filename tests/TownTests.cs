@@ -438,7 +438,7 @@ public class TownTests : IDisposable
         Assert.Null(town.ItemLeft);
     }
 
-    // ===== issue 16a: selling an animal, the trade list, a visit to another player's town (town.txt's last section) =====
+    // ===== selling an animal, the trade list, a visit to another player's town (town.txt's last section) =====
 
     // the index of a command on the open action bar (ItemMenu)
     static int BarIndex(string label)
