@@ -50,7 +50,7 @@ public partial class GameTests
         GameHost.Run("wait 5");
         Assert.Contains(Network.StringTable.ValueSetI[1], string.Join(" ", GameHost.Labels));
         Assert.DoesNotContain("recv -91", GameHost.ServerLog);
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         GameHost.Run("wait 3");
     }
 

@@ -27,7 +27,7 @@ public class LanguageTests
         Assert.Equal(1, Game.GameBootstrap.ReleaseStage);
         Assert.NotEqual(restartText, StringTable.Text342);
         Assert.Contains(StringTable.Text342, Shown); // LoginScreen.ShowResetDialog reads it after the pack ran
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
 
         OptionsScreen.GetInstance().Show(); // its rows read the table each frame
         GameHost.Run("wait 5");
@@ -38,7 +38,7 @@ public class LanguageTests
         GameHost.Run("tap 399 455", "wait 5");
         Assert.Equal(0, Game.GameBootstrap.ReleaseStage);
         Assert.Contains(restartText, Shown);
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         GameScreen.Backdrop.Refresh(); // the HUD's texts, as the restart the game asks for would
         GameHost.Run("wait 3");
         Assert.Same(MainScene.GetInstance(), GameScreen.CurrentScene);
@@ -84,10 +84,10 @@ public class LanguageTests
                 foreach (string part in new[] { "Lantern", "x7", "1234", "56" })
                     Assert.True(Shown.Contains(part), pack + ": " + part + " in " + Shown);
                 Assert.DoesNotContain("#", Shown);
-                GameScreen.ResetTargets();
+                GameScreen.CloseOverlays();
             }
         }
-        finally { GameScreen.ResetTargets(); new StringTable(); }
+        finally { GameScreen.CloseOverlays(); new StringTable(); }
         GameHost.Run("wait 3");
     }
 }

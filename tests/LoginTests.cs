@@ -72,7 +72,7 @@ public class LoginTests
         GameHost.Run("wait 30");
         Assert.Same(Login, GameScreen.CurrentScene);
         Assert.Contains("recv -33 (", GameHost.ServerLog);
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
     }
 
     [Fact]
@@ -82,19 +82,19 @@ public class LoginTests
         Login.OnCommand(3); // register
         GameHost.Run("wait 3");
         Assert.Contains(StringTable.ValueSetI[0], Shown); // no user name
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         Login.UserNameField.SetText("taken");
         Login.PasswordField.SetText("secret");
         Login.ConfirmField.SetText("");
         Login.OnCommand(3);
         GameHost.Run("wait 3");
         Assert.Contains(StringTable.ValueSetI[2], Shown); // no confirmation
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         Login.ConfirmField.SetText("other");
         Login.OnCommand(3);
         GameHost.Run("wait 3");
         Assert.Contains(StringTable.ValueSetI[3], Shown); // password and confirmation differ
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         Assert.Equal(0, GameHost.Count("recv -91"));
 
         Login.ConfirmField.SetText("secret");
@@ -103,7 +103,7 @@ public class LoginTests
         Assert.Contains(StringTable.Text175, Shown); // do you accept the terms
         Tap(StringTable.Text004); // yes: -91
         Assert.True(GameHost.RunUntil(() => Shown.Contains("This user name is taken."), 5000), Shown);
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
 
         Login.UserNameField.SetText("newname");
         Login.OnCommand(3);
@@ -113,7 +113,7 @@ public class LoginTests
         Assert.True(GameHost.RunUntil(() => Shown.Contains(StringTable.Text350), 5000), Shown);
         Assert.Equal(("player", "secret"), (Login.UserNameField.GetText(), Login.PasswordField.GetText()));
         Assert.Contains("utf \"newname\", utf \"secret\"", GameHost.ServerLog);
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         GameHost.Run("wait 3");
     }
 
@@ -139,7 +139,7 @@ public class LoginTests
         GameHost.Run("type GIFT2", "done", "wait 40");
         Assert.Equal("GIFT2", GameScreen.ModalScreen.GetText());
         Assert.Equal(opened + 2, urls.Count);
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         GameHost.Run("wait 3");
     }
 
@@ -221,7 +221,7 @@ public class LoginTests
         GameHost.Run("wait 5");
         options.settings[5] = 1; // English, whose picker lets the player choose again
         GameHost.Run("tap 399 455", "wait 5"); // OK
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         options.Show();
         GameHost.Run("wait 15");
         int w = options.valueSprites[0].TileWidth(), h = options.valueSprites[0].TileHeight();
@@ -231,11 +231,11 @@ public class LoginTests
         TapGame(options.panelX + options.panelWidth - 23 - w + 2, options.panelY + options.rowHeight * 3 + h / 2 + h + 6);
         Assert.Contains(StringTable.ChangeLanguagePrompt + StringTable.MappedGroups[5][2], Shown); // change to it?
         Tap(StringTable.Text004);
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         Assert.Equal(2, options.settings[5]); // DismissHandler hands the picked index on
         GameHost.Run("tap 399 455", "wait 5"); // OK: the pack runs
         Assert.Equal(2, Game.GameBootstrap.ReleaseStage);
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         // kept: the next start's options read the language back
         var next = new OptionsScreen();
         next.LoadSettings();
@@ -244,7 +244,7 @@ public class LoginTests
         GameHost.Run("wait 5");
         options.settings[5] = 0;
         GameHost.Run("tap 399 455", "wait 5");
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         GameScreen.Backdrop.Refresh();
         GameHost.Run("wait 3");
         Assert.Equal(0, Game.GameBootstrap.ReleaseStage);

@@ -19,7 +19,7 @@ public class TableGamesTests : IDisposable
     {
         if (GameScreen.CurrentScene != MainScene.GetInstance())
         {
-            GameScreen.OpenHome();
+            GameScreen.OpenWaitBox();
             MarketMenu.GetInstance().OnCommand(2);
             GameHost.RunUntil(() => GameScreen.CurrentScene == MainScene.GetInstance() && GameScreen.ActiveModal == null, 5000);
         }

@@ -84,7 +84,7 @@ namespace Core
 				GameScreen.IsDragging = false;
 				if (GameScreen.ActiveModal != Gameplay.QuickBar.GetInstance())
 				{
-					GameScreen.ResetTargets();
+					GameScreen.CloseOverlays();
 				}
 				Activate(item);
 				AudioManager.TriggerChannel(7);

@@ -968,14 +968,14 @@ namespace Core
 			}
 		}
 
-		public static void ResetTargets()
+		public static void CloseOverlays()
 		{
 			GameScreen.MessageBox.SetSpeaking(false);
 			GameScreen.ActiveModal = null;
 			GameScreen.OverlayScreen = null;
 		}
 
-		public static void ResetTargetsIfBusy()
+		public static void CloseWaitBox()
 		{
 			if (GameScreen.MessageBox.IsSpeaking)
 			{
@@ -1038,7 +1038,7 @@ namespace Core
 			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.Text025, code));
 		}
 
-		public static void OpenScreen(string text)
+		public static void OpenWaitMessage(string text)
 		{
 			GameScreen.MessageBox.Open(text, (DrawCommand) null);
 			GameScreen.MessageBox.SetSpeaking(true);
@@ -1055,9 +1055,9 @@ namespace Core
 			GameScreen.MessageBox.Open(text, new DrawCommand(Network.StringTable.Text215, -1));
 		}
 
-		public static void OpenHome()
+		public static void OpenWaitBox()
 		{
-			GameScreen.OpenScreen(Network.StringTable.Text001);
+			GameScreen.OpenWaitMessage(Network.StringTable.Text001);
 		}
 
 		public static void ResetGame()
@@ -1502,7 +1502,7 @@ namespace Core
 		{
 			public void Execute()
 			{
-				GameScreen.ResetTargets();
+				GameScreen.CloseOverlays();
 			}
 		}
 	}

@@ -15,7 +15,7 @@ namespace Core
 
 		public void Initialize()
 		{
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 			if (storeController == null)
 			{
 				BuildAndInitialize();
@@ -81,7 +81,7 @@ namespace Core
         {
             storeController = controller;
             extensionProvider = extensions;
-            GameScreen.ResetTargets();
+            GameScreen.CloseOverlays();
         }
 
         public void OnInitializeFailed(InitializationFailureReason error)

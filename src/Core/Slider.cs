@@ -88,7 +88,7 @@ namespace Core {
             if (positionX + 58 < CameraViewport.GetShared().ViewX) {
                 busy = false;
                 if (inputDirection == -1) {
-                    GameScreen.OpenHome();
+                    GameScreen.OpenWaitBox();
                 }
             }
         }

@@ -509,7 +509,7 @@ namespace Game {
         return;
       }
       if (UnityEngine.Input.location.status == UnityEngine.LocationServiceStatus.Stopped) {
-        Core.GameScreen.OpenScreen(App.Localization.StringResources.GetLocationWaitingText());
+        Core.GameScreen.OpenWaitMessage(App.Localization.StringResources.GetLocationWaitingText());
         RetryTick = (RetryTick + 1) % 30;
         if (RetryTick == 0) RetryCycle = (RetryCycle + 1) % 5;
         if (RetryCycle == 0) {
@@ -517,14 +517,14 @@ namespace Game {
           EnsureStarted();
         }
       } else if (UnityEngine.Input.location.status == UnityEngine.LocationServiceStatus.Failed) {
-        Core.GameScreen.OpenScreen(App.Localization.StringResources.GetLocationFailedText());
+        Core.GameScreen.OpenWaitMessage(App.Localization.StringResources.GetLocationFailedText());
         RetryTick = (RetryTick + 1) % 10;
         if (RetryTick == 0) RetryCycle = (RetryCycle + 1) % 30;
         if (RetryCycle == 0) EnsureStarted();
       } else if (UnityEngine.Input.location.status == UnityEngine.LocationServiceStatus.Initializing) {
-        Core.GameScreen.OpenScreen(App.Localization.StringResources.GetLocationWaitingText());
+        Core.GameScreen.OpenWaitMessage(App.Localization.StringResources.GetLocationWaitingText());
       } else {
-        Core.GameScreen.ResetTargets();
+        Core.GameScreen.CloseOverlays();
         refreshTimer += UnityEngine.Time.deltaTime;
         if (refreshTimer >= 3f) {
           refreshTimer = 0f;

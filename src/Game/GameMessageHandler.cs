@@ -131,7 +131,7 @@ namespace Game
 					}
 					GameMessageHandler.State.__n537257adfe56263f50e0da3d();
 					InventoryScreen.GetInstance().SetBusy(false);
-					GameScreen.ResetTargets();
+					GameScreen.CloseOverlays();
 					GameScreen.InputMode = 1;
 					return;
 				}
@@ -154,7 +154,7 @@ namespace Game
 					bool ready = packet.GetPayload().awq();
 					if (readyId == GameBootstrap.Connection.Team)
 					{
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 					}
 					GameMessageHandler.State.SetPlayerReady(readyId, ready);
 					return;
@@ -250,7 +250,7 @@ namespace Game
 						ReelGame.ResetPosition();
 						GameScreen.Backdrop.OnLoaded();
 					}
-					GameScreen.ResetTargets();
+					GameScreen.CloseOverlays();
 					return;
 				}
 				case 97:
@@ -276,7 +276,7 @@ namespace Game
 					ShopMenu.GetInstance().ComputePageCount();
 					GameScreen.InputMode = -1;
 					ShopMenu.GetInstance().__n537257adfe56263f50e0da3d();
-					GameScreen.ResetTargets();
+					GameScreen.CloseOverlays();
 					return;
 				}
 				default:
@@ -303,7 +303,7 @@ namespace Game
 		{
 			public void Execute()
 			{
-				GameScreen.OpenHome();
+				GameScreen.OpenWaitBox();
 				PacketSender2.GetInstance().SendIdRequest(LobbyScreen.LevelMajor);
 			}
 

@@ -2355,7 +2355,7 @@ namespace Game
 				{
                     if (MainScene.iyh.BadgeFrame != 4)
                     {
-						GameScreen.OpenHome();
+						GameScreen.OpenWaitBox();
 						PacketSender4.GetInstance().SendIntMarkDirty(MainScene.iyh.Team);
 						return;
 					}

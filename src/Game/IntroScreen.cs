@@ -478,7 +478,7 @@ namespace Game {
                 GameScreen.Tutorial = null;
                 CameraViewport.SkipAutoCenter = false;
                 MainScene.GetCurrent().ResumeGame();
-                GameScreen.ResetTargets();
+                GameScreen.CloseOverlays();
             }
         }
 

@@ -28,7 +28,7 @@ namespace Game
 		public override void __nabfbd10daf8965c8860b3582(Packet packet) { HandleServerPacket(packet); }
 		public void HandleServerPacket(Packet packet)
 		{
-			GameScreen.ResetTargetsIfBusy();
+			GameScreen.CloseWaitBox();
 			try
 			{
 				sbyte subCommand = packet.GetPayload().awi();

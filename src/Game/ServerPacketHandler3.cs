@@ -402,7 +402,7 @@ namespace Game
 					{
 						CraftingPanel.GetInstance().ShowBasicOnly();
 					}
-					GameScreen.ResetTargets();
+					GameScreen.CloseOverlays();
 					break;
 				}
 				case 92:
@@ -582,7 +582,7 @@ namespace Game
 							Item rewardItem = TownScreen.FindItemDef((int)rewardId);
 							GameScreen.AddEffect(rewardAmount, GameBootstrap.Connection.Health, GameBootstrap.Connection.MaxHealth - GameBootstrap.Connection.PosX, -1, 0, (int)rewardItem.ImageId, -1);
 						}
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 					}
 					break;
 				}
@@ -922,7 +922,7 @@ namespace Game
 			public void Execute()
 			{
 				PacketSender3.GetInstance().SendIntCode96(1);
-				GameScreen.OpenHome();
+				GameScreen.OpenWaitBox();
 			}
 		}
 

@@ -478,7 +478,7 @@ namespace Gameplay
 				return;
 			}
 			PacketSender4.GetInstance().SendIntShort(this.ticketId, this.wheelId);
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 		}
 
 		public void MarkWinners(int targetId)
@@ -522,7 +522,7 @@ namespace Gameplay
 				this.spinSpeed = 200;
 				this.isSpinning = true;
 				this.selectedPrize = -1;
-				GameScreen.ResetTargets();
+				GameScreen.CloseOverlays();
 				this.prizeSlots = new int[this.prizes.GetCount()];
 				this.revealed = new bool[this.prizes.GetCount()];
 				this.itemPrizeCount = 0;

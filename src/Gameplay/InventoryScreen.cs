@@ -83,7 +83,7 @@ namespace Gameplay
 			this.groupIndex = 0;
 			this.SelectGroup(this.groupIndex);
 			this.Show();
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 			if (this.titleIcon == null)
 			{
 				this.titleIcon = TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.GetTitleIconPath());
@@ -271,7 +271,7 @@ namespace Gameplay
 				{
 					this.isReady = true;
 					this.SelectGroup(this.groupIndex);
-					GameScreen.ResetTargets();
+					GameScreen.CloseOverlays();
 				}
 				return;
 			}
@@ -318,7 +318,7 @@ namespace Gameplay
 					this.isReady = false;
 					if (GameScreen.ActiveModal == null)
 					{
-						GameScreen.OpenHome();
+						GameScreen.OpenWaitBox();
 					}
 					return;
 				}

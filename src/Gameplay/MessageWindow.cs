@@ -410,7 +410,7 @@ namespace Gameplay
 						this.Entries.Clear ();
 						this.MessageSource.Clear ();
 						this.Hide ();
-						GameScreen.ResetTargets ();
+						GameScreen.CloseOverlays ();
 						MessageWindow.Instance = null;
 					}
 				}

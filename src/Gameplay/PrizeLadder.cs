@@ -14,7 +14,7 @@ public class PrizeLadder : PanelBase
 		public void Execute()
 		{
 			PacketSender4.GetInstance().SendIntTe(GetInstance().prizes[GetInstance().selectedIndex]);
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 		}
 	}
 

@@ -691,7 +691,7 @@ namespace Gameplay
 		public void LeaveShop()
 		{
 			PacketSender4.GetInstance().SendIntTg(2);
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 		}
 		public void ShowHelp()
 		{
@@ -701,7 +701,7 @@ namespace Gameplay
 		{
 			Logger.LogInfo(StringResources.InventoryLog());
 			PacketSender4.GetInstance().SendIntTg(3);
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 		}
 		public void SetInventory(ObjectList items)
 		{
@@ -866,7 +866,7 @@ namespace Gameplay
 		}
 		public void HandleServerPacket(Packet packet)
 		{
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 			sbyte action = packet.GetPayload().ReadSByte();
 			Logger.LogDebug(StringResources.ActionLog() + action);
 			if(action == 0)
@@ -1020,7 +1020,7 @@ namespace Gameplay
 			public void Execute()
 			{
 				PacketSender4.GetInstance().SendIntTg(1);
-				GameScreen.OpenHome();
+				GameScreen.OpenWaitBox();
 			}
 			public HelpCommand()
 			{

@@ -18,7 +18,7 @@ namespace Network
 		{
 			ClientSender.Dispatch(packet);
 			packet.Flush();
-			Core.GameScreen.OpenHome();
+			Core.GameScreen.OpenWaitBox();
 		}
 
 		private static void Dispatch(Packet packet)
@@ -147,7 +147,7 @@ namespace Network
 				packet.GetBuffer().axd((sbyte)9);
 				packet.GetBuffer().axc(name);
 				this.SendPacket(packet);
-				Core.GameScreen.ResetTargets();
+				Core.GameScreen.CloseOverlays();
 			}
 			catch (Exception)
 			{
@@ -304,7 +304,7 @@ namespace Network
 			catch (Exception)
 			{
 			}
-			Core.GameScreen.ResetTargets();
+			Core.GameScreen.CloseOverlays();
 		}
 
 		public void SendShortPair(short first, int second)
@@ -384,7 +384,7 @@ namespace Network
 			{
 				packet.GetBuffer().axd((sbyte)4);
 				this.SendPacket(packet);
-				Core.GameScreen.ResetTargets();
+				Core.GameScreen.CloseOverlays();
 			}
 			catch (Exception)
 			{

@@ -1015,7 +1015,7 @@ namespace Network
 				return false;
 			}
 			MainScene.pendingSceneId = (sbyte)type;
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 			NetworkSender.GetInstance().SendLocation(type, -1);
 			return true;
 		}

@@ -52,12 +52,12 @@ namespace Network
 
 		public static void EndRequest()
 		{
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 		}
 
 		public static void EndUpdate()
 		{
-			GameScreen.ResetTargetsIfBusy();
+			GameScreen.CloseWaitBox();
 		}
 
 		public static void ResetTimer()

@@ -37,7 +37,7 @@ namespace Network
 		{
 			if (ConnectionInfo.Current == null)
 			{
-				Core.GameScreen.OpenHome();
+				Core.GameScreen.OpenWaitBox();
 			}
 			Packet packet = new Packet(80);
 			try

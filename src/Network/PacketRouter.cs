@@ -16,7 +16,7 @@ namespace Network
 		{
 			Dispatch(packet);
 			packet.Flush();
-			Core.GameScreen.OpenHome();
+			Core.GameScreen.OpenWaitBox();
 		}
 		private static void Dispatch(Packet packet)
 		{

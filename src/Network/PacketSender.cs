@@ -61,7 +61,7 @@ namespace Network
 			catch (Exception)
 			{
 			}
-			GameScreen.OpenScreen(StringTable.Text109);
+			GameScreen.OpenWaitMessage(StringTable.Text109);
 			MessageWindow.IsLayoutPending = false;
 		}
 
@@ -208,7 +208,7 @@ namespace Network
 
 		public void SendEquip(int itemId)
 		{
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 			Packet packet = new Packet(-55);
 			try
 			{

@@ -1453,7 +1453,7 @@ catch (System.Exception)
 
 public void SendIntTc(int value)
 {
-Core.GameScreen.OpenHome();
+Core.GameScreen.OpenWaitBox();
 Packet _pbCmd = new Packet(-99);
 try
 {
@@ -1467,14 +1467,14 @@ catch (System.Exception)
 
 public void SendEmptyTh()
 {
-Core.GameScreen.OpenHome();
+Core.GameScreen.OpenWaitBox();
 Packet pbCmd = new Packet(1);
 Send(pbCmd);
 } 
 
 public void SendIntPairP(int first, int second)
 {
-Core.GameScreen.OpenHome();
+Core.GameScreen.OpenWaitBox();
 Packet _pbCmd = new Packet(5);
 try
 {

@@ -7,7 +7,7 @@ namespace Network
 		public void SendPacket(Packet packet)
 		{
 			Dispatch(packet);
-			Core.GameScreen.OpenHome();
+			Core.GameScreen.OpenWaitBox();
 		}
 		private static void Dispatch(Packet packet)
 		{

@@ -28,14 +28,14 @@ namespace Network
 					}
 					PacketSender4.GetInstance().SendIntR(8);
 					App.Dialogs.MainScene.previousSceneMode = App.Dialogs.MainScene.pendingSceneId;
-					Core.GameScreen.ResetTargets();
+					Core.GameScreen.CloseOverlays();
 					break;
 				case 1:
 				{
 					bool isFirst = packet.GetPayload().ReadSByte() == 0;
 					sbyte turn = packet.GetPayload().ReadSByte();
 					Game.Screens.MatchBoard.GetInstance3().SwitchTurn(isFirst, (int)turn);
-					Core.GameScreen.ResetTargets();
+					Core.GameScreen.CloseOverlays();
 					break;
 				}
 				case 2:
@@ -52,14 +52,14 @@ namespace Network
 						Game.Screens.MatchBoard.GetInstance3().SetTargets(firstTarget, secondTarget);
 					}
 					Game.Screens.MatchBoard.GetInstance3().PlaceCard((int)card, position);
-					Core.GameScreen.ResetTargets();
+					Core.GameScreen.CloseOverlays();
 					break;
 				}
 				case 3:
 				{
 					bool isFirst = packet.GetPayload().ReadSByte() == 0;
 					Game.Screens.MatchBoard.GetInstance3().SwitchTurn(isFirst, -1);
-					Core.GameScreen.ResetTargets();
+					Core.GameScreen.CloseOverlays();
 					break;
 				}
 				case 4:
@@ -80,7 +80,7 @@ namespace Network
 				{
 					int level = ((kind == 6) ? Game.GameBootstrap.Connection.Team : packet.GetPayload().ReadSByte());
 					Game.Screens.MatchBoard.GetInstance3().HandleLevelChange(level);
-					Core.GameScreen.ResetTargets();
+					Core.GameScreen.CloseOverlays();
 					break;
 				}
 				}

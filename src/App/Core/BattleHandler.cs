@@ -35,7 +35,7 @@ namespace App.Core {
 						}
 						int firstValue = packet.GetPayload().ReadInt();
 						int secondValue = packet.GetPayload().ReadInt();
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						LobbyScreen.Instance.ClearAllReady();
 						MahjongTable.GetInstance().StartRound(seat, tiles, firstValue, secondValue);
 						PacketSender4.GetInstance().SendInitialHandshake();
@@ -55,13 +55,13 @@ namespace App.Core {
 						if (drawn != -1) {
 							extra = packet.GetPayload().ReadSByte();
 						}
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						MahjongTable.GetInstance().OnDiscard(firstValue, secondValue, drawn, extra);
 						break;
 					}
 					case 113: {
 						int discard = packet.GetPayload().ReadSByte();
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						MahjongTable.GetInstance().AddDiscard(discard);
 						break;
 					}
@@ -73,7 +73,7 @@ namespace App.Core {
 							tile = packet.GetPayload().ReadSByte();
 						}
 						sbyte action = packet.GetPayload().ReadSByte();
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						MahjongTable.GetInstance().OnEatResult(hasTile, tile, player, action);
 						break;
 					}
@@ -96,7 +96,7 @@ namespace App.Core {
 								count++;
 							}
 						}
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						MahjongTable.GetInstance().OnLayDown(hasHand, hand, flag, scores, player);
 						break;
 					}
@@ -134,7 +134,7 @@ namespace App.Core {
 								}
 							}
 						}
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						MahjongTable.GetInstance().OnRoundResult(deltas, hands, totals);
 						LobbyScreen.Instance.ShowFirstRunTip();
 						break;
@@ -145,13 +145,13 @@ namespace App.Core {
 						if (hasChoice) {
 							choice = packet.GetPayload().ReadSByte();
 						}
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						MahjongTable.GetInstance().OnCardSent(hasChoice, choice);
 						break;
 					}
 					case 118: {
 						sbyte choice = packet.GetPayload().ReadSByte();
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						MahjongTable.GetInstance().OnGroupChangeResult(choice);
 						break;
 					}

@@ -31,7 +31,7 @@ namespace App.Core
 			catch (System.Exception)
 			{
 			}
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 		}
 		public void SendReconnect()
 		{

@@ -56,7 +56,7 @@ namespace App.Core {
 							cards.Add(new Tile(tileKind));
 						}
 						int player = packet.GetPayload().ReadInt();
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						LobbyScreen.Instance.ClearAllReady();
 						InventoryScreen.GetInstance().StartSession(player, seat, cards);
 						PacketSender2.GetInstance().SendIdentityRefresh();
@@ -93,7 +93,7 @@ namespace App.Core {
 						} catch (Exception) {
 							cards = null;
 						}
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						InventoryScreen.GetInstance().MarkInteractive();
 						if (cards != null) {
 							InventoryScreen.GetInstance().SetExtras(player, cards);

@@ -63,7 +63,7 @@ namespace App.Core
 					if (result == 2)
 					{
 						StartScreen.GetInstance().Show();
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 					}
 					break;
 				}
@@ -113,7 +113,7 @@ namespace App.Core
 					ServerPacketHandler2.RegisterHandler();
 					GameMessageHandler.Register();
 					MainScene.GetInstance().Show();
-					GameScreen.ResetTargets();
+					GameScreen.CloseOverlays();
 					break;
 				}
 				case -51:
@@ -206,7 +206,7 @@ namespace App.Core
 						options.Add(new DrawCommand(packet.GetPayload().ReadUTF(), new TalkOption(packet.GetPayload().ReadInt())));
 						waits[i] = packet.GetPayload().ReadBoolean();
 					}
-					GameScreen.ResetTargets();
+					GameScreen.CloseOverlays();
 					App.Dialogs.ScrollPanel.GetInstance().Show(options, actorId, name, text, waits);
 					break;
 				}

@@ -107,7 +107,7 @@ namespace App.Core
 						order[idx] = packet.GetPayload().ReadSByte();
 					}
 					App.Dialogs.MainScene.GetInstance().SetObjectOrder(order);
-					GameScreen.ResetTargets();
+					GameScreen.CloseOverlays();
 					break;
 				}
 				case 41:

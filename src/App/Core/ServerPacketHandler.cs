@@ -171,7 +171,7 @@ namespace App.Core
 			public void Invoke(string text)
 			{
 				PacketSender.GetInstance().SendTextCommand(text, commandId, 1);
-				GameScreen.ResetTargets();
+				GameScreen.CloseOverlays();
 			}
 		}
 	}

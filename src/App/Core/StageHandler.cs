@@ -441,7 +441,7 @@ namespace App.Core {
 						if (count > 0) {
 							GameScreen.ActiveModal = new ScrollMenu(icons, labels);
 						} else {
-							GameScreen.ResetTargets();
+							GameScreen.CloseOverlays();
 						}
 						break;
 					}
@@ -465,7 +465,7 @@ namespace App.Core {
 								break;
 							}
 						}
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						break;
 					}
 					case 99: {

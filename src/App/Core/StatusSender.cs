@@ -16,7 +16,7 @@ namespace App.Core
 		}
 		public void SendStatus(sbyte status)
 		{
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 			Packet packet = new Packet(2);
 			try
 			{

@@ -153,7 +153,7 @@ public class BattlePreviewScreen : BaseScreen
 		}
 		LeftLabelWidth -= 4;
 		Enter();
-		GameScreen.ResetTargets();
+		GameScreen.CloseOverlays();
 	}
 
 	private void LoadImages()
@@ -348,7 +348,7 @@ public class BattlePreviewScreen : BaseScreen
 		{
 			PacketSender4.GetInstance().SendIntPairAlt(code, -1);
 			BattlePreviewScreen.Instance.Release();
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 		}
 	}
 }

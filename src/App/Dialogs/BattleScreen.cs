@@ -83,7 +83,7 @@ namespace App.Dialogs
 						ItemDown = null;
 						if (!BotController.IsActive())
 						{
-							GameScreen.OpenHome();
+							GameScreen.OpenWaitBox();
 						}
 						break;
 					}
@@ -93,7 +93,7 @@ namespace App.Dialogs
 						NetworkSender.GetInstance().SendStop();
 						if (!BotController.IsActive())
 						{
-							GameScreen.OpenHome();
+							GameScreen.OpenWaitBox();
 						}
 						break;
 					}
@@ -174,7 +174,7 @@ namespace App.Dialogs
 			SegmentChain chain = new SegmentChain();
 			if (actor.Team == GameBootstrap.Connection.Team)
 			{
-				GameScreen.ResetTargets();
+				GameScreen.CloseOverlays();
 				CurrentEncounter = chain;
 				ScrollOffset = panelWidth / 2;
 			}
@@ -222,7 +222,7 @@ namespace App.Dialogs
 			NetworkSender.GetInstance().SendStart();
 			if (!BotController.IsActive())
 			{
-				GameScreen.OpenHome();
+				GameScreen.OpenWaitBox();
 			}
 			ItemLeft = retryCommand;
 			GameScreen.ClearKeyHeld();
@@ -345,7 +345,7 @@ namespace App.Dialogs
 						NetworkSender.GetInstance().SendBulkData(true, sequence);
 						if (!BotController.IsActive())
 						{
-							GameScreen.OpenHome();
+							GameScreen.OpenWaitBox();
 						}
 					}
 				}
@@ -770,7 +770,7 @@ namespace App.Dialogs
 				if (chain.Owner.Team == GameBootstrap.Connection.Team)
 				{
 					markers.Clear();
-					GameScreen.ResetTargets();
+					GameScreen.CloseOverlays();
 					if (!BotController.IsActive())
 					{
 						ItemLeft = closeCommand;
@@ -806,7 +806,7 @@ namespace App.Dialogs
 			SegmentChain chain = FindEntry(team);
 			if (team == GameBootstrap.Connection.Team)
 			{
-				GameScreen.ResetTargets();
+				GameScreen.CloseOverlays();
 				ScrollOffset = panelWidth / 2;
 				ItemLeft = retryCommand;
 				IsRefreshPending = false;
@@ -866,7 +866,7 @@ namespace App.Dialogs
 			CurrentEncounter.ResetState();
 			Show();
 			CameraViewport.SetEdgeMargin(GameScreen.ScreenWidth / 3);
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 			Network2.ResetTimer();
 			if (!BotController.IsActive())
 			{
@@ -935,7 +935,7 @@ namespace App.Dialogs
 				Gameplay.Hud.GetInstance().Open(new string[]{StringTable.ResultTitle}, new ObjectList[1], commands, (sbyte[])null);
 				Gameplay.Hud.GetInstance().Show();
 			}
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 		}
 
 		private void DrawPanel(GuiPainter painter, float x, float y, float width, float height)

@@ -67,7 +67,7 @@ namespace App.Dialogs
 		{
 			public void Execute()
 			{
-				GameScreen.ResetTargets();
+				GameScreen.CloseOverlays();
 				CreditsPanel.instance = null;
 			}
 

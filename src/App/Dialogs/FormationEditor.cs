@@ -127,7 +127,7 @@ public class FormationEditor : BaseScreen {
 			return;
 		case 8:
 			PacketSender4.GetInstance ().SendIntS (26);
-			GameScreen.OpenHome ();
+			GameScreen.OpenWaitBox ();
 			return;
 		case 9:
 			MainScene.jaw ().jbb ();
@@ -268,7 +268,7 @@ public class FormationEditor : BaseScreen {
 
 		public void Execute () {
 			PacketSender4.GetInstance ().SendIntU (0);
-			GameScreen.OpenHome ();
+			GameScreen.OpenWaitBox ();
 		}
     }
 
@@ -276,7 +276,7 @@ public class FormationEditor : BaseScreen {
 
 		public void Execute () {
 			NetworkSender.GetInstance ().SendTransfer ((int)MainScene.pendingSceneId, (int)MainScene.pendingMode);
-			GameScreen.OpenHome ();
+			GameScreen.OpenWaitBox ();
 		}
 	}
 

@@ -173,7 +173,7 @@ namespace App.Dialogs {
       if (tileTypes == null) {
         ServerPacketHandler.Register();
         PacketSender.GetInstance().SendRefresh();
-        GameScreen.OpenHome();
+        GameScreen.OpenWaitBox();
       }
     }
 
@@ -434,7 +434,7 @@ namespace App.Dialogs {
             ConfirmPlacement(placingDefinitionIndex, category);
           } else if (cancelPressed == 1) {
             Instance.ClearSelection();
-            GameScreen.ResetTargets();
+            GameScreen.CloseOverlays();
             placingDefinitionIndex = -1;
             isPlacingUnit = false;
             ShowRecipes(currentCategory);
@@ -878,7 +878,7 @@ namespace App.Dialogs {
       MainScene.jaw().RefreshCursor();
       RemoveUnits(units);
       __n537257adfe56263f50e0da3d();
-      GameScreen.ResetTargets();
+      GameScreen.CloseOverlays();
       if (GameScreen.ScreenWidth >= GameState.imr * GameState.imv * Controller.Scale) {
         CameraViewport.GetShared().TargetX = CameraViewport.GetShared().ViewX = -(GameScreen.ScreenWidth - GameState.imr * GameState.imv * Controller.Scale) / 2f;
       }
@@ -945,7 +945,7 @@ namespace App.Dialogs {
         MainScene.lastSelectedSlot = -1;
         return;
       }
-      GameScreen.ResetTargets();
+      GameScreen.CloseOverlays();
     }
 
     public override void OnCommand(int command) {
@@ -964,7 +964,7 @@ namespace App.Dialogs {
           }
           if (changed == 1) {
             PacketSender.GetInstance().SendFormation(GameState.imq, 0);
-            GameScreen.OpenHome();
+            GameScreen.OpenWaitBox();
           }
           ResetPlayerToSpawn();
           isPaletteOpen = false;
@@ -1002,7 +1002,7 @@ namespace App.Dialogs {
           break;
         case 50:
           PacketSender.GetInstance().SendFormation(GameState.imq, 1);
-          GameScreen.OpenHome();
+          GameScreen.OpenWaitBox();
           break;
         case 51:
           GameState.imq = originalTiles;
@@ -1011,11 +1011,11 @@ namespace App.Dialogs {
           break;
         case 53:
           PacketSender4.GetInstance().SendIntZ(0);
-          GameScreen.OpenHome();
+          GameScreen.OpenWaitBox();
           break;
         case 100:
           PacketSender.GetInstance().SendTextCommand(GameScreen.ModalScreen.ieh(), 0, 0);
-          GameScreen.ResetTargets();
+          GameScreen.CloseOverlays();
           break;
         case 101:
           PacketSender4.GetInstance().SendStringSbyte(GameScreen.ModalScreen.ieh(), 0);
@@ -1024,7 +1024,7 @@ namespace App.Dialogs {
     }
 
     public void ShowLoadError(short code, string message) {
-      GameScreen.ResetTargets();
+      GameScreen.CloseOverlays();
       if (code == 0) {
         GameScreen.MessageBox.kds(message, new DrawCommand(StringTable.Text014, 50), new DrawCommand(StringTable.Text015, 51));
         return;
@@ -1042,7 +1042,7 @@ namespace App.Dialogs {
 
     public void SetTileTypes(LabelInfo[] types) {
       tileTypes = types;
-      GameScreen.ResetTargets();
+      GameScreen.CloseOverlays();
       ShowTilePalette();
     }
 
@@ -1079,7 +1079,7 @@ namespace App.Dialogs {
       units.Remove(found);
       ClearUnitTiles(found);
       SceneUpdateHandler.Register();
-      GameScreen.ResetTargets();
+      GameScreen.CloseOverlays();
     }
 
     protected void RemoveUnits(ObjectList list) {
@@ -1120,7 +1120,7 @@ namespace App.Dialogs {
             return;
           }
           GameScreen.InputMode = 1;
-          GameScreen.ResetTargets();
+          GameScreen.CloseOverlays();
           return;
         }
         GameScreen.InputMode = 1;
@@ -1133,7 +1133,7 @@ namespace App.Dialogs {
           waiting.PendingAction = actor.PendingAction;
         }
       }
-      GameScreen.ResetTargets();
+      GameScreen.CloseOverlays();
       ReturnToLevelList();
     }
 
@@ -1150,14 +1150,14 @@ namespace App.Dialogs {
 
     public void ReturnToLevelList() {
       if (Resources2.ifs == null) {
-        GameScreen.OpenHome();
+        GameScreen.OpenWaitBox();
         PacketSender2.GetInstance().SendNegativeCommand();
         Resources2.ifu = 2;
         return;
       }
       if (Resources2.ifw) {
         Resources2.ifw = false;
-        GameScreen.OpenHome();
+        GameScreen.OpenWaitBox();
         PacketSender.GetInstance().SendSkillUse(1);
         return;
       }
@@ -1202,7 +1202,7 @@ namespace App.Dialogs {
       switch (choice) {
         case 0:
           PacketSender.GetInstance().SendEquip(GameBootstrap.Connection.Team);
-          GameScreen.OpenHome();
+          GameScreen.OpenWaitBox();
           break;
         case 1:
           ReturnToLevelList();
@@ -1210,7 +1210,7 @@ namespace App.Dialogs {
         case 2:
           actor = (Actor)Resources2.WaitingList.GetAt(Resources2.ihl().ifx);
           PacketSender.GetInstance().SendEquip(actor.Team);
-          GameScreen.OpenHome();
+          GameScreen.OpenWaitBox();
           break;
         case 4:
           menu = new ObjectList();
@@ -1404,7 +1404,7 @@ namespace App.Dialogs {
         rightList.Remove(item);
       }
       RefreshSwapDialog();
-      GameScreen.ResetTargets();
+      GameScreen.CloseOverlays();
     }
 
     public void RefreshSwapDialog() {
@@ -1590,7 +1590,7 @@ namespace App.Dialogs {
 
       public void Execute() {
         owner.ClearSelection();
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         owner.placingDefinitionIndex = -1;
         isPlacingUnit = false;
       }
@@ -1613,7 +1613,7 @@ namespace App.Dialogs {
         MapObject unit = new MapObject(variant, owner.placeX, owner.placeY, 1, definition.Category);
         PacketSender.GetInstance().SendUnitPlacement(unit);
         owner.ClearSelection();
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
         owner.placingDefinitionIndex = -1;
         isPlacingUnit = false;
         owner.ShowRecipes(category);
@@ -1623,14 +1623,14 @@ namespace App.Dialogs {
     private class ResetGameAction : IResettable {
       public void Execute() {
         PacketSender4.GetInstance().SendIntZ(0);
-        GameScreen.OpenHome();
+        GameScreen.OpenWaitBox();
       }
     }
 
     private class SaveNameAction : IMessageSink {
       public void Invoke(string text) {
         PacketSender.GetInstance().SendTextCommand(text, 0, 0);
-        GameScreen.ResetTargets();
+        GameScreen.CloseOverlays();
       }
     }
 
@@ -1644,7 +1644,7 @@ namespace App.Dialogs {
       public void Execute() {
         if (MainScene.__nabfbd10daf8965c8860b3582(fields)) {
           PacketSender4.GetInstance().SendStringPairT(fields[0].GetText(), fields[1].GetText());
-          GameScreen.OpenHome();
+          GameScreen.OpenWaitBox();
           Gameplay.ChoiceDialog.GetInstance().Hide();
         }
       }
@@ -1687,7 +1687,7 @@ namespace App.Dialogs {
       public void Execute() {
         ServerPacketHandler.Register();
         PacketSender.GetInstance().SendMoveTile(unit);
-        GameScreen.OpenHome();
+        GameScreen.OpenWaitBox();
       }
     }
 

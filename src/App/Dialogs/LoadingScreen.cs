@@ -367,7 +367,7 @@ namespace App.Dialogs
 
 			if (GameScreen.MessageBox.IsOpen)
 			{
-				GameScreen.ResetTargets();
+				GameScreen.CloseOverlays();
 			}
 		}
 

@@ -427,7 +427,7 @@ namespace App.Dialogs {
                     GameScreen.OpenDialog(StringTable.ValueSetI[3]);
                 }
                 else {
-                    GameScreen.ResetTargets();
+                    GameScreen.CloseOverlays();
                     this.lastTickTime = GameScreen.GetTicks();
                     if (!this.ServerKeyField.GetText().Equals(StringResources.GetString5())) {
                         GameScreen.OpenDialogWithCode(StringTable.Text510, 102);
@@ -562,7 +562,7 @@ namespace App.Dialogs {
             
             public void ConnectToServer()
         {
-            GameScreen.OpenHome();
+            GameScreen.OpenWaitBox();
             GameScreen.LoadCurrentTile();
             PacketSender4.GetInstance().SendStringTripleP(this.UserNameField.GetText().ToLower(), this.PasswordField.GetText().ToLower(), this.ServerKeyField.GetText());
             this.savedPassword = this.PasswordField.GetText();
@@ -986,7 +986,7 @@ namespace App.Dialogs {
 
             public void ExitToMenu() {
                 if (isInLobby && this.accountId.Equals(StringResources.GetString5()) && (this.UserNameField.GetText().Equals(StringResources.GetString5()) && (this.menuState == 0 || this.menuState == -1))) {
-                    GameScreen.ResetTargets();
+                    GameScreen.CloseOverlays();
                     GameScreen.ResetGame();
                     return;
                 } else if (!Main.sessionGame.__nabfbd10daf8965c8860b3582() && !Main.sessionData.__nabfbd10daf8965c8860b3582())

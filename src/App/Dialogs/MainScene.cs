@@ -143,7 +143,7 @@ namespace App.Dialogs
 		public void LoadBoard()
 		{
 			pendingSceneId = 21;
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 			NetworkSender.GetInstance().SendLocation(21, 0);
 		}
 
@@ -270,7 +270,7 @@ namespace App.Dialogs
 				// the player's house: its kind and tileset first (-53 [0], LevelScreen.ApplyMenuResult), then the house itself (-55)
 				lastSelectedSlot = GameBootstrap.Connection.Team;
 				App.Core.ServerPacketHandler.Register();
-				GameScreen.OpenHome();
+				GameScreen.OpenWaitBox();
 				PacketSender.GetInstance().SendSkillUse(0);
 				return;
 			case -12:
@@ -499,7 +499,7 @@ namespace App.Dialogs
 		public void jbr()
 		{
 			pendingSceneId = (sbyte)GameState.imm;
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 			NetworkSender.GetInstance().SendLocation(GameState.imm, -1);
 		}
 
@@ -757,7 +757,7 @@ namespace App.Dialogs
 				}
 				Item item = (Item)items.GetAt(index);
 				NetworkSender.GetInstance().SendEquip(item.dqe, mode, wear ? argument : 0);
-				GameScreen.OpenHome();
+				GameScreen.OpenWaitBox();
 			}
 		}
 

@@ -120,7 +120,7 @@ namespace App.Dialogs
 				title = StringTable.ValueSetR[1];
 				labels[0] = StringTable.ValueSetR[1];
 				labels[1] = StringTable.ValueSetR[2];
-				GameScreen.OpenHome();
+				GameScreen.OpenWaitBox();
 			}
 			else
 			{
@@ -843,10 +843,10 @@ namespace App.Dialogs
 				{
 					if (!text.Equals(StringResources.GetString5()))
 					{
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						int value = int.Parse(text);
 						PacketSender3.GetInstance().SendSwappedIntPairCode55(value, owner.Index);
-						GameScreen.OpenHome();
+						GameScreen.OpenWaitBox();
 					}
 				}
 				catch (Exception)

@@ -818,7 +818,7 @@ namespace App.Dialogs
 				}
 				if (!this.IsSpeaking && GameScreen.IsPointInRectInt(GameScreen.CenterX - ArrowSize, ((Controller.Difficulty != 2) ? (Fonts.asq.avl() / 2) : 0) + this.WindowY + this.WindowHeight - (ArrowSize + 15 - 4) + ArrowSize / 2 + 1 + ((Controller.Difficulty == 1) ? -7 : 0) + ((Controller.Difficulty != 0) ? 0 : -3) - ArrowSize / 2, ArrowSize * 2, ArrowSize))
 				{
-					GameScreen.ResetTargets();
+					GameScreen.CloseOverlays();
 					this.Activate(this.ItemDown);
 					GameScreen.IsDragging = false;
 					GameScreen.Backdrop.__n2c40b6fe0743c77103277e46();
@@ -963,7 +963,7 @@ namespace App.Dialogs
 								GameScreen.IsDragging = false;
 								this.isPressed = false;
 								PacketSender4.GetInstance().SendIntByte(this.ChoiceId, (byte)i);
-								GameScreen.ResetTargets();
+								GameScreen.CloseOverlays();
 								MessageWindow.IsChoosing = false;
 							}
 						}
@@ -992,7 +992,7 @@ namespace App.Dialogs
 					if (this.Seconds < 0)
 					{
 						this.Seconds = 0;
-						GameScreen.ResetTargets();
+						GameScreen.CloseOverlays();
 						MessageWindow.IsChoosing = false;
 					}
 				}

@@ -196,7 +196,7 @@ namespace App.Dialogs
 			this.ItemDown = new DrawCommand(StringResources.ojf(), new SubmitCallback());
 			this.ItemDown.OffsetX = panelX + (panelWidth / 2);
 			this.ItemDown.OffsetY = panelY + panelHeight + 2;
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 		}
 
 		public override void Update2()
@@ -287,7 +287,7 @@ namespace App.Dialogs
 				GameScreen.OpenDialog(StringResources.rrd());
 				return;
 			}
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 			PacketSender4.GetInstance().SendNineFields(this.NameBox.GetText(), int.Parse(this.FirstValueBox.GetText()), int.Parse(this.SecondValueBox.GetText()), int.Parse(this.ThirdValueBox.GetText()), this.FourthBox.GetText(), this.FifthBox.GetText(), this.SixthBox.GetText(), this.SeventhBox.GetText(), this.EighthBox.GetText());
 		}
 
@@ -426,7 +426,7 @@ namespace App.Dialogs
 
 		public void Close()
 		{
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 			MainScene.jaw().LoadBoard();
 		}
 

@@ -359,7 +359,7 @@ namespace App.Dialogs
             {
                 case 0:
                     PacketSender4.GetInstance().SendEmptyTi();
-                    GameScreen.OpenHome();
+                    GameScreen.OpenWaitBox();
                     return;
                 case 2:
                     {
@@ -868,7 +868,7 @@ namespace App.Dialogs
         {
             public void Execute()
             {
-                GameScreen.OpenHome();
+                GameScreen.OpenWaitBox();
                 PacketSender4.GetInstance().SendIntR(9);
             }
         }

@@ -251,7 +251,7 @@ namespace App.Dialogs
 			}
 			else
 			{
-				GameScreen.OpenHome();
+				GameScreen.OpenWaitBox();
 			}
 			DrawCommand command = (DrawCommand)items.GetAt(selectedIndex);
 			command.Invoke();

@@ -181,7 +181,7 @@ namespace App.Dialogs
 		
 		public void PlayCurrentLine ()
 		{
-			GameScreen.OpenHome ();
+			GameScreen.OpenWaitBox ();
 			MessageWindow.IsLayoutPending = false;
 			if (sourceIndex < GameBootstrap.SegmentNames[OptionsScreen.GetInstance ().settings[4]].Length) {
 				UnityEngine.Debug.LogError (GameBootstrap.SegmentNames[OptionsScreen.GetInstance ().settings[4]][sourceIndex]);
@@ -489,7 +489,7 @@ namespace App.Dialogs
 			GameBootstrap.CommandArgs = array;
 			GameBootstrap.ResourceTable = array3;
 			ItemCatalog.gdr ();
-			GameScreen.ResetTargets ();
+			GameScreen.CloseOverlays ();
 			if (LoginScreen.needsNameInput) {
 				LoginScreen.needsNameInput = false;
 				LoginScreen.GetInstance ().ConnectToServer ();

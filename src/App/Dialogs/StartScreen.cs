@@ -145,7 +145,7 @@ namespace App.Dialogs
 				return;
 			}
 			GameScreen.IsSoundOn = false;
-			GameScreen.OpenScreen(StringTable.Text202 + StringResources.GetString3());
+			GameScreen.OpenWaitMessage(StringTable.Text202 + StringResources.GetString3());
 			if (!Main.sessionData.__nabfbd10daf8965c8860b3582() && !Main.sessionGame.__nabfbd10daf8965c8860b3582())
 			{
 				GameScreen.LoadCurrentTile();
@@ -365,7 +365,7 @@ namespace App.Dialogs
 
 		public void ConfirmExit(bool A_1)
 		{
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 			if (A_1)
 			{
 				FirebaseAnalytics.LogEvent(StringResources.rrm());

@@ -424,7 +424,7 @@ namespace App.Dialogs
 
         public override void OnClose()
         {
-            GameScreen.OpenHome();
+            GameScreen.OpenWaitBox();
             PacketSender4.GetInstance().SendIntR(8);
         }
 
@@ -456,7 +456,7 @@ namespace App.Dialogs
 
         protected void OnHelpPressed()
         {
-            GameScreen.OpenHome();
+            GameScreen.OpenWaitBox();
             PacketSender4.GetInstance().SendIntR(8);
         }
 
@@ -663,7 +663,7 @@ namespace App.Dialogs
                     {
                         break;
                     }
-                    GameScreen.ResetTargets();
+                    GameScreen.CloseOverlays();
                     PacketSender3.GetInstance().SendIntPairCode52(activeCityId, ((Walker)GameState.inh).Team);
                     break;
                 case 4:
@@ -751,7 +751,7 @@ namespace App.Dialogs
                 case 21:
                     PacketSender3.GetInstance().SendIntCode96(0);
                     Gameplay.MessageWindow.GetInstance().Hide();
-                    GameScreen.OpenHome();
+                    GameScreen.OpenWaitBox();
                     break;
                 case 22:
                     break;
@@ -2314,7 +2314,7 @@ namespace App.Dialogs
                         GameState.imz.Add(unit);
                     }
                     GameScreen.InputMode = 1;
-                    GameScreen.ResetTargets();
+                    GameScreen.CloseOverlays();
                 }
                 for (int j = 0; j < GameState.imy.GetCount(); j++)
                 {
@@ -3012,7 +3012,7 @@ namespace App.Dialogs
                     break;
                 case 53:
                     this.BeginAction((sbyte)0, -1, TownScreen.pendingItemId);
-                    GameScreen.ResetTargets();
+                    GameScreen.CloseOverlays();
                     break;
                 case 54:
                     ExitBattle();
@@ -3207,7 +3207,7 @@ namespace App.Dialogs
                     this.ShowStockPanel();
                 }
             }
-            GameScreen.ResetTargets();
+            GameScreen.CloseOverlays();
             AudioManager.TriggerChannel(3);
         }
 
@@ -3284,7 +3284,7 @@ namespace App.Dialogs
                 if (TownScreen.resourceState.dqm > 0)
                 {
                     PacketSender3.GetInstance().NoOpMarkerW();
-                    GameScreen.OpenHome();
+                    GameScreen.OpenWaitBox();
                     TownScreen.RemovePendingItem(-2);
                     return;
                 }
@@ -3379,7 +3379,7 @@ namespace App.Dialogs
                 template.Value = amount;
                 TownScreen.bonusStock.Add(template);
             }
-            GameScreen.ResetTargets();
+            GameScreen.CloseOverlays();
         }
 
         public static Template FindStockById(int id)
@@ -4165,7 +4165,7 @@ namespace App.Dialogs
             public void Execute()
             {
                 this.screen.BeginAction((sbyte)0, -1, TownScreen.pendingItemId);
-                GameScreen.ResetTargets();
+                GameScreen.CloseOverlays();
             }
 
             private readonly TownScreen screen;
@@ -4266,7 +4266,7 @@ namespace App.Dialogs
             public void Execute()
             {
                 PacketSender3.GetInstance().SendShortIntCode67(this.itemId, this.amount);
-                GameScreen.OpenHome();
+                GameScreen.OpenWaitBox();
             }
 
             private readonly short itemId;

@@ -109,7 +109,7 @@ namespace App.Lobby
 		{
 			Actions.Clear();
 			RefreshSlots();
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 		}
 
 		public void PromptAndStart(string pMessage)
@@ -131,7 +131,7 @@ namespace App.Lobby
 				StartCountdown = 100;
 			}
 			SetDefaultCursor();
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 			PacketSender2.GetInstance().SendBoolCommand(LevelMajor, LevelMinor, val);
 		}
 
@@ -180,7 +180,7 @@ namespace App.Lobby
 			}
 			else
 			{
-				GameScreen.OpenHome();
+				GameScreen.OpenWaitBox();
 			}
 			Reset2();
 			PacketSender4.GetInstance().SendSbytePair(LevelMajor, LevelMinor);
@@ -206,7 +206,7 @@ namespace App.Lobby
 					RetrySession();
 					return;
 				case 6:
-					GameScreen.OpenHome();
+					GameScreen.OpenWaitBox();
 					PacketSender4.GetInstance().SendInt(GameBootstrap.Connection.Team);
 					return;
 				case 10:
@@ -241,7 +241,7 @@ namespace App.Lobby
 					RetrySession();
 					return;
 				case 6:
-					GameScreen.OpenHome();
+					GameScreen.OpenWaitBox();
 					PacketSender4.GetInstance().SendInt(GameBootstrap.Connection.Team);
 					return;
 				case 10:
@@ -757,7 +757,7 @@ namespace App.Lobby
 						int num = int.Parse(GameScreen.ModalScreen.GetText());
 						if (num >= 0)
 						{
-							GameScreen.ResetTargets();
+							GameScreen.CloseOverlays();
 							PacketSender4.GetInstance().SendSbytePairInt(LevelMajor, LevelMinor, num);
 						}
 					}
@@ -1173,7 +1173,7 @@ namespace App.Lobby
 				PacketSender2.GetInstance().SendIdentityOnly(LobbyScreen.LevelMajor, LobbyScreen.LevelMinor);
 				PacketSender2.GetInstance().SendCommand(LobbyScreen.LevelMajor);
 				_screen.RefreshSlots();
-				GameScreen.ResetTargets();
+				GameScreen.CloseOverlays();
 				GameScreen.InputMode = 0;
 			}
 		}
@@ -1193,7 +1193,7 @@ namespace App.Lobby
 					{
 						return;
 					}
-					GameScreen.ResetTargets();
+					GameScreen.CloseOverlays();
 					PacketSender4.GetInstance().SendSbytePairInt(LobbyScreen.LevelMajor, LobbyScreen.LevelMinor, num);
 				}
 				catch (Exception)
@@ -1274,7 +1274,7 @@ namespace App.Lobby
 				GameScreen.InputMode = 0;
 				_screen.ResetTimers();
 				_screen.RefreshSlots();
-				GameScreen.ResetTargets();
+				GameScreen.CloseOverlays();
 				GameScreen.InputMode = 0;
 				GameScreen.HudPanel.Reset();
 				PacketSender2.GetInstance().SendHeartbeat();

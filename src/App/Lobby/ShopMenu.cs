@@ -95,7 +95,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 
 	public void ExitShop()
 	{
-		GameScreen.OpenHome();
+		GameScreen.OpenWaitBox();
 		this.ReturnToMarket();
 	}
 
@@ -129,7 +129,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 
 		case 5:
 		{
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 			Network.PacketSender2.GetInstance().SendStatusRequest();
 			break;
 		}
@@ -142,7 +142,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 		{
 		case 1:
 		{
-			GameScreen.OpenScreen(Network.StringTable.Text001);
+			GameScreen.OpenWaitMessage(Network.StringTable.Text001);
 			Network.PacketSender2.GetInstance().SendCommand(this.shopId);
 			break;
 		}
@@ -154,7 +154,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 
 		case 3:
 		{
-			GameScreen.OpenHome();
+			GameScreen.OpenWaitBox();
 			Network.PacketSender4.GetInstance().SendSbyte(Game.GameBootstrap.MapMode.fxq);
 			break;
 		}
@@ -501,7 +501,7 @@ public class ShopMenu : App.Dialogs.SlotBar
     {
         public virtual void Execute()
         {
-            GameScreen.OpenHome();
+            GameScreen.OpenWaitBox();
             Network.PacketSender2.GetInstance().SendStatusRequest();
         }
 
@@ -529,7 +529,7 @@ public class ShopMenu : App.Dialogs.SlotBar
     {
         public virtual void Execute()
         {
-            GameScreen.OpenHome();
+            GameScreen.OpenWaitBox();
             Network.PacketSender4.GetInstance().SendSbyte(Game.GameBootstrap.MapMode.fxq);
         }
 
@@ -563,7 +563,7 @@ public class ShopMenu : App.Dialogs.SlotBar
         public virtual void Invoke(string text)
         {
             Network.PacketSender2.GetInstance().SendTextCommand(ShopMenu.Instance.shopId, (sbyte)ShopMenu.Instance.quantity, text);
-            GameScreen.ResetTargets();
+            GameScreen.CloseOverlays();
         }
 
         internal PurchaseConfirmCallback()

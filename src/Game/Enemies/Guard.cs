@@ -30,7 +30,7 @@ namespace Game.Enemies
 			public void Execute()
 			{
 				TownScreen.hss().ClearPending();
-				GameScreen.ResetTargets();
+				GameScreen.CloseOverlays();
 			}
 			public QuitAction()
 			{

@@ -248,7 +248,7 @@ namespace Game.Screens
 			ApplyLayout();
 			swapSource = -1;
 			FillBoard(grid);
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 		}
 
 		public override void ApplyLayout()
@@ -1310,7 +1310,7 @@ namespace Game.Screens
 					}
 				}
 			}
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 		}
 
 		private void RemoveMarked()

@@ -159,7 +159,7 @@ namespace Game.Screens
                 ScrollOffset = -1;
                 requiresLowest = false;
                 PacketSender2.GetInstance().SendIdentityQuery();
-                GameScreen.ResetTargets();
+                GameScreen.CloseOverlays();
                 return;
             }
             base.OnPointer(a, b);

@@ -95,21 +95,21 @@ public class MarketMenu : App.Dialogs.SlotBar
 		{
 		case 1:
 		{
-			Core.GameScreen.OpenHome();
+			Core.GameScreen.OpenWaitBox();
 			Network.PacketSender2.GetInstance().SendStatusRequest();
 			break;
 		}
 
 		case 2:
 		{
-			Core.GameScreen.OpenHome();
+			Core.GameScreen.OpenWaitBox();
 			Network.PacketSender2.GetInstance().SendHeartbeat();
 			break;
 		}
 
 		case 3:
 		{
-			Core.GameScreen.OpenHome();
+			Core.GameScreen.OpenWaitBox();
 			Network.PacketSender4.GetInstance().SendSbyte(Game.GameBootstrap.MapMode.fxq);
 			break;
 		}
@@ -144,7 +144,7 @@ public class MarketMenu : App.Dialogs.SlotBar
 		{
 			Network.PacketSender4.GetInstance().SendIntR(9);
 			App.Lobby.LobbyScreen.Instance = null;
-			Core.GameScreen.OpenHome();
+			Core.GameScreen.OpenWaitBox();
 			break;
 		}
 		}

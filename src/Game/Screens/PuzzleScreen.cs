@@ -307,7 +307,7 @@ namespace Game.Screens
             LobbyScreen.IsPlaying = false;
             LobbyScreen.IsPaused3 = false;
             this.awaitingResult = false;
-            GameScreen.OpenHome();
+            GameScreen.OpenWaitBox();
             PacketSender2.GetInstance().SendIdentityOnly(LobbyScreen.LevelMajor, LobbyScreen.LevelMinor);
             PacketSender2.GetInstance().SendCommand(LobbyScreen.LevelMajor);
             this.ResetState();
@@ -870,7 +870,7 @@ namespace Game.Screens
         public void StartLevel(sbyte a, sbyte b, sbyte g)
         {
             base.OnSlotChanged(0, (int)g);
-            GameScreen.ResetTargets();
+            GameScreen.CloseOverlays();
             this.ResetState();
             this.ClearAllReady();
             this.laneKeys.Clear();

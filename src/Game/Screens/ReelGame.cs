@@ -153,7 +153,7 @@ namespace Game.Screens
 			BaseScreen.Scroll = BaseScreen.SelectionIndex;
 			this.Index = 2;
 			GameScreen.OverlayScreen = null;
-			GameScreen.ResetTargets();
+			GameScreen.CloseOverlays();
 			ReelGame.LoadSymbols();
 			base.Show();
 			this.LayoutReels();
@@ -227,11 +227,11 @@ namespace Game.Screens
 				GameScreen.HudPanel.bzj();
 				PacketSender4.GetInstance().SendEmptyTg();
 				ReelGame.RestartRound();
-				GameScreen.OpenHome();
+				GameScreen.OpenWaitBox();
 				return;
 			case 2:
 				PacketSender4.GetInstance().SendIntMarkDirty(1);
-				GameScreen.OpenHome();
+				GameScreen.OpenWaitBox();
 				return;
 			default:
 				return;
