@@ -28,7 +28,7 @@ public class FishingTests
         TapAFishingSpot();
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == BattleScreen.GetInstance(), 5000));
         int before = UnityEngine.Host.PlayerLoop.LastFrame.Images; // no line out yet
-        Assert.Equal(GameState.iqt(180, 60), GameState.iqt(Player.Health, Player.MaxHealth)); // on the spot
+        Assert.Equal(GameState.iqt(180, 60), GameState.iqt(Player.X, Player.Y)); // on the spot
         Assert.Contains("recv 45 (0 bytes)", GameHost.ServerLog);
         // 41: the player's line goes out; the player tells the server he fishes (90 [13])
         Assert.True(GameHost.RunUntil(() => Line.Owner == Player && BattleScreen.FindEntry(Player.Team) == Line, 3000));

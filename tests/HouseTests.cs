@@ -78,7 +78,7 @@ public class HouseTests
         Assert.Equal(68, GameState.CurrentMap);
         Assert.Equal(new sbyte[] { 88, 88, 88, 88, 88, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 21, 80, 80 }, GameState.imt);
         // the player stands above the way out and tells the server so (-89: facing, x, y)
-        Assert.Equal((60, 66), (Game.GameBootstrap.Connection.Health, Game.GameBootstrap.Connection.MaxHealth));
+        Assert.Equal((60, 66), (Game.GameBootstrap.Connection.X, Game.GameBootstrap.Connection.Y));
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Split('\n').Any(l => l.Contains("recv -89 (5 bytes): ") && l.TrimEnd().EndsWith("003c0042")), 3000));
         // the house's own menu: the owner's entries
         OpenMenu();
@@ -96,12 +96,12 @@ public class HouseTests
         EnterHouse();
         Assert.True(GameHost.RunUntil(() => GameHost.Count("recv -89") > told, 3000));
         told = GameHost.Count("recv -89");
-        var stands = (Player.Health, Player.MaxHealth);
+        var stands = (Player.X, Player.Y);
         WorldMapTests.TapMap(60, 12);
         GameHost.Run("wait 60");
         WorldMapTests.TapMap(60, -48);
         GameHost.Run("wait 60");
-        Assert.Equal(stands, (Player.Health, Player.MaxHealth));
+        Assert.Equal(stands, (Player.X, Player.Y));
         Assert.Equal(told, GameHost.Count("recv -89"));
         LeaveHouse();
     }
@@ -199,7 +199,7 @@ public class HouseTests
     public void AChairBoughtFromTheShopIsPlacedAndTheHouseComesBackWithIt()
     {
         BuyAChair();
-        Assert.Equal((48, 48), (Chair.Health, Chair.MaxHealth));
+        Assert.Equal((48, 48), (Chair.X, Chair.Y));
         // the editing is over and the player stands in the house again, drawn
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains(Player.Label), 3000), string.Join("|", GameHost.Labels));
     }
@@ -214,7 +214,7 @@ public class HouseTests
         Assert.True(LevelScreen.isPlacingRecipe);
         GameHost.Run("tap 400 422", "wait 5"); // the chair
         GameHost.Run("drag 400 422 440 422 8", "wait 5");
-        Assert.True(GameHost.RunUntil(() => Chair.Health == 73, 2000), Chair.Health + "," + Chair.MaxHealth);
+        Assert.True(GameHost.RunUntil(() => Chair.X == 73, 2000), Chair.X + "," + Chair.Y);
         GameHost.Run("tap 382 365", "wait 8"); // its ✓ handle, left of its top
         // -71: the chair, from column 2, row 2 to column 3, row 2, not turned; the cells it left and took
         Assert.True(Logged("recv -71 (7 bytes): short 500, byte 2, byte 2, byte 3, byte 2, byte 0"));

@@ -36,7 +36,7 @@ public class MinigameTests
         Assert.True(GameHost.RunUntil(() =>
         {
             var pens = PlayScreen.GetInstance().Pens;
-            if (pens != null && GameScreen.ActiveWindow == null) (third, first) = (pens[2].Health, pens[0].Health);
+            if (pens != null && GameScreen.ActiveWindow == null) (third, first) = (pens[2].X, pens[0].X);
             cheered |= Enumerable.Range(0, GameState.Entities.GetCount()).Any(i => GameState.Entities.GetAt(i) is Gameplay.Actor a && a.Direction == 11 && a.Projectile2?.Text == "Go, go!");
             return GameScreen.ActiveWindow is StageHandler.InfoPanel;
         }, 5000));
@@ -108,10 +108,10 @@ public class MinigameTestsDevices
         const string report = "recv -87 (2 bytes): byte 14 | rest 01";
         int seen = GameHost.ServerLog.Length;
         GameHost.Run("drag 100 400 220 400 40", "wait 5");
-        Assert.True(Game.GameBootstrap.Connection.Health > 200);
+        Assert.True(Game.GameBootstrap.Connection.X > 200);
         Assert.DoesNotContain(report, GameHost.ServerLog.Substring(seen));
         // a position moved behind the game's back (as a memory editor would): AntiCheat.CheckMovement sends -87 14, kind 1
-        Game.GameBootstrap.Connection.Health += 40;
+        Game.GameBootstrap.Connection.X += 40;
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Substring(seen).Contains(report), 3000));
 
         // the row off again with its left arrow, as the player found it

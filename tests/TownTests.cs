@@ -71,7 +71,7 @@ public class TownTests : IDisposable
     static string FieldTap(TileOverlay field)
     {
         float scale = UnityEngine.Screen.width / (float)GameScreen.ScreenWidth * Controller.Scale;
-        return $"tap {(int)((field.Health - CameraViewport.GetShared().ViewX) * scale)} {(int)((field.MaxHealth - CameraViewport.GetShared().ViewY) * scale)}";
+        return $"tap {(int)((field.X - CameraViewport.GetShared().ViewX) * scale)} {(int)((field.Y - CameraViewport.GetShared().ViewY) * scale)}";
     }
 
     // a tap on a field opens its action bar
@@ -129,7 +129,7 @@ public class TownTests : IDisposable
     static void OpenAnimalBar(CreatureUnit cow)
     {
         Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == null && TownScreen.pendingAction == -1, 3000));
-        GameHost.Run(MapTap(cow.Health, cow.MaxHealth - 10));
+        GameHost.Run(MapTap(cow.X, cow.Y - 10));
         Assert.True(GameHost.RunUntil(() => GameScreen.OverlayScreen == ItemMenu.GetInstance() && ItemMenu.GetInstance().isHorizontal, 3000));
     }
 
@@ -145,7 +145,7 @@ public class TownTests : IDisposable
         // it; the feed is thrown before the player, the hungry cow walks to it and eats it (65 [1 0 105]); 101: fed
         var player = GameBootstrap.Connection;
         GameHost.Run(MapTap(240, 168));
-        Assert.True(GameHost.RunUntil(() => System.Math.Abs(player.Health - 240) <= 2 && System.Math.Abs(player.MaxHealth - 168) <= 2 && player.State == 0, 5000));
+        Assert.True(GameHost.RunUntil(() => System.Math.Abs(player.X - 240) <= 2 && System.Math.Abs(player.Y - 168) <= 2 && player.State == 0, 5000));
         OpenAnimalBar(cow);
         Assert.Equal("Medicine (1)", ((DrawCommand)ItemMenu.GetInstance().items.GetAt(0)).Label);
         Assert.Equal("Cow feed (4)", ((DrawCommand)ItemMenu.GetInstance().items.GetAt(1)).Label);
@@ -459,7 +459,7 @@ public class TownTests : IDisposable
         // the player stands still on open ground first (the end of a walk lets go of the animal picked)
         var player = GameBootstrap.Connection;
         GameHost.Run(MapTap(240, 168));
-        Assert.True(GameHost.RunUntil(() => System.Math.Abs(player.Health - 240) <= 2 && System.Math.Abs(player.MaxHealth - 168) <= 2 && player.State == 0, 5000));
+        Assert.True(GameHost.RunUntil(() => System.Math.Abs(player.X - 240) <= 2 && System.Math.Abs(player.Y - 168) <= 2 && player.State == 0, 5000));
         OpenAnimalBar(cow);
         GameHost.Run(BarTap(BarIndex(StringTable.Text137)), "wait 5");
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Sell the cow for 60 gold?"), 3000));

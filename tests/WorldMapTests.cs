@@ -47,9 +47,9 @@ public class WorldMapTests
 
         TapMap(120, 120);
         int lowest = 0;
-        Assert.True(GameHost.RunUntil(() => { lowest = Math.Max(lowest, Player.MaxHealth); return Player.State2 == 0; }, 20000));
-        Assert.InRange(Player.Health, 119, 121);
-        Assert.InRange(Player.MaxHealth, 119, 121);
+        Assert.True(GameHost.RunUntil(() => { lowest = Math.Max(lowest, Player.Y); return Player.State2 == 0; }, 20000));
+        Assert.InRange(Player.X, 119, 121);
+        Assert.InRange(Player.Y, 119, 121);
         Assert.True(lowest >= 15 * 24, "went below the wall's end: " + lowest);
         EnterTown(120, 120); // where the login puts him, the camera on him
     }
@@ -75,7 +75,7 @@ public class WorldMapTests
         // world.txt: two trees (definition 510, frame 1 of image sheet 1, which the sync asked for) at column 1 and 14, row 2
         Assert.Contains("recv -44 (2 bytes): short 1", GameHost.ServerLog);
         EnterTown(120, 120);
-        Assert.Equal(new[] { (24, 48), (336, 48) }, Trees().Select(t => (t.Health, t.MaxHealth)).OrderBy(p => p.Item1));
+        Assert.Equal(new[] { (24, 48), (336, 48) }, Trees().Select(t => (t.X, t.Y)).OrderBy(p => p.Item1));
         // each tree is drawn from image sheet 1, whatever else the frame draws
         var tree = ItemCatalog.GetImage(1).Image.Texture;
         Assert.Equal(2, UnityEngine.Host.PlayerLoop.LastFrame.Textures.Count(t => t == tree));

@@ -37,14 +37,14 @@ public class WorldTests
     [Fact]
     public void ATapOnTheMapWalksThePlayerThereAndTellsTheServerWhereHeStands()
     {
-        int x = Player.Health, y = Player.MaxHealth;
+        int x = Player.X, y = Player.Y;
         GameHost.Run("tap 600 300");
         Assert.Equal(-5, Player.State2); // walking to the tapped point
         Assert.True(GameHost.RunUntil(() => Player.State2 == 0, 5000));
-        Assert.True(Player.Health > x);
-        Assert.NotEqual(y, Player.MaxHealth);
+        Assert.True(Player.X > x);
+        Assert.NotEqual(y, Player.Y);
         // -89: facing, x, y where the walk ended
-        string position = "recv -89 (5 bytes): " + ((byte)Player.Layer).ToString("x2") + Hex((short)Player.Health, (short)Player.MaxHealth);
+        string position = "recv -89 (5 bytes): " + ((byte)Player.Layer).ToString("x2") + Hex((short)Player.X, (short)Player.Y);
         Assert.True(GameHost.RunUntil(() => GameHost.ServerLog.Contains(position), 3000), position);
     }
 
@@ -63,9 +63,9 @@ public class WorldTests
         // to (190, 110) (93); 83 while he walks: he leaves once he stops
         Receive(81, w => WriteActor(w, Player.Team, "player", 130, 125));
         GameHost.Run("wait 3");
-        Assert.Equal((130, 125), (Player.Health, Player.MaxHealth));
+        Assert.Equal((130, 125), (Player.X, Player.Y));
         GameHost.Run("key r", "wait 2", "type walk", "wait 2", "key Return");
-        Assert.True(GameHost.RunUntil(() => GameState.ird(8) is Actor walker && walker.Health > 150, 3000));
+        Assert.True(GameHost.RunUntil(() => GameState.ird(8) is Actor walker && walker.X > 150, 3000));
         Actor dave = GameState.ird(8);
         Assert.Equal("dave", dave.Label);
         Assert.Equal(3, GameState.Actors.GetCount());
@@ -73,10 +73,10 @@ public class WorldTests
         GameHost.Run("wait 3");
         Assert.Same(dave, GameState.ird(8));
         Assert.Contains("dave", GameHost.Labels);
-        Assert.InRange(dave.Health, 151, 189);
+        Assert.InRange(dave.X, 151, 189);
         Assert.Equal(Walker.DefaultLayer, dave.Layer);
         Assert.True(GameHost.RunUntil(() => GameState.ird(8) == null, 3000));
-        Assert.InRange(dave.Health, 190 - dave.Step, 190);
+        Assert.InRange(dave.X, 190 - dave.Step, 190);
         GameHost.Run("wait 2");
         Assert.DoesNotContain("dave", GameHost.Labels);
         Assert.Contains("carol", GameHost.Labels);

@@ -29,7 +29,7 @@ namespace Core {
                 CameraViewport.GetShared().ViewX = CameraViewport.GetShared().TargetX;
                 Actor actor = GameBootstrap.Connection;
                 Actor walker = GameBootstrap.Connection;
-                actor.MaxHealth = walker.StartY = walker.StartY - GameState.TileSize;
+                actor.Y = walker.StartY = walker.StartY - GameState.TileSize;
             }
 
             speed = rate = 15;

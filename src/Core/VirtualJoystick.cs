@@ -106,31 +106,31 @@ namespace Core {
             }
             TrigMath.Distance(knobX, knobY, centerX, centerY);
             if ((angle <= 360 && angle >= 340) || (angle >= 0 && angle <= 20)) {
-              targetX = Game.GameBootstrap.Connection.Health + Game.GameBootstrap.Connection.Step * 2;
-              targetY = Game.GameBootstrap.Connection.MaxHealth;
+              targetX = Game.GameBootstrap.Connection.X + Game.GameBootstrap.Connection.Step * 2;
+              targetY = Game.GameBootstrap.Connection.Y;
             } else if (angle > 20 && angle < 70) {
-              targetX = Game.GameBootstrap.Connection.Health + Game.GameBootstrap.Connection.Step * 2;
-              targetY = Game.GameBootstrap.Connection.MaxHealth + Game.GameBootstrap.Connection.Step * 2;
+              targetX = Game.GameBootstrap.Connection.X + Game.GameBootstrap.Connection.Step * 2;
+              targetY = Game.GameBootstrap.Connection.Y + Game.GameBootstrap.Connection.Step * 2;
             } else if (angle >= 70 && angle <= 110) {
-              targetX = Game.GameBootstrap.Connection.Health;
-              targetY = Game.GameBootstrap.Connection.MaxHealth + Game.GameBootstrap.Connection.Step * 2;
+              targetX = Game.GameBootstrap.Connection.X;
+              targetY = Game.GameBootstrap.Connection.Y + Game.GameBootstrap.Connection.Step * 2;
             } else if (angle > 110 && angle < 160) {
-              targetX = Game.GameBootstrap.Connection.Health - Game.GameBootstrap.Connection.Step * 2;
-              targetY = Game.GameBootstrap.Connection.MaxHealth + Game.GameBootstrap.Connection.Step * 2;
+              targetX = Game.GameBootstrap.Connection.X - Game.GameBootstrap.Connection.Step * 2;
+              targetY = Game.GameBootstrap.Connection.Y + Game.GameBootstrap.Connection.Step * 2;
             } else if (angle >= 160 && angle <= 200) {
-              targetX = Game.GameBootstrap.Connection.Health - Game.GameBootstrap.Connection.Step * 2;
-              targetY = Game.GameBootstrap.Connection.MaxHealth;
+              targetX = Game.GameBootstrap.Connection.X - Game.GameBootstrap.Connection.Step * 2;
+              targetY = Game.GameBootstrap.Connection.Y;
             } else if (angle > 200 && angle < 250) {
-              targetX = Game.GameBootstrap.Connection.Health - Game.GameBootstrap.Connection.Step * 2;
-              targetY = Game.GameBootstrap.Connection.MaxHealth - Game.GameBootstrap.Connection.Step * 2;
+              targetX = Game.GameBootstrap.Connection.X - Game.GameBootstrap.Connection.Step * 2;
+              targetY = Game.GameBootstrap.Connection.Y - Game.GameBootstrap.Connection.Step * 2;
             } else if (angle >= 250 && angle <= 290) {
-              targetX = Game.GameBootstrap.Connection.Health;
-              targetY = Game.GameBootstrap.Connection.MaxHealth - Game.GameBootstrap.Connection.Step * 2;
+              targetX = Game.GameBootstrap.Connection.X;
+              targetY = Game.GameBootstrap.Connection.Y - Game.GameBootstrap.Connection.Step * 2;
             } else if (angle > 290 && angle < 340) {
-              targetX = Game.GameBootstrap.Connection.Health + Game.GameBootstrap.Connection.Step * 2;
-              targetY = Game.GameBootstrap.Connection.MaxHealth - Game.GameBootstrap.Connection.Step * 2;
+              targetX = Game.GameBootstrap.Connection.X + Game.GameBootstrap.Connection.Step * 2;
+              targetY = Game.GameBootstrap.Connection.Y - Game.GameBootstrap.Connection.Step * 2;
             }
-            if (!Game.GameBootstrap.Connection.TryMoveTo(targetX - Game.GameBootstrap.Connection.Health, targetY - Game.GameBootstrap.Connection.MaxHealth)) {
+            if (!Game.GameBootstrap.Connection.TryMoveTo(targetX - Game.GameBootstrap.Connection.X, targetY - Game.GameBootstrap.Connection.Y)) {
               Game.GameBootstrap.Connection.SetTarget(targetX, targetY);
               Game.GameBootstrap.Connection.State = 1;
               Network.GameState.IdleCounter = 0;
@@ -589,15 +589,15 @@ namespace Gameplay {
     public MapObject() { }
     public MapObject(int variant, int x, int y, int frame, short typeId) {
       this.Variant = (sbyte)variant;
-      this.Health = x;
-      MaxHealth = y;
+      this.X = x;
+      Y = y;
       Frame = (short)frame;
       this.TypeId = typeId;
     }
 
     public void ResetPosition(int x, int y) {
-      this.Health = this.OriginX = x;
-      MaxHealth = OriginY = y;
+      this.X = this.OriginX = x;
+      Y = OriginY = y;
     }
 
     public int ScreenX() {
@@ -607,7 +607,7 @@ namespace Gameplay {
       } else {
         b = Network.ItemCatalog.GetDefinition(TypeId);
       }
-      return Health + b.OffsetX;
+      return X + b.OffsetX;
     }
 
     public int ScreenY() {
@@ -617,7 +617,7 @@ namespace Gameplay {
       } else {
         b = Network.ItemCatalog.GetDefinition(TypeId);
       }
-      return MaxHealth + b.OffsetY;
+      return Y + b.OffsetY;
     }
 
     public override void Draw(Core.GuiPainter a) {
@@ -634,13 +634,13 @@ namespace Gameplay {
           CachedWidth = d.Width;
           CachedHeight = d.Height;
         }
-        if (Health + b.OffsetX + d.Width < Network.CameraViewport.GetShared().ViewX || Health + b.OffsetX - d.Width > Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth || MaxHealth + d.Height < Network.CameraViewport.GetShared().ViewY || MaxHealth + b.OffsetY - d.Height > Network.CameraViewport.GetShared().ViewY + Core.GameScreen.ScreenHeight) {
+        if (X + b.OffsetX + d.Width < Network.CameraViewport.GetShared().ViewX || X + b.OffsetX - d.Width > Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth || Y + d.Height < Network.CameraViewport.GetShared().ViewY || Y + b.OffsetY - d.Height > Network.CameraViewport.GetShared().ViewY + Core.GameScreen.ScreenHeight) {
           return;
         }
 
-        d.Draw(a, Health + b.OffsetX, MaxHealth + b.OffsetY, Tint, 0);
+        d.Draw(a, X + b.OffsetX, Y + b.OffsetY, Tint, 0);
       } else {
-        DrawSprite(a, b.SpriteId, Health + b.OffsetX, MaxHealth + b.OffsetY, 0);
+        DrawSprite(a, b.SpriteId, X + b.OffsetX, Y + b.OffsetY, 0);
       }
     }
     public void DrawSprite(Core.GuiPainter a, short spriteId, int x, int y, int anchor) {

@@ -93,8 +93,8 @@ namespace Core {
           GameState.ins.Remove(this);
           return;
         }
-        OriginX = (short) target.Health ;
-        OriginY = (short) target.MaxHealth ;
+        OriginX = (short) target.X ;
+        OriginY = (short) target.Y ;
       }
       if (spawnTimer == SpawnInterval) {
         spawnTimer = 0;
@@ -104,8 +104,8 @@ namespace Core {
         projectile.Mode = Mode;
         switch (Pattern) {
           case 0:
-            projectile.Health = OriginX;
-            projectile.MaxHealth = OriginY;
+            projectile.X = OriginX;
+            projectile.Y = OriginY;
             break;
 
           case 1:
@@ -113,21 +113,21 @@ namespace Core {
             int roundDeg = TrigMath.RandomUpTo(360);
             int vx = deg * TrigMath.CosDegrees(TrigMath.WrapAngle(roundDeg)) >> 10;
             int vy = -(deg * TrigMath.SinDegrees(TrigMath.WrapAngle(roundDeg))) >> 10;
-            projectile.Health = OriginX;
-            projectile.MaxHealth = OriginY;
+            projectile.X = OriginX;
+            projectile.Y = OriginY;
             projectile.OffsetX = (short) (vx);
             projectile.OffsetY = (short) (vy);
             break;
 
           case 2:
-            projectile.Health = OriginX;
-            projectile.MaxHealth = OriginY;
+            projectile.X = OriginX;
+            projectile.Y = OriginY;
             if (Mode == 0) {
               projectile.OffsetX = OffsetsX [pathIndex];
               projectile.OffsetY = OffsetsY [pathIndex];
             } else {
-              projectile.Health += OffsetsX [pathIndex];
-              projectile.MaxHealth += OffsetsY [pathIndex];
+              projectile.X += OffsetsX [pathIndex];
+              projectile.Y += OffsetsY [pathIndex];
             }
             break;
         }

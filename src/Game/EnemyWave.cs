@@ -63,10 +63,10 @@ namespace Game
 			{
 				MoveAgent particle = null;
 				particle = new MoveAgent((int)((Network.CameraViewport.GetShared().ViewX - Core.GameScreen.CenterX + Core.TrigMath.RandomUpTo(Core.GameScreen.ScreenWidth * 2)) * 10f), (int)((Network.CameraViewport.GetShared().ViewY - Core.GameScreen.ScreenHeight * 2 + Core.TrigMath.RandomUpTo(Core.GameScreen.ScreenHeight * 2)) * 10f));
-				particle.Health = (-Core.GameScreen.ScreenWidth / 2 + Core.TrigMath.RandomUpTo(Network.GameState.imr * Network.GameState.imv + Core.GameScreen.ScreenWidth)) * 10;
+				particle.X = (-Core.GameScreen.ScreenWidth / 2 + Core.TrigMath.RandomUpTo(Network.GameState.imr * Network.GameState.imv + Core.GameScreen.ScreenWidth)) * 10;
 				if (kind == 4)
 				{
-					particle.MaxHealth = Core.TrigMath.RandomUpTo(Core.GameScreen.ScreenHeight * 2) * 10;
+					particle.Y = Core.TrigMath.RandomUpTo(Core.GameScreen.ScreenHeight * 2) * 10;
 				}
 				if (kind == 3 || particleKind == 2)
 				{
@@ -129,7 +129,7 @@ namespace Game
 				{
 					MoveAgent particle = (MoveAgent)particles.GetAt(i);
 					particle.Combo++;
-					if (particle.Health / 10 > Network.CameraViewport.GetShared().ViewX && particle.Health / 10 < Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth && particle.MaxHealth / 10 > Network.CameraViewport.GetShared().ViewY && particle.MaxHealth / 10 < Network.CameraViewport.GetShared().ViewY + Core.GameScreen.ScreenHeight)
+					if (particle.X / 10 > Network.CameraViewport.GetShared().ViewX && particle.X / 10 < Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth && particle.Y / 10 > Network.CameraViewport.GetShared().ViewY && particle.Y / 10 < Network.CameraViewport.GetShared().ViewY + Core.GameScreen.ScreenHeight)
 					{
 						if (animation != null)
 						{
@@ -137,7 +137,7 @@ namespace Game
 							{
 								particle.Combo = 0;
 							}
-							animation.DrawParts(painter, particle.Health / 10, particle.MaxHealth / 10, particle.Combo);
+							animation.DrawParts(painter, particle.X / 10, particle.Y / 10, particle.Combo);
 						}
 						particle.Rounds++;
 						if (particle.Rounds >= 20)
@@ -151,9 +151,9 @@ namespace Game
 				for (int k = 0; k < count; k++)
 				{
 					MoveAgent current = (MoveAgent)particles.GetAt(k);
-					if (current.Health / 10 > Network.CameraViewport.GetShared().ViewX && current.Health / 10 < Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth && current.MaxHealth / 10 > Network.CameraViewport.GetShared().ViewY && current.MaxHealth / 10 < Network.CameraViewport.GetShared().ViewY + Core.GameScreen.ScreenHeight)
+					if (current.X / 10 > Network.CameraViewport.GetShared().ViewX && current.X / 10 < Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth && current.Y / 10 > Network.CameraViewport.GetShared().ViewY && current.Y / 10 < Network.CameraViewport.GetShared().ViewY + Core.GameScreen.ScreenHeight)
 					{
-						ActiveSprites.DrawTile(2 - current.Ammo, current.Health / 10, current.MaxHealth / 10, 0, painter);
+						ActiveSprites.DrawTile(2 - current.Ammo, current.X / 10, current.Y / 10, 0, painter);
 					}
 				}
 				return;
@@ -167,9 +167,9 @@ namespace Game
 			for (int i = 0; i < count; i++)
 			{
 				MoveAgent particle = (MoveAgent)particles.GetAt(i);
-				if (particle.Health / 10 > Network.CameraViewport.GetShared().ViewX && particle.Health / 10 < Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth && particle.MaxHealth / 10 > Network.CameraViewport.GetShared().ViewY && particle.MaxHealth / 10 < Network.CameraViewport.GetShared().ViewY + Core.GameScreen.ScreenHeight)
+				if (particle.X / 10 > Network.CameraViewport.GetShared().ViewX && particle.X / 10 < Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth && particle.Y / 10 > Network.CameraViewport.GetShared().ViewY && particle.Y / 10 < Network.CameraViewport.GetShared().ViewY + Core.GameScreen.ScreenHeight)
 				{
-					ShooterSprites.DrawTileScaled(particle.Coins / (particle.Bonus / 4), (float)(particle.Health / 10), (float)(particle.MaxHealth / 10), 0, 3, painter);
+					ShooterSprites.DrawTileScaled(particle.Coins / (particle.Bonus / 4), (float)(particle.X / 10), (float)(particle.Y / 10), 0, 3, painter);
 				}
 			}
 		}
@@ -181,14 +181,14 @@ namespace Game
 				MoveAgent particle = (MoveAgent)particles.GetAt(i);
 				if (!particle.IsVisible)
 				{
-					if (particle.Health / 10 > Network.CameraViewport.GetShared().ViewX && particle.Health / 10 < Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth && particle.MaxHealth / 10 > Network.CameraViewport.GetShared().ViewY && particle.MaxHealth / 10 < Network.CameraViewport.GetShared().ViewY + Core.GameScreen.ScreenHeight)
+					if (particle.X / 10 > Network.CameraViewport.GetShared().ViewX && particle.X / 10 < Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth && particle.Y / 10 > Network.CameraViewport.GetShared().ViewY && particle.Y / 10 < Network.CameraViewport.GetShared().ViewY + Core.GameScreen.ScreenHeight)
 					{
-						painter.DrawSolidRect((float)(particle.Health / 10), (float)(particle.MaxHealth / 10), 0.5f, particle.Ammo + 5.5f);
+						painter.DrawSolidRect((float)(particle.X / 10), (float)(particle.Y / 10), 0.5f, particle.Ammo + 5.5f);
 					}
 				}
 				else
 				{
-					DropSprites.DrawTile(particle.Health2, particle.Health / 10, particle.MaxHealth / 10, 0, painter);
+					DropSprites.DrawTile(particle.Health2, particle.X / 10, particle.Y / 10, 0, painter);
 				}
 			}
 		}
@@ -243,9 +243,9 @@ namespace Game
 				particle.Lives++;
 				if (!particle.IsVisible)
 				{
-					particle.MaxHealth += (particle.Ammo + 1) * 15 + (3 - particle.Ammo) * 15;
-					particle.Health += (particle.Ammo + 1) * 4;
-					if (particle.MaxHealth / 10 > Network.CameraViewport.GetShared().ViewY + Core.GameScreen.ScreenHeight - (4 - particle.Ammo) * 30)
+					particle.Y += (particle.Ammo + 1) * 15 + (3 - particle.Ammo) * 15;
+					particle.X += (particle.Ammo + 1) * 4;
+					if (particle.Y / 10 > Network.CameraViewport.GetShared().ViewY + Core.GameScreen.ScreenHeight - (4 - particle.Ammo) * 30)
 					{
 						particle.IsVisible = true;
 						particle.Health2 = Core.TrigMath.RandomRange(1, 4);
@@ -262,13 +262,13 @@ namespace Game
 		private void WrapAround(MoveAgent particle)
 		{
 			int parallax = (int)(Network.CameraViewport.GetShared().ViewX * ((2 - particle.Ammo) * 20) / 120f);
-			if (particle.Health / 10 + parallax < Network.CameraViewport.GetShared().ViewX - 10f)
+			if (particle.X / 10 + parallax < Network.CameraViewport.GetShared().ViewX - 10f)
 			{
-				particle.Health += (Core.GameScreen.ScreenWidth + 20) * 10;
+				particle.X += (Core.GameScreen.ScreenWidth + 20) * 10;
 			}
-			if (particle.Health / 10 + parallax > Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth + 10f)
+			if (particle.X / 10 + parallax > Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth + 10f)
 			{
-				particle.Health -= (Core.GameScreen.ScreenWidth + 20) * 10;
+				particle.X -= (Core.GameScreen.ScreenWidth + 20) * 10;
 			}
 		}
 		private void UpdateFading()
@@ -293,9 +293,9 @@ namespace Game
 			for (int k = 0; k < count; k++)
 			{
 				MoveAgent particle = (MoveAgent)particles.GetAt(k);
-				particle.MaxHealth += (particle.Ammo + 2) * 5;
-				particle.Health += (particle.Ammo + 1) * 2 + windStrength * windDirection;
-				if (particle.MaxHealth / 10 > Network.GameState.ims * Network.GameState.imv - (4 - particle.Ammo) * 20)
+				particle.Y += (particle.Ammo + 2) * 5;
+				particle.X += (particle.Ammo + 1) * 2 + windStrength * windDirection;
+				if (particle.Y / 10 > Network.GameState.ims * Network.GameState.imv - (4 - particle.Ammo) * 20)
 				{
 					Respawn(particle);
 				}
@@ -306,9 +306,9 @@ namespace Game
 			for (int i = 0; i < count; i++)
 			{
 				MoveAgent particle = (MoveAgent)particles.GetAt(i);
-				particle.MaxHealth += (particle.Ammo + 4) * 3;
-				particle.Health += (particle.Ammo + 1) * 2 + windStrength * windDirection;
-				if (particle.MaxHealth / 10 > Network.GameState.ims * Network.GameState.imv - (4 - particle.Ammo) * 20)
+				particle.Y += (particle.Ammo + 4) * 3;
+				particle.X += (particle.Ammo + 1) * 2 + windStrength * windDirection;
+				if (particle.Y / 10 > Network.GameState.ims * Network.GameState.imv - (4 - particle.Ammo) * 20)
 				{
 					Respawn(particle);
 				}
@@ -319,14 +319,14 @@ namespace Game
 			for (int i = 0; i < count; i++)
 			{
 				MoveAgent particle = (MoveAgent)particles.GetAt(i);
-				particle.MaxHealth += 10;
-				particle.Health += particle.Rank * 10 + windStrength * windDirection;
+				particle.Y += 10;
+				particle.X += particle.Rank * 10 + windStrength * windDirection;
 				particle.Coins++;
 				if (particle.Coins >= particle.Bonus)
 				{
 					particle.Coins = 0;
 				}
-				if (particle.MaxHealth / 10 > Network.GameState.ims * Network.GameState.imv - (4 - particle.Ammo) * 20)
+				if (particle.Y / 10 > Network.GameState.ims * Network.GameState.imv - (4 - particle.Ammo) * 20)
 				{
 					Respawn(particle);
 				}
@@ -337,14 +337,14 @@ namespace Game
 			for (int i = 0; i < count; i++)
 			{
 				MoveAgent particle = (MoveAgent)particles.GetAt(i);
-				particle.MaxHealth += (particle.Ammo + 4) * particle.Health2;
-				particle.Health += (particle.Rank + 4) * particle.Combo;
+				particle.Y += (particle.Ammo + 4) * particle.Health2;
+				particle.X += (particle.Rank + 4) * particle.Combo;
 				particle.Coins++;
 				if (particle.Coins >= particle.Bonus)
 				{
 					particle.Coins = 0;
 				}
-				if (particle.MaxHealth / 10 > Network.GameState.ims * Network.GameState.imv - (4 - particle.Ammo) * 20)
+				if (particle.Y / 10 > Network.GameState.ims * Network.GameState.imv - (4 - particle.Ammo) * 20)
 				{
 					Respawn(particle);
 				}
@@ -384,8 +384,8 @@ namespace Game
 			}
 			else
 			{
-				particle.MaxHealth = (int)(Network.CameraViewport.GetShared().ViewY - Core.GameScreen.CenterY + Core.TrigMath.RandomUpTo(Core.GameScreen.ScreenHeight * 2)) * 10;
-				particle.Health = (-Core.GameScreen.ScreenWidth / 2 + Core.TrigMath.RandomUpTo(Network.GameState.imr * Network.GameState.imv + Core.GameScreen.ScreenWidth)) * 10;
+				particle.Y = (int)(Network.CameraViewport.GetShared().ViewY - Core.GameScreen.CenterY + Core.TrigMath.RandomUpTo(Core.GameScreen.ScreenHeight * 2)) * 10;
+				particle.X = (-Core.GameScreen.ScreenWidth / 2 + Core.TrigMath.RandomUpTo(Network.GameState.imr * Network.GameState.imv + Core.GameScreen.ScreenWidth)) * 10;
 			}
 		}
 		private static int windStrength = 5;

@@ -431,13 +431,13 @@ namespace Gameplay
 			this.TypeId = typeId;
 			if (onGrid)
 			{
-				this.PositionX = (float)(this.Health = (int)(x / 10 * GameState.TileSize + GameState.TileSize / 2 + x % 10 / 10f * GameState.TileSize));
-				this.PositionY = (float)(this.MaxHealth = (int)(y / 10 * GameState.TileSize + GameState.TileSize - 5 + y % 10 / 10f * GameState.TileSize));
+				this.PositionX = (float)(this.X = (int)(x / 10 * GameState.TileSize + GameState.TileSize / 2 + x % 10 / 10f * GameState.TileSize));
+				this.PositionY = (float)(this.Y = (int)(y / 10 * GameState.TileSize + GameState.TileSize - 5 + y % 10 / 10f * GameState.TileSize));
 			}
 			else
 			{
-				this.PositionX = (float)(this.Health = x);
-				this.PositionY = (float)(this.MaxHealth = y);
+				this.PositionX = (float)(this.X = x);
+				this.PositionY = (float)(this.Y = y);
 			}
 			this.Direction = -1;
 			if (pathData != null)
@@ -460,8 +460,8 @@ namespace Gameplay
 					this.Path[k][0] = point2.X;
 					this.Path[k][1] = point2.Y;
 				}
-				this.PositionX = (float)(this.Health = this.WaypointX = this.Path[0][0]);
-				this.PositionY = (float)(this.MaxHealth = this.WaypointY = this.Path[0][1]);
+				this.PositionX = (float)(this.X = this.WaypointX = this.Path[0][0]);
+				this.PositionY = (float)(this.Y = this.WaypointY = this.Path[0][1]);
 			}
 		}
 
@@ -827,7 +827,7 @@ namespace Gameplay
 
 		public override void Paint(GuiPainter painter)
 		{
-			if (this.Health + 30 < CameraViewport.GetShared().ViewX || this.Health - 30 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || (object)GameScreen.CurrentScene == (object)FormationEditor.GetInstance() || GameScreen.OverlayScreen != null && (object)GameScreen.OverlayScreen == (object)ItemMenu.instance)
+			if (this.X + 30 < CameraViewport.GetShared().ViewX || this.X - 30 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || (object)GameScreen.CurrentScene == (object)FormationEditor.GetInstance() || GameScreen.OverlayScreen != null && (object)GameScreen.OverlayScreen == (object)ItemMenu.instance)
 			{
 				return;
 			}
@@ -845,9 +845,9 @@ namespace Gameplay
 			{
 				this.AnimationFrame = data.FrameTable[(int)this.State][this.Timer];
 			}
-			painter.DrawImageAligned(frame.Texture, 0, this.AnimationFrame * this.PosX, frame.Texture.TileWidth(), (int)this.PosX, (int)this.Layer, this.Health, this.MaxHealth + this.OffsetY, data.RenderFlags != 4 ? 33 : 17);
+			painter.DrawImageAligned(frame.Texture, 0, this.AnimationFrame * this.PosX, frame.Texture.TileWidth(), (int)this.PosX, (int)this.Layer, this.X, this.Y + this.OffsetY, data.RenderFlags != 4 ? 33 : 17);
 			base.Render(painter);
-			this.DrawOverlay(painter, frame.Texture.TileWidth(), this.PosX + 2, this.Health, this.MaxHealth, GameState.ActiveEntity);
+			this.DrawOverlay(painter, frame.Texture.TileWidth(), this.PosX + 2, this.X, this.Y, GameState.ActiveEntity);
 		}
 
 		public override void DrawOverlay(GuiPainter painter, int x, int y, bool highlighted)
@@ -999,7 +999,7 @@ namespace Gameplay
 					return;
 				}
 				this.ChooseTarget();
-				if (this.Target2.X > this.Health)
+				if (this.Target2.X > this.X)
 				{
 					this.Layer = Walker.DefaultLayer;
 				}
@@ -1032,15 +1032,15 @@ namespace Gameplay
 			{
 				if (this.TryTurn(dx, dy))
 				{
-					this.Health += this.StepX;
-					this.MaxHealth += this.StepY;
+					this.X += this.StepX;
+					this.Y += this.StepY;
 				}
 				this.ResetMovement();
 				return;
 			}
-			this.Health = this.StartX + dx;
-			this.MaxHealth = this.StartY + dy;
-			int traveled = TrigMath.Distance(this.StartX, this.StartY, this.Health, this.MaxHealth);
+			this.X = this.StartX + dx;
+			this.Y = this.StartY + dy;
+			int traveled = TrigMath.Distance(this.StartX, this.StartY, this.X, this.Y);
 			this.MoveTicks++;
 			if (traveled > this.TargetDistance)
 			{
@@ -1055,8 +1055,8 @@ namespace Gameplay
 
 		public virtual void RecalculateTarget()
 		{
-			this.TargetDistance = TrigMath.Distance(this.Health, this.MaxHealth, this.Target2.X, this.Target2.Y);
-			this.HeadingAngle = TrigMath.Atan2Degrees(this.Target2.X - this.Health, -(this.Target2.Y - this.MaxHealth));
+			this.TargetDistance = TrigMath.Distance(this.X, this.Y, this.Target2.X, this.Target2.Y);
+			this.HeadingAngle = TrigMath.Atan2Degrees(this.Target2.X - this.X, -(this.Target2.Y - this.Y));
 		}
 
 		public virtual void PickRandomTarget()
@@ -1067,8 +1067,8 @@ namespace Gameplay
 		public virtual void ResetMovement()
 		{
 			this.State = 0;
-			this.StartX = this.Health;
-			this.StartY = this.MaxHealth;
+			this.StartX = this.X;
+			this.StartY = this.Y;
 			this.StepX = 0;
 			this.StepY = 0;
 			this.MoveTicks = 0;
@@ -1120,8 +1120,8 @@ namespace App.Dialogs
 				MoveAgent item = this.PickItem();
 				if (item != null)
 				{
-					target.X = item.Health;
-					target.Y = item.MaxHealth;
+					target.X = item.X;
+					target.Y = item.Y;
 					this.Step = 2;
 					this.SetTarget(target);
 					return;
@@ -1137,11 +1137,11 @@ namespace App.Dialogs
 					Walker walker = (Walker)GameState.Units.GetAt(i);
 					if (walker is HunterCreature && walker.Team == this.GroupId)
 					{
-						target = new GridPoint(walker.Health, walker.MaxHealth);
+						target = new GridPoint(walker.X, walker.Y);
 						break;
 					}
 				}
-				if (this.SpawnType != 1 && !GameState.IsInsideArea(this.Health, this.MaxHealth))
+				if (this.SpawnType != 1 && !GameState.IsInsideArea(this.X, this.Y))
 				{
 					this.PickRandomTarget();
 					return;
@@ -1163,7 +1163,7 @@ namespace App.Dialogs
 				for (int i = 0; i < count; i++)
 				{
 					MoveAgent item = (MoveAgent)TownScreen.Drops[(int)this.SpawnType].GetAt(i);
-					if (TrigMath.Abs(item.Health - this.Health) <= 2 && TrigMath.Abs(item.MaxHealth - this.MaxHealth) <= 2)
+					if (TrigMath.Abs(item.X - this.X) <= 2 && TrigMath.Abs(item.Y - this.Y) <= 2)
 					{
 						TownScreen.Drops[(int)this.SpawnType].Remove(item);
 						GameState.Items.Remove(item);

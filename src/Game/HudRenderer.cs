@@ -1095,7 +1095,7 @@ namespace Game
 		{
 			if (x > 0 && y > 0)
 			{
-                if (TrigMath.Distance(x, y, GameBootstrap.Connection.Health, GameBootstrap.Connection.MaxHealth) <= ((GameScreen.CurrentScene == TownScreen.Instance) ? 300 : 35))
+                if (TrigMath.Distance(x, y, GameBootstrap.Connection.X, GameBootstrap.Connection.Y) <= ((GameScreen.CurrentScene == TownScreen.Instance) ? 300 : 35))
                 {
 					bool found = false;
 					ObjectList points = new ObjectList();
@@ -1105,7 +1105,7 @@ namespace Game
 						Walker player = (Walker)GameState.imz.GetAt(i);
 						if (player.Team != GameBootstrap.Connection.Team && player.Direction != 4 && ((player.Team == GameBootstrap.Connection.Team && GameScreen.CurrentScene != TownScreen.Instance) || player.Team != GameBootstrap.Connection.Team))
 						{
-							if (TrigMath.Abs(player.Health - x) <= 20 && player.MaxHealth - y < 30 && player.MaxHealth - y > 0)
+							if (TrigMath.Abs(player.X - x) <= 20 && player.Y - y < 30 && player.Y - y > 0)
 							{
 								GameState.inh = player;
 								if (player.Direction == 0)
@@ -1127,7 +1127,7 @@ namespace Game
 									break;
 								}
 								GameState.inh.IsPaused = true;
-								GridPoint point = new GridPoint((int)(GameState.inh.Health - CameraViewport.GetShared().ViewX - GameScreen.TopOffset), (int)(GameState.inh.MaxHealth - CameraViewport.GetShared().ViewY - GameScreen.TopOffset), GameState.inh.Team);
+								GridPoint point = new GridPoint((int)(GameState.inh.X - CameraViewport.GetShared().ViewX - GameScreen.TopOffset), (int)(GameState.inh.Y - CameraViewport.GetShared().ViewY - GameScreen.TopOffset), GameState.inh.Team);
 								points.Add(point);
 								items.Add(new HudRenderer.EntityLabelItem(text, new HudRenderer.EntityClickAction(GameState.inh), GameState.inh));
 							}
@@ -2341,7 +2341,7 @@ namespace Game
 				}
 				if (GameState.inh != null)
 				{
-					FormationEditor.GetInstance().activeTarget = new GridPoint((int)((float)GameState.inh.Health * Controller.Scale - CameraViewport.GetShared().ViewX), (int)((float)GameState.inh.MaxHealth * Controller.Scale - CameraViewport.GetShared().ViewY));
+					FormationEditor.GetInstance().activeTarget = new GridPoint((int)((float)GameState.inh.X * Controller.Scale - CameraViewport.GetShared().ViewX), (int)((float)GameState.inh.Y * Controller.Scale - CameraViewport.GetShared().ViewY));
 				}
 				if (GameScreen.CurrentScene == (TownScreen.Instance))
 				{

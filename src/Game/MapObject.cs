@@ -5,7 +5,7 @@ using Network;
 namespace Game
 {
 	// A thing placed on the map that is not a walker: furniture, markers, dropped items, tile overlays.
-	// Health/MaxHealth (from EntityBase) are its x/y on the map, PosY its width, Direction 1 marks it as an object.
+	// X/Y (from EntityBase) are its place on the map, PosY its width, Direction 1 marks it as an object.
 	public class MapObject : EntityBase
 	{
 		public sbyte Variant;
@@ -35,8 +35,8 @@ namespace Game
 		{
 			Direction = 1;
 			ObjectType = type;
-			Health = x;
-			MaxHealth = y;
+			X = x;
+			Y = y;
 			PosY = (short)width;
 		}
 
@@ -52,8 +52,8 @@ namespace Game
 
 		public override void Place(short x, short y, int valueA, int valueB)
 		{
-			Health = x;
-			MaxHealth = y;
+			X = x;
+			Y = y;
 		}
 
 		public virtual void Update()
@@ -62,7 +62,7 @@ namespace Game
 
 		public virtual void Draw(GuiPainter painter)
 		{
-			if (Health + PosY < CameraViewport.GetShared().ViewX || Health - PosY > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth)
+			if (X + PosY < CameraViewport.GetShared().ViewX || X - PosY > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth)
 			{
 				return;
 			}
@@ -70,7 +70,7 @@ namespace Game
 			{
 				if (MainScene.FocusArrow != null)
 				{
-					painter.DrawImageAt(MainScene.FocusArrow, (float)Health, (float)(MaxHealth - GameScreen.FrameCounter % 10 / 2), 3);
+					painter.DrawImageAt(MainScene.FocusArrow, (float)X, (float)(Y - GameScreen.FrameCounter % 10 / 2), 3);
 				}
 				return;
 			}
@@ -79,7 +79,7 @@ namespace Game
 				SpriteFrame frame = ItemCatalog.GetFrame((short)ObjectType);
 				if (frame != null && frame.Image != null)
 				{
-					painter.DrawImageAt(frame.Image, (float)Health, (float)MaxHealth, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
+					painter.DrawImageAt(frame.Image, (float)X, (float)Y, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
 				}
 			}
 		}

@@ -46,14 +46,14 @@ namespace Game
 
         public MoveAgent(int lt, int rb)
         {
-            this.Health = lt;
-            this.MaxHealth = rb;
+            this.X = lt;
+            this.Y = rb;
         }
 
 		public MoveAgent(int _left, int _top, int _value)
 		{
-			this.Health = _left;
-            this.MaxHealth = _top;
+			this.X = _left;
+            this.Y = _top;
             this.TargetX = ((short)_left);
             this.TargetY = ((short)_top);
 			this.Speed = ((short)_value);
@@ -63,27 +63,27 @@ namespace Game
 		public void SetTarget(int x, int y) {
 			this.TargetX = ((short)x);
 			this.TargetY = ((short)y);
-            this.StartDistance = (short)TrigMath.Distance(this.Health, this.MaxHealth, this.TargetX, this.TargetY);
+            this.StartDistance = (short)TrigMath.Distance(this.X, this.Y, this.TargetX, this.TargetY);
 		}
 
 		/** Trace */
 		public int AdvanceStep() {
-            if (Health == TargetX && MaxHealth == TargetY) {
+            if (X == TargetX && Y == TargetY) {
 				return -1;
 			}
-			if (TrigMath.Abs((TargetX - Health) / 2) <= 1
-					&& TrigMath.Abs((TargetY - MaxHealth) / 2) <= 1) {
-				Health = TargetX;
-                MaxHealth = TargetY;
+			if (TrigMath.Abs((TargetX - X) / 2) <= 1
+					&& TrigMath.Abs((TargetY - Y) / 2) <= 1) {
+				X = TargetX;
+                Y = TargetY;
 				return 0;
 			}
-            if (Health != TargetX) {
-                Health += (TargetX - Health) / 2;
+            if (X != TargetX) {
+                X += (TargetX - X) / 2;
 			}
-            if (MaxHealth != TargetY) {
-                MaxHealth += (TargetY - MaxHealth) / 2;
+            if (Y != TargetY) {
+                Y += (TargetY - Y) / 2;
 			}
-            int distance = TrigMath.Distance(Health, MaxHealth, TargetX, TargetY);
+            int distance = TrigMath.Distance(X, Y, TargetX, TargetY);
             if (distance <= StartDistance / 5) {
 				return 2;
 			}
@@ -98,41 +98,41 @@ namespace Game
 
         public override void Paint(GuiPainter g)
 		{
-            SceneRenderer.Draw(g, Health, MaxHealth);
+            SceneRenderer.Draw(g, X, Y);
 		}
 
         public override void Place(short x, short y, int valueA, int valueB)
         {
-            this.Health = x;
-            this.MaxHealth = y;
+            this.X = x;
+            this.Y = y;
         }
 
 		public void AdvanceTick() {
 			MoveCount++;
-            Health += StepX;
-            MaxHealth += StepY;
+            X += StepX;
+            Y += StepY;
 		}
 
 		public void ApplyVelocity() {
-            Health += StepX;
-            MaxHealth += StepY;
+            X += StepX;
+            Y += StepY;
 		}
 
 		/** Run horizontally. */
 		public void StepX2() {
 			if (TrigMath.Abs(StepX) > 0) {
-				if (TrigMath.Abs(Health - TargetX) < TrigMath.Abs(StepX)) {
-                    Health = TargetX;
+				if (TrigMath.Abs(X - TargetX) < TrigMath.Abs(StepX)) {
+                    X = TargetX;
 					StepX = 0;
 				} else {
 					int direction = 1;
-                    if (Health > TargetX) {
+                    if (X > TargetX) {
 						direction = -1;
 					}
-                    Health += StepX * direction;
+                    X += StepX * direction;
 				}
 			} else {
-                Health = TargetX;
+                X = TargetX;
                 StepX = 0;
 			}
 		}
@@ -140,18 +140,18 @@ namespace Game
 		/** Run vertically. */
 		public void StepY2() {
             if (TrigMath.Abs(StepY) > 0) {
-                if (TrigMath.Abs(MaxHealth - TargetY) < TrigMath.Abs(StepY)) {
-                    MaxHealth = TargetY;
+                if (TrigMath.Abs(Y - TargetY) < TrigMath.Abs(StepY)) {
+                    Y = TargetY;
                     StepY = 0;
 				} else {
 					int direction = 1;
-                    if (MaxHealth > TargetY) {
+                    if (Y > TargetY) {
 						direction = -1;
 					}
-                    MaxHealth += StepY * direction;
+                    Y += StepY * direction;
 				}
 			} else {
-                MaxHealth = TargetY;
+                Y = TargetY;
                 StepY = 0;
 			}
 		}

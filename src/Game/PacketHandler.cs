@@ -196,7 +196,7 @@ namespace Game
 						actor.SetScore(actor.GetTotalScore() + scoreDelta);
 						if (scoreDelta != 0)
 						{
-							GameScreen.AddEffect(scoreDelta, actor.Health, actor.MaxHealth, -1, (sbyte)30, -1, (sbyte)-1);
+							GameScreen.AddEffect(scoreDelta, actor.X, actor.Y, -1, (sbyte)30, -1, (sbyte)-1);
 							string message = (actor.Label) + (StringResources.GetString86());
 							if (scoreDelta > 0)
 							{

@@ -568,19 +568,19 @@ namespace Game
 						{
 							FrameSequence sequence = Events.GetFrameSequence((int)rewardId);
 							CardInfo card = Events.Cards[(int)sequence.FrameIndices[5]];
-							GameScreen.AddEffectWithSprite(rewardAmount, GameBootstrap.Connection.Health, GameBootstrap.Connection.MaxHealth - GameBootstrap.Connection.PosX, -1, TrigMath.ExtractRegion((int)card.SourceX, (int)card.SourceY, (int)card.Width, (int)card.Height, Events.CardImages[(int)card.ImageIndex]), -1);
+							GameScreen.AddEffectWithSprite(rewardAmount, GameBootstrap.Connection.X, GameBootstrap.Connection.Y - GameBootstrap.Connection.PosX, -1, TrigMath.ExtractRegion((int)card.SourceX, (int)card.SourceY, (int)card.Width, (int)card.Height, Events.CardImages[(int)card.ImageIndex]), -1);
 							TownScreen.ApplyReward(sequence, rewardAmount);
 						}
 						else if (rewardId < 100)
 						{
 							UnitTypeData unitType = Events.GetUnitType((int)rewardId);
 							TownScreen.ApplyReward(unitType, rewardAmount);
-							GameScreen.AddEffect(rewardAmount, GameBootstrap.Connection.Health, GameBootstrap.Connection.MaxHealth - GameBootstrap.Connection.PosX, -1, 0, -1, (int)unitType.PrimaryTarget);
+							GameScreen.AddEffect(rewardAmount, GameBootstrap.Connection.X, GameBootstrap.Connection.Y - GameBootstrap.Connection.PosX, -1, 0, -1, (int)unitType.PrimaryTarget);
 						}
 						else
 						{
 							Item rewardItem = TownScreen.FindItemDef((int)rewardId);
-							GameScreen.AddEffect(rewardAmount, GameBootstrap.Connection.Health, GameBootstrap.Connection.MaxHealth - GameBootstrap.Connection.PosX, -1, 0, (int)rewardItem.ImageId, -1);
+							GameScreen.AddEffect(rewardAmount, GameBootstrap.Connection.X, GameBootstrap.Connection.Y - GameBootstrap.Connection.PosX, -1, 0, (int)rewardItem.ImageId, -1);
 						}
 						GameScreen.CloseOverlays();
 					}

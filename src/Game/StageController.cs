@@ -182,11 +182,11 @@ namespace Game
 		private MoveAgent CreateBubble()
 		{
 			MoveAgent agent = new MoveAgent {
-				Health = owner.Health + TrigMath.RandomRange(-15, 15),
+				X = owner.X + TrigMath.RandomRange(-15, 15),
 				StepX = TrigMath.RandomRange(-2, 2),
-				MaxHealth = owner.MaxHealth - 30
+				Y = owner.Y - 30
 			};
-			agent.TargetY = agent.MaxHealth - TrigMath.RandomRange(25, 35);
+			agent.TargetY = agent.Y - TrigMath.RandomRange(25, 35);
 			agent.StepY = 1;
 			agent.IsMoving = false;
 			agent.Stage = 0;
@@ -199,9 +199,9 @@ namespace Game
 			for (int count = TrigMath.RandomRange(5, 8), n = 0; n < count; n++)
 			{
 				MoveAgent agent = new MoveAgent();
-				agent.Health = x + TrigMath.RandomRange(-2, 2);
+				agent.X = x + TrigMath.RandomRange(-2, 2);
 				agent.StepX = ((TrigMath.RandomBelow(4) % 2 == 0) ? 1 : -1);
-				agent.MaxHealth = y + TrigMath.RandomRange(-2, 2);
+				agent.Y = y + TrigMath.RandomRange(-2, 2);
 				agent.StepY = ((TrigMath.RandomBelow(4) % 2 == 0) ? 1 : -1);
 				agent.Stage = TrigMath.RandomRange(2, 4);
 				agent.Tick = TrigMath.RandomRange(0, 6);
@@ -235,9 +235,9 @@ namespace Game
 							agent.StepY2();
 							if (agent.MoveCount % 2 == 0)
 							{
-								agent.Health += agent.StepX;
+								agent.X += agent.StepX;
 							}
-							if (agent.MaxHealth == agent.TargetY)
+							if (agent.Y == agent.TargetY)
 							{
 								agent.StepX = 0;
 								agent.IsMoving = true;
@@ -256,7 +256,7 @@ namespace Game
 							}
 							if (agent.MoveCount > 10)
 							{
-								SpawnBurst(agent.Health, agent.MaxHealth);
+								SpawnBurst(agent.X, agent.Y);
 								mainAgents.Clear();
 							}
 						}
@@ -315,7 +315,7 @@ namespace Game
 					{
 						try
 						{
-							headSheet.DrawSheetRangeChecked(agent.Stage, agent.Health, agent.MaxHealth, 0, 33, painter);
+							headSheet.DrawSheetRangeChecked(agent.Stage, agent.X, agent.Y, 0, 33, painter);
 						}
 						catch (Exception e)
 						{
@@ -330,7 +330,7 @@ namespace Game
 						MoveAgent particle = (MoveAgent)burstAgents.GetAt(n);
 						if (particle != null && particle.MoveCount > particle.Tick)
 						{
-							sheet.DrawSheetRangeChecked(particle.Stage, particle.Health, particle.MaxHealth, 0, 33, painter);
+							sheet.DrawSheetRangeChecked(particle.Stage, particle.X, particle.Y, 0, 33, painter);
 						}
 					}
 				}
@@ -343,15 +343,15 @@ namespace Game
 			for (int n = 0; n < 4; n++)
 			{
 				MoveAgent agent = new MoveAgent();
-				agent.Health = owner.Health + TrigMath.RandomRange(-4, 4);
-				agent.MaxHealth = owner.MaxHealth - TrigMath.RandomRange(0, 20);
+				agent.X = owner.X + TrigMath.RandomRange(-4, 4);
+				agent.Y = owner.Y - TrigMath.RandomRange(0, 20);
 				agent.StepX = (2 + TrigMath.RandomBelow(2)) * direction;
 				agent.Rounds = 0;
 				if (direction < 0)
 				{
 					agent.Rounds = 2;
 				}
-				agent.Health += agent.StepX * 4;
+				agent.X += agent.StepX * 4;
 				if (TrigMath.RandomBelow(4) == 0)
 				{
 					agent.Stage = TrigMath.RandomBelow(4);
@@ -376,8 +376,8 @@ namespace Game
 			for (int n = 0; n < mainAgents.GetCount(); n++)
 			{
 				MoveAgent agent = (MoveAgent)mainAgents.GetAt(n);
-				agent.Health += agent.StepX;
-				agent.MaxHealth += agent.StepY;
+				agent.X += agent.StepX;
+				agent.Y += agent.StepY;
 				if (frame < 5 || frame > 10)
 				{
 					agent.StepY = -1;
@@ -417,7 +417,7 @@ namespace Game
 					MoveAgent agent = (MoveAgent)mainAgents.GetAt(n);
 					if (agent != null && !agent.IsPaused)
 					{
-						sheet.DrawSheetRangeChecked(agent.Stage, agent.Health, agent.MaxHealth, agent.Rounds, 33, painter);
+						sheet.DrawSheetRangeChecked(agent.Stage, agent.X, agent.Y, agent.Rounds, 33, painter);
 					}
 				}
 			}
@@ -428,8 +428,8 @@ namespace Game
 			sheet = new TileSheet(TextureImage.LoadResource(StringTable.GetDefaultLabel() + StringResources.FloaterImageName()), 34, 20);
 			nextWanderTime = GameScreen.GetTicks() + TrigMath.RandomRange(500, 2000);
 			wanderSpeed = 3;
-			posX = owner.Health;
-			posY = owner.MaxHealth - 20;
+			posX = owner.X;
+			posY = owner.Y - 20;
 			owner.SavedForm = GameBootstrap.Connection.FormId;
 			owner.SetForm(9);
 			owner.FlashCounter = 0;
@@ -439,7 +439,7 @@ namespace Game
 		{
 			if (owner != null)
 			{
-				Wander(owner.Health, owner.MaxHealth - 20, 20);
+				Wander(owner.X, owner.Y - 20, 20);
 				posX += velocityX;
 				posY += velocityY;
 				if (frame % 50 == 0)
@@ -536,12 +536,12 @@ namespace Game
 			sheet = new TileSheet(3);
 			duration = TrigMath.RandomRange(23, 27);
 			int count = TrigMath.RandomRange(1, 2);
-			targetY = owner.MaxHealth - TrigMath.RandomRange(35, 45);
+			targetY = owner.Y - TrigMath.RandomRange(35, 45);
 			for (int n = 0; n < count; n++)
 			{
 				MoveAgent agent = new MoveAgent();
-				agent.Health = owner.Health + TrigMath.RandomSigned(15);
-				agent.MaxHealth = owner.MaxHealth + TrigMath.RandomSigned(5);
+				agent.X = owner.X + TrigMath.RandomSigned(15);
+				agent.Y = owner.Y + TrigMath.RandomSigned(5);
 				if (variant == 0)
 				{
 					agent.Stage = TrigMath.RandomRange(0, sheet.TileCount - 2);
@@ -573,7 +573,7 @@ namespace Game
 			{
 				MoveAgent agent = (MoveAgent)mainAgents.GetAt(n);
 				agent.AdvanceTick();
-				if (agent.MaxHealth < targetY)
+				if (agent.Y < targetY)
 				{
 					mainAgents.RemoveAt(n);
 					n--;
@@ -592,7 +592,7 @@ namespace Game
 				MoveAgent agent = (MoveAgent)mainAgents.GetAt(n);
 				if (sheet != null)
 				{
-					sheet.DrawSheetRangeChecked(agent.Stage, agent.Health, agent.MaxHealth, 0, 33, painter);
+					sheet.DrawSheetRangeChecked(agent.Stage, agent.X, agent.Y, 0, 33, painter);
 				}
 			}
 		}
@@ -649,8 +649,8 @@ namespace Game
 					counter = 0;
 				}
 			}
-			posX = owner.Health + orbitOffsets[counter][0];
-			posY = owner.MaxHealth + orbitOffsets[counter][1];
+			posX = owner.X + orbitOffsets[counter][0];
+			posY = owner.Y + orbitOffsets[counter][1];
 		}
 
 		private void DrawOrbit(GuiPainter painter)

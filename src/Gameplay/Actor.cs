@@ -157,10 +157,10 @@ public class Actor : Walker
 
   public override void Paint(GuiPainter graphics)
   {
-    if (!this.CanDraw || this.Health + 15 < CameraViewport.GetShared().ViewX || this.Health - 15 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || this.IsPaused || (object) GameScreen.CurrentScene == (object) FormationEditor.GetInstance() || (object) GameScreen.CurrentScene == (object) ItemGridScreen.GetInstance() || (object) GameScreen.CurrentScene == (object) App.Dialogs.Hud.jug || (object) GameScreen.CurrentScene == (object) Resources2.ifl)
+    if (!this.CanDraw || this.X + 15 < CameraViewport.GetShared().ViewX || this.X - 15 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || this.IsPaused || (object) GameScreen.CurrentScene == (object) FormationEditor.GetInstance() || (object) GameScreen.CurrentScene == (object) ItemGridScreen.GetInstance() || (object) GameScreen.CurrentScene == (object) App.Dialogs.Hud.jug || (object) GameScreen.CurrentScene == (object) Resources2.ifl)
       return;
     if (this.ShowTag && (int) this.State != 14)
-      graphics.DrawImageAt(GameState.inj, (float) (this.Health + ((int) this.Layer == Walker.BaseLayer ? 2 : -2)), (float) (this.MaxHealth - 1), 3);
+      graphics.DrawImageAt(GameState.inj, (float) (this.X + ((int) this.Layer == Walker.BaseLayer ? 2 : -2)), (float) (this.Y - 1), 3);
     int count = this.Inventory.GetCount();
     bool drawBadge = false;
     for (int index = 0; index < count; ++index)
@@ -203,24 +203,24 @@ public class Actor : Walker
             {
               if (element.scale != (short) 3)
               {
-                int tile = GameState.iqt(this.Health, this.MaxHealth);
+                int tile = GameState.iqt(this.X, this.Y);
                 if (tile >= 0)
                 {
                   if ((int) GameState.imq[tile] == 217 || (int) GameState.imq[tile] == 219)
                     this.Layer = Walker.DefaultLayer;
                   else if ((int) GameState.imq[tile] == 218 || (int) GameState.imq[tile] == 220)
                     this.Layer = Walker.BaseLayer;
-                  element.Draw(graphics, this.Timer, this.Health, this.MaxHealth + (int) this.Speed + (int) this.VerticalOffset, (int) this.Layer, 0);
+                  element.Draw(graphics, this.Timer, this.X, this.Y + (int) this.Speed + (int) this.VerticalOffset, (int) this.Layer, 0);
                 }
               }
               else
-                element.Draw(graphics, this.Timer, this.Health + ((int) this.Layer == Walker.BaseLayer ? 3 : -3), this.MaxHealth + (int) this.VerticalOffset + ((int) this.State == 2 || (int) this.State == 13 || (int) this.State == 4 ? 6 : 0), (int) this.Layer, 0);
+                element.Draw(graphics, this.Timer, this.X + ((int) this.Layer == Walker.BaseLayer ? 3 : -3), this.Y + (int) this.VerticalOffset + ((int) this.State == 2 || (int) this.State == 13 || (int) this.State == 4 ? 6 : 0), (int) this.Layer, 0);
               if (drawBadge)
               {
                 drawBadge = false;
                 DrawableElement badge = ItemCatalog.gdb((short) 606);
                 if (GameState.imm != 24 && GameState.imm != 53 || ItemCatalog.IsKnownScale((int) badge.scale) || badge.scale == (short) 52)
-                  badge.Draw(graphics, this.Timer, this.Health, this.MaxHealth + (int) this.Speed + (int) this.VerticalOffset, (int) this.Layer, 0);
+                  badge.Draw(graphics, this.Timer, this.X, this.Y + (int) this.Speed + (int) this.VerticalOffset, (int) this.Layer, 0);
               }
             }
           }
@@ -230,12 +230,12 @@ public class Actor : Walker
     if ((int) OptionsScreen.GetInstance().settings[0] == 0 || (object) this == (object) GameState.inh)
     {
       if (GameState.imm != 24)
-        this.DrawLabel(graphics, this.Health, this.MaxHealth + (int) this.VerticalOffset - Controller.bpa, this.IsDead, true);
+        this.DrawLabel(graphics, this.X, this.Y + (int) this.VerticalOffset - Controller.bpa, this.IsDead, true);
     }
     if (this.Burst != null)
       this.Burst.Draw(graphics);
     if ((int) this.TransitionTimer > 0 && this.State2 == -2)
-      Actor.ShieldSprite.DrawTileScaled((int) GameScreen.FrameCounter % 6 >= 3 ? 0 : 1, (float) this.Health, (float) (this.MaxHealth - this.PosX / 2), 0, 3, graphics);
+      Actor.ShieldSprite.DrawTileScaled((int) GameScreen.FrameCounter % 6 >= 3 ? 0 : 1, (float) this.X, (float) (this.Y - this.PosX / 2), 0, 3, graphics);
     if ((object) GameScreen.CurrentScene != (object) FormationEditor.GetInstance())
       this.Render(graphics);
   }
@@ -409,7 +409,7 @@ public class Actor : Walker
 
   private void ReleaseIfIdle()
   {
-    if (MainScene.isBattleRunning && ((int) this.Team == MainScene.firstUnitId || (int) this.Team == MainScene.secondUnitId) || this.Commands.GetCount() != 0 || (int) this.StartX != this.Health || (int) this.StartY != this.MaxHealth)
+    if (MainScene.isBattleRunning && ((int) this.Team == MainScene.firstUnitId || (int) this.Team == MainScene.secondUnitId) || this.Commands.GetCount() != 0 || (int) this.StartX != this.X || (int) this.StartY != this.Y)
       return;
     GameState.iqr((EntityBase) this);
     if (MainScene.iyh == null || (int) MainScene.iyh.Team != (int) this.Team)
@@ -492,8 +492,8 @@ public class Actor : Walker
     if (OptionsScreen.soundEnabled && (int) this.Team == (int) GameBootstrap.Connection.Team)
       VirtualJoystick.GetInstance().Update();
     this.MoveTowardTarget();
-    this.Health += this.StepX;
-    this.MaxHealth += this.StepY;
+    this.X += this.StepX;
+    this.Y += this.StepY;
     if ((int) this.State == 10)
       ++this.Facing;
     if (TrigMath.Abs((int) this.Facing) >= (int) this.Depth || TrigMath.Abs((int) this.Speed) > 28)
@@ -559,7 +559,7 @@ public class Actor : Walker
             this.messageIndex = 0;
           this.MessageTime = -1;
           this.Projectile2 = new Bubble(100, this.Messages[this.messageIndex], (int) this.PartnerId >= 2000000000 ? (sbyte) 1 : (sbyte) 0, -1);
-          this.Projectile2.ghq(this.Health, this.MaxHealth - 45);
+          this.Projectile2.ghq(this.X, this.Y - 45);
         }
       }
       else
@@ -586,7 +586,7 @@ public class Actor : Walker
       case 2:
       case 4:
       case 13:
-        int tile = GameState.iqs(this.Health, this.MaxHealth - 15);
+        int tile = GameState.iqs(this.X, this.Y - 15);
         if (tile == 79 || tile == 81 || (tile == 54 || tile == 120) || tile == 121)
         {
           this.VerticalOffset = (sbyte) -6;
@@ -749,7 +749,7 @@ public class Actor : Walker
       }
       else
       {
-        if ((int) target.Health > (int) partner.Health)
+        if ((int) target.X > (int) partner.X)
         {
           target.Layer = target.SavedFacing = Walker.BaseLayer;
           partner.Layer = partner.SavedFacing = Walker.DefaultLayer;
@@ -814,13 +814,13 @@ public class Actor : Walker
 
   public void FaceToward(int targetx)
   {
-    if (targetx > this.Health)
+    if (targetx > this.X)
     {
       this.Layer = Walker.DefaultLayer;
     }
     else
     {
-      if (targetx >= this.Health)
+      if (targetx >= this.X)
         return;
       this.Layer = Walker.BaseLayer;
     }
@@ -830,7 +830,7 @@ public class Actor : Walker
   {
     if ((object) this == (object) GameBootstrap.Connection && (int) this.State2 == 0 && (object) GameScreen.CurrentScene != (object) LobbyScreen.Instance || (int) this.State == 10)
       return;
-    if (TrigMath.Distance(this.Health, this.MaxHealth, this.StartX, this.StartY) <= (int) this.Step)
+    if (TrigMath.Distance(this.X, this.Y, this.StartX, this.StartY) <= (int) this.Step)
     {
       if (this.Partner != null && (int) this.TransitionTimer == 0)
       {
@@ -845,26 +845,26 @@ public class Actor : Walker
             this.TransitionTimer = (sbyte) 30;
             this.FormId = (short) 107;
             this.Partner.FormId = (short) 107;
-            this.Burst = new BouncingSprites(this.Health, this.MaxHealth);
+            this.Burst = new BouncingSprites(this.X, this.Y);
           }
         }
       }
       if ((int) this.State2 == -5)
       {
         this.SavedFacing = this.Layer;
-        this.Health = this.StartX;
-        this.MaxHealth = this.StartY;
+        this.X = this.StartX;
+        this.Y = this.StartY;
         if (GameState.ipl <= 0)
           this.State2 = 0;
         if (GameScreen.ActiveModal == null)
-          MainScene.jaw().__nabfbd10daf8965c8860b3582(this.Health, this.MaxHealth, (int) this.Layer);
+          MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
       }
       else
       {
         if ((int) this.Team != (int) GameBootstrap.Connection.Team)
         {
-          this.StartX = (short) this.Health;
-          this.StartY = (short) this.MaxHealth;
+          this.StartX = (short) this.X;
+          this.StartY = (short) this.Y;
         }
         if (this.Commands.GetCount() == 0)
         {
@@ -878,13 +878,13 @@ public class Actor : Walker
           this.SetTarget((int) point.X, (int) point.Y);
           if ((int) this.StartX == -1 && (int) this.StartY == -1)
           {
-            this.StartX = (short) this.Health;
-            this.StartY = (short) this.MaxHealth;
+            this.StartX = (short) this.X;
+            this.StartY = (short) this.Y;
             if ((int) this.State == 14)
-              GameState.imt[this.MaxHealth / GameState.imv * GameState.imr + this.Health / GameState.imv] = (sbyte) 112;
+              GameState.imt[this.Y / GameState.imv * GameState.imr + this.X / GameState.imv] = (sbyte) 112;
             this.State = (sbyte) point.Z;
             if ((int) this.State == 14)
-              GameState.imt[this.MaxHealth / GameState.imv * GameState.imr + this.Health / GameState.imv] = (sbyte) 90;
+              GameState.imt[this.Y / GameState.imv * GameState.imr + this.X / GameState.imv] = (sbyte) 90;
             this.UpdateClimbTile();
           }
           else
@@ -956,10 +956,10 @@ public class Actor : Walker
     }
     else
     {
-      this.moveAngle = TrigMath.Atan2Degrees((int) this.StartX - this.Health, -((int) this.StartY - this.MaxHealth));
+      this.moveAngle = TrigMath.Atan2Degrees((int) this.StartX - this.X, -((int) this.StartY - this.Y));
       int stepX = (int) this.Step * TrigMath.CosDegrees(this.moveAngle) >> 10;
       int stepY = -((int) this.Step * TrigMath.SinDegrees(this.moveAngle)) >> 10;
-      if (this.CanPush && (int) this.State2 == -5 && GameBootstrap.Connection.TryEnterTile(this.Health + stepX, this.MaxHealth + stepY))
+      if (this.CanPush && (int) this.State2 == -5 && GameBootstrap.Connection.TryEnterTile(this.X + stepX, this.Y + stepY))
       {
         GameState.iqy();
         this.StepY = (sbyte) (this.StepX = (sbyte) 0);
@@ -974,10 +974,10 @@ public class Actor : Walker
           this.Speed = (sbyte) 0;
         }
         this.VerticalOffset = (sbyte) 0;
-        this.FaceToward(this.Health + stepX);
-        if (this.Health != (int) this.StartX)
+        this.FaceToward(this.X + stepX);
+        if (this.X != (int) this.StartX)
           this.RestoreTile();
-        if (this.MaxHealth != (int) this.StartY)
+        if (this.Y != (int) this.StartY)
           this.RestoreTile();
         this.State = (sbyte) 1;
       }
@@ -988,13 +988,13 @@ public class Actor : Walker
   {
     if ((int) this.State != 2 && (int) this.State != 13 && (int) this.State != 4)
       return;
-    int cell = (this.MaxHealth - GameState.imv) / GameState.imv * GameState.imr + this.Health / GameState.imv;
+    int cell = (this.Y - GameState.imv) / GameState.imv * GameState.imr + this.X / GameState.imv;
     if (cell < 0 || cell >= GameState.imt.Length)
       return;
     if ((int) this.State == 4 && (int) GameState.imt[cell] == 67)
       this.VerticalOffset = (sbyte) -10;
-    int index = GameState.iqt(this.Health, this.MaxHealth - 10);
-    this.StartY = (short) this.MaxHealth;
+    int index = GameState.iqt(this.X, this.Y - 10);
+    this.StartY = (short) this.Y;
     if (index == -1)
       return;
     if ((int) GameState.imt[index] == 92)
@@ -1018,7 +1018,7 @@ public class Actor : Walker
   {
     if ((int) this.State != 2 && (int) this.State != 13)
       return;
-    int index = GameState.iqt(this.Health, this.MaxHealth - 18);
+    int index = GameState.iqt(this.X, this.Y - 18);
     if (index == -1)
       return;
     this.State = (sbyte) 0;
@@ -1043,7 +1043,7 @@ public class Actor : Walker
 
   public void CheckBelowSwitch(int tx, int ty)
   {
-    if ((int) this.State != 4 || GameState.iqt(this.Health, this.MaxHealth - 18) == -1 || (int) GameState.iqs(this.Health + tx * 12, this.MaxHealth + ty * 12 - 10) != 80)
+    if ((int) this.State != 4 || GameState.iqt(this.X, this.Y - 18) == -1 || (int) GameState.iqs(this.X + tx * 12, this.Y + ty * 12 - 10) != 80)
       return;
     this.State = (sbyte) 0;
     this.VerticalOffset = (sbyte) 0;
@@ -1053,7 +1053,7 @@ public class Actor : Walker
   {
     if ((int) this.State == -1 || GameScreen.ActiveModal != null)
       return false;
-    bool canMove = GameScreen.ScreenLimits.iqp(this.Health + movex, this.MaxHealth + movey);
+    bool canMove = GameScreen.ScreenLimits.iqp(this.X + movex, this.Y + movey);
     if (canMove && (int) this.State == 1)
       this.State = (sbyte) 0;
     return canMove;
@@ -1078,56 +1078,56 @@ public class Actor : Walker
       case 81:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) -6;
-        this.Health = x / GameState.imv * GameState.imv + GameState.imv / 2;
-        this.MaxHealth = y / GameState.imv * GameState.imv + GameState.imv - 1;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.Health, this.MaxHealth, (int) this.Layer);
+        this.X = x / GameState.imv * GameState.imv + GameState.imv / 2;
+        this.Y = y / GameState.imv * GameState.imv + GameState.imv - 1;
+        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582(this.State);
         return true;
       case 92:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) -10;
-        this.Health = x / GameState.imv * GameState.imv + GameState.imv / 2;
-        this.MaxHealth = y / GameState.imv * GameState.imv + GameState.imv - 1;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.Health, y, (int) this.Layer);
+        this.X = x / GameState.imv * GameState.imv + GameState.imv / 2;
+        this.Y = y / GameState.imv * GameState.imv + GameState.imv - 1;
+        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582((short) 2);
         return true;
       case 120:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) -6;
-        this.Health = (x / GameState.imv + 1) * GameState.imv + 4;
-        this.MaxHealth = y / GameState.imv * GameState.imv + GameState.imv - 1;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.Health, this.MaxHealth, (int) this.Layer);
+        this.X = (x / GameState.imv + 1) * GameState.imv + 4;
+        this.Y = y / GameState.imv * GameState.imv + GameState.imv - 1;
+        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582(this.State);
         return true;
       case 121:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) -6;
-        this.Health = (x / GameState.imv - 1) * GameState.imv + GameState.imv - 4;
-        this.MaxHealth = y / GameState.imv * GameState.imv + GameState.imv - 1;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.Health, this.MaxHealth, (int) this.Layer);
+        this.X = (x / GameState.imv - 1) * GameState.imv + GameState.imv - 4;
+        this.Y = y / GameState.imv * GameState.imv + GameState.imv - 1;
+        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582(this.State);
         return true;
       case 122:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) 4;
-        this.Health = (x / GameState.imv + 1) * GameState.imv + 4;
-        this.MaxHealth = y / GameState.imv * GameState.imv + GameState.imv - 1;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.Health, this.MaxHealth, (int) this.Layer);
+        this.X = (x / GameState.imv + 1) * GameState.imv + 4;
+        this.Y = y / GameState.imv * GameState.imv + GameState.imv - 1;
+        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582(this.State);
         return true;
       case 123:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) 4;
-        this.Health = (x / GameState.imv - 1) * GameState.imv + GameState.imv - 4;
-        this.MaxHealth = y / GameState.imv * GameState.imv + GameState.imv - 1;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.Health, this.MaxHealth, (int) this.Layer);
+        this.X = (x / GameState.imv - 1) * GameState.imv + GameState.imv - 4;
+        this.Y = y / GameState.imv * GameState.imv + GameState.imv - 1;
+        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582(this.State);
         return true;
       case 67:
         this.State = (sbyte) 4;
         this.VerticalOffset = (sbyte) -10;
-        this.Health = x / GameState.imv * GameState.imv + GameState.imv / 2;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.Health, y, (int) this.Layer);
+        this.X = x / GameState.imv * GameState.imv + GameState.imv / 2;
+        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582((short) 4);
         return true;
       default:
@@ -1285,19 +1285,19 @@ public class Actor : Walker
     if (this.Stats[0] != money)
     {
       ++order;
-      GameScreen.AddTextEffect(money - this.Stats[0] + StringResources.GetString78() + StringTable.Text028, this.Health, this.MaxHealth, -1, 0, GameScreen.Effects.GetCount() + order);
+      GameScreen.AddTextEffect(money - this.Stats[0] + StringResources.GetString78() + StringTable.Text028, this.X, this.Y, -1, 0, GameScreen.Effects.GetCount() + order);
       this.Stats[0] = money;
     }
     if (this.Stats[2] != fullness)
     {
       ++order;
-      GameScreen.AddTextEffect(fullness - this.Stats[2] + StringResources.GetString78() + StringTable.Text029, this.Health, this.MaxHealth, -1, 0, GameScreen.Effects.GetCount() + order);
+      GameScreen.AddTextEffect(fullness - this.Stats[2] + StringResources.GetString78() + StringTable.Text029, this.X, this.Y, -1, 0, GameScreen.Effects.GetCount() + order);
       this.Stats[2] = fullness;
     }
     if (this.BonusValue != move)
     {
       ++order;
-      GameScreen.AddTextEffect(move - this.BonusValue + StringResources.GetString78() + StringTable.Text030, this.Health, this.MaxHealth, -1, 0, GameScreen.Effects.GetCount() + order);
+      GameScreen.AddTextEffect(move - this.BonusValue + StringResources.GetString78() + StringTable.Text030, this.X, this.Y, -1, 0, GameScreen.Effects.GetCount() + order);
       this.BonusValue = move;
     }
     this.SetScoreLabel(money);
@@ -1357,7 +1357,7 @@ public class Actor : Walker
 
   public override void Erase(GuiPainter graphics)
   {
-    if (this.Health + 15 < CameraViewport.GetShared().ViewX || this.Health - 15 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || (this.IsPaused || (object) GameScreen.CurrentScene == (object) FormationEditor.GetInstance()) || ((object) GameScreen.CurrentScene == (object) ItemGridScreen.GetInstance() || (object) GameScreen.CurrentScene == (object) App.Dialogs.Hud.jug || (object) GameScreen.CurrentScene == (object) Resources2.ifl))
+    if (this.X + 15 < CameraViewport.GetShared().ViewX || this.X - 15 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || (this.IsPaused || (object) GameScreen.CurrentScene == (object) FormationEditor.GetInstance()) || ((object) GameScreen.CurrentScene == (object) ItemGridScreen.GetInstance() || (object) GameScreen.CurrentScene == (object) App.Dialogs.Hud.jug || (object) GameScreen.CurrentScene == (object) Resources2.ifl))
       return;
     for (int index = 0; index < this.Items.GetCount(); ++index)
     {
@@ -1369,7 +1369,7 @@ public class Actor : Walker
 
   public override void Animate(GuiPainter graphics)
   {
-    if (this.Health + 15 < CameraViewport.GetShared().ViewX || this.Health - 15 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || (this.IsPaused || (object) GameScreen.CurrentScene == (object) FormationEditor.GetInstance()) || ((object) GameScreen.CurrentScene == (object) ItemGridScreen.GetInstance() || (object) GameScreen.CurrentScene == (object) App.Dialogs.Hud.jug || (object) GameScreen.CurrentScene == (object) Resources2.ifl))
+    if (this.X + 15 < CameraViewport.GetShared().ViewX || this.X - 15 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || (this.IsPaused || (object) GameScreen.CurrentScene == (object) FormationEditor.GetInstance()) || ((object) GameScreen.CurrentScene == (object) ItemGridScreen.GetInstance() || (object) GameScreen.CurrentScene == (object) App.Dialogs.Hud.jug || (object) GameScreen.CurrentScene == (object) Resources2.ifl))
       return;
     for (int index = 0; index < this.Items.GetCount(); ++index)
     {
@@ -1384,9 +1384,9 @@ public class Actor : Walker
 
   public bool btn { get { return this.IsEmpowered; } set { this.IsEmpowered = value; } }
 
-  public int PositionX { get { return this.Health; } set { this.Health = value; } }
+  public int PositionX { get { return this.X; } set { this.X = value; } }
 
-  public int PositionY { get { return this.MaxHealth; } set { this.MaxHealth = value; } }
+  public int PositionY { get { return this.Y; } set { this.Y = value; } }
 
   public sbyte CurrentId { get { return this.PowerLevel; } set { this.PowerLevel = value; } }
 

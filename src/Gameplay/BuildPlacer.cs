@@ -497,16 +497,16 @@ namespace Gameplay {
       switch (State3) {
         case 0:
         case 1:
-          Health += (short) (TargetX - Health >> 2);
-          MaxHealth += (short) (TargetY - MaxHealth >> 2);
+          X += (short) (TargetX - X >> 2);
+          Y += (short) (TargetY - Y >> 2);
           if (velocity >= -6) {
             Height += velocity;
             velocity--;
           }
-          if (TrigMath.Abs (Health - TargetX) < 4 || TrigMath.Abs (MaxHealth - TargetY) < 4) {
+          if (TrigMath.Abs (X - TargetX) < 4 || TrigMath.Abs (Y - TargetY) < 4) {
             if (Height <= 1) {
-              Health = TargetX;
-              MaxHealth = TargetY;
+              X = TargetX;
+              Y = TargetY;
               Height = 0;
               velocity = 0;
               if (State3 == 1) {
@@ -541,11 +541,11 @@ namespace Gameplay {
     }
 
     public override void Paint(GuiPainter painter) {
-      painter.DrawImageAt (GameState.inj, Health, MaxHealth + 1, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
+      painter.DrawImageAt (GameState.inj, X, Y + 1, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
       if (Source == 0) {
-        ItemCatalog.gdb (ItemId).__nabfbd10daf8965c8860b3582 (painter, Health, MaxHealth + bobOffset / 20 - Height, 0, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
+        ItemCatalog.gdb (ItemId).__nabfbd10daf8965c8860b3582 (painter, X, Y + bobOffset / 20 - Height, 0, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
       } else {
-        ItemCatalog.gcy (painter, (int)ItemId, Health, MaxHealth + bobOffset / 20 - Height, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
+        ItemCatalog.gcy (painter, (int)ItemId, X, Y + bobOffset / 20 - Height, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
       }
       bobOffset -= 2;
       if (bobOffset < -20) {
@@ -556,8 +556,8 @@ namespace Gameplay {
     public void RemoveMatching(int actorId) {
       Actor target = GameState.ird (actorId);
       if (target != null) {
-        TargetX = target.Health ;
-        TargetY = target.MaxHealth ;
+        TargetX = target.X ;
+        TargetY = target.Y ;
         State3 = 1;
         Height = 0;
       } else {
@@ -569,21 +569,21 @@ namespace Gameplay {
 
     public void Launch(int actorId, short x, short y) {
       if (actorId == -2) {
-        Health = x;
-        MaxHealth = y;
+        X = x;
+        Y = y;
         State3 = 2;
       } else {
         Actor origin = GameState.ird(actorId);
         if (origin != null) {
-          Health = origin.Health ;
-          MaxHealth = origin.MaxHealth ;
+          X = origin.X ;
+          Y = origin.Y ;
           State3 = 0;
           velocity = 6;
           Height = 0;
         } else {
           State3 = 4;
-          Health = x;
-          MaxHealth = y;
+          X = x;
+          Y = y;
           Height = 100;
           velocity = 0;
         }
@@ -593,7 +593,7 @@ namespace Gameplay {
     }
 
     void CheckPickup () {
-      if (GameScreen.IsTouchBegan && GameScreen.IsPointInRectInt (Health - 24 - (int)CameraViewport.GetShared().ViewX, MaxHealth + bobOffset / 20 - Height - 48 - (int)CameraViewport.GetShared().ViewY, 48, 48)) {
+      if (GameScreen.IsTouchBegan && GameScreen.IsPointInRectInt (X - 24 - (int)CameraViewport.GetShared().ViewX, Y + bobOffset / 20 - Height - 48 - (int)CameraViewport.GetShared().ViewY, 48, 48)) {
         GameScreen.IsTouchBegan = false;
         NetworkSender.GetInstance ().SendTarget (RewardId);
         GameState.iqp (this);

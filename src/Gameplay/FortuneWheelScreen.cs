@@ -188,19 +188,19 @@ namespace Gameplay
 						if (element.spriteId > 2000)
 						{
 							frame = ItemCatalog.GetSpriteFrame(element.tileIndex);
-							GameScreen.AddEffectWithSprite(0, actor.Health, actor.MaxHealth - 50, -1, frame.Image, num);
+							GameScreen.AddEffectWithSprite(0, actor.X, actor.Y - 50, -1, frame.Image, num);
 						}
 						else
 						{
 							card = ItemCatalog.SpriteFrames[(int)element.tileIndex];
-							GameScreen.AddEffectWithSprite(0, actor.Health, actor.MaxHealth - 50, -1, card.GetImage(-1), num);
+							GameScreen.AddEffectWithSprite(0, actor.X, actor.Y - 50, -1, card.GetImage(-1), num);
 						}
 					}
 				}
 				num += 20;
 				if (!text.Equals(StringResources.GetString5()))
 				{
-					GameScreen.AddTextEffect(text, actor.Health, actor.MaxHealth - 50, -1, 1, num);
+					GameScreen.AddTextEffect(text, actor.X, actor.Y - 50, -1, 1, num);
 				}
 			}
 		}
@@ -257,12 +257,12 @@ namespace Gameplay
 			for (int j = 0; j < this.particles.GetCount(); j++)
 			{
 				MoveAgent particle = (MoveAgent)this.particles.GetAt(j);
-				particle.Health += particle.Lives;
+				particle.X += particle.Lives;
 				if (particle.Lives > 1 || particle.Lives < -1)
 				{
 					particle.Lives -= particle.Lives / TrigMath.Abs(particle.Lives);
 				}
-				particle.MaxHealth += particle.Ammo;
+				particle.Y += particle.Ammo;
 				particle.Ammo++;
 				particle.Coins++;
 				if (particle.Coins > 20)
@@ -658,7 +658,7 @@ namespace Gameplay
 			for (int i = 0; i < this.particles.GetCount(); i++)
 			{
 				MoveAgent particle = (MoveAgent)this.particles.GetAt(i);
-				FortuneWheelScreen.particleEffect.DrawTileScaled(particle.Coins / 5, (float)particle.Health, (float)particle.MaxHealth, 0, 3, painter);
+				FortuneWheelScreen.particleEffect.DrawTileScaled(particle.Coins / 5, (float)particle.X, (float)particle.Y, 0, 3, painter);
 			}
 		}
 

@@ -1,6 +1,6 @@
 namespace Gameplay
 {
-	// A line of text with its place: a line of a MessageWindow (Health, MaxHealth = x, y), the news ticker's text
+	// A line of text with its place: a line of a MessageWindow (X, Y), the news ticker's text
 	// (GameScreen: kha = x, moving left until dqy), an entry of MainScene's pet/monster list (dra = frame id, drb = id, drg = kind).
 	public class ItemRecord
 	{
@@ -10,8 +10,8 @@ namespace Gameplay
 		public int drb;
 		public int drg;
 		public int kha;
-		public int Health;
-		public int MaxHealth;
+		public int X;
+		public int Y;
 		public int Alignment;
 
 		public string Text { get { return this.dqw; } set { this.dqw = value; } }
@@ -24,8 +24,8 @@ namespace Gameplay
 
 		public ItemRecord(int x, int y, string text)
 		{
-			this.Health = x;
-			this.MaxHealth = y;
+			this.X = x;
+			this.Y = y;
 			this.dqw = text;
 		}
 	}

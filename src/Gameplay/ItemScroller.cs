@@ -379,18 +379,18 @@ namespace Gameplay
 	{
 		public VisibleSprite(int x, int y, Core.TextureImage sprite)
 		{
-			this.Health = x;
-			this.MaxHealth = y;
+			this.X = x;
+			this.Y = y;
 			this.image = sprite;
 			this.PosY = (short)sprite.TileWidth();
 		}
 		public override void Draw(Core.GuiPainter g)
 		{
-			if (this.Health + this.PosY / 2 < Network.CameraViewport.GetShared().ViewX || this.Health - this.PosY / 2 > Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth)
+			if (this.X + this.PosY / 2 < Network.CameraViewport.GetShared().ViewX || this.X - this.PosY / 2 > Network.CameraViewport.GetShared().ViewX + Core.GameScreen.ScreenWidth)
 			{
 				return;
 			}
-			g.DrawImageAt(this.image, (float)this.Health, (float)this.MaxHealth, Core.GuiPainter.AlignBottom | Core.GuiPainter.AlignCenterX);
+			g.DrawImageAt(this.image, (float)this.X, (float)this.Y, Core.GuiPainter.AlignBottom | Core.GuiPainter.AlignCenterX);
 		}
 		private Core.TextureImage image;
 	}

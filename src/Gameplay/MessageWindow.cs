@@ -614,18 +614,18 @@ namespace Gameplay
 				{
 					ItemRecord line;
 					line = (ItemRecord) Lines.GetAt(n);
-					if (line.MaxHealth > ScrollOffset - 10 && line.MaxHealth < ScrollOffset + PanelHeight)
+					if (line.Y > ScrollOffset - 10 && line.Y < ScrollOffset + PanelHeight)
 					{
 						if (line.Text.Length > 2 && line.Text.Substring(0, 1).Equals(StringResources.GetSeparatorMarker()))
 						{
 							int color;
 							color = int.Parse(line.Text.Substring(1, line.Text.Length - 1), System.Globalization.NumberStyles.HexNumber);
-							ListMenu.DrawRect(line.Health, line.MaxHealth, GameScreen.ScreenWidth - line.Health * 2, 1, color, painter);
+							ListMenu.DrawRect(line.X, line.Y, GameScreen.ScreenWidth - line.X * 2, 1, color, painter);
 						}
 						else
 						{
 							int x;
-							x = line.Health;
+							x = line.X;
 							if (line.Alignment == 2)
 							{
 								x += (this.PanelWidth - 30) / 2 + 4;
@@ -636,16 +636,16 @@ namespace Gameplay
 							}
 							if (line.Text.Length > 2 && line.Text.Substring(0, 1).Equals(StringResources.GetHighlightMarker()))
 							{
-								Fonts.EmphasisFont.DrawString(painter, line.Text.Substring(1, line.Text.Length - 1), x, line.MaxHealth, line.Alignment);
+								Fonts.EmphasisFont.DrawString(painter, line.Text.Substring(1, line.Text.Length - 1), x, line.Y, line.Alignment);
 							}
 							else if (line.Text.Length > 1 && line.Text.Substring(0, 1).Equals(StringResources.GetString58()))
 							{
-								Fonts.FontRenderer.DrawString(painter, line.Text.Substring(1) + (MessageWindow.Timers != null && MessageWindow.Timers[timerIndex] >= 0 ? StringResources.GetString78() + (MessageWindow.Timers[timerIndex] / 60) + StringResources.GetString224() + (MessageWindow.Timers[timerIndex] - MessageWindow.Timers[timerIndex] / 60 * 60) : StringResources.GetString5()), x, line.MaxHealth + Controller.RowHeight / 2 - Controller.TextHeight / 2 + 4, line.Alignment);
+								Fonts.FontRenderer.DrawString(painter, line.Text.Substring(1) + (MessageWindow.Timers != null && MessageWindow.Timers[timerIndex] >= 0 ? StringResources.GetString78() + (MessageWindow.Timers[timerIndex] / 60) + StringResources.GetString224() + (MessageWindow.Timers[timerIndex] - MessageWindow.Timers[timerIndex] / 60 * 60) : StringResources.GetString5()), x, line.Y + Controller.RowHeight / 2 - Controller.TextHeight / 2 + 4, line.Alignment);
 								timerIndex++;
 							}
 							else
 							{
-								Fonts.BodyFont.DrawString(painter, line.Text, x, line.MaxHealth, line.Alignment);
+								Fonts.BodyFont.DrawString(painter, line.Text, x, line.Y, line.Alignment);
 							}
 						}
 					}

@@ -17,8 +17,8 @@ namespace Gameplay
 
 		public Pickup(string name, int x, int y)
 		{
-			this.Health = x;
-			this.MaxHealth = y;
+			this.X = x;
+			this.Y = y;
 			this.label = name;
 			this.SpinFrame = (sbyte)TrigMath.RandomUpTo(8);
 		}
@@ -38,14 +38,14 @@ namespace Gameplay
 			{
 				return;
 			}
-			if (this.Health < CameraViewport.GetShared().ViewX || this.Health > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || this.MaxHealth < CameraViewport.GetShared().ViewY || this.MaxHealth > CameraViewport.GetShared().ViewY + GameScreen.ViewHeight + 10f)
+			if (this.X < CameraViewport.GetShared().ViewX || this.X > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || this.Y < CameraViewport.GetShared().ViewY || this.Y > CameraViewport.GetShared().ViewY + GameScreen.ViewHeight + 10f)
 			{
 				return;
 			}
-			gl.DrawImageAt(GameState.ShadowImage, (float)this.Health, (float)this.MaxHealth, 3);
+			gl.DrawImageAt(GameState.ShadowImage, (float)this.X, (float)this.Y, 3);
 			if (EffectManager.PickupEffect != null)
 			{
-				EffectManager.PickupEffect.DrawFrame(0, (float)this.Health, (float)(this.MaxHealth - 10 + this.SpinFrame / 2), 0, GuiPainter.AlignBottom | GuiPainter.AlignCenterX, gl);
+				EffectManager.PickupEffect.DrawFrame(0, (float)this.X, (float)(this.Y - 10 + this.SpinFrame / 2), 0, GuiPainter.AlignBottom | GuiPainter.AlignCenterX, gl);
 			}
 		}
 	}

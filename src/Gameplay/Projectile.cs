@@ -44,14 +44,14 @@ namespace Gameplay {
         if (Mode == 0) {
           Actor target = GameState.ird(TargetId);
           if (target != null) {
-            Health = target.Health + OffsetX;
-            MaxHealth = target.MaxHealth + OffsetY;
+            X = target.X + OffsetX;
+            Y = target.Y + OffsetY;
           } else {
             RemoveSelf();
             return;
           }
         }
-        animation.DrawParts(painter, Health, MaxHealth, frame);
+        animation.DrawParts(painter, X, Y, frame);
       }
     }
 

@@ -151,7 +151,7 @@ namespace Gameplay
 			if((requirementRows > 1 || rewardRows > 1) && shopItems.GetCount() > 0)
 			{
 				tooltip = new GridScroller();
-				int overflow = TrigMath.Abs(((MoveAgent)shopItems.GetAt(shopItems.GetCount() - 1)).MaxHealth + (slotImage.TileHeight() + rowSpacing) + 5 - (listY + listHeight));
+				int overflow = TrigMath.Abs(((MoveAgent)shopItems.GetAt(shopItems.GetCount() - 1)).Y + (slotImage.TileHeight() + rowSpacing) + 5 - (listY + listHeight));
 				tooltip.SetupAndLog(listX, listY, 1, 1, listWidth, listHeight + overflow, listWidth, listHeight, 1);
 				return;
 			}
@@ -185,13 +185,13 @@ namespace Gameplay
 				{
 					MoveAgent milestone = new MoveAgent();
 					int inset = 5;
-					milestone.MaxHealth = barY;
+					milestone.Y = barY;
 					milestone.IsPaused = false;
 					if(index == 0)
 					{
 						milestone.FrontImage = barLeftImage;
-						milestone.Health = barX - barLeftImage.TileWidth() + inset;
-						milestone.MaxHealth += 5;
+						milestone.X = barX - barLeftImage.TileWidth() + inset;
+						milestone.Y += 5;
 						milestone.StartDistance = GuiPainter.AlignCenterY;
 					}
 					else
@@ -201,7 +201,7 @@ namespace Gameplay
 							milestone.FrontImage = barRightImage;
 							milestone.BackImage = highlightImage;
 							milestone.ShadowImage = shadowImage;
-							milestone.Health = barX + barWidth - inset;
+							milestone.X = barX + barWidth - inset;
 							milestone.StartDistance = GuiPainter.AlignCenterY;
 						}
 						else
@@ -209,7 +209,7 @@ namespace Gameplay
 							milestone.FrontImage = barMiddleImage;
 							milestone.BackImage = cursorShadowImage;
 							milestone.ShadowImage = cursorImage;
-							milestone.Health = index * 20 * barWidth / 100 + barX;
+							milestone.X = index * 20 * barWidth / 100 + barX;
 							milestone.StartDistance = GuiPainter.AlignCenterY | GuiPainter.AlignCenterX;
 						}
 					}
@@ -341,14 +341,14 @@ namespace Gameplay
 							{
 								if(index == milestones.GetCount() - 1)
 								{
-									if(GameScreen.PointInRectInt(milestone.Health, milestone.MaxHealth - milestone.FrontImage.TileHeight() / 2, milestone.FrontImage.TileWidth(), milestone.FrontImage.TileHeight()))
+									if(GameScreen.PointInRectInt(milestone.X, milestone.Y - milestone.FrontImage.TileHeight() / 2, milestone.FrontImage.TileWidth(), milestone.FrontImage.TileHeight()))
 									{
 										inventoryButton.Invoke();
 									}
 								}
 								else
 								{
-									if(GameScreen.PointInRectInt(milestone.Health - milestone.FrontImage.TileWidth() / 2, milestone.MaxHealth - milestone.FrontImage.TileHeight() / 2, milestone.FrontImage.TileWidth(), milestone.FrontImage.TileHeight()))
+									if(GameScreen.PointInRectInt(milestone.X - milestone.FrontImage.TileWidth() / 2, milestone.Y - milestone.FrontImage.TileHeight() / 2, milestone.FrontImage.TileWidth(), milestone.FrontImage.TileHeight()))
 									{
 										inventoryButton.Invoke();
 									}
@@ -477,9 +477,9 @@ namespace Gameplay
 				MoveAgent item = (MoveAgent) shopItems.GetAt(index);
 				if(item != null)
 				{
-					g.DrawImageTopLeft(slotImage, item.Health, item.MaxHealth);
-					int centerX = item.Health + slotImage.TileWidth() / 2;
-					int centerY = item.MaxHealth + slotImage.TileHeight() / 2;
+					g.DrawImageTopLeft(slotImage, item.X, item.Y);
+					int centerX = item.X + slotImage.TileWidth() / 2;
+					int centerY = item.Y + slotImage.TileHeight() / 2;
 					if(item.Level == 4)
 					{
 						ItemCatalog.GetElement(item.Speed).Draw(g, centerX, centerY, 0, 3);
@@ -524,7 +524,7 @@ namespace Gameplay
 							}
 						}
 					}
-					Fonts.ItemFont.DrawText(g, item.Label, (float)(item.Health + slotImage.TileWidth() / 2), (float)(item.MaxHealth + slotImage.TileHeight() / 2 + 9), 2);
+					Fonts.ItemFont.DrawText(g, item.Label, (float)(item.X + slotImage.TileWidth() / 2), (float)(item.Y + slotImage.TileHeight() / 2 + 9), 2);
 				}
 			}
 		}
@@ -535,9 +535,9 @@ namespace Gameplay
 				MoveAgent item = (MoveAgent) inventoryItems.GetAt(index);
 				if(item != null)
 				{
-					g.DrawImageTopLeft(slotImage, item.Health, item.MaxHealth);
-					int centerX = item.Health + slotImage.TileWidth() / 2;
-					int centerY = item.MaxHealth + slotImage.TileHeight() / 2;
+					g.DrawImageTopLeft(slotImage, item.X, item.Y);
+					int centerX = item.X + slotImage.TileWidth() / 2;
+					int centerY = item.Y + slotImage.TileHeight() / 2;
 					if(item.Speed < 50)
 					{
 						Events.GetEffect((int)item.Speed).Draw(g, 7, centerX, centerY, 3);
@@ -555,10 +555,10 @@ namespace Gameplay
 							Events.DrawIcon(g, (int)itemDef.ImageId, centerX, centerY, 3);
 						}
 					}
-					Fonts.ItemFont.DrawText(g, item.Label, (float)(item.Health + slotImage.TileWidth() / 2), (float)(item.MaxHealth + slotImage.TileHeight() / 2 + 9), 2);
+					Fonts.ItemFont.DrawText(g, item.Label, (float)(item.X + slotImage.TileWidth() / 2), (float)(item.Y + slotImage.TileHeight() / 2 + 9), 2);
 					if(item.IsPaused)
 					{
-						g.DrawImageTopLeft(selectMarkerImage, item.Health - 1, item.MaxHealth - 1);
+						g.DrawImageTopLeft(selectMarkerImage, item.X - 1, item.Y - 1);
 					}
 				}
 			}
@@ -625,38 +625,38 @@ namespace Gameplay
 				{
 					if(!milestone.IsPaused && milestone.IsMoving && index == milestones.GetCount() - 1)
 					{
-						animatedGoldIcon.DrawTileScaled(GameScreen.FrameCounter / 4 % animatedGoldIcon.TileCount, (float)(milestone.Health + milestone.FrontImage.TileWidth() / 2 - animatedGoldIcon.TileWidth / 2), (float)milestone.MaxHealth, 0, milestone.StartDistance, g);
+						animatedGoldIcon.DrawTileScaled(GameScreen.FrameCounter / 4 % animatedGoldIcon.TileCount, (float)(milestone.X + milestone.FrontImage.TileWidth() / 2 - animatedGoldIcon.TileWidth / 2), (float)milestone.Y, 0, milestone.StartDistance, g);
 					}
-					g.DrawImageAtRotated(milestone.FrontImage, (float)milestone.Health, (float)milestone.MaxHealth, 0, milestone.StartDistance);
+					g.DrawImageAtRotated(milestone.FrontImage, (float)milestone.X, (float)milestone.Y, 0, milestone.StartDistance);
 					if(!milestone.IsMoving && !milestone.IsPaused)
 					{
-						g.DrawImageAtRotated(milestone.BackImage, (float)milestone.Health, (float)milestone.MaxHealth, 0, milestone.StartDistance);
+						g.DrawImageAtRotated(milestone.BackImage, (float)milestone.X, (float)milestone.Y, 0, milestone.StartDistance);
 					}
 					if(milestone.IsPaused)
 					{
-						g.DrawImageAtRotated(milestone.BackImage, (float)milestone.Health, (float)milestone.MaxHealth, 0, milestone.StartDistance);
-						g.DrawImageAtRotated(milestone.ShadowImage, (float)milestone.Health, (float)milestone.MaxHealth, 0, milestone.StartDistance);
+						g.DrawImageAtRotated(milestone.BackImage, (float)milestone.X, (float)milestone.Y, 0, milestone.StartDistance);
+						g.DrawImageAtRotated(milestone.ShadowImage, (float)milestone.X, (float)milestone.Y, 0, milestone.StartDistance);
 					}
 					if(index == 0)
 					{
-						g.DrawImageAtRotated(coinImage, (float)(milestone.Health + milestone.FrontImage.TileWidth() / 2 - coinImage.TileWidth() / 2), (float)(milestone.MaxHealth + 8), 0, milestone.StartDistance);
-						Fonts.TitleFont.DrawText(g, displayedGold.ToString(), (float)(milestone.Health + milestone.FrontImage.TileWidth() / 2), (float)(milestone.MaxHealth - 10), 2);
+						g.DrawImageAtRotated(coinImage, (float)(milestone.X + milestone.FrontImage.TileWidth() / 2 - coinImage.TileWidth() / 2), (float)(milestone.Y + 8), 0, milestone.StartDistance);
+						Fonts.TitleFont.DrawText(g, displayedGold.ToString(), (float)(milestone.X + milestone.FrontImage.TileWidth() / 2), (float)(milestone.Y - 10), 2);
 					}
 					else
 					{
 						if(index == milestones.GetCount() - 1)
 						{
-							int labelX = milestone.Health + milestone.FrontImage.TileWidth() / 2;
+							int labelX = milestone.X + milestone.FrontImage.TileWidth() / 2;
 							int labelOffset = 24;
-							g.DrawImageAtRotated(rowLabelImage, (float)labelX, (float)(milestone.MaxHealth + rowLabelImage.TileHeight() + labelOffset), 0, 33);
-							Fonts.TickFont.DrawText(g, (index * 20).ToString(), (float)(labelX - 4), (float)(milestone.MaxHealth + labelOffset - 1), 2);
+							g.DrawImageAtRotated(rowLabelImage, (float)labelX, (float)(milestone.Y + rowLabelImage.TileHeight() + labelOffset), 0, 33);
+							Fonts.TickFont.DrawText(g, (index * 20).ToString(), (float)(labelX - 4), (float)(milestone.Y + labelOffset - 1), 2);
 						}
 						else
 						{
-							int labelX = milestone.Health;
+							int labelX = milestone.X;
 							int labelOffset = 24;
-							g.DrawImageAtRotated(rowLabelImage, (float)labelX, (float)(milestone.MaxHealth + rowLabelImage.TileHeight() + labelOffset), 0, 33);
-							Fonts.TickFont.DrawText(g, (index * 20).ToString(), (float)(labelX - 4), (float)(milestone.MaxHealth + labelOffset - 1), 2);
+							g.DrawImageAtRotated(rowLabelImage, (float)labelX, (float)(milestone.Y + rowLabelImage.TileHeight() + labelOffset), 0, 33);
+							Fonts.TickFont.DrawText(g, (index * 20).ToString(), (float)(labelX - 4), (float)(milestone.Y + labelOffset - 1), 2);
 						}
 					}
 				}
@@ -718,8 +718,8 @@ namespace Gameplay
 				for(int index = 0; index < inventoryItems.GetCount(); ++index)
 				{
 					MoveAgent item = (MoveAgent) inventoryItems.GetAt(index);
-					item.Health = rowX + index % columns * (slotImage.TileWidth() + 5);
-					item.MaxHealth = requirementItemsY + index / columns * (slotImage.TileHeight() + rowSpacing);
+					item.X = rowX + index % columns * (slotImage.TileWidth() + 5);
+					item.Y = requirementItemsY + index / columns * (slotImage.TileHeight() + rowSpacing);
 				}
 				rewardsY = requirementItemsY + (slotImage.TileHeight() + rowSpacing) * requirementRows;
 				rewardItemsY = rewardsY + tabImage.TileHeight() + rowSpacing;
@@ -740,8 +740,8 @@ namespace Gameplay
 				for(int index = 0; index < shopItems.GetCount(); ++index)
 				{
 					MoveAgent item = (MoveAgent) shopItems.GetAt(index);
-					item.Health = rowX + index % columns * (slotImage.TileWidth() + 5);
-					item.MaxHealth = rewardItemsY + index / columns * (slotImage.TileHeight() + rowSpacing);
+					item.X = rowX + index % columns * (slotImage.TileWidth() + 5);
+					item.Y = rewardItemsY + index / columns * (slotImage.TileHeight() + rowSpacing);
 				}
 			}
 		}
@@ -994,7 +994,7 @@ namespace Gameplay
 				sbyte selected = packet.GetPayload().ReadSByte();
 				SelectItem(selected);
 				MoveAgent milestone = (MoveAgent) milestones.GetAt((int)selected);
-				GameScreen.AddEffectWithSprite(0, (int)(CameraViewport.GetShared().ViewX + milestone.Health), (int)(CameraViewport.GetShared().ViewY + milestone.MaxHealth), -1, milestone.FrontImage, 0);
+				GameScreen.AddEffectWithSprite(0, (int)(CameraViewport.GetShared().ViewX + milestone.X), (int)(CameraViewport.GetShared().ViewY + milestone.Y), -1, milestone.FrontImage, 0);
 			}
 		}
 		public void ApplyServerState(int gold, int kind, int id, int level, ObjectList inventory, ObjectList sellList)

@@ -27,7 +27,7 @@ namespace Gameplay
 
 	public override void Draw (GuiPainter painter)
 	{
-		if (Health < CameraViewport.GetShared().ViewX - 10 || Health > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth + 10)
+		if (X < CameraViewport.GetShared().ViewX - 10 || X > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth + 10)
 		{
 			return;
 		}
@@ -35,11 +35,11 @@ namespace Gameplay
 		{
 			if (EntityBase.Difficulty == 2)
 			{
-				painter.DrawImageAt(TownScreen.coinSprite, Health - 13, MaxHealth - 18, 0);
+				painter.DrawImageAt(TownScreen.coinSprite, X - 13, Y - 18, 0);
 			}
 			else
 			{
-				painter.DrawImageAt(TownScreen.coinSprite, Health - 11, MaxHealth - 15, 0);
+				painter.DrawImageAt(TownScreen.coinSprite, X - 11, Y - 15, 0);
 			}
 		}
 		int cursorX, cursorY;
@@ -47,14 +47,14 @@ namespace Gameplay
 			cursorY = TownScreen.cursorCell.CellY;
 		if (TileX == cursorX && TileY == cursorY)
 		{
-			Fonts.FontRenderer.DrawString(painter, StringResources.GetTileLabel() + Number, Health, MaxHealth - 44, 2);
+			Fonts.FontRenderer.DrawString(painter, StringResources.GetTileLabel() + Number, X, Y - 44, 2);
 		}
 		if (EventId == -1)
 		{
 			return;
 		}
 		FrameSequence sequence = Events.GetFrameSequence(EventId);
-		sequence.Draw(painter, Variant, Health, MaxHealth, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
+		sequence.Draw(painter, Variant, X, Y, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
 		int duration;
 		duration = sequence.OffsetX * 60 + sequence.LastIndex * 60;
 		if (ElapsedTime > duration && sequence.LastIndex > 0 || CompletionPercent == 100 || ElapsedTime < 0)
@@ -63,11 +63,11 @@ namespace Gameplay
 		}
 		if (HasRightIcon)
 		{
-			painter.DrawImageAt(TownScreen.buttonSprites[1], Health + 5, MaxHealth - 2, 3);
+			painter.DrawImageAt(TownScreen.buttonSprites[1], X + 5, Y - 2, 3);
 		}
 		if (HasLeftIcon)
 		{
-			painter.DrawImageAt(TownScreen.buttonSprites[0], Health - 7, MaxHealth, 3);
+			painter.DrawImageAt(TownScreen.buttonSprites[0], X - 7, Y, 3);
 		}
 		if (TileX == cursorX && TileY == cursorY)
 		{
@@ -136,7 +136,7 @@ namespace Gameplay
 					}
 					IsPlayingIntro = false;
 				}
-				IntroAnimation.DrawTile(AnimationFrame / 2, Health - 24, MaxHealth - 24, 0, painter);
+				IntroAnimation.DrawTile(AnimationFrame / 2, X - 24, Y - 24, 0, painter);
 			}
 			if (!IsPlayingIntro && IsPlayingHold)
 			{
@@ -150,7 +150,7 @@ namespace Gameplay
 					}
 					IsPlayingHold = false;
 				}
-				HoldAnimation.DrawTile(AnimationFrame / 2, Health - 24, MaxHealth - 24, 0, painter);
+				HoldAnimation.DrawTile(AnimationFrame / 2, X - 24, Y - 24, 0, painter);
 			}
 			if (!IsPlayingHold && !IsPlayingIntro && IsPlayingBlink)
 			{
@@ -164,7 +164,7 @@ namespace Gameplay
 					}
 					IsPlayingBlink = false;
 				}
-				BlinkAnimation.DrawTile(AnimationFrame / 2, Health - 24, MaxHealth - 24, 0, painter);
+				BlinkAnimation.DrawTile(AnimationFrame / 2, X - 24, Y - 24, 0, painter);
 			}
 			if (!IsPlayingHold && !IsPlayingIntro && !IsPlayingBlink && IsPlayingOutro)
 			{
@@ -175,7 +175,7 @@ namespace Gameplay
 					IsAnimating = false;
 					IsPlayingOutro = false;
 				}
-				OutroAnimation.DrawTile(AnimationFrame / 2, Health - 24, MaxHealth - 24, 0, painter);
+				OutroAnimation.DrawTile(AnimationFrame / 2, X - 24, Y - 24, 0, painter);
 			}
 		}
 	}

@@ -217,20 +217,20 @@ public class CameraViewport
         int x = 0;
         if (FocusTarget.Layer == Walker.DefaultLayer)
         {
-            x = FocusTarget.Health + EdgeMargin;
+            x = FocusTarget.X + EdgeMargin;
         }
         else
         {
-            x = FocusTarget.Health -EdgeMargin;
+            x = FocusTarget.X -EdgeMargin;
 
         }
         TargetX = (int)(x - GameScreen.CenterX / ZoomScale);
         int y = GameScreen.ViewHeight;
-        TargetY = (int)(FocusTarget.MaxHealth - (y / ZoomScale - (y/2/ZoomScale - ScaledTileSize/3)));
+        TargetY = (int)(FocusTarget.Y - (y / ZoomScale - (y/2/ZoomScale - ScaledTileSize/3)));
 
         if (FocusTarget.Layer == Walker.BaseLayer)
         {
-            if (FocusTarget.Health < GameScreen.CenterX/ZoomScale)
+            if (FocusTarget.X < GameScreen.CenterX/ZoomScale)
             {
                 TargetX = 0;
             }

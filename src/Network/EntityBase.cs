@@ -6,9 +6,9 @@ public abstract class EntityBase
 {
 	public static int Difficulty = Controller.Difficulty;
 
-	public int Health = 0;
+	public int X = 0;
 
-	public int MaxHealth = 0;
+	public int Y = 0;
 
 	public const sbyte StateIdle = 0;
 

@@ -356,9 +356,9 @@ namespace Network
 			for (int i = 1; i < list.GetCount(); i++)
 			{
 				object item = list.GetAt(i);
-				int y = ((EntityBase)item).MaxHealth;
+				int y = ((EntityBase)item).Y;
 				int j = i - 1;
-				while (j >= 0 && ((EntityBase)list.GetAt(j)).MaxHealth > y)
+				while (j >= 0 && ((EntityBase)list.GetAt(j)).Y > y)
 				{
 					list.SetAt(list.GetAt(j), j + 1);
 					j--;
@@ -413,8 +413,8 @@ namespace Network
 			}
 			if (actor.StartX == 0 && actor.StartY == 0)
 			{
-				actor.StartX = actor.Health;
-				actor.StartY = actor.MaxHealth;
+				actor.StartX = actor.X;
+				actor.StartY = actor.Y;
 			}
 			iqp(imz);
 		}
@@ -719,7 +719,7 @@ namespace Network
 				Gameplay.MapObject source = (Gameplay.MapObject)ItemCatalog.MapObjects.GetAt(i);
 				if (source.Frame == mapId)
 				{
-					Gameplay.MapObject placed = new Gameplay.MapObject(0, source.Health * imv, source.MaxHealth * imv, source.Frame, source.TypeId);
+					Gameplay.MapObject placed = new Gameplay.MapObject(0, source.X * imv, source.Y * imv, source.Frame, source.TypeId);
 					placed.Tint = source.Tint;
 					imy.Add(placed);
 				}
@@ -756,7 +756,7 @@ namespace Network
 			}
 			iqp(imz);
 			Actor player = GameBootstrap.Connection;
-			if (player != null && player.State2 == -5 && route.GetCount() > 0 && TrigMath.Distance(player.Health, player.MaxHealth, player.StartX, player.StartY) <= player.Step)
+			if (player != null && player.State2 == -5 && route.GetCount() > 0 && TrigMath.Distance(player.X, player.Y, player.StartX, player.StartY) <= player.Step)
 			{
 				GridPoint next = (GridPoint)route.GetAt(0);
 				route.RemoveAt(0);
@@ -845,7 +845,7 @@ namespace Network
 				if (!player.TryMoveTo(dx, dy))
 				{
 					doorTried = false;
-					player.SetTarget(player.Health + dx, player.MaxHealth + dy);
+					player.SetTarget(player.X + dx, player.Y + dy);
 					player.State = 1;
 					keySteps++;
 					if (keySteps % 5 == 0)
@@ -856,9 +856,9 @@ namespace Network
 				else if (!doorTried)
 				{
 					doorTried = true;
-					if (!player.CanMoveTo(dx, dy) && iqt(player.Health + dx * 3, player.MaxHealth + dy * 3) != -1 && iqs(player.Health + dx * 3, player.MaxHealth + dy * 3) != TileFloor)
+					if (!player.CanMoveTo(dx, dy) && iqt(player.X + dx * 3, player.Y + dy * 3) != -1 && iqs(player.X + dx * 3, player.Y + dy * 3) != TileFloor)
 					{
-						player.TryPushTo(player.Health + dx * 3, player.MaxHealth + dy * 3);
+						player.TryPushTo(player.X + dx * 3, player.Y + dy * 3);
 					}
 				}
 			}
@@ -910,7 +910,7 @@ namespace Network
 		{
 			Actor player = GameBootstrap.Connection;
 			route.Clear();
-			int start = iqt(player.Health, player.MaxHealth);
+			int start = iqt(player.X, player.Y);
 			int goal = iqt(inp.X, inp.Y);
 			player.CanPush = goal != -1 && imt[goal] != TileFloor;
 			doorAhead = player.CanPush && (GameScreen.Backdrop.GetStatusText(inp.X, inp.Y) != null || imt[goal] == 17 || imt[goal] == 86 || imt[goal] == 87);
@@ -1033,10 +1033,10 @@ namespace Network
 			{
 				return;
 			}
-			if (iqt(player.Health, player.MaxHealth) == -1)
+			if (iqt(player.X, player.Y) == -1)
 			{
-				player.Health = player.StartX = imr * imv / 2;
-				player.MaxHealth = player.StartY = ims * imv / 2;
+				player.X = player.StartX = imr * imv / 2;
+				player.Y = player.StartY = ims * imv / 2;
 				CameraViewport.GetShared().RecalculateBounds(imm);
 			}
 			else if (GameScreen.CurrentScene != App.Dialogs.LevelScreen.GetInstance())
@@ -1122,7 +1122,7 @@ namespace Network
 			while (objectIndex < imy.GetCount() || walkerIndex < imz.GetCount())
 			{
 				EntityBase next;
-				if (walkerIndex >= imz.GetCount() || (objectIndex < imy.GetCount() && ((EntityBase)imy.GetAt(objectIndex)).MaxHealth <= ((EntityBase)imz.GetAt(walkerIndex)).MaxHealth))
+				if (walkerIndex >= imz.GetCount() || (objectIndex < imy.GetCount() && ((EntityBase)imy.GetAt(objectIndex)).Y <= ((EntityBase)imz.GetAt(walkerIndex)).Y))
 				{
 					next = (EntityBase)imy.GetAt(objectIndex++);
 				}

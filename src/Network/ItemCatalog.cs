@@ -1176,8 +1176,8 @@ namespace Network
                 mapObject.Frame = reader.ReadShort();
                 mapObject.TypeId = reader.ReadShort();
                 mapObject.Facing = (sbyte)reader.ReadSbyte();
-                mapObject.Health = reader.ReadSbyte();
-                mapObject.MaxHealth = reader.ReadSbyte();
+                mapObject.X = reader.ReadSbyte();
+                mapObject.Y = reader.ReadSbyte();
                 ItemCatalog.MapObjects.Add(mapObject);
             }
             reader.ResetPosition();

@@ -6,7 +6,7 @@ namespace Network
 		{
 			get
 			{
-				return Game.GameBootstrap.Connection.Health / GameState.TileSize;
+				return Game.GameBootstrap.Connection.X / GameState.TileSize;
 			}
 		}
 
@@ -14,7 +14,7 @@ namespace Network
 		{
 			get
 			{
-				return Game.GameBootstrap.Connection.MaxHealth / GameState.TileSize;
+				return Game.GameBootstrap.Connection.Y / GameState.TileSize;
 			}
 		}
 	}

@@ -196,8 +196,8 @@ namespace Network
 			try
 			{
 				packet.GetBuffer().axb(unit.TypeId);
-				packet.GetBuffer().axd((sbyte)(unit.Health / 24));
-				packet.GetBuffer().axd((sbyte)(unit.MaxHealth / 24));
+				packet.GetBuffer().axd((sbyte)(unit.X / 24));
+				packet.GetBuffer().axd((sbyte)(unit.Y / 24));
 				packet.GetBuffer().axd((sbyte)unit.drg);
 				this.Send(packet);
 			}
@@ -226,8 +226,8 @@ namespace Network
 			try
 			{
 				packet.GetBuffer().axb(unit.TypeId);
-				packet.GetBuffer().axd((sbyte)(unit.Health / 24));
-				packet.GetBuffer().axd((sbyte)(unit.MaxHealth / 24));
+				packet.GetBuffer().axd((sbyte)(unit.X / 24));
+				packet.GetBuffer().axd((sbyte)(unit.Y / 24));
 				packet.GetBuffer().axd(unit.Tint);
 				this.Send(packet);
 			}

@@ -101,8 +101,8 @@ namespace Network
                     secondCard = ItemCatalog.gbs[renderer.TileIds[14]];
                 }
             }
-            int baseX = actor.Health;
-            int baseY = actor.MaxHealth + actor.VerticalOffset;
+            int baseX = actor.X;
+            int baseY = actor.Y + actor.VerticalOffset;
             if(renderer != null)
             {
                 this.anchors[0].X = baseX + renderer.TileOffsetsX[3] + firstCard.ctb(-1).TileWidth();
@@ -182,10 +182,10 @@ namespace Network
                 int index = 0;
                 while(index < this.SegmentCount)
                 {
-                    int relativeX = this.Segments[index].X - this.Owner.Health;
-                    if(index != this.SegmentCount - 2 || Core.TrigMath.Abs(this.DisplaySegments[index].X - (this.Owner.Health + this.Direction * relativeX)) > 1)
+                    int relativeX = this.Segments[index].X - this.Owner.X;
+                    if(index != this.SegmentCount - 2 || Core.TrigMath.Abs(this.DisplaySegments[index].X - (this.Owner.X + this.Direction * relativeX)) > 1)
                     {
-                        this.DisplaySegments[index].X = this.Owner.Health + this.Direction * relativeX + this.handOffset * this.Direction;
+                        this.DisplaySegments[index].X = this.Owner.X + this.Direction * relativeX + this.handOffset * this.Direction;
                     }
                     this.DisplaySegments[index].Y = this.Segments[index].Y + this.Owner.VerticalOffset - 3;
                     ++index;
@@ -461,7 +461,7 @@ namespace Network
                     }
                     ++current;
                 }
-                if(this.Segments[lastIndex].Y < this.Owner.MaxHealth + this.Owner.VerticalOffset + 5)
+                if(this.Segments[lastIndex].Y < this.Owner.Y + this.Owner.VerticalOffset + 5)
                 {
                     this.Segments[lastIndex].X = this.Segments[lastIndex].X + drift;
                     this.Segments[lastIndex].Y = this.Segments[lastIndex].Y + this.VerticalSpeed;
@@ -519,7 +519,7 @@ namespace Network
                         int index;
                         for(index = 0; index < this.SegmentCount - 1 - this.Mode; ++index)
                         {
-                            if(this.DisplaySegments[index + 1].Y < this.Owner.MaxHealth + this.Owner.VerticalOffset + 20)
+                            if(this.DisplaySegments[index + 1].Y < this.Owner.Y + this.Owner.VerticalOffset + 20)
                             {
                                 a.DrawLine((float)(this.DisplaySegments[index].X - this.handOffset * this.Direction),
                                     (float)this.DisplaySegments[index].Y,
@@ -532,7 +532,7 @@ namespace Network
                             UnityEngine.Vector2.zero);
                         if(this.Mode == 0 &&
                            this.DisplaySegments[this.SegmentCount - 1].Y <
-                           this.Owner.MaxHealth + this.Owner.VerticalOffset + 10)
+                           this.Owner.Y + this.Owner.VerticalOffset + 10)
                         {
                             ListMenu.DrawRect(this.DisplaySegments[this.SegmentCount - 1].X - this.handOffset * this.Direction,
                                 this.DisplaySegments[this.SegmentCount - 1].Y,
@@ -551,8 +551,8 @@ namespace Network
                             if(item != null)
                             {
                                 item.Draw(a,
-                                    this.Owner.Health - this.handOffset * this.Direction,
-                                    this.Owner.MaxHealth - 55, 3);
+                                    this.Owner.X - this.handOffset * this.Direction,
+                                    this.Owner.Y - 55, 3);
                             }
                         }
                         return;
@@ -565,7 +565,7 @@ namespace Network
                         int index;
                         for(index = 0; index < this.SegmentCount - 1 - this.Mode; ++index)
                         {
-                            if(this.DisplaySegments[index + 1].Y < this.Owner.MaxHealth + this.Owner.VerticalOffset + 20)
+                            if(this.DisplaySegments[index + 1].Y < this.Owner.Y + this.Owner.VerticalOffset + 20)
                             {
                                 a.DrawLine(this.DisplaySegments[index].X +
                                       this.handOffset * ((this.Owner.Layer == App.Core.Walker.DefaultLayer ? -1 : 0)),
@@ -577,7 +577,7 @@ namespace Network
                         }
                         UnityEngine.GUIUtility.ScaleAroundPivot(new UnityEngine.Vector2(Core.Controller.Scale, Core.Controller.Scale), 
                             UnityEngine.Vector2.zero);
-                        if(this.Mode == 0 && this.DisplaySegments[this.SegmentCount - 1].Y < this.Owner.MaxHealth + this.Owner.VerticalOffset + 10)
+                        if(this.Mode == 0 && this.DisplaySegments[this.SegmentCount - 1].Y < this.Owner.Y + this.Owner.VerticalOffset + 10)
                         {
                             ListMenu.DrawRect(
                                 this.DisplaySegments[this.SegmentCount - 1].X +

@@ -95,8 +95,8 @@ namespace App.Core
 					ObjectList actors = PacketDispatcher.ReadUnitList(packet);
 					GameScreen.ScreenLimits.iqp((int)mapId, false);
 					Actor player = GameBootstrap.Connection;
-					player.Health = player.StartX = x;
-					player.MaxHealth = player.StartY = y;
+					player.X = player.StartX = x;
+					player.Y = player.StartY = y;
 					GameState.iqq(player);
 					for (int i = 0; i < actors.GetCount(); i++)
 					{

@@ -216,8 +216,8 @@ namespace App.Core
 					actor.AddItem(new Item(ItemCatalog.Lookup(itemId)));
 				}
 			}
-			actor.Health = packet.GetPayload().ReadShort();
-			actor.MaxHealth = packet.GetPayload().ReadShort();
+			actor.X = packet.GetPayload().ReadShort();
+			actor.Y = packet.GetPayload().ReadShort();
 			actor.Layer = packet.GetPayload().ReadSByte();
 			actor.BadgeFrame = packet.GetPayload().ReadSByte();
 			actor.ExtraKind = packet.GetPayload().ReadSByte();
@@ -263,8 +263,8 @@ namespace App.Core
 					actor.AddItem(new Item(ItemCatalog.Lookup(itemId)));
 				}
 			}
-			actor.Health = packet.GetPayload().ReadShort();
-			actor.MaxHealth = packet.GetPayload().ReadShort();
+			actor.X = packet.GetPayload().ReadShort();
+			actor.Y = packet.GetPayload().ReadShort();
 			actor.Layer = packet.GetPayload().ReadSByte();
 			actor.BadgeFrame = packet.GetPayload().ReadSByte();
 			actor.ExtraKind = packet.GetPayload().ReadSByte();

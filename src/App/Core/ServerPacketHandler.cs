@@ -48,8 +48,8 @@ namespace App.Core
 					{
 						MapObject unit = new MapObject();
 						unit.TypeId = packet.GetPayload().ReadShort();
-						unit.Health = unit.OriginX = packet.GetPayload().ReadSByte() * 24;
-						unit.MaxHealth = unit.OriginY = packet.GetPayload().ReadSByte() * 24;
+						unit.X = unit.OriginX = packet.GetPayload().ReadSByte() * 24;
+						unit.Y = unit.OriginY = packet.GetPayload().ReadSByte() * 24;
 						unit.Tint = packet.GetPayload().ReadSByte();
 						units.Add(unit);
 					}
@@ -69,8 +69,8 @@ namespace App.Core
 				{
 					MapObject unit = new MapObject();
 					unit.TypeId = packet.GetPayload().ReadShort();
-					unit.Health = packet.GetPayload().ReadSByte();
-					unit.MaxHealth = packet.GetPayload().ReadSByte();
+					unit.X = packet.GetPayload().ReadSByte();
+					unit.Y = packet.GetPayload().ReadSByte();
 					App.Dialogs.LevelScreen.GetInstance().RemoveUnit(unit);
 					break;
 				}

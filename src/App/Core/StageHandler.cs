@@ -54,9 +54,9 @@ namespace App.Core {
 				if (Timer == 24) {
 					Timer = 0;
 				}
-				if (Health < (GameState.Round + 1) * GameState.RoundLength) {
+				if (X < (GameState.Round + 1) * GameState.RoundLength) {
 					if (SegmentCounts != null && SegmentIndex < SegmentCounts.Length && PlayScreen.GetInstance().BonusTimer <= 0) {
-						Health += SegmentKinds[SegmentIndex];
+						X += SegmentKinds[SegmentIndex];
 						if (SegmentKinds[SegmentIndex] == 0) {
 							State = 2;
 						} else {
@@ -78,7 +78,7 @@ namespace App.Core {
 					} else {
 						State = 0;
 						if (SegmentKinds != null && PlayScreen.GetInstance().BonusTimer <= 0) {
-							Health += SegmentKinds[SegmentKinds.Length - 1];
+							X += SegmentKinds[SegmentKinds.Length - 1];
 						}
 						if (QueueIndex == 10 && SegmentCounts != null && SegmentIndex >= SegmentCounts.Length) {
 							QueueIndex = PlayScreen.GetInstance().Phase++;
@@ -97,22 +97,22 @@ namespace App.Core {
 				SpriteFrame frame = ItemCatalog.GetFrame(SpriteId);
 				if (frame.Id != -1) {
 					int frameHeight = frame.Height / 5;
-					painter.DrawImageAligned(frame.Texture, 0, PlayScreen.CycleTable[(int)State][Timer / 2] * frameHeight, frame.Texture.GetWidth(), frameHeight, 0, Health, MaxHealth, GuiPainter.AlignCenterX | GuiPainter.AlignBottom);
+					painter.DrawImageAligned(frame.Texture, 0, PlayScreen.CycleTable[(int)State][Timer / 2] * frameHeight, frame.Texture.GetWidth(), frameHeight, 0, X, Y, GuiPainter.AlignCenterX | GuiPainter.AlignBottom);
 					if (PlayScreen.GetInstance().IsBonus && PopupValue > 0) {
-						Fonts.Tiny.DrawString(painter, "" + PopupValue, Health - frame.Texture.GetWidth() / 2 - 12, MaxHealth - Controller.FontHeight / 2 - EntityBase.Difficulty, 1);
+						Fonts.Tiny.DrawString(painter, "" + PopupValue, X - frame.Texture.GetWidth() / 2 - 12, Y - Controller.FontHeight / 2 - EntityBase.Difficulty, 1);
 					}
 					if (FlashTimer >= 0) {
-						painter.DrawImageAt(PlayScreen.TileLarge, Health + frame.Texture.GetWidth() / 2, MaxHealth - frameHeight, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
+						painter.DrawImageAt(PlayScreen.TileLarge, X + frame.Texture.GetWidth() / 2, Y - frameHeight, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
 					}
 					if (StateFrame < 9) {
-						painter.DrawImageAt(PlayScreen.TileStates[StateFrame / 3], Health, MaxHealth, 3);
+						painter.DrawImageAt(PlayScreen.TileStates[StateFrame / 3], X, Y, 3);
 					}
 					if (AuraTimer >= 0) {
-						painter.DrawImageAt(PlayScreen.TileSmall, Health + frame.Texture.GetWidth() / 2, MaxHealth - frameHeight, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
-						painter.DrawImageAt(PlayScreen.TileFrames[AnimFrame / 2], Health - frame.Texture.GetWidth() / 2, MaxHealth, 3);
+						painter.DrawImageAt(PlayScreen.TileSmall, X + frame.Texture.GetWidth() / 2, Y - frameHeight, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
+						painter.DrawImageAt(PlayScreen.TileFrames[AnimFrame / 2], X - frame.Texture.GetWidth() / 2, Y, 3);
 					}
 					if (Team == CameraViewport.GetShared().FocusTarget.Team) {
-						painter.DrawImageAt(MainScene.FocusArrow, Health, MaxHealth - frameHeight - bobFrame / 2 - 10, 3);
+						painter.DrawImageAt(MainScene.FocusArrow, X, Y - frameHeight - bobFrame / 2 - 10, 3);
 					}
 				}
 			}

@@ -33,7 +33,7 @@ namespace App.Core
 			if (Projectile2 == null && Children.GetCount() > 0)
 			{
 				Projectile2 = (Bubble)Children.GetAt(0);
-				Projectile2.ghq(Health, MaxHealth - 45);
+				Projectile2.ghq(X, Y - 45);
 				Children.RemoveAt(0);
 			}
 		}
@@ -62,14 +62,14 @@ namespace App.Core
 		}
 		public void SetPosition(int x, int y)
 		{
-			Health = StartX = x;
-			MaxHealth = StartY = y;
+			X = StartX = x;
+			Y = StartY = y;
 		}
 		public void Update()
 		{
 			if (Projectile2 != null)
 			{
-				Projectile2.ghq(Health, MaxHealth - 45);
+				Projectile2.ghq(X, Y - 45);
 				if (Projectile2.ghr())
 				{
 					Projectile2 = null;
@@ -96,8 +96,8 @@ namespace App.Core
 				return true;
 			}
 			State = 1;
-			int fromX = Health;
-			int fromY = MaxHealth;
+			int fromX = X;
+			int fromY = Y;
 			if (Direction == 2)
 			{
 				fromX = StartX;
@@ -140,15 +140,15 @@ namespace App.Core
 			{
 				return false;
 			}
-			int probeX = Health;
+			int probeX = X;
 			if (Direction == 0)
 			{
 				probeX += dx < 0 ? -7 : 7;
 			}
 			if (dx != 0)
 			{
-				int aheadTop = GameState.iqs(probeX + dx, MaxHealth - 24);
-				int hereTop = GameState.iqs(probeX, MaxHealth - 24);
+				int aheadTop = GameState.iqs(probeX + dx, Y - 24);
+				int hereTop = GameState.iqs(probeX, Y - 24);
 				if (aheadTop == 80 && hereTop == 80)
 				{
 					StepY = -Step;
@@ -156,8 +156,8 @@ namespace App.Core
 					MainScene.jaw().RefreshCursor();
 					return true;
 				}
-				int aheadBottom = GameState.iqs(probeX + dx, MaxHealth + 24);
-				int hereBottom = GameState.iqs(probeX, MaxHealth + 24);
+				int aheadBottom = GameState.iqs(probeX + dx, Y + 24);
+				int hereBottom = GameState.iqs(probeX, Y + 24);
 				if (aheadBottom == 80 && hereBottom == 80)
 				{
 					StepY = Step;
@@ -168,21 +168,21 @@ namespace App.Core
 			}
 			else if (dy != 0)
 			{
-				int aheadLeft = GameState.iqs(probeX - 24, MaxHealth + dy);
-				int hereLeft = GameState.iqs(probeX - 24, MaxHealth);
+				int aheadLeft = GameState.iqs(probeX - 24, Y + dy);
+				int hereLeft = GameState.iqs(probeX - 24, Y);
 				if (aheadLeft == 80 && hereLeft == 80)
 				{
 					StepX = -Step;
-					StartY = MaxHealth;
+					StartY = Y;
 					MainScene.jaw().RefreshCursor();
 					return true;
 				}
-				int aheadRight = GameState.iqs(probeX + 24, MaxHealth + dy);
-				int hereRight = GameState.iqs(probeX + 24, MaxHealth);
+				int aheadRight = GameState.iqs(probeX + 24, Y + dy);
+				int hereRight = GameState.iqs(probeX + 24, Y);
 				if (aheadRight == 80 && hereRight == 80)
 				{
 					StepX = Step;
-					StartY = MaxHealth;
+					StartY = Y;
 					MainScene.jaw().RefreshCursor();
 					return true;
 				}

@@ -152,13 +152,13 @@ namespace App.Dialogs
 			GameBootstrap.Connection.RestoreTile();
 			if (GameBootstrap.Connection.Layer == Walker.DefaultLayer)
 			{
-				GameBootstrap.Connection.Health -= 18;
+				GameBootstrap.Connection.X -= 18;
 			}
 			else
 			{
-				GameBootstrap.Connection.Health += 18;
+				GameBootstrap.Connection.X += 18;
 			}
-			GameBootstrap.Connection.MaxHealth -= 10;
+			GameBootstrap.Connection.Y -= 10;
 			CameraViewport.SetEdgeMargin(GameScreen.ScreenWidth / 10);
 			MainScene.ActivePanels.Remove(CurrentEncounter);
 			MainScene.GetInstance().Show();
@@ -641,13 +641,13 @@ namespace App.Dialogs
 			chain.ActiveItem = item;
 			if (limit > 5000 || !BotController.IsActive())
 			{
-				GameScreen.AddTextEffect(StringTable.RoundStart, chain.Owner.Health, chain.Owner.MaxHealth - 60, -1, 1, -1);
+				GameScreen.AddTextEffect(StringTable.RoundStart, chain.Owner.X, chain.Owner.Y - 60, -1, 1, -1);
 			}
 			else
 			{
 				if (team == GameBootstrap.Connection.Team)
 				{
-					GameScreen.AddTextEffect(StringResources.GetRoundStartText(), chain.Owner.Health, chain.Owner.MaxHealth - 60, -1, 1, -1);
+					GameScreen.AddTextEffect(StringResources.GetRoundStartText(), chain.Owner.X, chain.Owner.Y - 60, -1, 1, -1);
 				}
 			}
 			AudioManager.TriggerChannel(0);
@@ -761,7 +761,7 @@ namespace App.Dialogs
 				{
 					if (chain.Owner.Team != GameBootstrap.Connection.Team)
 					{
-						GameScreen.AddTextEffect(StringTable.RoundFailed, chain.Owner.Health, chain.Owner.MaxHealth - 60, -1, 1, -1);
+						GameScreen.AddTextEffect(StringTable.RoundFailed, chain.Owner.X, chain.Owner.Y - 60, -1, 1, -1);
 					}
 				}
 				chain.ActiveItem = item;
@@ -847,7 +847,7 @@ namespace App.Dialogs
 						}
 						if (info != null)
 						{
-							GameScreen.AddEffectWithSprite(1, chain.Owner.Health, chain.Owner.MaxHealth + chain.Owner.VerticalOffset - 50, -1, info.GetIconFrame(-1), -1);
+							GameScreen.AddEffectWithSprite(1, chain.Owner.X, chain.Owner.Y + chain.Owner.VerticalOffset - 50, -1, info.GetIconFrame(-1), -1);
 						}
 					}
 				}
@@ -894,8 +894,8 @@ namespace App.Dialogs
 				MainScene.ActivePanels.Add(chain);
 				chain.Attach(actor);
 				chain.Advance();
-				chain.Segments[chain.SegmentCount - 1].X = actor.Health + 70 + (Controller.Difficulty - 1) * 35 + TrigMath.RandomUpTo(25);
-				chain.Segments[chain.SegmentCount - 1].Y = actor.MaxHealth;
+				chain.Segments[chain.SegmentCount - 1].X = actor.X + 70 + (Controller.Difficulty - 1) * 35 + TrigMath.RandomUpTo(25);
+				chain.Segments[chain.SegmentCount - 1].Y = actor.Y;
 				chain.Mode = 1;
 				chain.FlipTimer = -1;
 				chain.SetAnchor(1);

@@ -35,10 +35,10 @@ namespace App.Dialogs
 			this.Direction = 4;
 			this.Target3 = a;
 			this.Target2 = new GridPoint();
-			this.Target2.X = this.Target3.Health - 40 + TrigMath.RandomUpTo(80);
-			this.Target2.Y = this.Target3.MaxHealth - 20 + TrigMath.RandomUpTo(40);
-			this.StartX = this.Health = this.Target2.X;
-			this.StartY = this.MaxHealth = this.Target2.Y;
+			this.Target2.X = this.Target3.X - 40 + TrigMath.RandomUpTo(80);
+			this.Target2.Y = this.Target3.Y - 20 + TrigMath.RandomUpTo(40);
+			this.StartX = this.X = this.Target2.X;
+			this.StartY = this.Y = this.Target2.Y;
 			TileRenderer renderer = (TileRenderer)ItemCatalog.GetRenderer(this.Target3.TargetItem);
 			this.speedLevel = renderer.BaseOffsetX;
 		}
@@ -55,12 +55,12 @@ namespace App.Dialogs
 			else
 			{
 				int num = TrigMath.RandomUpTo(20) - 10;
-				if (TrigMath.Abs(this.Target2.X + num - GameBootstrap.Connection.Health) >= 35)
+				if (TrigMath.Abs(this.Target2.X + num - GameBootstrap.Connection.X) >= 35)
 				{
 					num = 0;
 				}
 				this.Target2.X += num;
-				this.Target2.Y = this.MaxHealth;
+				this.Target2.Y = this.Y;
 			}
 			if (this.Target2.X < 0)
 			{
@@ -94,7 +94,7 @@ namespace App.Dialogs
 			{
 				this.Timer++;
 			}
-			if (GameScreen.FrameCounter % 1 == 0 && this.State == 1 && this.MaxHealth == this.StartY && this.airborne)
+			if (GameScreen.FrameCounter % 1 == 0 && this.State == 1 && this.Y == this.StartY && this.airborne)
 			{
 				if (this.bobDirection == 1)
 				{
@@ -139,7 +139,7 @@ namespace App.Dialogs
 						}
 					}
 					this.PauseTicks--;
-					if (TrigMath.Distance(this.Health, this.MaxHealth, this.Target3.Health, this.Target3.MaxHealth) > 35)
+					if (TrigMath.Distance(this.X, this.Y, this.Target3.X, this.Target3.Y) > 35)
 					{
 						base.ResetMovement();
 						this.PauseTicks = 0;
@@ -148,7 +148,7 @@ namespace App.Dialogs
 					return;
 				}
 				this.ChooseTarget();
-				if (this.Target2.X > this.Health)
+				if (this.Target2.X > this.X)
 				{
 					this.Layer = Walker.DefaultLayer;
 				}
@@ -170,12 +170,12 @@ namespace App.Dialogs
 				if (this.Target3.Spacing <= 50)
 				{
 					this.Projectile2 = new Bubble(25, StringTable.MessagePrefix + StringResources.GetString78() + StringTable.MessageSuffix, (sbyte)0, -1);
-					this.Projectile2.MoveTo(this.Health, this.MaxHealth - 45);
+					this.Projectile2.MoveTo(this.X, this.Y - 45);
 				}
 			}
 			if (this.Projectile2 != null)
 			{
-				this.Projectile2.MoveTo(this.Health, this.MaxHealth - 45);
+				this.Projectile2.MoveTo(this.X, this.Y - 45);
 				if (this.Projectile2.IsFinished())
 				{
 					this.Projectile2 = null;
@@ -186,11 +186,11 @@ namespace App.Dialogs
 
         private void TrackTarget()
         {
-            if (this.lastTargetX == this.Target3.Health && this.lastTargetY == this.Target3.MaxHealth)
+            if (this.lastTargetX == this.Target3.X && this.lastTargetY == this.Target3.Y)
             {
                 return;
             }
-            if (TrigMath.Distance(this.lastTargetX, this.lastTargetY, this.Target3.Health, this.Target3.MaxHealth) <= 40)
+            if (TrigMath.Distance(this.lastTargetX, this.lastTargetY, this.Target3.X, this.Target3.Y) <= 40)
             {
                 return;
             }
@@ -199,13 +199,13 @@ namespace App.Dialogs
             {
                 num = -(10 + TrigMath.RandomUpTo(20));
             }
-            if (GameState.GetTileType(this.Target3.Health + num, this.Target3.MaxHealth) != 80)
+            if (GameState.GetTileType(this.Target3.X + num, this.Target3.Y) != 80)
             {
                 num = 0;
             }
-            this.waypoints.Add(new GridPoint(this.Target3.Health + num, this.Target3.MaxHealth));
-            this.lastTargetX = this.Target3.Health + num;
-            this.lastTargetY = this.Target3.MaxHealth;
+            this.waypoints.Add(new GridPoint(this.Target3.X + num, this.Target3.Y));
+            this.lastTargetX = this.Target3.X + num;
+            this.lastTargetY = this.Target3.Y;
         }
 
         public override void ResetMovement()
@@ -215,7 +215,7 @@ namespace App.Dialogs
 			if (this.waypoints.GetCount() > 0)
 			{
 				this.ChooseTarget();
-				if (this.Target2.X > this.Health)
+				if (this.Target2.X > this.X)
 				{
 					this.Layer = Walker.DefaultLayer;
 				}
@@ -235,7 +235,7 @@ namespace App.Dialogs
 
         public override void Paint(GuiPainter a)
 		{
-			if (this.Health + 15 < CameraViewport.GetShared().ViewX || this.Health - 15 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || this.Target3.IsPaused || GameScreen.HintLevel > 0 && (object)GameScreen.CurrentScene == (object)FormationEditor.GetInstance())
+			if (this.X + 15 < CameraViewport.GetShared().ViewX || this.X - 15 > CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth || this.Target3.IsPaused || GameScreen.HintLevel > 0 && (object)GameScreen.CurrentScene == (object)FormationEditor.GetInstance())
 			{
 				return;
 			}
@@ -252,8 +252,8 @@ namespace App.Dialogs
 					}
 					if (frame.Index != -1)
 					{
-						a.DrawImageAt(Enemy.Materials[this.airborne ? 0 : 1], (float)this.Health, (float)(this.MaxHealth - 1), 3);
-						a.DrawImageAligned(frame.Texture, 0, 0, frame.Texture.TileWidth(), frame.Texture.TileHeight(), (int)this.Layer, this.Health - frame.Texture.TileWidth() / 2, this.MaxHealth - this.bobOffset + renderer.TileOffsetsY[Enemy.frameSequences[this.State][this.Timer]], 0);
+						a.DrawImageAt(Enemy.Materials[this.airborne ? 0 : 1], (float)this.X, (float)(this.Y - 1), 3);
+						a.DrawImageAligned(frame.Texture, 0, 0, frame.Texture.TileWidth(), frame.Texture.TileHeight(), (int)this.Layer, this.X - frame.Texture.TileWidth() / 2, this.Y - this.bobOffset + renderer.TileOffsetsY[Enemy.frameSequences[this.State][this.Timer]], 0);
 					}
 				}
 				else
@@ -264,7 +264,7 @@ namespace App.Dialogs
 						this.airborne = true;
 						this.bobDirection = 1;
 					}
-					a.DrawImageAt(Enemy.Materials[this.airborne ? 0 : 1], (float)this.Health, (float)(this.MaxHealth - 1), 3);
+					a.DrawImageAt(Enemy.Materials[this.airborne ? 0 : 1], (float)this.X, (float)(this.Y - 1), 3);
 					FrameData frameData = ItemCatalog.GetFrameData((int)card.ImageId);
 					if (frameData != null)
 					{
@@ -272,7 +272,7 @@ namespace App.Dialogs
 						{
 							frameData.Image = TrigMath.ToAd(ByteConverter.ToBytes(frameData.Data));
 						}
-						a.DrawImageAligned(frameData.Image, (int)card.SourceX, (int)card.SourceY, (int)card.Width, (int)card.Height, (int)this.Layer, this.Health + renderer.TileOffsetsX[Enemy.frameSequences[this.State][this.Timer]] - ((this.Layer == Walker.BaseLayer) ? (renderer.TileOffsetsX[Enemy.frameSequences[this.State][this.Timer]] * 2 + card.Width) : 0), this.MaxHealth + this.bobOffset + renderer.TileOffsetsY[Enemy.frameSequences[this.State][this.Timer]], 0);
+						a.DrawImageAligned(frameData.Image, (int)card.SourceX, (int)card.SourceY, (int)card.Width, (int)card.Height, (int)this.Layer, this.X + renderer.TileOffsetsX[Enemy.frameSequences[this.State][this.Timer]] - ((this.Layer == Walker.BaseLayer) ? (renderer.TileOffsetsX[Enemy.frameSequences[this.State][this.Timer]] * 2 + card.Width) : 0), this.Y + this.bobOffset + renderer.TileOffsetsY[Enemy.frameSequences[this.State][this.Timer]], 0);
 					}
 				}
 			}
@@ -334,9 +334,9 @@ namespace App.Dialogs
 			}
 			int num2 = num * (this.MoveTicks * TrigMath.CosDegrees(TrigMath.WrapAngle(this.HeadingAngle)) >> 10);
 			int num3 = -num * (this.MoveTicks * TrigMath.SinDegrees(TrigMath.WrapAngle(this.HeadingAngle))) >> 10;
-			this.Health = this.StartX + num2;
-			this.MaxHealth = this.StartY + num3;
-			int num4 = TrigMath.Distance(this.StartX, this.StartY, this.Health, this.MaxHealth);
+			this.X = this.StartX + num2;
+			this.Y = this.StartY + num3;
+			int num4 = TrigMath.Distance(this.StartX, this.StartY, this.X, this.Y);
 			this.MoveTicks++;
 			if (num4 > this.TargetDistance)
 			{

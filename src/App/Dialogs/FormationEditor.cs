@@ -396,11 +396,11 @@ public class FormationEditor : BaseScreen {
 		}
 		this.originY = GameScreen.ViewHeight - 30 - this.slotSize / 2;
 		if (this.activeTarget != null && GameState.inh != null) {
-			this.panelX = (int)(GameState.inh.Health - CameraViewport.GetShared ().ViewX);
-			this.panelY = (int)(GameState.inh.MaxHealth - CameraViewport.GetShared ().ViewY);
+			this.panelX = (int)(GameState.inh.X - CameraViewport.GetShared ().ViewX);
+			this.panelY = (int)(GameState.inh.Y - CameraViewport.GetShared ().ViewY);
 		} else {
-			this.panelX = (int)(GameBootstrap.Connection.Health - CameraViewport.GetShared ().ViewX);
-			this.panelY = (int)(GameBootstrap.Connection.MaxHealth - CameraViewport.GetShared ().ViewY);
+			this.panelX = (int)(GameBootstrap.Connection.X - CameraViewport.GetShared ().ViewX);
+			this.panelY = (int)(GameBootstrap.Connection.Y - CameraViewport.GetShared ().ViewY);
 		}
 		this.panelHeight = 60;
 		if (Controller.Scale > 1f) {

@@ -177,7 +177,7 @@ namespace App.Dialogs
 			else
 			{
 				float scale = (GameScreen.CurrentScene == TownScreen.Instance) ? Controller.Scale : 1f;
-				this.top = (int)(GameBootstrap.Connection.MaxHealth * scale - CameraViewport.GetShared().ViewY - this.height - Controller.Lives * 2);
+				this.top = (int)(GameBootstrap.Connection.Y * scale - CameraViewport.GetShared().ViewY - this.height - Controller.Lives * 2);
 				if (Controller.Scale == 2f)
 				{
 					this.top -= 20;

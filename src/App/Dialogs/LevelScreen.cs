@@ -90,8 +90,8 @@ namespace App.Dialogs {
 
     private void ResetPlayerToSpawn() {
       GameState.iqq(GameBootstrap.Connection);
-      GameBootstrap.Connection.Health = spawnPoint.X;
-      GameBootstrap.Connection.MaxHealth = spawnPoint.Y;
+      GameBootstrap.Connection.X = spawnPoint.X;
+      GameBootstrap.Connection.Y = spawnPoint.Y;
       GameBootstrap.Connection.State = 0;
       CameraViewport.GetShared().BeginDrag(spawnPoint.X, spawnPoint.Y);
     }
@@ -128,8 +128,8 @@ namespace App.Dialogs {
       ItemLeft = new DrawCommand(StringTable.Text248, 9);
       ItemUp = new DrawCommand(StringTable.Text137, 17, this);
       isHovering = true;
-      cursorX = GameBootstrap.Connection.Health;
-      cursorY = GameBootstrap.Connection.MaxHealth;
+      cursorX = GameBootstrap.Connection.X;
+      cursorY = GameBootstrap.Connection.Y;
       GameState.iqr(GameBootstrap.Connection);
     }
 
@@ -145,8 +145,8 @@ namespace App.Dialogs {
 
     private void BeginEditing() {
       ServerPacketHandler.Register();
-      cursorX = GameBootstrap.Connection.Health;
-      cursorY = GameBootstrap.Connection.MaxHealth;
+      cursorX = GameBootstrap.Connection.X;
+      cursorY = GameBootstrap.Connection.Y;
       GameState.iqr(GameBootstrap.Connection);
     }
 
@@ -282,7 +282,7 @@ namespace App.Dialogs {
         string message = StringResources.GetString5();
         for (int j = 0; j < units.GetCount(); j++) {
           MapObject unit = (MapObject)units.GetAt(j);
-          if (unit.TypeId == definition.Category && j != selectedUnitIndex && x / 24 == unit.Health / 24 && y / 24 == unit.MaxHealth / 24) {
+          if (unit.TypeId == definition.Category && j != selectedUnitIndex && x / 24 == unit.X / 24 && y / 24 == unit.Y / 24) {
             message = StringTable.Text286;
             break;
           }
@@ -311,7 +311,7 @@ namespace App.Dialogs {
 
     public void AddUnit(MapObject unit) {
       if (IsBelowWall(unit)) {
-        unit.MaxHealth++;
+        unit.Y++;
       }
       units.Add(unit);
       GameState.imy.Add(unit);
@@ -457,12 +457,12 @@ namespace App.Dialogs {
               definition = ItemCatalog.GetDefinition(unit.TypeId);
             }
             SpriteFrame frame = ItemCatalog.gde(definition.SpriteId);
-            if (frame.csm != -1 && GameScreen.PointInRectInt((int)((unit.Health + definition.OffsetX - CameraViewport.GetShared().ViewX) * Controller.Scale), (int)((unit.MaxHealth + definition.OffsetY - CameraViewport.GetShared().ViewY) * Controller.Scale), (int)(frame.csj.TileWidth() * Controller.Scale), (int)(frame.csj.TileHeight() * Controller.Scale))) {
+            if (frame.csm != -1 && GameScreen.PointInRectInt((int)((unit.X + definition.OffsetX - CameraViewport.GetShared().ViewX) * Controller.Scale), (int)((unit.Y + definition.OffsetY - CameraViewport.GetShared().ViewY) * Controller.Scale), (int)(frame.csj.TileWidth() * Controller.Scale), (int)(frame.csj.TileHeight() * Controller.Scale))) {
               GameScreen.IsTouchBegan = false;
               isPressing = true;
               selectedUnitIndex = i;
-              selectedOriginX = dragStartX = unit.Health + 12;
-              selectedOriginY = dragStartY = unit.MaxHealth + 12;
+              selectedOriginX = dragStartX = unit.X + 12;
+              selectedOriginY = dragStartY = unit.Y + 12;
               ClearUnitTiles(unit);
               break;
             }
@@ -479,9 +479,9 @@ namespace App.Dialogs {
           if (frame.csm == -1) {
             return;
           }
-          if (GameScreen.PointInRectInt((int)((selected.Health + definition.OffsetX - CameraViewport.GetShared().ViewX) * Controller.Scale), (int)((selected.MaxHealth + definition.OffsetY - CameraViewport.GetShared().ViewY) * Controller.Scale), (int)(frame.csj.TileWidth() * Controller.Scale), (int)(frame.csj.TileHeight() * Controller.Scale))) {
-            dragStartX = selected.Health;
-            dragStartY = selected.MaxHealth;
+          if (GameScreen.PointInRectInt((int)((selected.X + definition.OffsetX - CameraViewport.GetShared().ViewX) * Controller.Scale), (int)((selected.Y + definition.OffsetY - CameraViewport.GetShared().ViewY) * Controller.Scale), (int)(frame.csj.TileWidth() * Controller.Scale), (int)(frame.csj.TileHeight() * Controller.Scale))) {
+            dragStartX = selected.X;
+            dragStartY = selected.Y;
             isPressing = true;
             GameScreen.IsTouchBegan = false;
           } else if (GameScreen.PointInRectInt((int)((selected.ScreenX() - handleSheet.TileWidth - handleSheet.TileWidth / 2 - 3 - (int)CameraViewport.GetShared().ViewX) * Controller.Scale), (int)((selected.ScreenY() - handleSheet.TileHeight - handleSheet.TileHeight / 2 - 3 - (int)CameraViewport.GetShared().ViewY) * Controller.Scale), (int)(32f * Controller.Scale), (int)(32f * Controller.Scale))) {
@@ -503,8 +503,8 @@ namespace App.Dialogs {
         if (GameScreen.IsTouchActive && selectedUnitIndex != -1 && isUnitSelected && dragStartX != -1) {
           if (TrigMath.Abs(GameScreen.GetDragDeltaX()) > 10 || TrigMath.Abs(GameScreen.GetDragDeltaY()) > 10) {
             MapObject dragged = (MapObject)units.GetAt(selectedUnitIndex);
-            dragged.Health = dragged.OriginX = (int)(dragStartX - GameScreen.GetDragDeltaX() / Controller.Scale);
-            dragged.MaxHealth = dragged.OriginY = (int)(dragStartY - GameScreen.GetDragDeltaY() / Controller.Scale);
+            dragged.X = dragged.OriginX = (int)(dragStartX - GameScreen.GetDragDeltaX() / Controller.Scale);
+            dragged.Y = dragged.OriginY = (int)(dragStartY - GameScreen.GetDragDeltaY() / Controller.Scale);
           }
         }
         if (GameScreen.IsDragging) {
@@ -528,12 +528,12 @@ namespace App.Dialogs {
       ItemDown = null;
       if (confirmPressed == 1) {
         confirmPressed = 0;
-        if (!IsPlacementBlocked(ItemCatalog.GetDefinition(unit.TypeId), unit.Health, unit.MaxHealth)) {
-          PacketSender.GetInstance().SendPartyOrder(unit.TypeId, selectedOriginX / 24, selectedOriginY / 24, (unit.Health + 12) / 24, (unit.MaxHealth + 12) / 24, unit.Tint);
+        if (!IsPlacementBlocked(ItemCatalog.GetDefinition(unit.TypeId), unit.X, unit.Y)) {
+          PacketSender.GetInstance().SendPartyOrder(unit.TypeId, selectedOriginX / 24, selectedOriginY / 24, (unit.X + 12) / 24, (unit.Y + 12) / 24, unit.Tint);
           hoverUnitIndex = -1;
           selectedDefinitionIndex = -1;
-          unit.Health = unit.OriginX = (unit.Health + 12) / 24 * 24;
-          unit.MaxHealth = unit.OriginY = (unit.MaxHealth + 12) / 24 * 24;
+          unit.X = unit.OriginX = (unit.X + 12) / 24 * 24;
+          unit.Y = unit.OriginY = (unit.Y + 12) / 24 * 24;
           int previousCell = selectedOriginY / 24 * GameState.imr + selectedOriginX / 24;
           GameState.imt[previousCell] = 80;
           ApplyUnitTiles(unit);
@@ -618,12 +618,12 @@ namespace App.Dialogs {
       if (hoverUnitIndex == -1) {
         for (int i = 0; i < units.GetCount(); i++) {
           MapObject unit = (MapObject)units.GetAt(i);
-          if (TrigMath.Abs(unit.Health - unit.OriginX) > 1 || TrigMath.Abs(unit.MaxHealth - unit.OriginY) > 1) {
-            unit.Health += (unit.OriginX - unit.Health) / 2;
-            unit.MaxHealth += (unit.OriginY - unit.MaxHealth) / 2;
+          if (TrigMath.Abs(unit.X - unit.OriginX) > 1 || TrigMath.Abs(unit.Y - unit.OriginY) > 1) {
+            unit.X += (unit.OriginX - unit.X) / 2;
+            unit.Y += (unit.OriginY - unit.Y) / 2;
           } else {
-            unit.Health = unit.OriginX;
-            unit.MaxHealth = unit.OriginY;
+            unit.X = unit.OriginX;
+            unit.Y = unit.OriginY;
           }
         }
       }
@@ -730,13 +730,13 @@ namespace App.Dialogs {
         } else {
           painter.SetColor(2662437);
         }
-        painter.DrawOutline(unit.Health + 12 - 2, unit.MaxHealth + 12 - 2, 5f, 5f);
+        painter.DrawOutline(unit.X + 12 - 2, unit.Y + 12 - 2, 5f, 5f);
         if (GameScreen.FrameCounter % 20 >= 10) {
           painter.SetColor(9239945);
         } else {
           painter.SetColor(6804068);
         }
-        painter.DrawOutline(unit.Health + 12 - 2 + 1, unit.MaxHealth + 12 - 2 + 1, 3f, 3f);
+        painter.DrawOutline(unit.X + 12 - 2 + 1, unit.Y + 12 - 2 + 1, 3f, 3f);
       } else if (isPlacingUnit && placingDefinitionIndex != -1) {
         ObjectDefinition definition = (ObjectDefinition)ItemCatalog.gcj.GetAt(placingDefinitionIndex);
         TextureImage image = ItemCatalog.gde(definition.SpriteId).csj;
@@ -830,19 +830,19 @@ namespace App.Dialogs {
         }
       }
       spawnPoint = new GridPoint(exitX + exitCount * 24 / 2, GameState.ims * 24 - 30);
-      GameBootstrap.Connection.Health = spawnPoint.X;
-      GameBootstrap.Connection.MaxHealth = spawnPoint.Y;
+      GameBootstrap.Connection.X = spawnPoint.X;
+      GameBootstrap.Connection.Y = spawnPoint.Y;
       Enemy enemy = GameState.ire(GameBootstrap.Connection.Team);
       if (enemy != null) {
-        enemy.SetPosition(GameBootstrap.Connection.Health, GameBootstrap.Connection.MaxHealth);
+        enemy.SetPosition(GameBootstrap.Connection.X, GameBootstrap.Connection.Y);
         enemy.ResetMovement();
       }
       CameraViewport.GetShared().RecalculateBounds(70 + levelKind);
       GameState.imp = new TileSheet(levelData.Image, 24, 24);
       for (int i = 0; i < actors.GetCount(); i++) {
         Actor actor = (Actor)actors.GetAt(i);
-        actor.StartX = actor.Health;
-        actor.StartY = actor.MaxHealth;
+        actor.StartX = actor.X;
+        actor.StartY = actor.Y;
         if (actor.Team != GameBootstrap.Connection.Team) {
           GameState.iqq(actor);
         }
@@ -851,28 +851,28 @@ namespace App.Dialogs {
       int lastY = 0;
       for (int i = 0; i < units.GetCount(); i++) {
         MapObject unit = (MapObject)units.GetAt(i);
-        if (unit.Health == 0 && unit.MaxHealth == 0) {
+        if (unit.X == 0 && unit.Y == 0) {
           int placed = 0;
           for (int cell = 0; cell < GameState.imq.Length; cell++) {
             if (GameState.imt[cell] == 80) {
-              unit.Health = unit.OriginX = cell % GameState.imr * 24;
-              unit.MaxHealth = unit.OriginY = cell / GameState.imr * 24;
-              lastX = unit.Health;
-              lastY = unit.MaxHealth;
+              unit.X = unit.OriginX = cell % GameState.imr * 24;
+              unit.Y = unit.OriginY = cell / GameState.imr * 24;
+              lastX = unit.X;
+              lastY = unit.Y;
               placed = 1;
               ApplyUnitTiles(unit);
-              PacketSender.GetInstance().SendPartyOrder(unit.TypeId, 0, 0, unit.Health / 24, unit.MaxHealth / 24, unit.Tint);
+              PacketSender.GetInstance().SendPartyOrder(unit.TypeId, 0, 0, unit.X / 24, unit.Y / 24, unit.Tint);
               break;
             }
           }
           if (placed == 0) {
-            unit.Health = lastX;
-            unit.MaxHealth = lastY;
-            PacketSender.GetInstance().SendPartyOrder(unit.TypeId, 0, 0, unit.Health / 24, unit.MaxHealth / 24, unit.Tint);
+            unit.X = lastX;
+            unit.Y = lastY;
+            PacketSender.GetInstance().SendPartyOrder(unit.TypeId, 0, 0, unit.X / 24, unit.Y / 24, unit.Tint);
           }
         }
         if (IsBelowWall(unit)) {
-          unit.MaxHealth++;
+          unit.Y++;
         }
       }
       MainScene.jaw().RefreshCursor();
@@ -886,8 +886,8 @@ namespace App.Dialogs {
 
     private bool IsBelowWall(MapObject unit) {
       if (ItemCatalog.GetDefinition(unit.TypeId).Level != 2 && ItemCatalog.GetDefinition(unit.TypeId).Level != 4) {
-        int above = (unit.MaxHealth / 24 - 1) * GameState.imr + unit.Health / 24;
-        if (GameState.imq[above] >= wallTileStart && GameState.imq[unit.MaxHealth / 24 * GameState.imr + unit.Health / 24] < wallTileStart) {
+        int above = (unit.Y / 24 - 1) * GameState.imr + unit.X / 24;
+        if (GameState.imq[above] >= wallTileStart && GameState.imq[unit.Y / 24 * GameState.imr + unit.X / 24] < wallTileStart) {
           return true;
         }
       }
@@ -1035,8 +1035,8 @@ namespace App.Dialogs {
       }
       originalTiles = null;
       SceneUpdateHandler.Register();
-      GameBootstrap.Connection.Health = spawnPoint.X;
-      GameBootstrap.Connection.MaxHealth = spawnPoint.Y;
+      GameBootstrap.Connection.X = spawnPoint.X;
+      GameBootstrap.Connection.Y = spawnPoint.Y;
       CameraViewport.GetShared().RecalculateBounds(70 + levelKind);
     }
 
@@ -1050,7 +1050,7 @@ namespace App.Dialogs {
       int sharing = 0;
       for (int i = 0; i < units.GetCount(); i++) {
         MapObject other = (MapObject)units.GetAt(i);
-        if (other.Health / 24 == unit.Health / 24 && other.MaxHealth / 24 == unit.MaxHealth / 24) {
+        if (other.X / 24 == unit.X / 24 && other.Y / 24 == unit.Y / 24) {
           sharing++;
         }
       }
@@ -1058,7 +1058,7 @@ namespace App.Dialogs {
         ObjectDefinition definition = ItemCatalog.GetDefinition(unit.TypeId);
         for (int i = 0; i < definition.Effect.GetCount(); i++) {
           GridPoint offset = (GridPoint)definition.Effect.GetAt(i);
-          GameState.imt[(unit.MaxHealth / 24 + offset.Y) * GameState.imr + (unit.Health / 24 + offset.X)] = 80;
+          GameState.imt[(unit.Y / 24 + offset.Y) * GameState.imr + (unit.X / 24 + offset.X)] = 80;
         }
       }
     }
@@ -1066,7 +1066,7 @@ namespace App.Dialogs {
     private MapObject FindUnit(MapObject unit) {
       for (int i = 0; i < units.GetCount(); i++) {
         MapObject candidate = (MapObject)units.GetAt(i);
-        if (candidate.Health / 24 == unit.Health && candidate.MaxHealth / 24 == unit.MaxHealth && candidate.TypeId == unit.TypeId) {
+        if (candidate.X / 24 == unit.X && candidate.Y / 24 == unit.Y && candidate.TypeId == unit.TypeId) {
           return candidate;
         }
       }
@@ -1300,7 +1300,7 @@ namespace App.Dialogs {
       int unitIndex = -1;
       for (int i = 0; i < units.GetCount(); i++) {
         MapObject candidate = (MapObject)units.GetAt(i);
-        if (candidate.Health / 24 == cursorX / 24 && candidate.MaxHealth / 24 == cursorY / 24) {
+        if (candidate.X / 24 == cursorX / 24 && candidate.Y / 24 == cursorY / 24) {
           unitIndex = i;
           break;
         }
@@ -1556,8 +1556,8 @@ namespace App.Dialogs {
 
       public void Execute() {
         owner.BeginEditing();
-        owner.placeX = GameBootstrap.Connection.Health;
-        owner.placeY = GameBootstrap.Connection.MaxHealth;
+        owner.placeX = GameBootstrap.Connection.X;
+        owner.placeY = GameBootstrap.Connection.Y;
         isPlacingUnit = true;
         owner.placingDefinitionIndex = definitionIndex;
       }
@@ -1670,7 +1670,7 @@ namespace App.Dialogs {
         isHovering = false;
         owner.ApplyUnitTiles(unit);
         if (owner.IsBelowWall(unit)) {
-          unit.MaxHealth++;
+          unit.Y++;
         }
         GameState.iqp(GameState.imy);
         owner.EnterUnitEditMode();

@@ -246,7 +246,7 @@ namespace App.Dialogs {
                 if (GameState.imm != 25) {
                     GameScreen.ScreenLimits.iqp(26, true);
                 }
-                GameBootstrap.Connection.Health = GameBootstrap.Connection.StartX = GameState.imr * 24 / 2 + 30;
+                GameBootstrap.Connection.X = GameBootstrap.Connection.StartX = GameState.imr * 24 / 2 + 30;
                 CameraViewport.GetShared().JumpTo(0, -500);
                 this.checkboxValue = 0;
             }

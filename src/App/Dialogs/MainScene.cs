@@ -201,8 +201,8 @@ namespace App.Dialogs
 				Actor player = GameBootstrap.Connection;
 				if (player != null)
 				{
-					GameState.inp = new GridPoint(player.Health, player.MaxHealth - 10);
-					GameScreen.Backdrop.TryOpenPopup(player.Health, player.MaxHealth - 10);
+					GameState.inp = new GridPoint(player.X, player.Y - 10);
+					GameScreen.Backdrop.TryOpenPopup(player.X, player.Y - 10);
 				}
 			}
 			else if (key >= 32 && key < 127)
@@ -307,14 +307,14 @@ namespace App.Dialogs
 			Actor player = GameBootstrap.Connection;
 			if (player != null && actor.Team == player.Team)
 			{
-				player.Health = player.StartX = actor.Health;
-				player.MaxHealth = player.StartY = actor.MaxHealth;
+				player.X = player.StartX = actor.X;
+				player.Y = player.StartY = actor.Y;
 				// what the player wears and holds (his fishing rod: SegmentChain.InitAnchors hangs the line from it)
 				player.Inventory = actor.Inventory;
 				return;
 			}
-			actor.StartX = actor.Health;
-			actor.StartY = actor.MaxHealth;
+			actor.StartX = actor.X;
+			actor.StartY = actor.Y;
 			GameState.iqq(actor);
 		}
 
@@ -344,7 +344,7 @@ namespace App.Dialogs
 			}
 			int x = (short)(position >> 16);
 			int y = (short)position;
-			actor.Commands.Add(new GridPoint(x, y, (int)(x >= actor.Health ? Walker.DefaultLayer : Walker.BaseLayer)));
+			actor.Commands.Add(new GridPoint(x, y, (int)(x >= actor.X ? Walker.DefaultLayer : Walker.BaseLayer)));
 		}
 
 		// server 90: how full each zone of the asked map is; the player picks one
@@ -444,7 +444,7 @@ namespace App.Dialogs
 			{
 				return;
 			}
-			__nabfbd10daf8965c8860b3582(player.Health, player.MaxHealth, (int)player.Layer);
+			__nabfbd10daf8965c8860b3582(player.X, player.Y, (int)player.Layer);
 		}
 
 		public void ShowExitPrompt()

@@ -31,8 +31,8 @@ namespace App.Dialogs
             cells = zoneCells;
             targets = zoneTargets;
             mode = zoneMode;
-            Health = startX / GameState.TileSize * GameState.TileSize;
-            MaxHealth = startY / GameState.TileSize * GameState.TileSize;
+            X = startX / GameState.TileSize * GameState.TileSize;
+            Y = startY / GameState.TileSize * GameState.TileSize;
             PosY = (short)PathWalker.LoadSprite(zoneCells[0]).Image.GetWidth();
             Range = (short)PathWalker.LoadSprite(zoneCells[0]).Image.GetHeight();
             touchArea = touchRect;
@@ -44,17 +44,17 @@ namespace App.Dialogs
                 try
                 {
                     MapZone zone = (MapZone)GameState.Zones.GetAt(x);
-                    bool flag = zone.Health == Health && zone.MaxHealth == MaxHealth;
+                    bool flag = zone.X == X && zone.Y == Y;
                     if (flag)
                     {
-                        int nextX = Health + step;
+                        int nextX = X + step;
                         bool flag2 = nextX > GameState.MapWidth * GameState.TileSize;
                         if (flag2)
                         {
                             step = -PosY;
-                            nextX = Health + step;
+                            nextX = X + step;
                         }
-                        Health = nextX / GameState.TileSize * GameState.TileSize;
+                        X = nextX / GameState.TileSize * GameState.TileSize;
                         x = -1;
                     }
                 }
@@ -74,8 +74,8 @@ namespace App.Dialogs
 			}
 			PathWalker walker = new PathWalker();
 			walker.TypeId = (short)zoneType;
-			walker.PositionX = Health / GameState.TileSize * GameState.TileSize;
-			walker.PositionY = MaxHealth / GameState.TileSize * GameState.TileSize;
+			walker.PositionX = X / GameState.TileSize * GameState.TileSize;
+			walker.PositionY = Y / GameState.TileSize * GameState.TileSize;
             walkers.Add(walker);
             for (int i = 0; i < PathWalker.Animations.GetCount(); i++)
 			{
@@ -93,8 +93,8 @@ namespace App.Dialogs
 			bool flag = !this.gridApplied && Range != 0 && PosY != 0;
 			if (flag)
 			{
-				int x = (Health - PosY / 2 + this.gridArea.X) / GameState.TileSize * GameState.TileSize + 1;
-				int x2 = (Health - PosY / 2 + this.gridArea.X + (int)this.gridArea.Tag) / GameState.TileSize * GameState.TileSize + 1;
+				int x = (X - PosY / 2 + this.gridArea.X) / GameState.TileSize * GameState.TileSize + 1;
+				int x2 = (X - PosY / 2 + this.gridArea.X + (int)this.gridArea.Tag) / GameState.TileSize * GameState.TileSize + 1;
 				int columns = (x2 - x) / GameState.TileSize + 1;
 				int rows = (int)this.gridArea.Flags / GameState.TileSize + 1;
 				bool flag2 = this.gridArea.Tag != 0 && this.gridArea.Flags != 0;
@@ -102,7 +102,7 @@ namespace App.Dialogs
 				{
 					for (int y = 0; y < columns * rows; y++)
 					{
-						GameState.SetTile((x + y % columns * GameState.TileSize) / GameState.TileSize, Mathf.Abs(MaxHealth - Range + this.gridArea.Y + y / columns * GameState.TileSize) / GameState.TileSize, 88);
+						GameState.SetTile((x + y % columns * GameState.TileSize) / GameState.TileSize, Mathf.Abs(Y - Range + this.gridArea.Y + y / columns * GameState.TileSize) / GameState.TileSize, 88);
 					}
 				}
 				this.gridApplied = true;
@@ -110,7 +110,7 @@ namespace App.Dialogs
 			bool flag3 = this.mode == 0 || this.mode == 2;
 			if (flag3)
 			{
-				bool flag4 = GameScreen.IsTouchBegan && GameScreen.CurrentScene != FormationEditor.GetInstance() && GameScreen.OverlayScreen == null && GameScreen.CurrentScene == MainScene.GetInstance() && GameScreen.PointInRectFloat(Health - PosY / 2 + this.touchArea.X - CameraViewport.GetShared().ViewX, MaxHealth - Range + this.touchArea.Y - CameraViewport.GetShared().ViewY, (float)this.touchArea.Tag, (float)this.touchArea.Flags);
+				bool flag4 = GameScreen.IsTouchBegan && GameScreen.CurrentScene != FormationEditor.GetInstance() && GameScreen.OverlayScreen == null && GameScreen.CurrentScene == MainScene.GetInstance() && GameScreen.PointInRectFloat(X - PosY / 2 + this.touchArea.X - CameraViewport.GetShared().ViewX, Y - Range + this.touchArea.Y - CameraViewport.GetShared().ViewY, (float)this.touchArea.Tag, (float)this.touchArea.Flags);
 				if (flag4)
 				{
 					tapped = true;
@@ -131,8 +131,8 @@ namespace App.Dialogs
 						MainScene.ActiveZone = this;
 					}
 					FormationEditor.GetInstance().SetItems(items);
-					FormationEditor.GetInstance().panelX = (int)(Health - CameraViewport.GetShared().ViewX);
-					FormationEditor.GetInstance().panelY = (int)(MaxHealth - Range / 2 - CameraViewport.GetShared().ViewY);
+					FormationEditor.GetInstance().panelX = (int)(X - CameraViewport.GetShared().ViewX);
+					FormationEditor.GetInstance().panelY = (int)(Y - Range / 2 - CameraViewport.GetShared().ViewY);
 					FormationEditor.GetInstance().activeTarget = new GridPoint();
 				}
 			}
@@ -153,18 +153,18 @@ namespace App.Dialogs
 				bool flag2 = this.ZoneType == GameBootstrap.Connection.Team;
 				if (flag2)
 				{
-					Fonts.Highlight.DrawText(g, this.Label3, (float)Health, (float)MaxHealth - Range - Fonts.Highlight.GetLineHeight(), 2);
+					Fonts.Highlight.DrawText(g, this.Label3, (float)X, (float)Y - Range - Fonts.Highlight.GetLineHeight(), 2);
 				}
 				else
 				{
-					Fonts.Normal.DrawText(g, this.Label3, (float)Health, (float)MaxHealth - Range - Fonts.Normal.GetLineHeight(), 2);
+					Fonts.Normal.DrawText(g, this.Label3, (float)X, (float)Y - Range - Fonts.Normal.GetLineHeight(), 2);
 				}
 				bool flag3 = this.mode == 0;
 				if (flag3)
 				{
 					for (int i = 0; i < this.cells.Length; i++)
 					{
-						g.DrawImageAt(PathWalker.LoadSprite(this.cells[i]).Image, (float)Health, (float)MaxHealth, (int)GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
+						g.DrawImageAt(PathWalker.LoadSprite(this.cells[i]).Image, (float)X, (float)Y, (int)GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
 					}
 				}
 				else
@@ -206,13 +206,13 @@ namespace App.Dialogs
 		}
 		public void PaintGrid()
 		{
-			int x = (Health - PosY / 2 + this.gridArea.X) / GameState.TileSize * GameState.TileSize + 1;
-			int x2 = (Health - PosY / 2 + this.gridArea.X + (int)this.gridArea.Tag) / GameState.TileSize * GameState.TileSize + 1;
+			int x = (X - PosY / 2 + this.gridArea.X) / GameState.TileSize * GameState.TileSize + 1;
+			int x2 = (X - PosY / 2 + this.gridArea.X + (int)this.gridArea.Tag) / GameState.TileSize * GameState.TileSize + 1;
 			int columns = (x2 - x) / GameState.TileSize + 1;
 			int rows = (int)this.gridArea.Flags / GameState.TileSize + 1;
 			for (int y = 0; y < columns * rows; y++)
 			{
-				GameState.SetTile((x + y % columns * GameState.TileSize) / GameState.TileSize, Mathf.Abs(MaxHealth - Range + this.gridArea.Y + y / columns * GameState.TileSize) / GameState.TileSize, 80);
+				GameState.SetTile((x + y % columns * GameState.TileSize) / GameState.TileSize, Mathf.Abs(Y - Range + this.gridArea.Y + y / columns * GameState.TileSize) / GameState.TileSize, 80);
 			}
 		}
 		private class ZoneIcon : DrawCommand

@@ -219,16 +219,16 @@ namespace App.Dialogs
                 {
                     for (int w = 0; w < 6; w++)
                     {
-                        Pens[w].Health = 20;
-                        Pens[w].MaxHealth = 80 + w * 12;
+                        Pens[w].X = 20;
+                        Pens[w].Y = 80 + w * 12;
                         GameState.Entities.Add(Pens[w]);
                     }
                     CameraViewport.GetShared().FocusTarget = Pens[2];
                     PenIndex = 3;
                 }
-                GameBootstrap.Connection.Health = (GameBootstrap.Connection.StartX = 0);
+                GameBootstrap.Connection.X = (GameBootstrap.Connection.StartX = 0);
             }
-            GameBootstrap.Connection.MaxHealth = (GameBootstrap.Connection.StartY = 96);
+            GameBootstrap.Connection.Y = (GameBootstrap.Connection.StartY = 96);
             IsBonus = bonus;
             IsPractice = practice;
             timeLeft = seconds;
@@ -259,7 +259,7 @@ namespace App.Dialogs
                         for (int y = 0; y < Pens[x].SegmentCounts.Length; y++)
                         {
                             num += Pens[x].SegmentCounts[y];
-                            Pens[x].Health += Pens[x].SegmentKinds[y] * Pens[x].SegmentCounts[y];
+                            Pens[x].X += Pens[x].SegmentKinds[y] * Pens[x].SegmentCounts[y];
                             Pens[x].SegmentIndex++;
                             if (num >= (seconds - 4) * 20)
                             {
@@ -336,8 +336,8 @@ namespace App.Dialogs
                 actor.AddItem(item5);
                 actor.SortItems();
                 actor.Direction = 11;
-                actor.Health = actor.StartX = TrigMath.RandomUpTo(GameState.MapWidth * GameState.TileSize);
-                actor.MaxHealth = actor.StartY = GameState.TileSize * (team == 1 ? 2 : 7);
+                actor.X = actor.StartX = TrigMath.RandomUpTo(GameState.MapWidth * GameState.TileSize);
+                actor.Y = actor.StartY = GameState.TileSize * (team == 1 ? 2 : 7);
                 Spectators.Add(actor);
                 GameState.Entities.Add(actor);
             }
@@ -840,7 +840,7 @@ namespace App.Dialogs
             for (int i = 0; i < GameState.Entities.GetCount(); i++)
             {
                 Walker walker = (Walker)GameState.Entities.GetAt(i);
-                if (walker.Direction == 11 && (float)walker.Health > (float)num && (float)walker.Health < (float)(num + GameScreen.ScreenWidth))
+                if (walker.Direction == 11 && (float)walker.X > (float)num && (float)walker.X < (float)(num + GameScreen.ScreenWidth))
                 {
                     candidates.Add(walker);
                 }

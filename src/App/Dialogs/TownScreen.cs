@@ -861,19 +861,19 @@ namespace App.Dialogs
             }
             for (int i = 0; i < 3 && i < template.Value - launched; i++)
             {
-                MoveAgent agent = new MoveAgent(GameBootstrap.Connection.Health, GameBootstrap.Connection.MaxHealth - 40)
+                MoveAgent agent = new MoveAgent(GameBootstrap.Connection.X, GameBootstrap.Connection.Y - 40)
                 {
                     Speed = template.Id,
                     Health2 = 2,
                     Ammo = 2,
                     Lives = -(4 + TrigMath.RandomUpTo(3)),
                     Rank = direction * (2 + TrigMath.RandomUpTo(3)),
-                    Bonus = GameBootstrap.Connection.MaxHealth - 20 + TrigMath.RandomUpTo(4) * 5
+                    Bonus = GameBootstrap.Connection.Y - 20 + TrigMath.RandomUpTo(4) * 5
                 };
                 Item item = FindItemDef(template.Id);
                 if (item.Tier == 4)
                 {
-                    int index = GameState.iqt(GameBootstrap.Connection.Health, GameBootstrap.Connection.MaxHealth + 23);
+                    int index = GameState.iqt(GameBootstrap.Connection.X, GameBootstrap.Connection.Y + 23);
                     if (GameState.imq[index] == 14)
                     {
                         agent.Bonus = 50 + TrigMath.RandomUpTo(50);
@@ -921,8 +921,8 @@ namespace App.Dialogs
                 }
                 else
                 {
-                    x = unit.Health;
-                    y = unit.MaxHealth - 30;
+                    x = unit.X;
+                    y = unit.Y - 30;
                 }
                 GameScreen.AddTextEffect(text + (after - before), x, y, -1, 0, -1);
             }
@@ -1008,7 +1008,7 @@ namespace App.Dialogs
             GameBootstrap.Connection.TargetId = -1;
             if (pendingAction == 4)
             {
-                targetCell = new GridPoint(GameState.inh.Health / GameState.imv, GameState.inh.MaxHealth / GameState.imv);
+                targetCell = new GridPoint(GameState.inh.X / GameState.imv, GameState.inh.Y / GameState.imv);
             }
             else
             {
@@ -1046,7 +1046,7 @@ namespace App.Dialogs
                 {
                     slot = 0;
                 }
-                if (targetCell.X * GameState.imv < GameBootstrap.Connection.Health)
+                if (targetCell.X * GameState.imv < GameBootstrap.Connection.X)
                 {
                     GameBootstrap.Connection.Layer = Walker.BaseLayer;
                 }
@@ -1104,8 +1104,8 @@ namespace App.Dialogs
                         TileOverlay cell = (TileOverlay)mapCells.GetAt(i * gridColumns + j);
                         cell.TileX = cellX;
                         cell.TileY = cellY;
-                        cell.Health = cellX * GameState.imv + GameState.imv / 2;
-                        cell.MaxHealth = cellY * GameState.imv + 18;
+                        cell.X = cellX * GameState.imv + GameState.imv / 2;
+                        cell.Y = cellY * GameState.imv + 18;
                         this.RefreshCell(i * gridColumns + j);
                         GameState.imy.Add(cell);
                     }
@@ -1256,7 +1256,7 @@ namespace App.Dialogs
                 if (!text.Equals(StringResources.GetString5()))
                 {
                     unit2.Projectile2 = new Bubble(25, text, (sbyte)0, -1);
-                    unit2.Projectile2.ghq(unit2.Health, unit2.MaxHealth - 45);
+                    unit2.Projectile2.ghq(unit2.X, unit2.Y - 45);
                 }
             }
         }
@@ -1362,8 +1362,8 @@ namespace App.Dialogs
             if (tile == 51 && slot >= 0 && slot < mapCells.GetCount())
             {
                 TileOverlay cell = (TileOverlay)mapCells.GetAt(slot);
-                cursorCell.X = cell.Health / GameState.imv;
-                cursorCell.Y = cell.MaxHealth / GameState.imv;
+                cursorCell.X = cell.X / GameState.imv;
+                cursorCell.Y = cell.Y / GameState.imv;
                 if (pendingAction == 0 || pendingAction == 1)
                 {
                     hoverCommand = null;
@@ -1400,8 +1400,8 @@ namespace App.Dialogs
 
         private bool CheckExitHover()
         {
-            int right = GameState.iqt(GameBootstrap.Connection.Health + 12, GameBootstrap.Connection.MaxHealth);
-            int below = GameState.iqt(GameBootstrap.Connection.Health, GameBootstrap.Connection.MaxHealth + 12);
+            int right = GameState.iqt(GameBootstrap.Connection.X + 12, GameBootstrap.Connection.Y);
+            int below = GameState.iqt(GameBootstrap.Connection.X, GameBootstrap.Connection.Y + 12);
             if ((GameState.imq[right] == 100 && GameBootstrap.Connection.Layer == Walker.DefaultLayer) || GameState.imq[below] == 14)
             {
                 hoverCommand = confirmButton;
@@ -1474,7 +1474,7 @@ namespace App.Dialogs
                     }
                 }
             }
-            else if ((this.advancePending && GameBootstrap.Connection.State == 0 && GameBootstrap.Connection.State2 == 0 && GameBootstrap.Connection.Health == GameBootstrap.Connection.StartX && GameBootstrap.Connection.MaxHealth == GameBootstrap.Connection.StartY) || (isDragging && this.idleTicks == 0))
+            else if ((this.advancePending && GameBootstrap.Connection.State == 0 && GameBootstrap.Connection.State2 == 0 && GameBootstrap.Connection.X == GameBootstrap.Connection.StartX && GameBootstrap.Connection.Y == GameBootstrap.Connection.StartY) || (isDragging && this.idleTicks == 0))
             {
                 this.advancePending = false;
                 if (pendingAction == -1)
@@ -1510,8 +1510,8 @@ namespace App.Dialogs
                         if (slot >= 0 && slot < mapCells.GetCount())
                         {
                             TileOverlay cell = (TileOverlay)mapCells.GetAt(slot);
-                            cursorCell.X = cell.Health / GameState.imv;
-                            cursorCell.Y = cell.MaxHealth / GameState.imv;
+                            cursorCell.X = cell.X / GameState.imv;
+                            cursorCell.Y = cell.Y / GameState.imv;
                         }
                         if (isDragging)
                         {
@@ -1542,8 +1542,8 @@ namespace App.Dialogs
                     if (slot >= 0 && slot < mapCells.GetCount())
                     {
                         TileOverlay cell = (TileOverlay)mapCells.GetAt(slot);
-                        cursorCell.X = cell.Health / GameState.imv;
-                        cursorCell.Y = cell.MaxHealth / GameState.imv;
+                        cursorCell.X = cell.X / GameState.imv;
+                        cursorCell.Y = cell.Y / GameState.imv;
                         if (isDragging && slot >= 0 && slot < mapCells.GetCount())
                         {
                             selectedSlot = slot;
@@ -1631,8 +1631,8 @@ namespace App.Dialogs
                 {
                     cell.ShowBadge = false;
                 }
-                cursorCell.X = cell.Health / GameState.imv;
-                cursorCell.Y = cell.MaxHealth / GameState.imv;
+                cursorCell.X = cell.X / GameState.imv;
+                cursorCell.Y = cell.Y / GameState.imv;
                 if (isBatchMode)
                 {
                     if (cell.Variant == 5 && batchCollect)
@@ -2064,7 +2064,7 @@ namespace App.Dialogs
                 {
                     return;
                 }
-                a.DrawImageAt(card.ctb(cell.Level), (float)(cell.Health - 14), (float)(cell.MaxHealth - 20), 0);
+                a.DrawImageAt(card.ctb(cell.Level), (float)(cell.X - 14), (float)(cell.Y - 20), 0);
             }
             GameScreen.ScreenLimits.iqs(a);
             GameScreen.ScreenLimits.iqv(a);
@@ -2325,8 +2325,8 @@ namespace App.Dialogs
                         j--;
                     }
                 }
-                GameBootstrap.Connection.StartX = GameBootstrap.Connection.Health;
-                GameBootstrap.Connection.StartY = GameBootstrap.Connection.MaxHealth;
+                GameBootstrap.Connection.StartX = GameBootstrap.Connection.X;
+                GameBootstrap.Connection.StartY = GameBootstrap.Connection.Y;
                 this.PlaceGrid();
                 lastTickTime = System.Environment.TickCount;
                 if ((object)GameScreen.CurrentScene != this)
@@ -2342,8 +2342,8 @@ namespace App.Dialogs
             rebuildOnLoad = true;
             if (savedX != -1)
             {
-                GameBootstrap.Connection.Health = GameBootstrap.Connection.StartX = savedX;
-                GameBootstrap.Connection.MaxHealth = GameBootstrap.Connection.StartY = savedY;
+                GameBootstrap.Connection.X = GameBootstrap.Connection.StartX = savedX;
+                GameBootstrap.Connection.Y = GameBootstrap.Connection.StartY = savedY;
                 savedX = (savedY = -1);
             }
             this.OnCommand(5);
@@ -2355,7 +2355,7 @@ namespace App.Dialogs
                 if (pendingGold != 0)
                 {
                     GameBootstrap.Connection.Stats[1] -= pendingGold;
-                    GameScreen.AddEffect(-pendingGold, GameBootstrap.Connection.Health, GameBootstrap.Connection.MaxHealth, -1, -1, -1, -1);
+                    GameScreen.AddEffect(-pendingGold, GameBootstrap.Connection.X, GameBootstrap.Connection.Y, -1, -1, -1, -1);
                     pendingGold = 0;
                 }
             }
@@ -2453,7 +2453,7 @@ namespace App.Dialogs
                 GameState.imq = expanded;
                 GameState.imy.Clear();
                 GameScreen.ScreenLimits.iqp((ResourceReader)null, GameState.imm - 1, true);
-                GameBootstrap.Connection.Health += (int)lowerExtra * 24;
+                GameBootstrap.Connection.X += (int)lowerExtra * 24;
                 GameState.iqq(849, upperBound.X + 12 + TrigMath.RandomUpTo(levelOffset - 2) * 24, upperBound.Y + 12 + TrigMath.RandomUpTo(3) * 24, -1);
             }
             catch (IOException)
@@ -3025,7 +3025,7 @@ namespace App.Dialogs
             if (unit.StatusIcons[1])
             {
                 GameState.inh = unit;
-                CameraViewport.GetShared().BeginDrag((float)(unit.Health * Main.hdtype), (float)(unit.MaxHealth * Main.hdtype));
+                CameraViewport.GetShared().BeginDrag((float)(unit.X * Main.hdtype), (float)(unit.Y * Main.hdtype));
                 CameraViewport.SkipAutoCenter = true;
                 this.ItemDown = new DrawCommand(StringTable.Text326, new CureAction(unit));
                 ItemUp = upgradeButton;
@@ -3035,7 +3035,7 @@ namespace App.Dialogs
             if (unit.StatusIcons[0])
             {
                 GameState.inh = unit;
-                CameraViewport.GetShared().BeginDrag((float)(unit.Health * Main.hdtype), (float)(unit.MaxHealth * Main.hdtype));
+                CameraViewport.GetShared().BeginDrag((float)(unit.X * Main.hdtype), (float)(unit.Y * Main.hdtype));
                 CameraViewport.SkipAutoCenter = true;
                 this.ItemDown = new DrawCommand(StringTable.Text327, new TreatAction(unit));
                 ItemUp = upgradeButton;
@@ -3045,7 +3045,7 @@ namespace App.Dialogs
             if (unit.CanPursue)
             {
                 GameState.inh = unit;
-                CameraViewport.GetShared().BeginDrag((float)unit.Health, (float)unit.MaxHealth);
+                CameraViewport.GetShared().BeginDrag((float)unit.X, (float)unit.Y);
                 CameraViewport.SkipAutoCenter = true;
                 this.ItemDown = new DrawCommand(StringTable.Text136, new FeedUnitAction(unit));
                 ItemUp = upgradeButton;
@@ -3058,7 +3058,7 @@ namespace App.Dialogs
                 if (healers.Length != 0)
                 {
                     GameState.inh = unit;
-                    CameraViewport.GetShared().BeginDrag((float)(unit.Health * Main.hdtype), (float)(unit.MaxHealth * Main.hdtype));
+                    CameraViewport.GetShared().BeginDrag((float)(unit.X * Main.hdtype), (float)(unit.Y * Main.hdtype));
                     CameraViewport.SkipAutoCenter = true;
                     this.ItemDown = new DrawCommand(StringTable.Text332, new HealUnitAction(unit));
                     ItemUp = upgradeButton;
@@ -3216,7 +3216,7 @@ namespace App.Dialogs
             CreatureUnit unit = TownScreen.FindUnitById(unitId);
             if (unit != null)
             {
-                GameScreen.AddEffect(gold - GameBootstrap.Connection.Stats[1], unit.Health, unit.MaxHealth - 30, -1, -1, -1, -1);
+                GameScreen.AddEffect(gold - GameBootstrap.Connection.Stats[1], unit.X, unit.Y - 30, -1, -1, -1, -1);
                 GameState.inh = null;
                 TownScreen.units.Remove(unit);
                 GameState.imz.Remove(unit);
@@ -3363,9 +3363,9 @@ namespace App.Dialogs
             int count = TownScreen.resourceState.dqt.Length;
             for (int i = 0; i < count; i++)
             {
-                GameScreen.AddEffect(0, TownScreen.resourceState.Health + TownScreen.resourceState.dqt[i], TownScreen.resourceState.MaxHealth - 45 + TownScreen.resourceState.dqu[i], -1, 0, (int)TownScreen.resourceState.dql, -1);
+                GameScreen.AddEffect(0, TownScreen.resourceState.X + TownScreen.resourceState.dqt[i], TownScreen.resourceState.Y - 45 + TownScreen.resourceState.dqu[i], -1, 0, (int)TownScreen.resourceState.dql, -1);
             }
-            GameScreen.AddEffect((int)amount, GameBootstrap.Connection.Health, GameBootstrap.Connection.MaxHealth - GameBootstrap.Connection.PosX, -1, 10, -1, -1);
+            GameScreen.AddEffect((int)amount, GameBootstrap.Connection.X, GameBootstrap.Connection.Y - GameBootstrap.Connection.PosX, -1, 10, -1, -1);
             TownScreen.resourceState.dqm = 0;
             Template template = TownScreen.FindStockById(itemId);
             if (template != null)
@@ -3787,7 +3787,7 @@ namespace App.Dialogs
                 for (int i = 0; i < count; i++)
                 {
                     TileOverlay cell = (TileOverlay)TownScreen.mapCells.GetAt(i);
-                    GridPoint point = new GridPoint(cell.Health, cell.MaxHealth);
+                    GridPoint point = new GridPoint(cell.X, cell.Y);
                     point.Z = i;
                     if (cell.EventId != -1 && cell.Variant < 6 && i < TownScreen.mapCells.GetCount() && TownScreen.storage.GetCount() > 0)
                     {
@@ -4121,15 +4121,15 @@ namespace App.Dialogs
 
             public override void Draw(GuiPainter a, int x, int y)
             {
-                ListMenu.DrawRect(this.agent.Health, this.agent.MaxHealth, this.agent.Health2, this.agent.Ammo, 5921542, a);
+                ListMenu.DrawRect(this.agent.X, this.agent.Y, this.agent.Health2, this.agent.Ammo, 5921542, a);
             }
 
             public override void Update()
             {
-                if (this.agent.MaxHealth < this.agent.Bonus)
+                if (this.agent.Y < this.agent.Bonus)
                 {
-                    this.agent.Health += this.agent.Rank;
-                    this.agent.MaxHealth += this.agent.Lives;
+                    this.agent.X += this.agent.Rank;
+                    this.agent.Y += this.agent.Lives;
                     this.agent.Lives++;
                     return;
                 }
@@ -4184,7 +4184,7 @@ namespace App.Dialogs
                 TownScreen.Instance.BeginAction((this.item.Category == 7) ? (sbyte)3 : this.item.Category, (int)this.item.Level, TownScreen.pendingItemId);
                 PacketSender3.GetInstance().SendIntTripleCode65(TownScreen.activeCityId, this.slot, (int)this.item.Level);
                 TileOverlay cell = (TileOverlay)TownScreen.mapCells.GetAt(this.slot);
-                GameScreen.Effects.Add(new FloatingText(cell.Health, cell.MaxHealth, 0, -1, Events.hob(this.item.ImageId).csj, 1, -1, -1));
+                GameScreen.Effects.Add(new FloatingText(cell.X, cell.Y, 0, -1, Events.hob(this.item.ImageId).csj, 1, -1, -1));
                 if (this.item.Category == 3)
                 {
                     cell.IsPlayingHold = true;
@@ -4230,8 +4230,8 @@ namespace App.Dialogs
             public void Execute()
             {
                 GameBootstrap.Connection.State = 0;
-                TownScreen.cursorCell.X = this.cell.Health / GameState.imv;
-                TownScreen.cursorCell.Y = this.cell.MaxHealth / GameState.imv;
+                TownScreen.cursorCell.X = this.cell.X / GameState.imv;
+                TownScreen.cursorCell.Y = this.cell.Y / GameState.imv;
                 TownScreen.Instance.ConfirmClear(this.cell);
             }
 
@@ -4247,8 +4247,8 @@ namespace App.Dialogs
 
             public void Execute()
             {
-                TownScreen.cursorCell.X = this.cell.Health / GameState.imv;
-                TownScreen.cursorCell.Y = this.cell.MaxHealth / GameState.imv;
+                TownScreen.cursorCell.X = this.cell.X / GameState.imv;
+                TownScreen.cursorCell.Y = this.cell.Y / GameState.imv;
                 TownScreen.Instance.BeginAction((sbyte)1, TownScreen.pendingSlot, TownScreen.pendingItemId);
             }
 

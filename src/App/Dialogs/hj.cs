@@ -2,9 +2,9 @@ namespace App.Dialogs
 {
 	public class hj
 	{
-		public int Health;
+		public int X;
 
-		public int MaxHealth;
+		public int Y;
 
 		public short dql;
 

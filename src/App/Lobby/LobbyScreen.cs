@@ -347,8 +347,8 @@ namespace App.Lobby
 			{
 				int index = FindPlayerIndex(pPlayerId);
 				GridPoint point = (GridPoint)AltPositions.GetAt(index);
-				player.Health = point.X;
-				player.MaxHealth = point.Y;
+				player.X = point.X;
+				player.Y = point.Y;
 				player.State = 1;
 			}
 		}
@@ -530,9 +530,9 @@ namespace App.Lobby
 				Actor player = (Actor)Slots2.GetAt(i);
 				if (player.Team != -1)
 				{
-					player.DrawOverlay(pGraphics, player.Health, player.MaxHealth, false);
-					player.DrawLabel(pGraphics, player.Health, player.MaxHealth, false, false);
-					this.DrawPlayerSprite(pGraphics, player.Health, player.MaxHealth - player.PosX - 5, GuiPainter.AlignCenterX | GuiPainter.AlignCenterY, player);
+					player.DrawOverlay(pGraphics, player.X, player.Y, false);
+					player.DrawLabel(pGraphics, player.X, player.Y, false, false);
+					this.DrawPlayerSprite(pGraphics, player.X, player.Y - player.PosX - 5, GuiPainter.AlignCenterX | GuiPainter.AlignCenterY, player);
 				}
 			}
 		}
@@ -618,9 +618,9 @@ namespace App.Lobby
 				Actor player = (Actor)Slots2.GetAt(i);
 				if (!player.Label.Equals(StringResources.GetString5()))
 				{
-					player.DrawOverlay(pGraphics, player.Health, player.MaxHealth, false);
-					player.DrawLabel(pGraphics, player.Health, player.MaxHealth, false, false);
-					this.DrawPlayerSprite(pGraphics, player.Health, player.MaxHealth - 50, GuiPainter.AlignCenterX | GuiPainter.AlignCenterY, player);
+					player.DrawOverlay(pGraphics, player.X, player.Y, false);
+					player.DrawLabel(pGraphics, player.X, player.Y, false, false);
+					this.DrawPlayerSprite(pGraphics, player.X, player.Y - 50, GuiPainter.AlignCenterX | GuiPainter.AlignCenterY, player);
 				}
 			}
 		}
@@ -938,8 +938,8 @@ namespace App.Lobby
 			{
 				return;
 			}
-			anchor.Health = player.Health;
-			anchor.MaxHealth = player.MaxHealth;
+			anchor.X = player.X;
+			anchor.Y = player.Y;
 			anchor.Team = player.Team;
 			if (anchor != null && anchor.Team != -1)
 			{
@@ -947,14 +947,14 @@ namespace App.Lobby
 				{
 					if (ShopMenu.CurrentMode == ShopMenu.ModeNone)
 					{
-						anchor.Health = GameScreen.CenterX;
+						anchor.X = GameScreen.CenterX;
 						if (anchor.Team != GameBootstrap.Connection.Team)
 						{
-							anchor.MaxHealth = 30;
+							anchor.Y = 30;
 						}
 						else
 						{
-							anchor.MaxHealth = GameScreen.ScreenHeight - 40;
+							anchor.Y = GameScreen.ScreenHeight - 40;
 						}
 					}
 				}
@@ -976,7 +976,7 @@ namespace App.Lobby
 				return;
 			}
 			Actor player = FindPlayer(pPlayerId);
-			GameScreen.AddEffect(pEffectIcon, player.Health, player.MaxHealth, -1, -1, -1, -1);
+			GameScreen.AddEffect(pEffectIcon, player.X, player.Y, -1, -1, -1, -1);
 		}
 
 		public static bool IsCurrentSettings(sbyte pLevelMajor, sbyte pLevelMinor)
@@ -1014,7 +1014,7 @@ namespace App.Lobby
 					if (walker.Projectile2 == null)
 					{
 						walker.Projectile2 = new Bubble(pMessageTicks, pMessage, 0, -1);
-						walker.Projectile2.SetPosition(walker.Health, walker.MaxHealth - 65);
+						walker.Projectile2.SetPosition(walker.X, walker.Y - 65);
 					}
 					else
 					{
@@ -1113,8 +1113,8 @@ namespace App.Lobby
 					player.VerticalOffset = 0;
 					player.SetAction(0);
 					player.SetAnimFrame(player.State);
-					player.StartX = player.Health = SeatPositions[SlotOrder[i]].X;
-					player.StartY = player.MaxHealth = SeatPositions[SlotOrder[i]].Y;
+					player.StartX = player.X = SeatPositions[SlotOrder[i]].X;
+					player.StartY = player.Y = SeatPositions[SlotOrder[i]].Y;
 					if (SlotOrder[i] == 2 || SlotOrder[i] == 3)
 					{
 						player.Layer = player.SavedFacing = Walker.BaseLayer;

@@ -48,7 +48,7 @@ namespace Game.Enemies
 		public override void ResetMovement()
 		{
 			base.ResetMovement();
-			if (IsHunting && TrigMath.Abs(SpawnPoint.X - Health) < 20 && TrigMath.Abs(SpawnPoint.Y - MaxHealth) < 15)
+			if (IsHunting && TrigMath.Abs(SpawnPoint.X - X) < 20 && TrigMath.Abs(SpawnPoint.Y - Y) < 15)
 			{
 				IsHunting = false;
 				CanPursue = false;

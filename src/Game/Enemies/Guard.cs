@@ -44,7 +44,7 @@ namespace Game.Enemies
 				{
 					ResetMovement();
 				}
-				if (!HasAlerted && TrigMath.Abs(GameBootstrap.Connection.Health - Health) <= 24 && TrigMath.Abs(GameBootstrap.Connection.MaxHealth - MaxHealth) <= 24)
+				if (!HasAlerted && TrigMath.Abs(GameBootstrap.Connection.X - X) <= 24 && TrigMath.Abs(GameBootstrap.Connection.Y - Y) <= 24)
 				{
 					HasAlerted = true;
 					GameScreen.ShowDialog(StringTable.Text117, new Guard.QuitAction());
@@ -79,7 +79,7 @@ namespace Game.Enemies
 					Step = 3;
 				}
 				Step += Level;
-				SetTarget(new GridPoint(GameBootstrap.Connection.Health, GameBootstrap.Connection.MaxHealth));
+				SetTarget(new GridPoint(GameBootstrap.Connection.X, GameBootstrap.Connection.Y));
 				return;
 			}
 			if (IsHunting)
@@ -96,7 +96,7 @@ namespace Game.Enemies
 			{
 				PauseTicks = 200;
 			}
-			if (IsHunting && TrigMath.Distance(HomePoint.X, HomePoint.Y, Health, MaxHealth) < 18)
+			if (IsHunting && TrigMath.Distance(HomePoint.X, HomePoint.Y, X, Y) < 18)
 			{
 				IsHunting = false;
 				CanPursue = false;

@@ -273,17 +273,17 @@ namespace Game.Screens
 					{
 						GameState.LoadOpponent(actor);
 					}
-					actor.StartY = (actor.MaxHealth = GameScreen.ViewHeight - GameScreen.HeaderOffset - Controller.Combo - Controller.LineHeight / 2 - 50);
+					actor.StartY = (actor.Y = GameScreen.ViewHeight - GameScreen.HeaderOffset - Controller.Combo - Controller.LineHeight / 2 - 50);
 					if (actor.Team == GameBootstrap.Connection.Team)
 					{
 						playerBarX = halfCell + 16 + barWidth + margin;
-						actor.Health = (actor.StartX = playerBarX - barWidth / 2);
+						actor.X = (actor.StartX = playerBarX - barWidth / 2);
 						actor.Layer = (actor.SavedFacing = Walker.DefaultLayer);
 					}
 					else
 					{
 						opponentBarX = boardX - cellSize - 16 - barWidth - margin;
-						actor.Health = (actor.StartX = opponentBarX + barWidth / 2);
+						actor.X = (actor.StartX = opponentBarX + barWidth / 2);
 						actor.Layer = (actor.SavedFacing = Walker.BaseLayer);
 					}
 					actor.VerticalOffset = 0;
@@ -295,14 +295,14 @@ namespace Game.Screens
 			for (int j = 0; j < LobbyScreen.Slots2.GetCount(); j++)
 			{
 				Actor slotActor = (Actor)LobbyScreen.Slots2.GetAt(j);
-				slotActor.Health = (slotActor.StartX = GameScreen.CenterX);
+				slotActor.X = (slotActor.StartX = GameScreen.CenterX);
 				if (slotActor.Team == GameBootstrap.Connection.Team)
 				{
-					slotActor.MaxHealth = (slotActor.StartY = GameScreen.ScreenHeight - 15);
+					slotActor.Y = (slotActor.StartY = GameScreen.ScreenHeight - 15);
 				}
 				else
 				{
-					slotActor.MaxHealth = (slotActor.StartY = 70);
+					slotActor.Y = (slotActor.StartY = 70);
 				}
 			}
 		}
@@ -317,11 +317,11 @@ namespace Game.Screens
 				for (sbyte col = 7; col >= 0; col--)
 				{
 					cells[row][col] = new MoveAgent(col * cellSize, row * cellSize, grid[row][col]);
-					cells[row][col].Coins = cells[row][col].MaxHealth;
+					cells[row][col].Coins = cells[row][col].Y;
 					cells[row][col].Ammo = -delay;
 					delay--;
 					cells[row][col].IsMoving = true;
-					cells[row][col].MaxHealth = -(int)(col * cellSize + 24);
+					cells[row][col].Y = -(int)(col * cellSize + 24);
 				}
 			}
 		}
@@ -333,7 +333,7 @@ namespace Game.Screens
 			{
 				for (int col = 4 - blastStep / 10; col < 4 + blastStep / 10; col++)
 				{
-					SpawnGemEffect(cells[row][col].Health + 12, cells[row][col].MaxHealth + 12, cells[row][col].Speed);
+					SpawnGemEffect(cells[row][col].X + 12, cells[row][col].Y + 12, cells[row][col].Speed);
 					cells[row][col].Speed = -1;
 				}
 				row++;
@@ -453,16 +453,16 @@ namespace Game.Screens
 					{
 						continue;
 					}
-					cells[cell / 8][cell % 8].Health += cells[cell / 8][cell % 8].Lives;
+					cells[cell / 8][cell % 8].X += cells[cell / 8][cell % 8].Lives;
 					if (cells[cell / 8][cell % 8].Lives > 1 || cells[cell / 8][cell % 8].Lives < -1)
 					{
 						cells[cell / 8][cell % 8].Lives -= cells[cell / 8][cell % 8].Lives / TrigMath.Abs(cells[cell / 8][cell % 8].Lives);
 					}
-					cells[cell / 8][cell % 8].MaxHealth += cells[cell / 8][cell % 8].Ammo;
+					cells[cell / 8][cell % 8].Y += cells[cell / 8][cell % 8].Ammo;
 					cells[cell / 8][cell % 8].Ammo += 2;
-					if (cells[cell / 8][cell % 8].MaxHealth >= cells[cell / 8][cell % 8].Coins)
+					if (cells[cell / 8][cell % 8].Y >= cells[cell / 8][cell % 8].Coins)
 					{
-						cells[cell / 8][cell % 8].MaxHealth = cells[cell / 8][cell % 8].Coins;
+						cells[cell / 8][cell % 8].Y = cells[cell / 8][cell % 8].Coins;
 						cells[cell / 8][cell % 8].IsMoving = false;
 					}
 					else
@@ -522,24 +522,24 @@ namespace Game.Screens
 				}
 				if (particle.IsMoving)
 				{
-					particle.Health += particle.Lives;
+					particle.X += particle.Lives;
 					if (particle.Lives > 1 || particle.Lives < -1)
 					{
 						particle.Lives -= particle.Lives / TrigMath.Abs(particle.Lives);
 					}
-					particle.MaxHealth += particle.Ammo;
+					particle.Y += particle.Ammo;
 					particle.Ammo++;
 					if (particle.Direction == 1 && particle.Coins < 19)
 					{
 						particle.Coins++;
 					}
-					if (particle.MaxHealth + boardY > GameScreen.ScreenHeight)
+					if (particle.Y + boardY > GameScreen.ScreenHeight)
 					{
 						particles.Remove(particle);
 					}
 					continue;
 				}
-				int targetAngle = TrigMath.Atan2Degrees(particle.TargetX - particle.Health, -(particle.TargetY - particle.MaxHealth));
+				int targetAngle = TrigMath.Atan2Degrees(particle.TargetX - particle.X, -(particle.TargetY - particle.Y));
 				if (TrigMath.Abs(targetAngle - particle.Ammo) > 10)
 				{
 					particle.Ammo -= particle.PosX * particle.Direction;
@@ -557,10 +557,10 @@ namespace Game.Screens
 				particle.Coins++;
 				int stepX = particle.Rounds * TrigMath.CosDegrees(particle.Ammo) >> 10;
 				int stepY = -(particle.Rounds * TrigMath.SinDegrees(particle.Ammo)) >> 10;
-				if (TrigMath.Distance(particle.Health, particle.MaxHealth, particle.TargetX, particle.TargetY) >= particle.Rounds)
+				if (TrigMath.Distance(particle.X, particle.Y, particle.TargetX, particle.TargetY) >= particle.Rounds)
 				{
-					particle.Health += stepX;
-					particle.MaxHealth += stepY;
+					particle.X += stepX;
+					particle.Y += stepY;
 				}
 				else
 				{
@@ -570,7 +570,7 @@ namespace Game.Screens
 			for (int i = 0; i < 2; i++)
 			{
 				Actor actor = (Actor)LobbyScreen.Slots2.GetAt(i);
-				if (actor.State2 == -1 && TrigMath.Abs(actor.StartX - actor.Health) < 10)
+				if (actor.State2 == -1 && TrigMath.Abs(actor.StartX - actor.X) < 10)
 				{
 					if (duelTimer == -2)
 					{
@@ -603,7 +603,7 @@ namespace Game.Screens
 					{
 						if (actor.IsEmpowered && GameScreen.FrameCounter % 6 == 3)
 						{
-							SpawnSparkles(actor.Health, actor.MaxHealth - actor.PosX, 0);
+							SpawnSparkles(actor.X, actor.Y - actor.PosX, 0);
 						}
 						if (duelTimer == -1)
 						{
@@ -731,8 +731,8 @@ namespace Game.Screens
 				SpawnSparkles(x + boardX, y + boardY, 0);
 				return;
 			case 1:
-				targetX = actor.Health;
-				targetY = actor.MaxHealth - actor.PosX / 2;
+				targetX = actor.X;
+				targetY = actor.Y - actor.PosX / 2;
 				if (actor.Depth2 > 0)
 				{
 					if (actor.Team == GameBootstrap.Connection.Team)
@@ -743,7 +743,7 @@ namespace Game.Screens
 					{
 						targetX = opponentBarX + 7 + 20;
 					}
-					targetY = actor.MaxHealth - 22;
+					targetY = actor.Y - 22;
 				}
 				break;
 			case 2:
@@ -755,7 +755,7 @@ namespace Game.Screens
 				{
 					targetX = opponentBarX + (barWidth - actor.ScoreBase * barWidth / actor.ViewRange) + 20 - actor.ScoreBase * barWidth / actor.ViewRange;
 				}
-				targetY = actor.MaxHealth - 2 - 10;
+				targetY = actor.Y - 2 - 10;
 				break;
 			case 3:
 				if (actor.Team == GameBootstrap.Connection.Team)
@@ -766,7 +766,7 @@ namespace Game.Screens
 				{
 					targetX = opponentBarX + (barWidth - actor.TimeLimit * barWidth / actor.WidthLimit) + 20 - actor.ScoreBase * barWidth / actor.ViewRange;
 				}
-				targetY = actor.MaxHealth - 5;
+				targetY = actor.Y - 5;
 				break;
 			case 4:
 				SpawnSparkles(x + boardX, y + boardY, 4);
@@ -789,8 +789,8 @@ namespace Game.Screens
 				int offsetY = -(10 * TrigMath.SinDegrees(spark.Ammo)) >> 10;
 				spark.TargetX = (short)targetX;
 				spark.TargetY = (short)targetY;
-				spark.Health += offsetX;
-				spark.MaxHealth += offsetY;
+				spark.X += offsetX;
+				spark.Y += offsetY;
 				spark.Coins = 0;
 				spark.Rounds = (sbyte)(TrigMath.RandomUpTo(4) + 4);
 				spark.PosX = (short)(10 + TrigMath.RandomUpTo(5));
@@ -912,14 +912,14 @@ namespace Game.Screens
 				dragArmed = false;
 				MoveAgent first = cells[selectedCell / 8][selectedCell % 8];
 				MoveAgent second = cells[swapSource / 8][swapSource % 8];
-				int firstX = first.Health;
-				int firstY = first.MaxHealth;
+				int firstX = first.X;
+				int firstY = first.Y;
 				short firstKind = first.Speed;
-				first.Health = second.Health;
-				first.MaxHealth = second.MaxHealth;
+				first.X = second.X;
+				first.Y = second.Y;
 				first.Speed = second.Speed;
-				second.Health = firstX;
-				second.MaxHealth = firstY;
+				second.X = firstX;
+				second.Y = firstY;
 				second.Speed = firstKind;
 				second.Direction = 1;
 				first.Direction = 1;
@@ -1079,13 +1079,13 @@ namespace Game.Screens
 			for (int i = 0; i < 2; i++)
 			{
 				Actor actor = (Actor)LobbyScreen.Slots2.GetAt(i);
-				int baseY = actor.MaxHealth + 50;
+				int baseY = actor.Y + 50;
 				if (duelTimer != -1 && actor.State2 == -1 && actor.State == 0)
 				{
 					SpriteFrame frame = ItemCatalog.GetFrame((short)(bonusReady ? 882 : 881));
 					if (frame.Id != -1)
 					{
-						painter.DrawImageAligned(frame.Image, 0, 48 * ((GameScreen.FrameCounter % 6 < 3) ? 0 : 1), 48, 48, 0, actor.Health, actor.MaxHealth - actor.PosX / 2, 3);
+						painter.DrawImageAligned(frame.Image, 0, 48 * ((GameScreen.FrameCounter % 6 < 3) ? 0 : 1), 48, 48, 0, actor.X, actor.Y - actor.PosX / 2, 3);
 					}
 				}
 				if (actor.Team == GameBootstrap.Connection.Team)
@@ -1202,7 +1202,7 @@ namespace Game.Screens
 				cursor = ((Controller.Difficulty != 2 || GameScreen.ScreenHeight <= 480) ? ItemCatalog.GetFrame((short)((GameScreen.ViewHeight <= 250) ? 879 : 878)) : cursorFrame);
 				if (cursor != null && cursor.Id != -1)
 				{
-					painter.DrawImageAligned(cursor.Image, 0, cursorTick / 10 * cellSize, cellSize, cellSize, 0, cells[selectedCell / 8][selectedCell % 8].Health, cells[selectedCell / 8][selectedCell % 8].MaxHealth, 0);
+					painter.DrawImageAligned(cursor.Image, 0, cursorTick / 10 * cellSize, cellSize, cellSize, 0, cells[selectedCell / 8][selectedCell % 8].X, cells[selectedCell / 8][selectedCell % 8].Y, 0);
 				}
 			}
 			SpriteFrame gems = null;
@@ -1217,7 +1217,7 @@ namespace Game.Screens
 				{
 					if (cells[j][k] != null && cells[j][k].Speed >= 0)
 					{
-						painter.DrawImageAligned(gems.Image, 0, cells[j][k].Speed * gemSize, gemSize, gemSize, 0, cells[j][k].Health, cells[j][k].MaxHealth, 0);
+						painter.DrawImageAligned(gems.Image, 0, cells[j][k].Speed * gemSize, gemSize, gemSize, 0, cells[j][k].X, cells[j][k].Y, 0);
 					}
 				}
 			}
@@ -1230,15 +1230,15 @@ namespace Game.Screens
 				MoveAgent particle = (MoveAgent)particles.GetAt(i);
 				if (particle.Bonus > 0)
 				{
-					ItemCatalog.DrawFrame(painter, 877, particle.Health, particle.MaxHealth, 3);
+					ItemCatalog.DrawFrame(painter, 877, particle.X, particle.Y, 3);
 				}
 				else if (particle.IsMoving)
 				{
-					sparkSheet.DrawTileScaled(particle.Coins / 5, particle.Health, particle.MaxHealth, 0, 3, painter);
+					sparkSheet.DrawTileScaled(particle.Coins / 5, particle.X, particle.Y, 0, 3, painter);
 				}
 				else if (particle.Rounds >= 0)
 				{
-					sparkSheet.DrawTileScaled(particle.Coins / 2 + 1, particle.Health, particle.MaxHealth, 0, 3, painter);
+					sparkSheet.DrawTileScaled(particle.Coins / 2 + 1, particle.X, particle.Y, 0, 3, painter);
 				}
 			}
 		}
@@ -1301,7 +1301,7 @@ namespace Game.Screens
 					Actor attacker = LobbyScreen.FindPlayer(HighlightedId);
 					if (attacker.State2 != -1)
 					{
-						attacker.SetTarget(actor.Health, actor.MaxHealth);
+						attacker.SetTarget(actor.X, actor.Y);
 					}
 					attacker.State2 = -1;
 					if (actor.Depth2 > 0)
@@ -1322,7 +1322,7 @@ namespace Game.Screens
 					if (cells[row][i].IsPaused)
 					{
 						cells[row][i].IsPaused = false;
-						SpawnGemEffect(cells[row][i].Health + 12, cells[row][i].MaxHealth + 12, cells[row][i].Speed);
+						SpawnGemEffect(cells[row][i].X + 12, cells[row][i].Y + 12, cells[row][i].Speed);
 						cells[row][i].Speed = -1;
 					}
 				}
@@ -1343,7 +1343,7 @@ namespace Game.Screens
 					delay++;
 					cells[current / 8][current % 8].IsMoving = true;
 				}
-				cells[current / 8][current % 8].MaxHealth = cells[(current - 8) / 8][(current - 8) % 8].MaxHealth;
+				cells[current / 8][current % 8].Y = cells[(current - 8) / 8][(current - 8) % 8].Y;
 			}
 			cells[0][cell % 8].Speed = newKind;
 			cells[0][cell % 8].Coins = 0;
@@ -1352,9 +1352,9 @@ namespace Game.Screens
 				cells[0][cell % 8].Ammo = -delay;
 				delay++;
 				cells[0][cell % 8].IsMoving = true;
-				cells[0][cell % 8].MaxHealth = 0;
+				cells[0][cell % 8].Y = 0;
 			}
-			cells[0][cell % 8].MaxHealth -= 24;
+			cells[0][cell % 8].Y -= 24;
 			return delay;
 		}
 

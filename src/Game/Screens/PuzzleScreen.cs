@@ -174,19 +174,19 @@ namespace Game.Screens
             }
             Actor source = (Actor)LobbyScreen.Slots2.GetAt((int)a);
             Actor target = (Actor)LobbyScreen.Slots2.GetAt((int)b);
-            MoveAgent agent = new MoveAgent(source.Health, source.MaxHealth);
+            MoveAgent agent = new MoveAgent(source.X, source.Y);
             agent.StartDistance = (short)g;
             agent.Coins = TrigMath.RandomUpTo(3);
-            int num = TrigMath.Atan2Degrees(target.Health - source.Health, -(target.MaxHealth - source.MaxHealth));
+            int num = TrigMath.Atan2Degrees(target.X - source.X, -(target.Y - source.Y));
             agent.Lives = num;
             agent.Direction = (sbyte)TrigMath.RandomPick(-1, 1);
             agent.Ammo = TrigMath.WrapAngle(agent.Lives + (int)agent.Direction * 90);
             int num2 = 10 * TrigMath.CosDegrees(agent.Ammo) >> 10;
             int num3 = -(10 * TrigMath.SinDegrees(agent.Ammo)) >> 10;
-            agent.TargetX = (short)target.Health;
-            agent.TargetY = (short)target.MaxHealth;
-            agent.Health += num2;
-            agent.MaxHealth += num3;
+            agent.TargetX = (short)target.X;
+            agent.TargetY = (short)target.Y;
+            agent.X += num2;
+            agent.Y += num3;
             agent.Coins = 0;
             agent.Rounds = (sbyte)(TrigMath.RandomUpTo(4) + 2);
             agent.PosX = (short)(8 + TrigMath.RandomUpTo(5));
@@ -433,12 +433,12 @@ namespace Game.Screens
                 {
                     if (ScrollOffset != actor.Team || GameScreen.FrameCounter % 10 >= 5)
                     {
-                        Fonts.FontRenderer.DrawText(a, string.Concat(actor.GetTotalScore(), StringResources.GetString78(), StringTable.GetDefaultName()), (float)actor.Health, (float)(actor.MaxHealth + 2), 2);
+                        Fonts.FontRenderer.DrawText(a, string.Concat(actor.GetTotalScore(), StringResources.GetString78(), StringTable.GetDefaultName()), (float)actor.X, (float)(actor.Y + 2), 2);
                     }
                     int a2 = this.IndexOfLane(this.laneKeys, LobbyScreen.SeatIndexOf(actor.Team));
                     if (a2 != -1 && ItemCatalog.GetFrame(871).Id != -1)
                     {
-                        a.DrawImageAligned(ItemCatalog.GetFrame(871).Image, 0, this.LaneToFrame(a2) * 6, 6, 6, 0, actor.Health, actor.MaxHealth + 5 + Controller.LineHeight, GuiPainter.AlignLeft | GuiPainter.AlignCenterX);
+                        a.DrawImageAligned(ItemCatalog.GetFrame(871).Image, 0, this.LaneToFrame(a2) * 6, 6, 6, 0, actor.X, actor.Y + 5 + Controller.LineHeight, GuiPainter.AlignLeft | GuiPainter.AlignCenterX);
                     }
                 }
             }
@@ -481,7 +481,7 @@ namespace Game.Screens
                 MoveAgent agent = (MoveAgent)this.projectiles.GetAt(i);
                 if (agent.Rounds >= 0)
                 {
-                    Fonts.Medium.DrawText(a, string.Concat(StringResources.GetString226(), agent.StartDistance), (float)agent.Health, (float)agent.MaxHealth, 2);
+                    Fonts.Medium.DrawText(a, string.Concat(StringResources.GetString226(), agent.StartDistance), (float)agent.X, (float)agent.Y, 2);
                 }
             }
         }
@@ -708,7 +708,7 @@ namespace Game.Screens
                 for (int k = 0; k < this.projectiles.GetCount(); k++)
                 {
                     MoveAgent agent = (MoveAgent)this.projectiles.GetAt(k);
-                    int num = TrigMath.Atan2Degrees(agent.TargetX - agent.Health, -(agent.TargetY - agent.MaxHealth));
+                    int num = TrigMath.Atan2Degrees(agent.TargetX - agent.X, -(agent.TargetY - agent.Y));
                     if (TrigMath.Abs(num - agent.Ammo) > 10)
                     {
                         agent.Ammo -= (int)(agent.PosX * (int)agent.Direction);
@@ -726,10 +726,10 @@ namespace Game.Screens
                     agent.Coins += 1;
                     int num2 = (int)(agent.Rounds * TrigMath.CosDegrees(agent.Ammo) >> 10);
                     int num3 = -(int)(agent.Rounds * TrigMath.SinDegrees(agent.Ammo)) >> 10;
-                    if (TrigMath.Distance(agent.Health, agent.MaxHealth, agent.TargetX, agent.TargetY) >= (int)agent.Rounds)
+                    if (TrigMath.Distance(agent.X, agent.Y, agent.TargetX, agent.TargetY) >= (int)agent.Rounds)
                     {
-                        agent.Health += num2;
-                        agent.MaxHealth += num3;
+                        agent.X += num2;
+                        agent.Y += num3;
                     }
                     else
                     {
@@ -939,8 +939,8 @@ namespace Game.Screens
                     actor.VerticalOffset = 0;
                     actor.SetAction(0);
                     actor.SetAnimFrame((int)actor.State);
-                    actor.Health = (actor.StartX = PuzzleScreen.slotLayouts[(int)LobbyScreen.SlotOrder[i]].X);
-                    actor.MaxHealth = (actor.StartY = PuzzleScreen.slotLayouts[(int)LobbyScreen.SlotOrder[i]].Y);
+                    actor.X = (actor.StartX = PuzzleScreen.slotLayouts[(int)LobbyScreen.SlotOrder[i]].X);
+                    actor.Y = (actor.StartY = PuzzleScreen.slotLayouts[(int)LobbyScreen.SlotOrder[i]].Y);
                     if (LobbyScreen.SlotOrder[i] == 2 || LobbyScreen.SlotOrder[i] == 3 || LobbyScreen.SlotOrder[i] == 4)
                     {
                         actor.Layer = (actor.SavedFacing = Walker.BaseLayer);

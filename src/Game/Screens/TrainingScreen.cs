@@ -120,23 +120,23 @@ namespace Game.Screens
 			int num = 0;
 			int num2 = this.topMargin + this.bottomMargin + this.laneImages[2].TileHeight() + this.rowCount * (this.laneImages[1].TileHeight() - 1) + (this.laneImages[0].TileHeight() - 1) - GameScreen.ScreenHeight;
 
-			CameraViewport.GetShared().SetBounds(num, num2, GameBootstrap.Connection.Health - GameScreen.CenterX, GameBootstrap.Connection.MaxHealth - GameScreen.CenterY);
-			CameraViewport.GetShared().SetClampedPosition(GameBootstrap.Connection.Health - GameScreen.CenterX, GameBootstrap.Connection.MaxHealth - GameScreen.CenterY);
+			CameraViewport.GetShared().SetBounds(num, num2, GameBootstrap.Connection.X - GameScreen.CenterX, GameBootstrap.Connection.Y - GameScreen.CenterY);
+			CameraViewport.GetShared().SetClampedPosition(GameBootstrap.Connection.X - GameScreen.CenterX, GameBootstrap.Connection.Y - GameScreen.CenterY);
 		}
 
 		public override void Update2()
 		{
 			base.Update2();
 			GameScreen.ScreenLimits.Update();
-			if (GameBootstrap.Connection.Health < 90)
+			if (GameBootstrap.Connection.X < 90)
 			{
-				GameBootstrap.Connection.Health = 90;
+				GameBootstrap.Connection.X = 90;
 			}
-			if (GameBootstrap.Connection.Health > 430)
+			if (GameBootstrap.Connection.X > 430)
 			{
-				GameBootstrap.Connection.Health = 430;
+				GameBootstrap.Connection.X = 430;
 			}
-			CameraViewport.GetShared().SetTarget(GameBootstrap.Connection.Health - GameScreen.CenterX, GameBootstrap.Connection.MaxHealth - GameScreen.CenterY);
+			CameraViewport.GetShared().SetTarget(GameBootstrap.Connection.X - GameScreen.CenterX, GameBootstrap.Connection.Y - GameScreen.CenterY);
 			CameraViewport.GetShared().AnimateView();
 			this.UpdateSlots();
 			this.HandleInput();
@@ -182,8 +182,8 @@ namespace Game.Screens
 					MoveAgent q = new MoveAgent();
 					q.IsPaused = false;
 					q.IsActive = false;
-					q.Health = num + (15 + this.tokenImages[0].TileWidth()) * k;
-					q.MaxHealth = num2;
+					q.X = num + (15 + this.tokenImages[0].TileWidth()) * k;
+					q.Y = num2;
 					this.slots.Add(q);
 				}
 			}
@@ -195,15 +195,15 @@ namespace Game.Screens
 				q2.IsActive = true;
 				q2.IsVisible = true;
 				int num4;
-				q2.Health = (num4 = num3 + (5 + this.markerImages[0].TileWidth() + this.tokenImages[0].TileWidth()) * l);
+				q2.X = (num4 = num3 + (5 + this.markerImages[0].TileWidth() + this.tokenImages[0].TileWidth()) * l);
 				q2.TargetX = num4;
-				q2.MaxHealth = this.footerY - 5;
+				q2.Y = this.footerY - 5;
 				if (l == 2)
 				{
 					q2.IsPaused = false;
 					q2.IsVisible = false;
-					this.startX = q2.Health;
-					this.startY = q2.MaxHealth;
+					this.startX = q2.X;
+					this.startY = q2.Y;
 					this.lastSlotIndex = this.slots.GetCount();
 				}
 				this.slots.Add(q2);
@@ -225,12 +225,12 @@ namespace Game.Screens
 					{
 						if (!b)
 						{
-							a.DrawImageAt(q.FrontImage, (float)q.Health, (float)q.MaxHealth, 33);
-							Fonts.Small.DrawString(a, i + StringResources.SlotLabelSuffix(), (float)(q.Health - 10), (float)(q.MaxHealth - 10), 2);
+							a.DrawImageAt(q.FrontImage, (float)q.X, (float)q.Y, 33);
+							Fonts.Small.DrawString(a, i + StringResources.SlotLabelSuffix(), (float)(q.X - 10), (float)(q.Y - 10), 2);
 						}
 						else if (q.IsActive && !q.IsPaused)
 						{
-							a.DrawImageAt(q.FrontImage, (float)q.Health, (float)q.MaxHealth, 33);
+							a.DrawImageAt(q.FrontImage, (float)q.X, (float)q.Y, 33);
 						}
 					}
 				}
@@ -255,9 +255,9 @@ namespace Game.Screens
 							q.FrontImage = this.markerImages[0];
 							if (this.startActorId != -1)
 							{
-								if (TrigMath.Abs(q.Health - q.TargetX) < this.markerImages[0].TileWidth() - 5)
+								if (TrigMath.Abs(q.X - q.TargetX) < this.markerImages[0].TileWidth() - 5)
 								{
-									q.Health += 2;
+									q.X += 2;
 								}
 								else
 								{
@@ -304,14 +304,14 @@ namespace Game.Screens
 						{
 							if (!q.IsPaused)
 							{
-								if (GameScreen.IsPointInRectFloat((float)(q.Health - this.slotWidth / 2 - CameraViewport.GetShared().ViewX), (float)(q.MaxHealth - this.slotHeight - CameraViewport.GetShared().ViewY), (float)this.slotWidth, (float)this.slotHeight))
+								if (GameScreen.IsPointInRectFloat((float)(q.X - this.slotWidth / 2 - CameraViewport.GetShared().ViewX), (float)(q.Y - this.slotHeight - CameraViewport.GetShared().ViewY), (float)this.slotWidth, (float)this.slotHeight))
 								{
 									if (GameScreen.IsDragging)
 									{
 										if (GameScreen.GetTicks() - this.lastClickTime > 0L)
 										{
 											this.lastClickTime = GameScreen.GetTicks();
-											int num = this.FindNearestSlot(q.Health, GameBootstrap.Connection.MaxHealth);
+											int num = this.FindNearestSlot(q.X, GameBootstrap.Connection.Y);
 											this.FireAt(num);
 										}
 									}
@@ -334,11 +334,11 @@ namespace Game.Screens
 					MoveAgent q = (MoveAgent)this.slots.GetAt(i);
 					if (q != null)
 					{
-						if (TrigMath.Abs(b - q.MaxHealth) < this.slotHeight + 10)
+						if (TrigMath.Abs(b - q.Y) < this.slotHeight + 10)
 						{
-							if (TrigMath.Abs(a - q.Health) < num)
+							if (TrigMath.Abs(a - q.X) < num)
 							{
-								num = TrigMath.Abs(a - q.Health);
+								num = TrigMath.Abs(a - q.X);
 								result = i;
 							}
 						}
@@ -356,9 +356,9 @@ namespace Game.Screens
 			}
 			if (GameBootstrap.Connection.CanDraw)
 			{
-				int index = this.FindNearestSlot(a, GameBootstrap.Connection.MaxHealth);
-				int targetX = ((MoveAgent)this.slots.GetAt(index)).Health;
-				GameBootstrap.Connection.SetTarget(targetX, GameBootstrap.Connection.MaxHealth);
+				int index = this.FindNearestSlot(a, GameBootstrap.Connection.Y);
+				int targetX = ((MoveAgent)this.slots.GetAt(index)).X;
+				GameBootstrap.Connection.SetTarget(targetX, GameBootstrap.Connection.Y);
 			}
 		}
 
@@ -391,13 +391,13 @@ namespace Game.Screens
 						MoveAgent q = (MoveAgent)this.slots.GetAt(dp.SelectedSlot);
 						if (q != null)
 						{
-							if (TrigMath.Abs(dp.Health - q.Health) < 15)
+							if (TrigMath.Abs(dp.X - q.X) < 15)
 							{
 								this.MarkSlotBusy(q);
 							}
-							if (TrigMath.Abs(dp.Health - q.Health) < 2)
+							if (TrigMath.Abs(dp.X - q.X) < 2)
 							{
-								dp.Health = q.Health;
+								dp.X = q.X;
 								dp.CanDraw = false;
 							}
 						}
@@ -413,8 +413,8 @@ namespace Game.Screens
 			{
 				if (b == this.lastSlotIndex)
 				{
-					dp.Health = this.startX;
-					dp.MaxHealth = this.startY + 5;
+					dp.X = this.startX;
+					dp.Y = this.startY + 5;
 					dp.CanDraw = false;
 					dp.ShowTag = true;
 					dp.SelectedSlot = -1;
@@ -425,8 +425,8 @@ namespace Game.Screens
 					MoveAgent q = (MoveAgent)this.slots.GetAt(b);
 					if (q != null)
 					{
-						dp.Health = q.Health;
-						dp.MaxHealth = q.MaxHealth;
+						dp.X = q.X;
+						dp.Y = q.Y;
 						dp.CanDraw = true;
 						dp.SelectedSlot = -1;
 						this.MarkSlotBusy(q);

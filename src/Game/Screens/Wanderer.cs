@@ -23,8 +23,8 @@ namespace Game.Screens {
     public override void Activate() {
       if (VariantIndex == 2) {
         if (trail.Z == 6 || trail.X == -10) {
-          trail.X = Health + (Layer == Walker.DefaultLayer ? 3 : -3);
-          trail.Y = MaxHealth + 2;
+          trail.X = X + (Layer == Walker.DefaultLayer ? 3 : -3);
+          trail.Y = Y + 2;
         }
         trail.Z = (sbyte) (trail.Z + 1);
         if (trail.Z > 17) {
@@ -60,8 +60,8 @@ namespace Game.Screens {
 
     public override void PlaceAtStart() {
       Target2 = new GridPoint ();
-      Health = StartX = Target2.X = TownScreen.upperBound.X + TrigMath.RandomUpTo (TownScreen.levelOffset - 1) * 24;
-      MaxHealth = StartY = Target2.Y = TownScreen.upperBound.Y + 12 + TrigMath.RandomUpTo (3) * 24;
+      X = StartX = Target2.X = TownScreen.upperBound.X + TrigMath.RandomUpTo (TownScreen.levelOffset - 1) * 24;
+      Y = StartY = Target2.Y = TownScreen.upperBound.Y + 12 + TrigMath.RandomUpTo (3) * 24;
     }
 
     public override void PickRandomTarget() {
@@ -110,7 +110,7 @@ namespace Game.Screens {
 
     public override MoveAgent PickItem() {
       MoveAgent agent = (MoveAgent)TownScreen.hot[(int)this.SpawnType].GetAt(TrigMath.RandomUpTo(TownScreen.hot[(int)this.SpawnType].GetCount()));
-      if (GameState.iqr(agent.Health, agent.MaxHealth) || agent.Lives != 0) {
+      if (GameState.iqr(agent.X, agent.Y) || agent.Lives != 0) {
         return null;
       }
       return agent;

@@ -24,19 +24,19 @@ namespace Game.Screens
 			ColumnCount = GameState.imr - TownScreen.scoreOffset - TownScreen.levelOffset;
 			if (GroupId == Team)
 			{
-				Health = StartX = Target2.X = CenterX;
-				MaxHealth = StartY = Target2.Y = CenterY;
+				X = StartX = Target2.X = CenterX;
+				Y = StartY = Target2.Y = CenterY;
 				return;
 			}
 			Target2.X = CenterX;
 			Target2.Y = CenterY;
 			ChooseTarget();
-			if (GameState.iqr(Health, MaxHealth))
+			if (GameState.iqr(X, Y))
 			{
 				SetTarget(new GridPoint(CenterX + TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24) - TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24), CenterY + TrigMath.RandomUpTo(GameState.ims / 2 * 24) - TrigMath.RandomUpTo(GameState.ims / 2 * 24)));
 			}
-			Health = StartX = Target2.X;
-			MaxHealth = StartY = Target2.Y;
+			X = StartX = Target2.X;
+			Y = StartY = Target2.Y;
 		}
 		public override void MoveToTarget(GridPoint target)
 		{
