@@ -141,7 +141,7 @@ namespace App.Dialogs
 
         private DrawCommand hoverCommand;
 
-        public static hj resourceState = new hj();
+        public static ResourceState resourceState = new ResourceState();
 
         public static int pendingGold = -1;
 

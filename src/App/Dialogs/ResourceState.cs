@@ -1,6 +1,6 @@
 namespace App.Dialogs
 {
-	public class hj
+	public class ResourceState
 	{
 		public int X;
 
