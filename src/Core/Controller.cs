@@ -59,7 +59,7 @@ namespace Core
 		public virtual void Draw(GuiPainter painter)
 		{
 			GameScreen.BeginFixedTransform(painter);
-			GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, ItemUp, ItemDown, ItemLeft, ItemRight);
+			GameScreen.Backdrop.DrawMenuItems(painter, ItemUp, ItemDown, ItemLeft, ItemRight);
 		}
 		public virtual void OnKeyUp(int key)
 		{
@@ -99,22 +99,22 @@ namespace Core
 		{
 			if (GameScreen.ActiveModal != null || GameScreen.Tutorial == null || !Game.IntroScreen.PageVisible || Game.IntroScreen.CurrentMode != GameScreen.CurrentScene)
 			{
-				GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(ItemUp, ItemDown, ItemLeft, ItemRight);
+				GameScreen.Backdrop.HandleMenuClick(ItemUp, ItemDown, ItemLeft, ItemRight);
 				if (GameScreen.CurrentScene != App.Dialogs.Hud.jug)
 				{
-					GameScreen.Backdrop.__nc5cb5352b02412a2fb74f71c();
+					GameScreen.Backdrop.UpdateTopBar();
 				}
 			}
 			else if (GameScreen.CurrentScene != App.Dialogs.Hud.jug)
 			{
 				if (GameScreen.Tutorial == null || !Game.IntroScreen.PageVisible || Game.IntroScreen.CurrentMode != GameScreen.CurrentScene)
 				{
-					GameScreen.Backdrop.__nc5cb5352b02412a2fb74f71c();
+					GameScreen.Backdrop.UpdateTopBar();
 				}
 			}
 			if (GameScreen.IsDragging)
 			{
-				switch (GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(ItemUp, ItemDown, ItemLeft, ItemRight))
+				switch (GameScreen.Backdrop.HitTestMenu(ItemUp, ItemDown, ItemLeft, ItemRight))
 				{
 				case 0:
 					if (HoldFrames0 == 4 || GameScreen.HintLevel == 0)

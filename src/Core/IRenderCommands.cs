@@ -7,7 +7,7 @@ namespace Core
 	{
 		void DrawPlayerCard(GuiPainter painter, int x, int y, int width, int height, TextField field, bool focused, sbyte style, bool enabled);
 
-		void DrawOptionList(GuiPainter painter, int x, int y, int width, int height, int rowHeight, int count, int selected, int scroll, int color, int textColor, int[] values, int[] flags, string title, sbyte mode, sbyte style, bool enabled, bool showTitle, string[] labels, float scale, TextureImage[][] icons);
+		void DrawOptionList(GuiPainter painter, int x, int y, int width, int height, int rowHeight, int count, int selected, int scroll, int color, int textColor, int[] values, int[] flags, string title, sbyte mode, sbyte style, bool enabled, bool showTitle, string[] labels, float scale = 0f, TextureImage[][] icons = null);
 
 		void DrawMenuItems(GuiPainter painter, DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth);
 
@@ -146,67 +146,6 @@ namespace Core
 		void DrawGreyFrame(GuiPainter painter, int x, int y, int width, int height);
 
 		void DrawDim(GuiPainter painter);
-
-		// the names callers use for the members above
-		void __nabfbd10daf8965c8860b3582(GuiPainter painter, DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth);
-
-		int __nabfbd10daf8965c8860b3582(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth);
-
-		void __nabfbd10daf8965c8860b3582(GuiPainter painter, int x, int y, int width, int height, int color, bool highlighted);
-
-		void __nabfbd10daf8965c8860b3582(GuiPainter painter, int x, int y, int width, int height);
-
-		void __nabfbd10daf8965c8860b3582(GuiPainter painter, int x, int y, int width, int height, TextField field, bool focused, sbyte style, bool enabled);
-
-		void __nabfbd10daf8965c8860b3582(GuiPainter painter, int x, int y, int width, int height, int rowHeight, int count, int selected, int scroll, int color, int textColor, int[] values, int[] flags, string title, sbyte mode, sbyte style, bool enabled, bool showTitle, string[] labels, float scale = 0f, TextureImage[][] icons = null);
-
-		void __nabfbd10daf8965c8860b3582(GuiPainter painter, string title, string subtitle, string footer);
-
-		void __nabfbd10daf8965c8860b3582(GuiPainter painter, Tile tile);
-
-		void __nabfbd10daf8965c8860b3582(GuiPainter painter, Tile tile, bool flag);
-
-		void __nabfbd10daf8965c8860b3582(ObjectList items);
-
-		void __n52971bcba71a75792dbd36ac(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth);
-
-		void __n52971bcba71a75792dbd36ac(GuiPainter painter);
-
-		void __n52971bcba71a75792dbd36ac(int kind);
-
-		void __n52971bcba71a75792dbd36ac(GuiPainter painter, DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth);
-
-		void __n52971bcba71a75792dbd36ac(GuiPainter painter, Tile tile);
-
-		void __n21c067dc6baf8054608a6d16(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth);
-
-		void __n21c067dc6baf8054608a6d16(GuiPainter painter);
-
-		void __n21c067dc6baf8054608a6d16(GuiPainter painter, int x, int y, int width, int height);
-
-		void __n21c067dc6baf8054608a6d16(GuiPainter painter, Tile tile);
-
-		void __n5b09f1760f9afd982528ff0e(GuiPainter painter);
-
-		void __n5b09f1760f9afd982528ff0e();
-
-		void __n6754f903db2cbd6d16f962a7();
-
-		void __n6754f903db2cbd6d16f962a7(GuiPainter painter, int x, int y, int width, int height);
-
-		void __nf4e48e664a603543865edc77(GuiPainter painter, int x, int y, int width, int height);
-
-		void __n0a846272232b2dd88c85db19(GuiPainter painter, int x, int y, int width, int height);
-
-		void __nc5cb5352b02412a2fb74f71c();
-
-		void __nc5cb5352b02412a2fb74f71c(GuiPainter painter, int x, int y, int width, int height);
-
-		void __n876890b53490410989087076();
-
-		void __n2c40b6fe0743c77103277e46();
-
-		void __n648adff0da05c86c04b2700b();
 
 		void Begin(GuiPainter painter);
 

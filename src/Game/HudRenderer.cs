@@ -2250,36 +2250,6 @@ namespace Game
         {
 			painter.DrawFadedRect(0, 0, GameScreen.ScreenWidth, GameScreen.ScreenHeight, 0, 0);
         }
-        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth) { this.DrawMenuItems(painter, first, second, third, fourth); }
-        public int __nabfbd10daf8965c8860b3582(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth) { return this.HitTestMenu(first, second, third, fourth); }
-        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, int x, int y, int width, int height, int badgeIndex, bool compact) { this.DrawTitleBar(painter, x, y, width, height, badgeIndex, compact); }
-        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, int x, int y, int width, int height) { this.DrawFrame(painter, x, y, width, height); }
-        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, int x, int y, int width, int height, TextField field, bool highlighted, sbyte markerFrame, bool multiline) { this.DrawPlayerCard(painter, x, y, width, height, field, highlighted, markerFrame, multiline); }
-        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, int x, int y, int height, int width, int selectedIndex, int extraA, int tabLabelWidth, int tabHeight, int tabCount, int extraB, int[] extraValuesA, int[] extraValuesB, string title, sbyte badgeIndex, sbyte titleOffset, bool extraFlag, bool compact, string[] labels, float scrollX, TextureImage[][] tabIcons) { this.DrawOptionList(painter, x, y, height, width, selectedIndex, extraA, tabLabelWidth, tabHeight, tabCount, extraB, extraValuesA, extraValuesB, title, badgeIndex, titleOffset, extraFlag, compact, labels, scrollX, tabIcons); }
-        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, string title, string leftText, string rightText) { this.DrawTitleScreen(painter, title, leftText, rightText); }
-        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, Tile tile) { this.DrawCell(painter, tile); }
-        public void __nabfbd10daf8965c8860b3582(GuiPainter painter, Tile tile, bool flag) { this.DrawCellFlag(painter, tile, flag); }
-        public void __nabfbd10daf8965c8860b3582(ObjectList items) { this.HandleItemsChanged(items); }
-        public void __n52971bcba71a75792dbd36ac(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth) { this.HandleMenuClick(first, second, third, fourth); }
-        public void __n52971bcba71a75792dbd36ac(GuiPainter painter) { this.DrawDim(painter); }
-        public void __n52971bcba71a75792dbd36ac(int category) { this.LoadStatusSprites(category); }
-        public void __n52971bcba71a75792dbd36ac(GuiPainter painter, DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth) { this.DrawSlotLabels(painter, first, second, third, fourth); }
-        public void __n52971bcba71a75792dbd36ac(GuiPainter painter, Tile tile) { this.DrawCellAlt(painter, tile); }
-        public void __n21c067dc6baf8054608a6d16(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth) { this.HandleSlotInput(first, second, third, fourth); }
-        public void __n21c067dc6baf8054608a6d16(GuiPainter painter) { this.DrawSplash(painter); }
-        public void __n21c067dc6baf8054608a6d16(GuiPainter painter, int x, int y, int width, int height) { this.DrawGreyFrame(painter, x, y, width, height); }
-        public void __n21c067dc6baf8054608a6d16(GuiPainter painter, Tile tile) { this.DrawCellHighlight(painter, tile); }
-        public void __n5b09f1760f9afd982528ff0e(GuiPainter painter) { this.DrawStatusBar(painter); }
-        public void __n5b09f1760f9afd982528ff0e() { this.TickMessageQueue(); }
-        public void __n6754f903db2cbd6d16f962a7() { this.LoadSprites(); }
-        public void __n6754f903db2cbd6d16f962a7(GuiPainter painter, int x, int y, int width, int height) { this.DrawDarkFrame(painter, x, y, width, height); }
-        public void __nf4e48e664a603543865edc77(GuiPainter painter, int x, int y, int width, int height) { this.DrawLightFrame(painter, x, y, width, height); }
-        public void __n0a846272232b2dd88c85db19(GuiPainter painter, int x, int y, int width, int height) { this.DrawMutedFrame(painter, x, y, width, height); }
-        public void __nc5cb5352b02412a2fb74f71c() { this.UpdateTopBar(); }
-        public void __nc5cb5352b02412a2fb74f71c(GuiPainter painter, int x, int y, int width, int height) { this.DrawGreenFrame(painter, x, y, width, height); }
-        public void __n876890b53490410989087076() { this.LoadAssets(); }
-        public void __n2c40b6fe0743c77103277e46() { this.OnLoaded(); }
-        public void __n648adff0da05c86c04b2700b() { this.HandleSidePanelInput(); }
         public void Begin(GuiPainter painter) { this.DrawDim(painter); }
         public void Prepare(GuiPainter painter) { this.DrawDim(painter); }
         public void Erase(GuiPainter painter) { this.DrawDim(painter); }

@@ -328,7 +328,7 @@ namespace Gameplay {
 
     public override void Draw(GuiPainter painter) {
       GameScreen.BeginCameraTransform (painter);
-      GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, panelX, panelY, panelWidth, panelHeight, -1, false);
+      GameScreen.Backdrop.DrawTitleBar(painter, panelX, panelY, panelWidth, panelHeight, -1, false);
       Fonts.atf.avj(painter, titleText, (float)GameScreen.CenterX, (float)(panelY + 20), 2);
       painter.DrawImageAt (minusImages [minusState], GameScreen.CenterX - 30 - minusImages [0].TileWidth (), panelY + 67, 0);
       painter.DrawImageAt (plusImages [plusState], GameScreen.CenterX + 30, panelY + 67, 0);

@@ -141,18 +141,18 @@ namespace Gameplay
 				Parent.Draw(painter);
 			}
 			GameScreen.BeginCameraTransform(painter);
-			GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(painter);
-			GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, PanelX - PanelWidth / 2, PanelY - PanelHeight / 2, PanelWidth, PanelHeight, -1, false);
+			GameScreen.Backdrop.DrawDim(painter);
+			GameScreen.Backdrop.DrawTitleBar(painter, PanelX - PanelWidth / 2, PanelY - PanelHeight / 2, PanelWidth, PanelHeight, -1, false);
 			Fonts.atp.avj(painter, StringTable.ValueSetY[5], PanelX, PanelY - PanelHeight / 2 + 15, 2);
-			GameScreen.Backdrop.__nf4e48e664a603543865edc77(painter, PanelX - PanelWidth / 2 + 15, PanelY - PanelHeight / 2 + 40, PanelWidth - 30, PanelHeight - 55);
+			GameScreen.Backdrop.DrawLightFrame(painter, PanelX - PanelWidth / 2 + 15, PanelY - PanelHeight / 2 + 40, PanelWidth - 30, PanelHeight - 55);
 			int left = PanelX - PanelWidth / 2 + 15 + 5;
 			int top = PanelY - PanelHeight / 2 + 40 + 5;
 			int leftWidth = (PanelWidth - 30 - 10) / 2 + 25;
 			int leftHeight = PanelHeight - 55 - 10;
-			GameScreen.Backdrop.__n6754f903db2cbd6d16f962a7(painter, left, top, leftWidth, leftHeight);
+			GameScreen.Backdrop.DrawDarkFrame(painter, left, top, leftWidth, leftHeight);
 			int rightWidth = PanelWidth - 30 - ((PanelWidth - 30 - 10) / 2 + 25) - 15;
 			int rightHeight = (PanelHeight - 55) / 2 + 25;
-			GameScreen.Backdrop.__n6754f903db2cbd6d16f962a7(painter, PanelX + PanelWidth / 2 - 15 - 5 - rightWidth, PanelY + PanelHeight / 2 - 10 - 10 - rightHeight, rightWidth, rightHeight);
+			GameScreen.Backdrop.DrawDarkFrame(painter, PanelX + PanelWidth / 2 - 15 - 5 - rightWidth, PanelY + PanelHeight / 2 - 10 - 10 - rightHeight, rightWidth, rightHeight);
 			painter.DrawImageAt(frameImage, left + leftWidth / 2, top + 30, 3);
 			if (Request.Speed != -1)
 			{

@@ -77,7 +77,7 @@ namespace Gameplay
 		{
 			if (this.PreviousScreen!=null)
 				this.PreviousScreen.Draw(painter);
-			GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, this.centerX-this.panelWidth/2, this.centerY-this.panelHeight/2, this.panelWidth, this.panelHeight, -1, false);
+			GameScreen.Backdrop.DrawTitleBar(painter, this.centerX-this.panelWidth/2, this.centerY-this.panelHeight/2, this.panelWidth, this.panelHeight, -1, false);
 			Fonts.atq.avj(painter, StringTable.ValueSetZ[0], this.centerX-this.panelWidth/4+11, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 2);
 			Fonts.atq.avj(painter, StringTable.ValueSetZ[1], this.centerX+this.panelWidth/4, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 2);
 			Fonts.aul.avj(painter, leftCards.GetCount()+StringResources.owa()+this.leftLimit, GameScreen.ScreenWidth/2-Fonts.aul.avk(leftCards.GetCount()+StringResources.owa()+this.leftLimit)-5, this.centerY-this.panelHeight/2+2+Fonts.atq.avl()/2, 0);
@@ -89,8 +89,8 @@ namespace Gameplay
 			int top=this.centerY-this.panelHeight/2+5+Fonts.atq.avl()+5;
 			int width=this.panelWidth-20;
 			int height=this.panelHeight-Fonts.atq.avl()-10-10;
-			GameScreen.Backdrop.__nf4e48e664a603543865edc77(painter, left, top, width, height);
-			GameScreen.Backdrop.__n6754f903db2cbd6d16f962a7(painter, left+5, top+5, width/2-8, height-10);
+			GameScreen.Backdrop.DrawLightFrame(painter, left, top, width, height);
+			GameScreen.Backdrop.DrawDarkFrame(painter, left+5, top+5, width/2-8, height-10);
 			painter.SetClip(left, top+10, width/2-8, 4*(Hud.dls[0].TileHeight()+5));
 			painter.Translate(0, -this.leftScroller.AltHorizontalScroll);
 			for (int slot=0; slot<this.leftSlotCount; slot++) {
@@ -108,7 +108,7 @@ namespace Gameplay
 					painter.DrawImageAt(this.lockIcon, x+Hud.dls[0].TileWidth()/2, y+Hud.dls[0].TileHeight()/2, 3);
 			}
 			GameScreen.BeginCameraTransform(painter);
-			GameScreen.Backdrop.__n6754f903db2cbd6d16f962a7(painter, left+width-5-(width/2-8-1), top+5, width/2-8, height-10);
+			GameScreen.Backdrop.DrawDarkFrame(painter, left+width-5-(width/2-8-1), top+5, width/2-8, height-10);
 			painter.SetClip(left+width-5-(width/2-8), top+10, width/2-8, 4*(Hud.dls[0].TileHeight()+5));
 			painter.Translate(0, -this.rightScroller.AltHorizontalScroll);
 			for (int slot=0; slot<this.rightCards.GetCount(); slot++) {

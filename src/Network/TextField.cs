@@ -525,14 +525,14 @@ namespace Network
 						Width = SavedY;
 						TouchKeyboard.TickTimer(1f);
 					}
-					GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, PosX, FocusedField.ScreenY, Width, Height, this, focused, ButtonState, ShowCaret);
+					GameScreen.Backdrop.DrawPlayerCard(painter, PosX, FocusedField.ScreenY, Width, Height, this, focused, ButtonState, ShowCaret);
 					return;
 				}
-				GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, PosX, PosY, Width, Height, this, focused, ButtonState, ShowCaret);
+				GameScreen.Backdrop.DrawPlayerCard(painter, PosX, PosY, Width, Height, this, focused, ButtonState, ShowCaret);
 			}
 			else
 			{
-				GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, PosX, PosY, Width, Height, this, focused, ButtonState, ShowCaret);
+				GameScreen.Backdrop.DrawPlayerCard(painter, PosX, PosY, Width, Height, this, focused, ButtonState, ShowCaret);
 			}
 		}
 

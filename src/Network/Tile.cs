@@ -52,19 +52,19 @@ namespace Network
 		}
 		public void Draw(GuiPainter painter)
 		{
-			GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, this);
+			GameScreen.Backdrop.DrawCell(painter, this);
 		}
 		public void DrawFace(GuiPainter painter)
 		{
-			GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(painter, this);
+			GameScreen.Backdrop.DrawCellAlt(painter, this);
 		}
 		public void DrawHighlight(GuiPainter painter)
 		{
-			GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(painter, this);
+			GameScreen.Backdrop.DrawCellHighlight(painter, this);
 		}
 		public void DrawWithState(GuiPainter painter, bool state)
 		{
-			GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, this, state);
+			GameScreen.Backdrop.DrawCellFlag(painter, this, state);
 		}
 		public void SetTarget(int x, int y)
 		{

@@ -235,7 +235,7 @@ public class ScrollPanel: Controller{
 			}
 		
 			if( isOpen ){
-				GameScreen.Backdrop.__nabfbd10daf8965c8860b3582( painter, panelX, panelY, panelHeight , panelWidth , currentList, 70, tabWidth, tabHeight, lists.Length, visibleTabs, null, null, StringResources.GetString5(), -1, -1, false, false, null, 0f, tabIcons );
+				GameScreen.Backdrop.DrawOptionList( painter, panelX, panelY, panelHeight , panelWidth , currentList, 70, tabWidth, tabHeight, lists.Length, visibleTabs, null, null, StringResources.GetString5(), -1, -1, false, false, null, 0f, tabIcons );
 					
 				painter.SetClip( contentX, contentY, contentWidth , contentHeight );
 					

@@ -238,7 +238,7 @@ public class BattlePreviewScreen : BaseScreen
 	{
 		previousScreen.DrawContent(painter);
 		GameScreen.BeginCameraTransform(painter);
-		GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, PanelX, PanelY - ListMenu.defaultStyle, PanelHeight + ListMenu.defaultStyle, PanelWidth, selectedTab, ListMenu.GetInstance().animSpeed, SlotSize, (int)ListMenu.defaultStyle, 2, 2, ListMenu.GetInstance().itemTimers, ListMenu.GetInstance().itemOffsets, StringTable.ValueSetW[selectedTab], (sbyte)(ActionState / 3), -1, false, false, StringTable.ValueSetW);
+		GameScreen.Backdrop.DrawOptionList(painter, PanelX, PanelY - ListMenu.defaultStyle, PanelHeight + ListMenu.defaultStyle, PanelWidth, selectedTab, ListMenu.GetInstance().animSpeed, SlotSize, (int)ListMenu.defaultStyle, 2, 2, ListMenu.GetInstance().itemTimers, ListMenu.GetInstance().itemOffsets, StringTable.ValueSetW[selectedTab], (sbyte)(ActionState / 3), -1, false, false, StringTable.ValueSetW);
 		painter.Translate(PanelX, PanelY);
 		int iconStep = 23;
 		int margin = 20;

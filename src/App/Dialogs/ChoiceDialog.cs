@@ -119,7 +119,7 @@ namespace App.Dialogs
 			{
 				previousScreen.Draw(painter);
 			}
-			GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, centerX - panelWidth / 2, centerY - panelHeight / 2, panelWidth, panelHeight, -1, false);
+			GameScreen.Backdrop.DrawTitleBar(painter, centerX - panelWidth / 2, centerY - panelHeight / 2, panelWidth, panelHeight, -1, false);
 			Fonts.atq.avj(painter, TitleText, centerX, centerY - panelHeight / 2 + Fonts.atq.avl() / 2, 2);
 			painter.DrawImageTopLeft(headerIcon, centerX - panelWidth / 2 + 15, centerY - panelHeight / 2 + Fonts.atq.avl() + 7);
 			Fonts.auc.avj(painter, GameScreen.FormatTime(TargetIndex), centerX - panelWidth / 2 + 15 + headerIcon.TileWidth() + 5, centerY - panelHeight / 2 + Fonts.atq.avl() + 7 + headerIcon.TileHeight() / 2 - Fonts.auc.avl() / 2, 0);

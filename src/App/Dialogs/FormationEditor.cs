@@ -628,7 +628,7 @@ public class FormationEditor : BaseScreen {
 	public override void Draw (GuiPainter painter) {
 		this.previousScreen.DrawContent (painter);
 		GameScreen.BeginFixedTransform (painter);
-		GameScreen.Backdrop.__n52971bcba71a75792dbd36ac (painter);
+		GameScreen.Backdrop.DrawDim (painter);
 		if (this.isArranged) {
 			this.DrawArranged (painter);
 		} else {

@@ -317,8 +317,8 @@ namespace App.Dialogs
 			GameScreen.BeginCameraTransform(graphics);
 			if (ReelGame.isReady)
 			{
-				GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(graphics);
-				GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(graphics, StringTable.Text197.ToUpper(), string.Concat(GameBootstrap.Connection.bqm[0], StringTable.Text028), string.Concat(GameBootstrap.Connection.bqm[2], StringTable.Text029));
+				GameScreen.Backdrop.DrawSplash(graphics);
+				GameScreen.Backdrop.DrawTitleScreen(graphics, StringTable.Text197.ToUpper(), string.Concat(GameBootstrap.Connection.bqm[0], StringTable.Text028), string.Concat(GameBootstrap.Connection.bqm[2], StringTable.Text029));
 			}
 			else if (previousScreen != null)
 			{
@@ -421,7 +421,7 @@ namespace App.Dialogs
 			{
 				if (!IsPaused && i == Index)
 				{
-					GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(graphics, panelX + 8, i * rowHeight + 10, panelWidth - 16, rowHeight);
+					GameScreen.Backdrop.DrawGreyFrame(graphics, panelX + 8, i * rowHeight + 10, panelWidth - 16, rowHeight);
 				}
 				Fonts.asq.avj(graphics, StringTable.ValueSetS[i], (float)(panelX + 10 + ((Index == i) ? scrollOffset : 0)), (float)(i * rowHeight + 10 + rowHeight / 2 - Fonts.asq.avl() / 2), 0);
 			}

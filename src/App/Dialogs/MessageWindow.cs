@@ -474,7 +474,7 @@ namespace App.Dialogs
 			}
 			if (IsLayoutPending && !ReelGame.isReady)
 			{
-				GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(painter);
+				GameScreen.Backdrop.DrawDim(painter);
 			}
 			if (ReelGame.isReady)
 			{
@@ -482,7 +482,7 @@ namespace App.Dialogs
 			}
 			else
 			{
-				GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, this.WindowX, this.WindowY, this.WindowWidth, this.WindowHeight, -1, false);
+				GameScreen.Backdrop.DrawTitleBar(painter, this.WindowX, this.WindowY, this.WindowWidth, this.WindowHeight, -1, false);
 			}
 			int num = this.WindowY + 4 + (this.WindowHeight - 4) / 2 - Fonts.atf.avl() * this.MessageList.GetCount() / 2 - 2;
 			if (this.ItemUp != null || this.ItemDown != null || this.ItemLeft != null)
@@ -602,8 +602,8 @@ namespace App.Dialogs
 			}
 			if (ReelGame.isReady)
 			{
-				GameScreen.Backdrop.__n5b09f1760f9afd982528ff0e(painter);
-				GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(painter, this.ItemUp, this.ItemDown, this.ItemLeft, this.ItemRight);
+				GameScreen.Backdrop.DrawStatusBar(painter);
+				GameScreen.Backdrop.DrawSlotLabels(painter, this.ItemUp, this.ItemDown, this.ItemLeft, this.ItemRight);
 			}
 			else
 			{
@@ -652,7 +652,7 @@ namespace App.Dialogs
 		{
 			if (ReelGame.isReady)
 			{
-				GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(this.ItemUp, this.ItemDown, this.ItemLeft, this.ItemRight);
+				GameScreen.Backdrop.HandleSlotInput(this.ItemUp, this.ItemDown, this.ItemLeft, this.ItemRight);
 			}
 			else
 			{
@@ -821,7 +821,7 @@ namespace App.Dialogs
 					GameScreen.CloseOverlays();
 					this.Activate(this.ItemDown);
 					GameScreen.IsDragging = false;
-					GameScreen.Backdrop.__n2c40b6fe0743c77103277e46();
+					GameScreen.Backdrop.OnLoaded();
 				}
 			}
 			if (ReelGame.isReady)
@@ -904,7 +904,7 @@ namespace App.Dialogs
 				{
 					this.Lines = Fonts.atr.avn(this.Text, this.panelWidth - 45);
 				}
-				GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, this.panelX, this.panelY, this.panelWidth, this.panelHeight, -1, false);
+				GameScreen.Backdrop.DrawTitleBar(painter, this.panelX, this.panelY, this.panelWidth, this.panelHeight, -1, false);
 				painter.DrawImageAt(HeaderSprite, (float)(this.panelX + 15 + HeaderSprite.TileWidth() / 2), (float)(this.panelY + 10 + HeaderSprite.TileHeight() / 2), 3);
 				if (this.Seconds >= 0)
 				{

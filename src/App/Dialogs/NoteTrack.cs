@@ -160,7 +160,7 @@ namespace App.Dialogs
 		public override void Tick()
 		{
 			HandleTouch();
-			GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(ItemUp, ItemLeft, ItemDown, ItemRight);
+			GameScreen.Backdrop.HandleSlotInput(ItemUp, ItemLeft, ItemDown, ItemRight);
 			if (pendingSelectTicks > 0)
 			{
 				pendingSelectTicks--;
@@ -282,8 +282,8 @@ namespace App.Dialogs
 			GameScreen.BeginCameraTransform(g);
 			if (GameScreen.ActiveModal == null)
 			{
-				GameScreen.Backdrop.__n5b09f1760f9afd982528ff0e(g);
-				GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(g, ItemUp, ItemDown, ItemLeft, ItemRight);
+				GameScreen.Backdrop.DrawStatusBar(g);
+				GameScreen.Backdrop.DrawSlotLabels(g, ItemUp, ItemDown, ItemLeft, ItemRight);
 			}
 		}
 

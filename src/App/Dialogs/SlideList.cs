@@ -241,7 +241,7 @@ namespace App.Dialogs
 		public override void Draw(GuiPainter a)
 		{
 			GameScreen.BeginCameraTransform(a);
-			GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(a, OriginX, OriginY - 8, PanelWidth, ViewHeight + 16, -1, false);
+			GameScreen.Backdrop.DrawTitleBar(a, OriginX, OriginY - 8, PanelWidth, ViewHeight + 16, -1, false);
 			a.Translate(OriginX, OriginY);
 			a.SetClip(0, 5, PanelWidth, ViewHeight - 10);
 			a.Translate(0, -ScrollY);

@@ -25,7 +25,7 @@ public class SlotBar : BaseScreen
 	public override void Tick()
 	{
 		base.Tick();
-		GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(ItemUp, ItemDown, ItemLeft, ItemRight);
+		GameScreen.Backdrop.HandleSlotInput(ItemUp, ItemDown, ItemLeft, ItemRight);
 		if (GameScreen.IsTouchBegan)
 		{
 			for (int i = 0; i < Slots.GetCount(); i++)
@@ -85,14 +85,14 @@ public class SlotBar : BaseScreen
 	public static void DrawSlots(GuiPainter painter, DrawCommand up, DrawCommand down, DrawCommand left, DrawCommand right, ObjectList slots)
 	{
 		GameScreen.BeginCameraTransform(painter);
-		GameScreen.Backdrop.__n5b09f1760f9afd982528ff0e(painter);
+		GameScreen.Backdrop.DrawStatusBar(painter);
 		if (GameScreen.ActiveModal == null && !EventBus.gie || GameScreen.ActiveModal == PrizeLadder.Instance)
 		{
 			if (EventBus.gie)
 			{
 				return;
 			}
-			GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(painter, up, down, left, right);
+			GameScreen.Backdrop.DrawSlotLabels(painter, up, down, left, right);
 			if (slots != null)
 			{
 				for (int l = 0; l < slots.GetCount(); l++)

@@ -45,12 +45,12 @@ public class SplashScreen : BaseScreen
 			BackgroundImage = TextureImage.FromAsset(StringResources.rpc());
 		}
 		base.Enter();
-		GameScreen.Backdrop.__n876890b53490410989087076();
+		GameScreen.Backdrop.LoadAssets();
 	}
 
 	public override void Draw(GuiPainter painter)
 	{
-		GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(painter);
+		GameScreen.Backdrop.DrawSplash(painter);
 		painter.DrawImageAt(LogoImage, GameScreen.CenterX, GameScreen.CenterY, 3);
 		GameScreen.FlushCanvas(painter);
 	}
@@ -69,7 +69,7 @@ public class SplashScreen : BaseScreen
 		else if (FrameCount == 1)
 		{
 			ReelGame.ResetPosition();
-			GameScreen.Backdrop.__n6754f903db2cbd6d16f962a7();
+			GameScreen.Backdrop.LoadSprites();
 		}
 		FrameCount++;
 	}

@@ -294,7 +294,7 @@ namespace App.Dialogs
 
 		public override void Tick()
 		{
-			GameScreen.Backdrop.__n648adff0da05c86c04b2700b();
+			GameScreen.Backdrop.HandleSidePanelInput();
 			this.HandleClick(GameScreen.ScreenWidth / 2 + 50, this.centerY + (this.panelHeight / 2));
 			base.Tick();
 		}

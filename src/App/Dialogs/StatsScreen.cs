@@ -80,8 +80,8 @@ public class StatsScreen : PanelBase
 
 	public override void Draw(GuiPainter painter)
 	{
-		GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(painter);
-		GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(painter, centerX - panelWidth / 2, centerY - panelHeight / 2, panelWidth, panelHeight);
+		GameScreen.Backdrop.DrawDim(painter);
+		GameScreen.Backdrop.DrawFrame(painter, centerX - panelWidth / 2, centerY - panelHeight / 2, panelWidth, panelHeight);
 		Fonts.atp.avj(painter, StringTable.Text531, centerX, centerY - panelHeight / 2 + 10, 2);
 		painter.Translate(centerX - panelWidth / 2, centerY - panelHeight / 2);
 		painter.Translate(10, 10 + Fonts.atp.avl());

@@ -43,7 +43,7 @@ namespace App.Dialogs
 		}
 		public override void Tick()
 		{
-			GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(this.ItemUp, this.ItemDown, this.ItemLeft, this.ItemRight);
+			GameScreen.Backdrop.HandleSlotInput(this.ItemUp, this.ItemDown, this.ItemLeft, this.ItemRight);
 		}
 		public override void Draw(GuiPainter painter)
 		{
@@ -58,7 +58,7 @@ namespace App.Dialogs
 				return;
 			}
 			int num = GameScreen.ScreenHeight - this.boxHeight - 30 + 5;
-			GameScreen.Backdrop.__n0a846272232b2dd88c85db19(painter, 80, num, GameScreen.ScreenWidth - 160, this.boxHeight);
+			GameScreen.Backdrop.DrawMutedFrame(painter, 80, num, GameScreen.ScreenWidth - 160, this.boxHeight);
 			int num2 = num + (this.boxHeight - this.Lines.Length * Fonts.asr.avl()) / 2;
 			if (this.ShowIcon)
 			{
@@ -71,10 +71,10 @@ namespace App.Dialogs
 				num3 += Fonts.asr.avl();
 			}
 			GameScreen.BeginCameraTransform(painter);
-			GameScreen.Backdrop.__n5b09f1760f9afd982528ff0e(painter);
+			GameScreen.Backdrop.DrawStatusBar(painter);
 			if (this.isVisible)
 			{
-				GameScreen.Backdrop.__n52971bcba71a75792dbd36ac(painter, this.ItemUp, this.ItemDown, this.ItemLeft, this.ItemRight);
+				GameScreen.Backdrop.DrawSlotLabels(painter, this.ItemUp, this.ItemDown, this.ItemLeft, this.ItemRight);
 			}
 		}
 	    public override void OnCommand(int command)

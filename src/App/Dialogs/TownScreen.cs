@@ -1150,7 +1150,7 @@ namespace App.Dialogs
         {
             try
             {
-                GameScreen.Backdrop.__n5b09f1760f9afd982528ff0e();
+                GameScreen.Backdrop.TickMessageQueue();
                 this.frameCounter++;
                 if (this.frameCounter >= 10)
                 {
@@ -1872,7 +1872,7 @@ namespace App.Dialogs
             GameScreen.FlushCanvas(a);
             if (isTradeOpen)
             {
-                GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(a, GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 - 5, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5, GameScreen.ScreenWidth * 2 / 3 + 10, GameScreen.ScreenHeight * 4 / 5 + 5, -1, false);
+                GameScreen.Backdrop.DrawTitleBar(a, GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 - 5, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5, GameScreen.ScreenWidth * 2 / 3 + 10, GameScreen.ScreenHeight * 4 / 5 + 5, -1, false);
                 Fonts.auj.avj(a, StringTable.Text582.ToUpper(), (float)(GameScreen.ScreenWidth / 2 - Fonts.auj.avk(StringTable.Text582) / 2), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() - 5), 0);
                 for (int i = 0; i < Events.hnw.GetCount(); i++)
                 {
@@ -1910,7 +1910,7 @@ namespace App.Dialogs
                 catch
                 {
                 }
-                GameScreen.Backdrop.__nf4e48e664a603543865edc77(a, GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 5, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() + 8 + 16 + 21, GameScreen.ScreenWidth * 2 / 3 - 10, GameScreen.ScreenHeight * 4 / 5 + 5 - (Fonts.auj.avl() + 8 + 16 + 21 + 11));
+                GameScreen.Backdrop.DrawLightFrame(a, GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 5, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() + 8 + 16 + 21, GameScreen.ScreenWidth * 2 / 3 - 10, GameScreen.ScreenHeight * 4 / 5 + 5 - (Fonts.auj.avl() + 8 + 16 + 21 + 11));
                 a.SetClip(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.avl() + 8 + 16 + 21 + 5, GameScreen.ScreenWidth * 2 / 3, GameScreen.ScreenHeight * 4 / 5 - (Fonts.auj.avl() + 8 + 16 + 21 + 11));
                 a.Translate(0, -GameScreen.HudPanel.AltHorizontalScroll);
                 GetInstance().DrawTradeList(a);
@@ -1960,7 +1960,7 @@ namespace App.Dialogs
             {
                 CreatureUnit unit = (CreatureUnit)rows.GetAt(i);
                 UnitTypeData unitType = Events.hoe((int)unit.UnitType);
-                GameScreen.Backdrop.__n6754f903db2cbd6d16f962a7(a, GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11, top, GameScreen.ScreenWidth * 2 / 3 - 22, 50);
+                GameScreen.Backdrop.DrawDarkFrame(a, GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11, top, GameScreen.ScreenWidth * 2 / 3 - 22, 50);
                 ItemCatalog.gde(unitType.Range);
                 if (unit.Direction != 7)
                 {
@@ -2028,7 +2028,7 @@ namespace App.Dialogs
         {
             UnityEngine.GUIUtility.ScaleAroundPivot(UnityEngine.Vector2.one * (float)Controller.Scale, UnityEngine.Vector2.zero);
             GameScreen.BeginCameraTransform(a);
-            GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(a, 0, GameScreen.ScreenHeight, GameScreen.ScreenWidth, GameScreen.HeaderOffset);
+            GameScreen.Backdrop.DrawFrame(a, 0, GameScreen.ScreenHeight, GameScreen.ScreenWidth, GameScreen.HeaderOffset);
             GameScreen.BeginCameraTransform(a);
             a.Translate(-CameraViewport.GetShared().ViewX, -CameraViewport.GetShared().ViewY);
             GameScreen.ScreenLimits.iqx(a);
@@ -2501,7 +2501,7 @@ namespace App.Dialogs
                 {
                     unit.VariantIndex = 0;
                 }
-                GameScreen.Backdrop.__nabfbd10daf8965c8860b3582(units);
+                GameScreen.Backdrop.HandleItemsChanged(units);
             }
         }
 

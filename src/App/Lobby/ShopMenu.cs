@@ -64,7 +64,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 
 	public void ApplyMode()
 	{
-		GameScreen.Backdrop.__n52971bcba71a75792dbd36ac((int)App.Lobby.ShopMenu.CurrentMode);
+		GameScreen.Backdrop.LoadStatusSprites((int)App.Lobby.ShopMenu.CurrentMode);
 	}
 
 	public ShopMenu()
@@ -230,7 +230,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 	public override void Draw(GuiPainter painter)
 	{
         GameScreen.BeginCameraTransform(painter);
-        GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(painter);
+        GameScreen.Backdrop.DrawSplash(painter);
         Game.Screens.ReelGame.DrawLabel(painter, Network.StringTable.Text052 + Game.Screens.MarketMenu.CategoryName + Localization.StringResources.GetString78() + this.shopId, GameScreen.ScreenWidth / 2, 30 - 
 			this.scrollOffset);
 		if (this.items.GetCount() > 0 && GameScreen.InputMode == -1)

@@ -75,7 +75,7 @@ public class MarketMenu : App.Dialogs.SlotBar
 			IsPaused = true;
 		}
 		this.RecalculateLayout();
-		Core.GameScreen.Backdrop.__n876890b53490410989087076();
+		Core.GameScreen.Backdrop.LoadAssets();
 		Core.GameScreen.ScreenLimits.iqp();
 	}
 
@@ -233,7 +233,7 @@ public class MarketMenu : App.Dialogs.SlotBar
 
 	public override void DrawContent(Core.GuiPainter painter)
 	{
-		Core.GameScreen.Backdrop.__n21c067dc6baf8054608a6d16(painter);
+		Core.GameScreen.Backdrop.DrawSplash(painter);
 		Game.Screens.ReelGame.DrawLabel(painter, Network.StringTable.Text052 + Game.Screens.MarketMenu.CategoryName, Core.GameScreen.ScreenWidth / 2, 30 - this.scrollOffset);
 		this.DrawList(painter);
 	}
@@ -265,7 +265,7 @@ public class MarketMenu : App.Dialogs.SlotBar
 			Network.ReplyEntry entry = (Network.ReplyEntry)this.sortedItems.GetAt(j);
 			if (!IsPaused && j == this.selectedIndex && entry.dpn != -1)
 			{
-                Core.GameScreen.Backdrop.__nc5cb5352b02412a2fb74f71c(painter, this.leftMargin + 50 + 1, y + 1, Core.GameScreen.ScreenWidth - this.leftMargin * 2 - 50, this.rowHeight - 2);
+                Core.GameScreen.Backdrop.DrawGreenFrame(painter, this.leftMargin + 50 + 1, y + 1, Core.GameScreen.ScreenWidth - this.leftMargin * 2 - 50, this.rowHeight - 2);
 			}
 			if (entry.dpn == -1)
 			{
