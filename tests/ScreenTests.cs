@@ -4,7 +4,7 @@ using Network;
 using UnityEngine.Host;
 using Xunit;
 
-// Screens shown with Show()/__n537257adfe56263f50e0da3d() in the world: they become the current screen, draw, and take
+// Screens shown with Show() in the world: they become the current screen, draw, and take
 // presses on their bottom-bar commands.
 public class ScreenTests
 {
@@ -28,7 +28,7 @@ public class ScreenTests
     public void TheWorldMenuShowsTheMessagesScreenWhoseCloseReturnsToTheWorld()
     {
         Tap(StringTable.Text002); // Menu
-        Tap(StringTable.Text185); // the messages: MainScene.OnRetry -> Hud.__n537257adfe56263f50e0da3d()
+        Tap(StringTable.Text185); // the messages: MainScene.OnRetry -> Hud.Show()
         Assert.Same(Hud.GetInstance(), GameScreen.CurrentScene);
         Assert.Contains(StringTable.Text130, GameHost.Labels); // Send, drawn by Hud.Draw
         Tap(StringTable.Text215); // Close: Hud.OnPointer(1) shows the screen it came from
@@ -45,7 +45,7 @@ public class ScreenTests
         GameHost.Run("key F2", "wait 3");
         Assert.False(App.Core.EventBus.IsOpen);
         // the options, shown as the login screen shows them, over the world: OK at its own place goes back
-        OptionsScreen.GetInstance().__n537257adfe56263f50e0da3d();
+        OptionsScreen.GetInstance().Show();
         GameHost.Run("wait 3");
         Assert.Contains(StringTable.MappedGroups[6][^1], GameHost.Labels); // a row OptionsScreen.DrawContent draws
         Tap(StringTable.OkText);

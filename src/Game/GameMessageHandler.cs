@@ -22,7 +22,7 @@ namespace Game
 			ReelGame.isReady = false;
 		}
 
-		public override void __nabfbd10daf8965c8860b3582(Packet packet) { ProcessGameMessage(packet); }
+		public override void OnPacket(Packet packet) { ProcessGameMessage(packet); }
 		public void ProcessGameMessage(Packet packet)
 		{
 			try
@@ -129,7 +129,7 @@ namespace Game
 					{
 						GameMessageHandler.State.ResetLayout(65);
 					}
-					GameMessageHandler.State.__n537257adfe56263f50e0da3d();
+					GameMessageHandler.State.Show();
 					InventoryScreen.GetInstance().SetBusy(false);
 					GameScreen.CloseOverlays();
 					GameScreen.InputMode = 1;
@@ -242,7 +242,7 @@ namespace Game
 						replies.Add(entry);
 					}
 					MarketMenu.GetInstance().LoadItems(replies);
-					MarketMenu.GetInstance().__n537257adfe56263f50e0da3d();
+					MarketMenu.GetInstance().Show();
 					GameScreen.InputMode = -1;
 					if (!ReelGame.isReady)
 					{
@@ -275,12 +275,12 @@ namespace Game
 					ShopMenu.GetInstance().LoadItems(items);
 					ShopMenu.GetInstance().ComputePageCount();
 					GameScreen.InputMode = -1;
-					ShopMenu.GetInstance().__n537257adfe56263f50e0da3d();
+					ShopMenu.GetInstance().Show();
 					GameScreen.CloseOverlays();
 					return;
 				}
 				default:
-					this.FallbackHandler.__nabfbd10daf8965c8860b3582(packet);
+					this.FallbackHandler.OnPacket(packet);
 					return;
 				}
 			}

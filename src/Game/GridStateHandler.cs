@@ -32,7 +32,7 @@ namespace Game
 			GameMessageHandler.Instance.FallbackHandler = GridStateHandler.Instance;
 		}
 
-		public override void __nabfbd10daf8965c8860b3582(Packet packet) { ProcessGridPacket(packet); }
+		public override void OnPacket(Packet packet) { ProcessGridPacket(packet); }
 		public void ProcessGridPacket(Packet packet)
 		{
 			try

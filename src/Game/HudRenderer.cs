@@ -1535,7 +1535,7 @@ namespace Game
 						else if (this.menuButtonState == 1)
 						{
 							this.menuButtonState = 0;
-							App.Dialogs.Hud.jwj().__n537257adfe56263f50e0da3d();
+							App.Dialogs.Hud.jwj().Show();
 						}
 						else if (this.settingsButtonState == 1)
 						{

@@ -41,7 +41,7 @@ namespace Game
 		{
 		}
 
-		public override void __nabfbd10daf8965c8860b3582(Packet packet) { HandlePacket(packet); }
+		public override void OnPacket(Packet packet) { HandlePacket(packet); }
 		public void HandlePacket(Packet packet)
 		{
 			sbyte settingA = ((sbyte)packet.GetPayload().awi());

@@ -14,7 +14,7 @@ namespace Game
 			PacketDispatcher.GetInstance().Fallback = ServerPacketHandler.instance;
 		}
 
-		public override void __nabfbd10daf8965c8860b3582(Packet packet) { ProcessServerPacket(packet); }
+		public override void OnPacket(Packet packet) { ProcessServerPacket(packet); }
 		public void ProcessServerPacket(Packet packet)
 		{
 			try

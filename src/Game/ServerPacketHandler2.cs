@@ -25,7 +25,7 @@ namespace Game
 			PacketDispatcher.GetInstance().Handlers[-112] = ServerPacketHandler2.GetInstance();
 		}
 
-		public override void __nabfbd10daf8965c8860b3582(Packet packet) { HandleServerPacket(packet); }
+		public override void OnPacket(Packet packet) { HandleServerPacket(packet); }
 		public void HandleServerPacket(Packet packet)
 		{
 			GameScreen.CloseWaitBox();
@@ -43,7 +43,7 @@ namespace Game
 						values[i] = packet.GetPayload().awl();
 					}
 					PlayerStore.grm().grq(values);
-					PlayerStore.grm().__n537257adfe56263f50e0da3d();
+					PlayerStore.grm().Show();
 					break;
 				}
 				case 1:
@@ -86,7 +86,7 @@ namespace Game
 						PlayerStore.grm().grq(groupId, groupName, icon, title, status, memberCount, memberLimit, score, secondText, firstValue, secondValue);
 					}
 					PlayerStore.oj.gsx(PlayerStore.grm().gmb);
-					PlayerStore.grm().__n537257adfe56263f50e0da3d();
+					PlayerStore.grm().Show();
 					break;
 				}
 				case 2:
@@ -109,7 +109,7 @@ namespace Game
 						entry.gvv = packet.GetPayload().awn();
 						entries.Add(entry);
 					}
-					PlayerStore.grm().__n537257adfe56263f50e0da3d();
+					PlayerStore.grm().Show();
 					PlayerStore.grm().grq(entries, (byte)listKind, caption);
 					break;
 				}
@@ -131,7 +131,7 @@ namespace Game
 							entry.gvv = packet.GetPayload().awn();
 							entries.Add(entry);
 						}
-						PlayerStore.grm().__n537257adfe56263f50e0da3d();
+						PlayerStore.grm().Show();
 						PlayerStore.grm().grq(entries, (byte)0, caption);
 					}
 					else

@@ -25,7 +25,7 @@ namespace Game
 			PacketDispatcher.GetInstance().Fallback = ServerPacketHandler3.instance;
 		}
 
-		public override void __nabfbd10daf8965c8860b3582(Packet packet) { HandlePacket(packet); }
+		public override void OnPacket(Packet packet) { HandlePacket(packet); }
 		public void HandlePacket(Packet packet)
 		{
 			try

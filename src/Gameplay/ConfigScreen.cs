@@ -128,7 +128,7 @@ namespace Gameplay
 			{
 				Parent = previous;
 			}
-			base.__n537257adfe56263f50e0da3d();
+			base.Show();
 		}
 		public override void Show()
 		{
@@ -313,7 +313,7 @@ namespace Gameplay
 			switch (command)
 			{
 			case 0:
-				Parent.__n537257adfe56263f50e0da3d();
+				Parent.Show();
 				return;
 			case 1:
 				SubmitLevel();

@@ -326,7 +326,7 @@ namespace Gameplay
 
 		public override void OnShow()
 		{
-			__n537257adfe56263f50e0da3d();
+			Show();
 		}
 
 		// closed: back to the screen it was opened over
@@ -338,7 +338,7 @@ namespace Gameplay
 			doo();
 			if (previousScreen != null && GameScreen.CurrentScene == this)
 			{
-				previousScreen.__n537257adfe56263f50e0da3d();
+				previousScreen.Show();
 			}
 			if (dnk != null)
 			{

@@ -207,7 +207,7 @@ namespace Gameplay
 		public override void OnClose()
 		{
 			if (this.PreviousScreen!=null)
-				this.PreviousScreen.__n537257adfe56263f50e0da3d();
+				this.PreviousScreen.Show();
 			this.isShown=false;
 			this.leftSelected=-1;
 			this.rightSelected=-1;

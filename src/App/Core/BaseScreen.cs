@@ -145,11 +145,6 @@ public abstract class BaseScreen : Controller
 		Enter();
 	}
 
-	public virtual void __n537257adfe56263f50e0da3d()
-	{
-		Show();
-	}
-
 	public virtual void OnLoaded()
 	{
 	}

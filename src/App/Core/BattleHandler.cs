@@ -17,7 +17,7 @@ namespace App.Core {
 			GameMessageHandler.Instance.FallbackHandler = Instance;
 		}
 
-		public override void __nabfbd10daf8965c8860b3582(Packet packet) { HandlePacket(packet); }
+		public override void OnPacket(Packet packet) { HandlePacket(packet); }
 		public void HandlePacket(Packet packet) {
 			try {
 				sbyte roomId = packet.GetPayload().ReadSByte();

@@ -237,14 +237,14 @@ namespace App.Core
 				default:
 					if (this.Handlers.ContainsKey(packet.Code))
 					{
-						this.Handlers[packet.Code].__nabfbd10daf8965c8860b3582(packet);
+						this.Handlers[packet.Code].OnPacket(packet);
 						break;
 					}
 					// the message goes on down the handlers until one of them reads it (one that has no case for a code reads nothing)
 					int size = packet.GetPayload().Available();
 					for (int i = 0; i < handlers.GetCount() && (i == 0 || packet.GetPayload().Available() == size); i++)
 					{
-						((PacketHandlerBase)handlers.GetAt(i)).__nabfbd10daf8965c8860b3582(packet);
+						((PacketHandlerBase)handlers.GetAt(i)).OnPacket(packet);
 					}
 					break;
 				}

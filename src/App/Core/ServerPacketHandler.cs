@@ -10,7 +10,7 @@ namespace App.Core
 		{
 			PacketDispatcher.GetInstance().Fallback = instance;
 		}
-		public override void __nabfbd10daf8965c8860b3582(Packet packet) { Handle(packet); }
+		public override void OnPacket(Packet packet) { Handle(packet); }
 		public new void Handle(Packet packet)
 		{
 			try

@@ -376,7 +376,7 @@ namespace App.Core {
 			PacketDispatcher.GetInstance().Fallback = Instance;
 		}
 
-		public override void __nabfbd10daf8965c8860b3582(Packet packet) { HandlePacket(packet); }
+		public override void OnPacket(Packet packet) { HandlePacket(packet); }
 		public void HandlePacket(Packet packet) {
 			try {
 				switch (packet.Code) {

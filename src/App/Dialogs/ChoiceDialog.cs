@@ -100,7 +100,7 @@ namespace App.Dialogs
 			}
 			items = choices;
 			GameScreen.HudPanel.Setup(centerX - panelWidth / 2 + 10, centerY - panelHeight / 2 + Fonts.atq.avl() + 7 + headerIcon.TileHeight() + 10, Gameplay.Hud.dls[0].TileWidth() + 5, Gameplay.Hud.dls[0].TileHeight() + 5, (Gameplay.Hud.dls[0].TileWidth() + 5) * columns, (Gameplay.Hud.dls[0].TileHeight() + 5) * 2, panelWidth - 20, (Gameplay.Hud.dls[0].TileHeight() + 5) * 2, choices.GetCount());
-			__n537257adfe56263f50e0da3d();
+			Show();
 		}
 
 		public override void Show()
@@ -346,7 +346,7 @@ namespace App.Dialogs
 			GameScreen.HudPanel.Stop();
 			if (previousScreen != null)
 			{
-				previousScreen.__n537257adfe56263f50e0da3d();
+				previousScreen.Show();
 			}
 			ItemDown = null;
 			Index = -1;

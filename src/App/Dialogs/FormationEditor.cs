@@ -249,7 +249,7 @@ public class FormationEditor : BaseScreen {
 		GridScroller.VerticalTarget = Gameplay.Hud.dka * (row % Gameplay.Hud.dkb) + Gameplay.Hud.dka / 2 - Gameplay.Hud.djy + Gameplay.Hud.dka + 5;
 		Gameplay.Hud.dnv ().dkx = true;
 		if (GameScreen.CurrentScene != Gameplay.Hud.dnv ()) {
-			Gameplay.Hud.dnv ().__n537257adfe56263f50e0da3d ();
+			Gameplay.Hud.dnv ().Show ();
 			Gameplay.Hud.dle = true;
 			Gameplay.Hud.dnv ().dky = true;
 			Gameplay.Hud.dnv ().__n52971bcba71a75792dbd36ac (false);
@@ -333,7 +333,7 @@ public class FormationEditor : BaseScreen {
 		GridScroller.VerticalTarget = Gameplay.Hud.dka * (row % Gameplay.Hud.dkb) + Gameplay.Hud.dka / 2 - Gameplay.Hud.djy + Gameplay.Hud.dka + 5;
 		Gameplay.Hud.dnv ().dkx = true;
 		if (GameScreen.CurrentScene != Gameplay.Hud.dnv ()) {
-			Gameplay.Hud.dnv ().__n537257adfe56263f50e0da3d ();
+			Gameplay.Hud.dnv ().Show ();
 			Gameplay.Hud.dle = true;
 			Gameplay.Hud.dnv ().dky = true;
 			Gameplay.Hud.dnv ().__n52971bcba71a75792dbd36ac (false);
@@ -343,7 +343,7 @@ public class FormationEditor : BaseScreen {
 		MainScene.jaw ().izr = false;
 	}
 	public void ResetSelection () {
-		this.previousScreen.__n537257adfe56263f50e0da3d ();
+		this.previousScreen.Show ();
 		if (this.isArranged) {
 			for (int index = 0; index < this.positions.GetCount (); index++) {
 				Actor actor = GameState.ird (((GridPoint)this.positions.GetAt (index)).Z);
@@ -419,7 +419,7 @@ public class FormationEditor : BaseScreen {
 		GameScreen.IsTouchBegan = false;
 		GameScreen.IsDragging = false;
 		GameScreen.IsTouchActive = false;
-		this.__n537257adfe56263f50e0da3d ();
+		this.Show ();
 		if (GameScreen.HintLevel == 0) {
 			ItemDown = this.defaultCommand;
 		}
@@ -705,7 +705,7 @@ public class FormationEditor : BaseScreen {
 		if (this.originY * Controller.Scale > GameScreen.ViewHeight - this.maxSpread * Controller.Scale - 17f * Controller.Scale) {
 			this.originY = (int) ((GameScreen.ViewHeight - this.maxSpread * Controller.Scale - 17f * Controller.Scale) / Controller.Scale);
 		}
-		this.__n537257adfe56263f50e0da3d ();
+		this.Show ();
 	}
 
 	public void OpenMainMenu () {

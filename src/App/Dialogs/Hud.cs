@@ -89,7 +89,7 @@ namespace App.Dialogs
 				return;
 			}
 			current = Find(actor.Team, actor.Label);
-			__n537257adfe56263f50e0da3d();
+			Show();
 		}
 
 		// a message came: title is who or what it is from, kind 0 a player's, else the game's
@@ -160,7 +160,7 @@ namespace App.Dialogs
 				input.SetFocus(false);
 				if (previousScreen != null)
 				{
-					previousScreen.__n537257adfe56263f50e0da3d();
+					previousScreen.Show();
 				}
 				else
 				{

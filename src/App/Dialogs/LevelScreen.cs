@@ -877,7 +877,7 @@ namespace App.Dialogs {
       }
       MainScene.jaw().RefreshCursor();
       RemoveUnits(units);
-      __n537257adfe56263f50e0da3d();
+      Show();
       GameScreen.CloseOverlays();
       if (GameScreen.ScreenWidth >= GameState.imr * GameState.imv * Controller.Scale) {
         CameraViewport.GetShared().TargetX = CameraViewport.GetShared().ViewX = -(GameScreen.ScreenWidth - GameState.imr * GameState.imv * Controller.Scale) / 2f;
@@ -1112,7 +1112,7 @@ namespace App.Dialogs {
     public void ApplyMenuResult(int mode, int action, short height, ObjectList actors) {
       if (mode == 0) {
         GameBootstrap.Connection.PendingAction = (sbyte)action;
-        MainScene.jaw().__n537257adfe56263f50e0da3d();
+        MainScene.jaw().Show();
         if (EnsureLevelData(height)) {
           if (MainScene.lastSelectedSlot != -1) {
             PacketSender.GetInstance().SendEquip(MainScene.lastSelectedSlot);
@@ -1170,12 +1170,12 @@ namespace App.Dialogs {
       }
       if (matching.GetCount() == 0) {
         if (GameScreen.CurrentScene == Resources2.ihl()) {
-          Resources2.ihl().ifm.__n537257adfe56263f50e0da3d();
+          Resources2.ihl().ifm.Show();
         }
         GameScreen.OpenDialog(StringTable.Text288);
         return;
       }
-      Resources2.ihl().__n537257adfe56263f50e0da3d();
+      Resources2.ihl().Show();
       Resources2.ihl().igc = true;
       Resources2.WaitingList = matching;
       Resources2.ihl().ihm();
@@ -1378,7 +1378,7 @@ namespace App.Dialogs {
       Gameplay.Hud.dnv().dnx(moveCommand, 0);
       Gameplay.Hud.dnv().dnx(closeCommand, 1);
       if (GameScreen.CurrentScene != Gameplay.Hud.dnv()) {
-        Gameplay.Hud.dnv().__n537257adfe56263f50e0da3d();
+        Gameplay.Hud.dnv().Show();
         Gameplay.Hud.dlc = true;
       }
     }
@@ -1428,7 +1428,7 @@ namespace App.Dialogs {
         list.Add(new UnitButton(StringTable.Text042, new ShowLevelAction(kind, levels[i], levelNames[i]), i, names[i], spritesA[i], levels[i], descriptions[i], costs == null ? -1 : costs[i], levelNames[i], spritesB[i]));
       }
       if (list.GetCount() > 0) {
-        Gameplay.Hud.dnv().__n537257adfe56263f50e0da3d();
+        Gameplay.Hud.dnv().Show();
         Gameplay.Hud.dlc = true;
         Gameplay.Hud.dnv().dnx(new string[]{title}, new ObjectList[]{list}, (ObjectList)null, (sbyte[])null);
       }

@@ -355,7 +355,7 @@ namespace App.Dialogs {
                         TouchKeyboard.Open(StringTable.Text164, TouchKeyboard.SingleLineMode, StringResources.GetString5(), new TextEntryHandler(this), false);
                         break;
                     case 5:
-                        OptionsScreen.GetInstance().__n537257adfe56263f50e0da3d();
+                        OptionsScreen.GetInstance().Show();
                         break;
                     case 6:
                         GameBootstrap.OpenUrl(StringResources.rky() + GameBootstrap.DebugLevel);
@@ -377,7 +377,7 @@ namespace App.Dialogs {
                     GameScreen.IsDragging = false;
                     TouchKeyboard.Keyboard = null;
                 }
-                OptionsScreen.GetInstance().__n537257adfe56263f50e0da3d();
+                OptionsScreen.GetInstance().Show();
             }
 
             public override void OnIndexReset() {
@@ -449,7 +449,7 @@ namespace App.Dialogs {
                                     this.ItemLeft = this.ItemDown = this.ItemUp = null;
                                 }
                                 if (GameBootstrap.CommandNames[0][0].Length > 1 || GameBootstrap.CommandNames[0].Length > 1 && GameBootstrap.CommandNames[0][1] != null) {
-                                    ScrollScreen.GetInstance().__n537257adfe56263f50e0da3d();
+                                    ScrollScreen.GetInstance().Show();
                                 }
                                 else if (this.UserNameField.GetText() != StringResources.rlc() || this.PasswordField.GetText() != StringResources.rlc()) {
                                     ScrollScreen.GetInstance().StartLevel();
@@ -583,7 +583,7 @@ namespace App.Dialogs {
                 if (GameBootstrap.CommandNames == null || GameBootstrap.IsSetupComplete)
                     ScrollScreen.GetInstance().PlayCurrentLine();
                 else if ((GameBootstrap.CommandNames[0][0].Length > 1 || GameBootstrap.CommandNames[0].Length > 1 && GameBootstrap.CommandNames[0][1] != null) && GetInstance().isReady)
-                    ScrollScreen.GetInstance().__n537257adfe56263f50e0da3d();
+                    ScrollScreen.GetInstance().Show();
                 else
                     ScrollScreen.GetInstance().StartLevel();
             }
@@ -610,12 +610,12 @@ namespace App.Dialogs {
                     if (GameScreen.ActiveModal != null && (GameScreen.ActiveModal != GameScreen.MessageBox || !((MessageWindow)GameScreen.ActiveModal).ContainsText(StringTable.Text041))) {
                         MainScene.jaw().ResetSession();
                         GetInstance().StartCountdown(35);
-                        GetInstance().__n537257adfe56263f50e0da3d();
+                        GetInstance().Show();
                     }
                     else if (Network2.mre() - Audio.msd > 60000L) {
                         MainScene.jaw().ResetSession();
                         GetInstance().StartCountdown(10);
-                        GetInstance().__n537257adfe56263f50e0da3d();
+                        GetInstance().Show();
                     }
                 }
             }
@@ -812,7 +812,7 @@ namespace App.Dialogs {
                         if (this.accountId.Equals(StringResources.GetString5()) && this.UserNameField.GetText().Equals(StringResources.GetString5()))
                             new ResumeOrMenuAction().Execute();
                         else if (isLocalGame && ((GameBootstrap.CommandNames[0][0].Length > 1 || GameBootstrap.CommandNames[0].Length > 1 && GameBootstrap.CommandNames[0][1] != null)))
-                            ScrollScreen.GetInstance().__n537257adfe56263f50e0da3d();
+                            ScrollScreen.GetInstance().Show();
                             else
                                 this.TryEnterGame();
                     }
@@ -860,7 +860,7 @@ namespace App.Dialogs {
                     if (this.menuLabels.Length == 4)
                         new ResumeOrMenuAction().Execute();
                     else if (isLocalGame && ((GameBootstrap.CommandNames[0][0].Length > 1 || GameBootstrap.CommandNames[0].Length > 1 && GameBootstrap.CommandNames[0][1] != null)))
-                        ScrollScreen.GetInstance().__n537257adfe56263f50e0da3d();
+                        ScrollScreen.GetInstance().Show();
                         else
                             this.TryEnterGame();
                     break;
@@ -1103,7 +1103,7 @@ namespace App.Dialogs {
                     LoginScreen.GetInstance().UserNameField.SetText(StringResources.GetString5());
                     LoginScreen.GetInstance().PasswordField.SetText(StringResources.GetString5());
                     if (GameBootstrap.CommandNames[0][0].Length > 1 || GameBootstrap.CommandNames[0].Length > 1 && GameBootstrap.CommandNames[0][1] != null)
-                        ScrollScreen.GetInstance().__n537257adfe56263f50e0da3d();
+                        ScrollScreen.GetInstance().Show();
                     else
                         ScrollScreen.GetInstance().StartLevel();
                 }
@@ -1132,7 +1132,7 @@ namespace App.Dialogs {
                     Main.sessionGame.fby();
                     Main.sessionData.fbw();
                     Main.sessionData.fby();
-                    LoadingScreen.GetInstance().__n537257adfe56263f50e0da3d();
+                    LoadingScreen.GetInstance().Show();
                 }
             }
 

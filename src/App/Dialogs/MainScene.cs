@@ -485,7 +485,7 @@ namespace App.Dialogs
 		// messages
 		public void OnRetry()
 		{
-			App.Dialogs.Hud.jwj().__n537257adfe56263f50e0da3d();
+			App.Dialogs.Hud.jwj().Show();
 		}
 
 		// bag
@@ -536,7 +536,7 @@ namespace App.Dialogs
 			Gameplay.Hud.dnv().dnx(new DrawCommand(StringTable.Text215, new CloseHudAction()), 0);
 			if (GameScreen.CurrentScene != Gameplay.Hud.dnv())
 			{
-				Gameplay.Hud.dnv().__n537257adfe56263f50e0da3d();
+				Gameplay.Hud.dnv().Show();
 			}
 		}
 

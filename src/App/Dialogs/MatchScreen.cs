@@ -94,7 +94,7 @@ namespace App.Dialogs
 			purchaseManager = new PurchaseManager();
 			purchaseManager.Initialize();
 			LoadStats();
-			base.__n537257adfe56263f50e0da3d();
+			base.Show();
 		}
 
 		public void RefreshLayout()
@@ -246,7 +246,7 @@ namespace App.Dialogs
 				break;
 			case 1:
 				GameScreen.HudPanel.Stop();
-				previousScreen.__n537257adfe56263f50e0da3d();
+				previousScreen.Show();
 				rowIcon = null;
 				break;
 			}
@@ -255,7 +255,7 @@ namespace App.Dialogs
 		public override void OnClose()
 		{
 			GameScreen.HudPanel.Stop();
-			previousScreen.__n537257adfe56263f50e0da3d();
+			previousScreen.Show();
 			rowIcon = null;
 		}
 

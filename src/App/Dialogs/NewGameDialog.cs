@@ -185,7 +185,7 @@ namespace App.Dialogs
 			{
 				panelHeight = GameScreen.ViewHeight - ListMenu.reserveB;
 			}
-			this.__n537257adfe56263f50e0da3d();
+			this.Show();
 			this.scrollMax = num - panelWidth;
 			if (this.scrollMax < 0)
 			{

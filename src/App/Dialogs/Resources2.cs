@@ -101,14 +101,14 @@ namespace App.Dialogs
 			WaitingList = ifs;
 			this.igc = fromMenu;
 			this.ihm();
-			this.__n537257adfe56263f50e0da3d();
+			this.Show();
 		}
 
 		// shows the list again
 		public void ihr()
 		{
 			this.ihm();
-			this.__n537257adfe56263f50e0da3d();
+			this.Show();
 		}
 
 		// the list has changed: back to its first row
@@ -132,7 +132,7 @@ namespace App.Dialogs
 		{
 			if (command == 1 && this.ifm != null)
 			{
-				this.ifm.__n537257adfe56263f50e0da3d();
+				this.ifm.Show();
 			}
 		}
 

@@ -157,7 +157,7 @@ namespace App.Dialogs
 		protected void ReturnToMenu()
 		{
 			LoginScreen.GetInstance().isReady = true;
-			LoginScreen.GetInstance().__n537257adfe56263f50e0da3d();
+			LoginScreen.GetInstance().Show();
 			LoginScreen.GetInstance().RetryConnect();
 		}
 

@@ -2331,7 +2331,7 @@ namespace App.Dialogs
                 lastTickTime = System.Environment.TickCount;
                 if ((object)GameScreen.CurrentScene != this)
                 {
-                    this.__n537257adfe56263f50e0da3d();
+                    this.Show();
                 }
                 if (GameScreen.IsSoundOn)
                 {
@@ -2778,7 +2778,7 @@ namespace App.Dialogs
                 int index = j;
                 owned.Add(new StorageEntry(StringResources.GetString5(), new EmptyAction(), index));
             }
-            Gameplay.Hud.dnv().__n537257adfe56263f50e0da3d();
+            Gameplay.Hud.dnv().Show();
             Gameplay.Hud.dlc = true;
             Gameplay.Hud.dnv().dnx(new string[]
             {
@@ -2864,7 +2864,7 @@ namespace App.Dialogs
                 int index = i;
                 owned.Add(new StorageEntry(StringResources.GetString5(), new EmptyAction(), index));
             }
-            Gameplay.Hud.dnv().__n537257adfe56263f50e0da3d();
+            Gameplay.Hud.dnv().Show();
             int total = 0;
             int goodsCount = TownScreen.shopGoods.GetCount();
             for (int i = 0; i < goodsCount; i++)
@@ -3329,7 +3329,7 @@ namespace App.Dialogs
                 DrawCommand timer = new TimerButtonCommand((remainingSeconds == 0) ? StringTable.ExtraText5 : StringTable.Text405, 22, this);
                 buttons.Add(timer);
             }
-            Gameplay.Hud.dnv().__n537257adfe56263f50e0da3d();
+            Gameplay.Hud.dnv().Show();
             Gameplay.Hud.dlc = true;
             if (levelId > 0)
             {

@@ -224,7 +224,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 		GameScreen.HudPanel.bzj();
 		Network.PacketSender2.GetInstance().SendHeartbeat();
 		GameScreen.InputMode = 0;
-		Game.Screens.MarketMenu.GetInstance().__n537257adfe56263f50e0da3d();
+		Game.Screens.MarketMenu.GetInstance().Show();
 	}
 
 	public override void Draw(GuiPainter painter)
