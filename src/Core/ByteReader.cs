@@ -259,24 +259,6 @@ namespace Core
 
 		public void awg(ref sbyte[] target) { ReadSBytesFull(ref target); }
 
-		public sbyte awi() { return ReadSignedByte(); }
-
-		public byte awk() { return ReadUnsignedByte(); }
-
-		public short awl() { return ReadInt16(); }
-
-		public int awn() { return ReadInt32(); }
-
-		public long awo() { return ReadInt64(); }
-
-		public bool awp() { return ReadBool(); }
-
-		public bool awq() { return ReadFlag(); }
-
-		public string awt() { return ReadUtf8String(); }
-
-		public int awv() { return RemainingBytes(); }
-
 		public void ReadSBytesRange(ref sbyte[] target, int offset, int count)
 		{
 			if (target == null)

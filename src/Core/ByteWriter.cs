@@ -234,21 +234,7 @@ namespace Core
 
 		public void WriteUTF(string value) { WriteUtf8String(value); }
 
-		public void axb(sbyte value) { WriteSByte(value); }
-
 		public void axb(int value) { WriteSByte((sbyte)value); }
-
-		public void axb(short value) { WriteInt16(value); }
-
-		public void axb(bool value) { WriteBool(value); }
-
-		public void axc(string value) { WriteUtf8String(value); }
-
-		public void axc(int value) { WriteInt32(value); }
-
-		public void axd(sbyte value) { WriteSByte(value); }
-
-		public void axd(int value) { WriteInt32(value); }
 
 		public void Clear()
 		{

@@ -297,7 +297,7 @@ namespace Core
 
 		public static void LoadCurrentTile()
 		{
-			if (!Main.sessionGame.__nabfbd10daf8965c8860b3582() && !Main.sessionData.__nabfbd10daf8965c8860b3582() && !Game.GameBootstrap.IsAborted)
+			if (!Main.sessionGame.IsConnected() && !Main.sessionData.IsConnected() && !Game.GameBootstrap.IsAborted)
 			{
 				string host = App.Localization.StringResources.GetString5();
 				int locationZ = 0;
@@ -309,17 +309,17 @@ namespace Core
 				locationZ = Game.GameBootstrap.CommandArgs[0][App.Dialogs.ScrollScreen.lineIndex][App.Dialogs.ScrollScreen.charIndex];
 				App.Dialogs.EffectManager.jyf = Game.GameBootstrap.ResourceTable[0][App.Dialogs.ScrollScreen.lineIndex][App.Dialogs.ScrollScreen.charIndex + 1];
 				Game.GameBootstrap.ClientId = App.Localization.StringResources.GetString190();
-				Main.sessionGame.__nabfbd10daf8965c8860b3582((Network.IPlayerController) App.Core.PacketDispatcher.GetInstance());
-				Main.sessionData.__nabfbd10daf8965c8860b3582((Network.IPlayerController) App.Core.PacketDispatcher.GetInstance());
+				Main.sessionGame.SetListener((Network.IPlayerController) App.Core.PacketDispatcher.GetInstance());
+				Main.sessionData.SetListener((Network.IPlayerController) App.Core.PacketDispatcher.GetInstance());
 				if (GameScreen.UseGameSession)
 				{
-					Main.sessionGame.__nabfbd10daf8965c8860b3582(host, locationZ);
-					Main.sessionData.__nabfbd10daf8965c8860b3582(host, locationZ);
+					Main.sessionGame.Connect(host, locationZ);
+					Main.sessionData.Connect(host, locationZ);
 				}
 				else
 				{
-					Main.sessionGame.__nabfbd10daf8965c8860b3582(host, locationZ);
-					Main.sessionData.__nabfbd10daf8965c8860b3582(App.Localization.StringResources.GetString191(), 19129);
+					Main.sessionGame.Connect(host, locationZ);
+					Main.sessionData.Connect(App.Localization.StringResources.GetString191(), 19129);
 				}
 				Network.PacketSender4.GetInstance().SendClientInfo();
 			}
@@ -328,8 +328,8 @@ namespace Core
 		public void PauseSessions()
 		{
 			GameScreen.isPaused = true;
-			Main.sessionGame.fby();
-			Main.sessionData.fby();
+			Main.sessionGame.Disconnect();
+			Main.sessionData.Disconnect();
 			App.Dialogs.OptionsScreen.GetInstance().LoadSettingsOrDefaults();
 		}
 
@@ -400,8 +400,8 @@ namespace Core
 				if (Main.sessionData.fbc && Main.sessionGame.fbc && (GameScreen.GetTicks() - Main.sessionData.fbs) / 1000L > 20L && (GameScreen.GetTicks() - Main.sessionGame.fbs) / 1000L > 20L && Main.sessionData.fay != null && Main.sessionGame.fay != null)
 				{
 					GameScreen.ShowDialog(Network.StringTable.Text321, new Network.SceneController.ReturnToMainCallback());
-					Main.sessionGame.fby();
-					Main.sessionData.fby();
+					Main.sessionGame.Disconnect();
+					Main.sessionData.Disconnect();
 				}
 				if (GameScreen.DeferredCalls.GetCount() > 0)
 				{
@@ -1363,7 +1363,7 @@ namespace Core
 
 		public static bool CanOpenMenu()
 		{
-			return GameScreen.CurrentScene != Gameplay.ConfigScreen.GetInstance() && GameScreen.CurrentScene != Gameplay.ShopScreen.GetInstance() && GameScreen.CurrentScene != App.Dialogs.LoginScreen.Instance && GameScreen.CurrentScene != App.Dialogs.MatchScreen.Instance && GameScreen.CurrentScene != Gameplay.Hud.dnv() && GameScreen.CurrentScene != App.Dialogs.StartScreen.GetInstance() && GameScreen.CurrentScene != App.Dialogs.Resources2.ifl && GameScreen.CurrentScene != Game.Screens.MarketMenu.Instance && GameScreen.CurrentScene != App.Dialogs.OptionsScreen.instance && GameScreen.CurrentScene != App.Dialogs.ScrollScreen.GetInstance() && GameScreen.CurrentScene != App.Dialogs.EffectManager.jyz() && GameScreen.CurrentScene != App.Dialogs.FormationEditor.GetInstance() && GameScreen.CurrentScene != Gameplay.PlayerStore.grm() && GameScreen.CurrentScene != App.Dialogs.TradePanel.GetInstance() && GameScreen.CurrentScene != Gameplay.CraftingPanel.GetInstance() && GameScreen.CurrentScene != App.Dialogs.ChoiceDialog.GetInstance() && GameScreen.CurrentScene != App.Dialogs.OptionsDialog.GetInstance() && GameScreen.CurrentScene != Game.Screens.MatchBoard.GetInstance3() && GameScreen.CurrentScene != Game.Screens.BoardScreen.Instance() && GameScreen.CurrentScene != Gameplay.FortuneWheelScreen.Get() && GameScreen.CurrentScene != Gameplay.InventoryScreen.GetInstance() && GameScreen.CurrentScene != App.Dialogs.ItemBoxWindow.GetInstance() && GameScreen.CurrentScene != Gameplay.MeldPanel.GetInstance() && GameScreen.CurrentScene != App.Dialogs.TownScreen.hss() && GameScreen.ActiveWindow == null && GameScreen.CurrentScene != App.Dialogs.ItemGridScreen.instance && GameScreen.CurrentScene != App.Dialogs.BattlePreviewScreen.Instance && GameScreen.ActiveModal == null && !Game.Screens.ReelGame.isReady && GameScreen.CurrentScene != App.Dialogs.LoadingScreen.Instance && !App.Dialogs.LevelScreen.isPlacingRecipe && !App.Dialogs.LevelScreen.isPlacingUnit && !App.Dialogs.LevelScreen.isPaletteOpen && GameScreen.OverlayScreen != App.Dialogs.ItemMenu.GetInstance() && !App.Dialogs.ScrollableListMenu.GetInstance().isExpanded && (GameScreen.CurrentScene != App.Dialogs.BattleScreen.GetInstance() || !App.Dialogs.BattleScreen.GetInstance().IsRefreshPending);
+			return GameScreen.CurrentScene != Gameplay.ConfigScreen.GetInstance() && GameScreen.CurrentScene != Gameplay.ShopScreen.GetInstance() && GameScreen.CurrentScene != App.Dialogs.LoginScreen.Instance && GameScreen.CurrentScene != App.Dialogs.MatchScreen.Instance && GameScreen.CurrentScene != Gameplay.Hud.dnv() && GameScreen.CurrentScene != App.Dialogs.StartScreen.GetInstance() && GameScreen.CurrentScene != App.Dialogs.Resources2.ifl && GameScreen.CurrentScene != Game.Screens.MarketMenu.Instance && GameScreen.CurrentScene != App.Dialogs.OptionsScreen.instance && GameScreen.CurrentScene != App.Dialogs.ScrollScreen.GetInstance() && GameScreen.CurrentScene != App.Dialogs.EffectManager.jyz() && GameScreen.CurrentScene != App.Dialogs.FormationEditor.GetInstance() && GameScreen.CurrentScene != Gameplay.PlayerStore.grm() && GameScreen.CurrentScene != App.Dialogs.TradePanel.GetInstance() && GameScreen.CurrentScene != Gameplay.CraftingPanel.GetInstance() && GameScreen.CurrentScene != App.Dialogs.ChoiceDialog.GetInstance() && GameScreen.CurrentScene != App.Dialogs.OptionsDialog.GetInstance() && GameScreen.CurrentScene != Game.Screens.MatchBoard.GetInstance3() && GameScreen.CurrentScene != Game.Screens.BoardScreen.Instance() && GameScreen.CurrentScene != Gameplay.FortuneWheelScreen.Get() && GameScreen.CurrentScene != Gameplay.InventoryScreen.GetInstance() && GameScreen.CurrentScene != App.Dialogs.ItemBoxWindow.GetInstance() && GameScreen.CurrentScene != Gameplay.MeldPanel.GetInstance() && GameScreen.CurrentScene != App.Dialogs.TownScreen.GetInstance() && GameScreen.ActiveWindow == null && GameScreen.CurrentScene != App.Dialogs.ItemGridScreen.instance && GameScreen.CurrentScene != App.Dialogs.BattlePreviewScreen.Instance && GameScreen.ActiveModal == null && !Game.Screens.ReelGame.isReady && GameScreen.CurrentScene != App.Dialogs.LoadingScreen.Instance && !App.Dialogs.LevelScreen.isPlacingRecipe && !App.Dialogs.LevelScreen.isPlacingUnit && !App.Dialogs.LevelScreen.isPaletteOpen && GameScreen.OverlayScreen != App.Dialogs.ItemMenu.GetInstance() && !App.Dialogs.ScrollableListMenu.GetInstance().isExpanded && (GameScreen.CurrentScene != App.Dialogs.BattleScreen.GetInstance() || !App.Dialogs.BattleScreen.GetInstance().IsRefreshPending);
 		}
 
 		public static bool CanSave()

@@ -44,10 +44,6 @@ namespace Core {
 
         public void Reset() { Stop(); }
 
-        public void bzj() { Stop(); }
-
-        public void bzj(int index) { SetTarget(index); }
-
         public void SetTarget(int index) {
             selectedIndex = index;
             ScrollToSelection();

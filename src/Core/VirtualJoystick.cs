@@ -547,7 +547,7 @@ namespace Game {
       }
     }
 
-    public void __nabfbd10daf8965c8860b3582(string response) { HandleResponse(response); }
+    public void OnResponse(string response) { HandleResponse(response); }
 
     public void HandleResponse(string response) {
       ParseResponse(response);

@@ -17,7 +17,7 @@ namespace Core
 				}
 				WebDownloader.request.Dispose();
 				WebDownloader.request = null;
-				WebDownloader.handler.__nabfbd10daf8965c8860b3582(text);
+				WebDownloader.handler.OnResponse(text);
 			}
 		}
 		public static void BeginDownload(string url, ResponseHandler responseHandler)

@@ -202,7 +202,7 @@ namespace Game
 			return Application.identifier;
 		}
 
-		public void __nabfbd10daf8965c8860b3582(string response) { ParseServerResponse(response); }
+		public void OnResponse(string response) { ParseServerResponse(response); }
 
 		public void ParseServerResponse(string response)
 		{

@@ -32,9 +32,9 @@ namespace Game
 				{
 				case 11:
 				{
-					sbyte settingA = packet.GetPayload().awi();
-					sbyte settingB = packet.GetPayload().awi();
-					int playerId = packet.GetPayload().awn();
+					sbyte settingA = packet.GetPayload().ReadSignedByte();
+					sbyte settingB = packet.GetPayload().ReadSignedByte();
+					int playerId = packet.GetPayload().ReadInt32();
 					GameScreen.ActiveModal = null;
 					if (LobbyScreen.IsCurrentSettings(settingA, settingB))
 					{
@@ -52,18 +52,18 @@ namespace Game
 				case 12:
 				{
 					Actor actor = new Actor();
-					int slot = (int)packet.GetPayload().awi();
-					actor.Team = packet.GetPayload().awn();
-					actor.SetName(packet.GetPayload().awt());
-					actor.SetScore(packet.GetPayload().awn());
-					sbyte itemCount = packet.GetPayload().awi();
+					int slot = (int)packet.GetPayload().ReadSignedByte();
+					actor.Team = packet.GetPayload().ReadInt32();
+					actor.SetName(packet.GetPayload().ReadUtf8String());
+					actor.SetScore(packet.GetPayload().ReadInt32());
+					sbyte itemCount = packet.GetPayload().ReadSignedByte();
 					for (int i = 0; i < (int)itemCount; i++)
 					{
-						actor.AddItem(new Item(packet.GetPayload().awl()));
+						actor.AddItem(new Item(packet.GetPayload().ReadInt16()));
 					}
 					actor.Layer = Walker.DefaultLayer;
-					actor.SetScoreDisplay(packet.GetPayload().awn());
-					actor.HeldItem = packet.GetPayload().awl();
+					actor.SetScoreDisplay(packet.GetPayload().ReadInt32());
+					actor.HeldItem = packet.GetPayload().ReadInt16();
 					actor.IsLocked = false;
 					InventoryScreen.GetInstance().AllowReassign = true;
 					actor.IsLocked = false;
@@ -73,15 +73,15 @@ namespace Game
 				case 98:
 				{
 					GameScreen.InputMode = 0;
-					sbyte settingA2 = packet.GetPayload().awi();
-					sbyte settingB2 = packet.GetPayload().awi();
-					int hostId = packet.GetPayload().awn();
-					int stake = packet.GetPayload().awn();
+					sbyte settingA2 = packet.GetPayload().ReadSignedByte();
+					sbyte settingB2 = packet.GetPayload().ReadSignedByte();
+					int hostId = packet.GetPayload().ReadInt32();
+					int stake = packet.GetPayload().ReadInt32();
 					ObjectList players = new ObjectList();
-					while (packet.GetPayload().awv() > 0)
+					while (packet.GetPayload().RemainingBytes() > 0)
 					{
 						Actor player = new Actor();
-						player.Team = packet.GetPayload().awn();
+						player.Team = packet.GetPayload().ReadInt32();
 						if (player.Team == -1)
 						{
 							player.SetName(StringResources.GetString5());
@@ -92,25 +92,25 @@ namespace Game
 							{
 								player = GameBootstrap.Connection;
 							}
-							player.SetName(packet.GetPayload().awt());
-							player.SetScore(packet.GetPayload().awn());
-							sbyte playerItemCount = packet.GetPayload().awi();
+							player.SetName(packet.GetPayload().ReadUtf8String());
+							player.SetScore(packet.GetPayload().ReadInt32());
+							sbyte playerItemCount = packet.GetPayload().ReadSignedByte();
 							for (int j = 0; j < (int)playerItemCount; j++)
 							{
-								Item item = new Item(packet.GetPayload().awl());
+								Item item = new Item(packet.GetPayload().ReadInt16());
 								if (player.Team != GameBootstrap.Connection.Team)
 								{
 									player.AddItem(item);
 								}
 							}
-							int scoreDisplay = packet.GetPayload().awn();
+							int scoreDisplay = packet.GetPayload().ReadInt32();
 							player.SetScoreDisplay(scoreDisplay);
-							player.IsLocked = packet.GetPayload().awq();
+							player.IsLocked = packet.GetPayload().ReadFlag();
 							if (player.Team == hostId)
 							{
 								player.IsLocked = true;
 							}
-							player.HeldItem = packet.GetPayload().awl();
+							player.HeldItem = packet.GetPayload().ReadInt16();
 						}
 						players.Add(player);
 					}
@@ -137,8 +137,8 @@ namespace Game
 				}
 				case 14:
 				{
-					int leavingId = packet.GetPayload().awn();
-					int remaining = packet.GetPayload().awn();
+					int leavingId = packet.GetPayload().ReadInt32();
+					int remaining = packet.GetPayload().ReadInt32();
 					if (LobbyScreen.IsPlaying && LobbyScreen.SlotCount == 2)
 					{
 						GameMessageHandler.State.PromptAndStart(StringTable.Text037);
@@ -150,8 +150,8 @@ namespace Game
 				}
 				case 16:
 				{
-					int readyId = packet.GetPayload().awn();
-					bool ready = packet.GetPayload().awq();
+					int readyId = packet.GetPayload().ReadInt32();
+					bool ready = packet.GetPayload().ReadFlag();
 					if (readyId == GameBootstrap.Connection.Team)
 					{
 						GameScreen.CloseOverlays();
@@ -161,9 +161,9 @@ namespace Game
 				}
 				case 29:
 				{
-					sbyte settingA3 = packet.GetPayload().awi();
-					sbyte settingB3 = packet.GetPayload().awi();
-					int credits = packet.GetPayload().awn();
+					sbyte settingA3 = packet.GetPayload().ReadSignedByte();
+					sbyte settingB3 = packet.GetPayload().ReadSignedByte();
+					int credits = packet.GetPayload().ReadInt32();
 					if (LobbyScreen.IsCurrentSettings(settingA3, settingB3))
 					{
 						GameMessageHandler.State.SetCredits(credits);
@@ -172,11 +172,11 @@ namespace Game
 				}
 				case 52:
 				{
-					sbyte settingA4 = packet.GetPayload().awi();
-					sbyte settingB4 = packet.GetPayload().awi();
-					int scorerId = packet.GetPayload().awn();
-					int gained = packet.GetPayload().awn();
-					string text = packet.GetPayload().awt();
+					sbyte settingA4 = packet.GetPayload().ReadSignedByte();
+					sbyte settingB4 = packet.GetPayload().ReadSignedByte();
+					int scorerId = packet.GetPayload().ReadInt32();
+					int gained = packet.GetPayload().ReadInt32();
+					string text = packet.GetPayload().ReadUtf8String();
 					Actor scorer = LobbyScreen.FindPlayer(scorerId);
 					if (gained == 0 || scorer == null)
 					{
@@ -193,10 +193,10 @@ namespace Game
 				}
 				case 99:
 				{
-					sbyte settingA5 = packet.GetPayload().awi();
-					sbyte settingB5 = packet.GetPayload().awi();
-					int senderId = packet.GetPayload().awn();
-					string message = packet.GetPayload().awt();
+					sbyte settingA5 = packet.GetPayload().ReadSignedByte();
+					sbyte settingB5 = packet.GetPayload().ReadSignedByte();
+					int senderId = packet.GetPayload().ReadInt32();
+					string message = packet.GetPayload().ReadUtf8String();
 					if (LobbyScreen.IsCurrentSettings(settingA5, settingB5))
 					{
 						LobbyScreen.ShowPlayerMessage(senderId, message);
@@ -205,7 +205,7 @@ namespace Game
 				}
 				case 111:
 				{
-					sbyte stage = packet.GetPayload().awi();
+					sbyte stage = packet.GetPayload().ReadSignedByte();
 					if (stage == 3)
 					{
 						FormationHandler.Initialize();
@@ -232,13 +232,13 @@ namespace Game
 				case 96:
 				{
 					ObjectList replies = new ObjectList();
-					while ((int)packet.GetPayload().awv() > 0)
+					while ((int)packet.GetPayload().RemainingBytes() > 0)
 					{
 						ReplyEntry entry = new ReplyEntry();
-						entry.dpn = packet.GetPayload().awi();
-						entry.dpo = packet.GetPayload().awi();
-						entry.dpp = packet.GetPayload().awi();
-						entry.dpq = packet.GetPayload().awi();
+						entry.dpn = packet.GetPayload().ReadSignedByte();
+						entry.dpo = packet.GetPayload().ReadSignedByte();
+						entry.dpp = packet.GetPayload().ReadSignedByte();
+						entry.dpq = packet.GetPayload().ReadSignedByte();
 						replies.Add(entry);
 					}
 					MarketMenu.GetInstance().LoadItems(replies);
@@ -256,18 +256,18 @@ namespace Game
 				case 97:
 				{
 					ObjectList items = new ObjectList();
-					sbyte shop = packet.GetPayload().awi();
-					while ((int)packet.GetPayload().awv() > 0)
+					sbyte shop = packet.GetPayload().ReadSignedByte();
+					while ((int)packet.GetPayload().RemainingBytes() > 0)
 					{
 						ItemInfo info = new ItemInfo();
-						info.Kind = packet.GetPayload().awi();
-						int grade = (int)packet.GetPayload().awk();
+						info.Kind = packet.GetPayload().ReadSignedByte();
+						int grade = (int)packet.GetPayload().ReadUnsignedByte();
 						info.Level = (sbyte)(grade % 16);
 						info.Rarity = (sbyte)(grade / 16);
-						int flags = (int)packet.GetPayload().awk();
+						int flags = (int)packet.GetPayload().ReadUnsignedByte();
 						info.IsLocked = ((flags & 1) != 0);
 						info.IsNew = ((flags & 2) != 0);
-						info.Count = (int)packet.GetPayload().awn();
+						info.Count = (int)packet.GetPayload().ReadInt32();
 						info.Name = GameScreen.FormatNumber(info.Count);
 						items.Add(info);
 					}

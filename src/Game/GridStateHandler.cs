@@ -37,8 +37,8 @@ namespace Game
 		{
 			try
 			{
-				sbyte settingA = packet.GetPayload().awi();
-				sbyte settingB = packet.GetPayload().awi();
+				sbyte settingA = packet.GetPayload().ReadSignedByte();
+				sbyte settingB = packet.GetPayload().ReadSignedByte();
 				if (!LobbyScreen.IsCurrentSettings(settingA, settingB))
 				{
 					return;
@@ -47,7 +47,7 @@ namespace Game
 				{
 				case 30:
 				{
-					sbyte limit = packet.GetPayload().awi();
+					sbyte limit = packet.GetPayload().ReadSignedByte();
 					PuzzleScreen.Instance3.timeLimit = limit;
 					PuzzleScreen.Instance3.StartLevel(settingA, settingB, limit);
 					PacketSender4.GetInstance().SendInitialHandshake();
@@ -55,7 +55,7 @@ namespace Game
 				}
 				case 31:
 				{
-					sbyte lane = packet.GetPayload().awi();
+					sbyte lane = packet.GetPayload().ReadSignedByte();
 					if (lane == -1)
 					{
 						PuzzleScreen.Instance3.ShowHints();
@@ -65,7 +65,7 @@ namespace Game
 					{
 						for (int i = 0; i < 6; i++)
 						{
-							PuzzleScreen.Instance3.laneSpecs[(int)lane][i] = packet.GetPayload().awi();
+							PuzzleScreen.Instance3.laneSpecs[(int)lane][i] = packet.GetPayload().ReadSignedByte();
 						}
 						PuzzleScreen.Instance3.SetActiveLane(lane);
 					}
@@ -76,7 +76,7 @@ namespace Game
 					sbyte[] rolls = new sbyte[3];
 					for (int j = 0; j < 3; j++)
 					{
-						rolls[j] = packet.GetPayload().awi();
+						rolls[j] = packet.GetPayload().ReadSignedByte();
 					}
 					PuzzleScreen.Instance3.SetRollValues(rolls);
 					PuzzleScreen.Instance3.SetDefaultCursor();
@@ -84,16 +84,16 @@ namespace Game
 				}
 				case 103:
 				{
-					sbyte selectedLane = packet.GetPayload().awi();
+					sbyte selectedLane = packet.GetPayload().ReadSignedByte();
 					PuzzleScreen.Instance3.SelectLane(selectedLane);
 					break;
 				}
 				case 115:
 				{
-					sbyte row = packet.GetPayload().awi();
-					sbyte from = packet.GetPayload().awi();
-					sbyte to = packet.GetPayload().awi();
-					sbyte value = packet.GetPayload().awi();
+					sbyte row = packet.GetPayload().ReadSignedByte();
+					sbyte from = packet.GetPayload().ReadSignedByte();
+					sbyte to = packet.GetPayload().ReadSignedByte();
+					sbyte value = packet.GetPayload().ReadSignedByte();
 					if (from != to && value > 0)
 					{
 						PuzzleScreen.Instance3.laneSpecs[(int)row][(int)to] = value;
@@ -103,9 +103,9 @@ namespace Game
 				}
 				case 110:
 				{
-					sbyte source = packet.GetPayload().awi();
-					sbyte target = packet.GetPayload().awi();
-					int power = packet.GetPayload().awn();
+					sbyte source = packet.GetPayload().ReadSignedByte();
+					sbyte target = packet.GetPayload().ReadSignedByte();
+					int power = packet.GetPayload().ReadInt32();
 					PuzzleScreen.Instance3.QueueProjectile(source, target, power);
 					break;
 				}
@@ -114,7 +114,7 @@ namespace Game
 					int[] results = new int[LobbyScreen.Slots2.GetCount()];
 					for (int k = 0; k < results.Length; k++)
 					{
-						results[k] = packet.GetPayload().awn();
+						results[k] = packet.GetPayload().ReadInt32();
 					}
 					PuzzleScreen.Instance3.StartRoll(results);
 					LobbyScreen.Instance.ShowFirstRunTip();
@@ -122,13 +122,13 @@ namespace Game
 				}
 				case 112:
 				{
-					sbyte roundLimit = packet.GetPayload().awi();
+					sbyte roundLimit = packet.GetPayload().ReadSignedByte();
 					PuzzleScreen.Instance3.timeLimit = roundLimit;
 					for (int m = 0; m < LobbyScreen.Slots2.GetCount(); m++)
 					{
 						for (int n = 0; n < 6; n++)
 						{
-							PuzzleScreen.Instance3.laneSpecs[m][n] = packet.GetPayload().awi();
+							PuzzleScreen.Instance3.laneSpecs[m][n] = packet.GetPayload().ReadSignedByte();
 						}
 					}
 					PuzzleScreen.Instance3.BeginRound(roundLimit);

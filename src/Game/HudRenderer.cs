@@ -1210,9 +1210,9 @@ namespace Game
 				else if (GameScreen.CurrentScene != MatchBoard.GetInstance3() && GameScreen.CurrentScene != BoardScreen.Instance())
 				{
 					leftOffset = 50;
-					if (GameScreen.CurrentScene == (TownScreen.hss()))
+					if (GameScreen.CurrentScene == (TownScreen.GetInstance()))
 					{
-						if (!TownScreen.hss().isTradeOpen)
+						if (!TownScreen.GetInstance().isTradeOpen)
 						{
 							int spacing = 5;
 							painter.DrawImageAt(HeaderIconA, 23f, (float)(18 + GameScreen.HintAlpha), 3);
@@ -1343,7 +1343,7 @@ namespace Game
 			{
                 topBarPressed = true;
 				GameScreen.IsTouchBegan = false;
-				if (GameScreen.CanSave() && GameScreen.CurrentScene != TownScreen.hss() && ((GameScreen.CurrentScene == MainScene.Instance && GameScreen.PointInRectInt(0, 0, HudRenderer.ModeTabTextures[0].TileWidth(), 35 + GameScreen.HintAlpha)) || (GameScreen.CurrentScene != MainScene.Instance && GameScreen.PointInRectInt(0, 0, HudRenderer.TabTextures[0].TileWidth(), 35 + GameScreen.HintAlpha))))
+				if (GameScreen.CanSave() && GameScreen.CurrentScene != TownScreen.GetInstance() && ((GameScreen.CurrentScene == MainScene.Instance && GameScreen.PointInRectInt(0, 0, HudRenderer.ModeTabTextures[0].TileWidth(), 35 + GameScreen.HintAlpha)) || (GameScreen.CurrentScene != MainScene.Instance && GameScreen.PointInRectInt(0, 0, HudRenderer.TabTextures[0].TileWidth(), 35 + GameScreen.HintAlpha))))
 				{
 					this.modeTabState = 1;
 					if (EventBus.gie)
@@ -1394,7 +1394,7 @@ namespace Game
 				}
 				else
 				{
-					if (GameScreen.CurrentScene == (TownScreen.hss()))
+					if (GameScreen.CurrentScene == (TownScreen.GetInstance()))
 					{
 						this.topBarPressed = true;
 					}
@@ -1432,7 +1432,7 @@ namespace Game
 			}
 			if (this.topBarPressed)
 			{
-				if (GameScreen.IsTouchBegan && GameScreen.CurrentScene == (TownScreen.hss()))
+				if (GameScreen.IsTouchBegan && GameScreen.CurrentScene == (TownScreen.GetInstance()))
 				{
 					int spacing = 5;
 					this.topBarPressed = false;
@@ -1440,7 +1440,7 @@ namespace Game
 					{
 						if (GameBootstrap.Connection.Team == TownScreen.activeCityId)
 						{
-							new DrawCommand(StringTable.Text023, 0, (Controller)TownScreen.hss()).Invoke();
+							new DrawCommand(StringTable.Text023, 0, (Controller)TownScreen.GetInstance()).Invoke();
 							this.speakerState = 0;
 							this.modeTabState = 0;
 							this.menuButtonState = 0;
@@ -1467,7 +1467,7 @@ namespace Game
 					}
 					else if (GameScreen.PointInRectInt(23 + spacing * 3 + HudRenderer.HeaderIconA.TileWidth() * 5 / 2, 18 + GameScreen.HintAlpha - HudRenderer.HeaderIconA.TileHeight() / 2, HudRenderer.HeaderIconA.TileWidth(), HudRenderer.HeaderIconA.TileHeight()))
 					{
-						new DrawCommand(StringTable.EventTitle, 17, (Controller)TownScreen.hss()).Invoke();
+						new DrawCommand(StringTable.EventTitle, 17, (Controller)TownScreen.GetInstance()).Invoke();
 						GameScreen.IsTouchBegan = false;
 						GameScreen.IsDragging = true;
 						GameScreen.IsTouchActive = false;
@@ -1479,7 +1479,7 @@ namespace Game
 					{
 						this.speakerState = 0;
 					}
-					if (GameScreen.CurrentScene != (TownScreen.hss()))
+					if (GameScreen.CurrentScene != (TownScreen.GetInstance()))
 					{
 						if (this.modeTabState == 1 && GameScreen.CurrentScene != MainScene.Instance && !GameScreen.PointInRectInt(0, 0, HudRenderer.TabTextures[0].TileWidth(), 35 + GameScreen.HintAlpha))
 						{
@@ -1525,7 +1525,7 @@ namespace Game
 						this.speakerState = 0;
 						SessionManager.mta().mtb();
 					}
-					if (GameScreen.CurrentScene != (TownScreen.hss()))
+					if (GameScreen.CurrentScene != (TownScreen.GetInstance()))
 					{
 						if (this.modeTabState == 1)
 						{
@@ -2317,7 +2317,7 @@ namespace Game
 				{
 					if (!TownScreen.isDragging)
 					{
-						TownScreen.hss().OnCommand(2);
+						TownScreen.GetInstance().OnCommand(2);
 						return;
 					}
 				}

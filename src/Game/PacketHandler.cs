@@ -44,8 +44,8 @@ namespace Game
 		public override void OnPacket(Packet packet) { HandlePacket(packet); }
 		public void HandlePacket(Packet packet)
 		{
-			sbyte settingA = ((sbyte)packet.GetPayload().awi());
-			sbyte settingB = ((sbyte)packet.GetPayload().awi());
+			sbyte settingA = ((sbyte)packet.GetPayload().ReadSignedByte());
+			sbyte settingB = ((sbyte)packet.GetPayload().ReadSignedByte());
 			if (!LobbyScreen.IsCurrentSettings(settingA, settingB))
 			{
 				return;
@@ -73,8 +73,8 @@ namespace Game
 			{
 				case (sbyte)30:
 				{
-					matchMode = ((sbyte)packet.GetPayload().awi());
-					matchId = packet.GetPayload().awn();
+					matchMode = ((sbyte)packet.GetPayload().ReadSignedByte());
+					matchId = packet.GetPayload().ReadInt32();
 					startGrid = new sbyte[8][];
 					for (int row = 0; row < 8; row++)
 					{
@@ -85,18 +85,18 @@ namespace Game
 					{
 						for (int col = 0; col < 8; col++)
 						{
-							startGrid[row][col] = (sbyte)packet.GetPayload().awi();
+							startGrid[row][col] = (sbyte)packet.GetPayload().ReadSignedByte();
 						}
 					}
 
 					for (int index = 0; index < 2; index++)
 					{
-						Actor actor = LobbyScreen.FindPlayer(packet.GetPayload().awn());
-						actor.Depth2 = packet.GetPayload().awl();
+						Actor actor = LobbyScreen.FindPlayer(packet.GetPayload().ReadInt32());
+						actor.Depth2 = packet.GetPayload().ReadInt16();
 						actor.Width = actor.Height = 0;
-						actor.ScoreBase = actor.ViewRange = packet.GetPayload().awl();
-						actor.TimeLimit = packet.GetPayload().awl();
-						actor.WidthLimit = packet.GetPayload().awl();
+						actor.ScoreBase = actor.ViewRange = packet.GetPayload().ReadInt16();
+						actor.TimeLimit = packet.GetPayload().ReadInt16();
+						actor.WidthLimit = packet.GetPayload().ReadInt16();
 						actor.Step = ((sbyte)(actor.Step * 2));
 						actor.SetForm(4);
 					}
@@ -108,34 +108,34 @@ namespace Game
 
 				case (sbyte)114:
 				{
-					matchCount = ((sbyte)packet.GetPayload().awi());
+					matchCount = ((sbyte)packet.GetPayload().ReadSignedByte());
 					matchValues = new sbyte[(int)matchCount];
 					matchPoints = new GridPoint[(int)matchCount];
 					for (int index = 0; index < matchCount; index++)
 					{
 						matchPoints[index] = new GridPoint();
-						matchValues[index] = (sbyte)packet.GetPayload().awi();
-						matchPoints[index].Z = (sbyte)packet.GetPayload().awi();
-						matchPoints[index].Kind = (sbyte)packet.GetPayload().awi();
+						matchValues[index] = (sbyte)packet.GetPayload().ReadSignedByte();
+						matchPoints[index].Z = (sbyte)packet.GetPayload().ReadSignedByte();
+						matchPoints[index].Kind = (sbyte)packet.GetPayload().ReadSignedByte();
 					}
 
-					resultKind = ((sbyte)packet.GetPayload().awi());
-					messageCount = ((sbyte)packet.GetPayload().awi());
+					resultKind = ((sbyte)packet.GetPayload().ReadSignedByte());
+					messageCount = ((sbyte)packet.GetPayload().ReadSignedByte());
 					messages = new ObjectList();
 					for (int index = 0; index < messageCount; index++)
 					{
-						string text = packet.GetPayload().awt();
+						string text = packet.GetPayload().ReadUtf8String();
 						messages.Add(text);
 					}
 
 					for (int index = 0; index < 2; index++)
 					{
-						Actor actor = LobbyScreen.FindPlayer(packet.GetPayload().awn());
-						actor.Pose = (sbyte)packet.GetPayload().awi();
-						actor.Depth2 = packet.GetPayload().awl();
-						actor.Width = (short)(packet.GetPayload().awl() - actor.ScoreBase);
-						actor.Height = (short)(packet.GetPayload().awl() - actor.TimeLimit);
-						actor.btn = packet.GetPayload().awq();
+						Actor actor = LobbyScreen.FindPlayer(packet.GetPayload().ReadInt32());
+						actor.Pose = (sbyte)packet.GetPayload().ReadSignedByte();
+						actor.Depth2 = packet.GetPayload().ReadInt16();
+						actor.Width = (short)(packet.GetPayload().ReadInt16() - actor.ScoreBase);
+						actor.Height = (short)(packet.GetPayload().ReadInt16() - actor.TimeLimit);
+						actor.btn = packet.GetPayload().ReadFlag();
 						if (actor.btn)
 						{
 							GemBoardScreen.GetInstance().bonusReady = true;
@@ -148,23 +148,23 @@ namespace Game
 
 				case (sbyte)31:
 				{
-					swapPlayerId = packet.GetPayload().awn();
-					swapFrom = ((sbyte)packet.GetPayload().awi());
-					swapTo = ((sbyte)packet.GetPayload().awi());
+					swapPlayerId = packet.GetPayload().ReadInt32();
+					swapFrom = ((sbyte)packet.GetPayload().ReadSignedByte());
+					swapTo = ((sbyte)packet.GetPayload().ReadSignedByte());
 					GemBoardScreen.GetInstance().OnSwapRequested(swapPlayerId, (int)swapFrom, (int)swapTo);
 					return;
 				}
 
 				case (sbyte)49:
 				{
-					turnPlayerId = packet.GetPayload().awn();
+					turnPlayerId = packet.GetPayload().ReadInt32();
 					GemBoardScreen.GetInstance().BeginTurn(turnPlayerId);
 					return;
 				}
 
 				case (sbyte)34:
 				{
-					levelId = packet.GetPayload().awn();
+					levelId = packet.GetPayload().ReadInt32();
 					levelGrid = new sbyte[8][];
 					for (int row = 0; row < 8; row++)
 					{
@@ -175,7 +175,7 @@ namespace Game
 					{
 						for (int col = 0; col < 8; col++)
 						{
-							levelGrid[row][col] = (sbyte)packet.GetPayload().awi();
+							levelGrid[row][col] = (sbyte)packet.GetPayload().ReadSignedByte();
 						}
 					}
 
@@ -188,8 +188,8 @@ namespace Game
 					resultMessages = new ObjectList();
 					for (int index = 0; index < 2; index++)
 					{
-						int playerId = packet.GetPayload().awn();
-						int scoreDelta = packet.GetPayload().awn();
+						int playerId = packet.GetPayload().ReadInt32();
+						int scoreDelta = packet.GetPayload().ReadInt32();
 						Actor actor = LobbyScreen.FindPlayer(playerId);
 						actor.Step = ((sbyte)(actor.Step / 2));
 						actor.State = (sbyte)0;
@@ -230,7 +230,7 @@ namespace Game
 					{
 						for (int col = 0; col < 8; col++)
 						{
-							grid[row][col] = (sbyte)packet.GetPayload().awi();
+							grid[row][col] = (sbyte)packet.GetPayload().ReadSignedByte();
 						}
 					}
 

@@ -31,16 +31,16 @@ namespace Game
 			GameScreen.CloseWaitBox();
 			try
 			{
-				sbyte subCommand = packet.GetPayload().awi();
+				sbyte subCommand = packet.GetPayload().ReadSignedByte();
 				switch (subCommand)
 				{
 				case 0:
 				{
-					short count = packet.GetPayload().awl();
+					short count = packet.GetPayload().ReadInt16();
 					short[] values = new short[(int)count];
 					for (int i = 0; i < (int)count; i++)
 					{
-						values[i] = packet.GetPayload().awl();
+						values[i] = packet.GetPayload().ReadInt16();
 					}
 					PlayerStore.grm().grq(values);
 					PlayerStore.grm().Show();
@@ -48,33 +48,33 @@ namespace Game
 				}
 				case 1:
 				{
-					int groupId = packet.GetPayload().awn();
-					string groupName = packet.GetPayload().awt();
-					string firstText = packet.GetPayload().awt();
-					string secondText = packet.GetPayload().awt();
-					short icon = packet.GetPayload().awl();
-					string title = packet.GetPayload().awt();
-					long firstValue = packet.GetPayload().awo();
-					long secondValue = packet.GetPayload().awo();
-					string status = packet.GetPayload().awt();
-					int score = packet.GetPayload().awn();
-					int memberCount = packet.GetPayload().awn();
-					int memberLimit = packet.GetPayload().awn();
+					int groupId = packet.GetPayload().ReadInt32();
+					string groupName = packet.GetPayload().ReadUtf8String();
+					string firstText = packet.GetPayload().ReadUtf8String();
+					string secondText = packet.GetPayload().ReadUtf8String();
+					short icon = packet.GetPayload().ReadInt16();
+					string title = packet.GetPayload().ReadUtf8String();
+					long firstValue = packet.GetPayload().ReadInt64();
+					long secondValue = packet.GetPayload().ReadInt64();
+					string status = packet.GetPayload().ReadUtf8String();
+					int score = packet.GetPayload().ReadInt32();
+					int memberCount = packet.GetPayload().ReadInt32();
+					int memberLimit = packet.GetPayload().ReadInt32();
 					PlayerStore.grm().gok = groupId;
 					PlayerStore.grm().gmb.Clear();
 					for (int i = 0; i < memberCount; i++)
 					{
-						int memberId = packet.GetPayload().awn();
-						string memberName = packet.GetPayload().awt();
-						sbyte memberRole = packet.GetPayload().awi();
-						long firstTime = packet.GetPayload().awo();
-						long secondTime = packet.GetPayload().awo();
-						long contribution = packet.GetPayload().awo();
-						bool firstFlag = packet.GetPayload().awq();
-						bool secondFlag = packet.GetPayload().awp();
+						int memberId = packet.GetPayload().ReadInt32();
+						string memberName = packet.GetPayload().ReadUtf8String();
+						sbyte memberRole = packet.GetPayload().ReadSignedByte();
+						long firstTime = packet.GetPayload().ReadInt64();
+						long secondTime = packet.GetPayload().ReadInt64();
+						long contribution = packet.GetPayload().ReadInt64();
+						bool firstFlag = packet.GetPayload().ReadFlag();
+						bool secondFlag = packet.GetPayload().ReadBool();
 						PlayerStore.grm().gmb.Add(new PlayerStore.oj(memberId, memberName, (byte)memberRole, contribution, firstTime, secondTime, firstFlag, secondFlag));
 					}
-					int rank = packet.GetPayload().awn();
+					int rank = packet.GetPayload().ReadInt32();
 					status = status + StringResources.qzx() + rank.ToString() + StringResources.ovu();
 					if (PlayerStore.grm().gof)
 					{
@@ -91,22 +91,22 @@ namespace Game
 				}
 				case 2:
 				{
-					sbyte listKind = packet.GetPayload().awi();
-					string caption = packet.GetPayload().awt();
-					int count = packet.GetPayload().awn();
+					sbyte listKind = packet.GetPayload().ReadSignedByte();
+					string caption = packet.GetPayload().ReadUtf8String();
+					int count = packet.GetPayload().ReadInt32();
 					ObjectList entries = new ObjectList();
 					for (int i = 0; i < count; i++)
 					{
 						PlayerStore.pg entry = new PlayerStore.pg();
-						entry.gvm = packet.GetPayload().awn();
-						entry.gvn = packet.GetPayload().awt();
-						entry.gvo = packet.GetPayload().awt();
-						entry.gvr = packet.GetPayload().awl();
-						entry.gvs = packet.GetPayload().awo();
-						entry.gvt = packet.GetPayload().awo();
-						entry.gvp = packet.GetPayload().awt();
-						entry.gvu = packet.GetPayload().awn();
-						entry.gvv = packet.GetPayload().awn();
+						entry.gvm = packet.GetPayload().ReadInt32();
+						entry.gvn = packet.GetPayload().ReadUtf8String();
+						entry.gvo = packet.GetPayload().ReadUtf8String();
+						entry.gvr = packet.GetPayload().ReadInt16();
+						entry.gvs = packet.GetPayload().ReadInt64();
+						entry.gvt = packet.GetPayload().ReadInt64();
+						entry.gvp = packet.GetPayload().ReadUtf8String();
+						entry.gvu = packet.GetPayload().ReadInt32();
+						entry.gvv = packet.GetPayload().ReadInt32();
 						entries.Add(entry);
 					}
 					PlayerStore.grm().Show();
@@ -115,20 +115,20 @@ namespace Game
 				}
 				case 25:
 				{
-					if (packet.GetPayload().awi() == 0)
+					if (packet.GetPayload().ReadSignedByte() == 0)
 					{
-						string caption = packet.GetPayload().awt();
-						int count = packet.GetPayload().awn();
+						string caption = packet.GetPayload().ReadUtf8String();
+						int count = packet.GetPayload().ReadInt32();
 						ObjectList entries = new ObjectList();
 						for (int i = 0; i < count; i++)
 						{
 							PlayerStore.pg entry = new PlayerStore.pg();
-							entry.gvm = packet.GetPayload().awn();
-							entry.gvn = packet.GetPayload().awt();
-							entry.gvr = packet.GetPayload().awl();
-							entry.gvp = packet.GetPayload().awt();
-							entry.gvu = packet.GetPayload().awn();
-							entry.gvv = packet.GetPayload().awn();
+							entry.gvm = packet.GetPayload().ReadInt32();
+							entry.gvn = packet.GetPayload().ReadUtf8String();
+							entry.gvr = packet.GetPayload().ReadInt16();
+							entry.gvp = packet.GetPayload().ReadUtf8String();
+							entry.gvu = packet.GetPayload().ReadInt32();
+							entry.gvv = packet.GetPayload().ReadInt32();
 							entries.Add(entry);
 						}
 						PlayerStore.grm().Show();
@@ -136,21 +136,21 @@ namespace Game
 					}
 					else
 					{
-						string caption = packet.GetPayload().awt();
-						int count = packet.GetPayload().awn();
+						string caption = packet.GetPayload().ReadUtf8String();
+						int count = packet.GetPayload().ReadInt32();
 						int[] ids = new int[count];
 						string[] names = new string[count];
 						for (int i = 0; i < count; i++)
 						{
-							ids[i] = packet.GetPayload().awn();
-							names[i] = packet.GetPayload().awt();
+							ids[i] = packet.GetPayload().ReadInt32();
+							names[i] = packet.GetPayload().ReadUtf8String();
 							Debug.LogError(names[i]);
 						}
-						int marker = packet.GetPayload().awn();
+						int marker = packet.GetPayload().ReadInt32();
 						string footer = StringResources.GetString5();
 						if (marker != -1)
 						{
-							footer = packet.GetPayload().awt();
+							footer = packet.GetPayload().ReadUtf8String();
 						}
 						PlayerStore.grm().grq(caption, ids, names, footer);
 					}
@@ -158,14 +158,14 @@ namespace Game
 				}
 				case 4:
 				{
-					int count = packet.GetPayload().awn();
+					int count = packet.GetPayload().ReadInt32();
 					ObjectList entries = new ObjectList();
 					for (int i = 0; i < count; i++)
 					{
 						PlayerStore.ox entry = new PlayerStore.ox();
-						entry.gtp = packet.GetPayload().awn();
-						entry.gtq = packet.GetPayload().awt();
-						entry.gtv(packet.GetPayload().awt());
+						entry.gtp = packet.GetPayload().ReadInt32();
+						entry.gtq = packet.GetPayload().ReadUtf8String();
+						entry.gtv(packet.GetPayload().ReadUtf8String());
 						entries.Add(entry);
 					}
 					PlayerStore.grm().grr(entries);
@@ -174,8 +174,8 @@ namespace Game
 				case 5:
 				case 6:
 				{
-					int id = packet.GetPayload().awn();
-					string text = packet.GetPayload().awt();
+					int id = packet.GetPayload().ReadInt32();
+					string text = packet.GetPayload().ReadUtf8String();
 					PlayerStore.grm().grq(id, text, subCommand == 5);
 					break;
 				}
@@ -184,33 +184,33 @@ namespace Game
 					break;
 				case 9:
 				{
-					packet.GetPayload().awn();
-					string title = packet.GetPayload().awt();
-					string text = packet.GetPayload().awt();
-					sbyte kind = packet.GetPayload().awi();
+					packet.GetPayload().ReadInt32();
+					string title = packet.GetPayload().ReadUtf8String();
+					string text = packet.GetPayload().ReadUtf8String();
+					sbyte kind = packet.GetPayload().ReadSignedByte();
 					App.Dialogs.Hud.jwj().jwm(title, text, 1, kind);
 					break;
 				}
 				case 11:
 				{
-					int first = packet.GetPayload().awn();
-					int second = packet.GetPayload().awn();
+					int first = packet.GetPayload().ReadInt32();
+					int second = packet.GetPayload().ReadInt32();
 					PlayerStore.grm().grr(first, second);
 					break;
 				}
 				case 12:
 				{
-					PlayerStore.grm().gog = packet.GetPayload().awq();
+					PlayerStore.grm().gog = packet.GetPayload().ReadFlag();
 					int selectedId = 0;
 					if (PlayerStore.grm().gog)
 					{
-						selectedId = packet.GetPayload().awn();
+						selectedId = packet.GetPayload().ReadInt32();
 					}
-					sbyte count = packet.GetPayload().awi();
+					sbyte count = packet.GetPayload().ReadSignedByte();
 					PlayerStore.grm().goh = new sbyte[(int)count];
 					for (int i = 0; i < (int)count; i++)
 					{
-						PlayerStore.grm().goh[i] = packet.GetPayload().awi();
+						PlayerStore.grm().goh[i] = packet.GetPayload().ReadSignedByte();
 					}
 					if (PlayerStore.grm().gog)
 					{
@@ -225,27 +225,27 @@ namespace Game
 				}
 				case 13:
 				{
-					packet.GetPayload().awi();
-					string caption = packet.GetPayload().awt();
-					GameScreen.MessageBox.kds(caption, new DrawCommand(StringTable.Text004, new ServerPacketHandler2.ResetHandler()), new DrawCommand(StringTable.Text215, new ServerPacketHandler2.NoOpHandler()));
+					packet.GetPayload().ReadSignedByte();
+					string caption = packet.GetPayload().ReadUtf8String();
+					GameScreen.MessageBox.Open(caption, new DrawCommand(StringTable.Text004, new ServerPacketHandler2.ResetHandler()), new DrawCommand(StringTable.Text215, new ServerPacketHandler2.NoOpHandler()));
 					break;
 				}
 				case 14:
 				{
-					string text = packet.GetPayload().awt();
+					string text = packet.GetPayload().ReadUtf8String();
 					PlayerStore.grm().grw(text);
 					break;
 				}
 				case 15:
 				{
-					short count = packet.GetPayload().awl();
+					short count = packet.GetPayload().ReadInt16();
 					for (int i = 0; i < (int)count; i++)
 					{
-						short id = packet.GetPayload().awl();
-						long firstValue = packet.GetPayload().awo();
-						long secondValue = packet.GetPayload().awo();
-						long thirdValue = packet.GetPayload().awo();
-						int amount = packet.GetPayload().awn();
+						short id = packet.GetPayload().ReadInt16();
+						long firstValue = packet.GetPayload().ReadInt64();
+						long secondValue = packet.GetPayload().ReadInt64();
+						long thirdValue = packet.GetPayload().ReadInt64();
+						int amount = packet.GetPayload().ReadInt32();
 						PlayerStore.ph.gxa().gxb(id, firstValue, secondValue, thirdValue, amount);
 					}
 					PlayerStore.ph.gxa().__n5b09f1760f9afd982528ff0e();
@@ -259,37 +259,37 @@ namespace Game
 				case 19:
 				{
 					ObjectList entries = new ObjectList();
-					short count = packet.GetPayload().awl();
+					short count = packet.GetPayload().ReadInt16();
 					PlayerStore.grm().gmn = new string[(int)count];
 					PlayerStore.grm().gmo = new short[(int)count];
 					for (int i = 0; i < (int)count; i++)
 					{
-						PlayerStore.grm().gmo[i] = packet.GetPayload().awl();
-						PlayerStore.grm().gmn[i] = packet.GetPayload().awt();
+						PlayerStore.grm().gmo[i] = packet.GetPayload().ReadInt16();
+						PlayerStore.grm().gmn[i] = packet.GetPayload().ReadUtf8String();
 						PlayerStore.pa entry = new PlayerStore.pa();
-						entry.gug = packet.GetPayload().awt();
+						entry.gug = packet.GetPayload().ReadUtf8String();
 						for (int j = 0; j < 3; j++)
 						{
-							string name = packet.GetPayload().awt();
-							int first = packet.GetPayload().awn();
-							int second = packet.GetPayload().awn();
-							int third = packet.GetPayload().awn();
-							int fourth = packet.GetPayload().awn();
+							string name = packet.GetPayload().ReadUtf8String();
+							int first = packet.GetPayload().ReadInt32();
+							int second = packet.GetPayload().ReadInt32();
+							int third = packet.GetPayload().ReadInt32();
+							int fourth = packet.GetPayload().ReadInt32();
 							entry.guq(name, third, second, first, fourth);
 						}
 						entries.Add(entry);
 					}
 					for (int i = 0; i < 3; i++)
 					{
-						PlayerStore.grm().gox[i] = packet.GetPayload().awt();
+						PlayerStore.grm().gox[i] = packet.GetPayload().ReadUtf8String();
 					}
 					PlayerStore.grm().grq(entries);
-					if (packet.GetPayload().awp())
+					if (packet.GetPayload().ReadBool())
 					{
 						PlayerStore.grm().gma = new string[5];
 						for (int i = 0; i < 5; i++)
 						{
-							PlayerStore.grm().gma[i] = packet.GetPayload().awt();
+							PlayerStore.grm().gma[i] = packet.GetPayload().ReadUtf8String();
 						}
 					}
 					else
@@ -300,33 +300,33 @@ namespace Game
 				}
 				case 20:
 				{
-					short count = packet.GetPayload().awl();
+					short count = packet.GetPayload().ReadInt16();
 					PlayerStore.grm().gmo = new short[(int)count];
 					for (int i = 0; i < (int)count; i++)
 					{
-						PlayerStore.grm().gmo[i] = packet.GetPayload().awl();
+						PlayerStore.grm().gmo[i] = packet.GetPayload().ReadInt16();
 					}
 					break;
 				}
 				case 21:
 				{
-					short id = packet.GetPayload().awl();
-					sbyte kind = packet.GetPayload().awi();
-					sbyte state = packet.GetPayload().awi();
+					short id = packet.GetPayload().ReadInt16();
+					sbyte kind = packet.GetPayload().ReadSignedByte();
+					sbyte state = packet.GetPayload().ReadSignedByte();
 					ObjectList rows = new ObjectList();
 					PlayerStore.grm().gme = new ObjectList();
 					PlayerStore.grm().gpc = 0;
 					if (state != 0)
 					{
-						int firstValue = packet.GetPayload().awn();
-						int secondValue = packet.GetPayload().awn();
-						short count = packet.GetPayload().awl();
+						int firstValue = packet.GetPayload().ReadInt32();
+						int secondValue = packet.GetPayload().ReadInt32();
+						short count = packet.GetPayload().ReadInt16();
 						string[][] table = new string[(int)count][];
 						for (int i = 0; i < (int)count; i++)
 						{
-							int teamId = packet.GetPayload().awn();
-							string name = packet.GetPayload().awt();
-							int points = packet.GetPayload().awn();
+							int teamId = packet.GetPayload().ReadInt32();
+							string name = packet.GetPayload().ReadUtf8String();
+							int points = packet.GetPayload().ReadInt32();
 							if (GameBootstrap.Connection.Team == teamId)
 							{
 								PlayerStore.grm().gpc = points;
@@ -351,10 +351,10 @@ namespace Game
 				case 23:
 				case 24:
 				{
-					short id = packet.GetPayload().awl();
+					short id = packet.GetPayload().ReadInt16();
 					if (subCommand == 22)
 					{
-						packet.GetPayload().awi();
+						packet.GetPayload().ReadSignedByte();
 						ClientSender.GetInstance().SendShortValueAlt(id);
 					}
 					if (subCommand == 23)
@@ -370,10 +370,10 @@ namespace Game
 				}
 				case 26:
 				{
-					int actorId = packet.GetPayload().awn();
-					if (packet.GetPayload().awn() >= 0)
+					int actorId = packet.GetPayload().ReadInt32();
+					if (packet.GetPayload().ReadInt32() >= 0)
 					{
-						sbyte extraKind = packet.GetPayload().awi();
+						sbyte extraKind = packet.GetPayload().ReadSignedByte();
 						Actor actor = GameState.ird(actorId);
 						if (actor != null)
 						{

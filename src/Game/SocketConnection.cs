@@ -134,11 +134,6 @@ namespace Game {
 		public void Enqueue(global::Network.Packet packet) { Send(packet); }
 		public void HandleMessage(global::Network.Packet packet) { Send(packet); }
 		public bool IsReady() { return IsConnected(); }
-		public bool __nabfbd10daf8965c8860b3582() { return IsConnected(); }
-		public void __nabfbd10daf8965c8860b3582(global::Network.IPlayerController listener) { SetListener(listener); }
-		public void __nabfbd10daf8965c8860b3582(string address, int port) { Connect(address, port); }
-		public void fby() { Disconnect(); }
-		public void fbw() { ClearPending(); }
 		public bool fbc { get { return connectPending; } set { connectPending = value; } }
 		public long fbs { get { return connectStamp; } set { connectStamp = value; } }
 		public TcpClient fay { get { return tcpClient; } }

@@ -67,11 +67,5 @@ namespace Game
 		public bool cij => finished;
 
 		public static TextureImage GetSheetImage(int index) { return LoadEffectImage(index); }
-
-		public void ciz() { Finish(); }
-
-		public void __nabfbd10daf8965c8860b3582() { Update(); }
-
-		public void __nabfbd10daf8965c8860b3582(GuiPainter painter) { Draw(painter); }
 	}
 }

@@ -1351,7 +1351,7 @@ public class Actor : Walker
         --index;
       }
       if (effect != null)
-        effect.__nabfbd10daf8965c8860b3582();
+        effect.Update();
     }
   }
 
@@ -1363,7 +1363,7 @@ public class Actor : Walker
     {
       StageController effect = (StageController) this.Items.GetAt(index);
       if (effect != null && effect.cia != (short) 0)
-        effect.__nabfbd10daf8965c8860b3582(graphics);
+        effect.Draw(graphics);
     }
   }
 
@@ -1375,7 +1375,7 @@ public class Actor : Walker
     {
       StageController effect = (StageController) this.Items.GetAt(index);
       if (effect != null && (int) effect.cia != 1)
-        effect.__nabfbd10daf8965c8860b3582(graphics);
+        effect.Draw(graphics);
     }
   }
 
@@ -1406,21 +1406,7 @@ public class Actor : Walker
 
   public int khq { get { return (int) this.PosX / 2; } }
 
-  public void bvc(Item item) => this.AddItem(item);
-
-  public void bvt() => this.SortItems();
-
-  public void bvd(int target) => this.SetAnimFrame(target);
-
-  public void bvl() => this.AdvanceAnimation();
-
-  public void bvj() => this.AdvanceAnimation();
-
-  public void __nabfbd10daf8965c8860b3582() => this.AdvanceAnimation();
-
   public void Animate() => this.AdvanceAnimation();
-
-  public void fyk(GuiPainter graphics, int x, int y, bool isDrawName) => this.DrawOverlay(graphics, x, y, isDrawName);
 
   public void DrawPreview(GuiPainter graphics, int x, int y, bool isDrawName) => this.DrawOverlay(graphics, x, y, isDrawName);
 

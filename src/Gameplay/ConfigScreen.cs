@@ -380,13 +380,13 @@ namespace Gameplay
 			{
 				Request = new Game.MoveAgent();
 				Request.Speed = id;
-				Request.Level = packet.GetPayload().awi();
+				Request.Level = packet.GetPayload().ReadSignedByte();
 				if (Request.Level == 1)
 				{
-					Request.Cooldown = packet.GetPayload().awn();
+					Request.Cooldown = packet.GetPayload().ReadInt32();
 				}
 				Request.Label = ItemCatalog.gdb(Request.Speed).dip;
-				int remaining = packet.GetPayload().awn();
+				int remaining = packet.GetPayload().ReadInt32();
 				if (remaining == -1)
 				{
 					statusText = StringTable.Text516 + StringResources.GetString86() + StringTable.Text272;
@@ -404,7 +404,7 @@ namespace Gameplay
 		{
 			try
 			{
-				Rank = packet.GetPayload().awn();
+				Rank = packet.GetPayload().ReadInt32();
 			}
 			catch (Exception)
 			{
@@ -414,7 +414,7 @@ namespace Gameplay
 		{
 			try
 			{
-				Countdown = packet.GetPayload().awl();
+				Countdown = packet.GetPayload().ReadInt16();
 			}
 			catch (Exception)
 			{
@@ -424,8 +424,8 @@ namespace Gameplay
 		{
 			try
 			{
-				Title = packet.GetPayload().awt();
-				Owner = packet.GetPayload().awt();
+				Title = packet.GetPayload().ReadUtf8String();
+				Owner = packet.GetPayload().ReadUtf8String();
 				ReadSummary(packet);
 			}
 			catch (Exception)
@@ -434,19 +434,19 @@ namespace Gameplay
 		}
 		public void ReadSummary(Packet packet)
 		{
-			int firstValue = packet.GetPayload().awn();
-			int secondValue = packet.GetPayload().awn();
+			int firstValue = packet.GetPayload().ReadInt32();
+			int secondValue = packet.GetPayload().ReadInt32();
 			Summary = StringTable.Text520 + StringResources.GetString78() + secondValue + StringResources.GetString78() + StringTable.Text519 + StringResources.GetString78() + firstValue;
 		}
 		public void ReadValues(Packet packet)
 		{
 			try
 			{
-				short count = packet.GetPayload().awi();
+				short count = packet.GetPayload().ReadSignedByte();
 				Values = new int[count];
 				for (int index = 0; index < count; index++)
 				{
-					Values[index] = packet.GetPayload().awn();
+					Values[index] = packet.GetPayload().ReadInt32();
 				}
 			}
 			catch (Exception)
@@ -459,16 +459,16 @@ namespace Gameplay
 			{
 				Reset4();
 				GetInstance().Open(GameScreen.CurrentScene);
-				short id = packet.GetPayload().awl();
+				short id = packet.GetPayload().ReadInt16();
 				if (id != -1)
 				{
 					ReadRequest(id, packet);
 					ReadRank(packet);
-					iconState = packet.GetPayload().awi();
+					iconState = packet.GetPayload().ReadSignedByte();
 					ReadNames(packet);
-					Countdown = packet.GetPayload().awn() * 60;
-					CachedText = packet.GetPayload().awt();
-					highlightText = packet.GetPayload().awt();
+					Countdown = packet.GetPayload().ReadInt32() * 60;
+					CachedText = packet.GetPayload().ReadUtf8String();
+					highlightText = packet.GetPayload().ReadUtf8String();
 				}
 				DrawScrollbar();
 			}

@@ -46,10 +46,10 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)0);
-				packet.GetBuffer().axb(id);
-				packet.GetBuffer().axc(first);
-				packet.GetBuffer().axc(second);
+				packet.GetBuffer().WriteSByte((sbyte)0);
+				packet.GetBuffer().WriteInt16(id);
+				packet.GetBuffer().WriteUtf8String(first);
+				packet.GetBuffer().WriteUtf8String(second);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -62,8 +62,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)14);
-				packet.GetBuffer().axc(text);
+				packet.GetBuffer().WriteSByte((sbyte)14);
+				packet.GetBuffer().WriteUtf8String(text);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -76,8 +76,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)1);
-				packet.GetBuffer().axd(id);
+				packet.GetBuffer().WriteSByte((sbyte)1);
+				packet.GetBuffer().WriteInt32(id);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -90,8 +90,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)25);
-				packet.GetBuffer().axd(id);
+				packet.GetBuffer().WriteSByte((sbyte)25);
+				packet.GetBuffer().WriteInt32(id);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -104,7 +104,7 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)12);
+				packet.GetBuffer().WriteSByte((sbyte)12);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -117,7 +117,7 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)7);
+				packet.GetBuffer().WriteSByte((sbyte)7);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -130,8 +130,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)8);
-				packet.GetBuffer().axd(id);
+				packet.GetBuffer().WriteSByte((sbyte)8);
+				packet.GetBuffer().WriteInt32(id);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -144,8 +144,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)9);
-				packet.GetBuffer().axc(name);
+				packet.GetBuffer().WriteSByte((sbyte)9);
+				packet.GetBuffer().WriteUtf8String(name);
 				this.SendPacket(packet);
 				Core.GameScreen.CloseOverlays();
 			}
@@ -159,8 +159,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)10);
-				packet.GetBuffer().axd(value);
+				packet.GetBuffer().WriteSByte((sbyte)10);
+				packet.GetBuffer().WriteInt32(value);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -173,7 +173,7 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)15);
+				packet.GetBuffer().WriteSByte((sbyte)15);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -186,7 +186,7 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)16);
+				packet.GetBuffer().WriteSByte((sbyte)16);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -199,9 +199,9 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)11);
-				packet.GetBuffer().axd(first);
-				packet.GetBuffer().axd(second);
+				packet.GetBuffer().WriteSByte((sbyte)11);
+				packet.GetBuffer().WriteInt32(first);
+				packet.GetBuffer().WriteInt32(second);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -214,7 +214,7 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)127);
+				packet.GetBuffer().WriteSByte((sbyte)127);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -227,8 +227,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)127);
-				packet.GetBuffer().axb(flag);
+				packet.GetBuffer().WriteSByte((sbyte)127);
+				packet.GetBuffer().WriteSByte(flag);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -241,8 +241,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)127);
-				packet.GetBuffer().axb(flag);
+				packet.GetBuffer().WriteSByte((sbyte)127);
+				packet.GetBuffer().WriteSByte(flag);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -255,8 +255,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)5);
-				packet.GetBuffer().axd(value);
+				packet.GetBuffer().WriteSByte((sbyte)5);
+				packet.GetBuffer().WriteInt32(value);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -269,8 +269,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)6);
-				packet.GetBuffer().axd(value);
+				packet.GetBuffer().WriteSByte((sbyte)6);
+				packet.GetBuffer().WriteInt32(value);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -284,7 +284,7 @@ namespace Network
 			try
 			{
 				packet.GetBuffer().axb((int)flag);
-				packet.GetBuffer().axd(value);
+				packet.GetBuffer().WriteInt32(value);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -297,8 +297,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)23);
-				packet.GetBuffer().axb(value);
+				packet.GetBuffer().WriteSByte((sbyte)23);
+				packet.GetBuffer().WriteInt16(value);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -312,8 +312,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)22);
-				packet.GetBuffer().axb(first);
+				packet.GetBuffer().WriteSByte((sbyte)22);
+				packet.GetBuffer().WriteInt16(first);
 				packet.GetBuffer().axb(second);
 				this.SendPacket(packet);
 			}
@@ -327,8 +327,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)21);
-				packet.GetBuffer().axb(value);
+				packet.GetBuffer().WriteSByte((sbyte)21);
+				packet.GetBuffer().WriteInt16(value);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -341,7 +341,7 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)19);
+				packet.GetBuffer().WriteSByte((sbyte)19);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -354,8 +354,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)24);
-				packet.GetBuffer().axb(value);
+				packet.GetBuffer().WriteSByte((sbyte)24);
+				packet.GetBuffer().WriteInt16(value);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -368,8 +368,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)3);
-				packet.GetBuffer().axd(id);
+				packet.GetBuffer().WriteSByte((sbyte)3);
+				packet.GetBuffer().WriteInt32(id);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -382,7 +382,7 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)4);
+				packet.GetBuffer().WriteSByte((sbyte)4);
 				this.SendPacket(packet);
 				Core.GameScreen.CloseOverlays();
 			}
@@ -396,8 +396,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)127);
-				packet.GetBuffer().axd(id);
+				packet.GetBuffer().WriteSByte((sbyte)127);
+				packet.GetBuffer().WriteInt32(id);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -410,8 +410,8 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)1);
-				packet.GetBuffer().axd(id);
+				packet.GetBuffer().WriteSByte((sbyte)1);
+				packet.GetBuffer().WriteInt32(id);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -424,7 +424,7 @@ namespace Network
 			Packet packet = new Packet(-112);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)13);
+				packet.GetBuffer().WriteSByte((sbyte)13);
 				packet.GetBuffer().axb(level);
 				this.SendPacket(packet);
 			}

@@ -71,7 +71,7 @@ public abstract class EntityBase
 			StageController stage = (StageController)Items.GetAt(i);
 			if (stage != null && stage.chw == id)
 			{
-				stage.ciz();
+				stage.Finish();
 			}
 		}
 	}

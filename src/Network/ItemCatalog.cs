@@ -1988,8 +1988,6 @@ namespace Network
 
         public static HashStore Hashes { get { return ItemCatalog.FlippedImages; } set { ItemCatalog.FlippedImages = value; } }
 
-        public void gcy(ObjectList imageList, int framesVersion, int spritesVersion, int templatesVersion, int objectDefinitionsVersion, int mapObjectsVersion, int reserved) { this.Synchronize(imageList, framesVersion, spritesVersion, templatesVersion, objectDefinitionsVersion, mapObjectsVersion, reserved); }
-
         public static void gcy() { ItemCatalog.ClearStorage(); }
 
         public static void gcy(FrameData received) { ItemCatalog.OnImageReceived(received); }

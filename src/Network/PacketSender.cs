@@ -55,7 +55,7 @@ namespace Network
 			Packet packet = new Packet(-44);
 			try
 			{
-				packet.GetBuffer().axb(selection);
+				packet.GetBuffer().WriteInt16(selection);
 				this.Send(packet);
 			}
 			catch (Exception)
@@ -117,7 +117,7 @@ namespace Network
 			try
 			{
 				packet.GetBuffer().axb(command);
-				packet.GetBuffer().axc(command);
+				packet.GetBuffer().WriteInt32(command);
 				this.Send(packet);
 			}
 			catch (Exception)
@@ -130,9 +130,9 @@ namespace Network
 			Packet packet = new Packet(-92);
 			try
 			{
-				packet.GetBuffer().axb((short)tile);
-				packet.GetBuffer().axd((sbyte)option);
-				packet.GetBuffer().axd((sbyte)Gameplay.Hud.dnv().dng);
+				packet.GetBuffer().WriteInt16((short)tile);
+				packet.GetBuffer().WriteSByte((sbyte)option);
+				packet.GetBuffer().WriteSByte((sbyte)Gameplay.Hud.dnv().dng);
 				this.Send(packet);
 			}
 			catch (Exception)
@@ -155,8 +155,8 @@ namespace Network
 			Packet packet = new Packet(-43);
 			try
 			{
-				packet.GetBuffer().axb(command);
-				packet.GetBuffer().axd(value);
+				packet.GetBuffer().WriteInt16(command);
+				packet.GetBuffer().WriteInt32(value);
 				packet.GetBuffer().axb((int)flag);
 				this.Send(packet);
 			}
@@ -176,13 +176,13 @@ namespace Network
 			Packet packet = new Packet(-16);
 			try
 			{
-				packet.GetBuffer().axb((short)formationId);
-				packet.GetBuffer().axb((short)formation.Length);
+				packet.GetBuffer().WriteInt16((short)formationId);
+				packet.GetBuffer().WriteInt16((short)formation.Length);
 				for (int i = 0; i < formation.Length; i++)
 				{
-					packet.GetBuffer().axd((sbyte)formation[i]);
+					packet.GetBuffer().WriteSByte((sbyte)formation[i]);
 				}
-				packet.GetBuffer().axc(0);
+				packet.GetBuffer().WriteInt32(0);
 				this.Send(packet);
 			}
 			catch (Exception)
@@ -195,10 +195,10 @@ namespace Network
 			Packet packet = new Packet(-74);
 			try
 			{
-				packet.GetBuffer().axb(unit.TypeId);
-				packet.GetBuffer().axd((sbyte)(unit.X / 24));
-				packet.GetBuffer().axd((sbyte)(unit.Y / 24));
-				packet.GetBuffer().axd((sbyte)unit.drg);
+				packet.GetBuffer().WriteInt16(unit.TypeId);
+				packet.GetBuffer().WriteSByte((sbyte)(unit.X / 24));
+				packet.GetBuffer().WriteSByte((sbyte)(unit.Y / 24));
+				packet.GetBuffer().WriteSByte((sbyte)unit.drg);
 				this.Send(packet);
 			}
 			catch (IOException)
@@ -212,7 +212,7 @@ namespace Network
 			Packet packet = new Packet(-55);
 			try
 			{
-				packet.GetBuffer().axd(itemId);
+				packet.GetBuffer().WriteInt32(itemId);
 				this.Send(packet);
 			}
 			catch (Exception)
@@ -225,10 +225,10 @@ namespace Network
 			Packet packet = new Packet(-54);
 			try
 			{
-				packet.GetBuffer().axb(unit.TypeId);
-				packet.GetBuffer().axd((sbyte)(unit.X / 24));
-				packet.GetBuffer().axd((sbyte)(unit.Y / 24));
-				packet.GetBuffer().axd(unit.Tint);
+				packet.GetBuffer().WriteInt16(unit.TypeId);
+				packet.GetBuffer().WriteSByte((sbyte)(unit.X / 24));
+				packet.GetBuffer().WriteSByte((sbyte)(unit.Y / 24));
+				packet.GetBuffer().WriteSByte(unit.Tint);
 				this.Send(packet);
 			}
 			catch (Exception)
@@ -254,7 +254,7 @@ namespace Network
 			Packet packet = new Packet(-51);
 			try
 			{
-				packet.GetBuffer().axd(command);
+				packet.GetBuffer().WriteInt32(command);
 				this.Send(packet);
 			}
 			catch (Exception)
@@ -267,7 +267,7 @@ namespace Network
 			Packet packet = new Packet(-60);
 			try
 			{
-				packet.GetBuffer().axd(target);
+				packet.GetBuffer().WriteInt32(target);
 				this.Send(packet);
 			}
 			catch (Exception)
@@ -280,12 +280,12 @@ namespace Network
 			Packet packet = new Packet(-71);
 			try
 			{
-				packet.GetBuffer().axb((short)partyId);
-				packet.GetBuffer().axd((sbyte)first);
-				packet.GetBuffer().axd((sbyte)second);
-				packet.GetBuffer().axd((sbyte)third);
-				packet.GetBuffer().axd((sbyte)fourth);
-				packet.GetBuffer().axd((sbyte)fifth);
+				packet.GetBuffer().WriteInt16((short)partyId);
+				packet.GetBuffer().WriteSByte((sbyte)first);
+				packet.GetBuffer().WriteSByte((sbyte)second);
+				packet.GetBuffer().WriteSByte((sbyte)third);
+				packet.GetBuffer().WriteSByte((sbyte)fourth);
+				packet.GetBuffer().WriteSByte((sbyte)fifth);
 				this.Send(packet);
 			}
 			catch (IOException)
@@ -304,11 +304,11 @@ namespace Network
 			Packet packet = new Packet(-75);
 			try
 			{
-				packet.GetBuffer().axd((sbyte)mode);
-				packet.GetBuffer().axc(text);
+				packet.GetBuffer().WriteSByte((sbyte)mode);
+				packet.GetBuffer().WriteUtf8String(text);
 				if (mode == 1)
 				{
-					packet.GetBuffer().axd(value);
+					packet.GetBuffer().WriteInt32(value);
 				}
 				this.Send(packet);
 			}
@@ -322,7 +322,7 @@ namespace Network
 			Packet packet = new Packet(-76);
 			try
 			{
-				packet.GetBuffer().axc(text);
+				packet.GetBuffer().WriteUtf8String(text);
 				this.Send(packet);
 			}
 			catch (IOException)
@@ -336,7 +336,7 @@ namespace Network
 			try
 			{
 				ItemCatalog.gco.Add(value);
-				packet.GetBuffer().axb(value);
+				packet.GetBuffer().WriteInt16(value);
 				this.Send(packet);
 			}
 			catch (IOException)
@@ -363,7 +363,7 @@ namespace Network
 			Packet packet = new Packet(-104);
 			try
 			{
-				packet.GetBuffer().axd(value);
+				packet.GetBuffer().WriteInt32(value);
 				this.Send(packet);
 			}
 			catch (IOException)

@@ -53,7 +53,7 @@ namespace Network
 			Packet packet = new Packet(97);
 			try
 			{
-				packet.GetBuffer().axd(command);
+				packet.GetBuffer().WriteSByte(command);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -66,9 +66,9 @@ namespace Network
 			Packet packet = new Packet(56);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axd((sbyte)id);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte((sbyte)id);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -81,9 +81,9 @@ namespace Network
 			Packet packet = new Packet(98);
 			try
 			{
-				packet.GetBuffer().axd(first);
-				packet.GetBuffer().axd(second);
-				packet.GetBuffer().axc(text);
+				packet.GetBuffer().WriteSByte(first);
+				packet.GetBuffer().WriteSByte(second);
+				packet.GetBuffer().WriteUtf8String(text);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -134,12 +134,12 @@ namespace Network
 			Packet packet = new Packet(31);
 			try
 			{
-				packet.GetBuffer().axd(first);
-				packet.GetBuffer().axd(second);
-				packet.GetBuffer().axd((sbyte)values.Length);
+				packet.GetBuffer().WriteSByte(first);
+				packet.GetBuffer().WriteSByte(second);
+				packet.GetBuffer().WriteSByte((sbyte)values.Length);
 				for (int i = 0; i < values.Length; i++)
 				{
-					packet.GetBuffer().axd(values[i]);
+					packet.GetBuffer().WriteSByte(values[i]);
 				}
 				this.SendPacket(packet);
 			}
@@ -153,12 +153,12 @@ namespace Network
 			Packet packet = new Packet(31);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axd((sbyte)ids.Length);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte((sbyte)ids.Length);
 				for (int i = 0; i < ids.Length; i++)
 				{
-					packet.GetBuffer().axd(ids[i]);
+					packet.GetBuffer().WriteSByte(ids[i]);
 				}
 				this.SendPacket(packet);
 			}
@@ -172,8 +172,8 @@ namespace Network
 			Packet packet = new Packet(49);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -186,8 +186,8 @@ namespace Network
 			Packet packet = new Packet(53);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -200,10 +200,10 @@ namespace Network
 			Packet packet = new Packet(31);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axd(first);
-				packet.GetBuffer().axd(second);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(first);
+				packet.GetBuffer().WriteSByte(second);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -216,14 +216,14 @@ namespace Network
 			Packet packet = new Packet(32);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axd((sbyte)fifth);
-				packet.GetBuffer().axd((sbyte)sixth);
-				packet.GetBuffer().axd((sbyte)first);
-				packet.GetBuffer().axd((sbyte)second);
-				packet.GetBuffer().axd((sbyte)third);
-				packet.GetBuffer().axd((sbyte)fourth);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte((sbyte)fifth);
+				packet.GetBuffer().WriteSByte((sbyte)sixth);
+				packet.GetBuffer().WriteSByte((sbyte)first);
+				packet.GetBuffer().WriteSByte((sbyte)second);
+				packet.GetBuffer().WriteSByte((sbyte)third);
+				packet.GetBuffer().WriteSByte((sbyte)fourth);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -236,9 +236,9 @@ namespace Network
 			Packet packet = new Packet(31);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axd(value);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(value);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -251,8 +251,8 @@ namespace Network
 			Packet packet = new Packet(113);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -265,13 +265,13 @@ namespace Network
 			Packet packet = new Packet(114);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
 				for (int i = 0; i < values.Length; i++)
 				{
-					packet.GetBuffer().axd((sbyte)values[i]);
+					packet.GetBuffer().WriteSByte((sbyte)values[i]);
 				}
-				packet.GetBuffer().axd(last);
+				packet.GetBuffer().WriteSByte(last);
 				this.SendPacket(packet);
 			}
 			catch (Exception)
@@ -284,8 +284,8 @@ namespace Network
 			Packet packet = new Packet(115);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
 				int lastKind = -1;
 				for (int i = 0; i < 10; i++)
 				{
@@ -296,7 +296,7 @@ namespace Network
 							packet.GetBuffer().axb(-1);
 						}
 						lastKind = tiles[i].kind;
-						packet.GetBuffer().axd(tiles[i].gfd);
+						packet.GetBuffer().WriteSByte(tiles[i].gfd);
 					}
 					else if (lastKind != -1)
 					{
@@ -316,13 +316,13 @@ namespace Network
 			Packet packet = new Packet(116);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
 				for (int i = 0; i < ids.Length; i++)
 				{
 					if (ids[i] != -1)
 					{
-						packet.GetBuffer().axd((sbyte)ids[i]);
+						packet.GetBuffer().WriteSByte((sbyte)ids[i]);
 					}
 				}
 				this.SendPacket(packet);
@@ -337,16 +337,16 @@ namespace Network
 			Packet packet = new Packet(118);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axd((sbyte)count);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte((sbyte)count);
 				for (int i = 0; i < 5; i++)
 				{
 					if (ids[i] == -1)
 					{
 						break;
 					}
-					packet.GetBuffer().axd((sbyte)ids[i]);
+					packet.GetBuffer().WriteSByte((sbyte)ids[i]);
 				}
 				this.SendPacket(packet);
 			}
@@ -360,9 +360,9 @@ namespace Network
 			Packet packet = new Packet(99);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axc(text);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteUtf8String(text);
 				this.SendPacket(packet);
 			}
 			catch (System.IO.IOException)
@@ -375,8 +375,8 @@ namespace Network
 			Packet packet = new Packet(15);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
 				this.SendPacket(packet);
 			}
 			catch (System.IO.IOException)
@@ -389,9 +389,9 @@ namespace Network
 			Packet packet = new Packet(16);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axb(value);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteBool(value);
 				this.SendPacket(packet);
 			}
 			catch (System.IO.IOException)
@@ -404,9 +404,9 @@ namespace Network
 			Packet packet = new Packet(29);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axd(value);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteInt32(value);
 				this.SendPacket(packet);
 			}
 			catch (System.IO.IOException)
@@ -419,9 +419,9 @@ namespace Network
 			Packet packet = new Packet(28);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axc(text);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteUtf8String(text);
 				this.SendPacket(packet);
 			}
 			catch (System.IO.IOException)
@@ -434,9 +434,9 @@ namespace Network
 			Packet packet = new Packet(11);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axd(value);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteInt32(value);
 				this.SendPacket(packet);
 			}
 			catch (System.IO.IOException)
@@ -449,8 +449,8 @@ namespace Network
 			Packet packet = new Packet(30);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
 				this.SendPacket(packet);
 			}
 			catch (System.IO.IOException)
@@ -463,8 +463,8 @@ namespace Network
 			Packet packet = new Packet(114);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
 				for (int row = 0; row < 8; row++)
 				{
 					for (int column = 0; column < 8; column++)
@@ -472,7 +472,7 @@ namespace Network
 						if (cells[row][column].IsPaused)
 						{
 							cells[row][column].IsPaused = false;
-							packet.GetBuffer().axd((sbyte)(row * 8 + column));
+							packet.GetBuffer().WriteSByte((sbyte)(row * 8 + column));
 						}
 					}
 				}
@@ -488,10 +488,10 @@ namespace Network
 			Packet packet = new Packet(31);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axd((sbyte)first);
-				packet.GetBuffer().axd((sbyte)second);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte((sbyte)first);
+				packet.GetBuffer().WriteSByte((sbyte)second);
 				this.SendPacket(packet);
 			}
 			catch (System.IO.IOException)
@@ -504,8 +504,8 @@ namespace Network
 			Packet packet = new Packet(34);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
 				this.SendPacket(packet);
 			}
 			catch (System.IO.IOException)
@@ -518,14 +518,14 @@ namespace Network
 			Packet packet = new Packet(31);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
 				if (slots.GetCount() > 0)
 				{
 					for (int i = 0; i < slots.GetCount(); i++)
 					{
 						Slot slot = (Slot)slots.GetAt(i);
-						packet.GetBuffer().axd((sbyte)slot.Count);
+						packet.GetBuffer().WriteSByte((sbyte)slot.Count);
 						slot.Count = 0;
 					}
 				}
@@ -541,10 +541,10 @@ namespace Network
 			Packet packet = new Packet(115);
 			try
 			{
-				packet.GetBuffer().axd(LobbyScreen.LevelMajor);
-				packet.GetBuffer().axd(LobbyScreen.LevelMinor);
-				packet.GetBuffer().axd(third);
-				packet.GetBuffer().axd(fourth);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMajor);
+				packet.GetBuffer().WriteSByte(LobbyScreen.LevelMinor);
+				packet.GetBuffer().WriteSByte(third);
+				packet.GetBuffer().WriteSByte(fourth);
 				this.SendPacket(packet);
 			}
 			catch (System.IO.IOException)

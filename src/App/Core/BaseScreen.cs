@@ -59,7 +59,7 @@ public abstract class BaseScreen : Controller
 		{
 			GameScreen.BeginCameraTransform(painter);
 		}
-		if ((!Main.sessionGame.__nabfbd10daf8965c8860b3582() && !Main.sessionData.__nabfbd10daf8965c8860b3582()) || GameScreen.CurrentScene == LoadingScreen.GetInstance() || GameScreen.CurrentScene == LoginScreen.GetInstance())
+		if ((!Main.sessionGame.IsConnected() && !Main.sessionData.IsConnected()) || GameScreen.CurrentScene == LoadingScreen.GetInstance() || GameScreen.CurrentScene == LoginScreen.GetInstance())
 		{
 			Fonts.asu.avj(painter, StringResources.ray(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb, GameScreen.SelectedSlot.bqc);
 		}

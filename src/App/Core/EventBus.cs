@@ -124,7 +124,7 @@ namespace App.Core
 			Close();
 			if (gif != null)
 			{
-				gif.__n52971bcba71a75792dbd36ac(text);
+				gif.Say(text);
 			}
 		}
 

@@ -3,6 +3,6 @@ namespace App.Core
 	// a screen with a chat line: the chat box (EventBus) and the emoticon panel (ScrollPanel) hand it the text to send
 	public interface IGameScreen
 	{
-		void __n52971bcba71a75792dbd36ac(string text);
+		void Say(string text);
 	}
 }

@@ -398,8 +398,8 @@ namespace App.Core
 		// the connection could not be made
 		public void FlushPending()
 		{
-			Main.sessionGame.fby();
-			Main.sessionData.fby();
+			Main.sessionGame.Disconnect();
+			Main.sessionData.Disconnect();
 			GameScreen.ShowDialog(StringTable.Text321, new SceneController.ReturnToMainCallback());
 		}
 

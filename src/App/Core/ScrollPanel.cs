@@ -403,7 +403,7 @@ public class ScrollPanel: Controller{
 								prefix = StringResources.rav();
 							}
 							if( listener == null ){
-								EventBus.gic.gif.__n52971bcba71a75792dbd36ac( prefix + selectedIndex );
+								EventBus.gic.gif.Say( prefix + selectedIndex );
 							}else{
 								listener.OnIndexChanged( 1 );
 								listener.OnCommand( prefix + selectedIndex );

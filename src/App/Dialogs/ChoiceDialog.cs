@@ -124,7 +124,7 @@ namespace App.Dialogs
 			painter.DrawImageTopLeft(headerIcon, centerX - panelWidth / 2 + 15, centerY - panelHeight / 2 + Fonts.atq.avl() + 7);
 			Fonts.auc.avj(painter, GameScreen.FormatTime(TargetIndex), centerX - panelWidth / 2 + 15 + headerIcon.TileWidth() + 5, centerY - panelHeight / 2 + Fonts.atq.avl() + 7 + headerIcon.TileHeight() / 2 - Fonts.auc.avl() / 2, 0);
 			Fonts.atw.avj(painter, StringTable.Text592 + count, centerX + panelWidth / 2 - 15, centerY - panelHeight / 2 + Fonts.atq.avl() + 7, 1);
-			MainScene.izm.fyk(painter, centerX - panelWidth / 2 + 35 + GameBootstrap.Connection.khq + 15, centerY - panelHeight / 2 + Fonts.atq.avl() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 20 + GameBootstrap.Connection.khp / 2, false);
+			MainScene.izm.DrawOverlay(painter, centerX - panelWidth / 2 + 35 + GameBootstrap.Connection.khq + 15, centerY - panelHeight / 2 + Fonts.atq.avl() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 20 + GameBootstrap.Connection.khp / 2, false);
 			if (Index != -1 && Index < items.GetCount())
 			{
 				DrawItemDetails(painter, centerX - panelWidth / 2 + 35 + GameBootstrap.Connection.khq + 35 + 20, centerY - panelHeight / 2 + Fonts.atq.avl() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2, (ChoiceDialog.ChoiceItem)items.GetAt(Index));
@@ -208,7 +208,7 @@ namespace App.Dialogs
 			}
 			if (MainScene.izm != null)
 			{
-				MainScene.izm.bvj();
+				MainScene.izm.AdvanceAnimation();
 			}
 			if (scrollVelocity != 0)
 			{

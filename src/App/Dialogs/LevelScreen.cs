@@ -1014,11 +1014,11 @@ namespace App.Dialogs {
           GameScreen.OpenWaitBox();
           break;
         case 100:
-          PacketSender.GetInstance().SendTextCommand(GameScreen.ModalScreen.ieh(), 0, 0);
+          PacketSender.GetInstance().SendTextCommand(GameScreen.ModalScreen.GetText(), 0, 0);
           GameScreen.CloseOverlays();
           break;
         case 101:
-          PacketSender4.GetInstance().SendStringSbyte(GameScreen.ModalScreen.ieh(), 0);
+          PacketSender4.GetInstance().SendStringSbyte(GameScreen.ModalScreen.GetText(), 0);
           break;
       }
     }
@@ -1026,7 +1026,7 @@ namespace App.Dialogs {
     public void ShowLoadError(short code, string message) {
       GameScreen.CloseOverlays();
       if (code == 0) {
-        GameScreen.MessageBox.kds(message, new DrawCommand(StringTable.Text014, 50), new DrawCommand(StringTable.Text015, 51));
+        GameScreen.MessageBox.Open(message, new DrawCommand(StringTable.Text014, 50), new DrawCommand(StringTable.Text015, 51));
         return;
       }
       GameScreen.OpenDialog(message);
@@ -1142,7 +1142,7 @@ namespace App.Dialogs {
       base.OnKey(index);
     }
 
-    public void __n52971bcba71a75792dbd36ac(string message) { ShowMessage(message); }
+    public void Say(string message) { ShowMessage(message); }
 
     public void ShowMessage(string message) {
       MainScene.jaw().jbf(message);
@@ -1419,7 +1419,7 @@ namespace App.Dialogs {
       }
       Gameplay.Hud.dko = index;
       Gameplay.Hud.dnv().dok();
-      GameScreen.HudPanel.bzj(Gameplay.Hud.dko);
+      GameScreen.HudPanel.SetTarget(Gameplay.Hud.dko);
     }
 
     public void ShowUnitList(sbyte kind, string title, string[] names, short[] spritesA, short[] levels, string[] descriptions, string[] levelNames, int[] costs, short[] spritesB) {

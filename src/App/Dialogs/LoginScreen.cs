@@ -540,7 +540,7 @@ namespace App.Dialogs {
                         MainScene.jaw().ShowExitPrompt();
                         break;
                     case 100: {
-                            string text = GameScreen.ModalScreen.ieh();
+                            string text = GameScreen.ModalScreen.GetText();
                             if (!text.Equals(StringResources.GetString5()))
                                 this.ShowNotice(text);
                             break;
@@ -989,7 +989,7 @@ namespace App.Dialogs {
                     GameScreen.CloseOverlays();
                     GameScreen.ResetGame();
                     return;
-                } else if (!Main.sessionGame.__nabfbd10daf8965c8860b3582() && !Main.sessionData.__nabfbd10daf8965c8860b3582())
+                } else if (!Main.sessionGame.IsConnected() && !Main.sessionData.IsConnected())
                     GameScreen.LoadCurrentTile();
                 if (isInLobby && (this.menuState == 0 && this.menuLabels.Length == 4 && this.accountId.Equals(StringResources.GetString5()) || this.menuState == 1 && this.menuLabels.Length == 5))
                     PacketSender4.GetInstance().SendEmptyTl();
@@ -1051,7 +1051,7 @@ namespace App.Dialogs {
 
                 public void Invoke(string a)
                 {
-                    GameScreen.ModalScreen.ieh();
+                    GameScreen.ModalScreen.GetText();
                     if (!a.Equals(StringResources.GetString5()))
                         this.owner.ShowNotice(a);
                 }
@@ -1128,10 +1128,10 @@ namespace App.Dialogs {
                     LoadingScreen.Instance = null;
                     PlayerStore.glm = null;
                     LoadingScreen.GetInstance().Reset6();
-                    Main.sessionGame.fbw();
-                    Main.sessionGame.fby();
-                    Main.sessionData.fbw();
-                    Main.sessionData.fby();
+                    Main.sessionGame.ClearPending();
+                    Main.sessionGame.Disconnect();
+                    Main.sessionData.ClearPending();
+                    Main.sessionData.Disconnect();
                     LoadingScreen.GetInstance().Show();
                 }
             }
@@ -1141,7 +1141,7 @@ namespace App.Dialogs {
             {
                 public void Execute()
                 {
-                    if (!Main.sessionData.__nabfbd10daf8965c8860b3582() && !Main.sessionGame.__nabfbd10daf8965c8860b3582())
+                    if (!Main.sessionData.IsConnected() && !Main.sessionGame.IsConnected())
                         GameScreen.LoadCurrentTile();
                     if (LoginScreen.GetInstance().isCountingDown)
                     {

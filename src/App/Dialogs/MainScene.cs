@@ -428,7 +428,7 @@ namespace App.Dialogs
 		}
 
 		// the chat box's text: what the player says to the map
-		public void __n52971bcba71a75792dbd36ac(string text)
+		public void Say(string text)
 		{
 			if (text.Trim().Length > 0)
 			{
@@ -457,13 +457,13 @@ namespace App.Dialogs
 		{
 			if (Main.sessionGame != null)
 			{
-				Main.sessionGame.fbw();
-				Main.sessionGame.fby();
+				Main.sessionGame.ClearPending();
+				Main.sessionGame.Disconnect();
 			}
 			if (Main.sessionData != null)
 			{
-				Main.sessionData.fbw();
-				Main.sessionData.fby();
+				Main.sessionData.ClearPending();
+				Main.sessionData.Disconnect();
 			}
 			GameState.imz.Clear();
 			GameState.imy.Clear();

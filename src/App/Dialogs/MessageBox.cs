@@ -59,8 +59,6 @@ namespace App.Dialogs
 			return MainWidget.GetText();
 		}
 
-		public string ieh() { return GetText(); }
-
 		public TextField TextInput { get { return MainWidget; } }
 
 		public string[] GetAllTexts()
@@ -196,8 +194,6 @@ namespace App.Dialogs
 			Show(a);
 			BuildLayout();
 		}
-
-		public void iej(string a, IMessageSink d, int c, BaseScreen b) { Show(a, d, c, b); }
 
 		public void Show(string a, IMessageSink d, int c, BaseScreen b)
 		{

@@ -215,12 +215,6 @@ namespace App.Dialogs
 
 		public void ShowConfirm(string message, DrawCommand leftButton, DrawCommand rightButton) { Open(message, leftButton, rightButton); }
 
-		public void kds(string message, DrawCommand centerButton) { Open(message, centerButton); }
-
-		public void kds(string message, DrawCommand leftButton, DrawCommand rightButton) { Open(message, leftButton, rightButton); }
-
-		public void kds(string message, DrawCommand leftButton, DrawCommand centerButton, DrawCommand rightButton) { Open(message, leftButton, centerButton, rightButton); }
-
 		public bool IsOpen { get { return GameScreen.ActiveModal == this; } }
 
 		public void OpenLines(string[] lines, DrawCommand centerButton)
@@ -664,11 +658,11 @@ namespace App.Dialogs
 			}
 			if (this.leftActor != null)
 			{
-				this.leftActor.__nabfbd10daf8965c8860b3582();
+				this.leftActor.AdvanceAnimation();
 			}
 			if (this.rightActor != null)
 			{
-				this.rightActor.__nabfbd10daf8965c8860b3582();
+				this.rightActor.AdvanceAnimation();
 			}
 			if (this.IsSpeaking)
 			{

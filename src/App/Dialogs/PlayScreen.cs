@@ -806,7 +806,7 @@ namespace App.Dialogs
             GameScreen.ScreenLimits.DrawOverlay(painter);
             GameScreen.BeginCameraTransform(painter);
         }
-        public void __n52971bcba71a75792dbd36ac(string text) { ShowMessage(text); }
+        public void Say(string text) { ShowMessage(text); }
 
         public void ShowMessage(string text)
         {

@@ -56,8 +56,8 @@ namespace App.Dialogs
 		
 		public override void Show ()
 		{
-			Main.sessionGame.fby ();
-			Main.sessionData.fby ();
+			Main.sessionGame.Disconnect ();
+			Main.sessionData.Disconnect ();
 			base.Show ();
 			ComputeLayout ();
 			sourceIndex = 0;
@@ -430,7 +430,7 @@ namespace App.Dialogs
 			GameScreen.FlushCanvas (a);
 		}
 		
-		public void __nabfbd10daf8965c8860b3582 (string a) { LoadLevelData (a); }
+		public void OnResponse (string a) { LoadLevelData (a); }
 
 		public void LoadLevelData (string a)
 		{
@@ -504,7 +504,7 @@ namespace App.Dialogs
 		{
 			public void Invoke (string a)
 			{
-				GameScreen.ModalScreen.ieh ();
+				GameScreen.ModalScreen.GetText ();
 				if (a.Equals (StringResources.GetString5 ())) {
 					return;
 				}

@@ -42,18 +42,18 @@ namespace App.Dialogs
 			this.ItemUp = new DrawCommand(StringTable.ToTitleCaseText(StringTable.Text330), 1);
 			Item A_ = new Item();
 			A_.dqe = ((TileRenderer)tier10Items.GetAt(0)).spriteId;
-			GameBootstrap.Connection.bvc(A_);
+			GameBootstrap.Connection.AddItem(A_);
 			Item A_2 = new Item();
 			A_2.dqe = ((TileRenderer)tier20Items.GetAt(0)).spriteId;
-			GameBootstrap.Connection.bvc(A_2);
+			GameBootstrap.Connection.AddItem(A_2);
 			Item A_3 = new Item();
 			A_3.dqe = 4;
-			GameBootstrap.Connection.bvc(A_3);
+			GameBootstrap.Connection.AddItem(A_3);
 			Item A_4 = new Item();
 			A_4.dqe = ((TileRenderer)tier50Items.GetAt(0)).spriteId;
-			GameBootstrap.Connection.bvc(A_4);
-			GameBootstrap.Connection.bvc(new Item(0));
-			GameBootstrap.Connection.bvt();
+			GameBootstrap.Connection.AddItem(A_4);
+			GameBootstrap.Connection.AddItem(new Item(0));
+			GameBootstrap.Connection.SortItems();
 			LoadLayout();
 			GameScreen.Backdrop.LoadNoticeSprite();
 			base.Show();
@@ -133,8 +133,8 @@ namespace App.Dialogs
 			{
 				ShiftSelection(0, j);
 			}
-			GameBootstrap.Connection.bvt();
-			GameBootstrap.Connection.bvd(0);
+			GameBootstrap.Connection.SortItems();
+			GameBootstrap.Connection.SetAnimFrame(0);
 		}
 
 		protected void StartGame()
@@ -146,7 +146,7 @@ namespace App.Dialogs
 			}
 			GameScreen.IsSoundOn = false;
 			GameScreen.OpenWaitMessage(StringTable.Text202 + StringResources.GetString3());
-			if (!Main.sessionData.__nabfbd10daf8965c8860b3582() && !Main.sessionGame.__nabfbd10daf8965c8860b3582())
+			if (!Main.sessionData.IsConnected() && !Main.sessionGame.IsConnected())
 			{
 				GameScreen.LoadCurrentTile();
 			}
@@ -181,7 +181,7 @@ namespace App.Dialogs
 			{
 				this.shakeTicks--;
 			}
-			GameBootstrap.Connection.bvl();
+			GameBootstrap.Connection.AdvanceAnimation();
 			CameraViewport.GetShared().Tick();
 		}
 
@@ -262,7 +262,7 @@ namespace App.Dialogs
 					break;
 				}
 			}
-			GameBootstrap.Connection.bvt();
+			GameBootstrap.Connection.SortItems();
 		}
 
 		public void CycleMode(int A_1)
@@ -318,7 +318,7 @@ namespace App.Dialogs
 					hi.dqe = ((TileRenderer)tier10Items.GetAt(filterIndex)).spriteId;
 				}
 			}
-			GameBootstrap.Connection.bvt();
+			GameBootstrap.Connection.SortItems();
 		}
 
 		public override void Draw(GuiPainter A_1)

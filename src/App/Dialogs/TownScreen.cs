@@ -252,8 +252,6 @@ namespace App.Dialogs
             return Instance;
         }
 
-        public static TownScreen hss() { return GetInstance(); }
-
         public static ObjectList[] Drops { get { return launchedItems; } }
 
         public static ObjectList[] hot { get { return launchedItems; } }
@@ -297,8 +295,6 @@ namespace App.Dialogs
         public void RefreshTile(int slot) { RefreshCell(slot); }
 
         public bool CollectItem(short itemId, int unitId) { return UseStorageItem(itemId, unitId); }
-
-        public bool htj(short itemId, int unitId) { return UseStorageItem(itemId, unitId); }
 
         static TownScreen()
         {
@@ -536,7 +532,7 @@ namespace App.Dialogs
             PacketSender3.GetInstance().SendIntCode61(activeCityId);
         }
 
-        public void ShowNamedDialog(string text) => GameScreen.MessageBox.kds(text, new DrawCommand(StringTable.Text028, 1, (Controller)this), new DrawCommand(StringTable.Text029, 2, (Controller)this), GameScreen.CloseAction);
+        public void ShowNamedDialog(string text) => GameScreen.MessageBox.Open(text, new DrawCommand(StringTable.Text028, 1, (Controller)this), new DrawCommand(StringTable.Text029, 2, (Controller)this), GameScreen.CloseAction);
 
         public void ShowCellMenu(TileOverlay cell)
         {
@@ -720,7 +716,7 @@ namespace App.Dialogs
                     PacketSender3.GetInstance().SendIntCode93(1);
                     break;
                 case 12:
-                    GameScreen.MessageBox.kds(StringTable.Text335, new DrawCommand(StringTable.Text014, 15, (Controller)this), GameScreen.CloseAction);
+                    GameScreen.MessageBox.Open(StringTable.Text335, new DrawCommand(StringTable.Text014, 15, (Controller)this), GameScreen.CloseAction);
                     break;
                 case 13:
                     PacketSender3.GetInstance().SendOptionalPairCode94(1, 1);
@@ -3075,7 +3071,7 @@ namespace App.Dialogs
             if (GameState.imm == 24 || GameState.imm == 53)
             {
                 GameScreen.OverlayScreen = null;
-                GameScreen.MessageBox.kds(StringTable.Text157, new DrawCommand(StringTable.Text025, 8, (Controller)this));
+                GameScreen.MessageBox.Open(StringTable.Text157, new DrawCommand(StringTable.Text025, 8, (Controller)this));
             }
         }
 
@@ -4386,7 +4382,7 @@ namespace App.Dialogs
 
             public void Execute()
             {
-                GameScreen.ModalScreen.iej(StringTable.Text093, new PurchaseQuantityPrompt(this.itemId, 0), TouchKeyboard.NumericMode, GameScreen.CurrentScene);
+                GameScreen.ModalScreen.Show(StringTable.Text093, new PurchaseQuantityPrompt(this.itemId, 0), TouchKeyboard.NumericMode, GameScreen.CurrentScene);
             }
 
             private readonly TownScreen screen;
@@ -4584,7 +4580,7 @@ namespace App.Dialogs
 
             public void Execute()
             {
-                GameScreen.ModalScreen.iej(StringTable.Text313, new SellQuantityPrompt(this.screen, this.template.Id), TouchKeyboard.NumericMode, GameScreen.CurrentScene);
+                GameScreen.ModalScreen.Show(StringTable.Text313, new SellQuantityPrompt(this.screen, this.template.Id), TouchKeyboard.NumericMode, GameScreen.CurrentScene);
             }
 
             private readonly TownScreen screen;
@@ -4674,7 +4670,7 @@ namespace App.Dialogs
 
             public void Execute()
             {
-                GameScreen.ModalScreen.iej(StringTable.Text313, new TownScreen.SellQuantityPrompt(this.screen, this.item.Level), TouchKeyboard.NumericMode, GameScreen.CurrentScene);
+                GameScreen.ModalScreen.Show(StringTable.Text313, new TownScreen.SellQuantityPrompt(this.screen, this.item.Level), TouchKeyboard.NumericMode, GameScreen.CurrentScene);
             }
 
             private readonly TownScreen screen;

@@ -918,7 +918,7 @@ namespace App.Lobby
 			}
 		}
 
-		public void __n52971bcba71a75792dbd36ac(string message) { SendChat(message); }
+		public void Say(string message) { SendChat(message); }
 
 		public virtual void SendChat(string message)
 		{
@@ -1098,8 +1098,6 @@ namespace App.Lobby
 		public static int SeatOf(int pPlayerId) { return FindPlayerIndex(pPlayerId); }
 
 		public static int SeatIndexOf(int pPlayerId) { return FindPlayerIndex(pPlayerId); }
-
-		public static int __n648adff0da05c86c04b2700b(int pPlayerId) { return FindPlayerIndex(pPlayerId); }
 
 		public void UpdateIdle() { UpdateTimer(); }
 

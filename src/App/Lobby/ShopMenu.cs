@@ -221,7 +221,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 
 	private void ReturnToMarket()
 	{
-		GameScreen.HudPanel.bzj();
+		GameScreen.HudPanel.Stop();
 		Network.PacketSender2.GetInstance().SendHeartbeat();
 		GameScreen.InputMode = 0;
 		Game.Screens.MarketMenu.GetInstance().Show();

@@ -52,7 +52,7 @@ namespace Game.Enemies
 			{
 				IsHunting = false;
 				CanPursue = false;
-				if (TownScreen.hss().htj(TargetId, Team))
+				if (TownScreen.GetInstance().UseStorageItem(TargetId, Team))
 				{
 					TargetId = -1;
 				}

@@ -29,7 +29,7 @@ namespace Game.Enemies
 		{
 			public void Execute()
 			{
-				TownScreen.hss().ClearPending();
+				TownScreen.GetInstance().ClearPending();
 				GameScreen.CloseOverlays();
 			}
 			public QuitAction()
@@ -101,7 +101,7 @@ namespace Game.Enemies
 				IsHunting = false;
 				CanPursue = false;
 				PauseTicks = 200;
-				if (TownScreen.hss().htj(TargetId, Team))
+				if (TownScreen.GetInstance().UseStorageItem(TargetId, Team))
 				{
 					TargetId = -1;
 				}

@@ -126,7 +126,7 @@ namespace Game.Screens
         
         protected void OpenPanel()
         {
-            GameScreen.MessageBox.kds(StringTable.Text047, new DrawCommand(StringTable.Text014, 0, this), GameScreen.CloseAction);
+            GameScreen.MessageBox.Open(StringTable.Text047, new DrawCommand(StringTable.Text014, 0, this), GameScreen.CloseAction);
         }
         
         private static void SwapItems(ObjectList javaBaseArrayList, int a, int b)
@@ -775,7 +775,7 @@ namespace Game.Screens
             requiresLowest = false;
             if (playerId != -1)
             {
-                int num = __n648adff0da05c86c04b2700b(playerId);
+                int num = FindPlayerIndex(playerId);
                 BuildPreview(cards, SlotOrder[num]);
             }
             if (playerId == GameBootstrap.Connection.Team)

@@ -224,7 +224,7 @@ namespace Game.Screens
 			}
 			case 1:
 				ReelGame.spinState = 1;
-				GameScreen.HudPanel.bzj();
+				GameScreen.HudPanel.Stop();
 				PacketSender4.GetInstance().SendEmptyTg();
 				ReelGame.RestartRound();
 				GameScreen.OpenWaitBox();
