@@ -43,7 +43,7 @@ namespace Core {
 
     public void SetText (string text, bool wrapped, sbyte active = 0) {
       Text = text;
-      Text = Fonts.TextMetrics.avk (Text, GameScreen.ScreenWidth / 3 * 2)[0];
+      Text = Fonts.TextMetrics.WrapText (Text, GameScreen.ScreenWidth / 3 * 2)[0];
       if (!text.Equals(StringResources.GetString5())) {
         WrappedText line = new WrappedText (text, wrapped);
         line.IsActive = active != 0;

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Core
 {
 	// A text style: size, colour and weight of the text GuiPainter draws as a label.
-	// The fonts are loaded by Fonts.avk() (GameScreen.InitializeSession); screens may build their own with the constructor.
+	// The fonts are loaded by Fonts.LoadFonts() (GameScreen.InitializeSession); screens may build their own with the constructor.
 	// Text is measured from the size: each character is CharWidth wide, each line avl() high.
 	public class Fonts
 	{
@@ -121,7 +121,7 @@ namespace Core
 		}
 
 		// loads the fonts
-		public static void avk()
+		public static void LoadFonts()
 		{
 			int white = 16777215;
 			int yellow = 16770048;
@@ -154,9 +154,9 @@ namespace Core
 		}
 
 		// draws text at (x, y), its top at y; align 0: x is the left edge, 1: the right edge, 2: the centre
-		public void avj(GuiPainter painter, string text, float x = 0f, float y = 0f, int align = 0)
+		public void DrawText(GuiPainter painter, string text, float x = 0f, float y = 0f, int align = 0)
 		{
-			int width = this.avk(text);
+			int width = this.MeasureWidth(text);
 			if (align == 1)
 			{
 				x -= (float)width;
@@ -176,16 +176,11 @@ namespace Core
 
 		public void DrawString(GuiPainter painter, string text, float x, float y, int align = 0)
 		{
-			this.avj(painter, text, x, y, align);
-		}
-
-		public void DrawText(GuiPainter painter, string text, float x, float y, int align = 0)
-		{
-			this.avj(painter, text, x, y, align);
+			this.DrawText(painter, text, x, y, align);
 		}
 
 		// width of a text
-		public int avk(string text)
+		public int MeasureWidth(string text)
 		{
 			if (text == null)
 			{
@@ -194,54 +189,44 @@ namespace Core
 			return text.Length * this.CharWidth;
 		}
 
-		public int MeasureWidth(string text)
-		{
-			return this.avk(text);
-		}
-
 		public int GetWidth(string text)
 		{
-			return this.avk(text);
+			return this.MeasureWidth(text);
 		}
 
 		public int GetTextWidth(string text)
 		{
-			return this.avk(text);
+			return this.MeasureWidth(text);
 		}
 
 		public int StringWidth(string text)
 		{
-			return this.avk(text);
+			return this.MeasureWidth(text);
 		}
 
 		public int MeasureString(string text)
 		{
-			return this.avk(text);
+			return this.MeasureWidth(text);
 		}
 
 		// height of a line
-		public int avl()
+		public int GetLineHeight()
 		{
 			return this.Size + this.Size / 2;
 		}
 
 		public int GetHeight()
 		{
-			return this.avl();
+			return this.GetLineHeight();
 		}
 
 		public int LineHeight()
 		{
-			return this.avl();
-		}
-
-		public int GetLineHeight()
-		{
-			return this.avl();
+			return this.GetLineHeight();
 		}
 
 		// splits a text into lines no wider than width: at its line breaks, then between words, a word wider than a line by characters
-		public string[] avn(string text, int width)
+		public string[] WrapText(string text, int width)
 		{
 			ArrayList lines = new ArrayList();
 			if (text == null)
@@ -257,7 +242,7 @@ namespace Core
 				{
 					string word = words[j];
 					string joined = (line.Length == 0) ? word : (line + " " + word);
-					if (this.avk(joined) <= width)
+					if (this.MeasureWidth(joined) <= width)
 					{
 						line = joined;
 						continue;
@@ -266,7 +251,7 @@ namespace Core
 					{
 						lines.Add(line);
 					}
-					while (word.Length > 1 && this.avk(word) > width)
+					while (word.Length > 1 && this.MeasureWidth(word) > width)
 					{
 						int fit = width / this.CharWidth;
 						if (fit < 1)
@@ -283,29 +268,19 @@ namespace Core
 			return (string[])lines.ToArray(typeof(string));
 		}
 
-		public ObjectList avj(string text, int width)
+		public ObjectList WrapToList(string text, int width)
 		{
-			return new ObjectList(new ArrayList(this.avn(text, width)));
-		}
-
-		public string[] avk(string text, int width)
-		{
-			return this.avn(text, width);
+			return new ObjectList(new ArrayList(this.WrapText(text, width)));
 		}
 
 		public string[] SplitLines(string text, int width)
 		{
-			return this.avn(text, width);
+			return this.WrapText(text, width);
 		}
 
 		public string[] WrapLines(string text, int width)
 		{
-			return this.avn(text, width);
-		}
-
-		public string[] WrapText(string text, int width)
-		{
-			return this.avn(text, width);
+			return this.WrapText(text, width);
 		}
 	}
 }

@@ -272,19 +272,19 @@ public class Actor : Walker
     if (ReelGame.isReady || this.IsFrozen)
       return;
     byte margin = 5;
-    int secondX = (int) margin + Fonts.atb.avk(GameScreen.FormatNumber(GameBootstrap.Connection.Stats[0])) + BattlePreviewScreen.GetInstance().PartIcons[0].alz() + 5;
-    int thirdX = secondX + Fonts.atb.avk(GameScreen.FormatNumber(GameBootstrap.Connection.Stats[2] + ((object) GameScreen.CurrentScene == (object) Hud.dnv() ? 0 : GameBootstrap.Connection.BonusValue))) + BattlePreviewScreen.GetInstance().PartIcons[1].alz() + 5;
-    int totalWidth = thirdX + Fonts.atb.avk(GameScreen.FormatNumber(GameBootstrap.Connection.BonusValue)) + BattlePreviewScreen.GetInstance().PartIcons[4].alz() + 5;
+    int secondX = (int) margin + Fonts.atb.MeasureWidth(GameScreen.FormatNumber(GameBootstrap.Connection.Stats[0])) + BattlePreviewScreen.GetInstance().PartIcons[0].alz() + 5;
+    int thirdX = secondX + Fonts.atb.MeasureWidth(GameScreen.FormatNumber(GameBootstrap.Connection.Stats[2] + ((object) GameScreen.CurrentScene == (object) Hud.dnv() ? 0 : GameBootstrap.Connection.BonusValue))) + BattlePreviewScreen.GetInstance().PartIcons[1].alz() + 5;
+    int totalWidth = thirdX + Fonts.atb.MeasureWidth(GameScreen.FormatNumber(GameBootstrap.Connection.BonusValue)) + BattlePreviewScreen.GetInstance().PartIcons[4].alz() + 5;
     int left = posx - ((object) GameScreen.CurrentScene == (object) Hud.dnv() ? totalWidth : thirdX);
     tempGraphics.DrawImageAt(BattlePreviewScreen.GetInstance().PartIcons[0], (float) (left + (int) margin), (float) posy, 3);
     tempGraphics.DrawImageAt(BattlePreviewScreen.GetInstance().PartIcons[1], (float) (left + secondX), (float) posy, 3);
     if ((object) GameScreen.CurrentScene == (object) Hud.dnv())
       tempGraphics.DrawImageAt(BattlePreviewScreen.GetInstance().PartIcons[4], (float) (left + thirdX), (float) posy, 3);
-    Fonts.atb.avj(tempGraphics, GameScreen.FormatNumber(GameBootstrap.Connection.Stats[0]) ?? StringResources.GetString5(), (float) (left + (int) margin + BattlePreviewScreen.GetInstance().PartIcons[0].alz() / 2), (float) (posy - Fonts.atb.avl() / 2 - 2), 0);
-    Fonts.atb.avj(tempGraphics, GameScreen.FormatNumber(GameBootstrap.Connection.Stats[2] + ((object) GameScreen.CurrentScene == (object) Hud.dnv() ? 0 : GameBootstrap.Connection.BonusValue)), (float) (left + secondX + BattlePreviewScreen.GetInstance().PartIcons[1].alz() / 2), (float) (posy - Fonts.atb.avl() / 2 - 2), 0);
+    Fonts.atb.DrawText(tempGraphics, GameScreen.FormatNumber(GameBootstrap.Connection.Stats[0]) ?? StringResources.GetString5(), (float) (left + (int) margin + BattlePreviewScreen.GetInstance().PartIcons[0].alz() / 2), (float) (posy - Fonts.atb.GetLineHeight() / 2 - 2), 0);
+    Fonts.atb.DrawText(tempGraphics, GameScreen.FormatNumber(GameBootstrap.Connection.Stats[2] + ((object) GameScreen.CurrentScene == (object) Hud.dnv() ? 0 : GameBootstrap.Connection.BonusValue)), (float) (left + secondX + BattlePreviewScreen.GetInstance().PartIcons[1].alz() / 2), (float) (posy - Fonts.atb.GetLineHeight() / 2 - 2), 0);
     if (!((object) GameScreen.CurrentScene == (object) Hud.dnv()))
       return;
-    Fonts.atb.avj(tempGraphics, GameScreen.FormatNumber(GameBootstrap.Connection.BonusValue), (float) (left + thirdX + BattlePreviewScreen.GetInstance().PartIcons[1].alz() / 2), (float) (posy - Fonts.atb.avl() / 2 - 2), 0);
+    Fonts.atb.DrawText(tempGraphics, GameScreen.FormatNumber(GameBootstrap.Connection.BonusValue), (float) (left + thirdX + BattlePreviewScreen.GetInstance().PartIcons[1].alz() / 2), (float) (posy - Fonts.atb.GetLineHeight() / 2 - 2), 0);
   }
 
   public void DrawLabel(GuiPainter graphics, int x, int tempPosy, bool isDrawName, bool isDrawIcon)
@@ -297,24 +297,24 @@ public class Actor : Walker
     if ((int) this.HeldItem != -1)
     {
       iconShift = 7;
-      ItemCatalog.gcy(graphics, (int) this.HeldItem, x + (int) Actor.facingOffsets[(int) this.Layer] - (int) this.LabelWidth / 2 - 4, top + Fonts.asx.avl() / 2 + 1, 3);
+      ItemCatalog.gcy(graphics, (int) this.HeldItem, x + (int) Actor.facingOffsets[(int) this.Layer] - (int) this.LabelWidth / 2 - 4, top + Fonts.asx.GetLineHeight() / 2 + 1, 3);
       if ((sbyte) 9 == this.ExtraKind || (sbyte) 8 == this.ExtraKind)
       {
         int index = (sbyte) 9 == this.ExtraKind ? 0 : 1;
-        EffectSprites[index].DrawTile(this.effectFrame / EffectSprites[index].TileCount, x + (int) Actor.facingOffsets[(int) this.Layer] - (int) this.LabelWidth / 2 - 4, top + Fonts.asx.avl() / 2, 3, graphics);
+        EffectSprites[index].DrawTile(this.effectFrame / EffectSprites[index].TileCount, x + (int) Actor.facingOffsets[(int) this.Layer] - (int) this.LabelWidth / 2 - 4, top + Fonts.asx.GetLineHeight() / 2, 3, graphics);
       }
     }
     int left = x + ((int) Actor.facingOffsets[(int) this.Layer] + iconShift);
     if ((int) this.BadgeFrame != -1)
-      DigitSprite.DrawTileScaled((int) this.BadgeFrame, (float) (left + (int) this.LabelWidth / 2 + 7 + ((int) this.SecondaryItem != -1 ? ItemCatalog.gde((int) this.SecondaryItem).csj.alz() : 0)), (float) (top + Fonts.asx.avl() / 2) + 1.5f, 0, 3, graphics);
+      DigitSprite.DrawTileScaled((int) this.BadgeFrame, (float) (left + (int) this.LabelWidth / 2 + 7 + ((int) this.SecondaryItem != -1 ? ItemCatalog.gde((int) this.SecondaryItem).csj.alz() : 0)), (float) (top + Fonts.asx.GetLineHeight() / 2) + 1.5f, 0, 3, graphics);
     if ((int) this.SecondaryItem != -1)
       ItemCatalog.gcy(graphics, (int) this.SecondaryItem, left + (int) this.LabelWidth / 2 + 7, top + Controller.bpa / 2 + 1, 3);
     if (isDrawIcon)
       this.DrawItemSprite(graphics, left, top);
     if ((int) this.Team == (int) GameBootstrap.Connection.Team)
-      Fonts.asx.avj(graphics, this.Label, (float) left, (float) top, 2);
+      Fonts.asx.DrawText(graphics, this.Label, (float) left, (float) top, 2);
     else
-      Fonts.FontRenderer.avj(graphics, this.Label, (float) left, (float) top, 2);
+      Fonts.FontRenderer.DrawText(graphics, this.Label, (float) left, (float) top, 2);
   }
 
   public void DrawItemSprite(GuiPainter graphics, int x, int tempPosy)
@@ -324,7 +324,7 @@ public class Actor : Walker
     CardInfo card = ItemCatalog.gcz((int) this.OverlayItem);
     if (card == null)
       return;
-    graphics.DrawImageAt(card.ctb(-1), (float) x, (float) (tempPosy - Fonts.asx.avl() / 2), 3);
+    graphics.DrawImageAt(card.ctb(-1), (float) x, (float) (tempPosy - Fonts.asx.GetLineHeight() / 2), 3);
   }
 
   public void SetScoreDisplay(int money)
@@ -363,7 +363,7 @@ public class Actor : Walker
       this.ShortName = name.Substring(0, 6) + StringResources.pce();
     else
       this.ShortName = name;
-    this.LabelWidth = (short) Fonts.FontRenderer.avk(name);
+    this.LabelWidth = (short) Fonts.FontRenderer.MeasureWidth(name);
   }
 
   public void SetForm(int type)

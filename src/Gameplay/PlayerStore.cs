@@ -219,12 +219,12 @@ namespace Gameplay
 		public override void Draw(GuiPainter painter)
 		{
 			GameScreen.BeginFixedTransform(painter);
-			Fonts.Default.avj(painter, Caption, (float)(GameScreen.ScreenWidth / 2), 30f, 2);
+			Fonts.Default.DrawText(painter, Caption, (float)(GameScreen.ScreenWidth / 2), 30f, 2);
 			for (int i = 0; i < Lines.GetCount(); i++)
 			{
-				Fonts.Default.avj(painter, (string)Lines.GetAt(i), 20f, (float)(50 + i * Fonts.Default.avl()), 0);
+				Fonts.Default.DrawText(painter, (string)Lines.GetAt(i), 20f, (float)(50 + i * Fonts.Default.GetLineHeight()), 0);
 			}
-			Fonts.Default.avj(painter, Notice, (float)(GameScreen.ScreenWidth / 2), (float)(GameScreen.ScreenHeight - 40), 2);
+			Fonts.Default.DrawText(painter, Notice, (float)(GameScreen.ScreenWidth / 2), (float)(GameScreen.ScreenHeight - 40), 2);
 			base.Draw(painter);
 		}
 

@@ -55,7 +55,7 @@ namespace Network
 			{
 				maxWidth = GameScreen.ScreenWidth / 3;
 			}
-			this.lines = Fonts.BodyFont.avn(text, maxWidth);
+			this.lines = Fonts.BodyFont.WrapText(text, maxWidth);
 			this.parts = new ObjectList[this.lines.Length][];
 			this.Width = 0;
 			for (int i = 0; i < this.lines.Length; i++)
@@ -69,7 +69,7 @@ namespace Network
 				}
 			}
 			this.Width += (int)ggz * 2;
-			this.Height = this.lines.Length * Fonts.BodyFont.avl() + (int)gha * 2;
+			this.Height = this.lines.Length * Fonts.BodyFont.GetLineHeight() + (int)gha * 2;
 		}
 
 		public void SetPosition(int x, int y)
@@ -125,7 +125,7 @@ namespace Network
 			for (int i = 0; i < this.lines.Length; i++)
 			{
 				int x = this.X - this.LineWidth(i) / 2;
-				int y = top + (int)gha + i * Fonts.BodyFont.avl();
+				int y = top + (int)gha + i * Fonts.BodyFont.GetLineHeight();
 				for (int j = 0; j < this.parts[i][0].GetCount(); j++)
 				{
 					string segment = (string)this.parts[i][0].GetAt(j);
@@ -135,14 +135,14 @@ namespace Network
 						face.Advance();
 						if (face.Player.CurrentFrame != null)
 						{
-							face.Draw(painter, x + Fonts.BodyFont.avk(segment) / 2, y + Fonts.BodyFont.avl() / 2, GuiPainter.AlignCenterX | GuiPainter.AlignCenterY);
+							face.Draw(painter, x + Fonts.BodyFont.MeasureWidth(segment) / 2, y + Fonts.BodyFont.GetLineHeight() / 2, GuiPainter.AlignCenterX | GuiPainter.AlignCenterY);
 						}
 					}
 					else
 					{
-						Fonts.BodyFont.avj(painter, segment, (float)x, (float)y, 0);
+						Fonts.BodyFont.DrawText(painter, segment, (float)x, (float)y, 0);
 					}
-					x += Fonts.BodyFont.avk(segment);
+					x += Fonts.BodyFont.MeasureWidth(segment);
 				}
 			}
 		}
@@ -153,7 +153,7 @@ namespace Network
 			int width = 0;
 			for (int j = 0; j < this.parts[line][0].GetCount(); j++)
 			{
-				width += Fonts.BodyFont.avk((string)this.parts[line][0].GetAt(j));
+				width += Fonts.BodyFont.MeasureWidth((string)this.parts[line][0].GetAt(j));
 			}
 			return width;
 		}

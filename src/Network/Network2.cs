@@ -31,7 +31,7 @@ namespace Network
 			}
 			for (int i = 0; i < Main.listOutStr.GetCount(); i++)
 			{
-				Fonts.Default.avj(canvas, ((ChatLine)Main.listOutStr.GetAt(i)).Text, 5f, (float)(5 + i * Fonts.Default.avl()), 0);
+				Fonts.Default.DrawText(canvas, ((ChatLine)Main.listOutStr.GetAt(i)).Text, 5f, (float)(5 + i * Fonts.Default.GetLineHeight()), 0);
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace Network
 				return;
 			}
 			long seconds = (mre() - timerStart) / 1000L;
-			Fonts.Default.avj(painter, seconds / 60L + ":" + (seconds % 60L).ToString("00"), (float)(GameScreen.ScreenWidth - 5), 5f, 1);
+			Fonts.Default.DrawText(painter, seconds / 60L + ":" + (seconds % 60L).ToString("00"), (float)(GameScreen.ScreenWidth - 5), 5f, 1);
 		}
 	}
 }

@@ -61,16 +61,16 @@ public abstract class BaseScreen : Controller
 		}
 		if ((!Main.sessionGame.IsConnected() && !Main.sessionData.IsConnected()) || GameScreen.CurrentScene == LoadingScreen.GetInstance() || GameScreen.CurrentScene == LoginScreen.GetInstance())
 		{
-			Fonts.asu.avj(painter, StringResources.ray(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb, GameScreen.SelectedSlot.bqc);
+			Fonts.asu.DrawText(painter, StringResources.ray(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb, GameScreen.SelectedSlot.bqc);
 		}
 		else if (GameScreen.CurrentScene == ScrollScreen.Instance)
 		{
-			Fonts.asu.avj(painter, Main.sessionGame.fbo ?? StringResources.GetString5(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb, GameScreen.SelectedSlot.bqc);
-			Fonts.asu.avj(painter, Main.sessionData.fbo ?? StringResources.GetString5(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb + Fonts.asu.avl(), GameScreen.SelectedSlot.bqc);
+			Fonts.asu.DrawText(painter, Main.sessionGame.fbo ?? StringResources.GetString5(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb, GameScreen.SelectedSlot.bqc);
+			Fonts.asu.DrawText(painter, Main.sessionData.fbo ?? StringResources.GetString5(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb + Fonts.asu.GetLineHeight(), GameScreen.SelectedSlot.bqc);
 		}
 		if (GameScreen.CurrentScene == MainScene.jaw() && MainScene.pendingSceneId == 29)
 		{
-			Fonts.asu.avj(painter, Message, 5f, GameScreen.ScreenHeight - 5 - Fonts.asu.avl(), 0);
+			Fonts.asu.DrawText(painter, Message, 5f, GameScreen.ScreenHeight - 5 - Fonts.asu.GetLineHeight(), 0);
 		}
 		else
 		{

@@ -706,7 +706,7 @@ namespace App.Dialogs
 				}
 				if (ShowCount && item.Quantity > 1)
 				{
-					Fonts.asu.avj(painter, string.Concat(item.Quantity), (float)(x + Gameplay.Hud.dka / 2 - 2), (float)(y + Gameplay.Hud.dka / 2 - Fonts.asu.avl()), 1);
+					Fonts.asu.DrawText(painter, string.Concat(item.Quantity), (float)(x + Gameplay.Hud.dka / 2 - 2), (float)(y + Gameplay.Hud.dka / 2 - Fonts.asu.GetLineHeight()), 1);
 				}
 			}
 

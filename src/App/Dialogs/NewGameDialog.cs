@@ -26,8 +26,8 @@ namespace App.Dialogs
 			}
 			panelHeight = 210;
 			panelX = (GameScreen.ScreenWidth - panelWidth) / 2;
-			panelY = ((GameScreen.ScreenHeight - panelHeight) / 2) - (ListMenu.reserveB / 2) + 10 - titleFont.avl();
-			int num = panelY + titleFont.avl() + 15;
+			panelY = ((GameScreen.ScreenHeight - panelHeight) / 2) - (ListMenu.reserveB / 2) + 10 - titleFont.GetLineHeight();
+			int num = panelY + titleFont.GetLineHeight() + 15;
 			int num2 = panelWidth - 28;
 			NameBox = new TextField(StringResources.GetString5(), this, new NoOpCallback());
 			NameBox.FieldId = StringResources.rpy();
@@ -179,8 +179,8 @@ namespace App.Dialogs
 			EighthBox.SetMode(0);
 			EighthBox.PosX = panelX + 14;
 			EighthBox.PosY = num;
-			noteLines = Fonts.ati.avk(StringResources.rqv(), panelWidth - 20);
-			panelHeight = num + (Fonts.ati.avl() * noteLines.Length) + 5 + titleFont.avl();
+			noteLines = Fonts.ati.WrapText(StringResources.rqv(), panelWidth - 20);
+			panelHeight = num + (Fonts.ati.GetLineHeight() * noteLines.Length) + 5 + titleFont.GetLineHeight();
 			if (panelHeight > (GameScreen.ViewHeight - ListMenu.reserveB))
 			{
 				panelHeight = GameScreen.ViewHeight - ListMenu.reserveB;
@@ -406,10 +406,10 @@ namespace App.Dialogs
 				return;
 			}
 			GameScreen.Backdrop.DrawTitleBar(A_1, panelX, panelY, panelWidth, panelHeight, -1, false);
-			titleFont.avj(A_1, title, panelX + (panelWidth / 2), panelY + 10, 2);
+			titleFont.DrawText(A_1, title, panelX + (panelWidth / 2), panelY + 10, 2);
 			for (int i = 0; i < noteLines.Length; i++)
 			{
-				Fonts.ati.avj(A_1, noteLines[i], panelX + (panelWidth / 2), (panelY + panelHeight - 15 - ((Fonts.ati.avl() - 2) * noteLines.Length)) + (i * (Fonts.ati.avl() - 2)), 2);
+				Fonts.ati.DrawText(A_1, noteLines[i], panelX + (panelWidth / 2), (panelY + panelHeight - 15 - ((Fonts.ati.GetLineHeight() - 2) * noteLines.Length)) + (i * (Fonts.ati.GetLineHeight() - 2)), 2);
 			}
 			NameBox.Draw(A_1);
 			ThirdValueBox.Draw(A_1);

@@ -601,7 +601,7 @@ namespace Game.Screens
                     if (GameScreen.ScreenWidth > 160)
                     {
                         string str = val.GetTotalScore() + StringResources.GetString78() + StringTable.GetDefaultName();
-                        Fonts.FontRenderer.avj(a, str, SeatPositions[SlotOrder[num]].bqa + num3, SeatPositions[SlotOrder[num]].bqb + 5 + num2, SeatPositions[SlotOrder[num]].bqc);
+                        Fonts.FontRenderer.DrawText(a, str, SeatPositions[SlotOrder[num]].bqa + num3, SeatPositions[SlotOrder[num]].bqb + 5 + num2, SeatPositions[SlotOrder[num]].bqc);
                     }
                     if (val.Team == ScrollOffset && ItemDown != LeaveButton)
                     {
@@ -615,12 +615,12 @@ namespace Game.Screens
                         int num6 = SeatPositions[SlotOrder[num]].bqb + Controller.box;
                         if (SlotOrder[num] == 2)
                         {
-                            num6 = rowY - GridStep / 2 - (Fonts.asv.avl() + 4);
+                            num6 = rowY - GridStep / 2 - (Fonts.asv.GetLineHeight() + 4);
                         }
-                        ListMenu.DrawRect(num5 - 10, num6, 22, Fonts.asv.avl() + 2, 16776365, a);
+                        ListMenu.DrawRect(num5 - 10, num6, 22, Fonts.asv.GetLineHeight() + 2, 16776365, a);
                         a.SetColor(332544);
-                        a.DrawOutline(num5 - 10, num6, 22, Fonts.asv.avl() + 2);
-                        Fonts.asv.avj(a, text, num5, num6 + 1, 2);
+                        a.DrawOutline(num5 - 10, num6, 22, Fonts.asv.GetLineHeight() + 2);
+                        Fonts.asv.DrawText(a, text, num5, num6 + 1, 2);
                     }
                 }
             }

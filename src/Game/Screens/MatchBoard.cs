@@ -115,14 +115,14 @@ namespace Game.Screens
 				if (Players[i] != null)
 				{
 					string score = string.Concat((i == 0) ? FirstTarget : SecondTarget);
-					Fonts.Default.avj(painter, Players[i].Label + StringResources.GetString86() + score, (float)(20 + i * (GameScreen.ScreenWidth / 2)), 20f, 0);
+					Fonts.Default.DrawText(painter, Players[i].Label + StringResources.GetString86() + score, (float)(20 + i * (GameScreen.ScreenWidth / 2)), 20f, 0);
 				}
 			}
-			Fonts.Default.avj(painter, (FirstTurn ? Players[0] : Players[1]) == null ? StringResources.GetString5() : (FirstTurn ? Players[0] : Players[1]).Label, (float)(GameScreen.ScreenWidth / 2), 40f, 2);
+			Fonts.Default.DrawText(painter, (FirstTurn ? Players[0] : Players[1]) == null ? StringResources.GetString5() : (FirstTurn ? Players[0] : Players[1]).Label, (float)(GameScreen.ScreenWidth / 2), 40f, 2);
 			for (int i = 0; i < PlacedCards.GetCount(); i++)
 			{
 				int[] placed = (int[])PlacedCards.GetAt(i);
-				Fonts.Default.avj(painter, string.Concat(placed[0]), (float)(20 + placed[1] % 8 * 30), (float)(70 + placed[1] / 8 * 30), 0);
+				Fonts.Default.DrawText(painter, string.Concat(placed[0]), (float)(20 + placed[1] % 8 * 30), (float)(70 + placed[1] / 8 * 30), 0);
 			}
 			base.Draw(painter);
 		}
