@@ -6,7 +6,7 @@ namespace Core
 {
 	// A text style: size, colour and weight of the text GuiPainter draws as a label.
 	// The fonts are loaded by Fonts.LoadFonts() (GameScreen.InitializeSession); screens may build their own with the constructor.
-	// Text is measured from the size: each character is CharWidth wide, each line avl() high.
+	// Text is measured from the size: each character is CharWidth wide, each line GetLineHeight() high.
 	public class Fonts
 	{
 		// alignment of a text at its x: left, right, centre
