@@ -28,7 +28,7 @@ public class RenderTests
         string menu = MainScene.GetInstance().ItemLeft.Label;
         LabelRecord label = PlayerLoop.LastFrame.Labels.First(l => l.Text == menu);
         Assert.Equal((GameScreen.Slots[2].X + BaseScreen.SlotSize / 2) * Scale, label.Place.x + label.Place.width / 2, 2);
-        Assert.Equal(Fonts.atn.MeasureWidth(menu) * Scale, label.Place.width, 2);
+        Assert.Equal(Fonts.Bold.MeasureWidth(menu) * Scale, label.Place.width, 2);
     }
 
     [Fact]

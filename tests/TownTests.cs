@@ -492,7 +492,7 @@ public class TownTests : IDisposable
         Assert.Same(TownScreen.units.GetAt(0), town.tradeOffers.GetAt(0));
 
         // the first kind's icon: only the cow's kind is shown
-        int left = GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3, top = GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.GetLineHeight();
+        int left = GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3, top = GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight();
         GameHost.Run($"tap {(int)((left + 11 + 6 + 8) * scale)} {(int)((top + 3 + 20 + 8) * scale)}", "wait 5");
         Assert.True(TownScreen.selectedFlags[0]);
         Assert.Equal(1, town.filteredOffers.GetCount());

@@ -155,11 +155,11 @@ namespace Core
 			Fonts.LoadFonts();
 			GameScreen.Backdrop = new Game.HudRenderer();
 			GameScreen.Backdrop.InitStringTables();
-			App.Core.BaseScreen.BorderSize = Fonts.asq.GetLineHeight() + 6;
-			Controller.box = (sbyte) Fonts.asv.GetLineHeight();
-			Controller.boy = (sbyte) Fonts.ast.GetLineHeight();
-			Controller.boz = (sbyte) Fonts.asq.GetLineHeight();
-			Controller.bpa = (sbyte) Fonts.asx.GetLineHeight();
+			App.Core.BaseScreen.BorderSize = Fonts.ValueFont.GetLineHeight() + 6;
+			Controller.box = (sbyte) Fonts.BodyFont.GetLineHeight();
+			Controller.boy = (sbyte) Fonts.TitleFont.GetLineHeight();
+			Controller.boz = (sbyte) Fonts.ValueFont.GetLineHeight();
+			Controller.bpa = (sbyte) Fonts.CountFont.GetLineHeight();
 			TrigMath.BuildTables();
 			GameScreen.MessageBox = new App.Dialogs.MessageWindow();
 			GameScreen.ModalScreen = new App.Dialogs.MessageBox();
@@ -281,7 +281,7 @@ namespace Core
 			{
 				return;
 			}
-			Gameplay.ItemRecord record = new Gameplay.ItemRecord(text, -Fonts.asu.MeasureWidth(text));
+			Gameplay.ItemRecord record = new Gameplay.ItemRecord(text, -Fonts.Default.MeasureWidth(text));
 			record.kha = GameScreen.ScreenWidth + 10;
 			GameScreen.MessageQueue.Add(record);
 			if (GameScreen.HintAlpha == 0)
@@ -635,7 +635,7 @@ namespace Core
 				}
 				return;
 			}
-			int limit = Fonts.ata.GetLineHeight() + 2;
+			int limit = Fonts.HighlightFont.GetLineHeight() + 2;
 			if (GameScreen.HintAlpha < limit)
 			{
 				(GameScreen.HintAlpha)++;
@@ -666,9 +666,9 @@ namespace Core
 			canvas.DrawSolidRect(0f, (float) (GameScreen.HintAlpha - GameScreen.shakeTick), (float) GameScreen.ScreenWidth, (float) GameScreen.shakeTick);
 			if (GameScreen.MessageQueue.GetCount() > 0)
 			{
-				int k = 15 - Fonts.ata.GetLineHeight() / 2 - 3;
+				int k = 15 - Fonts.HighlightFont.GetLineHeight() / 2 - 3;
 				Gameplay.ItemRecord record = (Gameplay.ItemRecord) GameScreen.MessageQueue.GetAt(0);
-				Fonts.ata.DrawText(canvas, record.dqw, (float) record.kha, (float) (k / 2 - 2), 0);
+				Fonts.HighlightFont.DrawText(canvas, record.dqw, (float) record.kha, (float) (k / 2 - 2), 0);
 			}
 			GameScreen.BeginCameraTransform(canvas);
 		}
@@ -863,7 +863,7 @@ namespace Core
 				if (GameScreen.IsHintShown)
 				{
 					canvas.DrawImageAt(GameScreen.Caption, 3f, (float) (Controller.Difficulty == 2 ? 8 : 6), 2);
-					Fonts.ata.DrawText(canvas, Network.StringTable.Text591, (float) (4 + GameScreen.Caption.TileWidth()), 1f, 0);
+					Fonts.HighlightFont.DrawText(canvas, Network.StringTable.Text591, (float) (4 + GameScreen.Caption.TileWidth()), 1f, 0);
 				}
 			}
 			catch (System.Exception)
@@ -879,14 +879,14 @@ namespace Core
 		{
 			App.Dialogs.EffectManager.jye.DrawTileScaled(0, (float) (GameScreen.CenterX - 42), 30f, 0, 3, canvas);
 			App.Dialogs.EffectManager.jye.DrawTileScaled(0, (float) (GameScreen.CenterX + 42 + 1), 30f, 2, 3, canvas);
-			Fonts.asu.DrawText(canvas, GameScreen.MessageText, (float) GameScreen.CenterX, (float) (25 - Fonts.asu.GetLineHeight() / 2), 2);
+			Fonts.Default.DrawText(canvas, GameScreen.MessageText, (float) GameScreen.CenterX, (float) (25 - Fonts.Default.GetLineHeight() / 2), 2);
 		}
 
 		public void DrawMessage(GuiPainter canvas, string text)
 		{
 			App.Dialogs.EffectManager.jye.DrawTileScaled(0, (float) (GameScreen.CenterX - 42), 30f, 0, 3, canvas);
 			App.Dialogs.EffectManager.jye.DrawTileScaled(0, (float) (GameScreen.CenterX + 42 + 1), 30f, 2, 3, canvas);
-			Fonts.asu.DrawText(canvas, text, (float) GameScreen.CenterX, (float) (27 - Fonts.asu.GetLineHeight() / 2), 2);
+			Fonts.Default.DrawText(canvas, text, (float) GameScreen.CenterX, (float) (27 - Fonts.Default.GetLineHeight() / 2), 2);
 		}
 
 		public void HideSpeech()

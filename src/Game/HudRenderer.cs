@@ -324,43 +324,43 @@ namespace Game
 				painter.SetColor(0);
 				if (field.DisplayText.Equals("..."))
 				{
-					Fonts.atq.DrawText(painter, field.LabelText, (float)(TextField.DefaultTick + field.ScrollOffset + x + 3), (float)(y + (height - Fonts.atq.GetLineHeight()) / 2 - 2), 0);
+					Fonts.TitleFont.DrawText(painter, field.LabelText, (float)(TextField.DefaultTick + field.ScrollOffset + x + 3), (float)(y + (height - Fonts.TitleFont.GetLineHeight()) / 2 - 2), 0);
 				}
 				else
 				{
-					Fonts.atk.DrawText(painter, field.DisplayText, (float)(TextField.DefaultTick + field.ScrollOffset + x + 3), (float)(y + (height - Fonts.atk.GetLineHeight()) / 2 - ((field.Mode == TouchKeyboard.MultilineMode) ? 0 : 2)), 0);
+					Fonts.BodyFont.DrawText(painter, field.DisplayText, (float)(TextField.DefaultTick + field.ScrollOffset + x + 3), (float)(y + (height - Fonts.BodyFont.GetLineHeight()) / 2 - ((field.Mode == TouchKeyboard.MultilineMode) ? 0 : 2)), 0);
 				}
 				if (field.IsFocused() && field.CycleTimer == 0 && (field.CaretBlink > 0 || field.FrameCounter / 5 % 2 == 0))
 				{
 					painter.SetColor(0);
-					painter.DrawSolidRect((float)(TextField.DefaultTick + field.ScrollOffset + x + Fonts.atk.MeasureWidth(field.DisplayText.Substring(0, field.CaretIndex) + "|") - Fonts.atk.MeasureWidth("|") - 1 + 3), (float)(y + 6), 1f, (float)(height - 12));
+					painter.DrawSolidRect((float)(TextField.DefaultTick + field.ScrollOffset + x + Fonts.BodyFont.MeasureWidth(field.DisplayText.Substring(0, field.CaretIndex) + "|") - Fonts.BodyFont.MeasureWidth("|") - 1 + 3), (float)(y + 6), 1f, (float)(height - 12));
                     return;
 				}
                 return;
             }
-			string[] textLines = Fonts.atk.WrapText(field.GetText(), width - 25);
-			string[] labelLines = Fonts.atq.WrapText(field.LabelText, width - 25);
+			string[] textLines = Fonts.BodyFont.WrapText(field.GetText(), width - 25);
+			string[] labelLines = Fonts.TitleFont.WrapText(field.LabelText, width - 25);
             if (field.IsFocused() && !field.DisplayText.Equals("..."))
             {
 				MarkerSprite.DrawTileScaled((int)markerFrame, (float)(x + width - 10), (float)(y + 5 + 10), 0, 3, painter);
             }
 			painter.SetClip(x, y + 1, width, height);
-            if (textLines.Length * Fonts.atk.GetLineHeight() >= height)
+            if (textLines.Length * Fonts.BodyFont.GetLineHeight() >= height)
             {
-				painter.Translate(0, -Fonts.atk.GetLineHeight());
+				painter.Translate(0, -Fonts.BodyFont.GetLineHeight());
             }
             if (field.DisplayText.Equals("..."))
             {
                 for (int line = 0; line < labelLines.Length; line++)
                 {
-					Fonts.atq.DrawText(painter, labelLines[line], (float)(TextField.DefaultTick + x), (float)(y + Fonts.atq.GetLineHeight() / 2 + Fonts.atq.GetLineHeight() * line), 0);
+					Fonts.TitleFont.DrawText(painter, labelLines[line], (float)(TextField.DefaultTick + x), (float)(y + Fonts.TitleFont.GetLineHeight() / 2 + Fonts.TitleFont.GetLineHeight() * line), 0);
                 }
             }
             else
             {
                 for (int line = 0; line < textLines.Length; line++)
                 {
-					Fonts.atk.DrawText(painter, textLines[line], (float)(TextField.DefaultTick + x), (float)(y + Fonts.atk.GetLineHeight() * line), 0);
+					Fonts.BodyFont.DrawText(painter, textLines[line], (float)(TextField.DefaultTick + x), (float)(y + Fonts.BodyFont.GetLineHeight() * line), 0);
                 }
             }
 			if (field.IsFocused() && field.CycleTimer == 0)
@@ -370,10 +370,10 @@ namespace Game
 					painter.SetColor(0);
 					if (textLines == null || textLines[textLines.Length - 1].Length == 0)
 					{
-						painter.DrawSolidRect((float)(TextField.DefaultTick + x + Fonts.atq.MeasureWidth(field.DisplayText.Substring(0, field.CaretIndex) + "|") - Fonts.atq.MeasureWidth("|") - 1 + 2), (float)(y + Fonts.atq.GetLineHeight() / 2), 1f, (float)Fonts.atq.GetLineHeight());
+						painter.DrawSolidRect((float)(TextField.DefaultTick + x + Fonts.TitleFont.MeasureWidth(field.DisplayText.Substring(0, field.CaretIndex) + "|") - Fonts.TitleFont.MeasureWidth("|") - 1 + 2), (float)(y + Fonts.TitleFont.GetLineHeight() / 2), 1f, (float)Fonts.TitleFont.GetLineHeight());
                         return;
 					}
-					painter.DrawSolidRect((float)(TextField.DefaultTick + x + Fonts.atk.MeasureWidth(textLines[textLines.Length - 1].Substring(0, textLines[textLines.Length - 1].Length - 1) + "|") - 1 + 2), (float)(y + Fonts.atk.GetLineHeight() * (textLines.Length - 1)), 1f, (float)Fonts.atk.GetLineHeight());
+					painter.DrawSolidRect((float)(TextField.DefaultTick + x + Fonts.BodyFont.MeasureWidth(textLines[textLines.Length - 1].Substring(0, textLines[textLines.Length - 1].Length - 1) + "|") - 1 + 2), (float)(y + Fonts.BodyFont.GetLineHeight() * (textLines.Length - 1)), 1f, (float)Fonts.BodyFont.GetLineHeight());
 				}
 			}
         }
@@ -434,7 +434,7 @@ namespace Game
 					}
 					else
 					{
-						Fonts.atq.DrawText(painter, labels[tab], (float)(tabInset + x + tab * tabSpacing + tabSpacing / 2), (float)(y + tabHeight - DropdownFrameSprite.TileHeight / 2 - Fonts.atq.GetLineHeight() / 2 + 3), 2);
+						Fonts.TitleFont.DrawText(painter, labels[tab], (float)(tabInset + x + tab * tabSpacing + tabSpacing / 2), (float)(y + tabHeight - DropdownFrameSprite.TileHeight / 2 - Fonts.TitleFont.GetLineHeight() / 2 + 3), 2);
 					}
 				}
 			}
@@ -462,7 +462,7 @@ namespace Game
 				}
                 else
                 {
-					Fonts.atp.DrawText(painter, labels[selectedIndex], (float)(tabInset + x + selectedIndex * tabSpacing + tabSpacing / 2), (float)(y + tabHeight - SelectedFrameSprite.TileHeight / 2 + 2 - Fonts.atp.GetLineHeight() / 2 + 6), 2);
+					Fonts.Bold.DrawText(painter, labels[selectedIndex], (float)(tabInset + x + selectedIndex * tabSpacing + tabSpacing / 2), (float)(y + tabHeight - SelectedFrameSprite.TileHeight / 2 + 2 - Fonts.Bold.GetLineHeight() / 2 + 6), 2);
 				}
 			}
             else if (tabIcons != null)
@@ -471,11 +471,11 @@ namespace Game
 			}
             else
             {
-				if (Fonts.atp.MeasureWidth(title) > tabLabelWidth)
+				if (Fonts.Bold.MeasureWidth(title) > tabLabelWidth)
 				{
 					painter.SetClip(tabInset + x + selectedIndex * tabSpacing + tabSpacing / 2 - tabLabelWidth / 2 + SelectedFrameSprite.TileWidth - 4, y + tabHeight - SelectedFrameSprite.TileHeight + 6, tabLabelWidth - SelectedFrameSprite.TileWidth - 8, tabHeight);
 				}
-				Fonts.atp.DrawText(painter, title, (float)(tabInset + x + selectedIndex * tabSpacing + tabSpacing / 2 + titleOffset), (float)(y + tabHeight - DropdownFrameSprite.TileHeight / 2 - Fonts.atp.GetLineHeight() / 2 - 4 + 6), 2);
+				Fonts.Bold.DrawText(painter, title, (float)(tabInset + x + selectedIndex * tabSpacing + tabSpacing / 2 + titleOffset), (float)(y + tabHeight - DropdownFrameSprite.TileHeight / 2 - Fonts.Bold.GetLineHeight() / 2 - 4 + 6), 2);
 				GameScreen.BeginCameraTransform(painter);
 			}
 			GameScreen.BeginCameraTransform(painter);
@@ -496,32 +496,32 @@ namespace Game
             if (highlighted)
             {
 				painter.DrawTextureFlippedInt(ButtonTextures[2], x - ButtonTextures[2].TileWidth() / 2, y, width, height, 0);
-				Fonts.auf.DrawText(painter, text, (float)(x + width / 2), (float)(y + height / 2 - Fonts.auf.GetLineHeight() / 2 - 1), 2);
+				Fonts.Bold.DrawText(painter, text, (float)(x + width / 2), (float)(y + height / 2 - Fonts.Bold.GetLineHeight() / 2 - 1), 2);
 				return;
 			}
 			painter.DrawTextureFlippedInt(ButtonTextures[style], x, y, width, height, 0);
 			if (style == 0)
 			{
-				Fonts.atn.DrawText(painter, text, (float)(x + width / 2), (float)(y + height / 2 - Fonts.atn.GetLineHeight() / 2 - 1), 2);
+				Fonts.Bold.DrawText(painter, text, (float)(x + width / 2), (float)(y + height / 2 - Fonts.Bold.GetLineHeight() / 2 - 1), 2);
 				return;
 			}
-			Fonts.ato.DrawText(painter, text, (float)(x + width / 2), (float)(y + height / 2 - Fonts.ato.GetLineHeight() / 2 - 1), 2);
+			Fonts.Bold.DrawText(painter, text, (float)(x + width / 2), (float)(y + height / 2 - Fonts.Bold.GetLineHeight() / 2 - 1), 2);
         }
         public void DrawCenteredText(GuiPainter painter, int centerX, int y, int style, string text, bool highlighted)
         {
             if (highlighted)
             {
 				painter.DrawImageAt(ButtonTextures[2], (float)(centerX - ButtonTextures[2].TileWidth() / 2), (float)y, 0);
-				Fonts.auf.DrawText(painter, text, (float)centerX, (float)(y + Controller.Stage / 2 - Fonts.auf.GetLineHeight() / 2 - 1), 2);
+				Fonts.Bold.DrawText(painter, text, (float)centerX, (float)(y + Controller.Stage / 2 - Fonts.Bold.GetLineHeight() / 2 - 1), 2);
 				return;
 			}
 			painter.DrawImageAt(ButtonTextures[style], (float)(centerX - ButtonTextures[style].TileWidth() / 2), (float)y, 0);
 			if (style == 0)
 			{
-				Fonts.atn.DrawText(painter, text, (float)centerX, (float)(y + Controller.Stage / 2 - Fonts.atn.GetLineHeight() / 2 - 1), 2);
+				Fonts.Bold.DrawText(painter, text, (float)centerX, (float)(y + Controller.Stage / 2 - Fonts.Bold.GetLineHeight() / 2 - 1), 2);
 				return;
 			}
-			Fonts.ato.DrawText(painter, text, (float)centerX, (float)(y + Controller.Stage / 2 - Fonts.ato.GetLineHeight() / 2 - 1), 2);
+			Fonts.Bold.DrawText(painter, text, (float)centerX, (float)(y + Controller.Stage / 2 - Fonts.Bold.GetLineHeight() / 2 - 1), 2);
         }
         public void DrawMenuItems(GuiPainter painter, DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth)
         {
@@ -755,12 +755,12 @@ namespace Game
 		public void DrawCheckbox(GuiPainter painter, int x, int y, int width, bool isChecked)
 		{
 			int frame = 0;
-			CheckboxSprite.DrawTile(frame, x, y + Fonts.atf.GetLineHeight() / 2, 0, painter);
+			CheckboxSprite.DrawTile(frame, x, y + Fonts.TitleFont.GetLineHeight() / 2, 0, painter);
 			if (isChecked)
 			{
-				CheckboxSprite.DrawTile(1, x, y + Fonts.atf.GetLineHeight() / 2, 0, painter);
+				CheckboxSprite.DrawTile(1, x, y + Fonts.TitleFont.GetLineHeight() / 2, 0, painter);
 			}
-			Fonts.atf.DrawText(painter, StringTable.Text179, (float)(x + CheckboxSprite.TileWidth + 5), (float)(y + CheckboxSprite.TileHeight / 2 - 2), 0);
+			Fonts.TitleFont.DrawText(painter, StringTable.Text179, (float)(x + CheckboxSprite.TileWidth + 5), (float)(y + CheckboxSprite.TileHeight / 2 - 2), 0);
 		}
 		public void DrawAccentEdge(GuiPainter painter, int x, int y, int width, int height)
 		{
@@ -776,16 +776,16 @@ namespace Game
 		{
             if (!bold)
             {
-				Fonts.asu.DrawText(painter, text, (float)x, (float)y, anchor);
+				Fonts.Default.DrawText(painter, text, (float)x, (float)y, anchor);
 			}
             else
             {
-				Fonts.asq.DrawText(painter, text, (float)x, (float)y, anchor);
+				Fonts.ValueFont.DrawText(painter, text, (float)x, (float)y, anchor);
 			}
 		}
 		public int MeasureText(string text)
 		{
-			return Fonts.asu.MeasureWidth(text);
+			return Fonts.Default.MeasureWidth(text);
 		}
 		public void DrawAccentRect(GuiPainter painter, int x, int y, int width, int height)
 		{
@@ -1662,11 +1662,11 @@ namespace Game
         {
 			painter.SetClip(0, 0, GameScreen.ScreenWidth, GameScreen.ScreenHeight);
 			GameScreen.Backdrop.DrawSplash(painter);
-			Fonts.ast.DrawText(painter, title, (float)(GameScreen.ScreenWidth / 2), 2f, 2);
+			Fonts.TitleFont.DrawText(painter, title, (float)(GameScreen.ScreenWidth / 2), 2f, 2);
 			painter.SetColor(6192786);
 			painter.DrawSolidRect(0f, 25f, (float)GameScreen.ScreenWidth, (float)BaseScreen.BorderSize);
-			Fonts.asu.DrawText(painter, leftText, 10f, 28f, 0);
-			Fonts.asu.DrawText(painter, rightText, (float)(GameScreen.ScreenWidth - 10), 28f, 1);
+			Fonts.Default.DrawText(painter, leftText, 10f, 28f, 0);
+			Fonts.Default.DrawText(painter, rightText, (float)(GameScreen.ScreenWidth - 10), 28f, 1);
         }
         public void LoadStatusSprites(int category)
         {
@@ -1773,8 +1773,8 @@ namespace Game
 					StringTable.Text097
 				};
 			}
-			Fonts.asq.DrawText(painter, StringTable.Text202, (float)(StartScreen.GetInstance().panelWidth / 2), 5f, 2);
-			this.DrawPlayerSlot(painter, 12, 13 + Fonts.asq.GetLineHeight(), StartScreen.GetInstance().ActionButton, StartScreen.GetInstance().ActionButton.ButtonState);
+			Fonts.ValueFont.DrawText(painter, StringTable.Text202, (float)(StartScreen.GetInstance().panelWidth / 2), 5f, 2);
+			this.DrawPlayerSlot(painter, 12, 13 + Fonts.ValueFont.GetLineHeight(), StartScreen.GetInstance().ActionButton, StartScreen.GetInstance().ActionButton.ButtonState);
 			painter.DrawImageAt(StartScreen.GetInstance().titleIcon, 12f, (float)(StartScreen.GetInstance().panelHeight - 12 - StartScreen.GetInstance().titleIcon.TileHeight()), 0);
 			painter.Translate(12, StartScreen.GetInstance().panelHeight - 12 - StartScreen.GetInstance().titleIcon.TileHeight());
 			painter.DrawImageAt(StartScreen.GetInstance().LeftIcons[this.leftButtonState], 5f, 5f, 0);
@@ -1786,7 +1786,7 @@ namespace Game
 				painter.DrawImageAt(StartScreen.GetInstance().HoverLeftIcons[(this.leftRowHover == row) ? 1 : 0], 5f, (float)((StartScreen.GetInstance().HoverLeftIcons[0].TileHeight() + 9) * row), 0);
 				painter.DrawImageAt(StartScreen.GetInstance().HoverRightIcons[(this.rightRowHover == row) ? 1 : 0], (float)(StartScreen.GetInstance().panelWidth - (12 + StartScreen.GetInstance().titleIcon.TileWidth()) - 12 - StartScreen.GetInstance().HoverRightIcons[0].TileWidth()), (float)((StartScreen.GetInstance().HoverLeftIcons[0].TileHeight() + 9) * row), 0);
 				int tierValue = (row == 0) ? StartScreen.GetInstance().tier50Index : ((row == 1) ? StartScreen.GetInstance().tier20Index : StartScreen.GetInstance().tier10Index);
-				Fonts.asq.DrawText(painter, this.rowLabels[row] + StringResources.GetString78() + tierValue, (float)((StartScreen.GetInstance().panelWidth - StartScreen.GetInstance().titleIcon.TileWidth() - 12) / 2), (float)((StartScreen.GetInstance().HoverLeftIcons[0].TileHeight() + 9) * row), 2);
+				Fonts.ValueFont.DrawText(painter, this.rowLabels[row] + StringResources.GetString78() + tierValue, (float)((StartScreen.GetInstance().panelWidth - StartScreen.GetInstance().titleIcon.TileWidth() - 12) / 2), (float)((StartScreen.GetInstance().HoverLeftIcons[0].TileHeight() + 9) * row), 2);
 			}
 		}
         public void DrawPlayerSlot(GuiPainter painter, int x, int y, TextField field, sbyte markerFrame)
@@ -1798,18 +1798,18 @@ namespace Game
 			}
             if (field.DisplayText.Equals("..."))
             {
-				Fonts.atn.DrawText(painter, field.LabelText, (float)(TextField.DefaultTick + field.ScrollOffset + x + 6), (float)(y + (StartScreen.GetInstance().subtitleIcon.TileHeight() - Fonts.atk.GetLineHeight()) / 2), 0);
+				Fonts.Bold.DrawText(painter, field.LabelText, (float)(TextField.DefaultTick + field.ScrollOffset + x + 6), (float)(y + (StartScreen.GetInstance().subtitleIcon.TileHeight() - Fonts.BodyFont.GetLineHeight()) / 2), 0);
 			}
             else
             {
-				Fonts.atk.DrawText(painter, field.DisplayText, (float)(TextField.DefaultTick + field.ScrollOffset + x + 6), (float)(y + (StartScreen.GetInstance().subtitleIcon.TileHeight() - Fonts.atk.GetLineHeight()) / 2 - ((field.Mode == TouchKeyboard.MultilineMode) ? 0 : 2)), 0);
+				Fonts.BodyFont.DrawText(painter, field.DisplayText, (float)(TextField.DefaultTick + field.ScrollOffset + x + 6), (float)(y + (StartScreen.GetInstance().subtitleIcon.TileHeight() - Fonts.BodyFont.GetLineHeight()) / 2 - ((field.Mode == TouchKeyboard.MultilineMode) ? 0 : 2)), 0);
 			}
             if (field.IsFocused() && field.CycleTimer == 0)
             {
                 if (field.CaretBlink > 0 || field.FrameCounter / 5 % 2 == 0)
                 {
 					painter.SetColor(0);
-					painter.DrawSolidRect((float)(TextField.DefaultTick + field.ScrollOffset + x + Fonts.atk.MeasureWidth(field.DisplayText.Substring(0, field.CaretIndex) + "|") - Fonts.atk.MeasureWidth("|") - 1 + 6), (float)(y + 6), 1f, (float)(StartScreen.GetInstance().subtitleIcon.TileHeight() - 12));
+					painter.DrawSolidRect((float)(TextField.DefaultTick + field.ScrollOffset + x + Fonts.BodyFont.MeasureWidth(field.DisplayText.Substring(0, field.CaretIndex) + "|") - Fonts.BodyFont.MeasureWidth("|") - 1 + 6), (float)(y + 6), 1f, (float)(StartScreen.GetInstance().subtitleIcon.TileHeight() - 12));
 				}
 			}
         }
@@ -1892,12 +1892,12 @@ namespace Game
         }
         public void DrawNamedRow(GuiPainter painter, int x, int y)
         {
-			int firstWidth = Fonts.atf.MeasureWidth("" + GameBootstrap.Connection.Stats[0]);
-			int secondWidth = Fonts.atf.MeasureWidth("" + GameBootstrap.Connection.Stats[2]);
-			Fonts.atf.DrawText(painter, "" + GameBootstrap.Connection.Stats[0], (float)x, (float)y, 0);
-			painter.DrawImageAt(BattlePreviewScreen.GetInstance().PartIcons[0], (float)(x + firstWidth + 38), (float)(y + Fonts.atf.GetLineHeight() / 2), 3);
-			painter.DrawImageAt(BattlePreviewScreen.GetInstance().PartIcons[1], (float)(x + secondWidth + 140 + firstWidth), (float)(y + Fonts.atf.GetLineHeight() / 2), 3);
-			Fonts.atf.DrawText(painter, "" + GameBootstrap.Connection.Stats[2], (float)(x + firstWidth + 100), (float)y, 0);
+			int firstWidth = Fonts.TitleFont.MeasureWidth("" + GameBootstrap.Connection.Stats[0]);
+			int secondWidth = Fonts.TitleFont.MeasureWidth("" + GameBootstrap.Connection.Stats[2]);
+			Fonts.TitleFont.DrawText(painter, "" + GameBootstrap.Connection.Stats[0], (float)x, (float)y, 0);
+			painter.DrawImageAt(BattlePreviewScreen.GetInstance().PartIcons[0], (float)(x + firstWidth + 38), (float)(y + Fonts.TitleFont.GetLineHeight() / 2), 3);
+			painter.DrawImageAt(BattlePreviewScreen.GetInstance().PartIcons[1], (float)(x + secondWidth + 140 + firstWidth), (float)(y + Fonts.TitleFont.GetLineHeight() / 2), 3);
+			Fonts.TitleFont.DrawText(painter, "" + GameBootstrap.Connection.Stats[2], (float)(x + firstWidth + 100), (float)y, 0);
         }
         public void DrawStatusBar(GuiPainter painter)
         {
@@ -1945,12 +1945,12 @@ namespace Game
 				if (first.OffsetX != -1)
 				{
 					HudRenderer.NameTagSprite.DrawTileScaled((int)this.slotState0, (float)(first.OffsetX + ListMenu.reserveA / 2), (float)labelY, 0, 3, painter);
-					Fonts.asr.DrawText(painter, first.Label, (float)(first.OffsetX + ListMenu.reserveA / 2), (float)(labelY - Fonts.asr.GetLineHeight() / 2 - 2), 2);
+					Fonts.ValueFont.DrawText(painter, first.Label, (float)(first.OffsetX + ListMenu.reserveA / 2), (float)(labelY - Fonts.ValueFont.GetLineHeight() / 2 - 2), 2);
 				}
 				else
 				{
 					HudRenderer.NameTagSprite.DrawTileScaled((int)this.slotState0, (float)(4 + ListMenu.reserveA / 2), (float)labelY, 0, 3, painter);
-					Fonts.asr.DrawText(painter, first.Label, (float)(4 + ListMenu.reserveA / 2), (float)(labelY - Fonts.asr.GetLineHeight() / 2 - 2), 2);
+					Fonts.ValueFont.DrawText(painter, first.Label, (float)(4 + ListMenu.reserveA / 2), (float)(labelY - Fonts.ValueFont.GetLineHeight() / 2 - 2), 2);
 				}
 			}
 			if (second != null && second.Label != "...")
@@ -1958,12 +1958,12 @@ namespace Game
 				if (second.OffsetX != -1)
 				{
 					HudRenderer.NameTagSprite.DrawTileScaled((int)this.slotState1, (float)(second.OffsetX + ListMenu.reserveA / 2), (float)labelY, 0, 3, painter);
-					Fonts.asr.DrawText(painter, second.Label, (float)(second.OffsetX + ListMenu.reserveA / 2), (float)(labelY - Fonts.asr.GetLineHeight() / 2 - 2), 2);
+					Fonts.ValueFont.DrawText(painter, second.Label, (float)(second.OffsetX + ListMenu.reserveA / 2), (float)(labelY - Fonts.ValueFont.GetLineHeight() / 2 - 2), 2);
 				}
 				else
 				{
 					HudRenderer.NameTagSprite.DrawTileScaled((int)this.slotState1, GameScreen.ScreenWidth / 2, (float)labelY, 0, 3, painter);
-					Fonts.asr.DrawText(painter, second.Label, GameScreen.ScreenWidth / 2, (float)(labelY - Fonts.asr.GetLineHeight() / 2 - 2), 2);
+					Fonts.ValueFont.DrawText(painter, second.Label, GameScreen.ScreenWidth / 2, (float)(labelY - Fonts.ValueFont.GetLineHeight() / 2 - 2), 2);
 				}
 			}
 			if (third != null && third.Label != "...")
@@ -1971,18 +1971,18 @@ namespace Game
 				if (third.OffsetX != -1)
 				{
 					HudRenderer.NameTagSprite.DrawTileScaled((int)this.slotState2, (float)(third.OffsetX + ListMenu.reserveA / 2), (float)labelY, 0, 3, painter);
-					Fonts.asr.DrawText(painter, third.Label, (float)(third.OffsetX + ListMenu.reserveA / 2), (float)(labelY - Fonts.asr.GetLineHeight() / 2 - 2), 2);
+					Fonts.ValueFont.DrawText(painter, third.Label, (float)(third.OffsetX + ListMenu.reserveA / 2), (float)(labelY - Fonts.ValueFont.GetLineHeight() / 2 - 2), 2);
 				}
 				else
 				{
 					HudRenderer.NameTagSprite.DrawTileScaled((int)this.slotState2, (float)(GameScreen.ScreenWidth - ListMenu.reserveA / 2 - 4), (float)labelY, 0, 3, painter);
-					Fonts.asr.DrawText(painter, third.Label, (float)(GameScreen.ScreenWidth - ListMenu.reserveA / 2 - 4), (float)(labelY - Fonts.asr.GetLineHeight() / 2 - 2), 2);
+					Fonts.ValueFont.DrawText(painter, third.Label, (float)(GameScreen.ScreenWidth - ListMenu.reserveA / 2 - 4), (float)(labelY - Fonts.ValueFont.GetLineHeight() / 2 - 2), 2);
 				}
 			}
 			if (fourth != null && fourth.Label != "..." && fourth.OffsetX != -1)
 			{
 				HudRenderer.NameTagSprite.DrawTileScaled((int)this.slotState3, (float)(fourth.OffsetX + ListMenu.reserveA / 2), (float)labelY, 0, 3, painter);
-				Fonts.asr.DrawText(painter, fourth.Label, (float)(fourth.OffsetX + ListMenu.reserveA / 2), (float)(labelY - Fonts.asr.GetLineHeight() / 2 - 2), 2);
+				Fonts.ValueFont.DrawText(painter, fourth.Label, (float)(fourth.OffsetX + ListMenu.reserveA / 2), (float)(labelY - Fonts.ValueFont.GetLineHeight() / 2 - 2), 2);
 			}
         }
         public void HandleSlotInput(DrawCommand first, DrawCommand second, DrawCommand third, DrawCommand fourth)

@@ -297,22 +297,22 @@ public class Actor : Walker
     if ((int) this.HeldItem != -1)
     {
       iconShift = 7;
-      ItemCatalog.gcy(graphics, (int) this.HeldItem, x + (int) Actor.facingOffsets[(int) this.Layer] - (int) this.LabelWidth / 2 - 4, top + Fonts.asx.GetLineHeight() / 2 + 1, 3);
+      ItemCatalog.gcy(graphics, (int) this.HeldItem, x + (int) Actor.facingOffsets[(int) this.Layer] - (int) this.LabelWidth / 2 - 4, top + Fonts.CountFont.GetLineHeight() / 2 + 1, 3);
       if ((sbyte) 9 == this.ExtraKind || (sbyte) 8 == this.ExtraKind)
       {
         int index = (sbyte) 9 == this.ExtraKind ? 0 : 1;
-        EffectSprites[index].DrawTile(this.effectFrame / EffectSprites[index].TileCount, x + (int) Actor.facingOffsets[(int) this.Layer] - (int) this.LabelWidth / 2 - 4, top + Fonts.asx.GetLineHeight() / 2, 3, graphics);
+        EffectSprites[index].DrawTile(this.effectFrame / EffectSprites[index].TileCount, x + (int) Actor.facingOffsets[(int) this.Layer] - (int) this.LabelWidth / 2 - 4, top + Fonts.CountFont.GetLineHeight() / 2, 3, graphics);
       }
     }
     int left = x + ((int) Actor.facingOffsets[(int) this.Layer] + iconShift);
     if ((int) this.BadgeFrame != -1)
-      DigitSprite.DrawTileScaled((int) this.BadgeFrame, (float) (left + (int) this.LabelWidth / 2 + 7 + ((int) this.SecondaryItem != -1 ? ItemCatalog.gde((int) this.SecondaryItem).csj.alz() : 0)), (float) (top + Fonts.asx.GetLineHeight() / 2) + 1.5f, 0, 3, graphics);
+      DigitSprite.DrawTileScaled((int) this.BadgeFrame, (float) (left + (int) this.LabelWidth / 2 + 7 + ((int) this.SecondaryItem != -1 ? ItemCatalog.gde((int) this.SecondaryItem).csj.alz() : 0)), (float) (top + Fonts.CountFont.GetLineHeight() / 2) + 1.5f, 0, 3, graphics);
     if ((int) this.SecondaryItem != -1)
       ItemCatalog.gcy(graphics, (int) this.SecondaryItem, left + (int) this.LabelWidth / 2 + 7, top + Controller.bpa / 2 + 1, 3);
     if (isDrawIcon)
       this.DrawItemSprite(graphics, left, top);
     if ((int) this.Team == (int) GameBootstrap.Connection.Team)
-      Fonts.asx.DrawText(graphics, this.Label, (float) left, (float) top, 2);
+      Fonts.CountFont.DrawText(graphics, this.Label, (float) left, (float) top, 2);
     else
       Fonts.FontRenderer.DrawText(graphics, this.Label, (float) left, (float) top, 2);
   }
@@ -324,7 +324,7 @@ public class Actor : Walker
     CardInfo card = ItemCatalog.gcz((int) this.OverlayItem);
     if (card == null)
       return;
-    graphics.DrawImageAt(card.ctb(-1), (float) x, (float) (tempPosy - Fonts.asx.GetLineHeight() / 2), 3);
+    graphics.DrawImageAt(card.ctb(-1), (float) x, (float) (tempPosy - Fonts.CountFont.GetLineHeight() / 2), 3);
   }
 
   public void SetScoreDisplay(int money)

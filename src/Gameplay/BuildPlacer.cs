@@ -329,7 +329,7 @@ namespace Gameplay {
     public override void Draw(GuiPainter painter) {
       GameScreen.BeginCameraTransform (painter);
       GameScreen.Backdrop.DrawTitleBar(painter, panelX, panelY, panelWidth, panelHeight, -1, false);
-      Fonts.atf.DrawText(painter, titleText, (float)GameScreen.CenterX, (float)(panelY + 20), 2);
+      Fonts.TitleFont.DrawText(painter, titleText, (float)GameScreen.CenterX, (float)(panelY + 20), 2);
       painter.DrawImageAt (minusImages [minusState], GameScreen.CenterX - 30 - minusImages [0].TileWidth (), panelY + 67, 0);
       painter.DrawImageAt (plusImages [plusState], GameScreen.CenterX + 30, panelY + 67, 0);
       Spinner.DrawTile (0, GameScreen.CenterX - Spinner.TileWidth, panelY + 65, 0, painter);

@@ -74,7 +74,7 @@ namespace Gameplay
 			Request.Cooldown = 29;
 			levelField = new TextField(StringTable.ValueSetY[0], this, null);
 			levelField.PosX = PanelX - PanelWidth / 2 + 15 + 5 + 10;
-			levelField.PosY = PanelY - PanelHeight / 2 + 40 + 5 + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.GetLineHeight() + timeFont.GetLineHeight() + 5 + Fonts.atr.GetLineHeight() * 2 + 5;
+			levelField.PosY = PanelY - PanelHeight / 2 + 40 + 5 + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.TitleFont.GetLineHeight() + timeFont.GetLineHeight() + 5 + Fonts.BodyFont.GetLineHeight() * 2 + 5;
 			levelField.Width = (PanelWidth - 30 - 10) / 2 + 25 - 10 - ListMenu.reserveA - 10;
 			levelField.Height = 25;
 			levelField.SetMode(1);
@@ -85,7 +85,7 @@ namespace Gameplay
 			rangeFields[0].Width = rangeFields[1].Width = 50;
 			rangeFields[0].Height = rangeFields[1].Height = 25;
 			rangeFields[1].PosX = rangeFields[0].PosX + rangeFields[0].Width + 50;
-			rangeFields[0].PosY = rangeFields[1].PosY = PanelY - PanelHeight / 2 + 40 + 5 + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.GetLineHeight() + timeFont.GetLineHeight() + 10 + Fonts.atr.GetLineHeight() * 2 + 5 + 25;
+			rangeFields[0].PosY = rangeFields[1].PosY = PanelY - PanelHeight / 2 + 40 + 5 + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.TitleFont.GetLineHeight() + timeFont.GetLineHeight() + 10 + Fonts.BodyFont.GetLineHeight() * 2 + 5 + 25;
 			rangeFields[0].SetMode(1);
 			rangeFields[1].SetMode(1);
 			closeButton = new DrawCommand(StringTable.Text003, 0, this);
@@ -119,7 +119,7 @@ namespace Gameplay
 		{
 			int width = PanelWidth - 30 - ((PanelWidth - 30 - 10) / 2 + 25) - 15;
 			int height = (PanelHeight - 55) / 2 + 25;
-			GameScreen.HudPanel.Setup(PanelX + PanelWidth / 2 - 15 - width, PanelY + PanelHeight / 2 - 20 - height + 3, width, Fonts.atr.GetLineHeight(), width, Fonts.atr.WrapText(BuildValuesText(), width - 10).Length * Fonts.atr.GetLineHeight(), width, height - 6, Fonts.atr.WrapText(BuildValuesText(), width - 10).Length);
+			GameScreen.HudPanel.Setup(PanelX + PanelWidth / 2 - 15 - width, PanelY + PanelHeight / 2 - 20 - height + 3, width, Fonts.BodyFont.GetLineHeight(), width, Fonts.BodyFont.WrapText(BuildValuesText(), width - 10).Length * Fonts.BodyFont.GetLineHeight(), width, height - 6, Fonts.BodyFont.WrapText(BuildValuesText(), width - 10).Length);
 		}
 		public void Open(BaseScreen previous)
 		{
@@ -143,7 +143,7 @@ namespace Gameplay
 			GameScreen.BeginCameraTransform(painter);
 			GameScreen.Backdrop.DrawDim(painter);
 			GameScreen.Backdrop.DrawTitleBar(painter, PanelX - PanelWidth / 2, PanelY - PanelHeight / 2, PanelWidth, PanelHeight, -1, false);
-			Fonts.atp.DrawText(painter, StringTable.ValueSetY[5], PanelX, PanelY - PanelHeight / 2 + 15, 2);
+			Fonts.Bold.DrawText(painter, StringTable.ValueSetY[5], PanelX, PanelY - PanelHeight / 2 + 15, 2);
 			GameScreen.Backdrop.DrawLightFrame(painter, PanelX - PanelWidth / 2 + 15, PanelY - PanelHeight / 2 + 40, PanelWidth - 30, PanelHeight - 55);
 			int left = PanelX - PanelWidth / 2 + 15 + 5;
 			int top = PanelY - PanelHeight / 2 + 40 + 5;
@@ -159,21 +159,21 @@ namespace Gameplay
 				ItemCatalog.gdb(Request.Speed).__nabfbd10daf8965c8860b3582(painter, left + leftWidth / 2, top + 30, 3);
 				if (Request.Level == 1)
 				{
-					Fonts.atc.DrawText(painter, Request.Cooldown.ToString(), left + leftWidth / 2 + frameImage.TileWidth() / 2 - 5, top + 30 + frameImage.TileHeight() / 2 - Fonts.atc.GetLineHeight() - 2, 1);
+					Fonts.HighlightFont.DrawText(painter, Request.Cooldown.ToString(), left + leftWidth / 2 + frameImage.TileWidth() / 2 - 5, top + 30 + frameImage.TileHeight() / 2 - Fonts.HighlightFont.GetLineHeight() - 2, 1);
 				}
 			}
 			if (Request.Label != null)
 			{
-				Fonts.atq.DrawText(painter, Request.Label, left + leftWidth / 2, top + 30 + frameImage.TileHeight() / 2 + 5, 2);
+				Fonts.TitleFont.DrawText(painter, Request.Label, left + leftWidth / 2, top + 30 + frameImage.TileHeight() / 2 + 5, 2);
 			}
 			else
 			{
 				Request.Label = ItemCatalog.gdb(Request.Speed).dip;
 			}
-			timeFont.DrawText(painter, GameScreen.FormatTime(Countdown), left + leftWidth / 2, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.GetLineHeight(), 2);
+			timeFont.DrawText(painter, GameScreen.FormatTime(Countdown), left + leftWidth / 2, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.TitleFont.GetLineHeight(), 2);
 			int spacing = 5;
-			Fonts.atr.DrawText(painter, statusText, left + 10, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.GetLineHeight() + timeFont.GetLineHeight() + spacing, 0);
-			Fonts.atr.DrawText(painter, StringTable.Text517 + StringResources.GetString86() + Rank, left + 10, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.GetLineHeight() + timeFont.GetLineHeight() + spacing + Fonts.atr.GetLineHeight(), 0);
+			Fonts.BodyFont.DrawText(painter, statusText, left + 10, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.TitleFont.GetLineHeight() + timeFont.GetLineHeight() + spacing, 0);
+			Fonts.BodyFont.DrawText(painter, StringTable.Text517 + StringResources.GetString86() + Rank, left + 10, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.TitleFont.GetLineHeight() + timeFont.GetLineHeight() + spacing + Fonts.BodyFont.GetLineHeight(), 0);
 			TextureImage icon = null;
 			if (iconState == 1)
 			{
@@ -187,9 +187,9 @@ namespace Gameplay
 			{
 				icon = iconStateThree;
 			}
-			painter.DrawImageAt(icon, left + 10 + Fonts.atr.MeasureWidth(StringTable.Text517 + StringResources.GetString86() + Rank) + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.GetLineHeight() + timeFont.GetLineHeight() + spacing + Fonts.atr.GetLineHeight() - 3, 0);
-			Fonts.atr.DrawText(painter, StringResources.owa() + StringTable.Text518, left + 10 + Fonts.atr.MeasureWidth(StringTable.Text517 + StringResources.GetString86() + Rank) + 3 + (icon != null ? icon.TileWidth() : 0) + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.atq.GetLineHeight() + timeFont.GetLineHeight() + spacing + Fonts.atr.GetLineHeight(), 0);
-			Fonts.atr.DrawText(painter, StringTable.Text519, rangeFields[0].PosX + rangeFields[0].Width + 25, rangeFields[0].PosY + 5, 2);
+			painter.DrawImageAt(icon, left + 10 + Fonts.BodyFont.MeasureWidth(StringTable.Text517 + StringResources.GetString86() + Rank) + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.TitleFont.GetLineHeight() + timeFont.GetLineHeight() + spacing + Fonts.BodyFont.GetLineHeight() - 3, 0);
+			Fonts.BodyFont.DrawText(painter, StringResources.owa() + StringTable.Text518, left + 10 + Fonts.BodyFont.MeasureWidth(StringTable.Text517 + StringResources.GetString86() + Rank) + 3 + (icon != null ? icon.TileWidth() : 0) + 3, top + 30 + frameImage.TileHeight() / 2 + 5 + Fonts.TitleFont.GetLineHeight() + timeFont.GetLineHeight() + spacing + Fonts.BodyFont.GetLineHeight(), 0);
+			Fonts.BodyFont.DrawText(painter, StringTable.Text519, rangeFields[0].PosX + rangeFields[0].Width + 25, rangeFields[0].PosY + 5, 2);
 			levelField.Draw(painter);
 			for (int fieldIndex = 0; fieldIndex < rangeFields.Length; fieldIndex++)
 			{
@@ -198,16 +198,16 @@ namespace Gameplay
 			GameScreen.BeginCameraTransform(painter);
 			int infoX = PanelX + PanelWidth / 2 - 15 - 5 - rightWidth;
 			int infoY = top + 5;
-			Fonts.atr.DrawText(painter, StringTable.Text521 + StringResources.GetString86(), infoX, infoY, 0);
-			titleFont.DrawText(painter, Title, infoX + Fonts.atr.MeasureWidth(StringTable.Text521 + StringResources.GetString86()), infoY, 0);
-			Fonts.atr.DrawText(painter, StringTable.Text522 + StringResources.GetString86(), infoX, infoY + Fonts.atr.GetLineHeight(), 0);
-			Fonts.asy.DrawText(painter, Owner, infoX + Fonts.atr.MeasureWidth(StringTable.Text522 + StringResources.GetString86()) + 3, infoY + Fonts.atr.GetLineHeight(), 0);
-			Fonts.atr.DrawText(painter, StringTable.Text523 + StringResources.GetString86(), infoX, infoY + Fonts.atr.GetLineHeight() * 2, 0);
-			summaryFont.DrawText(painter, Summary, infoX + Fonts.atr.MeasureWidth(StringTable.Text523 + StringResources.GetString86()), infoY + Fonts.atr.GetLineHeight() * 2, 0);
-			Fonts.atr.DrawText(painter, StringTable.Text524 + StringResources.GetString86(), infoX, infoY + Fonts.atr.GetLineHeight() * 3, 0);
+			Fonts.BodyFont.DrawText(painter, StringTable.Text521 + StringResources.GetString86(), infoX, infoY, 0);
+			titleFont.DrawText(painter, Title, infoX + Fonts.BodyFont.MeasureWidth(StringTable.Text521 + StringResources.GetString86()), infoY, 0);
+			Fonts.BodyFont.DrawText(painter, StringTable.Text522 + StringResources.GetString86(), infoX, infoY + Fonts.BodyFont.GetLineHeight(), 0);
+			Fonts.BodyFont.DrawText(painter, Owner, infoX + Fonts.BodyFont.MeasureWidth(StringTable.Text522 + StringResources.GetString86()) + 3, infoY + Fonts.BodyFont.GetLineHeight(), 0);
+			Fonts.BodyFont.DrawText(painter, StringTable.Text523 + StringResources.GetString86(), infoX, infoY + Fonts.BodyFont.GetLineHeight() * 2, 0);
+			summaryFont.DrawText(painter, Summary, infoX + Fonts.BodyFont.MeasureWidth(StringTable.Text523 + StringResources.GetString86()), infoY + Fonts.BodyFont.GetLineHeight() * 2, 0);
+			Fonts.BodyFont.DrawText(painter, StringTable.Text524 + StringResources.GetString86(), infoX, infoY + Fonts.BodyFont.GetLineHeight() * 3, 0);
 			painter.SetClip(PanelX + PanelWidth / 2 - 15 - rightWidth, PanelY + PanelHeight / 2 - 20 - rightHeight + 3, rightWidth, rightHeight - 6);
 			painter.Translate(0, -GridScroller.HorizontalScroll);
-			string[] lines = Fonts.atr.WrapText(BuildValuesText(), rightWidth - 10);
+			string[] lines = Fonts.BodyFont.WrapText(BuildValuesText(), rightWidth - 10);
 			bool highlighted = false;
 			for (int line = 0; line < lines.Length; line++)
 			{
@@ -229,7 +229,7 @@ namespace Gameplay
 						}
 						else
 						{
-							font = Fonts.atr;
+							font = Fonts.BodyFont;
 						}
 						font.DrawText(painter, parts[part], PanelX + PanelWidth / 2 - 15 - rightWidth + offset, PanelY + PanelHeight / 2 - 10 - 10 - rightHeight + 3 + (line * font.GetLineHeight() + 1), 0);
 						offset += font.MeasureWidth(parts[part]) + 1;
@@ -237,7 +237,7 @@ namespace Gameplay
 				}
 				else
 				{
-					Fonts.atr.DrawText(painter, lines[line], PanelX + PanelWidth / 2 - 15 - rightWidth, PanelY + PanelHeight / 2 - 10 - 10 - rightHeight + 3 + (line * Fonts.atr.GetLineHeight() + 1), 0);
+					Fonts.BodyFont.DrawText(painter, lines[line], PanelX + PanelWidth / 2 - 15 - rightWidth, PanelY + PanelHeight / 2 - 10 - 10 - rightHeight + 3 + (line * Fonts.BodyFont.GetLineHeight() + 1), 0);
 				}
 			}
 			GameScreen.BeginCameraTransform(painter);

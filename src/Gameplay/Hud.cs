@@ -143,7 +143,7 @@ namespace Gameplay
 			}
 			djx = BaseScreen.TopBarHeight + 10 + TopOffset;
 			djz = GameScreen.ScreenHeight - djx - BaseScreen.TopBarHeight - 10;
-			dkd = (djz - Fonts.asu.GetLineHeight() * 5) / dka;
+			dkd = (djz - Fonts.Default.GetLineHeight() * 5) / dka;
 			if (dkd < 1)
 			{
 				dkd = 1;
@@ -360,8 +360,8 @@ namespace Gameplay
 		{
 			if (GameScreen.IsTouchBegan && dkh.Length > 0)
 			{
-				int top = djx + Fonts.asu.GetLineHeight() + 10;
-				if (GameScreen.PointInRectInt(10, djx, djy, Fonts.asu.GetLineHeight() + 10) && tabNames.Length > 0)
+				int top = djx + Fonts.Default.GetLineHeight() + 10;
+				if (GameScreen.PointInRectInt(10, djx, djy, Fonts.Default.GetLineHeight() + 10) && tabNames.Length > 0)
 				{
 					GameScreen.IsTouchBegan = false;
 					doj((GameScreen.PointerX - 10) * tabNames.Length / djy);
@@ -433,11 +433,11 @@ namespace Gameplay
 			{
 				if (i == dkg)
 				{
-					painter.DrawImageAt(dls[1], (float)(10 + tabWidth * i + tabWidth / 2), (float)(djx + Fonts.asu.GetLineHeight() / 2 + 5), 3);
+					painter.DrawImageAt(dls[1], (float)(10 + tabWidth * i + tabWidth / 2), (float)(djx + Fonts.Default.GetLineHeight() / 2 + 5), 3);
 				}
-				Fonts.asu.DrawText(painter, tabNames[i], (float)(10 + tabWidth * i + tabWidth / 2), (float)(djx + 5), 2);
+				Fonts.Default.DrawText(painter, tabNames[i], (float)(10 + tabWidth * i + tabWidth / 2), (float)(djx + 5), 2);
 			}
-			int top = djx + Fonts.asu.GetLineHeight() + 10;
+			int top = djx + Fonts.Default.GetLineHeight() + 10;
 			if (dkg < dkh.Length)
 			{
 				ObjectList cells = dkh[dkg];
@@ -454,8 +454,8 @@ namespace Gameplay
 			int lineY = top + dkd * dka + dkq;
 			for (int i = 0; i < lines.GetCount(); i++)
 			{
-				Fonts.asu.DrawText(painter, (string)lines.GetAt(i), 15f, (float)lineY, 0);
-				lineY += Fonts.asu.GetLineHeight();
+				Fonts.Default.DrawText(painter, (string)lines.GetAt(i), 15f, (float)lineY, 0);
+				lineY += Fonts.Default.GetLineHeight();
 			}
 			base.Draw(painter);
 		}

@@ -451,7 +451,7 @@ namespace Network
 					{
 						this.labels[j] = names[j];
 					}
-					int textWidth = Core.Fonts.atp.MeasureWidth(this.labels[j]) + 15;
+					int textWidth = Core.Fonts.Bold.MeasureWidth(this.labels[j]) + 15;
 					if (textWidth > this.labelWidth)
 					{
 						this.labelWidth = textWidth;
@@ -475,7 +475,7 @@ namespace Network
 			else
 			{
 				this.SetTitle(title);
-				this.labelWidth = Core.Fonts.atp.MeasureWidth(title) + 15;
+				this.labelWidth = Core.Fonts.Bold.MeasureWidth(title) + 15;
 				this.labelWidth = 120;
 			}
 			if (iconIds != null)
@@ -508,7 +508,7 @@ namespace Network
 				this.labelWidth = 0;
 				for (int i = 0; i < names.Length; i++)
 				{
-					int textWidth = Core.Fonts.atp.MeasureWidth(names[i]) + 15;
+					int textWidth = Core.Fonts.Bold.MeasureWidth(names[i]) + 15;
 					if (textWidth > this.labelWidth)
 					{
 						this.labelWidth = textWidth;
@@ -550,7 +550,7 @@ namespace Network
 		public void SetTitle(string title)
 		{
 			this.selectedLabel = title;
-			this.titleWidth = Core.Fonts.atp.MeasureWidth(this.selectedLabel);
+			this.titleWidth = Core.Fonts.Bold.MeasureWidth(this.selectedLabel);
 		}
 		public void Reposition()
 		{
@@ -572,7 +572,7 @@ namespace Network
 				this.itemOffsets[index] = 0;
 			}
 			this.selectedLabel = label;
-			this.titleWidth = Core.Fonts.atp.MeasureWidth(this.selectedLabel);
+			this.titleWidth = Core.Fonts.Bold.MeasureWidth(this.selectedLabel);
 			this.SelectIndex(index);
 		}
 		public void SetItemCount(int count)

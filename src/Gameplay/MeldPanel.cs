@@ -70,25 +70,25 @@ namespace Gameplay
 			this.rightCards=right;
 			this.leftLimit=limit;
 			this.leftSlotCount=slotCount;
-			this.leftScroller.SetupAndLog(this.centerX-this.panelWidth/2+10, this.centerY-this.panelHeight/2+5+Fonts.atq.GetLineHeight()+5+10, Hud.dls[0].TileWidth()+5, Hud.dls[0].TileHeight()+5, (this.panelWidth-20)/2-8, ((slotCount/4+(slotCount%4==0 ? 0 : 1))*(Hud.dls[0].TileHeight()+5)), (this.panelWidth-20)/2-8, 4*(Hud.dls[0].TileHeight()+5), slotCount);
-			this.rightScroller.SetupAndLog(this.centerX-this.panelWidth/2+10+this.panelWidth-20-5-(this.panelWidth-20)/2+8, this.centerY-this.panelHeight/2+5+Fonts.atq.GetLineHeight()+5+10, Hud.dls[0].TileWidth()+5, Hud.dls[0].TileHeight()+5, (this.panelWidth-20)/2-8, ((right.GetCount()/4+(right.GetCount()%4==0 ? 0 : 1))*(Hud.dls[0].TileHeight()+5)), (this.panelWidth-20)/2-8, 4*(Hud.dls[0].TileHeight()+5), right.GetCount());
+			this.leftScroller.SetupAndLog(this.centerX-this.panelWidth/2+10, this.centerY-this.panelHeight/2+5+Fonts.TitleFont.GetLineHeight()+5+10, Hud.dls[0].TileWidth()+5, Hud.dls[0].TileHeight()+5, (this.panelWidth-20)/2-8, ((slotCount/4+(slotCount%4==0 ? 0 : 1))*(Hud.dls[0].TileHeight()+5)), (this.panelWidth-20)/2-8, 4*(Hud.dls[0].TileHeight()+5), slotCount);
+			this.rightScroller.SetupAndLog(this.centerX-this.panelWidth/2+10+this.panelWidth-20-5-(this.panelWidth-20)/2+8, this.centerY-this.panelHeight/2+5+Fonts.TitleFont.GetLineHeight()+5+10, Hud.dls[0].TileWidth()+5, Hud.dls[0].TileHeight()+5, (this.panelWidth-20)/2-8, ((right.GetCount()/4+(right.GetCount()%4==0 ? 0 : 1))*(Hud.dls[0].TileHeight()+5)), (this.panelWidth-20)/2-8, 4*(Hud.dls[0].TileHeight()+5), right.GetCount());
 		}
 		public override void Draw(GuiPainter painter)
 		{
 			if (this.PreviousScreen!=null)
 				this.PreviousScreen.Draw(painter);
 			GameScreen.Backdrop.DrawTitleBar(painter, this.centerX-this.panelWidth/2, this.centerY-this.panelHeight/2, this.panelWidth, this.panelHeight, -1, false);
-			Fonts.atq.DrawText(painter, StringTable.ValueSetZ[0], this.centerX-this.panelWidth/4+11, this.centerY-this.panelHeight/2+2+Fonts.atq.GetLineHeight()/2, 2);
-			Fonts.atq.DrawText(painter, StringTable.ValueSetZ[1], this.centerX+this.panelWidth/4, this.centerY-this.panelHeight/2+2+Fonts.atq.GetLineHeight()/2, 2);
-			Fonts.aul.DrawText(painter, leftCards.GetCount()+StringResources.owa()+this.leftLimit, GameScreen.ScreenWidth/2-Fonts.aul.MeasureWidth(leftCards.GetCount()+StringResources.owa()+this.leftLimit)-5, this.centerY-this.panelHeight/2+2+Fonts.atq.GetLineHeight()/2, 0);
-			Fonts.aul.DrawText(painter, StringTable.Text584+LeftPicked.GetCount(), this.centerX-this.panelWidth/2+11, this.centerY-this.panelHeight/2+2+Fonts.atq.GetLineHeight()/2, 0);
+			Fonts.TitleFont.DrawText(painter, StringTable.ValueSetZ[0], this.centerX-this.panelWidth/4+11, this.centerY-this.panelHeight/2+2+Fonts.TitleFont.GetLineHeight()/2, 2);
+			Fonts.TitleFont.DrawText(painter, StringTable.ValueSetZ[1], this.centerX+this.panelWidth/4, this.centerY-this.panelHeight/2+2+Fonts.TitleFont.GetLineHeight()/2, 2);
+			Fonts.LargeFont.DrawText(painter, leftCards.GetCount()+StringResources.owa()+this.leftLimit, GameScreen.ScreenWidth/2-Fonts.LargeFont.MeasureWidth(leftCards.GetCount()+StringResources.owa()+this.leftLimit)-5, this.centerY-this.panelHeight/2+2+Fonts.TitleFont.GetLineHeight()/2, 0);
+			Fonts.LargeFont.DrawText(painter, StringTable.Text584+LeftPicked.GetCount(), this.centerX-this.panelWidth/2+11, this.centerY-this.panelHeight/2+2+Fonts.TitleFont.GetLineHeight()/2, 0);
 			if (GameBootstrap.Roster!=null)
-				Fonts.aul.DrawText(painter, rightCards.GetCount()+StringResources.owa()+(GameBootstrap.TimeoutSeconds-(GameBootstrap.Roster.GetCount()-rightCards.GetCount())), this.centerX+this.panelWidth/2-Fonts.aul.MeasureWidth(rightCards.GetCount()+StringResources.owa()+(GameBootstrap.TimeoutSeconds-(GameBootstrap.Roster.GetCount()-rightCards.GetCount())))-11, this.centerY-this.panelHeight/2+2+Fonts.atq.GetLineHeight()/2, 0);
-			Fonts.aul.DrawText(painter, StringTable.Text584+RightPicked.GetCount(), this.centerX+11, this.centerY-this.panelHeight/2+2+Fonts.atq.GetLineHeight()/2, 0);
+				Fonts.LargeFont.DrawText(painter, rightCards.GetCount()+StringResources.owa()+(GameBootstrap.TimeoutSeconds-(GameBootstrap.Roster.GetCount()-rightCards.GetCount())), this.centerX+this.panelWidth/2-Fonts.LargeFont.MeasureWidth(rightCards.GetCount()+StringResources.owa()+(GameBootstrap.TimeoutSeconds-(GameBootstrap.Roster.GetCount()-rightCards.GetCount())))-11, this.centerY-this.panelHeight/2+2+Fonts.TitleFont.GetLineHeight()/2, 0);
+			Fonts.LargeFont.DrawText(painter, StringTable.Text584+RightPicked.GetCount(), this.centerX+11, this.centerY-this.panelHeight/2+2+Fonts.TitleFont.GetLineHeight()/2, 0);
 			int left=this.centerX-this.panelWidth/2+10;
-			int top=this.centerY-this.panelHeight/2+5+Fonts.atq.GetLineHeight()+5;
+			int top=this.centerY-this.panelHeight/2+5+Fonts.TitleFont.GetLineHeight()+5;
 			int width=this.panelWidth-20;
-			int height=this.panelHeight-Fonts.atq.GetLineHeight()-10-10;
+			int height=this.panelHeight-Fonts.TitleFont.GetLineHeight()-10-10;
 			GameScreen.Backdrop.DrawLightFrame(painter, left, top, width, height);
 			GameScreen.Backdrop.DrawDarkFrame(painter, left+5, top+5, width/2-8, height-10);
 			painter.SetClip(left, top+10, width/2-8, 4*(Hud.dls[0].TileHeight()+5));
@@ -126,11 +126,11 @@ namespace Gameplay
 			GameScreen.BeginCameraTransform(painter);
 			if ((this.leftSelected!=-1 && this.leftSelected<this.leftCards.GetCount())) {
 				DrawableElement card=ItemCatalog.gdb(((short)((CardView)this.leftCards.GetAt(this.leftSelected)).cardId));
-				Fonts.atr.DrawText(painter, card.name.ToUpper(), left+10, top+height-30, 0);
+				Fonts.BodyFont.DrawText(painter, card.name.ToUpper(), left+10, top+height-30, 0);
 			}
 			if ((this.rightSelected!=-1 && this.rightSelected<this.rightCards.GetCount())) {
 				DrawableElement card=ItemCatalog.gdb(((short)((CardView)this.rightCards.GetAt(this.rightSelected)).cardId));
-				Fonts.atr.DrawText(painter, card.name.ToUpper(), left+width-(width/2-8), top+height-30, 0);
+				Fonts.BodyFont.DrawText(painter, card.name.ToUpper(), left+width-(width/2-8), top+height-30, 0);
 			}
 			base.Draw(painter);
 		}
@@ -141,7 +141,7 @@ namespace Gameplay
 			this.leftScroller.AnimateAlt();
 			this.rightScroller.AnimateAlt();
 			if ((GameScreen.IsDragging && GameScreen.PointerY==GameScreen.PointerStartY)) {
-				int x=this.centerX-this.panelWidth/2+10, y=this.centerY-this.panelHeight/2+5+Fonts.atq.GetLineHeight()+5, w=(this.panelWidth-20)/2-8, h=this.panelHeight-Fonts.atq.GetLineHeight()-10-10;
+				int x=this.centerX-this.panelWidth/2+10, y=this.centerY-this.panelHeight/2+5+Fonts.TitleFont.GetLineHeight()+5, w=(this.panelWidth-20)/2-8, h=this.panelHeight-Fonts.TitleFont.GetLineHeight()-10-10;
 				if ((GameScreen.PointerX>=this.centerX)) {
 					for (int slot=0; slot<this.rightCards.GetCount(); slot++) {
 						int cellX=x+this.panelWidth-20-5-(this.panelWidth-20)/2+8+5+slot%(w/(Hud.dls[0].TileWidth()+5))*(Hud.dls[0].TileWidth()+5);

@@ -1156,11 +1156,11 @@ namespace Network
 				return;
 			}
 			string text = (string)notices.GetAt(0);
-			int width = Fonts.asu.MeasureWidth(text) + 20;
-			int height = Fonts.asu.GetLineHeight() + 10;
+			int width = Fonts.Default.MeasureWidth(text) + 20;
+			int height = Fonts.Default.GetLineHeight() + 10;
 			painter.SetColor(0);
 			painter.DrawSolidRect((float)((GameScreen.ScreenWidth - width) / 2), (float)(BaseScreen.TopBarHeight + 10), (float)width, (float)height);
-			Fonts.asu.DrawText(painter, text, (float)(GameScreen.ScreenWidth / 2), (float)(BaseScreen.TopBarHeight + 15), 2);
+			Fonts.Default.DrawText(painter, text, (float)(GameScreen.ScreenWidth / 2), (float)(BaseScreen.TopBarHeight + 15), 2);
 		}
 
 		public void DrawOverlay(GuiPainter painter)

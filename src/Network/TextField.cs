@@ -195,7 +195,7 @@ namespace Network
 
 		private void InitLineHeight()
 		{
-			LineHeight = Fonts.asv.GetLineHeight() + 1;
+			LineHeight = Fonts.BodyFont.GetLineHeight() + 1;
 		}
 
 		public static void HideKeyboardIfVisible()
@@ -233,19 +233,19 @@ namespace Network
 			{
 				DisplayText = text;
 			}
-			int caretX = Fonts.atk.MeasureWidth(DisplayText.Substring(0, CaretIndex));
+			int caretX = Fonts.BodyFont.MeasureWidth(DisplayText.Substring(0, CaretIndex));
 			if (direction == -1)
 			{
 				if (caretX + ScrollOffset < 15 && CaretIndex > 0 && CaretIndex < DisplayText.Length)
 				{
-					ScrollOffset += Fonts.atk.MeasureWidth(DisplayText.Substring(CaretIndex, 1));
+					ScrollOffset += Fonts.BodyFont.MeasureWidth(DisplayText.Substring(CaretIndex, 1));
 				}
 			}
 			else if (direction == 1)
 			{
 				if (caretX + ScrollOffset > Width - 25 && CaretIndex < DisplayText.Length && CaretIndex > 0)
 				{
-					ScrollOffset -= Fonts.atk.MeasureWidth(DisplayText.Substring(CaretIndex - 1, 1));
+					ScrollOffset -= Fonts.BodyFont.MeasureWidth(DisplayText.Substring(CaretIndex - 1, 1));
 				}
 			}
 			else
@@ -259,7 +259,7 @@ namespace Network
 			}
 			if (ScrollOffset < 0)
 			{
-				int overflow = Fonts.atk.MeasureWidth(DisplayText) - (Width - 12 - 20);
+				int overflow = Fonts.BodyFont.MeasureWidth(DisplayText) - (Width - 12 - 20);
 				if (ScrollOffset < -overflow)
 				{
 					ScrollOffset = -overflow;

@@ -61,16 +61,16 @@ public abstract class BaseScreen : Controller
 		}
 		if ((!Main.sessionGame.IsConnected() && !Main.sessionData.IsConnected()) || GameScreen.CurrentScene == LoadingScreen.GetInstance() || GameScreen.CurrentScene == LoginScreen.GetInstance())
 		{
-			Fonts.asu.DrawText(painter, StringResources.ray(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb, GameScreen.SelectedSlot.bqc);
+			Fonts.Default.DrawText(painter, StringResources.ray(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb, GameScreen.SelectedSlot.bqc);
 		}
 		else if (GameScreen.CurrentScene == ScrollScreen.Instance)
 		{
-			Fonts.asu.DrawText(painter, Main.sessionGame.fbo ?? StringResources.GetString5(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb, GameScreen.SelectedSlot.bqc);
-			Fonts.asu.DrawText(painter, Main.sessionData.fbo ?? StringResources.GetString5(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb + Fonts.asu.GetLineHeight(), GameScreen.SelectedSlot.bqc);
+			Fonts.Default.DrawText(painter, Main.sessionGame.fbo ?? StringResources.GetString5(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb, GameScreen.SelectedSlot.bqc);
+			Fonts.Default.DrawText(painter, Main.sessionData.fbo ?? StringResources.GetString5(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb + Fonts.Default.GetLineHeight(), GameScreen.SelectedSlot.bqc);
 		}
 		if (GameScreen.CurrentScene == MainScene.jaw() && MainScene.pendingSceneId == 29)
 		{
-			Fonts.asu.DrawText(painter, Message, 5f, GameScreen.ScreenHeight - 5 - Fonts.asu.GetLineHeight(), 0);
+			Fonts.Default.DrawText(painter, Message, 5f, GameScreen.ScreenHeight - 5 - Fonts.Default.GetLineHeight(), 0);
 		}
 		else
 		{

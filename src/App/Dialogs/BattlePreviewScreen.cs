@@ -140,12 +140,12 @@ public class BattlePreviewScreen : BaseScreen
 			{
 				text = StringTable.ValueSetQ[x] + ((x == 0) ? ("" + actor.Hundreds) : StringResources.GetString5());
 			}
-			int width = Fonts.atl.MeasureWidth(text);
+			int width = Fonts.ValueFont.MeasureWidth(text);
 			if (width > LeftLabelWidth)
 			{
 				LeftLabelWidth = width;
 			}
-			width = Fonts.atl.MeasureWidth("" + actor.Frames[2 + x]);
+			width = Fonts.ValueFont.MeasureWidth("" + actor.Frames[2 + x]);
 			if (width > RightLabelWidth)
 			{
 				RightLabelWidth = width;
@@ -246,10 +246,10 @@ public class BattlePreviewScreen : BaseScreen
 		{
 			painter.DrawImageAt(PartIcons[i], 16 + iconStep / 2, 20 + iconStep / 2 + i * iconStep, 3);
 		}
-		Fonts.asq.DrawText(painter, "" + actor.Stats[0], 16 + iconStep, 20 + iconStep / 2 - Fonts.asq.GetLineHeight() / 2);
-		Fonts.asq.DrawText(painter, "" + actor.Stats[2], 16 + iconStep, 20 + iconStep / 2 + iconStep - Fonts.asq.GetLineHeight() / 2);
-		Fonts.asq.DrawText(painter, "" + actor.Stats[3], 16 + iconStep, 20 + iconStep / 2 + iconStep * 2 - Fonts.asq.GetLineHeight() / 2);
-		Fonts.asq.DrawText(painter, actor.Hundreds + StringResources.GetString226() + actor.Fraction + StringResources.GetString4(), 16 + iconStep, 20 + iconStep / 2 + iconStep * 3 - Fonts.asq.GetLineHeight() / 2);
+		Fonts.ValueFont.DrawText(painter, "" + actor.Stats[0], 16 + iconStep, 20 + iconStep / 2 - Fonts.ValueFont.GetLineHeight() / 2);
+		Fonts.ValueFont.DrawText(painter, "" + actor.Stats[2], 16 + iconStep, 20 + iconStep / 2 + iconStep - Fonts.ValueFont.GetLineHeight() / 2);
+		Fonts.ValueFont.DrawText(painter, "" + actor.Stats[3], 16 + iconStep, 20 + iconStep / 2 + iconStep * 2 - Fonts.ValueFont.GetLineHeight() / 2);
+		Fonts.ValueFont.DrawText(painter, actor.Hundreds + StringResources.GetString226() + actor.Fraction + StringResources.GetString4(), 16 + iconStep, 20 + iconStep / 2 + iconStep * 3 - Fonts.ValueFont.GetLineHeight() / 2);
 		int barWidth = 0;
 		painter.DrawImageAt(portraitFrame, PanelWidth - portraitFrame.TileWidth() - 20, TitleY, 0);
 		actor.DrawOverlay(painter, PanelWidth - portraitFrame.TileWidth() - 20 + 40, TitleY + portraitFrame.TileHeight() - 10, true);
@@ -267,34 +267,34 @@ public class BattlePreviewScreen : BaseScreen
 			{
 				if (actor.Lives != -1)
 				{
-					Fonts.atl.DrawText(painter, StringTable.Text577 + actor.Lives, margin + LeftLabelWidth - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.atl.GetLineHeight() / 2 - 2, 1);
+					Fonts.ValueFont.DrawText(painter, StringTable.Text577 + actor.Lives, margin + LeftLabelWidth - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.ValueFont.GetLineHeight() / 2 - 2, 1);
 				}
 				else
 				{
-					Fonts.atl.DrawText(painter, StringTable.ValueSetQ[j] + ((j == 0) ? ("" + actor.Hundreds) : StringResources.GetString5()), margin + LeftLabelWidth - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.atl.GetLineHeight() / 2 - 2, 1);
+					Fonts.ValueFont.DrawText(painter, StringTable.ValueSetQ[j] + ((j == 0) ? ("" + actor.Hundreds) : StringResources.GetString5()), margin + LeftLabelWidth - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.ValueFont.GetLineHeight() / 2 - 2, 1);
 				}
 			}
 			else
 			{
-				Fonts.atl.DrawText(painter, StringTable.ValueSetQ[j] + ((j == 0) ? ("" + actor.Hundreds) : StringResources.GetString5()), margin + LeftLabelWidth - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.atl.GetLineHeight() / 2 - 2, 1);
+				Fonts.ValueFont.DrawText(painter, StringTable.ValueSetQ[j] + ((j == 0) ? ("" + actor.Hundreds) : StringResources.GetString5()), margin + LeftLabelWidth - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.ValueFont.GetLineHeight() / 2 - 2, 1);
 			}
-			Fonts.atl.DrawText(painter, StringTable.ValueSetQ[3 + j], PanelWidth - margin - RightLabelWidth - RowIcons[2].TileWidth() - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.atl.GetLineHeight() / 2 - 2, 1);
+			Fonts.ValueFont.DrawText(painter, StringTable.ValueSetQ[3 + j], PanelWidth - margin - RightLabelWidth - RowIcons[2].TileWidth() - 2, barsTop + RowHeight / 2 + RowHeight * j - Fonts.ValueFont.GetLineHeight() / 2 - 2, 1);
 		}
 		if (actor.Lives != -1)
 		{
-			Fonts.atl.DrawText(painter, actor.Phase + StringResources.GetString4(), margin + LeftLabelWidth + RowIcons[2].TileWidth() + 2, barsTop + RowHeight / 2 - Fonts.atl.GetLineHeight() / 2 - 3);
+			Fonts.ValueFont.DrawText(painter, actor.Phase + StringResources.GetString4(), margin + LeftLabelWidth + RowIcons[2].TileWidth() + 2, barsTop + RowHeight / 2 - Fonts.ValueFont.GetLineHeight() / 2 - 3);
 		}
 		else
 		{
-			Fonts.atl.DrawText(painter, actor.Fraction + StringResources.GetString4(), margin + LeftLabelWidth + RowIcons[2].TileWidth() + 2, barsTop + RowHeight / 2 - Fonts.atl.GetLineHeight() / 2 - 3);
+			Fonts.ValueFont.DrawText(painter, actor.Fraction + StringResources.GetString4(), margin + LeftLabelWidth + RowIcons[2].TileWidth() + 2, barsTop + RowHeight / 2 - Fonts.ValueFont.GetLineHeight() / 2 - 3);
 		}
 		for (int k = 0; k < 3; k++)
 		{
 			if (k > 0)
 			{
-				Fonts.atl.DrawText(painter, "" + actor.Frames[k - 1], margin + LeftLabelWidth + RowIcons[2].TileWidth() + 2, barsTop + RowHeight / 2 + RowHeight * k - Fonts.atl.GetLineHeight() / 2 - 2);
+				Fonts.ValueFont.DrawText(painter, "" + actor.Frames[k - 1], margin + LeftLabelWidth + RowIcons[2].TileWidth() + 2, barsTop + RowHeight / 2 + RowHeight * k - Fonts.ValueFont.GetLineHeight() / 2 - 2);
 			}
-			Fonts.atl.DrawText(painter, "" + actor.Frames[2 + k], PanelWidth - margin - RightLabelWidth + 2, barsTop + RowHeight / 2 + RowHeight * k - Fonts.atl.GetLineHeight() / 2 - 2);
+			Fonts.ValueFont.DrawText(painter, "" + actor.Frames[2 + k], PanelWidth - margin - RightLabelWidth + 2, barsTop + RowHeight / 2 + RowHeight * k - Fonts.ValueFont.GetLineHeight() / 2 - 2);
 		}
 		int iconShift = 0;
 		if (Controller.Difficulty == 2)

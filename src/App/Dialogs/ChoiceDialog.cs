@@ -99,7 +99,7 @@ namespace App.Dialogs
 				itemViews.Add(new ChoiceDialog.ChoiceItemView(StringTable.Text062, new ChoiceDialog.ChoiceSelectCallback(choice, i), choice));
 			}
 			items = choices;
-			GameScreen.HudPanel.Setup(centerX - panelWidth / 2 + 10, centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 7 + headerIcon.TileHeight() + 10, Gameplay.Hud.dls[0].TileWidth() + 5, Gameplay.Hud.dls[0].TileHeight() + 5, (Gameplay.Hud.dls[0].TileWidth() + 5) * columns, (Gameplay.Hud.dls[0].TileHeight() + 5) * 2, panelWidth - 20, (Gameplay.Hud.dls[0].TileHeight() + 5) * 2, choices.GetCount());
+			GameScreen.HudPanel.Setup(centerX - panelWidth / 2 + 10, centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7 + headerIcon.TileHeight() + 10, Gameplay.Hud.dls[0].TileWidth() + 5, Gameplay.Hud.dls[0].TileHeight() + 5, (Gameplay.Hud.dls[0].TileWidth() + 5) * columns, (Gameplay.Hud.dls[0].TileHeight() + 5) * 2, panelWidth - 20, (Gameplay.Hud.dls[0].TileHeight() + 5) * 2, choices.GetCount());
 			Show();
 		}
 
@@ -120,21 +120,21 @@ namespace App.Dialogs
 				previousScreen.Draw(painter);
 			}
 			GameScreen.Backdrop.DrawTitleBar(painter, centerX - panelWidth / 2, centerY - panelHeight / 2, panelWidth, panelHeight, -1, false);
-			Fonts.atq.DrawText(painter, TitleText, centerX, centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() / 2, 2);
-			painter.DrawImageTopLeft(headerIcon, centerX - panelWidth / 2 + 15, centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 7);
-			Fonts.auc.DrawText(painter, GameScreen.FormatTime(TargetIndex), centerX - panelWidth / 2 + 15 + headerIcon.TileWidth() + 5, centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 7 + headerIcon.TileHeight() / 2 - Fonts.auc.GetLineHeight() / 2, 0);
-			Fonts.atw.DrawText(painter, StringTable.Text592 + count, centerX + panelWidth / 2 - 15, centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 7, 1);
-			MainScene.izm.DrawOverlay(painter, centerX - panelWidth / 2 + 35 + GameBootstrap.Connection.khq + 15, centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 20 + GameBootstrap.Connection.khp / 2, false);
+			Fonts.TitleFont.DrawText(painter, TitleText, centerX, centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() / 2, 2);
+			painter.DrawImageTopLeft(headerIcon, centerX - panelWidth / 2 + 15, centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7);
+			Fonts.SmallFont.DrawText(painter, GameScreen.FormatTime(TargetIndex), centerX - panelWidth / 2 + 15 + headerIcon.TileWidth() + 5, centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7 + headerIcon.TileHeight() / 2 - Fonts.SmallFont.GetLineHeight() / 2, 0);
+			Fonts.WarningFont.DrawText(painter, StringTable.Text592 + count, centerX + panelWidth / 2 - 15, centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7, 1);
+			MainScene.izm.DrawOverlay(painter, centerX - panelWidth / 2 + 35 + GameBootstrap.Connection.khq + 15, centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 20 + GameBootstrap.Connection.khp / 2, false);
 			if (Index != -1 && Index < items.GetCount())
 			{
-				DrawItemDetails(painter, centerX - panelWidth / 2 + 35 + GameBootstrap.Connection.khq + 35 + 20, centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2, (ChoiceDialog.ChoiceItem)items.GetAt(Index));
+				DrawItemDetails(painter, centerX - panelWidth / 2 + 35 + GameBootstrap.Connection.khq + 35 + 20, centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2, (ChoiceDialog.ChoiceItem)items.GetAt(Index));
 			}
-			painter.SetClip(centerX - panelWidth / 2 + 10, centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 5 + headerIcon.TileHeight() + 8, panelWidth - 20, (Gameplay.Hud.dls[0].TileHeight() + 6) * 2);
+			painter.SetClip(centerX - panelWidth / 2 + 10, centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 5 + headerIcon.TileHeight() + 8, panelWidth - 20, (Gameplay.Hud.dls[0].TileHeight() + 6) * 2);
 			painter.Translate(-GridScroller.VerticalScroll, 0);
 			for (int slot = 0; slot < 2 * columns; slot++)
 			{
 				int x = centerX - panelWidth / 2 + 10 + 3 + (Gameplay.Hud.dls[0].TileWidth() + 5) * (slot % columns);
-				int y = centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 5 + headerIcon.TileHeight() + 8 + (Gameplay.Hud.dls[0].TileHeight() + 5) * (slot / columns);
+				int y = centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 5 + headerIcon.TileHeight() + 8 + (Gameplay.Hud.dls[0].TileHeight() + 5) * (slot / columns);
 				if (slot == Index)
 				{
 					painter.DrawImageAt(Gameplay.Hud.dls[1], x, y, 0);
@@ -150,7 +150,7 @@ namespace App.Dialogs
 			}
 			painter.Translate(GridScroller.VerticalScroll, 0);
 			GameScreen.BeginCameraTransform(painter);
-			DrawDescription(painter, centerX - panelWidth / 2 + 10, centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 10 + GameBootstrap.Connection.khp);
+			DrawDescription(painter, centerX - panelWidth / 2 + 10, centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 10 + GameBootstrap.Connection.khp);
 			base.Draw(painter);
 		}
 
@@ -159,36 +159,36 @@ namespace App.Dialogs
 			DrawableElement element = ItemCatalog.gdb((short)choice.ItemId);
 			if (element != null && element.name != null)
 			{
-				Fonts.atr.DrawText(painter, element.name, x, y, 0);
+				Fonts.BodyFont.DrawText(painter, element.name, x, y, 0);
 			}
-			int lineY = y + Fonts.atr.GetLineHeight();
+			int lineY = y + Fonts.BodyFont.GetLineHeight();
 			for (int line = 0; line < choice.Lines.Length; line++)
 			{
-				Fonts.atr.DrawText(painter, StringTable.Text094 + choice.Lines[line], x, lineY, 0);
-				lineY += Fonts.atr.GetLineHeight();
+				Fonts.BodyFont.DrawText(painter, StringTable.Text094 + choice.Lines[line], x, lineY, 0);
+				lineY += Fonts.BodyFont.GetLineHeight();
 			}
-			Fonts.atr.DrawText(painter, StringTable.ValueSetF[0] + ItemCatalog.gda(element), x, lineY, 0);
+			Fonts.BodyFont.DrawText(painter, StringTable.ValueSetF[0] + ItemCatalog.gda(element), x, lineY, 0);
 		}
 
 		private void DrawDescription(GuiPainter painter, int x, int y)
 		{
-			Fonts.atq.DrawText(painter, SectionTexts[0], x, y, 0);
-			int lineY = y + Fonts.atq.GetLineHeight();
-			int visibleHeight = GetInstance().centerY + panelHeight / 2 - (y + Fonts.atq.GetLineHeight()) - 7;
-			painter.SetClip(x, y + Fonts.atq.GetLineHeight(), panelWidth, visibleHeight);
+			Fonts.TitleFont.DrawText(painter, SectionTexts[0], x, y, 0);
+			int lineY = y + Fonts.TitleFont.GetLineHeight();
+			int visibleHeight = GetInstance().centerY + panelHeight / 2 - (y + Fonts.TitleFont.GetLineHeight()) - 7;
+			painter.SetClip(x, y + Fonts.TitleFont.GetLineHeight(), panelWidth, visibleHeight);
 			painter.Translate(0, -scrollY);
 			for (int section = 1; section < SectionTexts.Length; section++)
 			{
-				string[] lines = Fonts.atv.WrapText(SectionTexts[section], panelWidth - 20);
+				string[] lines = Fonts.BodyFont.WrapText(SectionTexts[section], panelWidth - 20);
 				for (int line = 0; line < lines.Length; line++)
 				{
-					Fonts.atv.DrawText(painter, lines[line], x, lineY, 0);
-					lineY += Fonts.atv.GetLineHeight();
+					Fonts.BodyFont.DrawText(painter, lines[line], x, lineY, 0);
+					lineY += Fonts.BodyFont.GetLineHeight();
 					if (lineY > GetInstance().centerY + panelHeight / 2 - 7)
 					{
-						if (lineY - y + Fonts.atq.GetLineHeight() - visibleHeight > scrollMax)
+						if (lineY - y + Fonts.TitleFont.GetLineHeight() - visibleHeight > scrollMax)
 						{
-							scrollMax = lineY - y + Fonts.atq.GetLineHeight() - visibleHeight;
+							scrollMax = lineY - y + Fonts.TitleFont.GetLineHeight() - visibleHeight;
 						}
 					}
 				}
@@ -278,7 +278,7 @@ namespace App.Dialogs
 				{
 					IsLocked = true;
 				}
-				if (GameScreen.PointInRectInt(centerX - panelWidth / 2, centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 10 + GameBootstrap.Connection.khp + Fonts.atq.GetLineHeight(), panelWidth, GetInstance().centerY + panelHeight / 2 - (centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 10 + GameBootstrap.Connection.khp + Fonts.atq.GetLineHeight()) - 7))
+				if (GameScreen.PointInRectInt(centerX - panelWidth / 2, centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 10 + GameBootstrap.Connection.khp + Fonts.TitleFont.GetLineHeight(), panelWidth, GetInstance().centerY + panelHeight / 2 - (centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 10 + GameBootstrap.Connection.khp + Fonts.TitleFont.GetLineHeight()) - 7))
 				{
 					lastPointerY = GameScreen.PointerY;
 					dragStartScroll = scrollTarget;
@@ -289,7 +289,7 @@ namespace App.Dialogs
 			{
 				int delta = lastPointerY - GameScreen.PointerY;
 				lastPointerY = GameScreen.PointerY;
-				if (GameScreen.IsTouchActive && GameScreen.PointInRectInt(centerX - panelWidth / 2, centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 10 + GameBootstrap.Connection.khp + Fonts.atq.GetLineHeight(), panelWidth, GetInstance().centerY + panelHeight / 2 - (centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 10 + GameBootstrap.Connection.khp + Fonts.atq.GetLineHeight()) - 7))
+				if (GameScreen.IsTouchActive && GameScreen.PointInRectInt(centerX - panelWidth / 2, centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 10 + GameBootstrap.Connection.khp + Fonts.TitleFont.GetLineHeight(), panelWidth, GetInstance().centerY + panelHeight / 2 - (centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + 10 + GameBootstrap.Connection.khp + Fonts.TitleFont.GetLineHeight()) - 7))
 				{
 					scrollVelocity = 0;
 					if (scrollTarget < 0 || scrollTarget > scrollMax)
@@ -331,7 +331,7 @@ namespace App.Dialogs
 			{
 				ItemDown = (DrawCommand)itemViews.GetAt(Index);
 				ItemDown.OffsetX = centerX + panelWidth / 2 - ListMenu.reserveA / 2 - 10;
-				ItemDown.OffsetY = centerY - panelHeight / 2 + Fonts.atq.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + ListMenu.reserveB / 2;
+				ItemDown.OffsetY = centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + ListMenu.reserveB / 2;
 				MainScene.__nabfbd10daf8965c8860b3582(ItemCatalog.gdb((short)((ChoiceDialog.ChoiceItem)GetInstance().items.GetAt(index)).ItemId));
 			}
 		}

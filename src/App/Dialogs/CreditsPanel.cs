@@ -37,12 +37,12 @@ namespace App.Dialogs
 		{
 			this.panelY = GameScreen.ScreenHeight - ((Controller.Combo != 0) ? Controller.Combo : GameScreen.HeaderOffset) - this.panelHeight - 10;
 			GameScreen.Backdrop.DrawTitleBar(A_1, 8, this.panelY, GameScreen.ScreenWidth - 16, this.panelHeight, -1, false);
-			this.panelY += 5 + Controller.Lives - Fonts.asu.GetLineHeight() / 2;
+			this.panelY += 5 + Controller.Lives - Fonts.Default.GetLineHeight() / 2;
 			for (int i = 0; i < this.CreditLines.GetCount(); i++)
 			{
 				string a = (string)this.CreditLines.GetAt(i);
-				Fonts.asu.DrawText(A_1, a, 40, this.panelY + 3, 0);
-				this.panelY += Fonts.asu.GetLineHeight();
+				Fonts.Default.DrawText(A_1, a, 40, this.panelY + 3, 0);
+				this.panelY += Fonts.Default.GetLineHeight();
 			}
 			GameScreen.BeginCameraTransform(A_1);
 			GameScreen.Backdrop.DrawStatusBar(A_1);
@@ -52,7 +52,7 @@ namespace App.Dialogs
 		public void SetLines(ObjectList A_1)
 		{
 			this.CreditLines = A_1;
-			this.panelHeight = this.CreditLines.GetCount() * Fonts.asq.GetLineHeight() + Controller.Lives * 2 + 10;
+			this.panelHeight = this.CreditLines.GetCount() * Fonts.ValueFont.GetLineHeight() + Controller.Lives * 2 + 10;
 		}
 
 		public ObjectList CreditLines;

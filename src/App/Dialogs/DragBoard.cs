@@ -524,9 +524,9 @@ namespace App.Dialogs
 				a.Translate(anchorX - panelWidth + 5, anchorY - ScrollY + 10);
 				if (SelectedIndex - secondaryItems.GetCount() < catalogItems.GetCount() && SelectedIndex >= secondaryItems.GetCount())
 				{
-					int textWidth = Fonts.atd.MeasureWidth(((DrawCommand)catalogItems.GetAt(SelectedIndex - secondaryItems.GetCount())).Label);
+					int textWidth = Fonts.Bold.MeasureWidth(((DrawCommand)catalogItems.GetAt(SelectedIndex - secondaryItems.GetCount())).Label);
 					int align = ((panelWidth / columns * ((SelectedIndex - secondaryItems.GetCount()) % columns) + panelWidth / columns / 2 + textWidth / 2 >= panelWidth) ? 1 : ((panelWidth / columns * ((SelectedIndex - secondaryItems.GetCount()) % columns) + panelWidth / columns / 2 - textWidth / 2 > 0) ? 2 : 0));
-					Fonts.atd.DrawText(a, ((DrawCommand)catalogItems.GetAt(SelectedIndex - secondaryItems.GetCount())).Label, panelWidth / columns * ((SelectedIndex - secondaryItems.GetCount()) % columns) + panelWidth / columns / 2, (cellHeight + 5) * ((SelectedIndex - secondaryItems.GetCount()) / columns) + cellHeight / 2 + cellHeight + 5 + secondaryItems.GetCount() / columns * cellHeight + 10 - Fonts.atd.GetLineHeight() - cellTexture.TileHeight() / 2, align);
+					Fonts.Bold.DrawText(a, ((DrawCommand)catalogItems.GetAt(SelectedIndex - secondaryItems.GetCount())).Label, panelWidth / columns * ((SelectedIndex - secondaryItems.GetCount()) % columns) + panelWidth / columns / 2, (cellHeight + 5) * ((SelectedIndex - secondaryItems.GetCount()) / columns) + cellHeight / 2 + cellHeight + 5 + secondaryItems.GetCount() / columns * cellHeight + 10 - Fonts.Bold.GetLineHeight() - cellTexture.TileHeight() / 2, align);
 				}
 			}
 			base.Draw(a);

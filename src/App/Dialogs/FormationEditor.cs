@@ -375,7 +375,7 @@ public class FormationEditor : BaseScreen {
 		this.slotSize = this.radius + 2;
 		for (int index = 0; index < entries.GetCount (); index++) {
 			DrawCommand command = (DrawCommand)entries.GetAt (index);
-			int width = Fonts.asx.MeasureWidth (command.Label) + 10;
+			int width = Fonts.CountFont.MeasureWidth (command.Label) + 10;
 			if (width > this.slotSize) {
 				this.slotSize = width;
 			}
@@ -663,11 +663,11 @@ public class FormationEditor : BaseScreen {
 			GUIUtility.ScaleAroundPivot (new Vector2 (Controller.Scale, Controller.Scale), Vector2.zero);
 			if (MainScene.iyh != null && this.activeTarget != null) {
 				MainScene.iyh.DrawOverlay (painter, this.panelX, this.panelY + (int)(17f + 5f * Controller.Scale), false);
-				Fonts.asx.DrawText (painter, MainScene.iyh.Label, (float)(this.panelX), (float)(this.panelY - 17 - Controller.bpa), 2);
+				Fonts.CountFont.DrawText (painter, MainScene.iyh.Label, (float)(this.panelX), (float)(this.panelY - 17 - Controller.bpa), 2);
 			}
 			if (this.activeTarget == null) {
 				GameBootstrap.Connection.DrawOverlay (painter, this.panelX, this.panelY + 17, false);
-				Fonts.asx.DrawText (painter, GameBootstrap.Connection.Label, (float)(this.panelX), (float)(this.panelY - 17 - Controller.bpa), 2);
+				Fonts.CountFont.DrawText (painter, GameBootstrap.Connection.Label, (float)(this.panelX), (float)(this.panelY - 17 - Controller.bpa), 2);
 			}
 			GUIUtility.ScaleAroundPivot (new Vector2 (1f / Controller.Scale, 1f / Controller.Scale), Vector2.zero);
 		}
@@ -861,7 +861,7 @@ public class FormationEditor : BaseScreen {
 				column = this.iconIndex % ItemMenu.cursorStyle.TileCount;
 			}
 			ItemMenu.cursorStyle.DrawTileIndexed (row, column, x, y, 3, painter);
-			Fonts.asr.DrawText (painter, this.Label, (float)(x), (float)(y - ItemMenu.cursorStyle.TileHeight - 10), 2);
+			Fonts.ValueFont.DrawText (painter, this.Label, (float)(x), (float)(y - ItemMenu.cursorStyle.TileHeight - 10), 2);
 		}
 	}
 

@@ -211,7 +211,7 @@ namespace App.Dialogs
 
 		public override void Tick()
 		{
-			if (GameScreen.IsTouchBegan && conversations.GetCount() > 0 && GameScreen.PointInRectInt(0, BaseScreen.TopBarHeight, GameScreen.ScreenWidth, Fonts.asu.GetLineHeight() + 10))
+			if (GameScreen.IsTouchBegan && conversations.GetCount() > 0 && GameScreen.PointInRectInt(0, BaseScreen.TopBarHeight, GameScreen.ScreenWidth, Fonts.Default.GetLineHeight() + 10))
 			{
 				GameScreen.IsTouchBegan = false;
 				current = GameScreen.PointerX * conversations.GetCount() / GameScreen.ScreenWidth;
@@ -232,18 +232,18 @@ namespace App.Dialogs
 				if (i == current)
 				{
 					painter.SetColor(BaseScreen.PrimaryPalette[0]);
-					painter.DrawSolidRect((float)(tabWidth * i), (float)top, (float)tabWidth, (float)(Fonts.asu.GetLineHeight() + 10));
+					painter.DrawSolidRect((float)(tabWidth * i), (float)top, (float)tabWidth, (float)(Fonts.Default.GetLineHeight() + 10));
 				}
-				Fonts.asu.DrawText(painter, conversation.Title, (float)(tabWidth * i + tabWidth / 2), (float)(top + 5), 2);
+				Fonts.Default.DrawText(painter, conversation.Title, (float)(tabWidth * i + tabWidth / 2), (float)(top + 5), 2);
 			}
 			if (current != -1)
 			{
 				ObjectList lines = ((Conversation)conversations.GetAt(current)).Lines;
-				int y = inputY - 5 - Fonts.asu.GetLineHeight();
-				for (int i = lines.GetCount() - 1; i >= 0 && y > top + Fonts.asu.GetLineHeight() + 10; i--)
+				int y = inputY - 5 - Fonts.Default.GetLineHeight();
+				for (int i = lines.GetCount() - 1; i >= 0 && y > top + Fonts.Default.GetLineHeight() + 10; i--)
 				{
-					Fonts.asu.DrawText(painter, (string)lines.GetAt(i), 10f, (float)y, 0);
-					y -= Fonts.asu.GetLineHeight();
+					Fonts.Default.DrawText(painter, (string)lines.GetAt(i), 10f, (float)y, 0);
+					y -= Fonts.Default.GetLineHeight();
 				}
 			}
 			input.Draw(painter);

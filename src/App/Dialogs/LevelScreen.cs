@@ -1538,8 +1538,8 @@ namespace App.Dialogs {
 
       public override void Render(GuiPainter painter, int x, int y) {
         ItemCatalog.gcy(painter, definition.SpriteId, x, y + rowHeight / 2 - Controller.box - Controller.boz - 5, 33);
-        Fonts.asv.DrawText(painter, name, x, y + rowHeight / 2 - Controller.box, 2);
-        Fonts.asq.DrawText(painter, cost, x, y + rowHeight / 2 - Controller.box - Controller.boz, 2);
+        Fonts.BodyFont.DrawText(painter, name, x, y + rowHeight / 2 - Controller.box, 2);
+        Fonts.ValueFont.DrawText(painter, cost, x, y + rowHeight / 2 - Controller.box - Controller.boz, 2);
       }
     }
 

@@ -681,10 +681,10 @@ namespace App.Dialogs {
                     this.DrawLoginPanel(a);
                 if (GameScreen.ActiveModal == null) {
                     a.DrawImageAt(this.resetButtonImages[this.resetButtonState], (float) (this.resetButtonImages[0].TileWidth() / 2 + 5), (float) (GameScreen.ScreenHeight - this.resetButtonImages[0].TileHeight() / 2 - 5), 3);
-                    Fonts.atr.DrawText(a, StringTable.Text514, (float) (this.resetButtonImages[0].TileWidth() / 2 + 5 + 7), (float) (GameScreen.ScreenHeight - this.resetButtonImages[0].TileHeight() - 1), 2);
+                    Fonts.BodyFont.DrawText(a, StringTable.Text514, (float) (this.resetButtonImages[0].TileWidth() / 2 + 5 + 7), (float) (GameScreen.ScreenHeight - this.resetButtonImages[0].TileHeight() - 1), 2);
                     if (GameBootstrap.PlatformKind != GameBootstrap.PlatformWeb || !isInLobby) {
                         a.DrawImageAt(this.infoButtonImages[this.infoButtonState], (float)(GameScreen.ScreenWidth - this.infoButtonImages[0].TileWidth() / 2 - 5), (float)(GameScreen.ScreenHeight - this.infoButtonImages[0].TileHeight() / 2 - 5), 3);
-                        Fonts.atr.DrawText(a, isInLobby ? StringTable.Text167 : StringTable.Text163, (float) (GameScreen.ScreenWidth - this.infoButtonImages[0].TileWidth() / 2 - 5), (float) (GameScreen.ScreenHeight - this.infoButtonImages[0].TileHeight() - 1), 2);
+                        Fonts.BodyFont.DrawText(a, isInLobby ? StringTable.Text167 : StringTable.Text163, (float) (GameScreen.ScreenWidth - this.infoButtonImages[0].TileWidth() / 2 - 5), (float) (GameScreen.ScreenHeight - this.infoButtonImages[0].TileHeight() - 1), 2);
                     }
                 }
                 GameScreen.BeginCameraTransform(a);
@@ -696,9 +696,9 @@ namespace App.Dialogs {
                 GameScreen.BeginCameraTransform(a);
                 a.DrawImageAt(this.titleImage, (float)(GameScreen.ScreenWidth / 2), (float)(GameScreen.ScreenHeight / 2 - this.titleImage.TileHeight() / 2), 3);
                 a.DrawImageAt(this.menuButtonImages[this.leftButtonState], (float)(GameScreen.ScreenWidth / 2 - this.menuButtonImages[this.leftButtonState].TileWidth() - 5), (float)(GameScreen.ScreenHeight / 2 + this.menuButtonImages[this.leftButtonState].TileHeight()), 0);
-                Fonts.atn.DrawText(a, this.accountId.Equals(StringResources.GetString5()) && this.UserNameField.GetText().Equals(StringResources.GetString5()) ? StringTable.Text506 : StringTable.Text507, (float) (GameScreen.ScreenWidth / 2 - this.menuButtonImages[this.leftButtonState].TileWidth() / 2 - 5), (float) (GameScreen.ScreenHeight / 2 + this.menuButtonImages[this.leftButtonState].TileHeight() + 5), 2);
+                Fonts.Bold.DrawText(a, this.accountId.Equals(StringResources.GetString5()) && this.UserNameField.GetText().Equals(StringResources.GetString5()) ? StringTable.Text506 : StringTable.Text507, (float) (GameScreen.ScreenWidth / 2 - this.menuButtonImages[this.leftButtonState].TileWidth() / 2 - 5), (float) (GameScreen.ScreenHeight / 2 + this.menuButtonImages[this.leftButtonState].TileHeight() + 5), 2);
                 a.DrawImageAt(this.menuButtonImages[this.rightButtonState], (float)(GameScreen.ScreenWidth / 2 + 5), (float)(GameScreen.ScreenHeight / 2 + this.menuButtonImages[this.rightButtonState].TileHeight()), 0);
-                Fonts.atn.DrawText(a, StringTable.Text330, (float) (GameScreen.ScreenWidth / 2 + 5 + this.menuButtonImages[this.rightButtonState].TileWidth() / 2), (float) (GameScreen.ScreenHeight / 2 + this.menuButtonImages[this.rightButtonState].TileHeight() + 5), 2);
+                Fonts.Bold.DrawText(a, StringTable.Text330, (float) (GameScreen.ScreenWidth / 2 + 5 + this.menuButtonImages[this.rightButtonState].TileWidth() / 2), (float) (GameScreen.ScreenHeight / 2 + this.menuButtonImages[this.rightButtonState].TileHeight() + 5), 2);
                 if (GameScreen.ActiveModal == TouchInput.hnf())
                     return;
                 for (int index = 0; index < OptionsScreen.GetInstance().valueSprites.Length; ++index)
@@ -770,12 +770,12 @@ namespace App.Dialogs {
                     this.HandleLobbyInput();
                 }
                 else {
-                    if (GameScreen.IsTouchBegan && GameScreen.IsPointInRectInt(this.toolbarX - 10, this.toolbarY, Fonts.atf.MeasureWidth(StringTable.Text179) + HudRenderer.CheckboxSprite.cmr + 5, 35)) {
+                    if (GameScreen.IsTouchBegan && GameScreen.IsPointInRectInt(this.toolbarX - 10, this.toolbarY, Fonts.TitleFont.MeasureWidth(StringTable.Text179) + HudRenderer.CheckboxSprite.cmr + 5, 35)) {
                         this.isTogglePressed = true;
                         GameScreen.IsTouchBegan = false;
                     }
                     if (this.isTogglePressed && GameScreen.IsDragging) {
-                        if (GameScreen.PointInRectInt(this.toolbarX - 10, this.toolbarY, Fonts.atf.MeasureWidth(StringTable.Text179) + HudRenderer.CheckboxSprite.cmr + 5, 35)) {
+                        if (GameScreen.PointInRectInt(this.toolbarX - 10, this.toolbarY, Fonts.TitleFont.MeasureWidth(StringTable.Text179) + HudRenderer.CheckboxSprite.cmr + 5, 35)) {
                             GameScreen.IsDragging = false;
                             this.isTogglePressed = false;
                             this.ToggleMode();

@@ -706,7 +706,7 @@ namespace App.Dialogs
 				}
 				if (ShowCount && item.Quantity > 1)
 				{
-					Fonts.asu.DrawText(painter, string.Concat(item.Quantity), (float)(x + Gameplay.Hud.dka / 2 - 2), (float)(y + Gameplay.Hud.dka / 2 - Fonts.asu.GetLineHeight()), 1);
+					Fonts.Default.DrawText(painter, string.Concat(item.Quantity), (float)(x + Gameplay.Hud.dka / 2 - 2), (float)(y + Gameplay.Hud.dka / 2 - Fonts.Default.GetLineHeight()), 1);
 				}
 			}
 

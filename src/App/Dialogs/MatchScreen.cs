@@ -357,8 +357,8 @@ namespace App.Dialogs
 			GameScreen.BeginCameraTransform(graphics);
 			graphics.Translate(panelX, panelY);
 			GameScreen.BeginCameraTransform(graphics);
-			Fonts.asq.DrawText(graphics, StringTable.ValueSetH[2], (float)(firstField.PosX - 10), (float)(firstField.PosY - Fonts.asq.GetLineHeight() - 2), 0);
-			Fonts.asq.DrawText(graphics, StringTable.ValueSetH[3], (float)(secondField.PosX - 10), (float)(secondField.PosY - Fonts.asq.GetLineHeight() - 2), 0);
+			Fonts.ValueFont.DrawText(graphics, StringTable.ValueSetH[2], (float)(firstField.PosX - 10), (float)(firstField.PosY - Fonts.ValueFont.GetLineHeight() - 2), 0);
+			Fonts.ValueFont.DrawText(graphics, StringTable.ValueSetH[3], (float)(secondField.PosX - 10), (float)(secondField.PosY - Fonts.ValueFont.GetLineHeight() - 2), 0);
 			firstField.Draw(graphics);
 			secondField.Draw(graphics);
 		}
@@ -423,7 +423,7 @@ namespace App.Dialogs
 				{
 					GameScreen.Backdrop.DrawGreyFrame(graphics, panelX + 8, i * rowHeight + 10, panelWidth - 16, rowHeight);
 				}
-				Fonts.asq.DrawText(graphics, StringTable.ValueSetS[i], (float)(panelX + 10 + ((Index == i) ? scrollOffset : 0)), (float)(i * rowHeight + 10 + rowHeight / 2 - Fonts.asq.GetLineHeight() / 2), 0);
+				Fonts.ValueFont.DrawText(graphics, StringTable.ValueSetS[i], (float)(panelX + 10 + ((Index == i) ? scrollOffset : 0)), (float)(i * rowHeight + 10 + rowHeight / 2 - Fonts.ValueFont.GetLineHeight() / 2), 0);
 			}
 		}
 
@@ -468,9 +468,9 @@ namespace App.Dialogs
 					{
 						graphics.SetClip(panelX + 4 + textOffset - 3, GridScroller.HorizontalScroll, panelWidth - textOffset - 2 - 4, panelHeight - ((!ReelGame.isReady) ? (ListMenu.defaultStyle + 2 * Controller.Lives) : 0));
 						string text = string.Format(StringResources.rnl(), info.Tags[0], info.Tags[1], info.Tags[2]);
-						graphics.DrawTextureFlippedInt(leftIcon, panelX + textOffset + 4, k * rowHeight + rowHeight / 2 - Controller.boz / 2, Fonts.asq.GetLineHeight(), Fonts.asq.GetLineHeight(), 0);
-						Fonts.asq.DrawText(graphics, text, (float)(panelX + textOffset + 4 + Fonts.asq.GetLineHeight() + 10), (float)(k * rowHeight + rowHeight / 2 - Controller.boz / 2), 0);
-						graphics.DrawImageTopLeft(rightIcon, panelX + textOffset + 4 + Fonts.asq.GetLineHeight() + Fonts.asq.MeasureWidth(text) + 10, k * rowHeight + rowHeight / 2 - Controller.boz / 2);
+						graphics.DrawTextureFlippedInt(leftIcon, panelX + textOffset + 4, k * rowHeight + rowHeight / 2 - Controller.boz / 2, Fonts.ValueFont.GetLineHeight(), Fonts.ValueFont.GetLineHeight(), 0);
+						Fonts.ValueFont.DrawText(graphics, text, (float)(panelX + textOffset + 4 + Fonts.ValueFont.GetLineHeight() + 10), (float)(k * rowHeight + rowHeight / 2 - Controller.boz / 2), 0);
+						graphics.DrawImageTopLeft(rightIcon, panelX + textOffset + 4 + Fonts.ValueFont.GetLineHeight() + Fonts.ValueFont.MeasureWidth(text) + 10, k * rowHeight + rowHeight / 2 - Controller.boz / 2);
 						start = l + 1;
 						break;
 					}
@@ -570,7 +570,7 @@ namespace App.Dialogs
 				try
 				{
 					ResourceInfo info = (ResourceInfo)items.GetAt(Index);
-					textWidth = Fonts.asq.MeasureWidth(info.Title);
+					textWidth = Fonts.ValueFont.MeasureWidth(info.Title);
 				}
 				catch
 				{
@@ -578,7 +578,7 @@ namespace App.Dialogs
 			}
 			else
 			{
-				textWidth = Fonts.asq.MeasureWidth(StringTable.ValueSetS[Index]);
+				textWidth = Fonts.ValueFont.MeasureWidth(StringTable.ValueSetS[Index]);
 			}
 			if (textWidth > panelWidth - 20)
 			{

@@ -332,8 +332,8 @@ namespace App.Dialogs
 			{
 				this.WindowWidth = GameScreen.CenterX;
 			}
-			this.MessageList = Fonts.atf.WrapToList(this.messageText, this.WindowWidth - this.WindowWidth / 4);
-			this.WindowHeight = Controller.Stage / 2 + 10 + this.MessageList.GetCount() * Fonts.atf.GetLineHeight() + 30;
+			this.MessageList = Fonts.TitleFont.WrapToList(this.messageText, this.WindowWidth - this.WindowWidth / 4);
+			this.WindowHeight = Controller.Stage / 2 + 10 + this.MessageList.GetCount() * Fonts.TitleFont.GetLineHeight() + 30;
 			if (this.WindowHeight > GameScreen.ViewHeight)
 			{
 				this.WindowHeight = GameScreen.ViewHeight - 30;
@@ -374,13 +374,13 @@ namespace App.Dialogs
 			this.MessageList = new ObjectList();
 			for (int i = 0; i < this.textLines.Length; i++)
 			{
-				ObjectList lines = Fonts.atf.WrapToList(this.textLines[i], this.WindowWidth - 40);
+				ObjectList lines = Fonts.TitleFont.WrapToList(this.textLines[i], this.WindowWidth - 40);
 				for (int k = 0; k < lines.GetCount(); k++)
 				{
 					this.MessageList.Add(lines.GetAt(k));
 				}
 			}
-			this.WindowHeight = Controller.Stage / 2 + 10 + this.MessageList.GetCount() * Fonts.atf.GetLineHeight() + 30;
+			this.WindowHeight = Controller.Stage / 2 + 10 + this.MessageList.GetCount() * Fonts.TitleFont.GetLineHeight() + 30;
 			if (this.WindowHeight > GameScreen.ViewHeight)
 			{
 				this.WindowHeight = GameScreen.ViewHeight - 30;
@@ -478,14 +478,14 @@ namespace App.Dialogs
 			{
 				GameScreen.Backdrop.DrawTitleBar(painter, this.WindowX, this.WindowY, this.WindowWidth, this.WindowHeight, -1, false);
 			}
-			int num = this.WindowY + 4 + (this.WindowHeight - 4) / 2 - Fonts.atf.GetLineHeight() * this.MessageList.GetCount() / 2 - 2;
+			int num = this.WindowY + 4 + (this.WindowHeight - 4) / 2 - Fonts.TitleFont.GetLineHeight() * this.MessageList.GetCount() / 2 - 2;
 			if (this.ItemUp != null || this.ItemDown != null || this.ItemLeft != null)
 			{
-				num = this.WindowY + 4 + (this.WindowHeight - 4 - Controller.Stage / 2) / 2 - Fonts.atf.GetLineHeight() * this.MessageList.GetCount() / 2 - 2;
+				num = this.WindowY + 4 + (this.WindowHeight - 4 - Controller.Stage / 2) / 2 - Fonts.TitleFont.GetLineHeight() * this.MessageList.GetCount() / 2 - 2;
 			}
 			if (this.IsSpeaking)
 			{
-				CursorSprite.DrawTileScaled(this.speakFrame / 2, (float)(this.WindowX + this.WindowWidth / 2 - Fonts.atf.MeasureWidth((string)this.MessageList.GetAt(0)) / 2 - 30), (float)(this.WindowY + this.WindowHeight / 2), 0, 3, painter);
+				CursorSprite.DrawTileScaled(this.speakFrame / 2, (float)(this.WindowX + this.WindowWidth / 2 - Fonts.TitleFont.MeasureWidth((string)this.MessageList.GetAt(0)) / 2 - 30), (float)(this.WindowY + this.WindowHeight / 2), 0, 3, painter);
 			}
 			if (this.textLines == null)
 			{
@@ -493,11 +493,11 @@ namespace App.Dialogs
 				{
 					if (ReelGame.isReady)
 					{
-						Fonts.ata.DrawText(painter, (string)this.MessageList.GetAt(i), (float)GameScreen.CenterX, (float)(this.WindowY + this.WindowHeight / 2 - Fonts.ata.GetLineHeight() * this.MessageList.GetCount() / 2 + i * Fonts.atf.GetLineHeight()), 2);
+						Fonts.HighlightFont.DrawText(painter, (string)this.MessageList.GetAt(i), (float)GameScreen.CenterX, (float)(this.WindowY + this.WindowHeight / 2 - Fonts.HighlightFont.GetLineHeight() * this.MessageList.GetCount() / 2 + i * Fonts.TitleFont.GetLineHeight()), 2);
 					}
 					else
 					{
-						Fonts.atf.DrawText(painter, (string)this.MessageList.GetAt(i), (float)GameScreen.CenterX, (float)(num + i * Fonts.atf.GetLineHeight()), 2);
+						Fonts.TitleFont.DrawText(painter, (string)this.MessageList.GetAt(i), (float)GameScreen.CenterX, (float)(num + i * Fonts.TitleFont.GetLineHeight()), 2);
 					}
 				}
 			}
@@ -508,15 +508,15 @@ namespace App.Dialogs
 				painter.Translate(0, -this.scrollOffset);
 				for (int j = 0; j < this.textLines.Length; j++)
 				{
-					string[] array = Fonts.atf.WrapText(this.textLines[j], this.WindowWidth - 40);
+					string[] array = Fonts.TitleFont.WrapText(this.textLines[j], this.WindowWidth - 40);
 					int num3 = (j == 0) ? 2 : 0;
 					for (int k = 0; k < array.Length; k++)
 					{
-						Fonts.atf.DrawText(painter, array[k], (float)(GameScreen.CenterX - ((j == 0) ? 0 : (this.WindowWidth / 2 - 20))), (float)num2, num3);
-						num2 += Fonts.atf.GetLineHeight();
-						if (num2 - (this.WindowY + 10) - this.WindowHeight + Fonts.atf.GetLineHeight() > this.scrollMax)
+						Fonts.TitleFont.DrawText(painter, array[k], (float)(GameScreen.CenterX - ((j == 0) ? 0 : (this.WindowWidth / 2 - 20))), (float)num2, num3);
+						num2 += Fonts.TitleFont.GetLineHeight();
+						if (num2 - (this.WindowY + 10) - this.WindowHeight + Fonts.TitleFont.GetLineHeight() > this.scrollMax)
 						{
-							this.scrollMax = num2 - (this.WindowY + 10) - this.WindowHeight + Fonts.atf.GetLineHeight();
+							this.scrollMax = num2 - (this.WindowY + 10) - this.WindowHeight + Fonts.TitleFont.GetLineHeight();
 						}
 					}
 				}
@@ -797,20 +797,20 @@ namespace App.Dialogs
 			{
 				if (!this.IsSpeaking && this.optionCount > 0)
 				{
-					if (GameScreen.IsPointInRectInt(GameScreen.CenterX - this.optionWidth / 2 - 11 - ArrowSize, ((Controller.Difficulty != 2) ? (Fonts.asq.GetLineHeight() / 2) : 0) + this.WindowY + this.WindowHeight - (ArrowSize + 15 - 4) + ArrowSize / 2 + 1 + ((Controller.Difficulty == 1) ? -7 : 0) + ((Controller.Difficulty != 0) ? 0 : -3) - ArrowSize / 2, ArrowSize * 2, ArrowSize))
+					if (GameScreen.IsPointInRectInt(GameScreen.CenterX - this.optionWidth / 2 - 11 - ArrowSize, ((Controller.Difficulty != 2) ? (Fonts.ValueFont.GetLineHeight() / 2) : 0) + this.WindowY + this.WindowHeight - (ArrowSize + 15 - 4) + ArrowSize / 2 + 1 + ((Controller.Difficulty == 1) ? -7 : 0) + ((Controller.Difficulty != 0) ? 0 : -3) - ArrowSize / 2, ArrowSize * 2, ArrowSize))
 					{
 						this.ChangeOption(-1);
 						this.leftArrowTimer = 5;
 						GameScreen.IsDragging = false;
 					}
-					else if (GameScreen.IsPointInRectInt(GameScreen.CenterX - this.optionWidth / 2 - 11 - ArrowSize + this.optionWidth + 20, ((Controller.Difficulty != 2) ? (Fonts.asq.GetLineHeight() / 2) : 0) + this.WindowY + this.WindowHeight - (ArrowSize + 15 - 4) + ArrowSize / 2 + 1 + ((Controller.Difficulty == 1) ? -7 : 0) + ((Controller.Difficulty != 0) ? 0 : -3) - ArrowSize / 2, ArrowSize * 2, ArrowSize))
+					else if (GameScreen.IsPointInRectInt(GameScreen.CenterX - this.optionWidth / 2 - 11 - ArrowSize + this.optionWidth + 20, ((Controller.Difficulty != 2) ? (Fonts.ValueFont.GetLineHeight() / 2) : 0) + this.WindowY + this.WindowHeight - (ArrowSize + 15 - 4) + ArrowSize / 2 + 1 + ((Controller.Difficulty == 1) ? -7 : 0) + ((Controller.Difficulty != 0) ? 0 : -3) - ArrowSize / 2, ArrowSize * 2, ArrowSize))
 					{
 						this.ChangeOption(1);
 						this.rightArrowTimer = 5;
 						GameScreen.IsDragging = false;
 					}
 				}
-				if (!this.IsSpeaking && GameScreen.IsPointInRectInt(GameScreen.CenterX - ArrowSize, ((Controller.Difficulty != 2) ? (Fonts.asq.GetLineHeight() / 2) : 0) + this.WindowY + this.WindowHeight - (ArrowSize + 15 - 4) + ArrowSize / 2 + 1 + ((Controller.Difficulty == 1) ? -7 : 0) + ((Controller.Difficulty != 0) ? 0 : -3) - ArrowSize / 2, ArrowSize * 2, ArrowSize))
+				if (!this.IsSpeaking && GameScreen.IsPointInRectInt(GameScreen.CenterX - ArrowSize, ((Controller.Difficulty != 2) ? (Fonts.ValueFont.GetLineHeight() / 2) : 0) + this.WindowY + this.WindowHeight - (ArrowSize + 15 - 4) + ArrowSize / 2 + 1 + ((Controller.Difficulty == 1) ? -7 : 0) + ((Controller.Difficulty != 0) ? 0 : -3) - ArrowSize / 2, ArrowSize * 2, ArrowSize))
 				{
 					GameScreen.CloseOverlays();
 					this.Activate(this.ItemDown);
@@ -896,32 +896,32 @@ namespace App.Dialogs
 			{
 				if (this.Lines == null && this.Text != null)
 				{
-					this.Lines = Fonts.atr.WrapText(this.Text, this.panelWidth - 45);
+					this.Lines = Fonts.BodyFont.WrapText(this.Text, this.panelWidth - 45);
 				}
 				GameScreen.Backdrop.DrawTitleBar(painter, this.panelX, this.panelY, this.panelWidth, this.panelHeight, -1, false);
 				painter.DrawImageAt(HeaderSprite, (float)(this.panelX + 15 + HeaderSprite.TileWidth() / 2), (float)(this.panelY + 10 + HeaderSprite.TileHeight() / 2), 3);
 				if (this.Seconds >= 0)
 				{
-					Fonts.auc.DrawText(painter, this.Seconds % 60 +"", (float)(this.panelX + 15 + HeaderSprite.TileWidth() / 2), (float)(this.panelY + 12.5), 2);
+					Fonts.SmallFont.DrawText(painter, this.Seconds % 60 +"", (float)(this.panelX + 15 + HeaderSprite.TileWidth() / 2), (float)(this.panelY + 12.5), 2);
 				}
 				painter.DrawImageAt(ValueSprite, (float)(this.panelX + this.panelWidth - ValueSprite.TileWidth() - Fonts.aud.MeasureWidth((this.Value == 0) ? (1 + "") : (this.Value + ""))-17), (float)(this.panelY + 15 + ValueSprite.TileHeight() / 2), 3);
 				Fonts.aud.DrawText(painter, this.Value + "", (float)(this.panelX + this.panelWidth - ValueSprite.TileWidth() - 10), (float)(this.panelY + 12.5), 1);
 				for (int i = 0; i < this.Lines.Length; i++)
 				{
-					Fonts.atr.DrawText(painter, this.Lines[i], (float)(this.panelX + this.panelWidth / 2), (float)(this.panelY + 30 + Fonts.atr.GetLineHeight() * i), 2);
+					Fonts.BodyFont.DrawText(painter, this.Lines[i], (float)(this.panelX + this.panelWidth / 2), (float)(this.panelY + 30 + Fonts.BodyFont.GetLineHeight() * i), 2);
 				}
 				int num = this.panelX + 15;
 				int num2 = this.panelY + this.panelHeight / 2 - 5;
 				for (int j = 0; j < 4; j++)
 				{
 					painter.DrawTextureFlippedInt(OptionSprites[0], num, num2, this.panelWidth / 2 - 20, this.panelHeight / 4 - 10, 0);
-					Fonts.atn.DrawText(painter, this.Answers[j], (float)(num + 40), (float)(num2 + (this.panelHeight / 4 - 10) / 2 - Fonts.atn.GetLineHeight() / 2), 0);
+					Fonts.Bold.DrawText(painter, this.Answers[j], (float)(num + 40), (float)(num2 + (this.panelHeight / 4 - 10) / 2 - Fonts.Bold.GetLineHeight() / 2), 0);
 					if (j == this.hoverIndex)
 					{
 						painter.DrawTextureFlippedInt(OptionSprites[1], num, num2, this.panelWidth / 2 - 20, this.panelHeight / 4 - 10, 0);
-						Fonts.aue.DrawText(painter, this.Answers[j], (float)(num + 40), (float)(num2 + (this.panelHeight / 4 - 10) / 2 - Fonts.aue.GetLineHeight() / 2), 0);
+						Fonts.ValueFont.DrawText(painter, this.Answers[j], (float)(num + 40), (float)(num2 + (this.panelHeight / 4 - 10) / 2 - Fonts.ValueFont.GetLineHeight() / 2), 0);
 					}
-					Fonts.atn.DrawText(painter, this.Labels[j], (float)(num + 17), (float)(num2 + (this.panelHeight / 4 - 10) / 2 - Fonts.atn.GetLineHeight() / 2), 0);
+					Fonts.Bold.DrawText(painter, this.Labels[j], (float)(num + 17), (float)(num2 + (this.panelHeight / 4 - 10) / 2 - Fonts.Bold.GetLineHeight() / 2), 0);
 					num += this.panelWidth / 2 - 10;
 					if (num > this.panelX + this.panelWidth - 10)
 					{

@@ -179,8 +179,8 @@ namespace App.Dialogs
 			EighthBox.SetMode(0);
 			EighthBox.PosX = panelX + 14;
 			EighthBox.PosY = num;
-			noteLines = Fonts.ati.WrapText(StringResources.rqv(), panelWidth - 20);
-			panelHeight = num + (Fonts.ati.GetLineHeight() * noteLines.Length) + 5 + titleFont.GetLineHeight();
+			noteLines = Fonts.BodyFont.WrapText(StringResources.rqv(), panelWidth - 20);
+			panelHeight = num + (Fonts.BodyFont.GetLineHeight() * noteLines.Length) + 5 + titleFont.GetLineHeight();
 			if (panelHeight > (GameScreen.ViewHeight - ListMenu.reserveB))
 			{
 				panelHeight = GameScreen.ViewHeight - ListMenu.reserveB;
@@ -409,7 +409,7 @@ namespace App.Dialogs
 			titleFont.DrawText(A_1, title, panelX + (panelWidth / 2), panelY + 10, 2);
 			for (int i = 0; i < noteLines.Length; i++)
 			{
-				Fonts.ati.DrawText(A_1, noteLines[i], panelX + (panelWidth / 2), (panelY + panelHeight - 15 - ((Fonts.ati.GetLineHeight() - 2) * noteLines.Length)) + (i * (Fonts.ati.GetLineHeight() - 2)), 2);
+				Fonts.BodyFont.DrawText(A_1, noteLines[i], panelX + (panelWidth / 2), (panelY + panelHeight - 15 - ((Fonts.BodyFont.GetLineHeight() - 2) * noteLines.Length)) + (i * (Fonts.BodyFont.GetLineHeight() - 2)), 2);
 			}
 			NameBox.Draw(A_1);
 			ThirdValueBox.Draw(A_1);
@@ -470,7 +470,7 @@ namespace App.Dialogs
 
 		private string title = StringResources.rre();
 
-		private Fonts titleFont = Fonts.asq;
+		private Fonts titleFont = Fonts.ValueFont;
 
 		public static bool isPreviewMode;
 

@@ -302,7 +302,7 @@ namespace App.Dialogs
 				{
 					a.DrawTextureFlippedInt(HighlightSprite, 0, i * RowHeight, HitWidth - 6, RowHeight, 0);
 				}
-				Fonts.asr.DrawText(a, ((DrawCommand)Notes.GetAt(i)).Label, 5, i * RowHeight + textOffset, 0);
+				Fonts.ValueFont.DrawText(a, ((DrawCommand)Notes.GetAt(i)).Label, 5, i * RowHeight + textOffset, 0);
 			}
 		}
 

@@ -121,7 +121,7 @@ namespace App.Dialogs
 		// lays the window out for the screen size
 		public void ihn()
 		{
-			this.rowHeight = Fonts.asq.GetLineHeight() + 6;
+			this.rowHeight = Fonts.ValueFont.GetLineHeight() + 6;
 			this.panelWidth = GameScreen.ScreenWidth * 2 / 3;
 			this.panelHeight = GameScreen.ViewHeight - 80;
 			this.panelX = (GameScreen.ScreenWidth - this.panelWidth) / 2;
@@ -178,7 +178,7 @@ namespace App.Dialogs
 					{
 						GameScreen.Backdrop.DrawAccentRect(painter, this.panelX + 10, y, this.panelWidth - 20, this.rowHeight);
 					}
-					Fonts.asq.DrawText(painter, ((Actor)WaitingList.GetAt(i)).Label, (float)(this.panelX + this.panelWidth / 2), (float)(y + 3), 2);
+					Fonts.ValueFont.DrawText(painter, ((Actor)WaitingList.GetAt(i)).Label, (float)(this.panelX + this.panelWidth / 2), (float)(y + 3), 2);
 				}
 			}
 			base.Draw(painter);

@@ -414,11 +414,11 @@ namespace App.Dialogs
 				}
 				int num = (BaseScreen.Padding - Controller.boz) / 2;
 				for (int i = 0; i < GameBootstrap.ResourceTable[OptionsScreen.GetInstance ().settings[4]].Length; i++) {
-					Fonts.asq.DrawText (a, GameBootstrap.ResourceTable[OptionsScreen.GetInstance ().settings[4]][i][0], 24f, (float)num, 0);
+					Fonts.ValueFont.DrawText (a, GameBootstrap.ResourceTable[OptionsScreen.GetInstance ().settings[4]][i][0], 24f, (float)num, 0);
 					a.DrawImageAt (titleStyle, (float)14, (float)(num + Controller.boz / 2), 3);
 					num += BaseScreen.Padding;
 					for (int j = 1; j < GameBootstrap.ResourceTable[OptionsScreen.GetInstance ().settings[4]][i].Length; j++) {
-						Fonts.asq.DrawText (a, GameBootstrap.ResourceTable[OptionsScreen.GetInstance ().settings[4]][i][j], (float)36, (float)num, 0);
+						Fonts.ValueFont.DrawText (a, GameBootstrap.ResourceTable[OptionsScreen.GetInstance ().settings[4]][i][j], (float)36, (float)num, 0);
 						a.DrawImageAt (itemStyle, (float)24, (float)(num + Controller.boz / 2), 3);
 						num += BaseScreen.Padding;
 					}

@@ -253,7 +253,7 @@ namespace App.Dialogs
 					a.SetColor(16115642);
 					a.DrawSolidRect(10f, i * ItemHeight, PanelWidth - 20, ItemHeight);
 				}
-				Fonts.asq.DrawText(a, item.Label, 20f, i * ItemHeight + ItemHeight / 2 - Fonts.asq.GetLineHeight() / 2, 0);
+				Fonts.ValueFont.DrawText(a, item.Label, 20f, i * ItemHeight + ItemHeight / 2 - Fonts.ValueFont.GetLineHeight() / 2, 0);
 			}
 		}
 	}

@@ -87,7 +87,7 @@ namespace App.Dialogs
 			this.ActionButton.SetMode(0);
 			this.ActionButton.Width = subtitleIcon.TileWidth();
 			this.ActionButton.PosX = GameScreen.ScreenWidth / 2 - (this.ActionButton.Width / 2);
-			this.ActionButton.PosY = centerY - (panelHeight / 2) + 13 + Fonts.asq.GetLineHeight();
+			this.ActionButton.PosY = centerY - (panelHeight / 2) + 13 + Fonts.ValueFont.GetLineHeight();
 			this.ActionButton.IsLocked = true;
 			this.ActionButton.IsEnabled = false;
 			this.ActionButton.LabelText = StringTable.Text125;
@@ -336,16 +336,16 @@ namespace App.Dialogs
 
 		public void DrawHeader(GuiPainter A_1, int A_2, int A_3)
 		{
-			Fonts.ati.DrawText(A_1, StringTable.Text126 + StringResources.GetString78(), A_2 - Fonts.ati.MeasureWidth(StringTable.Text127) / 2, A_3 + 5, 0);
-			Fonts.atj.DrawText(A_1, StringTable.Text128, A_2 - Fonts.ati.MeasureWidth(StringTable.Text127) / 2, A_3 + 15, 0);
-			HudRenderer.CheckboxSprite.cmy(StartScreen.musicEnabled ? 1 : 0, A_2 - Fonts.ati.MeasureWidth(StringTable.Text127) / 2 - HudRenderer.CheckboxSprite.cmr / 2 - 5, A_3 + HudRenderer.CheckboxSprite.cms / 2 + 5, 3, A_1);
+			Fonts.BodyFont.DrawText(A_1, StringTable.Text126 + StringResources.GetString78(), A_2 - Fonts.BodyFont.MeasureWidth(StringTable.Text127) / 2, A_3 + 5, 0);
+			Fonts.BodyFont.DrawText(A_1, StringTable.Text128, A_2 - Fonts.BodyFont.MeasureWidth(StringTable.Text127) / 2, A_3 + 15, 0);
+			HudRenderer.CheckboxSprite.cmy(StartScreen.musicEnabled ? 1 : 0, A_2 - Fonts.BodyFont.MeasureWidth(StringTable.Text127) / 2 - HudRenderer.CheckboxSprite.cmr / 2 - 5, A_3 + HudRenderer.CheckboxSprite.cms / 2 + 5, 3, A_1);
 		}
 
 		public void HandleClick(int A_1, int A_2)
 		{
 			if (GameScreen.IsTouchBegan)
 			{
-				if (GameScreen.PointInRectInt(A_1 - Fonts.ati.MeasureWidth(StringTable.Text127) / 2, A_2 + 15, Fonts.atj.MeasureWidth(StringTable.Text128), Fonts.atj.GetLineHeight()))
+				if (GameScreen.PointInRectInt(A_1 - Fonts.BodyFont.MeasureWidth(StringTable.Text127) / 2, A_2 + 15, Fonts.BodyFont.MeasureWidth(StringTable.Text128), Fonts.BodyFont.GetLineHeight()))
 				{
 					if (GameBootstrap.ReleaseStage == 0)
 					{
@@ -356,7 +356,7 @@ namespace App.Dialogs
 						GameBootstrap.OpenUrl(StringResources.rrl());
 					}
 				}
-				if (GameScreen.PointInRectInt(A_1 - Fonts.ati.MeasureWidth(StringTable.Text127) / 2 - HudRenderer.CheckboxSprite.cmr - 5, A_2 + 5, HudRenderer.CheckboxSprite.cmr, HudRenderer.CheckboxSprite.cms))
+				if (GameScreen.PointInRectInt(A_1 - Fonts.BodyFont.MeasureWidth(StringTable.Text127) / 2 - HudRenderer.CheckboxSprite.cmr - 5, A_2 + 5, HudRenderer.CheckboxSprite.cmr, HudRenderer.CheckboxSprite.cms))
 				{
 					StartScreen.musicEnabled = !StartScreen.musicEnabled;
 				}

@@ -82,23 +82,23 @@ public class StatsScreen : PanelBase
 	{
 		GameScreen.Backdrop.DrawDim(painter);
 		GameScreen.Backdrop.DrawFrame(painter, centerX - panelWidth / 2, centerY - panelHeight / 2, panelWidth, panelHeight);
-		Fonts.atp.DrawText(painter, StringTable.Text531, centerX, centerY - panelHeight / 2 + 10, 2);
+		Fonts.Bold.DrawText(painter, StringTable.Text531, centerX, centerY - panelHeight / 2 + 10, 2);
 		painter.Translate(centerX - panelWidth / 2, centerY - panelHeight / 2);
-		painter.Translate(10, 10 + Fonts.atp.GetLineHeight());
-		Fonts.ats.DrawText(painter, item.name, (Gameplay.Hud.dka + 40) / 2, 0f, 2);
+		painter.Translate(10, 10 + Fonts.Bold.GetLineHeight());
+		Fonts.ValueFont.DrawText(painter, item.name, (Gameplay.Hud.dka + 40) / 2, 0f, 2);
 		painter.DrawImageAt(Gameplay.Hud.dls[0], (Gameplay.Hud.dka + 35) / 2, (Gameplay.Hud.dka + 40) / 2, 3);
 		item.Draw(painter, (Gameplay.Hud.dka + 35) / 2, (Gameplay.Hud.dka + 40) / 2, 3);
 		painter.Translate(Gameplay.Hud.dka + 40, 10);
 		ItemCatalog.gcz(actor.Inventory, actor.TargetItem);
-		Fonts.atr.DrawText(painter, StringTable.Text532);
-		Fonts.ats.DrawText(painter, firstValue, 0f, Fonts.atr.GetLineHeight());
+		Fonts.BodyFont.DrawText(painter, StringTable.Text532);
+		Fonts.ValueFont.DrawText(painter, firstValue, 0f, Fonts.BodyFont.GetLineHeight());
 		DrawProgressBar(painter, 65, 5, 0, 0, 100);
-		Fonts.atr.DrawText(painter, StringTable.Text533, 0f, Fonts.atr.GetLineHeight() * 2 + 5);
-		Fonts.ats.DrawText(painter, secondValue, 0f, Fonts.atr.GetLineHeight() * 3 + 5);
-		DrawProgressBar(painter, 65, 5 + Fonts.atr.GetLineHeight() * 2 + 5, 0, 0, 50);
-		Fonts.atr.DrawText(painter, StringTable.Text534, 0f, Fonts.atr.GetLineHeight() * 4 + 10);
-		Fonts.atr.DrawText(painter, StringTable.Text530.ToLower(), 0f, Fonts.atr.GetLineHeight() * 5 + 10);
-		DrawProgressBar(painter, 65, 5 + Fonts.atr.GetLineHeight() * 4 + 10, 0, 0, 10);
+		Fonts.BodyFont.DrawText(painter, StringTable.Text533, 0f, Fonts.BodyFont.GetLineHeight() * 2 + 5);
+		Fonts.ValueFont.DrawText(painter, secondValue, 0f, Fonts.BodyFont.GetLineHeight() * 3 + 5);
+		DrawProgressBar(painter, 65, 5 + Fonts.BodyFont.GetLineHeight() * 2 + 5, 0, 0, 50);
+		Fonts.BodyFont.DrawText(painter, StringTable.Text534, 0f, Fonts.BodyFont.GetLineHeight() * 4 + 10);
+		Fonts.BodyFont.DrawText(painter, StringTable.Text530.ToLower(), 0f, Fonts.BodyFont.GetLineHeight() * 5 + 10);
+		DrawProgressBar(painter, 65, 5 + Fonts.BodyFont.GetLineHeight() * 4 + 10, 0, 0, 10);
 		base.Draw(painter);
 	}
 
@@ -106,7 +106,7 @@ public class StatsScreen : PanelBase
 	{
 		painter.DrawImageAt(barFrame, x, y, 0);
 		painter.DrawImageAligned(barFill, 0, 0, ((width == 0) ? barFill.TileWidth() : width) * percent / 100, barFill.TileHeight(), 0, x, y, 0);
-		Fonts.asr.DrawText(painter, percent + StringResources.GetString4(), x + barFrame.TileWidth() / 2, y + barFrame.TileHeight() / 2 - Fonts.asr.GetLineHeight() / 2 - 1, 2);
+		Fonts.ValueFont.DrawText(painter, percent + StringResources.GetString4(), x + barFrame.TileWidth() / 2, y + barFrame.TileHeight() / 2 - Fonts.ValueFont.GetLineHeight() / 2 - 1, 2);
 		painter.DrawImageAt(plusIcon, x + ((width == 0) ? barFrame.TileWidth() : width) + 10, y - 2, 0);
 	}
 
@@ -114,15 +114,15 @@ public class StatsScreen : PanelBase
 	{
 		if (GameScreen.IsTouchBegan)
 		{
-			if (GameScreen.PointInRectInt(centerX - panelWidth / 2 + 10 + Gameplay.Hud.dka + 40 + 65 + barFrame.TileWidth() + 10, centerY - panelHeight / 2 + 10 + Fonts.atp.GetLineHeight() + 10 + 5 - 2, plusIcon.TileWidth(), plusIcon.TileHeight()))
+			if (GameScreen.PointInRectInt(centerX - panelWidth / 2 + 10 + Gameplay.Hud.dka + 40 + 65 + barFrame.TileWidth() + 10, centerY - panelHeight / 2 + 10 + Fonts.Bold.GetLineHeight() + 10 + 5 - 2, plusIcon.TileWidth(), plusIcon.TileHeight()))
 			{
 				GameScreen.IsTouchBegan = false;
 			}
-			if (GameScreen.PointInRectInt(centerX - panelWidth / 2 + 10 + Gameplay.Hud.dka + 40 + 65 + barFrame.TileWidth() + 10, centerY - panelHeight / 2 + 10 + Fonts.atp.GetLineHeight() + 10 + 5 - 2 + Fonts.atr.GetLineHeight() * 2 + 5, plusIcon.TileWidth(), plusIcon.TileHeight()))
+			if (GameScreen.PointInRectInt(centerX - panelWidth / 2 + 10 + Gameplay.Hud.dka + 40 + 65 + barFrame.TileWidth() + 10, centerY - panelHeight / 2 + 10 + Fonts.Bold.GetLineHeight() + 10 + 5 - 2 + Fonts.BodyFont.GetLineHeight() * 2 + 5, plusIcon.TileWidth(), plusIcon.TileHeight()))
 			{
 				GameScreen.IsTouchBegan = false;
 			}
-			if (GameScreen.PointInRectInt(centerX - panelWidth / 2 + 10 + Gameplay.Hud.dka + 40 + 65 + barFrame.TileWidth() + 10, centerY - panelHeight / 2 + 10 + Fonts.atp.GetLineHeight() + 10 + 5 - 2 + Fonts.atr.GetLineHeight() * 4 + 10, plusIcon.TileWidth(), plusIcon.TileHeight()))
+			if (GameScreen.PointInRectInt(centerX - panelWidth / 2 + 10 + Gameplay.Hud.dka + 40 + 65 + barFrame.TileWidth() + 10, centerY - panelHeight / 2 + 10 + Fonts.Bold.GetLineHeight() + 10 + 5 - 2 + Fonts.BodyFont.GetLineHeight() * 4 + 10, plusIcon.TileWidth(), plusIcon.TileHeight()))
 			{
 				GameScreen.IsTouchBegan = false;
 			}

@@ -20,7 +20,7 @@ namespace App.Dialogs
 		}
 		public void Open(string text, DrawCommand leftButton, DrawCommand centerButton, DrawCommand rightButton)
 		{
-			this.Lines = Fonts.asr.WrapText(text, GameScreen.ScreenWidth - 200);
+			this.Lines = Fonts.ValueFont.WrapText(text, GameScreen.ScreenWidth - 200);
 			this.ItemUp = leftButton;
 			this.ItemDown = centerButton;
 			this.ItemLeft = rightButton;
@@ -38,7 +38,7 @@ namespace App.Dialogs
 			this.boxHeight = 90;
 			if (this.Lines.Length >= 5)
 			{
-	            this.boxHeight = this.Lines.Length * Fonts.asr.GetLineHeight() + 20;
+	            this.boxHeight = this.Lines.Length * Fonts.ValueFont.GetLineHeight() + 20;
 			}
 		}
 		public override void Tick()
@@ -59,7 +59,7 @@ namespace App.Dialogs
 			}
 			int num = GameScreen.ScreenHeight - this.boxHeight - 30 + 5;
 			GameScreen.Backdrop.DrawMutedFrame(painter, 80, num, GameScreen.ScreenWidth - 160, this.boxHeight);
-			int num2 = num + (this.boxHeight - this.Lines.Length * Fonts.asr.GetLineHeight()) / 2;
+			int num2 = num + (this.boxHeight - this.Lines.Length * Fonts.ValueFont.GetLineHeight()) / 2;
 			if (this.ShowIcon)
 			{
 				TextBanner.Icon.DrawTileScaled(GameScreen.FrameCounter % 24 / 2, (float)(GameScreen.CenterX - 90), (float)(num2 + 10), 0, 3, painter);
@@ -67,8 +67,8 @@ namespace App.Dialogs
 			int num3 = num2;
 			for (int i = 0; i < this.Lines.Length; i++)
 			{
-				Fonts.asr.DrawText(painter, this.Lines[i], (float)GameScreen.CenterX, (float)num3, 2);
-				num3 += Fonts.asr.GetLineHeight();
+				Fonts.ValueFont.DrawText(painter, this.Lines[i], (float)GameScreen.CenterX, (float)num3, 2);
+				num3 += Fonts.ValueFont.GetLineHeight();
 			}
 			GameScreen.BeginCameraTransform(painter);
 			GameScreen.Backdrop.DrawStatusBar(painter);

@@ -1425,7 +1425,7 @@ namespace App.Dialogs
                 }
                 for (int i = 0; i < Events.hnw.GetCount(); i++)
                 {
-                    if (GameScreen.IsTouchBegan && GameScreen.PointInRectInt(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i - 4, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.GetLineHeight() + 3 + 20 - 4, 25, 25))
+                    if (GameScreen.IsTouchBegan && GameScreen.PointInRectInt(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i - 4, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 3 + 20 - 4, 25, 25))
                     {
                         GameScreen.IsTouchActive = false;
                         GameScreen.IsTouchBegan = false;
@@ -1869,19 +1869,19 @@ namespace App.Dialogs
             if (isTradeOpen)
             {
                 GameScreen.Backdrop.DrawTitleBar(a, GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 - 5, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5, GameScreen.ScreenWidth * 2 / 3 + 10, GameScreen.ScreenHeight * 4 / 5 + 5, -1, false);
-                Fonts.auj.DrawText(a, StringTable.Text582.ToUpper(), (float)(GameScreen.ScreenWidth / 2 - Fonts.auj.MeasureWidth(StringTable.Text582) / 2), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.GetLineHeight() - 5), 0);
+                Fonts.TitleFont.DrawText(a, StringTable.Text582.ToUpper(), (float)(GameScreen.ScreenWidth / 2 - Fonts.TitleFont.MeasureWidth(StringTable.Text582) / 2), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() - 5), 0);
                 for (int i = 0; i < Events.hnw.GetCount(); i++)
                 {
                     if (TownScreen.selectedFlags[i])
                     {
-                        a.DrawTextureFlippedInt(Gameplay.Hud.dls[1], GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i - 4, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.GetLineHeight() + 3 + 20 - 4, 25, 25, 0);
+                        a.DrawTextureFlippedInt(Gameplay.Hud.dls[1], GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i - 4, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 3 + 20 - 4, 25, 25, 0);
                     }
                     else
                     {
-                        a.DrawTextureFlippedInt(Gameplay.Hud.dls[2], GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i - 4, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.GetLineHeight() + 3 + 20 - 4, 25, 25, 0);
+                        a.DrawTextureFlippedInt(Gameplay.Hud.dls[2], GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i - 4, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 3 + 20 - 4, 25, 25, 0);
                     }
                     SpriteFrame frame = ItemCatalog.gde(((UnitTypeData)Events.hnw.GetAt(i)).Range);
-                    a.DrawImageAt(frame.csj, (float)(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.GetLineHeight() + 3 + 20), 0);
+                    a.DrawImageAt(frame.csj, (float)(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 3 + 20), 0);
                 }
                 int total = 0;
                 int filtered = 0;
@@ -1894,20 +1894,20 @@ namespace App.Dialogs
                     {
                         if (TownScreen.selectedFlags[j])
                         {
-                            Fonts.auj.DrawText(a, filtered + StringResources.owa() + total, (float)(GameScreen.ScreenWidth / 2 + GameScreen.ScreenWidth / 3 - 11 - Fonts.auj.MeasureWidth(filtered + StringResources.owa() + total) - 5), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.GetLineHeight() + 3 + 20 - 4), 0);
+                            Fonts.TitleFont.DrawText(a, filtered + StringResources.owa() + total, (float)(GameScreen.ScreenWidth / 2 + GameScreen.ScreenWidth / 3 - 11 - Fonts.TitleFont.MeasureWidth(filtered + StringResources.owa() + total) - 5), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 3 + 20 - 4), 0);
                             anySelected = true;
                         }
                     }
                     if (!anySelected)
                     {
-                        Fonts.auj.DrawText(a, total + StringResources.owa() + total, (float)(GameScreen.ScreenWidth / 2 + GameScreen.ScreenWidth / 3 - 11 - Fonts.auj.MeasureWidth(total + StringResources.owa() + total) - 5), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.GetLineHeight() + 3 + 20 - 4), 0);
+                        Fonts.TitleFont.DrawText(a, total + StringResources.owa() + total, (float)(GameScreen.ScreenWidth / 2 + GameScreen.ScreenWidth / 3 - 11 - Fonts.TitleFont.MeasureWidth(total + StringResources.owa() + total) - 5), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 3 + 20 - 4), 0);
                     }
                 }
                 catch
                 {
                 }
-                GameScreen.Backdrop.DrawLightFrame(a, GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 5, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.GetLineHeight() + 8 + 16 + 21, GameScreen.ScreenWidth * 2 / 3 - 10, GameScreen.ScreenHeight * 4 / 5 + 5 - (Fonts.auj.GetLineHeight() + 8 + 16 + 21 + 11));
-                a.SetClip(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.GetLineHeight() + 8 + 16 + 21 + 5, GameScreen.ScreenWidth * 2 / 3, GameScreen.ScreenHeight * 4 / 5 - (Fonts.auj.GetLineHeight() + 8 + 16 + 21 + 11));
+                GameScreen.Backdrop.DrawLightFrame(a, GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 5, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 8 + 16 + 21, GameScreen.ScreenWidth * 2 / 3 - 10, GameScreen.ScreenHeight * 4 / 5 + 5 - (Fonts.TitleFont.GetLineHeight() + 8 + 16 + 21 + 11));
+                a.SetClip(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 8 + 16 + 21 + 5, GameScreen.ScreenWidth * 2 / 3, GameScreen.ScreenHeight * 4 / 5 - (Fonts.TitleFont.GetLineHeight() + 8 + 16 + 21 + 11));
                 a.Translate(0, -GameScreen.HudPanel.AltHorizontalScroll);
                 GetInstance().DrawTradeList(a);
                 return;
@@ -1951,7 +1951,7 @@ namespace App.Dialogs
 
         public void DrawUnitRows(GuiPainter a, ObjectList rows)
         {
-            int top = GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.GetLineHeight() + 8 + 16 + 21 + 5;
+            int top = GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 8 + 16 + 21 + 5;
             for (int i = 0; i < rows.GetCount(); i++)
             {
                 CreatureUnit unit = (CreatureUnit)rows.GetAt(i);
@@ -1967,22 +1967,22 @@ namespace App.Dialogs
                     unit.DrawCentered(a, GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 10 + 5, top + 5);
                 }
                 a.DrawImageTopLeft(TownScreen.iconSprites[0], GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 32 + 5 + TownScreen.iconSprites[1].TileWidth(), top + 5);
-                Fonts.aul.DrawText(a, string.Concat(new object[]
+                Fonts.LargeFont.DrawText(a, string.Concat(new object[]
                 {
                     unit.ElapsedTime / 60,
                     StringResources.GetString224(),
                     unit.ElapsedTime % 60
-                }), (float)(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 32 + 5 + TownScreen.iconSprites[1].TileWidth() * 2 + 5), (float)(top + 5 + TownScreen.iconSprites[1].TileHeight() / 2 - Fonts.aul.GetLineHeight() / 2), 0);
+                }), (float)(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 32 + 5 + TownScreen.iconSprites[1].TileWidth() * 2 + 5), (float)(top + 5 + TownScreen.iconSprites[1].TileHeight() / 2 - Fonts.LargeFont.GetLineHeight() / 2), 0);
                 a.DrawImageTopLeft(TownScreen.iconSprites[1], GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 32 + 5 + TownScreen.iconSprites[1].TileWidth(), top + 50 - TownScreen.iconSprites[1].TileHeight() - 5);
                 int remaining = unitType.Cost * 60 - unit.ElapsedTime;
-                Fonts.aul.DrawText(a, string.Concat(new object[]
+                Fonts.LargeFont.DrawText(a, string.Concat(new object[]
                 {
                     remaining / 60,
                     StringResources.GetString224(),
                     remaining % 60
-                }), (float)(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 32 + 5 + TownScreen.iconSprites[1].TileWidth() * 2 + 5), (float)(top + 50 - TownScreen.iconSprites[1].TileHeight() - 5 + TownScreen.iconSprites[1].TileHeight() / 2 - Fonts.aul.GetLineHeight() / 2), 0);
+                }), (float)(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 32 + 5 + TownScreen.iconSprites[1].TileWidth() * 2 + 5), (float)(top + 50 - TownScreen.iconSprites[1].TileHeight() - 5 + TownScreen.iconSprites[1].TileHeight() / 2 - Fonts.LargeFont.GetLineHeight() / 2), 0);
                 a.DrawImageAt(TownScreen.timeSprite, (float)(GameScreen.ScreenWidth / 2 - TownScreen.timeSprite.TileWidth()), (float)(top + 5), 0);
-                Fonts.aul.DrawText(a, unit.HealthPercent + StringResources.GetString4(), (float)(GameScreen.ScreenWidth / 2 + 10), (float)(top + 5 + TownScreen.iconSprites[1].TileHeight() / 2 - Fonts.aul.GetLineHeight() / 2), 0);
+                Fonts.LargeFont.DrawText(a, unit.HealthPercent + StringResources.GetString4(), (float)(GameScreen.ScreenWidth / 2 + 10), (float)(top + 5 + TownScreen.iconSprites[1].TileHeight() / 2 - Fonts.LargeFont.GetLineHeight() / 2), 0);
                 a.DrawImageAt(TownScreen.costSprite, (float)(GameScreen.ScreenWidth / 2 - TownScreen.costSprite.TileWidth()), (float)(top + 50 - TownScreen.iconSprites[1].TileHeight() - 5), 0);
                 if (unit.StatusIcons[0])
                 {
@@ -3504,7 +3504,7 @@ namespace App.Dialogs
                         }
                     }
                 }
-                GameScreen.HudPanel.SetupAndLog(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 4 + 11, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.auj.GetLineHeight() + 8 + 16 + 21 + 5, GameScreen.ScreenWidth / 2 - 22, 55, GameScreen.ScreenWidth / 2, 55 * offers.GetCount() * 2, Gameplay.Hud.djy, 55 * offers.GetCount(), offers.GetCount());
+                GameScreen.HudPanel.SetupAndLog(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 4 + 11, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 8 + 16 + 21 + 5, GameScreen.ScreenWidth / 2 - 22, 55, GameScreen.ScreenWidth / 2, 55 * offers.GetCount() * 2, Gameplay.Hud.djy, 55 * offers.GetCount(), offers.GetCount());
             }
         }
 
@@ -4633,7 +4633,7 @@ namespace App.Dialogs
                     UnitTypeData unitType = Events.hoe((int)this.template.Id);
                     ItemCatalog.gcy(a, (int)unitType.PrimaryTarget, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 3);
                 }
-                Fonts.atc.DrawText(a, string.Concat(this.template.Value), (float)(x - 6 + Gameplay.Hud.dka), (float)(y + 3), 1);
+                Fonts.HighlightFont.DrawText(a, string.Concat(this.template.Value), (float)(x - 6 + Gameplay.Hud.dka), (float)(y + 3), 1);
             }
 
             public override void Execute()
@@ -4696,7 +4696,7 @@ namespace App.Dialogs
             public override void Render(GuiPainter a, int x, int y)
             {
                 this.item.Draw(a, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 0, 3);
-                Fonts.atc.DrawText(a, string.Concat(this.template.Value), (float)(x - 6 + Gameplay.Hud.dka), (float)(y + 3), 1);
+                Fonts.HighlightFont.DrawText(a, string.Concat(this.template.Value), (float)(x - 6 + Gameplay.Hud.dka), (float)(y + 3), 1);
             }
 
             public override void Execute()
@@ -4737,7 +4737,7 @@ namespace App.Dialogs
             public override void Render(GuiPainter a, int x, int y)
             {
                 Events.hod((int)this.template.Id).Draw(a, 7, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 3);
-                Fonts.atc.DrawText(a, string.Concat(this.template.Value), (float)(x - 6 + Gameplay.Hud.dka), (float)(y + 3), 1);
+                Fonts.HighlightFont.DrawText(a, string.Concat(this.template.Value), (float)(x - 6 + Gameplay.Hud.dka), (float)(y + 3), 1);
             }
 
             public override void Execute()
@@ -4770,7 +4770,7 @@ namespace App.Dialogs
                 if (item != null)
                 {
                     item.Draw(a, x + Gameplay.Hud.dka / 2, y + Gameplay.Hud.dka / 2, 0, 3);
-                    Fonts.atc.DrawText(a, string.Concat(this.template.Value), (float)(x - 6 + Gameplay.Hud.dka), (float)(y + 3), 1);
+                    Fonts.HighlightFont.DrawText(a, string.Concat(this.template.Value), (float)(x - 6 + Gameplay.Hud.dka), (float)(y + 3), 1);
                 }
             }
 
@@ -5131,15 +5131,15 @@ namespace App.Dialogs
                             Events.hob(a, (int)ingredient.ImageId, Gameplay.Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0), Gameplay.Hud.dka * 2 + 10 + Controller.box * 4 + ((Controller.Difficulty == 1) ? 15 : 0) + this.offsetY, 3);
                         }
 
-                        font = Fonts.asv;
+                        font = Fonts.BodyFont;
                         if (template == null || template.Value < this.recipe.FrameTimes[i])
                         {
-                            font = Fonts.asu;
+                            font = Fonts.Default;
                         }
                         font.DrawText(a, string.Concat(this.recipe.FrameTimes[i]), (float)(Gameplay.Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i - 1 + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0)), (float)(Gameplay.Hud.dka * 2 + 10 + Controller.box * 4 + 8 + ((Controller.Difficulty == 1) ? 15 : 0) + this.offsetY), 2);
                         if (i != this.recipe.Frames.Length - 1)
                         {
-                            Fonts.asv.DrawText(a, StringResources.GetString226(), (float)(Gameplay.Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i + 25 + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0)), (float)(Gameplay.Hud.dka * 2 + 10 + Controller.box * 4 + ((Controller.Difficulty == 1) ? 15 : 0) + this.offsetY), 2);
+                            Fonts.BodyFont.DrawText(a, StringResources.GetString226(), (float)(Gameplay.Hud.djy / 2 - this.recipe.Frames.Length * 50 / 2 + 50 * i + 25 + 25 * (Controller.Difficulty - 1) + ((Controller.Difficulty == 1) ? 15 : 0)), (float)(Gameplay.Hud.dka * 2 + 10 + Controller.box * 4 + ((Controller.Difficulty == 1) ? 15 : 0) + this.offsetY), 2);
                         }
                     }
                 }
@@ -5232,7 +5232,7 @@ namespace App.Dialogs
                 ObjectData recipe = Events.hoc(TownScreen.levelId);
                 Item item = TownScreen.FindItemDef((int)recipe.Y);
                 Events.hob(a, (int)item.ImageId, GameScreen.HudPanel.ViewHeight / 2, Gameplay.Hud.djz / 2 - 30, 3);
-                Fonts.asv.DrawText(a, recipe.Name, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 2 - 30 + 5 + (Events.hob(item.ImageId).csl) / 2 + Controller.bpa + 2), 2);
+                Fonts.BodyFont.DrawText(a, recipe.Name, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 2 - 30 + 5 + (Events.hob(item.ImageId).csl) / 2 + Controller.bpa + 2), 2);
                 string text = StringResources.GetString5();
                 int hours = TownScreen.remainingSeconds / 3600;
                 Fonts font = Fonts.FontRenderer;
@@ -5251,7 +5251,7 @@ namespace App.Dialogs
                 if (TownScreen.remainingSeconds == 0)
                 {
                     text = StringTable.ExtraText5;
-                    font = Fonts.asv;
+                    font = Fonts.BodyFont;
                 }
                 font.DrawText(a, text, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 2 - 30 + 5 + Events.hob(item.ImageId).csl / 2), 2);
             }
@@ -5288,7 +5288,7 @@ namespace App.Dialogs
                 ObjectData recipe = Events.hoc(TownScreen.levelId);
                 Item item = TownScreen.FindItemDef((int)recipe.Y);
                 Events.hob(a, (int)item.ImageId, GameScreen.HudPanel.ViewHeight / 2, Gameplay.Hud.djz / 3 - 25, 3);
-                Fonts.asv.DrawText(a, recipe.Name, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 3 - 15 + 5 + (Events.hob(item.ImageId).csl) / 2 + Controller.bpa + 2), 2);
+                Fonts.BodyFont.DrawText(a, recipe.Name, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 3 - 15 + 5 + (Events.hob(item.ImageId).csl) / 2 + Controller.bpa + 2), 2);
                 string text = StringResources.GetString5();
                 int hours = TownScreen.remainingSeconds / 3600;
                 Fonts font = Fonts.FontRenderer;
@@ -5307,7 +5307,7 @@ namespace App.Dialogs
                 if (TownScreen.remainingSeconds == 0)
                 {
                     text = StringTable.ExtraText5;
-                    font = Fonts.asv;
+                    font = Fonts.BodyFont;
                 }
                 font.DrawText(a, text, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 3 - 20 + 5 + Events.hob(item.ImageId).csl / 2), 2);
             }

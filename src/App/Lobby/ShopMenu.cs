@@ -270,12 +270,12 @@ public class ShopMenu : App.Dialogs.SlotBar
 			}
 			ItemSprites.DrawTileScaled((int)item.Level, (float)x, (float)(y + 10), 0, 3, painter);
             painter.DrawImageAt(this.PriceTagSprite, (float)x, (float)(y - ItemSprites.TileHeight / 2 - 5), 3);
-            Fonts.ata.DrawText(painter, string.Concat(new object[] { item.Kind }), (float)(x - tagWidth / 2 + 10), (float)(y - ShopMenu.ItemSprites.TileHeight / 2 - 7 - Fonts.ata.GetLineHeight() / 2), 2);
-            Fonts.asw.DrawText(painter, item.Name, (float)(x + 8), (float)(y - ItemSprites.TileHeight / 2 - 7 - Fonts.asw.GetLineHeight() / 2), 2);
+            Fonts.HighlightFont.DrawText(painter, string.Concat(new object[] { item.Kind }), (float)(x - tagWidth / 2 + 10), (float)(y - ShopMenu.ItemSprites.TileHeight / 2 - 7 - Fonts.HighlightFont.GetLineHeight() / 2), 2);
+            Fonts.SmallFont.DrawText(painter, item.Name, (float)(x + 8), (float)(y - ItemSprites.TileHeight / 2 - 7 - Fonts.SmallFont.GetLineHeight() / 2), 2);
 			if ((CurrentMode == ModeBuy && item.Rarity < 4) || (CurrentMode == ModeSell && item.Rarity < 5))
 			{
                 painter.DrawImageAt(this.CheapSprite, (float)(x + tagWidth / 2), (float)(y - ItemSprites.TileHeight / 2 - 5), 3);
-				Fonts.ata.DrawText(painter, string.Concat(new object[] { item.Rarity }), (float)(x + tagWidth / 2), (float)(y - ShopMenu.ItemSprites.TileHeight / 2 - 5 - Fonts.ata.GetLineHeight() / 2 + 1), 2);
+				Fonts.HighlightFont.DrawText(painter, string.Concat(new object[] { item.Rarity }), (float)(x + tagWidth / 2), (float)(y - ShopMenu.ItemSprites.TileHeight / 2 - 5 - Fonts.HighlightFont.GetLineHeight() / 2 + 1), 2);
 			}
             if (item.IsNew)
             {

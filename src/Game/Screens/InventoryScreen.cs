@@ -615,12 +615,12 @@ namespace Game.Screens
                         int num6 = SeatPositions[SlotOrder[num]].bqb + Controller.box;
                         if (SlotOrder[num] == 2)
                         {
-                            num6 = rowY - GridStep / 2 - (Fonts.asv.GetLineHeight() + 4);
+                            num6 = rowY - GridStep / 2 - (Fonts.BodyFont.GetLineHeight() + 4);
                         }
-                        ListMenu.DrawRect(num5 - 10, num6, 22, Fonts.asv.GetLineHeight() + 2, 16776365, a);
+                        ListMenu.DrawRect(num5 - 10, num6, 22, Fonts.BodyFont.GetLineHeight() + 2, 16776365, a);
                         a.SetColor(332544);
-                        a.DrawOutline(num5 - 10, num6, 22, Fonts.asv.GetLineHeight() + 2);
-                        Fonts.asv.DrawText(a, text, num5, num6 + 1, 2);
+                        a.DrawOutline(num5 - 10, num6, 22, Fonts.BodyFont.GetLineHeight() + 2);
+                        Fonts.BodyFont.DrawText(a, text, num5, num6 + 1, 2);
                     }
                 }
             }

@@ -270,7 +270,7 @@ public class MarketMenu : App.Dialogs.SlotBar
 			if (entry.dpn == -1)
 			{
                 painter.DrawImageAt(this.categoryIcon, this.leftMargin, y + this.rowHeight / 2 - 12, 0);
-                Core.Fonts.ata.DrawText(painter, Network.StringTable.ValueSetT[(int)entry.dpq], this.leftMargin + 30, y + this.rowHeight / 2 - Core.Fonts.ata.GetLineHeight() / 2, 0);
+                Core.Fonts.HighlightFont.DrawText(painter, Network.StringTable.ValueSetT[(int)entry.dpq], this.leftMargin + 30, y + this.rowHeight / 2 - Core.Fonts.HighlightFont.GetLineHeight() / 2, 0);
                 y += this.rowHeight;
 			}
 			else
@@ -281,7 +281,7 @@ public class MarketMenu : App.Dialogs.SlotBar
                 painter.DrawSolidRect(this.leftMargin + 50 + 1, y, 1, this.rowHeight);
                 painter.SetColor(7607603);
                 painter.DrawSolidRect((int)this.leftMargin + 1, (int)y + 1, 50, this.rowHeight - 1);
-				Core.Fonts.asr.DrawText(painter, string.Concat(new object[] { entry.dpn }), this.leftMargin + 25, y + this.rowHeight / 2 - Core.Fonts.asr.GetLineHeight() / 2, 2);
+				Core.Fonts.ValueFont.DrawText(painter, string.Concat(new object[] { entry.dpn }), this.leftMargin + 25, y + this.rowHeight / 2 - Core.Fonts.ValueFont.GetLineHeight() / 2, 2);
 				itemSprites.DrawTileScaled((int)entry.dpo, this.leftMargin + (Core.GameScreen.ScreenWidth - this.leftMargin * 2 - itemSprites.TileWidth / 2) - (this.rowHeight - itemSprites.TileHeight) / 2, y + this.rowHeight / 2, 0, 3, painter);
 				y += this.rowHeight;
             }

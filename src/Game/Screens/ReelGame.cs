@@ -327,7 +327,7 @@ namespace Game.Screens
 			{
 				for (int i = 0; i < ReelGame.reels.Length; i++)
 				{
-					if (GameScreen.IsPointInRectInt(this.gridX + i % this.columns * this.cellWidth - this.hitSize / 2, this.gridY + i / this.columns * this.cellHeight - this.hitSize / 2, this.hitSize, this.hitSize + Fonts.asr.GetLineHeight() + 10))
+					if (GameScreen.IsPointInRectInt(this.gridX + i % this.columns * this.cellWidth - this.hitSize / 2, this.gridY + i / this.columns * this.cellHeight - this.hitSize / 2, this.hitSize, this.hitSize + Fonts.ValueFont.GetLineHeight() + 10))
 					{
 						this.lastPointerX = GameScreen.PointerStartX;
 						this.touchStartTime = this.elapsedTime;
@@ -443,7 +443,7 @@ namespace Game.Screens
 
 		public static void DrawLabel(GuiPainter painter, string text, int centerX, int centerY)
 		{
-			int labelWidth = Fonts.asw.MeasureWidth(text) + 20;
+			int labelWidth = Fonts.SmallFont.MeasureWidth(text) + 20;
 			int partWidth = ReelGame.frameParts[1].TileWidth();
 			int partCount = labelWidth / partWidth;
 			for (int i = 0; i < partCount; i++)
@@ -452,7 +452,7 @@ namespace Game.Screens
 			}
 			painter.DrawImageAt(ReelGame.frameParts[0], (float)(centerX - partCount * partWidth / 2 - ReelGame.frameParts[0].TileWidth()), (float)(centerY - ReelGame.frameParts[1].TileHeight() / 2), 0);
 			painter.DrawImageAt(ReelGame.frameParts[2], (float)(centerX - partCount * partWidth / 2 + partCount * partWidth), (float)(centerY - ReelGame.frameParts[1].TileHeight() / 2), 0);
-			Fonts.asw.DrawText(painter, text, (float)centerX, (float)(centerY - Fonts.asw.GetLineHeight()), 2);
+			Fonts.SmallFont.DrawText(painter, text, (float)centerX, (float)(centerY - Fonts.SmallFont.GetLineHeight()), 2);
 		}
 	}
 }
