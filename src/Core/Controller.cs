@@ -31,7 +31,7 @@ namespace Core
 		public static string PrimaryLabel;
 		public static string SecondaryLabel;
 		public static string TertiaryLabel;
-		// line heights of Fonts.asv, ast, asq and asx, set by GameScreen.InitializeSession; the names below read them
+		// line heights of Fonts.BodyFont, TitleFont, ValueFont and CountFont, set by GameScreen.InitializeSession; the names below read them
 		public static sbyte box;
 		public static sbyte boy;
 		public static sbyte boz;
