@@ -115,7 +115,7 @@ public class HouseTests
         int asked = GameHost.Count("recv 80 (6 bytes): byte 21, byte 0");
         LeaveHouse();
         Assert.Equal(asked + 1, GameHost.Count("recv 80 (6 bytes): byte 21, byte 0"));
-        Assert.Equal((21, 36), (GameState.imm, (int)GameState.imr));
+        Assert.Equal((21, 36), (GameState.MapId, (int)GameState.MapColumns));
         Assert.Null(GameState.ird(7));
     }
 
@@ -144,7 +144,7 @@ public class HouseTests
         Assert.True(Logged("recv -16 (28 bytes): short 1, short 20 | rest 0202020202000101"));
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("The house is repainted."), 3000));
         Tap(StringTable.Text025);
-        Assert.Equal(1, GameState.imq[6]);
+        Assert.Equal(1, GameState.TileMap[6]);
         Assert.False(LevelScreen.isPaletteOpen);
     }
 
@@ -152,9 +152,9 @@ public class HouseTests
     public void RefusingTheRepaintPutsTheOldTilesBack()
     {
         Repaint("tap 438 384"); // the floor cell (3, 1)
-        Assert.Equal(1, GameState.imq[8]);
+        Assert.Equal(1, GameState.TileMap[8]);
         Tap(StringTable.Text015); // No
-        Assert.Equal(0, GameState.imq[8]);
+        Assert.Equal(0, GameState.TileMap[8]);
         Assert.Null(GameScreen.ActiveModal);
         LeaveHouse();
     }

@@ -23,7 +23,7 @@ public class MinigameTests
         Say("race");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == PlayScreen.GetInstance(), 5000));
         Assert.Same(StageHandler.Instance, PacketDispatcher.GetInstance().Fallback);
-        Assert.Equal(40, (int)GameState.imr); // the track, "map108", is the map the race stands on
+        Assert.Equal(40, (int)GameState.MapColumns); // the track, "map108", is the map the race stands on
         Assert.True(GameHost.RunUntil(() => GameHost.Labels.Contains("Brownie"), 3000)); // 2: the first pen's info
         Assert.Equal(7, GameHost.Labels.Count(l => l == StringTable.BetText)); // the title and each pen's button
 

@@ -42,7 +42,7 @@ public class WorldMapTests
     {
         // 80 puts the player on the town at (520, 100), right of the wall (column 18, rows 0-14)
         EnterTown(520, 100);
-        Assert.Equal((36, 20), ((int)GameState.imr, (int)GameState.ims));
+        Assert.Equal((36, 20), ((int)GameState.MapColumns, (int)GameState.MapRows));
         Assert.Equal(GameState.TileWall, GameState.imt[5 * 36 + 18]);
 
         TapMap(120, 120);
@@ -67,7 +67,7 @@ public class WorldMapTests
     }
 
     // the map's objects the sync's catalog (-11) holds for map 21, as GameState places them when the map loads
-    static List<Gameplay.MapObject> Trees() => Enumerable.Range(0, GameState.imy.GetCount()).Select(i => GameState.imy.GetAt(i)).OfType<Gameplay.MapObject>().ToList();
+    static List<Gameplay.MapObject> Trees() => Enumerable.Range(0, GameState.Entities.GetCount()).Select(i => GameState.Entities.GetAt(i)).OfType<Gameplay.MapObject>().ToList();
 
     [Fact]
     public void TheMapsObjectsFromTheSyncsCatalogStandOnTheLoadedMapAndAreDrawn()

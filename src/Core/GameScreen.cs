@@ -342,11 +342,11 @@ namespace Core
 			Network.CameraViewport.GetShared().TargetX = GameScreen.CameraTargetX - (float)(GameScreen.ScreenWidth / 2) / Controller.Scale;
 			Network.CameraViewport.GetShared().TargetY = GameScreen.CameraTargetY - (float)(GameScreen.ViewHeight / 2) / Controller.Scale;
 			Network.CameraViewport.GetShared().Tick();
-			if (GameScreen.ViewHeight < Network.GameState.ims * Network.CameraViewport.ScaledTileSize && Network.CameraViewport.GetShared().TargetY > Network.CameraViewport.GetShared().MaxY)
+			if (GameScreen.ViewHeight < Network.GameState.MapRows * Network.CameraViewport.ScaledTileSize && Network.CameraViewport.GetShared().TargetY > Network.CameraViewport.GetShared().MaxY)
 			{
 				Network.CameraViewport.GetShared().TargetY = Network.CameraViewport.GetShared().ViewY = Network.CameraViewport.GetShared().MaxY;
 			}
-			if (GameScreen.ScreenWidth < Network.GameState.imr * Network.CameraViewport.ScaledTileSize)
+			if (GameScreen.ScreenWidth < Network.GameState.MapColumns * Network.CameraViewport.ScaledTileSize)
 			{
 				if (Network.CameraViewport.GetShared().TargetX < 0f)
 				{

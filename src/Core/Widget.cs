@@ -146,8 +146,8 @@ namespace Core {
             break;
 
           case 1:
-            GameState.imy.Add(projectile);
-            GameState.imy = GameState.iqp (GameState.imy);
+            GameState.Entities.Add(projectile);
+            GameState.Entities = GameState.iqp (GameState.Entities);
             break;
 
           case 2:

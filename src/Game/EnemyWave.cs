@@ -63,7 +63,7 @@ namespace Game
 			{
 				MoveAgent particle = null;
 				particle = new MoveAgent((int)((Network.CameraViewport.GetShared().ViewX - Core.GameScreen.CenterX + Core.TrigMath.RandomUpTo(Core.GameScreen.ScreenWidth * 2)) * 10f), (int)((Network.CameraViewport.GetShared().ViewY - Core.GameScreen.ScreenHeight * 2 + Core.TrigMath.RandomUpTo(Core.GameScreen.ScreenHeight * 2)) * 10f));
-				particle.X = (-Core.GameScreen.ScreenWidth / 2 + Core.TrigMath.RandomUpTo(Network.GameState.imr * Network.GameState.imv + Core.GameScreen.ScreenWidth)) * 10;
+				particle.X = (-Core.GameScreen.ScreenWidth / 2 + Core.TrigMath.RandomUpTo(Network.GameState.MapColumns * Network.GameState.TileSize + Core.GameScreen.ScreenWidth)) * 10;
 				if (kind == 4)
 				{
 					particle.Y = Core.TrigMath.RandomUpTo(Core.GameScreen.ScreenHeight * 2) * 10;
@@ -295,7 +295,7 @@ namespace Game
 				MoveAgent particle = (MoveAgent)particles.GetAt(k);
 				particle.Y += (particle.Ammo + 2) * 5;
 				particle.X += (particle.Ammo + 1) * 2 + windStrength * windDirection;
-				if (particle.Y / 10 > Network.GameState.ims * Network.GameState.imv - (4 - particle.Ammo) * 20)
+				if (particle.Y / 10 > Network.GameState.MapRows * Network.GameState.TileSize - (4 - particle.Ammo) * 20)
 				{
 					Respawn(particle);
 				}
@@ -308,7 +308,7 @@ namespace Game
 				MoveAgent particle = (MoveAgent)particles.GetAt(i);
 				particle.Y += (particle.Ammo + 4) * 3;
 				particle.X += (particle.Ammo + 1) * 2 + windStrength * windDirection;
-				if (particle.Y / 10 > Network.GameState.ims * Network.GameState.imv - (4 - particle.Ammo) * 20)
+				if (particle.Y / 10 > Network.GameState.MapRows * Network.GameState.TileSize - (4 - particle.Ammo) * 20)
 				{
 					Respawn(particle);
 				}
@@ -326,7 +326,7 @@ namespace Game
 				{
 					particle.Coins = 0;
 				}
-				if (particle.Y / 10 > Network.GameState.ims * Network.GameState.imv - (4 - particle.Ammo) * 20)
+				if (particle.Y / 10 > Network.GameState.MapRows * Network.GameState.TileSize - (4 - particle.Ammo) * 20)
 				{
 					Respawn(particle);
 				}
@@ -344,7 +344,7 @@ namespace Game
 				{
 					particle.Coins = 0;
 				}
-				if (particle.Y / 10 > Network.GameState.ims * Network.GameState.imv - (4 - particle.Ammo) * 20)
+				if (particle.Y / 10 > Network.GameState.MapRows * Network.GameState.TileSize - (4 - particle.Ammo) * 20)
 				{
 					Respawn(particle);
 				}
@@ -385,7 +385,7 @@ namespace Game
 			else
 			{
 				particle.Y = (int)(Network.CameraViewport.GetShared().ViewY - Core.GameScreen.CenterY + Core.TrigMath.RandomUpTo(Core.GameScreen.ScreenHeight * 2)) * 10;
-				particle.X = (-Core.GameScreen.ScreenWidth / 2 + Core.TrigMath.RandomUpTo(Network.GameState.imr * Network.GameState.imv + Core.GameScreen.ScreenWidth)) * 10;
+				particle.X = (-Core.GameScreen.ScreenWidth / 2 + Core.TrigMath.RandomUpTo(Network.GameState.MapColumns * Network.GameState.TileSize + Core.GameScreen.ScreenWidth)) * 10;
 			}
 		}
 		private static int windStrength = 5;

@@ -1180,7 +1180,7 @@ namespace Game
 					{
 						FormationEditor.pendingSelection = new Pickup("...", (int)(GameState.inp.X - CameraViewport.GetShared().ViewX), (int)(GameState.inp.Y - CameraViewport.GetShared().ViewY));
 						FormationEditor.pendingSelection.HideFlag = 1;
-						GameState.imy = GameState.iqp(GameState.imy);
+						GameState.Entities = GameState.iqp(GameState.Entities);
 						GameState.iol = true;
 						GameState.ipl = 0;
 						GameState.iom = -1;
@@ -1272,7 +1272,7 @@ namespace Game
 					ItemSlot slot = (ItemSlot)HudRenderer.WidgetList.GetAt(k);
 					try
 					{
-						if (GameState.imm == 25)
+						if (GameState.MapId == 25)
 						{
 							if (slot.IsVisible)
 							{
@@ -1416,7 +1416,7 @@ namespace Game
 								PacketSender4.GetInstance().SendIntY(slot.Id);
 							}
 						}
-						else if (GameState.imm == 25)
+						else if (GameState.MapId == 25)
 						{
 							if (slot.IsVisible)
 							{
@@ -1704,7 +1704,7 @@ namespace Game
         }
         public void SampleAccentColor()
         {
-			int tileIndex = GameState.imq[(GameState.ims - 1) * GameState.imr + 1];
+			int tileIndex = GameState.TileMap[(GameState.MapRows - 1) * GameState.MapColumns + 1];
             if (tileIndex != -1)
             {
 				BaseScreen.AccentColor = TrigMath.ExtractRegion(tileIndex / GameState.imp.TileCount * 24, tileIndex % GameState.imp.TileCount * 24, 24, 24, GameState.imp.Texture).Texture.GetPixel(0, 0);

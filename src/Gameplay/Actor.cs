@@ -199,16 +199,16 @@ public class Actor : Walker
                 }
               }
             }
-            if (GameState.imm != 24 && GameState.imm != 53 || ItemCatalog.IsKnownScale((int) element.scale) || element.scale == (short) 52)
+            if (GameState.MapId != 24 && GameState.MapId != 53 || ItemCatalog.IsKnownScale((int) element.scale) || element.scale == (short) 52)
             {
               if (element.scale != (short) 3)
               {
                 int tile = GameState.iqt(this.X, this.Y);
                 if (tile >= 0)
                 {
-                  if ((int) GameState.imq[tile] == 217 || (int) GameState.imq[tile] == 219)
+                  if ((int) GameState.TileMap[tile] == 217 || (int) GameState.TileMap[tile] == 219)
                     this.Layer = Walker.DefaultLayer;
-                  else if ((int) GameState.imq[tile] == 218 || (int) GameState.imq[tile] == 220)
+                  else if ((int) GameState.TileMap[tile] == 218 || (int) GameState.TileMap[tile] == 220)
                     this.Layer = Walker.BaseLayer;
                   element.Draw(graphics, this.Timer, this.X, this.Y + (int) this.Speed + (int) this.VerticalOffset, (int) this.Layer, 0);
                 }
@@ -219,7 +219,7 @@ public class Actor : Walker
               {
                 drawBadge = false;
                 DrawableElement badge = ItemCatalog.gdb((short) 606);
-                if (GameState.imm != 24 && GameState.imm != 53 || ItemCatalog.IsKnownScale((int) badge.scale) || badge.scale == (short) 52)
+                if (GameState.MapId != 24 && GameState.MapId != 53 || ItemCatalog.IsKnownScale((int) badge.scale) || badge.scale == (short) 52)
                   badge.Draw(graphics, this.Timer, this.X, this.Y + (int) this.Speed + (int) this.VerticalOffset, (int) this.Layer, 0);
               }
             }
@@ -229,7 +229,7 @@ public class Actor : Walker
     }
     if ((int) OptionsScreen.GetInstance().settings[0] == 0 || (object) this == (object) GameState.inh)
     {
-      if (GameState.imm != 24)
+      if (GameState.MapId != 24)
         this.DrawLabel(graphics, this.X, this.Y + (int) this.VerticalOffset - Controller.bpa, this.IsDead, true);
     }
     if (this.Burst != null)
@@ -457,7 +457,7 @@ public class Actor : Walker
 
   public void UpdateJump()
   {
-    if (this.IsDead && ((int) this.State == 0 || (int) this.State == 1) && ((int) this.JumpTimer == -1 && (int) this.State2 != -1 && GameState.imm != 24 && GameState.imm != 53))
+    if (this.IsDead && ((int) this.State == 0 || (int) this.State == 1) && ((int) this.JumpTimer == -1 && (int) this.State2 != -1 && GameState.MapId != 24 && GameState.MapId != 53))
     {
       if ((int) this.Speed <= 0 && (int) this.Facing == 0)
         this.Facing = (sbyte) -1;
@@ -881,10 +881,10 @@ public class Actor : Walker
             this.StartX = (short) this.X;
             this.StartY = (short) this.Y;
             if ((int) this.State == 14)
-              GameState.imt[this.Y / GameState.imv * GameState.imr + this.X / GameState.imv] = (sbyte) 112;
+              GameState.imt[this.Y / GameState.TileSize * GameState.MapColumns + this.X / GameState.TileSize] = (sbyte) 112;
             this.State = (sbyte) point.Z;
             if ((int) this.State == 14)
-              GameState.imt[this.Y / GameState.imv * GameState.imr + this.X / GameState.imv] = (sbyte) 90;
+              GameState.imt[this.Y / GameState.TileSize * GameState.MapColumns + this.X / GameState.TileSize] = (sbyte) 90;
             this.UpdateClimbTile();
           }
           else
@@ -899,8 +899,8 @@ public class Actor : Walker
       {
         if ((int) this.Team != (int) GameBootstrap.Connection.Team)
         {
-          int leftTile = GameState.iqs(((int) this.StartX / GameState.imv - 1) * GameState.imv, (int) this.StartY / GameState.imv * GameState.imv + GameState.imv - 1);
-          int rightTile = GameState.iqs(((int) this.StartX / GameState.imv + 1) * GameState.imv, (int) this.StartY / GameState.imv * GameState.imv + GameState.imv - 1);
+          int leftTile = GameState.iqs(((int) this.StartX / GameState.TileSize - 1) * GameState.TileSize, (int) this.StartY / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1);
+          int rightTile = GameState.iqs(((int) this.StartX / GameState.TileSize + 1) * GameState.TileSize, (int) this.StartY / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1);
           if (rightTile != -2 || leftTile != -2)
           {
             if ((int) this.Team != (int) GameBootstrap.Connection.Team)
@@ -925,24 +925,24 @@ public class Actor : Walker
               }
               else if (rightTile == 121)
               {
-                if ((int) GameState.ird((int) this.Team).StartX + 4 - ((int) this.StartX / GameState.imv + 1) * GameState.imv <= 5)
+                if ((int) GameState.ird((int) this.Team).StartX + 4 - ((int) this.StartX / GameState.TileSize + 1) * GameState.TileSize <= 5)
                 {
                   GameState.ird((int) this.Team).VerticalOffset = (sbyte) -6;
                   if ((int) GameState.ird((int) this.Team).State != 2)
                   {
                     GameState.ird((int) this.Team).Layer = Walker.BaseLayer;
-                    GameState.ird((int) this.Team).StartX = (short) (((int) this.StartX / GameState.imv + 1) * GameState.imv);
+                    GameState.ird((int) this.Team).StartX = (short) (((int) this.StartX / GameState.TileSize + 1) * GameState.TileSize);
                     GameState.ird((int) this.Team).State = (sbyte) 2;
                   }
                 }
               }
-              else if (rightTile == 123 && (int) GameState.ird((int) this.Team).StartX + 4 - ((int) this.StartX / GameState.imv + 1) * GameState.imv <= 5)
+              else if (rightTile == 123 && (int) GameState.ird((int) this.Team).StartX + 4 - ((int) this.StartX / GameState.TileSize + 1) * GameState.TileSize <= 5)
               {
                 GameState.ird((int) this.Team).VerticalOffset = (sbyte) 4;
                 if ((int) GameState.ird((int) this.Team).State != 2)
                 {
                   GameState.ird((int) this.Team).Layer = Walker.BaseLayer;
-                  GameState.ird((int) this.Team).StartX = (short) (((int) this.StartX / GameState.imv + 1) * GameState.imv);
+                  GameState.ird((int) this.Team).StartX = (short) (((int) this.StartX / GameState.TileSize + 1) * GameState.TileSize);
                   GameState.ird((int) this.Team).State = (sbyte) 2;
                 }
               }
@@ -988,7 +988,7 @@ public class Actor : Walker
   {
     if ((int) this.State != 2 && (int) this.State != 13 && (int) this.State != 4)
       return;
-    int cell = (this.Y - GameState.imv) / GameState.imv * GameState.imr + this.X / GameState.imv;
+    int cell = (this.Y - GameState.TileSize) / GameState.TileSize * GameState.MapColumns + this.X / GameState.TileSize;
     if (cell < 0 || cell >= GameState.imt.Length)
       return;
     if ((int) this.State == 4 && (int) GameState.imt[cell] == 67)
@@ -1025,17 +1025,17 @@ public class Actor : Walker
     this.VerticalOffset = (sbyte) 0;
     if ((int) GameState.imt[index] != 90)
       return;
-    if ((int) GameState.imq[index] == 80)
+    if ((int) GameState.TileMap[index] == 80)
       GameState.imt[index] = (sbyte) 92;
-    else if ((int) GameState.imq[index] == 97)
+    else if ((int) GameState.TileMap[index] == 97)
       GameState.imt[index] = (sbyte) 54;
-    else if ((int) GameState.imq[index] == 217)
+    else if ((int) GameState.TileMap[index] == 217)
       GameState.imt[index] = (sbyte) 120;
-    else if ((int) GameState.imq[index] == 218)
+    else if ((int) GameState.TileMap[index] == 218)
       GameState.imt[index] = (sbyte) 121;
-    else if ((int) GameState.imq[index] == 220)
+    else if ((int) GameState.TileMap[index] == 220)
       GameState.imt[index] = (sbyte) 122;
-    else if ((int) GameState.imq[index] == 221)
+    else if ((int) GameState.TileMap[index] == 221)
       GameState.imt[index] = (sbyte) 123;
     else
       GameState.imt[index] = (sbyte) 79;
@@ -1078,55 +1078,55 @@ public class Actor : Walker
       case 81:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) -6;
-        this.X = x / GameState.imv * GameState.imv + GameState.imv / 2;
-        this.Y = y / GameState.imv * GameState.imv + GameState.imv - 1;
+        this.X = x / GameState.TileSize * GameState.TileSize + GameState.TileSize / 2;
+        this.Y = y / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1;
         MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582(this.State);
         return true;
       case 92:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) -10;
-        this.X = x / GameState.imv * GameState.imv + GameState.imv / 2;
-        this.Y = y / GameState.imv * GameState.imv + GameState.imv - 1;
+        this.X = x / GameState.TileSize * GameState.TileSize + GameState.TileSize / 2;
+        this.Y = y / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1;
         MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582((short) 2);
         return true;
       case 120:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) -6;
-        this.X = (x / GameState.imv + 1) * GameState.imv + 4;
-        this.Y = y / GameState.imv * GameState.imv + GameState.imv - 1;
+        this.X = (x / GameState.TileSize + 1) * GameState.TileSize + 4;
+        this.Y = y / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1;
         MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582(this.State);
         return true;
       case 121:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) -6;
-        this.X = (x / GameState.imv - 1) * GameState.imv + GameState.imv - 4;
-        this.Y = y / GameState.imv * GameState.imv + GameState.imv - 1;
+        this.X = (x / GameState.TileSize - 1) * GameState.TileSize + GameState.TileSize - 4;
+        this.Y = y / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1;
         MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582(this.State);
         return true;
       case 122:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) 4;
-        this.X = (x / GameState.imv + 1) * GameState.imv + 4;
-        this.Y = y / GameState.imv * GameState.imv + GameState.imv - 1;
+        this.X = (x / GameState.TileSize + 1) * GameState.TileSize + 4;
+        this.Y = y / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1;
         MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582(this.State);
         return true;
       case 123:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) 4;
-        this.X = (x / GameState.imv - 1) * GameState.imv + GameState.imv - 4;
-        this.Y = y / GameState.imv * GameState.imv + GameState.imv - 1;
+        this.X = (x / GameState.TileSize - 1) * GameState.TileSize + GameState.TileSize - 4;
+        this.Y = y / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1;
         MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582(this.State);
         return true;
       case 67:
         this.State = (sbyte) 4;
         this.VerticalOffset = (sbyte) -10;
-        this.X = x / GameState.imv * GameState.imv + GameState.imv / 2;
+        this.X = x / GameState.TileSize * GameState.TileSize + GameState.TileSize / 2;
         MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, y, (int) this.Layer);
         MainScene.__nabfbd10daf8965c8860b3582((short) 4);
         return true;
@@ -1153,9 +1153,9 @@ public class Actor : Walker
   public bool TryPushTo(int x, int y)
   {
     int tile = GameState.iqt(x, y);
-    if ((int) GameState.imq[tile] == 217 || (int) GameState.imq[tile] == 219)
+    if ((int) GameState.TileMap[tile] == 217 || (int) GameState.TileMap[tile] == 219)
       GameBootstrap.Connection.Layer = Walker.DefaultLayer;
-    else if ((int) GameState.imq[tile] == 218 || (int) GameState.imq[tile] == 220)
+    else if ((int) GameState.TileMap[tile] == 218 || (int) GameState.TileMap[tile] == 220)
       GameBootstrap.Connection.Layer = Walker.BaseLayer;
     GameBootstrap.Connection.TryEnterTile(x, y);
     GameScreen.ClearKeyHeld();

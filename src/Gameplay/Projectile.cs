@@ -62,7 +62,7 @@ namespace Gameplay {
           break;
 
         case 1:
-          GameState.imy.Remove(this);
+          GameState.Entities.Remove(this);
           break;
 
         case 2:

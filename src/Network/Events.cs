@@ -54,9 +54,9 @@ namespace Network
 				map[i] = tiles[i];
 				types[i] = (tiles[i] == -1) ? GameState.TileWall : GameState.TileFloor;
 			}
-			GameState.imr = columns;
-			GameState.ims = rows;
-			GameState.imq = map;
+			GameState.MapColumns = columns;
+			GameState.MapRows = rows;
+			GameState.TileMap = map;
 			GameState.imt = types;
 			// the town's tiles are kept as map 25's, which TownScreen.ExpandMap reads whole (ResourceReader.ReadUInt = the bytes left)
 			PrefsStorage.Save("map25", tiles);

@@ -9,33 +9,33 @@ using Gameplay;
 namespace Network
 {
 	// The map the player stands on and everything on it: the tiles and their types, the walkers (imz),
-	// the objects (imy), the layers above (inq) and below (inr) them, the effects (ina) and particle
+	// the objects (Entities), the layers above (inq) and below (inr) them, the effects (ina) and particle
 	// emitters (ins). The static part is the world; the one instance (GameScreen.ScreenLimits) loads,
 	// updates, takes input for and draws it.
 	public class GameState
 	{
 		// id of the map loaded now (24/53 = town, 25 = city, 68.. = houses); the other names read the same value
-		public static int imm = -1;
+		public static int MapId = -1;
 
 		public static TextureImage imn;
 
 		public static TileSheet imp;
 
-		public static short[] imq = new short[0];
+		public static short[] TileMap = new short[0];
 
-		public static short imr;
+		public static short MapColumns;
 
-		public static short ims;
+		public static short MapRows;
 
 		public static sbyte[] imt = new sbyte[0];
 
-		public static int imv = 24;
+		public static int TileSize = 24;
 
 		public static int imw;
 
 		public static int imx = -1;
 
-		public static ObjectList imy = new ObjectList();
+		public static ObjectList Entities = new ObjectList();
 
 		public static ObjectList imz = new ObjectList();
 
@@ -78,12 +78,12 @@ namespace Network
 		// the race's pens run no further than the map's width and a tile (StageHandler.BattleActor)
 		public static int Round
 		{
-			get { return imr; }
+			get { return MapColumns; }
 		}
 
 		public static int RoundLength
 		{
-			get { return imv; }
+			get { return TileSize; }
 		}
 
 		public static ObjectList Zones = new ObjectList();
@@ -112,104 +112,74 @@ namespace Network
 
 		public static int Mode
 		{
-			get { return imm; }
-			set { imm = value; }
+			get { return MapId; }
+			set { MapId = value; }
 		}
 
 		public static int CurrentScreen
 		{
-			get { return imm; }
-			set { imm = value; }
+			get { return MapId; }
+			set { MapId = value; }
 		}
 
 		public static int CurrentMode
 		{
-			get { return imm; }
-			set { imm = value; }
+			get { return MapId; }
+			set { MapId = value; }
 		}
 
 		public static int CurrentMap
 		{
-			get { return imm; }
-			set { imm = value; }
-		}
-
-		public static int MapId
-		{
-			get { return imm; }
-			set { imm = value; }
+			get { return MapId; }
+			set { MapId = value; }
 		}
 
 		public static int MapIndex
 		{
-			get { return imm; }
-			set { imm = value; }
+			get { return MapId; }
+			set { MapId = value; }
 		}
 
 		public static int TutorialStep
 		{
-			get { return imm; }
-			set { imm = value; }
-		}
-
-		public static short[] TileMap
-		{
-			get { return imq; }
-			set { imq = value; }
+			get { return MapId; }
+			set { MapId = value; }
 		}
 
 		public static short Columns
 		{
-			get { return imr; }
-			set { imr = value; }
-		}
-
-		public static short MapColumns
-		{
-			get { return imr; }
-			set { imr = value; }
+			get { return MapColumns; }
+			set { MapColumns = value; }
 		}
 
 		public static short GridColumns
 		{
-			get { return imr; }
-			set { imr = value; }
+			get { return MapColumns; }
+			set { MapColumns = value; }
 		}
 
 		public static short MapWidth
 		{
-			get { return imr; }
-			set { imr = value; }
+			get { return MapColumns; }
+			set { MapColumns = value; }
 		}
 
 		public static short Rows
 		{
-			get { return ims; }
-			set { ims = value; }
-		}
-
-		public static short MapRows
-		{
-			get { return ims; }
-			set { ims = value; }
+			get { return MapRows; }
+			set { MapRows = value; }
 		}
 
 		public static short GridRows
 		{
-			get { return ims; }
-			set { ims = value; }
-		}
-
-		public static int TileSize
-		{
-			get { return imv; }
-			set { imv = value; }
+			get { return MapRows; }
+			set { MapRows = value; }
 		}
 
 		public static int CellSize
 		{
-			get { return imv; }
-			set { imv = value; }
+			get { return TileSize; }
+			set { TileSize = value; }
 		}
 
 		public static ObjectList Actors
@@ -224,22 +194,16 @@ namespace Network
 			set { imz = value; }
 		}
 
-		public static ObjectList Entities
-		{
-			get { return imy; }
-			set { imy = value; }
-		}
-
 		public static ObjectList OtherActors
 		{
-			get { return imy; }
-			set { imy = value; }
+			get { return Entities; }
+			set { Entities = value; }
 		}
 
 		public static ObjectList Items
 		{
-			get { return imy; }
-			set { imy = value; }
+			get { return Entities; }
+			set { Entities = value; }
 		}
 
 		public static Walker ActiveEntity
@@ -277,18 +241,18 @@ namespace Network
 		// cell index of map point (x, y) in pixels, -1 outside the map
 		public static int iqt(int x, int y)
 		{
-			if (x < 0 || y < 0 || imr <= 0)
+			if (x < 0 || y < 0 || MapColumns <= 0)
 			{
 				return -1;
 			}
-			int column = x / imv;
-			int row = y / imv;
-			if (column >= imr || row >= ims)
+			int column = x / TileSize;
+			int row = y / TileSize;
+			if (column >= MapColumns || row >= MapRows)
 			{
 				return -1;
 			}
-			int cell = row * imr + column;
-			if (cell >= imt.Length || cell >= imq.Length)
+			int cell = row * MapColumns + column;
+			if (cell >= imt.Length || cell >= TileMap.Length)
 			{
 				return -1;
 			}
@@ -330,11 +294,11 @@ namespace Network
 		// sets the type of tile (column, row)
 		public static void iqp(int column, int row, sbyte type)
 		{
-			if (column < 0 || row < 0 || column >= imr || row >= ims)
+			if (column < 0 || row < 0 || column >= MapColumns || row >= MapRows)
 			{
 				return;
 			}
-			int cell = row * imr + column;
+			int cell = row * MapColumns + column;
 			if (cell < imt.Length)
 			{
 				imt[cell] = type;
@@ -432,8 +396,8 @@ namespace Network
 		// puts an object of the given type at map point (x, y)
 		public static void iqq(int type, int x, int y, int width)
 		{
-			imy.Add(new Game.MapObject(type, x, y, width));
-			iqp(imy);
+			Entities.Add(new Game.MapObject(type, x, y, width));
+			iqp(Entities);
 		}
 
 		// puts a named marker at map point (x, y)
@@ -441,8 +405,8 @@ namespace Network
 		{
 			Pickup marker = new Pickup(text, x, y);
 			marker.ObjectType = kind;
-			imy.Add(marker);
-			iqp(imy);
+			Entities.Add(marker);
+			iqp(Entities);
 		}
 
 		// a walker leaves the map, and with it what follows it
@@ -453,7 +417,7 @@ namespace Network
 				return;
 			}
 			imz.Remove(entity);
-			imy.Remove(entity);
+			Entities.Remove(entity);
 			if (entity is Actor)
 			{
 				Actor actor = (Actor)entity;
@@ -485,7 +449,7 @@ namespace Network
 			{
 				object item = list.GetAt(i);
 				imz.Remove(item);
-				imy.Remove(item);
+				Entities.Remove(item);
 			}
 			list.Clear();
 		}
@@ -513,7 +477,7 @@ namespace Network
 				return;
 			}
 			imz.Remove(entity);
-			imy.Remove(entity);
+			Entities.Remove(entity);
 			if (inq != null)
 			{
 				inq.Remove(entity);
@@ -531,7 +495,7 @@ namespace Network
 		// leaves the current map (the screen showing it goes away)
 		public static void iqp(int mapId)
 		{
-			imm = mapId;
+			MapId = mapId;
 			iqy();
 		}
 
@@ -636,7 +600,7 @@ namespace Network
 
 		// ---- the instance: load, update, input and draw ----
 
-		// loads map mapId as stored (iqw); with none stored, on the tiles already set (imq, imr)
+		// loads map mapId as stored (iqw); with none stored, on the tiles already set (TileMap, MapColumns)
 		public void iqp(int mapId, bool scrollable)
 		{
 			iqp(iqw(mapId), mapId, scrollable);
@@ -666,8 +630,8 @@ namespace Network
 					{
 						tiles[i] = (short)(byte)reader.ReadSbyte();
 					}
-					imq = tiles;
-					imr = reader.ReadShort();
+					TileMap = tiles;
+					MapColumns = reader.ReadShort();
 					imt = new sbyte[tiles.Length];
 					for (int i = 0; i < imt.Length; i++)
 					{
@@ -679,30 +643,30 @@ namespace Network
 				}
 				reader.ResetPosition();
 			}
-			if (imr <= 0)
+			if (MapColumns <= 0)
 			{
-				imr = 1;
+				MapColumns = 1;
 			}
-			ims = (short)(imq.Length / imr);
-			if (imt.Length != imq.Length)
+			MapRows = (short)(TileMap.Length / MapColumns);
+			if (imt.Length != TileMap.Length)
 			{
-				imt = new sbyte[imq.Length];
+				imt = new sbyte[TileMap.Length];
 				for (int i = 0; i < imt.Length; i++)
 				{
-					imt[i] = imq[i] == -1 ? TileWall : TileFloor;
+					imt[i] = TileMap[i] == -1 ? TileWall : TileFloor;
 				}
 			}
-			imm = mapId;
+			MapId = mapId;
 			// the map's floor is drawn from the game's tile image (the house editor puts the house's own after loading)
 			if (imn != null)
 			{
-				imp = new TileSheet(imn, imv, imv);
+				imp = new TileSheet(imn, TileSize, TileSize);
 			}
 			imx = mapId >= 0 && mapId < MapKinds.Length ? MapKinds[mapId] : -1;
 			InteriorScrollable = scrollable;
 			bool playerHere = GameBootstrap.Connection != null && Contains(imz, GameBootstrap.Connection);
 			imz.Clear();
-			imy.Clear();
+			Entities.Clear();
 			ina.Clear();
 			ins.Clear();
 			inq = new ObjectList();
@@ -719,12 +683,12 @@ namespace Network
 				Gameplay.MapObject source = (Gameplay.MapObject)ItemCatalog.MapObjects.GetAt(i);
 				if (source.Frame == mapId)
 				{
-					Gameplay.MapObject placed = new Gameplay.MapObject(0, source.X * imv, source.Y * imv, source.Frame, source.TypeId);
+					Gameplay.MapObject placed = new Gameplay.MapObject(0, source.X * TileSize, source.Y * TileSize, source.Frame, source.TypeId);
 					placed.Tint = source.Tint;
-					imy.Add(placed);
+					Entities.Add(placed);
 				}
 			}
-			iqp(imy);
+			iqp(Entities);
 			CameraViewport.GetShared().RecalculateBounds(mapId);
 		}
 
@@ -733,7 +697,7 @@ namespace Network
 		{
 			IdleCounter++;
 			Tick(imz);
-			Tick(imy);
+			Tick(Entities);
 			Tick(inq);
 			Tick(inr);
 			for (int i = 0; i < ina.GetCount(); i++)
@@ -939,10 +903,10 @@ namespace Network
 			while (head < tail && from[goal] == -1)
 			{
 				int cell = queue[head++];
-				int column = cell % imr;
+				int column = cell % MapColumns;
 				for (int k = 0; k < 4; k++)
 				{
-					int next = k == 0 ? (column > 0 ? cell - 1 : -1) : k == 1 ? (column < imr - 1 ? cell + 1 : -1) : k == 2 ? cell - imr : cell + imr;
+					int next = k == 0 ? (column > 0 ? cell - 1 : -1) : k == 1 ? (column < MapColumns - 1 ? cell + 1 : -1) : k == 2 ? cell - MapColumns : cell + MapColumns;
 					if (next < 0 || next >= imt.Length || from[next] != -1)
 					{
 						continue;
@@ -969,7 +933,7 @@ namespace Network
 				}
 				else
 				{
-					route.InsertAt(new GridPoint(cell % imr * imv + imv / 2, cell / imr * imv + imv - 1), 0);
+					route.InsertAt(new GridPoint(cell % MapColumns * TileSize + TileSize / 2, cell / MapColumns * TileSize + TileSize - 1), 0);
 				}
 			}
 			GridPoint first = (GridPoint)route.GetAt(0);
@@ -1035,14 +999,14 @@ namespace Network
 			}
 			if (iqt(player.X, player.Y) == -1)
 			{
-				player.X = player.StartX = imr * imv / 2;
-				player.Y = player.StartY = ims * imv / 2;
-				CameraViewport.GetShared().RecalculateBounds(imm);
+				player.X = player.StartX = MapColumns * TileSize / 2;
+				player.Y = player.StartY = MapRows * TileSize / 2;
+				CameraViewport.GetShared().RecalculateBounds(MapId);
 			}
 			else if (GameScreen.CurrentScene != App.Dialogs.LevelScreen.GetInstance())
 			{
 				// the town keeps its camera inside the map; the house editor sets its own
-				CameraViewport.GetShared().RecalculateBounds(imm);
+				CameraViewport.GetShared().RecalculateBounds(MapId);
 			}
 		}
 
@@ -1058,14 +1022,14 @@ namespace Network
 		public void iqx(GuiPainter painter)
 		{
 			BeginMap(painter);
-			if (imp == null || imr <= 0)
+			if (imp == null || MapColumns <= 0)
 			{
 				return;
 			}
-			int firstColumn = (int)(CameraViewport.GetShared().ViewX / imv);
-			int firstRow = (int)(CameraViewport.GetShared().ViewY / imv);
-			int lastColumn = (int)((CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth / Controller.Scale) / imv) + 1;
-			int lastRow = (int)((CameraViewport.GetShared().ViewY + GameScreen.ViewHeight / Controller.Scale) / imv) + 1;
+			int firstColumn = (int)(CameraViewport.GetShared().ViewX / TileSize);
+			int firstRow = (int)(CameraViewport.GetShared().ViewY / TileSize);
+			int lastColumn = (int)((CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth / Controller.Scale) / TileSize) + 1;
+			int lastRow = (int)((CameraViewport.GetShared().ViewY + GameScreen.ViewHeight / Controller.Scale) / TileSize) + 1;
 			if (firstColumn < 0)
 			{
 				firstColumn = 0;
@@ -1074,22 +1038,22 @@ namespace Network
 			{
 				firstRow = 0;
 			}
-			if (lastColumn > imr)
+			if (lastColumn > MapColumns)
 			{
-				lastColumn = imr;
+				lastColumn = MapColumns;
 			}
-			if (lastRow > ims)
+			if (lastRow > MapRows)
 			{
-				lastRow = ims;
+				lastRow = MapRows;
 			}
 			for (int row = firstRow; row < lastRow; row++)
 			{
 				for (int column = firstColumn; column < lastColumn; column++)
 				{
-					int tile = imq[row * imr + column];
+					int tile = TileMap[row * MapColumns + column];
 					if (tile != -1)
 					{
-						imp.DrawTile(tile, column * imv, row * imv, 0, painter);
+						imp.DrawTile(tile, column * TileSize, row * TileSize, 0, painter);
 					}
 				}
 			}
@@ -1119,12 +1083,12 @@ namespace Network
 			}
 			int objectIndex = 0;
 			int walkerIndex = 0;
-			while (objectIndex < imy.GetCount() || walkerIndex < imz.GetCount())
+			while (objectIndex < Entities.GetCount() || walkerIndex < imz.GetCount())
 			{
 				EntityBase next;
-				if (walkerIndex >= imz.GetCount() || (objectIndex < imy.GetCount() && ((EntityBase)imy.GetAt(objectIndex)).Y <= ((EntityBase)imz.GetAt(walkerIndex)).Y))
+				if (walkerIndex >= imz.GetCount() || (objectIndex < Entities.GetCount() && ((EntityBase)Entities.GetAt(objectIndex)).Y <= ((EntityBase)imz.GetAt(walkerIndex)).Y))
 				{
-					next = (EntityBase)imy.GetAt(objectIndex++);
+					next = (EntityBase)Entities.GetAt(objectIndex++);
 				}
 				else
 				{

@@ -267,13 +267,13 @@ namespace App.Dialogs {
       x += 12;
       y += 12;
       if (definition.Level != 2 && definition.Level != 4) {
-        if (GameState.imt[y / 24 * GameState.imr + x / 24] != 80) {
+        if (GameState.imt[y / 24 * GameState.MapColumns + x / 24] != 80) {
           GameScreen.OpenDialog(StringTable.Text285);
           return true;
         }
         for (int i = 0; i < definition.Effect.GetCount(); i++) {
           GridPoint offset = (GridPoint)definition.Effect.GetAt(i);
-          if (GameState.imt[((y + 12) / 24 + offset.Y) * GameState.imr + ((x + 12) / 24 + offset.X)] != 80) {
+          if (GameState.imt[((y + 12) / 24 + offset.Y) * GameState.MapColumns + ((x + 12) / 24 + offset.X)] != 80) {
             GameScreen.OpenDialog(StringTable.Text285);
             return true;
           }
@@ -292,7 +292,7 @@ namespace App.Dialogs {
           return true;
         }
         if (definition.Level == 2 || definition.Level == 4) {
-          if (GameState.imt[y / 24 * GameState.imr + x / 24] != 80 || GameState.imt[(y / 24 - 1) * GameState.imr + x / 24] != 88) {
+          if (GameState.imt[y / 24 * GameState.MapColumns + x / 24] != 80 || GameState.imt[(y / 24 - 1) * GameState.MapColumns + x / 24] != 88) {
             GameScreen.OpenDialog(StringTable.Text287);
             return true;
           }
@@ -314,27 +314,27 @@ namespace App.Dialogs {
         unit.Y++;
       }
       units.Add(unit);
-      GameState.imy.Add(unit);
+      GameState.Entities.Add(unit);
       ApplyUnitTiles(unit);
-      GameState.iqp(GameState.imy);
+      GameState.iqp(GameState.Entities);
     }
 
     protected void ApplyPaletteTile() {
       if (selectedDefinitionIndex == -1) {
         return;
       }
-      int cell = (cursorY + 12) / 24 * GameState.imr + (cursorX + 12) / 24;
-      if (tileTypes[GameState.imq[cell]].Y == -1 && tileTypes[GameState.imq[cell]].X == -1) {
+      int cell = (cursorY + 12) / 24 * GameState.MapColumns + (cursorX + 12) / 24;
+      if (tileTypes[GameState.TileMap[cell]].Y == -1 && tileTypes[GameState.TileMap[cell]].X == -1) {
         GameScreen.OpenDialog(StringTable.Text285);
         return;
       }
-      if (paletteTile < wallTileStart && GameState.imq[cell] >= wallTileStart || paletteTile >= wallTileStart && GameState.imq[cell] < wallTileStart) {
+      if (paletteTile < wallTileStart && GameState.TileMap[cell] >= wallTileStart || paletteTile >= wallTileStart && GameState.TileMap[cell] < wallTileStart) {
         GameScreen.OpenDialog(StringTable.Text285);
         return;
       }
       lastPlacedX = cursorX;
       lastPlacedY = cursorY;
-      GameState.imq[(cursorY + 12) / 24 * GameState.imr + (cursorX + 12) / 24] = (short)paletteTile;
+      GameState.TileMap[(cursorY + 12) / 24 * GameState.MapColumns + (cursorX + 12) / 24] = (short)paletteTile;
     }
 
     public override void Tick() {
@@ -377,10 +377,10 @@ namespace App.Dialogs {
           if (TrigMath.Abs(GameScreen.GetDragDeltaX()) < 10 && TrigMath.Abs(GameScreen.GetDragDeltaY()) < 10) {
             int column = (int)(GameScreen.PointerX / Controller.Scale + CameraViewport.GetShared().ViewX) / 24;
             int row = (int)(GameScreen.PointerY / Controller.Scale + CameraViewport.GetShared().ViewY) / 24;
-            int cell = row * GameState.imr + column;
-            if (column >= 0 && column < GameState.imr && row >= 0 && row < GameState.ims && GameState.imq[cell] != -1 && (paletteTile < wallTileStart && GameState.imq[cell] < wallTileStart || paletteTile >= wallTileStart && GameState.imq[cell] >= wallTileStart)) {
-              if (tileTypes[GameState.imq[cell]].Y != -1 || tileTypes[GameState.imq[cell]].X != -1) {
-                GameState.imq[row * GameState.imr + column] = (short)paletteTile;
+            int cell = row * GameState.MapColumns + column;
+            if (column >= 0 && column < GameState.MapColumns && row >= 0 && row < GameState.MapRows && GameState.TileMap[cell] != -1 && (paletteTile < wallTileStart && GameState.TileMap[cell] < wallTileStart || paletteTile >= wallTileStart && GameState.TileMap[cell] >= wallTileStart)) {
+              if (tileTypes[GameState.TileMap[cell]].Y != -1 || tileTypes[GameState.TileMap[cell]].X != -1) {
+                GameState.TileMap[row * GameState.MapColumns + column] = (short)paletteTile;
               }
             }
           }
@@ -534,10 +534,10 @@ namespace App.Dialogs {
           selectedDefinitionIndex = -1;
           unit.X = unit.OriginX = (unit.X + 12) / 24 * 24;
           unit.Y = unit.OriginY = (unit.Y + 12) / 24 * 24;
-          int previousCell = selectedOriginY / 24 * GameState.imr + selectedOriginX / 24;
+          int previousCell = selectedOriginY / 24 * GameState.MapColumns + selectedOriginX / 24;
           GameState.imt[previousCell] = 80;
           ApplyUnitTiles(unit);
-          GameState.iqp(GameState.imy);
+          GameState.iqp(GameState.Entities);
           EnterUnitEditMode();
           isUnitSelected = false;
           selectedUnitIndex = -1;
@@ -574,9 +574,9 @@ namespace App.Dialogs {
             CameraViewport.GetShared().FlingVelocityY -= CameraViewport.GetShared().FlingVelocityY / 20f;
           }
         }
-        if (CameraViewport.GetShared().ViewY + CameraViewport.GetShared().FlingVelocityY / 15f > CameraViewport.GetShared().MaxY + GameState.imv - 100f) {
-          if (CameraViewport.GetShared().ViewY + CameraViewport.GetShared().FlingVelocityY / 15f >= CameraViewport.GetShared().MaxY + GameState.imv) {
-            CameraViewport.GetShared().ViewY = CameraViewport.GetShared().TargetY = CameraViewport.GetShared().MaxY + GameState.imv;
+        if (CameraViewport.GetShared().ViewY + CameraViewport.GetShared().FlingVelocityY / 15f > CameraViewport.GetShared().MaxY + GameState.TileSize - 100f) {
+          if (CameraViewport.GetShared().ViewY + CameraViewport.GetShared().FlingVelocityY / 15f >= CameraViewport.GetShared().MaxY + GameState.TileSize) {
+            CameraViewport.GetShared().ViewY = CameraViewport.GetShared().TargetY = CameraViewport.GetShared().MaxY + GameState.TileSize;
             CameraViewport.GetShared().FlingVelocityY /= 6f;
             CameraViewport.GetShared().FlingVelocityY *= -1f;
           } else {
@@ -588,18 +588,18 @@ namespace App.Dialogs {
         CameraViewport.GetShared().FlingVelocityY -= CameraViewport.GetShared().FlingVelocityY / 20f;
       }
       if (CameraViewport.GetShared().FlingVelocityX != 0f) {
-        if (CameraViewport.GetShared().ViewX + CameraViewport.GetShared().FlingVelocityX / 15f < -GameState.imv + 100) {
-          if (CameraViewport.GetShared().ViewX + CameraViewport.GetShared().FlingVelocityX / 15f < -GameState.imv) {
-            CameraViewport.GetShared().ViewX = CameraViewport.GetShared().TargetX = -GameState.imv;
+        if (CameraViewport.GetShared().ViewX + CameraViewport.GetShared().FlingVelocityX / 15f < -GameState.TileSize + 100) {
+          if (CameraViewport.GetShared().ViewX + CameraViewport.GetShared().FlingVelocityX / 15f < -GameState.TileSize) {
+            CameraViewport.GetShared().ViewX = CameraViewport.GetShared().TargetX = -GameState.TileSize;
             CameraViewport.GetShared().FlingVelocityX /= 6f;
             CameraViewport.GetShared().FlingVelocityX *= -1f;
           } else {
             CameraViewport.GetShared().FlingVelocityX -= CameraViewport.GetShared().FlingVelocityX / 20f;
           }
         }
-        if (CameraViewport.GetShared().ViewX + CameraViewport.GetShared().FlingVelocityX / 15f > CameraViewport.GetShared().MaxX + GameState.imv - 100f) {
-          if (CameraViewport.GetShared().ViewX + CameraViewport.GetShared().FlingVelocityX / 15f >= CameraViewport.GetShared().MaxX + GameState.imv) {
-            CameraViewport.GetShared().ViewX = CameraViewport.GetShared().TargetX = CameraViewport.GetShared().MaxX + GameState.imv;
+        if (CameraViewport.GetShared().ViewX + CameraViewport.GetShared().FlingVelocityX / 15f > CameraViewport.GetShared().MaxX + GameState.TileSize - 100f) {
+          if (CameraViewport.GetShared().ViewX + CameraViewport.GetShared().FlingVelocityX / 15f >= CameraViewport.GetShared().MaxX + GameState.TileSize) {
+            CameraViewport.GetShared().ViewX = CameraViewport.GetShared().TargetX = CameraViewport.GetShared().MaxX + GameState.TileSize;
             CameraViewport.GetShared().FlingVelocityX /= 6f;
             CameraViewport.GetShared().FlingVelocityX *= -1f;
           } else {
@@ -645,26 +645,26 @@ namespace App.Dialogs {
     }
 
     private void DrawPlacementGrid(GuiPainter painter, ObjectDefinition definition) {
-      float lastColumn = (CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth) / GameState.imv + 1f;
-      if (lastColumn > GameState.imr) {
-        lastColumn = GameState.imr;
+      float lastColumn = (CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth) / GameState.TileSize + 1f;
+      if (lastColumn > GameState.MapColumns) {
+        lastColumn = GameState.MapColumns;
       }
-      float lastRow = (CameraViewport.GetShared().ViewY + GameScreen.ViewHeight) / GameState.imv + 1f;
-      if (lastRow > GameState.ims) {
-        lastRow = GameState.ims;
+      float lastRow = (CameraViewport.GetShared().ViewY + GameScreen.ViewHeight) / GameState.TileSize + 1f;
+      if (lastRow > GameState.MapRows) {
+        lastRow = GameState.MapRows;
       }
-      int firstColumn = (int)(CameraViewport.GetShared().ViewX / GameState.imv);
+      int firstColumn = (int)(CameraViewport.GetShared().ViewX / GameState.TileSize);
       if (firstColumn < 0) {
         firstColumn = 0;
       }
-      int firstRow = (int)(CameraViewport.GetShared().ViewY / GameState.imv);
+      int firstRow = (int)(CameraViewport.GetShared().ViewY / GameState.TileSize);
       if (firstRow < 0) {
         firstRow = 0;
       }
       if (definition.Level == 2 || definition.Level == 4) {
         for (int row = firstRow; row < lastRow; row++) {
           for (int column = firstColumn; column < lastColumn; column++) {
-            if (row > 0 && GameState.imq[row * GameState.imr + column] != -1 && GameState.imt[row * GameState.imr + column] == 80 && GameState.imq[row * GameState.imr + column] < wallTileStart && GameState.imq[row * GameState.imr + column - GameState.imr] >= wallTileStart) {
+            if (row > 0 && GameState.TileMap[row * GameState.MapColumns + column] != -1 && GameState.imt[row * GameState.MapColumns + column] == 80 && GameState.TileMap[row * GameState.MapColumns + column] < wallTileStart && GameState.TileMap[row * GameState.MapColumns + column - GameState.MapColumns] >= wallTileStart) {
               DrawCell(painter, 2 + column * 24, 2 + row * 24, 0, 20);
             }
           }
@@ -673,7 +673,7 @@ namespace App.Dialogs {
       }
       for (int row = firstRow; row < lastRow; row++) {
         for (int column = firstColumn; column < lastColumn; column++) {
-          if (GameState.imq[row * GameState.imr + column] != -1 && GameState.imt[row * GameState.imr + column] == 80) {
+          if (GameState.TileMap[row * GameState.MapColumns + column] != -1 && GameState.imt[row * GameState.MapColumns + column] == 80) {
             DrawCell(painter, 2 + column * 24, 2 + row * 24, 0, 20);
           }
         }
@@ -684,16 +684,16 @@ namespace App.Dialogs {
       UnityEngine.GUIUtility.ScaleAroundPivot(new UnityEngine.Vector2(Controller.Scale, Controller.Scale), UnityEngine.Vector2.zero);
       GameScreen.ScreenLimits.iqq(painter);
       if (isPaletteOpen && paletteTile != -1) {
-        float lastColumn = (CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth) / GameState.imv + 1f;
-        if (lastColumn > GameState.imr) {
-          lastColumn = GameState.imr;
+        float lastColumn = (CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth) / GameState.TileSize + 1f;
+        if (lastColumn > GameState.MapColumns) {
+          lastColumn = GameState.MapColumns;
         }
-        int firstRow = (int)(CameraViewport.GetShared().ViewY / GameState.imv);
-        float lastRow = (CameraViewport.GetShared().ViewY + GameScreen.ViewHeight) / GameState.imv + 1f;
-        if (lastRow > GameState.ims) {
-          lastRow = GameState.ims;
+        int firstRow = (int)(CameraViewport.GetShared().ViewY / GameState.TileSize);
+        float lastRow = (CameraViewport.GetShared().ViewY + GameScreen.ViewHeight) / GameState.TileSize + 1f;
+        if (lastRow > GameState.MapRows) {
+          lastRow = GameState.MapRows;
         }
-        int firstColumn = (int)(CameraViewport.GetShared().ViewX / GameState.imv);
+        int firstColumn = (int)(CameraViewport.GetShared().ViewX / GameState.TileSize);
         if (firstColumn < 0) {
           firstColumn = 0;
         }
@@ -702,9 +702,9 @@ namespace App.Dialogs {
         }
         for (int row = firstRow; row < lastRow; row++) {
           for (int column = firstColumn; column < lastColumn; column++) {
-            if (GameState.imq[row * GameState.imr + column] != -1) {
-              if (paletteTile < wallTileStart && GameState.imq[row * GameState.imr + column] < wallTileStart || paletteTile >= wallTileStart && GameState.imq[row * GameState.imr + column] >= wallTileStart) {
-                if (tileTypes[GameState.imq[row * GameState.imr + column]].Y != -1 || tileTypes[GameState.imq[row * GameState.imr + column]].X != -1) {
+            if (GameState.TileMap[row * GameState.MapColumns + column] != -1) {
+              if (paletteTile < wallTileStart && GameState.TileMap[row * GameState.MapColumns + column] < wallTileStart || paletteTile >= wallTileStart && GameState.TileMap[row * GameState.MapColumns + column] >= wallTileStart) {
+                if (tileTypes[GameState.TileMap[row * GameState.MapColumns + column]].Y != -1 || tileTypes[GameState.TileMap[row * GameState.MapColumns + column]].X != -1) {
                   DrawCell(painter, 2 + column * 24, 2 + row * 24, 0, 20);
                 }
               }
@@ -769,16 +769,16 @@ namespace App.Dialogs {
         if (selectedDefinitionIndex != -1) {
           ObjectDefinition definition = (ObjectDefinition)ItemCatalog.gcj.GetAt(selectedDefinitionIndex);
           if (definition.Level == 2 || definition.Level == 4) {
-            for (int i = 0; i < GameState.imq.Length; i++) {
-              if (i >= GameState.imr && GameState.imq[i] < wallTileStart && GameState.imq[i - GameState.imr] >= wallTileStart) {
-                DrawCell(painter, 2 + i % GameState.imr * 24, 2 + i / GameState.imr * 24, 0, 20);
+            for (int i = 0; i < GameState.TileMap.Length; i++) {
+              if (i >= GameState.MapColumns && GameState.TileMap[i] < wallTileStart && GameState.TileMap[i - GameState.MapColumns] >= wallTileStart) {
+                DrawCell(painter, 2 + i % GameState.MapColumns * 24, 2 + i / GameState.MapColumns * 24, 0, 20);
               }
             }
           } else {
             for (int i = 0; i < GameState.imt.Length; i++) {
               if (GameState.imt[i] == 80) {
-                if (i % GameState.imr != cursorX || i / GameState.imr != cursorY) {
-                  DrawCell(painter, 2 + i % GameState.imr * 24, 2 + i / GameState.imr * 24, 0, 20);
+                if (i % GameState.MapColumns != cursorX || i / GameState.MapColumns != cursorY) {
+                  DrawCell(painter, 2 + i % GameState.MapColumns * 24, 2 + i / GameState.MapColumns * 24, 0, 20);
                 }
               }
             }
@@ -786,8 +786,8 @@ namespace App.Dialogs {
         }
       } else if (selectedDefinitionIndex != -1) {
         for (int i = 0; i < GameState.imt.Length; i++) {
-          if (selectionMode == 0 && GameState.imq[i] >= wallTileStart && GameState.imq[i] < tileTypes.Length && (tileTypes[GameState.imq[i]].Y != -1 || tileTypes[GameState.imq[i]].X != -1) || selectionMode == 1 && GameState.imq[i] < wallTileStart) {
-            DrawCell(painter, 2 + i % GameState.imr * 24, 2 + i / GameState.imr * 24, 0, 20);
+          if (selectionMode == 0 && GameState.TileMap[i] >= wallTileStart && GameState.TileMap[i] < tileTypes.Length && (tileTypes[GameState.TileMap[i]].Y != -1 || tileTypes[GameState.TileMap[i]].X != -1) || selectionMode == 1 && GameState.TileMap[i] < wallTileStart) {
+            DrawCell(painter, 2 + i % GameState.MapColumns * 24, 2 + i / GameState.MapColumns * 24, 0, 20);
           }
         }
         GameState.imp.DrawTileScaled(selectedDefinitionIndex, cursorX - viewOffsetX, cursorY - viewOffsetY, 0, 0, painter);
@@ -801,9 +801,9 @@ namespace App.Dialogs {
       levelKind = kind;
       levelId = owner;
       units = levelUnits;
-      GameState.imr = columns;
-      GameState.ims = (short)(tiles.Length / columns);
-      GameState.imq = tiles;
+      GameState.MapColumns = columns;
+      GameState.MapRows = (short)(tiles.Length / columns);
+      GameState.TileMap = tiles;
       if (levelKind == 4) {
         GameScreen.ScreenLimits.iqp(111, false);
       } else {
@@ -813,23 +813,23 @@ namespace App.Dialogs {
       int exitX = -1;
       int exitCount = 0;
       for (int column = 0; column < columns; column++) {
-        for (int row = 0; row < GameState.ims; row++) {
-          if (GameState.imq[row * columns + column] < wallTileStart) {
+        for (int row = 0; row < GameState.MapRows; row++) {
+          if (GameState.TileMap[row * columns + column] < wallTileStart) {
             GameState.imt[row * columns + column] = 80;
           } else {
             GameState.imt[row * columns + column] = 88;
           }
         }
-        if (GameState.imq[(GameState.ims - 1) * columns + column] == levelData.Image.TileHeight() / 24 - 1) {
-          GameState.imq[(GameState.ims - 1) * columns + column] = GameState.imq[(GameState.ims - 2) * columns + column];
-          GameState.imt[(GameState.ims - 1) * columns + column] = 21;
+        if (GameState.TileMap[(GameState.MapRows - 1) * columns + column] == levelData.Image.TileHeight() / 24 - 1) {
+          GameState.TileMap[(GameState.MapRows - 1) * columns + column] = GameState.TileMap[(GameState.MapRows - 2) * columns + column];
+          GameState.imt[(GameState.MapRows - 1) * columns + column] = 21;
           exitCount++;
           if (exitX == -1) {
             exitX = column * 24;
           }
         }
       }
-      spawnPoint = new GridPoint(exitX + exitCount * 24 / 2, GameState.ims * 24 - 30);
+      spawnPoint = new GridPoint(exitX + exitCount * 24 / 2, GameState.MapRows * 24 - 30);
       GameBootstrap.Connection.X = spawnPoint.X;
       GameBootstrap.Connection.Y = spawnPoint.Y;
       Enemy enemy = GameState.ire(GameBootstrap.Connection.Team);
@@ -853,10 +853,10 @@ namespace App.Dialogs {
         MapObject unit = (MapObject)units.GetAt(i);
         if (unit.X == 0 && unit.Y == 0) {
           int placed = 0;
-          for (int cell = 0; cell < GameState.imq.Length; cell++) {
+          for (int cell = 0; cell < GameState.TileMap.Length; cell++) {
             if (GameState.imt[cell] == 80) {
-              unit.X = unit.OriginX = cell % GameState.imr * 24;
-              unit.Y = unit.OriginY = cell / GameState.imr * 24;
+              unit.X = unit.OriginX = cell % GameState.MapColumns * 24;
+              unit.Y = unit.OriginY = cell / GameState.MapColumns * 24;
               lastX = unit.X;
               lastY = unit.Y;
               placed = 1;
@@ -879,15 +879,15 @@ namespace App.Dialogs {
       RemoveUnits(units);
       Show();
       GameScreen.CloseOverlays();
-      if (GameScreen.ScreenWidth >= GameState.imr * GameState.imv * Controller.Scale) {
-        CameraViewport.GetShared().TargetX = CameraViewport.GetShared().ViewX = -(GameScreen.ScreenWidth - GameState.imr * GameState.imv * Controller.Scale) / 2f;
+      if (GameScreen.ScreenWidth >= GameState.MapColumns * GameState.TileSize * Controller.Scale) {
+        CameraViewport.GetShared().TargetX = CameraViewport.GetShared().ViewX = -(GameScreen.ScreenWidth - GameState.MapColumns * GameState.TileSize * Controller.Scale) / 2f;
       }
     }
 
     private bool IsBelowWall(MapObject unit) {
       if (ItemCatalog.GetDefinition(unit.TypeId).Level != 2 && ItemCatalog.GetDefinition(unit.TypeId).Level != 4) {
-        int above = (unit.Y / 24 - 1) * GameState.imr + unit.X / 24;
-        if (GameState.imq[above] >= wallTileStart && GameState.imq[unit.Y / 24 * GameState.imr + unit.X / 24] < wallTileStart) {
+        int above = (unit.Y / 24 - 1) * GameState.MapColumns + unit.X / 24;
+        if (GameState.TileMap[above] >= wallTileStart && GameState.TileMap[unit.Y / 24 * GameState.MapColumns + unit.X / 24] < wallTileStart) {
           return true;
         }
       }
@@ -957,13 +957,13 @@ namespace App.Dialogs {
           selectionMode = -1;
           int changed = 0;
           for (int i = 0; i < originalTiles.Length; i++) {
-            if (originalTiles[i] != GameState.imq[i]) {
+            if (originalTiles[i] != GameState.TileMap[i]) {
               changed = 1;
               break;
             }
           }
           if (changed == 1) {
-            PacketSender.GetInstance().SendFormation(GameState.imq, 0);
+            PacketSender.GetInstance().SendFormation(GameState.TileMap, 0);
             GameScreen.OpenWaitBox();
           }
           ResetPlayerToSpawn();
@@ -1001,11 +1001,11 @@ namespace App.Dialogs {
           isPlacingRecipe = false;
           break;
         case 50:
-          PacketSender.GetInstance().SendFormation(GameState.imq, 1);
+          PacketSender.GetInstance().SendFormation(GameState.TileMap, 1);
           GameScreen.OpenWaitBox();
           break;
         case 51:
-          GameState.imq = originalTiles;
+          GameState.TileMap = originalTiles;
           originalTiles = null;
           SceneUpdateHandler.Register();
           break;
@@ -1031,7 +1031,7 @@ namespace App.Dialogs {
       }
       GameScreen.OpenDialog(message);
       if (code == 2) {
-        GameState.imq = originalTiles;
+        GameState.TileMap = originalTiles;
       }
       originalTiles = null;
       SceneUpdateHandler.Register();
@@ -1058,7 +1058,7 @@ namespace App.Dialogs {
         ObjectDefinition definition = ItemCatalog.GetDefinition(unit.TypeId);
         for (int i = 0; i < definition.Effect.GetCount(); i++) {
           GridPoint offset = (GridPoint)definition.Effect.GetAt(i);
-          GameState.imt[(unit.Y / 24 + offset.Y) * GameState.imr + (unit.X / 24 + offset.X)] = 80;
+          GameState.imt[(unit.Y / 24 + offset.Y) * GameState.MapColumns + (unit.X / 24 + offset.X)] = 80;
         }
       }
     }
@@ -1075,7 +1075,7 @@ namespace App.Dialogs {
 
     public void RemoveUnit(MapObject unit) {
       MapObject found = FindUnit(unit);
-      GameState.imy.Remove(found);
+      GameState.Entities.Remove(found);
       units.Remove(found);
       ClearUnitTiles(found);
       SceneUpdateHandler.Register();
@@ -1085,10 +1085,10 @@ namespace App.Dialogs {
     protected void RemoveUnits(ObjectList list) {
       for (int i = 0; i < list.GetCount(); i++) {
         MapObject unit = (MapObject)list.GetAt(i);
-        GameState.imy.Add(unit);
+        GameState.Entities.Add(unit);
         ApplyUnitTiles(unit);
       }
-      GameState.iqp(GameState.imy);
+      GameState.iqp(GameState.Entities);
     }
 
     public void ApplyUnitTiles(MapObject unit) {
@@ -1105,7 +1105,7 @@ namespace App.Dialogs {
       }
       for (int i = 0; i < definition.Effect.GetCount(); i++) {
         GridPoint offset = (GridPoint)definition.Effect.GetAt(i);
-        GameState.imt[(unit.OriginY / 24 + offset.Y) * GameState.imr + (unit.OriginX / 24 + offset.X)] = mark;
+        GameState.imt[(unit.OriginY / 24 + offset.Y) * GameState.MapColumns + (unit.OriginX / 24 + offset.X)] = mark;
       }
     }
 
@@ -1479,9 +1479,9 @@ namespace App.Dialogs {
         owner.paletteTile = -1;
         owner.BeginEditing();
         if (owner.originalTiles == null) {
-          owner.originalTiles = new short[GameState.imq.Length];
-          for (int i = 0; i < GameState.imq.Length; i++) {
-            owner.originalTiles[i] = GameState.imq[i];
+          owner.originalTiles = new short[GameState.TileMap.Length];
+          for (int i = 0; i < GameState.TileMap.Length; i++) {
+            owner.originalTiles[i] = GameState.TileMap[i];
           }
         }
         owner.ItemLeft = owner.finishPaletteCommand;
@@ -1672,7 +1672,7 @@ namespace App.Dialogs {
         if (owner.IsBelowWall(unit)) {
           unit.Y++;
         }
-        GameState.iqp(GameState.imy);
+        GameState.iqp(GameState.Entities);
         owner.EnterUnitEditMode();
       }
     }

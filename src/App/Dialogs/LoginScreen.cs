@@ -243,10 +243,10 @@ namespace App.Dialogs {
                 GameState.inu = -1;
                 this.lastTickTime = GameScreen.GetTicks();
                 this.ResetScroll();
-                if (GameState.imm != 25) {
+                if (GameState.MapId != 25) {
                     GameScreen.ScreenLimits.iqp(26, true);
                 }
-                GameBootstrap.Connection.X = GameBootstrap.Connection.StartX = GameState.imr * 24 / 2 + 30;
+                GameBootstrap.Connection.X = GameBootstrap.Connection.StartX = GameState.MapColumns * 24 / 2 + 30;
                 CameraViewport.GetShared().JumpTo(0, -500);
                 this.checkboxValue = 0;
             }

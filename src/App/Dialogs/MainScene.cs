@@ -136,7 +136,7 @@ namespace App.Dialogs
 		{
 			// the camera starts on the player (it follows him only with the keys; by touch the player moves it)
 			CameraViewport.GetShared().FocusOnTarget();
-			CameraViewport.GetShared().RecalculateBounds(GameState.imm);
+			CameraViewport.GetShared().RecalculateBounds(GameState.MapId);
 		}
 
 		// the player has a character: go into the world (the home map, its first zone)
@@ -352,7 +352,7 @@ namespace App.Dialogs
 		{
 			if (pendingSceneId == -1)
 			{
-				pendingSceneId = (sbyte)GameState.imm;
+				pendingSceneId = (sbyte)GameState.MapId;
 			}
 			ItemGridScreen.GetInstance().SetItems(order);
 			ItemGridScreen.GetInstance().Open(this);
@@ -466,10 +466,10 @@ namespace App.Dialogs
 				Main.sessionData.Disconnect();
 			}
 			GameState.imz.Clear();
-			GameState.imy.Clear();
+			GameState.Entities.Clear();
 			GameState.ina.Clear();
 			GameState.inh = null;
-			GameState.imm = -1;
+			GameState.MapId = -1;
 			iyh = null;
 			izm = null;
 			ActiveZone = null;
@@ -498,9 +498,9 @@ namespace App.Dialogs
 		// the zones of this map
 		public void jbr()
 		{
-			pendingSceneId = (sbyte)GameState.imm;
+			pendingSceneId = (sbyte)GameState.MapId;
 			GameScreen.OpenWaitBox();
-			NetworkSender.GetInstance().SendLocation(GameState.imm, -1);
+			NetworkSender.GetInstance().SendLocation(GameState.MapId, -1);
 		}
 
 		// help

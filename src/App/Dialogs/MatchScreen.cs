@@ -113,7 +113,7 @@ namespace App.Dialogs
 			}
 			string title = StringResources.GetString5();
 			string[] labels = new string[2];
-			if (GameState.imm == 25)
+			if (GameState.MapId == 25)
 			{
 				Mode2 = 1;
 				SlotCount = 2;
@@ -385,7 +385,7 @@ namespace App.Dialogs
 			int count = items.GetCount();
 			int contentHeight = items.GetCount() * rowHeight;
 			int rows = items.GetCount();
-			if (GameState.imm == 25)
+			if (GameState.MapId == 25)
 			{
 				contentHeight = rowHeight * 2;
 				rows = 2;
@@ -600,7 +600,7 @@ namespace App.Dialogs
 			{
 				if (Page == 0)
 				{
-					if (GameState.imm != 25)
+					if (GameState.MapId != 25)
 					{
 						ItemDown = null;
 					}

@@ -477,7 +477,7 @@ namespace App.Dialogs
 
         private void OpenCellMenu()
         {
-            if (GameState.imm == 25)
+            if (GameState.MapId == 25)
             {
                 return;
             }
@@ -870,7 +870,7 @@ namespace App.Dialogs
                 if (item.Tier == 4)
                 {
                     int index = GameState.iqt(GameBootstrap.Connection.X, GameBootstrap.Connection.Y + 23);
-                    if (GameState.imq[index] == 14)
+                    if (GameState.TileMap[index] == 14)
                     {
                         agent.Bonus = 50 + TrigMath.RandomUpTo(50);
                         agent.Rank = direction * TrigMath.RandomUpTo(3);
@@ -901,7 +901,7 @@ namespace App.Dialogs
 
         public static void ShowDelta(int before, int after, TileOverlay cell, CreatureUnit unit)
         {
-            if (GameState.imm != 25 && before != after)
+            if (GameState.MapId != 25 && before != after)
             {
                 string text = StringResources.GetString5();
                 if (after - before > 0)
@@ -912,8 +912,8 @@ namespace App.Dialogs
                 int y;
                 if (cell != null)
                 {
-                    x = cell.TileX * GameState.imv + GameState.imv / 2;
-                    y = cell.TileY * GameState.imv - GameState.imv / 2;
+                    x = cell.TileX * GameState.TileSize + GameState.TileSize / 2;
+                    y = cell.TileY * GameState.TileSize - GameState.TileSize / 2;
                 }
                 else
                 {
@@ -1004,7 +1004,7 @@ namespace App.Dialogs
             GameBootstrap.Connection.TargetId = -1;
             if (pendingAction == 4)
             {
-                targetCell = new GridPoint(GameState.inh.X / GameState.imv, GameState.inh.Y / GameState.imv);
+                targetCell = new GridPoint(GameState.inh.X / GameState.TileSize, GameState.inh.Y / GameState.TileSize);
             }
             else
             {
@@ -1042,7 +1042,7 @@ namespace App.Dialogs
                 {
                     slot = 0;
                 }
-                if (targetCell.X * GameState.imv < GameBootstrap.Connection.X)
+                if (targetCell.X * GameState.TileSize < GameBootstrap.Connection.X)
                 {
                     GameBootstrap.Connection.Layer = Walker.BaseLayer;
                 }
@@ -1100,32 +1100,32 @@ namespace App.Dialogs
                         TileOverlay cell = (TileOverlay)mapCells.GetAt(i * gridColumns + j);
                         cell.TileX = cellX;
                         cell.TileY = cellY;
-                        cell.X = cellX * GameState.imv + GameState.imv / 2;
-                        cell.Y = cellY * GameState.imv + 18;
+                        cell.X = cellX * GameState.TileSize + GameState.TileSize / 2;
+                        cell.Y = cellY * GameState.TileSize + 18;
                         this.RefreshCell(i * gridColumns + j);
-                        GameState.imy.Add(cell);
+                        GameState.Entities.Add(cell);
                     }
                     else
                     {
                         if (i * gridColumns + j == mapCells.GetCount())
                         {
-                            GameState.imy.Add(new MapObject(-3, cellX * GameState.imv + 20, cellY * GameState.imv + 20, cursorSprite.TileWidth()));
+                            GameState.Entities.Add(new MapObject(-3, cellX * GameState.TileSize + 20, cellY * GameState.TileSize + 20, cursorSprite.TileWidth()));
                             GameState.iqp(cellX, cellY, (sbyte)51);
-                            GameState.iqp(GameState.imy);
+                            GameState.iqp(GameState.Entities);
                         }
-                        if (GameState.imq[cellY * GameState.imr + cellX] == this.tileStates[0])
+                        if (GameState.TileMap[cellY * GameState.MapColumns + cellX] == this.tileStates[0])
                         {
-                            GameState.iqp(GameState.imy);
+                            GameState.iqp(GameState.Entities);
                             return;
                         }
                         if (cellX == spawnAreas[i].X && cellY == spawnAreas[i].Y)
                         {
-                            GameState.imq[cellY * GameState.imr + cellX] = 4;
+                            GameState.TileMap[cellY * GameState.MapColumns + cellX] = 4;
                         }
                     }
                 }
             }
-            GameState.iqp(GameState.imy);
+            GameState.iqp(GameState.Entities);
         }
 
         public int FindCellIndex(int x, int y)
@@ -1169,7 +1169,7 @@ namespace App.Dialogs
                 UpdateTimers();
                 GameScreen.ScreenLimits.iqs();
                 this.UpdatePendingAction();
-                if (GameState.imm == 24 || GameState.imm == 53)
+                if (GameState.MapId == 24 || GameState.MapId == 53)
                 {
                     if (units.GetCount() > 0)
                     {
@@ -1259,11 +1259,11 @@ namespace App.Dialogs
 
         public void EndAction()
         {
-            for (int i = 0; i < GameState.imy.GetCount(); i++)
+            for (int i = 0; i < GameState.Entities.GetCount(); i++)
             {
-                if (((MapObject)GameState.imy.GetAt(i)).drg == -2)
+                if (((MapObject)GameState.Entities.GetAt(i)).drg == -2)
                 {
-                    GameState.imy.RemoveAt(i);
+                    GameState.Entities.RemoveAt(i);
                     if (i > 0)
                     {
                         i--;
@@ -1292,7 +1292,7 @@ namespace App.Dialogs
                     case 0:
                         this.SetTileState(cell, 1);
                         cell.Variant = 0;
-                        GameState.imq[cell.TileY * GameState.imr + cell.TileX] = cell.Level;
+                        GameState.TileMap[cell.TileY * GameState.MapColumns + cell.TileX] = cell.Level;
                         if (cell.EventId != -1 && pendingItemId == -1)
                         {
                             PacketSender3.GetInstance().SendIntTripleCode66(activeCityId, slot, -1);
@@ -1310,7 +1310,7 @@ namespace App.Dialogs
                             cell.IsPlayingBlink = true;
                             this.SetTileState(cell, 4);
                             cell.IsSelected = false;
-                            GameState.imq[cell.TileY * GameState.imr + cell.TileX] = cell.Level;
+                            GameState.TileMap[cell.TileY * GameState.MapColumns + cell.TileX] = cell.Level;
                             PacketSender3.GetInstance().SendIntTripleCode65(activeCityId, slot, 100);
                         }
                         break;
@@ -1346,20 +1346,20 @@ namespace App.Dialogs
 
         private void UpdateHover()
         {
-            if (GameState.imm == 25)
+            if (GameState.MapId == 25)
             {
                 return;
             }
             int x = (int)(GameScreen.PointerX / (float)Controller.Scale + (float)CameraViewport.GetShared().ViewX);
             int y = (int)(GameScreen.PointerY / (float)Controller.Scale + (float)CameraViewport.GetShared().ViewY);
-            int size = GameState.imv;
+            int size = GameState.TileSize;
             int tile = GameState.iqs(x, y);
             int slot = this.FindSlotAt(x / size, y / size);
             if (tile == 51 && slot >= 0 && slot < mapCells.GetCount())
             {
                 TileOverlay cell = (TileOverlay)mapCells.GetAt(slot);
-                cursorCell.X = cell.X / GameState.imv;
-                cursorCell.Y = cell.Y / GameState.imv;
+                cursorCell.X = cell.X / GameState.TileSize;
+                cursorCell.Y = cell.Y / GameState.TileSize;
                 if (pendingAction == 0 || pendingAction == 1)
                 {
                     hoverCommand = null;
@@ -1398,7 +1398,7 @@ namespace App.Dialogs
         {
             int right = GameState.iqt(GameBootstrap.Connection.X + 12, GameBootstrap.Connection.Y);
             int below = GameState.iqt(GameBootstrap.Connection.X, GameBootstrap.Connection.Y + 12);
-            if ((GameState.imq[right] == 100 && GameBootstrap.Connection.Layer == Walker.DefaultLayer) || GameState.imq[below] == 14)
+            if ((GameState.TileMap[right] == 100 && GameBootstrap.Connection.Layer == Walker.DefaultLayer) || GameState.TileMap[below] == 14)
             {
                 hoverCommand = confirmButton;
                 return true;
@@ -1490,8 +1490,8 @@ namespace App.Dialogs
             {
                 int x = (int)(GameScreen.PointerX / (float)Controller.Scale + (float)CameraViewport.GetShared().ViewX);
                 int y = (int)(GameScreen.PointerY / (float)Controller.Scale + (float)CameraViewport.GetShared().ViewY);
-                int size = GameState.imv;
-                if (y / size * GameState.imr + x / size >= 0 && y / size * GameState.imr + x / size <= GameState.imt.Length)
+                int size = GameState.TileSize;
+                if (y / size * GameState.MapColumns + x / size >= 0 && y / size * GameState.MapColumns + x / size <= GameState.imt.Length)
                 {
                     if (GameState.iqs(x, y) == 51)
                     {
@@ -1506,8 +1506,8 @@ namespace App.Dialogs
                         if (slot >= 0 && slot < mapCells.GetCount())
                         {
                             TileOverlay cell = (TileOverlay)mapCells.GetAt(slot);
-                            cursorCell.X = cell.X / GameState.imv;
-                            cursorCell.Y = cell.Y / GameState.imv;
+                            cursorCell.X = cell.X / GameState.TileSize;
+                            cursorCell.Y = cell.Y / GameState.TileSize;
                         }
                         if (isDragging)
                         {
@@ -1527,19 +1527,19 @@ namespace App.Dialogs
                 isSelecting = false;
                 int x = (int)(GameScreen.PointerX / (float)Controller.Scale + (float)CameraViewport.GetShared().ViewX);
                 int y = (int)(GameScreen.PointerY / (float)Controller.Scale + (float)CameraViewport.GetShared().ViewY);
-                int size = GameState.imv;
+                int size = GameState.TileSize;
                 if (isBattleDeploy && ItemDown != null && cursorCell != null && x / size == cursorCell.X && y / size == cursorCell.Y)
                 {
                     ItemDown.Invoke();
                 }
-                else if (y / size * GameState.imr + x / size >= 0 && y / size * GameState.imr + x / size <= GameState.imt.Length && GameState.iqs(x, y) == 51)
+                else if (y / size * GameState.MapColumns + x / size >= 0 && y / size * GameState.MapColumns + x / size <= GameState.imt.Length && GameState.iqs(x, y) == 51)
                 {
                     int slot = this.FindSlotAt(x / size, y / size);
                     if (slot >= 0 && slot < mapCells.GetCount())
                     {
                         TileOverlay cell = (TileOverlay)mapCells.GetAt(slot);
-                        cursorCell.X = cell.X / GameState.imv;
-                        cursorCell.Y = cell.Y / GameState.imv;
+                        cursorCell.X = cell.X / GameState.TileSize;
+                        cursorCell.Y = cell.Y / GameState.TileSize;
                         if (isDragging && slot >= 0 && slot < mapCells.GetCount())
                         {
                             selectedSlot = slot;
@@ -1557,7 +1557,7 @@ namespace App.Dialogs
                                 {
                                     if (!cell.ShowBadge)
                                     {
-                                        GridPoint point = new GridPoint(x / GameState.imv, y / GameState.imv, slot);
+                                        GridPoint point = new GridPoint(x / GameState.TileSize, y / GameState.TileSize, slot);
                                         bool found = false;
                                         for (int m = 0; m < batchQueue.GetCount(); m++)
                                         {
@@ -1583,7 +1583,7 @@ namespace App.Dialogs
                                 {
                                     if (!cell.ShowBadge)
                                     {
-                                        batchQueue.Add(new GridPoint(x / GameState.imv, y / GameState.imv, slot));
+                                        batchQueue.Add(new GridPoint(x / GameState.TileSize, y / GameState.TileSize, slot));
                                     }
                                     cell.ShowBadge = true;
                                     this.ContinueBatch();
@@ -1596,7 +1596,7 @@ namespace App.Dialogs
                         }
                         else
                         {
-                            GameScreen.PointerX -= (int)(GameState.imv * Controller.Scale);
+                            GameScreen.PointerX -= (int)(GameState.TileSize * Controller.Scale);
                             GameScreen.PointerStartX = GameScreen.PointerX;
                             this.advancePending = true;
                         }
@@ -1627,8 +1627,8 @@ namespace App.Dialogs
                 {
                     cell.ShowBadge = false;
                 }
-                cursorCell.X = cell.X / GameState.imv;
-                cursorCell.Y = cell.Y / GameState.imv;
+                cursorCell.X = cell.X / GameState.TileSize;
+                cursorCell.Y = cell.Y / GameState.TileSize;
                 if (isBatchMode)
                 {
                     if (cell.Variant == 5 && batchCollect)
@@ -2037,7 +2037,7 @@ namespace App.Dialogs
                 {
                     if (CameraViewport.GetShared().ViewX + GameScreen.ScreenWidth > x && CameraViewport.GetShared().ViewX < x + GameState.iqh[i].TileWidth())
                     {
-                        a.DrawImageAt(GameState.iqh[i], (float)x, (float)(GameState.ims * GameState.imv - GameState.iqh[i].TileHeight()), 0);
+                        a.DrawImageAt(GameState.iqh[i], (float)x, (float)(GameState.MapRows * GameState.TileSize - GameState.iqh[i].TileHeight()), 0);
                     }
                     x += GameState.iqh[i].TileWidth() - 1;
                     if (i == 1 && repeatLower > 0)
@@ -2074,7 +2074,7 @@ namespace App.Dialogs
 
         private void DrawOwnerLabel(GuiPainter a)
         {
-            if (GameState.imm == 25)
+            if (GameState.MapId == 25)
             {
                 return;
             }
@@ -2090,9 +2090,9 @@ namespace App.Dialogs
                     return;
                 }
             }
-            else if (cursorCell != null && cursorCell.X != -1 && GameState.imm != 25)
+            else if (cursorCell != null && cursorCell.X != -1 && GameState.MapId != 25)
             {
-                a.DrawImageAt(MainScene.iya, (float)(cursorCell.X * GameState.imv + GameState.imv / 2), (float)(cursorCell.Y * GameState.imv - 4 + (int)(this.bounceFrame / 2)), 3);
+                a.DrawImageAt(MainScene.iya, (float)(cursorCell.X * GameState.TileSize + GameState.TileSize / 2), (float)(cursorCell.Y * GameState.TileSize - 4 + (int)(this.bounceFrame / 2)), 3);
             }
         }
 
@@ -2241,7 +2241,7 @@ namespace App.Dialogs
                 remainingSeconds--;
                 secondsStamp = (int)(GameScreen.GetTicks() / 1000L);
             }
-            if (GameState.imm != 24 && GameState.imm != 53)
+            if (GameState.MapId != 24 && GameState.MapId != 53)
             {
                 return;
             }
@@ -2283,14 +2283,14 @@ namespace App.Dialogs
                 this.ownerName = GameBootstrap.Connection.ShortName;
             }
             TownScreen.mapCells = cells;
-            if (GameState.imm != 24 && GameState.imm != 53 || units.GetCount() == 0)
+            if (GameState.MapId != 24 && GameState.MapId != 53 || units.GetCount() == 0)
             {
                 TownScreen.units = cityUnits;
             }
             this.RefreshUnitStatus();
             if (this.rebuildOnLoad)
             {
-                if (isBattleMode || isLoaded || (GameState.imm != 24 && GameState.imm != 53))
+                if (isBattleMode || isLoaded || (GameState.MapId != 24 && GameState.MapId != 53))
                 {
                     isLoaded = false;
                     this.ResetSelection();
@@ -2312,12 +2312,12 @@ namespace App.Dialogs
                     GameScreen.InputMode = 1;
                     GameScreen.CloseOverlays();
                 }
-                for (int j = 0; j < GameState.imy.GetCount(); j++)
+                for (int j = 0; j < GameState.Entities.GetCount(); j++)
                 {
-                    MapObject mapObject = (MapObject)GameState.imy.GetAt(j);
+                    MapObject mapObject = (MapObject)GameState.Entities.GetAt(j);
                     if ((mapObject.drg < 800 && mapObject.drg >= 100) || mapObject.drg == -3 || mapObject is TileOverlay)
                     {
-                        GameState.imy.Remove(mapObject);
+                        GameState.Entities.Remove(mapObject);
                         j--;
                     }
                 }
@@ -2417,38 +2417,38 @@ namespace App.Dialogs
                 int upperColumn = upperBound.X / 24;
                 int lowerColumn = lowerBound.X / 24 + 2;
                 ResourceReader reader = GameState.iqw(25);
-                GameState.imq = new short[reader.ReadUInt()];
-                for (int i = 0; i < GameState.imq.Length; i++)
+                GameState.TileMap = new short[reader.ReadUInt()];
+                for (int i = 0; i < GameState.TileMap.Length; i++)
                 {
-                    GameState.imq[i] = (byte)reader.ReadSbyte();
+                    GameState.TileMap[i] = (byte)reader.ReadSbyte();
                 }
-                short[] expanded = new short[GameState.imq.Length + (int)GameState.ims * ((int)upperExtra + (int)lowerExtra)];
+                short[] expanded = new short[GameState.TileMap.Length + (int)GameState.MapRows * ((int)upperExtra + (int)lowerExtra)];
                 int position = 0;
-                for (int j = 0; j < GameState.imq.Length; j++)
+                for (int j = 0; j < GameState.TileMap.Length; j++)
                 {
-                    expanded[position] = GameState.imq[j];
+                    expanded[position] = GameState.TileMap[j];
                     position++;
-                    if (j % (int)GameState.imr == upperColumn)
+                    if (j % (int)GameState.MapColumns == upperColumn)
                     {
                         for (int k = 0; k < (int)upperExtra; k++)
                         {
-                            expanded[position] = GameState.imq[j];
+                            expanded[position] = GameState.TileMap[j];
                             position++;
                         }
                     }
-                    if (j % (int)GameState.imr == lowerColumn)
+                    if (j % (int)GameState.MapColumns == lowerColumn)
                     {
                         for (int l = 0; l < (int)lowerExtra; l++)
                         {
-                            expanded[position] = GameState.imq[j];
+                            expanded[position] = GameState.TileMap[j];
                             position++;
                         }
                     }
                 }
-                GameState.imr += (short)(upperExtra + lowerExtra);
-                GameState.imq = expanded;
-                GameState.imy.Clear();
-                GameScreen.ScreenLimits.iqp((ResourceReader)null, GameState.imm - 1, true);
+                GameState.MapColumns += (short)(upperExtra + lowerExtra);
+                GameState.TileMap = expanded;
+                GameState.Entities.Clear();
+                GameScreen.ScreenLimits.iqp((ResourceReader)null, GameState.MapId - 1, true);
                 GameBootstrap.Connection.X += (int)lowerExtra * 24;
                 GameState.iqq(849, upperBound.X + 12 + TrigMath.RandomUpTo(levelOffset - 2) * 24, upperBound.Y + 12 + TrigMath.RandomUpTo(3) * 24, -1);
             }
@@ -2503,7 +2503,7 @@ namespace App.Dialogs
 
         public void PlantSeed(int cityId, int slot, int seedId)
         {
-            if (GameState.imm != 24 && GameState.imm != 53)
+            if (GameState.MapId != 24 && GameState.MapId != 53)
             {
                 return;
             }
@@ -2513,7 +2513,7 @@ namespace App.Dialogs
                 TileOverlay cell = (TileOverlay)TownScreen.mapCells.GetAt(slot);
                 cell.EventId = seedId;
                 this.SetTileState(cell, 4);
-                GameState.imq[cell.TileY * GameState.imr + cell.TileX] = cell.Level;
+                GameState.TileMap[cell.TileY * GameState.MapColumns + cell.TileX] = cell.Level;
                 cell.Variant = 0;
                 cell.HasRightIcon = false;
                 cell.HasLeftIcon = false;
@@ -2570,7 +2570,7 @@ namespace App.Dialogs
                     this.SetTileState(cell, 4);
                 }
             }
-            GameState.imq[cell.TileY * GameState.imr + cell.TileX] = cell.Level;
+            GameState.TileMap[cell.TileY * GameState.MapColumns + cell.TileX] = cell.Level;
         }
 
         public void HarvestCell(int slot, int amount)
@@ -2582,7 +2582,7 @@ namespace App.Dialogs
                 {
                     return;
                 }
-                GameScreen.AddEffectAt(amount, cell.TileX * GameState.imv + 11, cell.TileY * GameState.imv, -1, (int)cell.EventId, -1);
+                GameScreen.AddEffectAt(amount, cell.TileX * GameState.TileSize + 11, cell.TileY * GameState.TileSize, -1, (int)cell.EventId, -1);
             }
             TownScreen.AddHarvest(Events.hod((int)cell.EventId), amount);
             if (activeCityId == GameBootstrap.Connection.Team)
@@ -2751,7 +2751,7 @@ namespace App.Dialogs
                 int index = i;
                 seeds.Add(new SeedEntry(StringTable.Text062, new OpenBuildAction(Events.hnt[index].Layer), index));
             }
-            if (GameState.imm == 25)
+            if (GameState.MapId == 25)
             {
                 int count = Events.hnw.GetCount();
                 for (int k = 0; k < count; k++)
@@ -2961,7 +2961,7 @@ namespace App.Dialogs
                     HandleTap();
                     return;
                 case 1:
-                    if (Guard.IsChasing && (GameState.imm == 24 || GameState.imm == 53) && activeCityId != GameBootstrap.Connection.Team)
+                    if (Guard.IsChasing && (GameState.MapId == 24 || GameState.MapId == 53) && activeCityId != GameBootstrap.Connection.Team)
                     {
                         return;
                     }
@@ -3068,7 +3068,7 @@ namespace App.Dialogs
 
         public void ConfirmLeave(int code)
         {
-            if (GameState.imm == 24 || GameState.imm == 53)
+            if (GameState.MapId == 24 || GameState.MapId == 53)
             {
                 GameScreen.OverlayScreen = null;
                 GameScreen.MessageBox.Open(StringTable.Text157, new DrawCommand(StringTable.Text025, 8, (Controller)this));
@@ -3099,7 +3099,7 @@ namespace App.Dialogs
                 }
             }
             int offset = BaseScreen.Padding + 10;
-            ItemMenu.GetInstance().Open(list, GameScreen.CenterX, GameScreen.ScreenHeight - GameState.imv - 10, offset, offset);
+            ItemMenu.GetInstance().Open(list, GameScreen.CenterX, GameScreen.ScreenHeight - GameState.TileSize - 10, offset, offset);
         }
 
         private void CollectFromUnit(CreatureUnit unit, GridPoint marker)
@@ -3193,7 +3193,7 @@ namespace App.Dialogs
             if ((object)GameScreen.CurrentScene == Gameplay.Hud.dnv())
             {
                 Gameplay.Hud.dnv().__nabfbd10daf8965c8860b3582();
-                if (GameState.imm == 25)
+                if (GameState.MapId == 25)
                 {
                     this.BuildEntries();
                     Gameplay.Hud.dnv().doj(2);
@@ -3417,13 +3417,13 @@ namespace App.Dialogs
 
         public static void RemovePendingItem(int objectId)
         {
-            int count = GameState.imy.GetCount();
+            int count = GameState.Entities.GetCount();
             for (int i = 0; i < count; i++)
             {
-                MapObject mapObject = (MapObject)GameState.imy.GetAt(i);
+                MapObject mapObject = (MapObject)GameState.Entities.GetAt(i);
                 if (mapObject.Direction == 9 && mapObject.drg == objectId)
                 {
-                    GameState.imy.Remove(mapObject);
+                    GameState.Entities.Remove(mapObject);
                     return;
                 }
             }
@@ -3801,7 +3801,7 @@ namespace App.Dialogs
                             cell.IsPlayingBlink = true;
                             TownScreen.GetInstance().SetTileState(cell, 4);
                             cell.IsSelected = false;
-                            GameState.imq[cell.TileY * GameState.imr + cell.TileX] = cell.Level;
+                            GameState.TileMap[cell.TileY * GameState.MapColumns + cell.TileX] = cell.Level;
                             PacketSender3.GetInstance().SendIntTripleCode65(TownScreen.activeCityId, i, 100);
                         }
                         if (cell.BarFill < 100 && TownScreen.GetInstance().batchRepair)
@@ -4226,8 +4226,8 @@ namespace App.Dialogs
             public void Execute()
             {
                 GameBootstrap.Connection.State = 0;
-                TownScreen.cursorCell.X = this.cell.X / GameState.imv;
-                TownScreen.cursorCell.Y = this.cell.Y / GameState.imv;
+                TownScreen.cursorCell.X = this.cell.X / GameState.TileSize;
+                TownScreen.cursorCell.Y = this.cell.Y / GameState.TileSize;
                 TownScreen.Instance.ConfirmClear(this.cell);
             }
 
@@ -4243,8 +4243,8 @@ namespace App.Dialogs
 
             public void Execute()
             {
-                TownScreen.cursorCell.X = this.cell.X / GameState.imv;
-                TownScreen.cursorCell.Y = this.cell.Y / GameState.imv;
+                TownScreen.cursorCell.X = this.cell.X / GameState.TileSize;
+                TownScreen.cursorCell.Y = this.cell.Y / GameState.TileSize;
                 TownScreen.Instance.BeginAction((sbyte)1, TownScreen.pendingSlot, TownScreen.pendingItemId);
             }
 

@@ -23,7 +23,7 @@ namespace Game.Enemies
 		}
 		public int RandomOffset()
 		{
-			return TrigMath.RandomUpTo((GameState.imr - TownScreen.levelOffset - TownScreen.scoreOffset - 5) * 6) * 4;
+			return TrigMath.RandomUpTo((GameState.MapColumns - TownScreen.levelOffset - TownScreen.scoreOffset - 5) * 6) * 4;
 		}
 		private class QuitAction : IResettable
 		{

@@ -19,9 +19,9 @@ namespace Game.Screens
 		public override void PlaceAtStart()
 		{
 			Target2 = new GridPoint();
-			CenterX = GameState.imr * 24 / 2;
-			CenterY = GameState.ims * 24 / 2;
-			ColumnCount = GameState.imr - TownScreen.scoreOffset - TownScreen.levelOffset;
+			CenterX = GameState.MapColumns * 24 / 2;
+			CenterY = GameState.MapRows * 24 / 2;
+			ColumnCount = GameState.MapColumns - TownScreen.scoreOffset - TownScreen.levelOffset;
 			if (GroupId == Team)
 			{
 				X = StartX = Target2.X = CenterX;
@@ -33,18 +33,18 @@ namespace Game.Screens
 			ChooseTarget();
 			if (GameState.iqr(X, Y))
 			{
-				SetTarget(new GridPoint(CenterX + TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24) - TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24), CenterY + TrigMath.RandomUpTo(GameState.ims / 2 * 24) - TrigMath.RandomUpTo(GameState.ims / 2 * 24)));
+				SetTarget(new GridPoint(CenterX + TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24) - TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24), CenterY + TrigMath.RandomUpTo(GameState.MapRows / 2 * 24) - TrigMath.RandomUpTo(GameState.MapRows / 2 * 24)));
 			}
 			X = StartX = Target2.X;
 			Y = StartY = Target2.Y;
 		}
 		public override void MoveToTarget(GridPoint target)
 		{
-			SetTarget(new GridPoint(CenterX + TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24) - TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24), CenterY + TrigMath.RandomUpTo(GameState.ims / 2 * 24) - TrigMath.RandomUpTo(GameState.ims / 2 * 24)));
+			SetTarget(new GridPoint(CenterX + TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24) - TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24), CenterY + TrigMath.RandomUpTo(GameState.MapRows / 2 * 24) - TrigMath.RandomUpTo(GameState.MapRows / 2 * 24)));
 		}
 		public override void PickRandomTarget()
 		{
-			SetTarget(new GridPoint(CenterX + TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24) - TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24), CenterY + TrigMath.RandomUpTo(GameState.ims / 2 * 24) - TrigMath.RandomUpTo(GameState.ims / 2 * 24)));
+			SetTarget(new GridPoint(CenterX + TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24) - TrigMath.RandomUpTo((ColumnCount - 3) / 2 * 24), CenterY + TrigMath.RandomUpTo(GameState.MapRows / 2 * 24) - TrigMath.RandomUpTo(GameState.MapRows / 2 * 24)));
 		}
 	}
 }
