@@ -553,7 +553,7 @@ namespace Core
 						if (GameScreen.InputMode != 0 && App.Core.EventBus.gie)
 						{
 							App.Core.ScrollPanel.GetInstance().Tick();
-							App.Core.EventBus.gio().__n21c067dc6baf8054608a6d16();
+							App.Core.EventBus.gio().Update();
 						}
 						this.UpdateHintBubble();
 						GameScreen.CurrentScene.Update2();
@@ -816,7 +816,7 @@ namespace Core
 					}
 					if (App.Core.EventBus.gie)
 					{
-						App.Core.EventBus.gio().__nabfbd10daf8965c8860b3582(canvas);
+						App.Core.EventBus.gio().Draw(canvas);
 					}
 					if (GameScreen.ActiveWindow != null)
 					{
@@ -1062,7 +1062,7 @@ namespace Core
 
 		public static void ResetGame()
 		{
-			App.Dialogs.TouchInput.hnf().__n5b09f1760f9afd982528ff0e();
+			App.Dialogs.TouchInput.hnf().RetryConnect();
 		}
 
 		public static string FormatCountPair(int first, int second, bool flag)

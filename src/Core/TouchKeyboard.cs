@@ -46,7 +46,7 @@ namespace Core
 			}
 			if (GameScreen.CurrentScene != App.Dialogs.Hud.jug && !App.Core.EventBus.gie && GameScreen.CanOpenShop() && !TouchKeyboard.Keyboard.text.Equals(StringResources.GetString5()))
 			{
-				App.Core.EventBus.gio().__n21c067dc6baf8054608a6d16(TouchKeyboard.Keyboard.text);
+				App.Core.EventBus.gio().Open(TouchKeyboard.Keyboard.text);
 			}
 			if (TouchKeyboard.Keyboard != null && !TouchKeyboard.Keyboard.active && Screen.orientation == ScreenOrientation.Portrait)
 			{

@@ -180,7 +180,7 @@ namespace Game
 					break;
 				}
 				case 7:
-					PlayerStore.grm().__nabfbd10daf8965c8860b3582();
+					PlayerStore.grm().ShowWorld();
 					break;
 				case 9:
 				{
@@ -246,9 +246,9 @@ namespace Game
 						long secondValue = packet.GetPayload().ReadInt64();
 						long thirdValue = packet.GetPayload().ReadInt64();
 						int amount = packet.GetPayload().ReadInt32();
-						PlayerStore.ph.gxa().gxb(id, firstValue, secondValue, thirdValue, amount);
+						PlayerStore.ph.GetInstance().AddEntry(id, firstValue, secondValue, thirdValue, amount);
 					}
-					PlayerStore.ph.gxa().__n5b09f1760f9afd982528ff0e();
+					PlayerStore.ph.GetInstance().ShowEntries();
 					break;
 				}
 				case 16:

@@ -774,10 +774,10 @@ public class Actor : Walker
             {
               case 9:
                 if (object.ReferenceEquals((object) this, (object) GameBootstrap.Connection))
-                  MainScene.__nabfbd10daf8965c8860b3582((short) 9);
+                  MainScene.SendAction((short) 9);
                 else if ((int) GameBootstrap.Connection.State2 == 8 && (int) this.Team == (int) GameBootstrap.Connection.PartnerId)
                 {
-                  MainScene.__nabfbd10daf8965c8860b3582((short) 8);
+                  MainScene.SendAction((short) 8);
                   GameBootstrap.Connection.State2 = 0;
                 }
                 MainScene.jaw().jbg(target);
@@ -857,7 +857,7 @@ public class Actor : Walker
         if (GameState.ipl <= 0)
           this.State2 = 0;
         if (GameScreen.ActiveModal == null)
-          MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
+          MainScene.jaw().SendPosition(this.X, this.Y, (int) this.Layer);
       }
       else
       {
@@ -1080,55 +1080,55 @@ public class Actor : Walker
         this.VerticalOffset = (sbyte) -6;
         this.X = x / GameState.TileSize * GameState.TileSize + GameState.TileSize / 2;
         this.Y = y / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
-        MainScene.__nabfbd10daf8965c8860b3582(this.State);
+        MainScene.jaw().SendPosition(this.X, this.Y, (int) this.Layer);
+        MainScene.SendAction(this.State);
         return true;
       case 92:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) -10;
         this.X = x / GameState.TileSize * GameState.TileSize + GameState.TileSize / 2;
         this.Y = y / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, y, (int) this.Layer);
-        MainScene.__nabfbd10daf8965c8860b3582((short) 2);
+        MainScene.jaw().SendPosition(this.X, y, (int) this.Layer);
+        MainScene.SendAction((short) 2);
         return true;
       case 120:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) -6;
         this.X = (x / GameState.TileSize + 1) * GameState.TileSize + 4;
         this.Y = y / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
-        MainScene.__nabfbd10daf8965c8860b3582(this.State);
+        MainScene.jaw().SendPosition(this.X, this.Y, (int) this.Layer);
+        MainScene.SendAction(this.State);
         return true;
       case 121:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) -6;
         this.X = (x / GameState.TileSize - 1) * GameState.TileSize + GameState.TileSize - 4;
         this.Y = y / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
-        MainScene.__nabfbd10daf8965c8860b3582(this.State);
+        MainScene.jaw().SendPosition(this.X, this.Y, (int) this.Layer);
+        MainScene.SendAction(this.State);
         return true;
       case 122:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) 4;
         this.X = (x / GameState.TileSize + 1) * GameState.TileSize + 4;
         this.Y = y / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
-        MainScene.__nabfbd10daf8965c8860b3582(this.State);
+        MainScene.jaw().SendPosition(this.X, this.Y, (int) this.Layer);
+        MainScene.SendAction(this.State);
         return true;
       case 123:
         this.State = (sbyte) 2;
         this.VerticalOffset = (sbyte) 4;
         this.X = (x / GameState.TileSize - 1) * GameState.TileSize + GameState.TileSize - 4;
         this.Y = y / GameState.TileSize * GameState.TileSize + GameState.TileSize - 1;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, this.Y, (int) this.Layer);
-        MainScene.__nabfbd10daf8965c8860b3582(this.State);
+        MainScene.jaw().SendPosition(this.X, this.Y, (int) this.Layer);
+        MainScene.SendAction(this.State);
         return true;
       case 67:
         this.State = (sbyte) 4;
         this.VerticalOffset = (sbyte) -10;
         this.X = x / GameState.TileSize * GameState.TileSize + GameState.TileSize / 2;
-        MainScene.jaw().__nabfbd10daf8965c8860b3582(this.X, y, (int) this.Layer);
-        MainScene.__nabfbd10daf8965c8860b3582((short) 4);
+        MainScene.jaw().SendPosition(this.X, y, (int) this.Layer);
+        MainScene.SendAction((short) 4);
         return true;
       default:
         return false;

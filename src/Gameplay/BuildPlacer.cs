@@ -543,7 +543,7 @@ namespace Gameplay {
     public override void Paint(GuiPainter painter) {
       painter.DrawImageAt (GameState.inj, X, Y + 1, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
       if (Source == 0) {
-        ItemCatalog.gdb (ItemId).__nabfbd10daf8965c8860b3582 (painter, X, Y + bobOffset / 20 - Height, 0, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
+        ItemCatalog.gdb (ItemId).Draw (painter, X, Y + bobOffset / 20 - Height, 0, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
       } else {
         ItemCatalog.gcy (painter, (int)ItemId, X, Y + bobOffset / 20 - Height, GuiPainter.AlignBottom | GuiPainter.AlignCenterX);
       }

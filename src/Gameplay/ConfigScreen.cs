@@ -156,7 +156,7 @@ namespace Gameplay
 			painter.DrawImageAt(frameImage, left + leftWidth / 2, top + 30, 3);
 			if (Request.Speed != -1)
 			{
-				ItemCatalog.gdb(Request.Speed).__nabfbd10daf8965c8860b3582(painter, left + leftWidth / 2, top + 30, 3);
+				ItemCatalog.gdb(Request.Speed).Draw(painter, left + leftWidth / 2, top + 30, 3);
 				if (Request.Level == 1)
 				{
 					Fonts.HighlightFont.DrawText(painter, Request.Cooldown.ToString(), left + leftWidth / 2 + frameImage.TileWidth() / 2 - 5, top + 30 + frameImage.TileHeight() / 2 - Fonts.HighlightFont.GetLineHeight() - 2, 1);

@@ -200,7 +200,7 @@ namespace Gameplay
 		}
 
 		// the right command of tab
-		public void __n52971bcba71a75792dbd36ac(DrawCommand command, int tab)
+		public void SetRightCommand(DrawCommand command, int tab)
 		{
 			if (tab >= 0 && tab < rightCommands.Length)
 			{
@@ -213,7 +213,7 @@ namespace Gameplay
 		}
 
 		// whether picking a cell describes it
-		public void __n52971bcba71a75792dbd36ac(bool describe)
+		public void SetDescribe(bool describe)
 		{
 			dlb = describe;
 		}
@@ -259,7 +259,7 @@ namespace Gameplay
 			}
 		}
 
-		public void __nabfbd10daf8965c8860b3582(int index, bool describe)
+		public void SelectCell(int index, bool describe)
 		{
 			dko = index;
 			if (describe)
@@ -270,7 +270,7 @@ namespace Gameplay
 		}
 
 		// the lists changed under the grid
-		public void __nabfbd10daf8965c8860b3582()
+		public void OnListsChanged()
 		{
 			dob();
 			dok();
@@ -330,7 +330,7 @@ namespace Gameplay
 		}
 
 		// closed: back to the screen it was opened over
-		public void __n18a60e19163041bc27d05073()
+		public void Leave()
 		{
 			dkw = false;
 			dkx = false;

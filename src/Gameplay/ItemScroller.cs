@@ -934,14 +934,6 @@ namespace Network
 		public virtual void DrawOverlay(Core.GuiPainter g, int x, int y, int transform, int anchor, int extra)
 		{
 		}
-		public void __nabfbd10daf8965c8860b3582(Core.GuiPainter g, int x, int y, int anchor)
-		{
-			this.Draw(g, x, y, anchor);
-		}
-		public void __nabfbd10daf8965c8860b3582(Core.GuiPainter g, int x, int y, int transform, int anchor)
-		{
-			this.Draw(g, x, y, transform, anchor);
-		}
 		// the element's picture: its downloaded frame (sprites from 2000 on), else its frame of the sheets
 		public Core.TextureImage Icon
 		{

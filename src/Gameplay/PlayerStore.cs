@@ -207,7 +207,7 @@ namespace Gameplay
 			Notice = text;
 		}
 
-		public void __nabfbd10daf8965c8860b3582()
+		public void ShowWorld()
 		{
 			MainScene.GetInstance().Show();
 		}
@@ -379,7 +379,7 @@ namespace Gameplay
 
 			public ObjectList Entries = new ObjectList();
 
-			public static ph gxa()
+			public static ph GetInstance()
 			{
 				if (instance == null)
 				{
@@ -388,12 +388,12 @@ namespace Gameplay
 				return instance;
 			}
 
-			public void gxb(short id, long firstValue, long secondValue, long thirdValue, int amount)
+			public void AddEntry(short id, long firstValue, long secondValue, long thirdValue, int amount)
 			{
 				Entries.Add(new long[] { id, firstValue, secondValue, thirdValue, amount });
 			}
 
-			public void __n5b09f1760f9afd982528ff0e()
+			public void ShowEntries()
 			{
 				PlayerStore store = grm();
 				store.Lines = new ObjectList();

@@ -794,7 +794,7 @@ namespace Network
 				if (player.State == 2 || player.State == 13)
 				{
 					player.RestoreTile();
-					MainScene.__nabfbd10daf8965c8860b3582((short)player.State);
+					MainScene.SendAction((short)player.State);
 					return;
 				}
 				if (player.State == 4)
@@ -802,7 +802,7 @@ namespace Network
 					player.CheckBelowSwitch(dx > 0 ? 1 : (dx < 0 ? -1 : 0), dy > 0 ? 1 : (dy < 0 ? -1 : 0));
 					if (player.State != 4)
 					{
-						MainScene.__nabfbd10daf8965c8860b3582((short)player.State);
+						MainScene.SendAction((short)player.State);
 					}
 					return;
 				}

@@ -67,7 +67,7 @@ namespace Network
             this.InitAnchors(this.Owner);
             if(this.Owner.Team == Game.GameBootstrap.Connection.Team)
             {
-                App.Dialogs.MainScene.__nabfbd10daf8965c8860b3582((short)13);
+                App.Dialogs.MainScene.SendAction((short)13);
             }
             return;
         }

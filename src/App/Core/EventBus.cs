@@ -136,7 +136,7 @@ namespace App.Core
 			TouchKeyboard.Close();
 		}
 
-		public void __n21c067dc6baf8054608a6d16()
+		public void Update()
 		{
 			gid.Update();
 			if (TouchKeyboard.Keyboard != null && TouchKeyboard.Keyboard.done)
@@ -145,7 +145,7 @@ namespace App.Core
 			}
 		}
 
-		public void __n21c067dc6baf8054608a6d16(string text)
+		public void Open(string text)
 		{
 			if (GameScreen.CurrentScene is IGameScreen)
 			{
@@ -158,7 +158,7 @@ namespace App.Core
 			gid.SetText(text);
 		}
 
-		public void __nabfbd10daf8965c8860b3582(GuiPainter painter)
+		public void Draw(GuiPainter painter)
 		{
 			gid.Draw(painter);
 			ScrollPanel.GetInstance().Draw(painter, gid.PosX + gid.Width - gid.Height / 2, gid.PosY + gid.Height / 2);

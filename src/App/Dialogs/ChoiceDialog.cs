@@ -332,7 +332,7 @@ namespace App.Dialogs
 				ItemDown = (DrawCommand)itemViews.GetAt(Index);
 				ItemDown.OffsetX = centerX + panelWidth / 2 - ListMenu.reserveA / 2 - 10;
 				ItemDown.OffsetY = centerY - panelHeight / 2 + Fonts.TitleFont.GetLineHeight() + 7 + headerIcon.TileHeight() + 10 + (Gameplay.Hud.dls[0].TileHeight() + 6) * 2 + ListMenu.reserveB / 2;
-				MainScene.__nabfbd10daf8965c8860b3582(ItemCatalog.gdb((short)((ChoiceDialog.ChoiceItem)GetInstance().items.GetAt(index)).ItemId));
+				MainScene.SetPreviewItem(ItemCatalog.gdb((short)((ChoiceDialog.ChoiceItem)GetInstance().items.GetAt(index)).ItemId));
 			}
 		}
 

@@ -236,23 +236,23 @@ public class FormationEditor : BaseScreen {
 		int row = Gameplay.Hud.dko;
 		string[] labels = new string[2];
 		ObjectList[] lists = new ObjectList[2];
-		lists[0] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Connection, 0, true);
+		lists[0] = MainScene.jaw ().ItemCells (GameBootstrap.Connection, 0, true);
 		labels[0] = StringTable.Text389;
-		lists[1] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, GameBootstrap.Connection.Team, 1, StringTable.Text226, true, false, null);
+		lists[1] = MainScene.jaw ().ItemCells (GameBootstrap.Roster, GameBootstrap.Connection.Team, 1, StringTable.Text226, true, false, null);
 		labels[1] = StringTable.Text347;
-		Gameplay.Hud.dnv ().dnx (new string[] { StringTable.Text218 }, new ObjectList[] { MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, GameBootstrap.Connection.Team, 1, StringTable.Text226, true, false, null) }, lists[0]);
-		Gameplay.Hud.dnv ().dnx (MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, 1, 0, true), 0);
-		Gameplay.Hud.dnv ().__n52971bcba71a75792dbd36ac (MainScene.jaw ().jbf (GameBootstrap.Roster, 1, 0, true), 0);
+		Gameplay.Hud.dnv ().dnx (new string[] { StringTable.Text218 }, new ObjectList[] { MainScene.jaw ().ItemCells (GameBootstrap.Roster, GameBootstrap.Connection.Team, 1, StringTable.Text226, true, false, null) }, lists[0]);
+		Gameplay.Hud.dnv ().dnx (MainScene.jaw ().UseItemCommand (GameBootstrap.Roster, 1, 0, true), 0);
+		Gameplay.Hud.dnv ().SetRightCommand (MainScene.jaw ().jbf (GameBootstrap.Roster, 1, 0, true), 0);
 		Gameplay.Hud.dnv ().doj (page);
 		Gameplay.Hud.dko = row;
-		Gameplay.Hud.dnv ().__nabfbd10daf8965c8860b3582 (row, false);
+		Gameplay.Hud.dnv ().SelectCell (row, false);
 		GridScroller.VerticalTarget = Gameplay.Hud.dka * (row % Gameplay.Hud.dkb) + Gameplay.Hud.dka / 2 - Gameplay.Hud.djy + Gameplay.Hud.dka + 5;
 		Gameplay.Hud.dnv ().dkx = true;
 		if (GameScreen.CurrentScene != Gameplay.Hud.dnv ()) {
 			Gameplay.Hud.dnv ().Show ();
 			Gameplay.Hud.dle = true;
 			Gameplay.Hud.dnv ().dky = true;
-			Gameplay.Hud.dnv ().__n52971bcba71a75792dbd36ac (false);
+			Gameplay.Hud.dnv ().SetDescribe (false);
 			Gameplay.Hud.dnv ().dnk = new ResetPrompt ();
 			Gameplay.Hud.dnv ().doc ();
 		}
@@ -312,31 +312,31 @@ public class FormationEditor : BaseScreen {
 		ObjectList[][] groups = this.GroupItems (GameBootstrap.Roster);
 		string[] labels = new string[groups.Length + 2];
 		ObjectList[] lists = new ObjectList[groups.Length + 2];
-		lists[0] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Connection, 0, true);
+		lists[0] = MainScene.jaw ().ItemCells (GameBootstrap.Connection, 0, true);
 		labels[0] = StringTable.Text389;
-		lists[1] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, GameBootstrap.Connection.Team, 1, StringTable.Text226, true, false, null);
+		lists[1] = MainScene.jaw ().ItemCells (GameBootstrap.Roster, GameBootstrap.Connection.Team, 1, StringTable.Text226, true, false, null);
 		labels[1] = StringTable.Text347;
 		for (int z = 0; z < groups.Length; z++) {
 			labels[z + 2] = (string)groups[z][0].GetAt (0);
-			lists[z + 2] = MainScene.jaw ().__nabfbd10daf8965c8860b3582 (groups[z][1], GameBootstrap.Connection.Team, 1, StringTable.Text226, true, false, null);
+			lists[z + 2] = MainScene.jaw ().ItemCells (groups[z][1], GameBootstrap.Connection.Team, 1, StringTable.Text226, true, false, null);
 		}
 		Gameplay.Hud.dnv ().dnx (labels, lists, null, null);
-		Gameplay.Hud.dnv ().dnx (MainScene.jaw ().__nabfbd10daf8965c8860b3582 (GameBootstrap.Roster, 1, 0, true), 1);
-		Gameplay.Hud.dnv ().__n52971bcba71a75792dbd36ac (MainScene.jaw ().jbf (GameBootstrap.Roster, 1, 0, true), 1);
+		Gameplay.Hud.dnv ().dnx (MainScene.jaw ().UseItemCommand (GameBootstrap.Roster, 1, 0, true), 1);
+		Gameplay.Hud.dnv ().SetRightCommand (MainScene.jaw ().jbf (GameBootstrap.Roster, 1, 0, true), 1);
 		for (int group = 0; group < groups.Length; group++) {
-			Gameplay.Hud.dnv ().dnx (MainScene.jaw ().__nabfbd10daf8965c8860b3582 (groups[group][1], 1, 0, true), group + 2);
-			Gameplay.Hud.dnv ().__n52971bcba71a75792dbd36ac (MainScene.jaw ().jbf (groups[group][1], 1, 0, true), group + 2);
+			Gameplay.Hud.dnv ().dnx (MainScene.jaw ().UseItemCommand (groups[group][1], 1, 0, true), group + 2);
+			Gameplay.Hud.dnv ().SetRightCommand (MainScene.jaw ().jbf (groups[group][1], 1, 0, true), group + 2);
 		}
 		Gameplay.Hud.dnv ().doj (page);
 		Gameplay.Hud.dko = row;
-		Gameplay.Hud.dnv ().__nabfbd10daf8965c8860b3582 (row, false);
+		Gameplay.Hud.dnv ().SelectCell (row, false);
 		GridScroller.VerticalTarget = Gameplay.Hud.dka * (row % Gameplay.Hud.dkb) + Gameplay.Hud.dka / 2 - Gameplay.Hud.djy + Gameplay.Hud.dka + 5;
 		Gameplay.Hud.dnv ().dkx = true;
 		if (GameScreen.CurrentScene != Gameplay.Hud.dnv ()) {
 			Gameplay.Hud.dnv ().Show ();
 			Gameplay.Hud.dle = true;
 			Gameplay.Hud.dnv ().dky = true;
-			Gameplay.Hud.dnv ().__n52971bcba71a75792dbd36ac (false);
+			Gameplay.Hud.dnv ().SetDescribe (false);
 			Gameplay.Hud.dnv ().dnk = new ResetPrompt ();
 			Gameplay.Hud.dnv ().doc ();
 		}

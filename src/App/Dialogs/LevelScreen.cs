@@ -1248,7 +1248,7 @@ namespace App.Dialogs {
           MainScene.jaw().OnEnter();
           break;
         case 14:
-          Gameplay.Hud.dnv().__n18a60e19163041bc27d05073();
+          Gameplay.Hud.dnv().Leave();
           GameScreen.OpenDialogWith(StringTable.Text262, new ResetGameAction());
           break;
         case 15:
@@ -1259,7 +1259,7 @@ namespace App.Dialogs {
           }
           fields[0].SetFocus(true);
           confirm = new DrawCommand(StringTable.Text248, new ConfirmAction(fields));
-          Gameplay.Hud.dnv().__n18a60e19163041bc27d05073();
+          Gameplay.Hud.dnv().Leave();
           Gameplay.ChoiceDialog.GetInstance().ShowOptions(fields, StringTable.Text247, StringTable.TripleGroups, confirm, GameScreen.ViewHeight);
           Gameplay.ChoiceDialog.GetInstance().Show();
           Gameplay.ChoiceDialog.GetInstance().ItemUp = new DrawCommand(StringTable.Text003, 8);
@@ -1366,14 +1366,14 @@ namespace App.Dialogs {
       rightList = right;
       swapContext = context;
       swapKind = kind;
-      ObjectList leftItems = MainScene.jaw().__nabfbd10daf8965c8860b3582(left, GameBootstrap.Connection.Team, 3, StringTable.Text224, true, false, (IResettable)null);
-      ObjectList rightItems = MainScene.jaw().__nabfbd10daf8965c8860b3582(right, GameBootstrap.Connection.Team, 2, StringTable.Text224, true, false, (IResettable)null);
+      ObjectList leftItems = MainScene.jaw().ItemCells(left, GameBootstrap.Connection.Team, 3, StringTable.Text224, true, false, (IResettable)null);
+      ObjectList rightItems = MainScene.jaw().ItemCells(right, GameBootstrap.Connection.Team, 2, StringTable.Text224, true, false, (IResettable)null);
       if (GameScreen.CurrentScene == FormationEditor.instance) {
         return;
       }
       Gameplay.Hud.dlc = true;
       Gameplay.Hud.dnv().dnx(new string[]{StringTable.Text320, StringTable.Text218}, new ObjectList[]{leftItems, rightItems}, (ObjectList)null, (sbyte[])null);
-      DrawCommand moveCommand = MainScene.jaw().__nabfbd10daf8965c8860b3582(left, 1, 1, false);
+      DrawCommand moveCommand = MainScene.jaw().UseItemCommand(left, 1, 1, false);
       DrawCommand closeCommand = new DrawCommand(StringTable.Text002, 4, this);
       Gameplay.Hud.dnv().dnx(moveCommand, 0);
       Gameplay.Hud.dnv().dnx(closeCommand, 1);
@@ -1410,7 +1410,7 @@ namespace App.Dialogs {
     public void RefreshSwapDialog() {
       int tab = Gameplay.Hud.dkg;
       int index = Gameplay.Hud.dko;
-      Gameplay.Hud.dnv().__n18a60e19163041bc27d05073();
+      Gameplay.Hud.dnv().Leave();
       ShowSwapDialog(leftList, rightList, swapContext, swapKind);
       Gameplay.Hud.dkg = tab;
       Gameplay.Hud.dnv().dob();
@@ -1642,7 +1642,7 @@ namespace App.Dialogs {
       }
 
       public void Execute() {
-        if (MainScene.__nabfbd10daf8965c8860b3582(fields)) {
+        if (MainScene.AllFilled(fields)) {
           PacketSender4.GetInstance().SendStringPairT(fields[0].GetText(), fields[1].GetText());
           GameScreen.OpenWaitBox();
           Gameplay.ChoiceDialog.GetInstance().Hide();
@@ -1727,9 +1727,9 @@ namespace App.Dialogs {
           }
           if (element.spriteId != -1) {
             if (GameBootstrap.Connection.PowerLevel == 1) {
-              MainScene.__nabfbd10daf8965c8860b3582(element);
+              MainScene.SetPreviewItem(element);
             } else {
-              MainScene.__nabfbd10daf8965c8860b3582(element);
+              MainScene.SetPreviewItem(element);
             }
           }
           Gameplay.Hud.doa(name);

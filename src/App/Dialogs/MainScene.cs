@@ -416,13 +416,13 @@ namespace App.Dialogs
 		// ---- what the player says ----
 
 		// the player stands at (x, y) facing layer
-		public void __nabfbd10daf8965c8860b3582(int x, int y, int layer)
+		public void SendPosition(int x, int y, int layer)
 		{
 			PacketSender4.GetInstance().SendIntIntShort(layer, x, (short)y);
 		}
 
 		// the player now walks, sits, lies... (state)
-		public static void __nabfbd10daf8965c8860b3582(short state)
+		public static void SendAction(short state)
 		{
 			NetworkSender.GetInstance().SendAction((sbyte)state);
 		}
@@ -444,7 +444,7 @@ namespace App.Dialogs
 			{
 				return;
 			}
-			__nabfbd10daf8965c8860b3582(player.X, player.Y, (int)player.Layer);
+			SendPosition(player.X, player.Y, (int)player.Layer);
 		}
 
 		public void ShowExitPrompt()
@@ -532,7 +532,7 @@ namespace App.Dialogs
 			{
 				return;
 			}
-			Gameplay.Hud.dnv().dnx(new string[] { actor.Label }, new ObjectList[] { __nabfbd10daf8965c8860b3582(actor, 0, false) }, null, null);
+			Gameplay.Hud.dnv().dnx(new string[] { actor.Label }, new ObjectList[] { ItemCells(actor, 0, false) }, null, null);
 			Gameplay.Hud.dnv().dnx(new DrawCommand(StringTable.Text215, new CloseHudAction()), 0);
 			if (GameScreen.CurrentScene != Gameplay.Hud.dnv())
 			{
@@ -574,7 +574,7 @@ namespace App.Dialogs
 		}
 
 		// the items of an actor, one cell each
-		public ObjectList __nabfbd10daf8965c8860b3582(Actor actor, int mode, bool selectable)
+		public ObjectList ItemCells(Actor actor, int mode, bool selectable)
 		{
 			ObjectList cells = new ObjectList();
 			if (actor == null || actor.Inventory == null)
@@ -590,7 +590,7 @@ namespace App.Dialogs
 		}
 
 		// the items of a list (bag, storage...), one cell each; action (if any) runs when one is chosen
-		public ObjectList __nabfbd10daf8965c8860b3582(ObjectList items, int ownerId, int mode, string label, bool selectable, bool showCount, IResettable action)
+		public ObjectList ItemCells(ObjectList items, int ownerId, int mode, string label, bool selectable, bool showCount, IResettable action)
 		{
 			ObjectList cells = new ObjectList();
 			if (items == null)
@@ -608,7 +608,7 @@ namespace App.Dialogs
 		}
 
 		// the command that uses the item picked in a list (left key of the bag)
-		public DrawCommand __nabfbd10daf8965c8860b3582(ObjectList items, int mode, int argument, bool wear)
+		public DrawCommand UseItemCommand(ObjectList items, int mode, int argument, bool wear)
 		{
 			return new DrawCommand(wear ? StringTable.Text042 : StringTable.Text226, new UseItemAction(items, mode, argument, wear));
 		}
@@ -631,7 +631,7 @@ namespace App.Dialogs
 			jbt(actor);
 		}
 
-		public static void __nabfbd10daf8965c8860b3582(DrawableElement element)
+		public static void SetPreviewItem(DrawableElement element)
 		{
 			if (izm == null)
 			{
@@ -643,13 +643,8 @@ namespace App.Dialogs
 			}
 		}
 
-		public static void SetPreviewItem(DrawableElement element)
-		{
-			__nabfbd10daf8965c8860b3582(element);
-		}
-
 		// the fields of a form are all filled in
-		public static bool __nabfbd10daf8965c8860b3582(TextField[] fields)
+		public static bool AllFilled(TextField[] fields)
 		{
 			for (int i = 0; i < fields.Length; i++)
 			{
@@ -765,7 +760,7 @@ namespace App.Dialogs
 		{
 			public void Execute()
 			{
-				Gameplay.Hud.dnv().__n18a60e19163041bc27d05073();
+				Gameplay.Hud.dnv().Leave();
 			}
 		}
 	}

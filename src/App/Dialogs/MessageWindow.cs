@@ -553,7 +553,7 @@ namespace App.Dialogs
 						int num5 = Resources2.igm[1].TileWidth * 25 / 100;
 						int num6 = Resources2.igm[1].TileHeight * 25 / 100;
 						painter.DrawTextureFlippedInt(Resources2.igm[1].Tiles[this.blinkOn ? 0 : 1], this.WindowX + this.WindowWidth / 2 - (Resources2.igm[1].TileWidth - num5) / 2, this.WindowY + this.WindowHeight / 2 + num4 - (Resources2.igm[1].TileHeight - num6) / 2, Resources2.igm[1].TileWidth - num5, Resources2.igm[1].TileHeight - num6, 0);
-						ItemCatalog.gdb(this.resultScreen.speed).__nabfbd10daf8965c8860b3582(painter, this.WindowX + this.WindowWidth / 2, this.WindowY + this.WindowHeight / 2 + num4, 3);
+						ItemCatalog.gdb(this.resultScreen.speed).Draw(painter, this.WindowX + this.WindowWidth / 2, this.WindowY + this.WindowHeight / 2 + num4, 3);
 					}
 					painter.DrawImageAt(this.resultScreen.titleImage, (float)(this.WindowX + this.WindowWidth / 2), (float)(this.WindowY + this.WindowHeight / 2 - num4), 3);
 					this.blinkCounter++;

@@ -96,7 +96,7 @@ namespace App.Dialogs
 		}
 
 		// shows all players (from the menu)
-		public void __n52971bcba71a75792dbd36ac(bool fromMenu)
+		public void ShowAllPlayers(bool fromMenu)
 		{
 			WaitingList = ifs;
 			this.igc = fromMenu;

@@ -24,7 +24,7 @@ namespace App.Dialogs
 		{
 		}
 
-		public void __n5b09f1760f9afd982528ff0e()
+		public void RetryConnect()
 		{
 			LoginScreen.GetInstance().RetryConnect();
 		}

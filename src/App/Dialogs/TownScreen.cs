@@ -728,7 +728,7 @@ namespace App.Dialogs
                     PacketSender3.GetInstance().SendOptionalPairCode94(0, -1);
                     break;
                 case 16:
-                    Resources2.ihl().__n52971bcba71a75792dbd36ac(true);
+                    Resources2.ihl().ShowAllPlayers(true);
                     break;
                 case 17:
                     PacketSender3.GetInstance().SendCode95();
@@ -3192,7 +3192,7 @@ namespace App.Dialogs
             }
             if ((object)GameScreen.CurrentScene == Gameplay.Hud.dnv())
             {
-                Gameplay.Hud.dnv().__nabfbd10daf8965c8860b3582();
+                Gameplay.Hud.dnv().OnListsChanged();
                 if (GameState.MapId == 25)
                 {
                     this.BuildEntries();
@@ -5215,7 +5215,7 @@ namespace App.Dialogs
                         return;
                     }
                 }
-                Gameplay.Hud.dnv().__n18a60e19163041bc27d05073();
+                Gameplay.Hud.dnv().Leave();
             }
 
             private ObjectData recipe;
