@@ -77,7 +77,7 @@ public class MinigameTests
         Assert.Null(GameScreen.ActiveModal);
 
         // approved by this test: the receipt goes to the server (-87 10: product, order id, 0); SubmitIfLoggedIn posts it
-        // nowhere, as nothing sets the player's report URL (Actor.fxr)
+        // nowhere, as nothing sets the player's report URL (Actor.Label2)
         UnityEngine.Purchasing.Store.ApproveNextPurchase("""{"Json":"{\"PayloadData\":\"{\\\"orderId\\\":\\\"GPA.1\\\"}\"}"}""");
         GameHost.Run("tap 330 125", "wait 5", "tap 330 125", "wait 5");
         string receipt = "recv -87 (22 bytes): byte 10 | rest 000b" + Convert.ToHexString("gold_pack_1"u8).ToLowerInvariant() + "0005" + Convert.ToHexString("GPA.1"u8).ToLowerInvariant() + "00";

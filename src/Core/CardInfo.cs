@@ -23,25 +23,19 @@ namespace Core
 		}
 
 		public short CardId { get { return this.Id; } set { this.Id = value; } }
-		public short csn { get { return this.Id; } }
 		public short Variant { get { return this.Version; } set { this.Version = value; } }
 		public short SheetId { get { return this.ImageId; } }
 		public short ImageIndex { get { return this.ImageId; } }
 		public short ElementId { get { return this.ImageId; } }
 		public short SrcX { get { return this.X; } }
 		public short SourceX { get { return this.X; } }
-		public short csp { get { return this.X; } }
 		public short SrcY { get { return this.Y; } }
 		public short SourceY { get { return this.Y; } }
-		public short csq { get { return this.Y; } }
 		public short SrcWidth { get { return this.FrameWidth; } }
 		public short Width { get { return this.FrameWidth; } }
-		public short csr { get { return this.FrameWidth; } }
 		public short SrcHeight { get { return this.FrameHeight; } }
 		public short Height { get { return this.FrameHeight; } }
-		public short css { get { return this.FrameHeight; } }
 		public TextureImage Texture { get { return this.Image; } set { this.Image = value; } }
-		public TextureImage csw { get { return this.Image; } set { this.Image = value; } }
 
 		// cuts Image into count frames one under the other (count -1: one frame), each height high (-1: an equal share)
 		public void SetFrames(int count, int height)

@@ -91,7 +91,7 @@ namespace Core {
     }
 
     public TextureImage LoadImage(int imageId) {
-      TextureImage image = ItemCatalog.gde((short) imageId).csj;
+      TextureImage image = ItemCatalog.gde((short) imageId).Image;
       Width = image.TileWidth ();
       Height = image.TileHeight ();
       return image;

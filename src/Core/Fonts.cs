@@ -71,7 +71,6 @@ namespace Core
 		public bool IsBold;
 		// draw a dark copy one pixel down and right under the text
 		public bool Shadow;
-		public bool avf { get { return this.Shadow; } set { this.Shadow = value; } }
 
 		private GUIStyle guiStyle;
 		private GUIStyle shadowStyle;

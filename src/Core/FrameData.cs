@@ -7,6 +7,5 @@ namespace Core {
         public short Depth;
         public sbyte[] Data;
         public TextureImage Image;
-        public TextureImage bwd { get { return Image; } }
     }
 }

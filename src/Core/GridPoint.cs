@@ -9,9 +9,6 @@ namespace Core
 		public int Flags;
 		public sbyte Kind;
 		public short Index = -1;
-		public int bqa { get { return X; } set { X = value; } }
-		public int bqb { get { return Y; } set { Y = value; } }
-		public int bqc { get { return Z; } set { Z = value; } }
 		public int CellX { get { return X; } set { X = value; } }
 		public int CellY { get { return Y; } set { Y = value; } }
 		public int PositionX { get { return X; } set { X = value; } }

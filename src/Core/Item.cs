@@ -55,8 +55,6 @@ namespace Core {
 
     public short TemplateId { get { return SpriteId; } set { SpriteId = value; } }
 
-    public short dqe { get { return SpriteId; } set { SpriteId = value; } }
-
     public short Id { get { return SpriteId; } }
 
     public Item() {
@@ -68,8 +66,8 @@ namespace Core {
 
     public void Draw(GuiPainter painter, int x, int y, int transform, int anchor) {
       SpriteFrame frame = Events.hob(ImageId);
-      if (frame.csm != -1) {
-        painter.DrawImageAligned(frame.csj, 0, 0, frame.csj.TileWidth(), frame.csj.TileHeight(), transform, x, y, anchor);
+      if (frame.LastUsed != -1) {
+        painter.DrawImageAligned(frame.Image, 0, 0, frame.Image.TileWidth(), frame.Image.TileHeight(), transform, x, y, anchor);
       }
     }
 

@@ -24,14 +24,11 @@ namespace Core
 		public int Id { get { return this.LastUsed; } }
 		public int Index { get { return this.LastUsed; } }
 		public int Status { get { return this.LastUsed; } }
-		public int csm { get { return this.LastUsed; } }
 
 		public TextureImage Texture { get { return this.Image; } set { this.Image = value; } }
-		public TextureImage csj { get { return this.Image; } set { this.Image = value; } }
 		public TextureImage Icon { get { return this.Image; } }
 
 		public short Width { get { return this.FrameWidth; } }
 		public short Height { get { return this.FrameHeight; } }
-		public int csl { get { return this.FrameHeight; } }
 	}
 }

@@ -92,11 +92,7 @@ namespace Core
 
 		public int FrameWidth { get { return this.TileWidth; } }
 
-		public int cmr { get { return this.TileWidth; } }
-
 		public int FrameHeight { get { return this.TileHeight; } }
-
-		public int cms { get { return this.TileHeight; } }
 
 		public void DrawTileIndexed(int index, int tile, int x, int y, int anchor, GuiPainter painter)
 		{

@@ -38,7 +38,7 @@ namespace Core {
 
     public CardInfo FindFrame(sbyte id) {
       for (int i = 0; i < Frames.Length; i++) {
-        if (Frames [i].csn == id) {
+        if (Frames [i].Id == id) {
           return Frames [i];
         }
       }
@@ -49,7 +49,7 @@ namespace Core {
       LayerData layer = Parts [FrameIndices [frame]];
       for (int i = 0; i < layer.Flags.Length; i++) {
         CardInfo part = FindFrame(layer.Flags [i]);
-        painter.DrawImageAligned (Atlas, part.csp, part.csq, part.csr, part.css, 0, x + layer.Offsets [i], y + layer.Lengths [i], 0);
+        painter.DrawImageAligned (Atlas, part.X, part.Y, part.FrameWidth, part.FrameHeight, 0, x + layer.Offsets [i], y + layer.Lengths [i], 0);
       }
     }
   }

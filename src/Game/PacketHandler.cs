@@ -135,8 +135,8 @@ namespace Game
 						actor.Depth2 = packet.GetPayload().ReadInt16();
 						actor.Width = (short)(packet.GetPayload().ReadInt16() - actor.ScoreBase);
 						actor.Height = (short)(packet.GetPayload().ReadInt16() - actor.TimeLimit);
-						actor.btn = packet.GetPayload().ReadFlag();
-						if (actor.btn)
+						actor.IsEmpowered = packet.GetPayload().ReadFlag();
+						if (actor.IsEmpowered)
 						{
 							GemBoardScreen.GetInstance().bonusReady = true;
 						}

@@ -167,7 +167,7 @@ public class Actor : Walker
     {
       if (index < this.Inventory.GetCount())
       {
-        DrawableElement element = ItemCatalog.gdb(ItemCatalog.gdc(((Item) this.Inventory.GetAt(index)).dqe));
+        DrawableElement element = ItemCatalog.gdb(ItemCatalog.gdc(((Item) this.Inventory.GetAt(index)).SpriteId));
         if (element != null)
         {
           if ((int) this.State != 14 || element.scale == (short) 30 || element.scale == (short) 40 || element.scale == (short) 50)
@@ -248,7 +248,7 @@ public class Actor : Walker
       int count = this.Inventory.GetCount();
       for (int index = 0; index < count; ++index)
       {
-        DrawableElement element = ItemCatalog.gdb(ItemCatalog.gdc(((Item) this.Inventory.GetAt(index)).dqe));
+        DrawableElement element = ItemCatalog.gdb(ItemCatalog.gdc(((Item) this.Inventory.GetAt(index)).SpriteId));
         if (element != null && (int) element.scale != -1)
         {
           if ((int) element.scale == 40 && (int) this.FormId != 4)
@@ -306,7 +306,7 @@ public class Actor : Walker
     }
     int left = x + ((int) Actor.facingOffsets[(int) this.Layer] + iconShift);
     if ((int) this.BadgeFrame != -1)
-      DigitSprite.DrawTileScaled((int) this.BadgeFrame, (float) (left + (int) this.LabelWidth / 2 + 7 + ((int) this.SecondaryItem != -1 ? ItemCatalog.gde((int) this.SecondaryItem).csj.alz() : 0)), (float) (top + Fonts.CountFont.GetLineHeight() / 2) + 1.5f, 0, 3, graphics);
+      DigitSprite.DrawTileScaled((int) this.BadgeFrame, (float) (left + (int) this.LabelWidth / 2 + 7 + ((int) this.SecondaryItem != -1 ? ItemCatalog.gde((int) this.SecondaryItem).Image.alz() : 0)), (float) (top + Fonts.CountFont.GetLineHeight() / 2) + 1.5f, 0, 3, graphics);
     if ((int) this.SecondaryItem != -1)
       ItemCatalog.gcy(graphics, (int) this.SecondaryItem, left + (int) this.LabelWidth / 2 + 7, top + Controller.bpa / 2 + 1, 3);
     if (isDrawIcon)
@@ -1171,14 +1171,14 @@ public class Actor : Walker
       for (int i = 0; i < this.Inventory.GetCount() - 1; ++i)
       {
         Item first = (Item) this.Inventory.GetAt(i);
-        if (ItemCatalog.gdb(first.dqe) != null)
+        if (ItemCatalog.gdb(first.SpriteId) != null)
         {
           for (int j = i + 1; j < this.Inventory.GetCount(); ++j)
           {
             Item second = (Item) this.Inventory.GetAt(j);
-            if (ItemCatalog.gdb(second.dqe).spriteId == (short) -1)
+            if (ItemCatalog.gdb(second.SpriteId).spriteId == (short) -1)
               this.SortFailed = true;
-            if (ItemCatalog.gdb(second.dqe) != null && ItemCatalog.gdb(first.dqe).scale > ItemCatalog.gdb(second.dqe).scale)
+            if (ItemCatalog.gdb(second.SpriteId) != null && ItemCatalog.gdb(first.SpriteId).scale > ItemCatalog.gdb(second.SpriteId).scale)
             {
               this.Inventory.SetAt((object) first, j);
               this.Inventory.SetAt((object) second, i);
@@ -1206,7 +1206,7 @@ public class Actor : Walker
 
   public void ReplaceItem(Item it)
   {
-    DrawableElement element = ItemCatalog.gdb(it.dqe);
+    DrawableElement element = ItemCatalog.gdb(it.SpriteId);
     if (element == null || (int) element.tileId == -2 || (int) element.spriteId == -1)
       return;
     Item existing = ItemCatalog.gcy((int) element.scale, this.Inventory);
@@ -1222,10 +1222,10 @@ public class Actor : Walker
     for (int index = 0; index < this.Inventory.GetCount(); ++index)
     {
       Item item = (Item) this.Inventory.GetAt(index);
-      if (ItemCatalog.gdb(item.dqe) == null)
+      if (ItemCatalog.gdb(item.SpriteId) == null)
         break;
-      if ((int) ItemCatalog.gdb(item.dqe).scale == -1 && (int) ItemCatalog.gdc(item.dqe) == (int) item.dqe)
-        this.TargetItem = item.dqe;
+      if ((int) ItemCatalog.gdb(item.SpriteId).scale == -1 && (int) ItemCatalog.gdc(item.SpriteId) == (int) item.SpriteId)
+        this.TargetItem = item.SpriteId;
     }
   }
 
@@ -1270,7 +1270,7 @@ public class Actor : Walker
     for (int index = 0; index < this.Inventory.GetCount() - 1; ++index)
     {
       Item item = (Item) this.Inventory.GetAt(index);
-      if (newType == (int) ItemCatalog.gdb(item.dqe).scale)
+      if (newType == (int) ItemCatalog.gdb(item.SpriteId).scale)
       {
         this.Inventory.Remove((object) item);
         break;
@@ -1315,7 +1315,7 @@ public class Actor : Walker
     for (int index = 0; index < source.Inventory.GetCount(); ++index)
     {
       Item item = new Item();
-      item.dqe = ((Item) source.Inventory.GetAt(index)).dqe;
+      item.SpriteId = ((Item) source.Inventory.GetAt(index)).SpriteId;
       copy.AddItem(item);
     }
     return copy;
@@ -1332,7 +1332,7 @@ public class Actor : Walker
     for (int index = 0; index < source.Inventory.GetCount(); ++index)
     {
       Item item = new Item();
-      item.dqe = ((Item) source.Inventory.GetAt(index)).dqe;
+      item.SpriteId = ((Item) source.Inventory.GetAt(index)).SpriteId;
       copy.AddItem(item);
     }
     return copy;
@@ -1382,25 +1382,15 @@ public class Actor : Walker
   public int Rank;
   public bool IsEmpowered;
 
-  public bool btn { get { return this.IsEmpowered; } set { this.IsEmpowered = value; } }
-
   public int PositionX { get { return this.X; } set { this.X = value; } }
 
   public int PositionY { get { return this.Y; } set { this.Y = value; } }
 
   public sbyte CurrentId { get { return this.PowerLevel; } set { this.PowerLevel = value; } }
 
-  public sbyte bqp { get { return this.PowerLevel; } set { this.PowerLevel = value; } }
-
-  public sbyte fxq { get { return this.PowerLevel; } set { this.PowerLevel = value; } }
-
-  public string fxr { get { return this.Label2; } set { this.Label2 = value; } }
-
   public int[] bqm { get { return this.Stats; } set { this.Stats = value; } }
 
   public int[] Resources { get { return this.Stats; } set { this.Stats = value; } }
-
-  public ObjectList bqr { get { return this.Inventory; } set { this.Inventory = value; } }
 
   public int khp { get { return (int) this.PosX; } }
 

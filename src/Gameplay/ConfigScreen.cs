@@ -65,7 +65,7 @@ namespace Gameplay
 			timeFont = new Fonts(10, 2410294, 2410294, 0, false);
 			titleFont = new Fonts(10, 16715280, 16715280, 0, true);
 			summaryFont = new Fonts(10, 2720192, 2720192, 0, true);
-			summaryFont.avf = true;
+			summaryFont.Shadow = true;
 			highlightFont = new Fonts(10, 16584209, 16584209, 0, false);
 			Countdown = 0;
 			Request = new Game.MoveAgent();

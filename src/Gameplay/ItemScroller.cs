@@ -878,9 +878,9 @@ namespace Network
 		public void Draw(Core.GuiPainter g, short tile, int x, int y, int transform, int anchor)
 		{
 			Core.SpriteFrame frame = ItemCatalog.gdd((int)tile);
-			if (frame.csm != -1 || this.spriteId == -1)
+			if (frame.LastUsed != -1 || this.spriteId == -1)
 			{
-				g.DrawImageAligned(frame.csj, 0, 0, frame.csj.TileWidth(), frame.csj.TileHeight(), transform, x, y, anchor);
+				g.DrawImageAligned(frame.Image, 0, 0, frame.Image.TileWidth(), frame.Image.TileHeight(), transform, x, y, anchor);
 				return;
 			}
 			if (Core.GameScreen.FrameCounter % 200 == 10)
@@ -888,7 +888,7 @@ namespace Network
 				PacketSender4.GetInstance().SendShortQ(this.spriteId);
 				PacketSender4.GetInstance().SendShortR(tile);
 			}
-			if (frame.csm == -1)
+			if (frame.LastUsed == -1)
 			{
 				App.Dialogs.MessageWindow.CursorSprite.DrawTile(this.animFrame / 2, x, y, 3, g);
 				this.animFrame++;
@@ -906,9 +906,9 @@ namespace Network
 		public void Draw(Core.GuiPainter g, short tile, float x, float y, int transform, int anchor)
 		{
 			Core.SpriteFrame frame = ItemCatalog.gdd((int)tile);
-			if (frame.csm != -1 || this.spriteId == -1)
+			if (frame.LastUsed != -1 || this.spriteId == -1)
 			{
-				g.aoq(frame.csj, 0f, 0f, (float)frame.csj.TileWidth(), (float)frame.csj.TileHeight(), transform, x, y, anchor, 0);
+				g.aoq(frame.Image, 0f, 0f, (float)frame.Image.TileWidth(), (float)frame.Image.TileHeight(), transform, x, y, anchor, 0);
 				return;
 			}
 			if (Core.GameScreen.FrameCounter % 200 == 10)
@@ -916,7 +916,7 @@ namespace Network
 				PacketSender4.GetInstance().SendShortQ(this.spriteId);
 				PacketSender4.GetInstance().SendShortR(tile);
 			}
-			if (frame.csm == -1)
+			if (frame.LastUsed == -1)
 			{
 				App.Dialogs.MessageWindow.CursorSprite.DrawTile(this.animFrame / 2, (int)x, (int)y, 3, g);
 				this.animFrame++;
@@ -970,7 +970,7 @@ namespace Game
 			if ((int)this.tileIndex == (int)tileRenderer.TileIds[0])
 			{
 				Core.CardInfo info = Network.ItemCatalog.gbs[(int)tileRenderer.TileIds[0]];
-				g.DrawImageAligned(Network.ItemCatalog.gdb((int)this.overlayTile).bwd, (int)info.csp, (int)info.csq, (int)info.csr, (int)info.css, transform, x, y, anchor);
+				g.DrawImageAligned(Network.ItemCatalog.gdb((int)this.overlayTile).Image, (int)info.X, (int)info.Y, (int)info.FrameWidth, (int)info.FrameHeight, transform, x, y, anchor);
 				return;
 			}
 			tileRenderer.Draw(g, x, y, anchor);
@@ -981,13 +981,13 @@ namespace Game
 			if (tileRenderer.TileIds[index] < Network.ItemCatalog.gbs.Length)
 			{
 				Core.CardInfo info = Network.ItemCatalog.gbs[(int)tileRenderer.TileIds[index]];
-				Network.ItemCatalog.gcy(g, (int)this.overlayTile, (int)info.csp, (int)info.csq, (int)info.csr, (int)info.css, (float)(x + (int)(tileRenderer.TileOffsetsX[index] - ((layer == App.Core.Walker.BaseLayer) ? (tileRenderer.TileOffsetsX[index] * 2 + info.csr) : 0))), (float)(y + (int)tileRenderer.TileOffsetsY[index]), layer, 0);
+				Network.ItemCatalog.gcy(g, (int)this.overlayTile, (int)info.X, (int)info.Y, (int)info.FrameWidth, (int)info.FrameHeight, (float)(x + (int)(tileRenderer.TileOffsetsX[index] - ((layer == App.Core.Walker.BaseLayer) ? (tileRenderer.TileOffsetsX[index] * 2 + info.FrameWidth) : 0))), (float)(y + (int)tileRenderer.TileOffsetsY[index]), layer, 0);
 				return;
 			}
 			Core.SpriteFrame frame = Network.ItemCatalog.gdd((int)tileRenderer.TileIds[index]);
-			if (frame.csm != -1)
+			if (frame.LastUsed != -1)
 			{
-				Network.ItemCatalog.gcy(g, (int)this.overlayTile, 0, 0, frame.csj.TileWidth(), frame.csj.TileHeight(), layer, (float)(x + (int)(tileRenderer.TileOffsetsX[index] - ((layer == App.Core.Walker.BaseLayer) ? (tileRenderer.TileOffsetsX[index] * 2 + frame.csj.TileWidth()) : 0))), y + (int)tileRenderer.TileOffsetsY[index], 0);
+				Network.ItemCatalog.gcy(g, (int)this.overlayTile, 0, 0, frame.Image.TileWidth(), frame.Image.TileHeight(), layer, (float)(x + (int)(tileRenderer.TileOffsetsX[index] - ((layer == App.Core.Walker.BaseLayer) ? (tileRenderer.TileOffsetsX[index] * 2 + frame.Image.TileWidth()) : 0))), y + (int)tileRenderer.TileOffsetsY[index], 0);
 			}
 		}
 		public short overlayTile;

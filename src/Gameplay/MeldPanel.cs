@@ -44,7 +44,7 @@ namespace Gameplay
 		{
 			if (GameScreen.CurrentScene!=this) this.PreviousScreen=GameScreen.CurrentScene;
 			base.Show();
-			PacketSender4.GetInstance().SendIntQ(GameBootstrap.Connection.fxq);
+			PacketSender4.GetInstance().SendIntQ(GameBootstrap.Connection.PowerLevel);
 		}
 		public void Initialize()
 		{
@@ -285,10 +285,10 @@ namespace Gameplay
 					int badgeWidth=Hud.dlt[0].TileWidth();
 					painter.DrawImageAt(Hud.dlt[0], x+6, y+Hud.dls[0].TileHeight()-6-2, 0);
 					int span=badgeWidth;
-					if (span>=(Hud.dlz.cmr<<1)) {
+					if (span>=(Hud.dlz.TileWidth<<1)) {
 						Hud.dlz.cmy(0, x+6, y+Hud.dls[0].TileHeight()-6-2, 0, painter);
-						Hud.dlz.cmy(1, x+6+span-Hud.dlz.cmr, y+Hud.dls[0].TileHeight()-6-2, 0, painter);
-						painter.DrawTextureFlippedInt(Hud.dlt[1], x+6+Hud.dlz.cmr, y+Hud.dls[0].TileHeight()-6-2, span - (Hud.dlz.cmr << 1), Hud.dlt[1].TileHeight(), 0);
+						Hud.dlz.cmy(1, x+6+span-Hud.dlz.TileWidth, y+Hud.dls[0].TileHeight()-6-2, 0, painter);
+						painter.DrawTextureFlippedInt(Hud.dlt[1], x+6+Hud.dlz.TileWidth, y+Hud.dls[0].TileHeight()-6-2, span - (Hud.dlz.TileWidth << 1), Hud.dlt[1].TileHeight(), 0);
 					}
 				}
 			}

@@ -92,8 +92,8 @@ namespace Network
             {
                 if(renderer.spriteId > 4000)
                 {
-                    firstCard.csw = ItemCatalog.gdd(renderer.TileIds[3]).csj;
-                    secondCard.csw = ItemCatalog.gdd(renderer.TileIds[14]).csj;
+                    firstCard.Image = ItemCatalog.gdd(renderer.TileIds[3]).Image;
+                    secondCard.Image = ItemCatalog.gdd(renderer.TileIds[14]).Image;
                 }
                 else
                 {

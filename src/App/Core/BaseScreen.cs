@@ -61,12 +61,12 @@ public abstract class BaseScreen : Controller
 		}
 		if ((!Main.sessionGame.IsConnected() && !Main.sessionData.IsConnected()) || GameScreen.CurrentScene == LoadingScreen.GetInstance() || GameScreen.CurrentScene == LoginScreen.GetInstance())
 		{
-			Fonts.Default.DrawText(painter, StringResources.ray(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb, GameScreen.SelectedSlot.bqc);
+			Fonts.Default.DrawText(painter, StringResources.ray(), GameScreen.SelectedSlot.X, GameScreen.SelectedSlot.Y, GameScreen.SelectedSlot.Z);
 		}
 		else if (GameScreen.CurrentScene == ScrollScreen.Instance)
 		{
-			Fonts.Default.DrawText(painter, Main.sessionGame.fbo ?? StringResources.GetString5(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb, GameScreen.SelectedSlot.bqc);
-			Fonts.Default.DrawText(painter, Main.sessionData.fbo ?? StringResources.GetString5(), GameScreen.SelectedSlot.bqa, GameScreen.SelectedSlot.bqb + Fonts.Default.GetLineHeight(), GameScreen.SelectedSlot.bqc);
+			Fonts.Default.DrawText(painter, Main.sessionGame.fbo ?? StringResources.GetString5(), GameScreen.SelectedSlot.X, GameScreen.SelectedSlot.Y, GameScreen.SelectedSlot.Z);
+			Fonts.Default.DrawText(painter, Main.sessionData.fbo ?? StringResources.GetString5(), GameScreen.SelectedSlot.X, GameScreen.SelectedSlot.Y + Fonts.Default.GetLineHeight(), GameScreen.SelectedSlot.Z);
 		}
 		if (GameScreen.CurrentScene == MainScene.jaw() && MainScene.pendingSceneId == 29)
 		{

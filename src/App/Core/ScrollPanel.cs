@@ -215,12 +215,12 @@ public class ScrollPanel: Controller{
 	public void SetItems( ObjectList list ){
 		items = list;
 		currentList = 0;
-		rows = PathWalker.LoadSprite( (short)((PageData) list.GetAt( currentList )).SpriteIds[0] ).css / panelHeight;
+		rows = PathWalker.LoadSprite( (short)((PageData) list.GetAt( currentList )).SpriteIds[0] ).FrameHeight / panelHeight;
 		columns = ((PageData) list.GetAt( currentList )).SpriteIds.Length / rows;
 		
 		//for touch screen
 		tabOverscroll = panelWidth - 5;
-		tabScrollMax = ((PathWalker.LoadSprite( (short)((PageData) list.GetAt( currentList )).SpriteIds[0] ).csr * columns) - panelWidth);
+		tabScrollMax = ((PathWalker.LoadSprite( (short)((PageData) list.GetAt( currentList )).SpriteIds[0] ).FrameWidth * columns) - panelWidth);
 		if( tabScrollMax < 0) tabScrollMax = 0;
 		tabScroll = tabScrollTarget = 0;
 		

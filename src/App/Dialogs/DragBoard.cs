@@ -20,7 +20,7 @@ namespace App.Dialogs
 
 			public void Execute()
 			{
-				PacketSender4.GetInstance().SendIntPairAlt(record.drb, (MainScene.iyh != null) ? MainScene.iyh.fxq : -1);
+				PacketSender4.GetInstance().SendIntPairAlt(record.drb, (MainScene.iyh != null) ? MainScene.iyh.PowerLevel : -1);
 			}
 		}
 
@@ -36,7 +36,7 @@ namespace App.Dialogs
 
 			public override void Render(GuiPainter a2, int b, int c)
 			{
-				a2.DrawImageAt(ItemCatalog.gde((short)IconId).csj, b, c, 3);
+				a2.DrawImageAt(ItemCatalog.gde((short)IconId).Image, b, c, 3);
 			}
 		}
 

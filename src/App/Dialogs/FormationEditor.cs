@@ -183,7 +183,7 @@ public class FormationEditor : BaseScreen {
 		for (int k = 0; k < source.GetCount (); k++) {
 			SlotMatcher matcher = new SlotMatcher ();
 			Item entry = (Item)source.GetAt (k);
-			DrawableElement element = ItemCatalog.gdb (entry.dqe);
+			DrawableElement element = ItemCatalog.gdb (entry.SpriteId);
 			matcher.slotName = StringResources.GetString5 ();
 			ObjectList target = null;
 			if (element != null) {
@@ -283,11 +283,11 @@ public class FormationEditor : BaseScreen {
 	public void CommitLayout () {
 		for (int k = 0; k < GameBootstrap.Roster.GetCount (); k++) {
 			Item member = (Item)GameBootstrap.Roster.GetAt (k);
-			DrawableElement element = ItemCatalog.gdb (member.dqe);
+			DrawableElement element = ItemCatalog.gdb (member.SpriteId);
 			if (element != null && element.spriteId == -1) {
 				return;
 			}
-			if (ItemCatalog.gdc (member.dqe) != member.dqe) {
+			if (ItemCatalog.gdc (member.SpriteId) != member.SpriteId) {
 				GameBootstrap.Roster.Remove (member);
 			}
 		}
@@ -298,11 +298,11 @@ public class FormationEditor : BaseScreen {
 			int skipped = 0;
 			for (int x = 0; x < GameBootstrap.Roster.GetCount (); x++) {
 				Item entry = (Item)GameBootstrap.Roster.GetAt (x);
-				if (QuickBar.GetInstance ().ContainsItem (entry.dqe)) {
+				if (QuickBar.GetInstance ().ContainsItem (entry.SpriteId)) {
 					skipped++;
 				}
-				if (entry.dqe == this.targetKey) {
-					ItemCatalog.gdb (entry.dqe);
+				if (entry.SpriteId == this.targetKey) {
+					ItemCatalog.gdb (entry.SpriteId);
 					row = x - skipped;
 					this.resumeOnOpen = false;
 					break;
@@ -768,7 +768,7 @@ public class FormationEditor : BaseScreen {
 		}
 
 		public override void Render (GuiPainter painter, int x, int y) {
-			if (ItemCatalog.gde ((short)this.item.dra).csm != -1) {
+			if (ItemCatalog.gde ((short)this.item.dra).LastUsed != -1) {
 				ItemCatalog.gcy (painter, this.item.dra, x, y, 3);
 				return;
 			}
@@ -793,7 +793,7 @@ public class FormationEditor : BaseScreen {
 		}
 
 		public override void Render (GuiPainter painter, int x, int y) {
-			if (ItemCatalog.gde ((short)this.item.dra).csm != -1) {
+			if (ItemCatalog.gde ((short)this.item.dra).LastUsed != -1) {
 				ItemCatalog.gcy (painter, this.item.dra, x, y, 3);
 				return;
 			}

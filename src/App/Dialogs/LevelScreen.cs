@@ -394,7 +394,7 @@ namespace App.Dialogs {
         int worldX = (int)(GameScreen.PointerX / Controller.Scale + CameraViewport.GetShared().ViewX);
         int worldY = (int)(GameScreen.PointerY / Controller.Scale + CameraViewport.GetShared().ViewY);
         ObjectDefinition definition = (ObjectDefinition)ItemCatalog.gcj.GetAt(placingDefinitionIndex);
-        TextureImage image = ItemCatalog.gde(definition.SpriteId).csj;
+        TextureImage image = ItemCatalog.gde(definition.SpriteId).Image;
         if (worldX > placeX + definition.OffsetX && worldX < placeX + definition.OffsetX + image.TileWidth() && worldY > placeY + definition.OffsetY && worldY < placeY + definition.OffsetY + image.TileHeight()) {
           isPressing = true;
           dragStartX = placeX;
@@ -414,7 +414,7 @@ namespace App.Dialogs {
         if (GameScreen.IsTouchActive) {
           if (TrigMath.Abs(GameScreen.GetDragDeltaX()) > 10 || TrigMath.Abs(GameScreen.GetDragDeltaY()) > 10) {
             ObjectDefinition dragged = (ObjectDefinition)ItemCatalog.gcj.GetAt(placingDefinitionIndex);
-            TextureImage draggedImage = ItemCatalog.gde(dragged.SpriteId).csj;
+            TextureImage draggedImage = ItemCatalog.gde(dragged.SpriteId).Image;
             if (confirmPressed == 1 && !GameScreen.PointInRectInt(placeX + dragged.OffsetX - handleSheet.TileWidth - handleSheet.TileWidth / 2 - 3 - (int)CameraViewport.GetShared().ViewX, placeY + dragged.OffsetY - handleSheet.TileHeight - handleSheet.TileHeight / 2 - 3 - (int)CameraViewport.GetShared().ViewY, 32, 32)) {
               confirmPressed = 0;
             } else if (cancelPressed == 1 && !GameScreen.PointInRectInt(placeX + dragged.OffsetX + draggedImage.TileWidth() + handleSheet.TileWidth - handleSheet.TileWidth / 2 - 3 - (int)CameraViewport.GetShared().ViewX, placeY + dragged.OffsetY - handleSheet.TileHeight - handleSheet.TileHeight / 2 - 3 - (int)CameraViewport.GetShared().ViewY, 32, 32)) {
@@ -457,7 +457,7 @@ namespace App.Dialogs {
               definition = ItemCatalog.GetDefinition(unit.TypeId);
             }
             SpriteFrame frame = ItemCatalog.gde(definition.SpriteId);
-            if (frame.csm != -1 && GameScreen.PointInRectInt((int)((unit.X + definition.OffsetX - CameraViewport.GetShared().ViewX) * Controller.Scale), (int)((unit.Y + definition.OffsetY - CameraViewport.GetShared().ViewY) * Controller.Scale), (int)(frame.csj.TileWidth() * Controller.Scale), (int)(frame.csj.TileHeight() * Controller.Scale))) {
+            if (frame.LastUsed != -1 && GameScreen.PointInRectInt((int)((unit.X + definition.OffsetX - CameraViewport.GetShared().ViewX) * Controller.Scale), (int)((unit.Y + definition.OffsetY - CameraViewport.GetShared().ViewY) * Controller.Scale), (int)(frame.Image.TileWidth() * Controller.Scale), (int)(frame.Image.TileHeight() * Controller.Scale))) {
               GameScreen.IsTouchBegan = false;
               isPressing = true;
               selectedUnitIndex = i;
@@ -476,10 +476,10 @@ namespace App.Dialogs {
             definition = ItemCatalog.GetDefinition(selected.TypeId);
           }
           SpriteFrame frame = ItemCatalog.gde(definition.SpriteId);
-          if (frame.csm == -1) {
+          if (frame.LastUsed == -1) {
             return;
           }
-          if (GameScreen.PointInRectInt((int)((selected.X + definition.OffsetX - CameraViewport.GetShared().ViewX) * Controller.Scale), (int)((selected.Y + definition.OffsetY - CameraViewport.GetShared().ViewY) * Controller.Scale), (int)(frame.csj.TileWidth() * Controller.Scale), (int)(frame.csj.TileHeight() * Controller.Scale))) {
+          if (GameScreen.PointInRectInt((int)((selected.X + definition.OffsetX - CameraViewport.GetShared().ViewX) * Controller.Scale), (int)((selected.Y + definition.OffsetY - CameraViewport.GetShared().ViewY) * Controller.Scale), (int)(frame.Image.TileWidth() * Controller.Scale), (int)(frame.Image.TileHeight() * Controller.Scale))) {
             dragStartX = selected.X;
             dragStartY = selected.Y;
             isPressing = true;
@@ -739,7 +739,7 @@ namespace App.Dialogs {
         painter.DrawOutline(unit.X + 12 - 2 + 1, unit.Y + 12 - 2 + 1, 3f, 3f);
       } else if (isPlacingUnit && placingDefinitionIndex != -1) {
         ObjectDefinition definition = (ObjectDefinition)ItemCatalog.gcj.GetAt(placingDefinitionIndex);
-        TextureImage image = ItemCatalog.gde(definition.SpriteId).csj;
+        TextureImage image = ItemCatalog.gde(definition.SpriteId).Image;
         painter.DrawImageAt(image, placeX + definition.OffsetX, placeY + definition.OffsetY, 0);
         handleSheet.DrawTileScaled(0, placeX + definition.OffsetX - handleSheet.TileWidth, placeY + definition.OffsetY - handleSheet.TileHeight, 0, 3, painter);
         handleSheet.DrawTileScaled(1, placeX + definition.OffsetX + image.TileWidth() + handleSheet.TileWidth, placeY + definition.OffsetY - handleSheet.TileHeight, 0, 3, painter);
@@ -1179,7 +1179,7 @@ namespace App.Dialogs {
       Resources2.ihl().igc = true;
       Resources2.WaitingList = matching;
       Resources2.ihl().ihm();
-      Resources2.ihl().ifq = new DrawCommand(StringTable.Text042, 2, this);
+      Resources2.ihl().ItemDown = new DrawCommand(StringTable.Text042, 2, this);
     }
 
     public void SelectUnitType(int kind) {

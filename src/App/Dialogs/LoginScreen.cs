@@ -267,7 +267,7 @@ namespace App.Dialogs {
                 this.rememberButton = new DrawCommand(StringTable.Text162, 2);
                 this.closeExtrasButton = new DrawCommand(StringTable.Text385, 5, this.panelX + this.panelWidth - BaseScreen.SlotSize / 2 - 30, this.panelY + this.panelHeight - Controller.Stage / 2);
                 this.menuActionButton = new DrawCommand(StringTable.Text042, 104);
-                this.linkButton = new DrawCommand(StringResources.rkn(), 6, GameScreen.Slots[2].bqa + BaseScreen.SlotSize / 2, GameScreen.ViewHeight - 3 - Controller.Stage);
+                this.linkButton = new DrawCommand(StringResources.rkn(), 6, GameScreen.Slots[2].X + BaseScreen.SlotSize / 2, GameScreen.ViewHeight - 3 - Controller.Stage);
                 string bV = Network2.mrg(StringResources.oyw());
                 if (bV != null)
                     this.titleImage = TextureImage.FromBytes(Convert.FromBase64String(bV));
@@ -770,12 +770,12 @@ namespace App.Dialogs {
                     this.HandleLobbyInput();
                 }
                 else {
-                    if (GameScreen.IsTouchBegan && GameScreen.IsPointInRectInt(this.toolbarX - 10, this.toolbarY, Fonts.TitleFont.MeasureWidth(StringTable.Text179) + HudRenderer.CheckboxSprite.cmr + 5, 35)) {
+                    if (GameScreen.IsTouchBegan && GameScreen.IsPointInRectInt(this.toolbarX - 10, this.toolbarY, Fonts.TitleFont.MeasureWidth(StringTable.Text179) + HudRenderer.CheckboxSprite.TileWidth + 5, 35)) {
                         this.isTogglePressed = true;
                         GameScreen.IsTouchBegan = false;
                     }
                     if (this.isTogglePressed && GameScreen.IsDragging) {
-                        if (GameScreen.PointInRectInt(this.toolbarX - 10, this.toolbarY, Fonts.TitleFont.MeasureWidth(StringTable.Text179) + HudRenderer.CheckboxSprite.cmr + 5, 35)) {
+                        if (GameScreen.PointInRectInt(this.toolbarX - 10, this.toolbarY, Fonts.TitleFont.MeasureWidth(StringTable.Text179) + HudRenderer.CheckboxSprite.TileWidth + 5, 35)) {
                             GameScreen.IsDragging = false;
                             this.isTogglePressed = false;
                             this.ToggleMode();

@@ -694,7 +694,7 @@ namespace App.Dialogs
 					}
 					return;
 				}
-				DrawableElement element = ItemCatalog.gdb(item.dqe);
+				DrawableElement element = ItemCatalog.gdb(item.SpriteId);
 				if (element != null)
 				{
 					element.Draw(painter, x, y, 0, 3);
@@ -711,7 +711,7 @@ namespace App.Dialogs
 				{
 					return;
 				}
-				DrawableElement element = ItemCatalog.gdb(item.dqe);
+				DrawableElement element = ItemCatalog.gdb(item.SpriteId);
 				if (element == null)
 				{
 					return;
@@ -751,7 +751,7 @@ namespace App.Dialogs
 					return;
 				}
 				Item item = (Item)items.GetAt(index);
-				NetworkSender.GetInstance().SendEquip(item.dqe, mode, wear ? argument : 0);
+				NetworkSender.GetInstance().SendEquip(item.SpriteId, mode, wear ? argument : 0);
 				GameScreen.OpenWaitBox();
 			}
 		}

@@ -280,7 +280,7 @@ namespace App.Dialogs
 				ResourceInfo selected = (ResourceInfo)matches.GetAt(Index);
 				if ((sbyte)categories.GetAt(Page) == 1)
 				{
-					NativePlatform.Purchase(selected.Version, GameBootstrap.Connection.fxr, GameBootstrap.ClientId);
+					NativePlatform.Purchase(selected.Version, GameBootstrap.Connection.Label2, GameBootstrap.ClientId);
 				}
 				if ((sbyte)categories.GetAt(Page) == 4)
 				{
@@ -678,9 +678,9 @@ namespace App.Dialogs
 
 		public static void SubmitIfLoggedIn(string product, string transaction, string receipt)
 		{
-			if (GameBootstrap.Connection != null && !GameBootstrap.Connection.fxr.Equals(StringResources.GetString5()))
+			if (GameBootstrap.Connection != null && !GameBootstrap.Connection.Label2.Equals(StringResources.GetString5()))
 			{
-				PostForm(GameBootstrap.Connection.fxr, product, transaction, receipt);
+				PostForm(GameBootstrap.Connection.Label2, product, transaction, receipt);
 			}
 		}
 
@@ -693,7 +693,7 @@ namespace App.Dialogs
 			List<IMultipartFormSection> multipartFormSections = new List<IMultipartFormSection>();
 			multipartFormSections.Add(new MultipartFormDataSection(StringResources.GetString121(), UnityWebRequest.EscapeURL(message), StringResources.rno()));
 			multipartFormSections.Add(new MultipartFormDataSection(StringResources.rnp(), StringResources.GetString58()));
-			multipartFormSections.Add(new MultipartFormDataSection(StringResources.rnq(), GameBootstrap.Connection.fxr));
+			multipartFormSections.Add(new MultipartFormDataSection(StringResources.rnq(), GameBootstrap.Connection.Label2));
 			multipartFormSections.Add(new MultipartFormDataSection(StringResources.rnr(), StringResources.GetString190()));
 			request = UnityWebRequest.Post(ServerUrl, multipartFormSections);
 			request.SendWebRequest();

@@ -5,7 +5,7 @@ using Network;
 
 namespace App.Dialogs
 {
-	// The list of players whose houses can be visited (LevelScreen.ReturnToLevelList fills WaitingList and the "Select" command ifq),
+	// The list of players whose houses can be visited (LevelScreen.ReturnToLevelList fills WaitingList and the "Select" command ItemDown),
 	// and the pictures of its pages, which HudRenderer loads.
 	public class Resources2 : BaseScreen
 	{
@@ -44,9 +44,6 @@ namespace App.Dialogs
 		private int panelWidth;
 		private int panelHeight;
 		private int rowHeight;
-
-		// the "Select" command, on the middle soft key
-		public DrawCommand ifq { get { return ItemDown; } set { ItemDown = value; } }
 
 		public static Resources2 ihl()
 		{

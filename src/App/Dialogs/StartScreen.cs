@@ -35,22 +35,22 @@ namespace App.Dialogs
 
 		public override void Show()
 		{
-			GameBootstrap.Connection.bqr = new ObjectList();
+			GameBootstrap.Connection.Inventory = new ObjectList();
 			GameBootstrap.Connection.Layer = Walker.DefaultLayer;
 			RebuildItemLists();
 			this.ItemDown = new DrawCommand(StringTable.Text201, 0);
 			this.ItemUp = new DrawCommand(StringTable.ToTitleCaseText(StringTable.Text330), 1);
 			Item A_ = new Item();
-			A_.dqe = ((TileRenderer)tier10Items.GetAt(0)).spriteId;
+			A_.SpriteId = ((TileRenderer)tier10Items.GetAt(0)).spriteId;
 			GameBootstrap.Connection.AddItem(A_);
 			Item A_2 = new Item();
-			A_2.dqe = ((TileRenderer)tier20Items.GetAt(0)).spriteId;
+			A_2.SpriteId = ((TileRenderer)tier20Items.GetAt(0)).spriteId;
 			GameBootstrap.Connection.AddItem(A_2);
 			Item A_3 = new Item();
-			A_3.dqe = 4;
+			A_3.SpriteId = 4;
 			GameBootstrap.Connection.AddItem(A_3);
 			Item A_4 = new Item();
-			A_4.dqe = ((TileRenderer)tier50Items.GetAt(0)).spriteId;
+			A_4.SpriteId = ((TileRenderer)tier50Items.GetAt(0)).spriteId;
 			GameBootstrap.Connection.AddItem(A_4);
 			GameBootstrap.Connection.AddItem(new Item(0));
 			GameBootstrap.Connection.SortItems();
@@ -95,7 +95,7 @@ namespace App.Dialogs
 
 		public void RebuildItemLists()
 		{
-			GameBootstrap.Connection.bqp = layoutMode;
+			GameBootstrap.Connection.PowerLevel = layoutMode;
 			if (tier50Items != null)
 			{
 				tier50Items.Clear();
@@ -212,10 +212,10 @@ namespace App.Dialogs
 			{
 				tier10Index += A_1;
 			}
-			for (int i = 0; i < GameBootstrap.Connection.bqr.GetCount(); i++)
+			for (int i = 0; i < GameBootstrap.Connection.Inventory.GetCount(); i++)
 			{
-				Item hi = (Item)GameBootstrap.Connection.bqr.GetAt(i);
-				TileRenderer bx = (TileRenderer)ItemCatalog.gdb(hi.dqe);
+				Item hi = (Item)GameBootstrap.Connection.Inventory.GetAt(i);
+				TileRenderer bx = (TileRenderer)ItemCatalog.gdb(hi.SpriteId);
 				switch (A_2)
 				{
 				case 0:
@@ -229,7 +229,7 @@ namespace App.Dialogs
 					}
 					if (bx.scale == 50 && tier50Items.GetCount() != 0 && tier50Index < tier50Items.GetCount())
 					{
-						hi.dqe = ((TileRenderer)tier50Items.GetAt(tier50Index)).spriteId;
+						hi.SpriteId = ((TileRenderer)tier50Items.GetAt(tier50Index)).spriteId;
 					}
 					break;
 				case 1:
@@ -243,7 +243,7 @@ namespace App.Dialogs
 					}
 					if (bx.scale == 20 && tier20Items.GetCount() != 0 && tier20Index < tier20Items.GetCount())
 					{
-						hi.dqe = ((TileRenderer)tier20Items.GetAt(tier20Index)).spriteId;
+						hi.SpriteId = ((TileRenderer)tier20Items.GetAt(tier20Index)).spriteId;
 					}
 					break;
 				case 2:
@@ -257,7 +257,7 @@ namespace App.Dialogs
 					}
 					if (bx.scale == 10 && tier10Items.GetCount() != 0 && tier10Index < tier10Items.GetCount())
 					{
-						hi.dqe = ((TileRenderer)tier10Items.GetAt(tier10Index)).spriteId;
+						hi.SpriteId = ((TileRenderer)tier10Items.GetAt(tier10Index)).spriteId;
 					}
 					break;
 				}
@@ -301,21 +301,21 @@ namespace App.Dialogs
 
 		private void ApplyFilter()
 		{
-			for (int i = 0; i < GameBootstrap.Connection.bqr.GetCount(); i++)
+			for (int i = 0; i < GameBootstrap.Connection.Inventory.GetCount(); i++)
 			{
-				Item hi = (Item)GameBootstrap.Connection.bqr.GetAt(i);
-				TileRenderer bx = (TileRenderer)ItemCatalog.gdb(hi.dqe);
+				Item hi = (Item)GameBootstrap.Connection.Inventory.GetAt(i);
+				TileRenderer bx = (TileRenderer)ItemCatalog.gdb(hi.SpriteId);
 				if (bx.scale == 50 && tier50Items.GetCount() != 0 && this.filterIndex < tier50Items.GetCount())
 				{
-					hi.dqe = ((TileRenderer)tier50Items.GetAt(filterIndex)).spriteId;
+					hi.SpriteId = ((TileRenderer)tier50Items.GetAt(filterIndex)).spriteId;
 				}
 				if (bx.scale == 20 && tier20Items.GetCount() != 0 && this.filterIndex < tier20Items.GetCount())
 				{
-					hi.dqe = ((TileRenderer)tier20Items.GetAt(filterIndex)).spriteId;
+					hi.SpriteId = ((TileRenderer)tier20Items.GetAt(filterIndex)).spriteId;
 				}
 				if (bx.scale == 10 && tier10Items.GetCount() != 0 && this.filterIndex < tier10Items.GetCount())
 				{
-					hi.dqe = ((TileRenderer)tier10Items.GetAt(filterIndex)).spriteId;
+					hi.SpriteId = ((TileRenderer)tier10Items.GetAt(filterIndex)).spriteId;
 				}
 			}
 			GameBootstrap.Connection.SortItems();
@@ -338,7 +338,7 @@ namespace App.Dialogs
 		{
 			Fonts.BodyFont.DrawText(A_1, StringTable.Text126 + StringResources.GetString78(), A_2 - Fonts.BodyFont.MeasureWidth(StringTable.Text127) / 2, A_3 + 5, 0);
 			Fonts.BodyFont.DrawText(A_1, StringTable.Text128, A_2 - Fonts.BodyFont.MeasureWidth(StringTable.Text127) / 2, A_3 + 15, 0);
-			HudRenderer.CheckboxSprite.cmy(StartScreen.musicEnabled ? 1 : 0, A_2 - Fonts.BodyFont.MeasureWidth(StringTable.Text127) / 2 - HudRenderer.CheckboxSprite.cmr / 2 - 5, A_3 + HudRenderer.CheckboxSprite.cms / 2 + 5, 3, A_1);
+			HudRenderer.CheckboxSprite.cmy(StartScreen.musicEnabled ? 1 : 0, A_2 - Fonts.BodyFont.MeasureWidth(StringTable.Text127) / 2 - HudRenderer.CheckboxSprite.TileWidth / 2 - 5, A_3 + HudRenderer.CheckboxSprite.TileHeight / 2 + 5, 3, A_1);
 		}
 
 		public void HandleClick(int A_1, int A_2)
@@ -356,7 +356,7 @@ namespace App.Dialogs
 						GameBootstrap.OpenUrl(StringResources.rrl());
 					}
 				}
-				if (GameScreen.PointInRectInt(A_1 - Fonts.BodyFont.MeasureWidth(StringTable.Text127) / 2 - HudRenderer.CheckboxSprite.cmr - 5, A_2 + 5, HudRenderer.CheckboxSprite.cmr, HudRenderer.CheckboxSprite.cms))
+				if (GameScreen.PointInRectInt(A_1 - Fonts.BodyFont.MeasureWidth(StringTable.Text127) / 2 - HudRenderer.CheckboxSprite.TileWidth - 5, A_2 + 5, HudRenderer.CheckboxSprite.TileWidth, HudRenderer.CheckboxSprite.TileHeight))
 				{
 					StartScreen.musicEnabled = !StartScreen.musicEnabled;
 				}

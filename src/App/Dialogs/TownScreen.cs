@@ -1881,7 +1881,7 @@ namespace App.Dialogs
                         a.DrawTextureFlippedInt(Gameplay.Hud.dls[2], GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i - 4, GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 3 + 20 - 4, 25, 25, 0);
                     }
                     SpriteFrame frame = ItemCatalog.gde(((UnitTypeData)Events.hnw.GetAt(i)).Range);
-                    a.DrawImageAt(frame.csj, (float)(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 3 + 20), 0);
+                    a.DrawImageAt(frame.Image, (float)(GameScreen.ScreenWidth / 2 - GameScreen.ScreenWidth / 3 + 11 + 6 + 30 * i), (float)(GameScreen.ScreenHeight / 2 - GameScreen.ScreenHeight * 2 / 5 + Fonts.TitleFont.GetLineHeight() + 3 + 20), 0);
                 }
                 int total = 0;
                 int filtered = 0;
@@ -2671,7 +2671,7 @@ namespace App.Dialogs
                 }
                 if (marker != null)
                 {
-                    GameScreen.AddEffectWithSprite(amount, marker.X, marker.Y - 25, -1, ItemCatalog.gde(unitType.PrimaryTarget).csj, -1);
+                    GameScreen.AddEffectWithSprite(amount, marker.X, marker.Y - 25, -1, ItemCatalog.gde(unitType.PrimaryTarget).Image, -1);
                 }
                 NotificationService.GetInstance().Show((int)(unit.UnitType + 100), new TimeSpan(unitType.LifetimeMinutes, 0, 0), StringResources.otf(), StringTable.Text311 + StringResources.GetString78() + unitType.Texture);
             }
@@ -4180,7 +4180,7 @@ namespace App.Dialogs
                 TownScreen.Instance.BeginAction((this.item.Category == 7) ? (sbyte)3 : this.item.Category, (int)this.item.Level, TownScreen.pendingItemId);
                 PacketSender3.GetInstance().SendIntTripleCode65(TownScreen.activeCityId, this.slot, (int)this.item.Level);
                 TileOverlay cell = (TileOverlay)TownScreen.mapCells.GetAt(this.slot);
-                GameScreen.Effects.Add(new FloatingText(cell.X, cell.Y, 0, -1, Events.hob(this.item.ImageId).csj, 1, -1, -1));
+                GameScreen.Effects.Add(new FloatingText(cell.X, cell.Y, 0, -1, Events.hob(this.item.ImageId).Image, 1, -1, -1));
                 if (this.item.Category == 3)
                 {
                     cell.IsPlayingHold = true;
@@ -5232,7 +5232,7 @@ namespace App.Dialogs
                 ObjectData recipe = Events.hoc(TownScreen.levelId);
                 Item item = TownScreen.FindItemDef((int)recipe.Y);
                 Events.hob(a, (int)item.ImageId, GameScreen.HudPanel.ViewHeight / 2, Gameplay.Hud.djz / 2 - 30, 3);
-                Fonts.BodyFont.DrawText(a, recipe.Name, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 2 - 30 + 5 + (Events.hob(item.ImageId).csl) / 2 + Controller.bpa + 2), 2);
+                Fonts.BodyFont.DrawText(a, recipe.Name, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 2 - 30 + 5 + (Events.hob(item.ImageId).FrameHeight) / 2 + Controller.bpa + 2), 2);
                 string text = StringResources.GetString5();
                 int hours = TownScreen.remainingSeconds / 3600;
                 Fonts font = Fonts.FontRenderer;
@@ -5253,7 +5253,7 @@ namespace App.Dialogs
                     text = StringTable.ExtraText5;
                     font = Fonts.BodyFont;
                 }
-                font.DrawText(a, text, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 2 - 30 + 5 + Events.hob(item.ImageId).csl / 2), 2);
+                font.DrawText(a, text, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 2 - 30 + 5 + Events.hob(item.ImageId).FrameHeight / 2), 2);
             }
         }
 
@@ -5288,7 +5288,7 @@ namespace App.Dialogs
                 ObjectData recipe = Events.hoc(TownScreen.levelId);
                 Item item = TownScreen.FindItemDef((int)recipe.Y);
                 Events.hob(a, (int)item.ImageId, GameScreen.HudPanel.ViewHeight / 2, Gameplay.Hud.djz / 3 - 25, 3);
-                Fonts.BodyFont.DrawText(a, recipe.Name, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 3 - 15 + 5 + (Events.hob(item.ImageId).csl) / 2 + Controller.bpa + 2), 2);
+                Fonts.BodyFont.DrawText(a, recipe.Name, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 3 - 15 + 5 + (Events.hob(item.ImageId).FrameHeight) / 2 + Controller.bpa + 2), 2);
                 string text = StringResources.GetString5();
                 int hours = TownScreen.remainingSeconds / 3600;
                 Fonts font = Fonts.FontRenderer;
@@ -5309,7 +5309,7 @@ namespace App.Dialogs
                     text = StringTable.ExtraText5;
                     font = Fonts.BodyFont;
                 }
-                font.DrawText(a, text, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 3 - 20 + 5 + Events.hob(item.ImageId).csl / 2), 2);
+                font.DrawText(a, text, (float)(GameScreen.HudPanel.ViewHeight / 2), (float)(Gameplay.Hud.djz / 3 - 20 + 5 + Events.hob(item.ImageId).FrameHeight / 2), 2);
             }
         }
     }

@@ -155,7 +155,7 @@ public class ShopMenu : App.Dialogs.SlotBar
 		case 3:
 		{
 			GameScreen.OpenWaitBox();
-			Network.PacketSender4.GetInstance().SendSbyte(Game.GameBootstrap.MapMode.fxq);
+			Network.PacketSender4.GetInstance().SendSbyte(Game.GameBootstrap.MapMode.PowerLevel);
 			break;
 		}
 
@@ -530,7 +530,7 @@ public class ShopMenu : App.Dialogs.SlotBar
         public virtual void Execute()
         {
             GameScreen.OpenWaitBox();
-            Network.PacketSender4.GetInstance().SendSbyte(Game.GameBootstrap.MapMode.fxq);
+            Network.PacketSender4.GetInstance().SendSbyte(Game.GameBootstrap.MapMode.PowerLevel);
         }
 
         internal MapCallback()

@@ -601,7 +601,7 @@ namespace Game.Screens
                     if (GameScreen.ScreenWidth > 160)
                     {
                         string str = val.GetTotalScore() + StringResources.GetString78() + StringTable.GetDefaultName();
-                        Fonts.FontRenderer.DrawText(a, str, SeatPositions[SlotOrder[num]].bqa + num3, SeatPositions[SlotOrder[num]].bqb + 5 + num2, SeatPositions[SlotOrder[num]].bqc);
+                        Fonts.FontRenderer.DrawText(a, str, SeatPositions[SlotOrder[num]].X + num3, SeatPositions[SlotOrder[num]].Y + 5 + num2, SeatPositions[SlotOrder[num]].Z);
                     }
                     if (val.Team == ScrollOffset && ItemDown != LeaveButton)
                     {
@@ -611,8 +611,8 @@ namespace Game.Screens
                             long num4 = (CurrentTicks - TimerDeadline) / 1000L;
                             text += -num4;
                         }
-                        int num5 = SeatPositions[SlotOrder[num]].bqa;
-                        int num6 = SeatPositions[SlotOrder[num]].bqb + Controller.box;
+                        int num5 = SeatPositions[SlotOrder[num]].X;
+                        int num6 = SeatPositions[SlotOrder[num]].Y + Controller.box;
                         if (SlotOrder[num] == 2)
                         {
                             num6 = rowY - GridStep / 2 - (Fonts.BodyFont.GetLineHeight() + 4);

@@ -110,7 +110,7 @@ public class MarketMenu : App.Dialogs.SlotBar
 		case 3:
 		{
 			Core.GameScreen.OpenWaitBox();
-			Network.PacketSender4.GetInstance().SendSbyte(Game.GameBootstrap.MapMode.fxq);
+			Network.PacketSender4.GetInstance().SendSbyte(Game.GameBootstrap.MapMode.PowerLevel);
 			break;
 		}
 		}

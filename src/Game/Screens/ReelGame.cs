@@ -192,7 +192,7 @@ namespace Game.Screens
 			Debug.Log(StringResources.rwb() + GameScreen.ScreenHeight);
 			for (int i = 0; i < 3; i++)
 			{
-				GameScreen.Slots[i].bqb = GameScreen.ViewHeight - GameScreen.HeaderOffset;
+				GameScreen.Slots[i].Y = GameScreen.ViewHeight - GameScreen.HeaderOffset;
 			}
 		}
 
