@@ -173,10 +173,14 @@ public class LoginTests
         GameHost.Run("tap 20 460", "wait 5"); // Reset: the data is wiped at once, the dialog restarts the loading
         Assert.Null(PrefsStorage.Load("versions"));
         Assert.Null(PrefsStorage.Load("login_session"));
+        // an object table found cut short (its count and no entries) is asked for again (-10) with the rest
+        PrefsStorage.Save(ItemCatalog.ObjectDefinitionsKey, new sbyte[] { 0, 2 });
+        int objects = GameHost.Count("recv -10 ");
         Tap("OK");
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == LoadingScreen.GetInstance(), 3000));
         Assert.True(GameHost.RunUntil(() => GameScreen.CurrentScene == Login && LoginScreen.isInLobby));
         Assert.Equal(synced + 1, GameHost.Count("recv -46 ")); // the tables are asked for again
+        Assert.Equal(objects + 1, GameHost.Count("recv -10 "));
     }
 
     [Fact]

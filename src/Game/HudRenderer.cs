@@ -245,14 +245,6 @@ namespace Game
 			MutedFrameSprite = new TileSheet(TextureImage.LoadResource(StringTable.GetDefaultLabel() + "/gui/buttonSep_h.png"), 12, 12);
 			GreenFrameSprite = new TileSheet(TextureImage.LoadResource(StringTable.GetDefaultLabel() + "/gui/buttonSep_h1.png"), 16, 16);
 			GreyFrameSprite = new TileSheet(TextureImage.LoadResource(StringTable.GetDefaultLabel() + "/gui/buttonSep_default.png"), 12, 12);
-			// the panel's corners, edges and middle and its header's three pieces (DrawTiledPanel), which ReleaseAssets lets go
-			PanelTextures = new TextureImage[8];
-			PanelHeaderTextures = new TextureImage[3];
-			for (int index = 0; index < 8; index++)
-			{
-				PanelTextures[index] = TextureImage.LoadResource(StringTable.GetDefaultLabel() + "/gui/panel_" + index);
-				PanelHeaderTextures[index % 3] = TextureImage.LoadResource(StringTable.GetDefaultLabel() + "/gui/panel_header_" + index % 3);
-			}
 			WidgetList = new ObjectList();
 		}
         public void LoadSprites()
@@ -2132,6 +2124,18 @@ namespace Game
 		}
         public static void DrawTiledPanel(GuiPainter painter, int x, int y, int width, int height, bool drawTop)
         {
+			// the panel's corners, edges and middle and its header's three pieces, loaded at the first draw and again after
+			// ReleaseAssets lets them go
+			if (PanelTextures == null)
+			{
+				PanelTextures = new TextureImage[8];
+				PanelHeaderTextures = new TextureImage[3];
+				for (int index = 0; index < 8; index++)
+				{
+					PanelTextures[index] = TextureImage.LoadResource(StringTable.GetDefaultLabel() + "/gui/panel_" + index);
+					PanelHeaderTextures[index % 3] = TextureImage.LoadResource(StringTable.GetDefaultLabel() + "/gui/panel_header_" + index % 3);
+				}
+			}
 			int tileWidth = HudRenderer.PanelTextures[0].TileWidth();
 			int tileHeight = HudRenderer.PanelTextures[0].TileHeight();
 			if (drawTop)

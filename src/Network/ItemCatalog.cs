@@ -594,6 +594,7 @@ namespace Network
             if (elements == null)
             {
                 PacketSender.GetInstance().SendEndTurn();
+                ItemCatalog.PendingRequests++;
                 return;
             }
             ItemCatalog.Sprites = ItemCatalog.ToSpriteArray(elements);
@@ -647,11 +648,17 @@ namespace Network
             {
                 return;
             }
-            ItemCatalog.SpritesVersion = reader.ReadInt();
-            ItemCatalog.ObjectDefinitionsVersion = reader.ReadInt();
-            ItemCatalog.FramesVersion = reader.ReadInt();
-            ItemCatalog.TemplatesVersion = reader.ReadInt();
-            ItemCatalog.MapObjectsVersion = reader.ReadInt();
+            try
+            {
+                ItemCatalog.SpritesVersion = reader.ReadInt();
+                ItemCatalog.ObjectDefinitionsVersion = reader.ReadInt();
+                ItemCatalog.FramesVersion = reader.ReadInt();
+                ItemCatalog.TemplatesVersion = reader.ReadInt();
+                ItemCatalog.MapObjectsVersion = reader.ReadInt();
+            }
+            catch (System.Exception)
+            {
+            }
             reader.ResetPosition();
         }
 
@@ -902,17 +909,25 @@ namespace Network
             {
                 return false;
             }
-            ItemCatalog.ParseTemplates(data);
-            if (GameBootstrap.ReleaseStage != 0)
+            try
             {
-                sbyte[] texts = ItemCatalog.LoadData(ItemCatalog.TemplateTextsKey);
-                if (texts == null)
+                ItemCatalog.ParseTemplates(data);
+                if (GameBootstrap.ReleaseStage != 0)
                 {
-                    return false;
+                    sbyte[] texts = ItemCatalog.LoadData(ItemCatalog.TemplateTextsKey);
+                    if (texts == null)
+                    {
+                        return false;
+                    }
+                    ItemCatalog.ApplyTemplateTexts(texts);
                 }
-                ItemCatalog.ApplyTemplateTexts(texts);
+                return true;
             }
-            return true;
+            catch (System.Exception)
+            {
+                ItemCatalog.DeleteKey(ItemCatalog.TemplatesKey);
+                return false;
+            }
         }
 
         public static bool LoadNames()
@@ -1066,8 +1081,16 @@ namespace Network
             {
                 return false;
             }
-            ItemCatalog.SpriteFrames = ItemCatalog.ParseSpriteFrames(data);
-            return true;
+            try
+            {
+                ItemCatalog.SpriteFrames = ItemCatalog.ParseSpriteFrames(data);
+                return true;
+            }
+            catch (System.Exception)
+            {
+                ItemCatalog.DeleteKey(ItemCatalog.SpriteFramesKey);
+                return false;
+            }
         }
 
         private static ObjectList ParseObjectDefinitions(sbyte[] data)
@@ -1126,8 +1149,16 @@ namespace Network
             {
                 return false;
             }
-            ItemCatalog.ObjectDefinitions = ItemCatalog.ParseObjectDefinitions(data);
-            return true;
+            try
+            {
+                ItemCatalog.ObjectDefinitions = ItemCatalog.ParseObjectDefinitions(data);
+                return true;
+            }
+            catch (System.Exception)
+            {
+                ItemCatalog.DeleteKey(ItemCatalog.ObjectDefinitionsKey);
+                return false;
+            }
         }
 
         public static void SetReplacedSpriteIds(short[] ids)
@@ -1199,8 +1230,16 @@ namespace Network
             {
                 return false;
             }
-            ItemCatalog.ParseMapObjects(data);
-            return true;
+            try
+            {
+                ItemCatalog.ParseMapObjects(data);
+                return true;
+            }
+            catch (System.Exception)
+            {
+                ItemCatalog.DeleteKey(ItemCatalog.MapObjectsKey);
+                return false;
+            }
         }
 
         public static void FinishLoading()
